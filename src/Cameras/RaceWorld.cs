@@ -1,0 +1,902 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Magic.Game.Common.User;
+using Utilities;
+using Splines;
+using f;
+using k;
+using Geometry;
+using Magic.Game.Common.Environment;
+using Appearance;
+using Game;
+using J;
+
+namespace Cameras
+{
+	public class RaceWorld /*: IGameRaceWorld*/
+	{
+		public System.Collections.Generic.List<double> checkpoints = new System.Collections.Generic.List<double>();
+		protected const float MaxScale = 100f;
+		protected const float MinScale = 1f;
+		public FeatureMap CrashMap;
+		public double RaceTime;
+		public double FrameDeltaTime;
+		public FinishCurveSet FinishCurves;
+		public Game.EndPositionSet EndPositions;
+		public UnityEngine.GameObject CameraObject;
+		public FeatureMap GroundMap;
+		public bool IsWorldInitialized;
+		public double SplineStartPos;
+		public double maxFrameDelta = 0.1;
+		private XmlGameUserConfig userConfig;
+		private int liveSkierIndex;
+		private global::ModeGameRace modeGameRace = State.ar<global::ModeGameRace>();
+		private Magic.Game.Common.User.GameMode gameMode;
+		private PhysicFlags physicFlags;
+		private TrackCurve trackCurve;
+		private CameraRig cameraRig;
+		private UnityEngine.GameObject worldRoot;
+		private bool cameraDetached;
+		private string trackName;
+		private FrameStepper frameStepper;
+		private SkierPhysic camSkier;//currently followed skier
+
+		public SkierPhysic getCamSkier()//define the get function over the private camSkier field
+		{
+                                return this.camSkier;
+		}
+
+		protected void setCamSkier(SkierPhysic skier)//define the set function over the private camSkier field
+		{
+                               this.camSkier = skier;
+		}
+
+		private SkierPhysic liveSkier;//skier of the current mode, used for steering and ghost recording etc.
+
+		public SkierPhysic getLiveSkier()//define the get function over the private liveSkier field
+		{
+                            return this.liveSkier;
+		}
+
+		protected void setLiveSkier(SkierPhysic skier)//define the set function over the private liveSkier field
+		{
+                                this.liveSkier = skier;
+		}
+
+		public int GetLiveSkierIndex()
+		{
+			return liveSkierIndex;
+		}
+		private bool isRunning;
+		public bool IsRunning()
+		{
+			return isRunning;
+		}
+		protected void SetRunning(bool A_1)
+		{
+			isRunning = A_1;
+		}
+		private TrackPhysics trackPhysics;
+		public TrackPhysics GetTrackPhysics()
+		{
+			return trackPhysics;
+		}
+		protected void SetTrackPhysics(TrackPhysics A_1)
+		{
+			trackPhysics = A_1;
+		}
+		private System.Collections.Generic.List<SkierPhysic> skiers;
+		public System.Collections.Generic.List<SkierPhysic> GetSkiers()
+		{
+		return skiers;
+		}
+		protected void SetSkiers(System.Collections.Generic.List<SkierPhysic> A_1)
+		{
+		skiers = A_1;
+		}
+		private J.RaceClock raceClock;
+		public J.RaceClock GetRaceClock()
+		{
+			return raceClock;
+		}
+		protected void SetRaceClock(J.RaceClock A_1)
+		{
+			raceClock = A_1;
+		}
+		/// <summary>
+		/// The step and cap given to FrameStepper match the 0.02 s step and 0.1 s delta cap used by
+		/// Update.
+		/// </summary>
+		public RaceWorld(string A_1, Magic.Game.Common.User.GameMode A_2)
+		{
+			trackName = A_1;
+			gameMode = A_2;
+			SetSkiers(new System.Collections.Generic.List<SkierPhysic>());
+			SetRaceClock(new J.FixedClock(30d));
+			GetRaceClock().a();
+			double num = 0.02;
+			frameStepper = new FrameStepper((float)num, 0.1f);
+			frameStepper.B();
+			userConfig = (XmlGameUserConfig)State.ar<UserConfigManager>().Config;
+		}
+		/// <summary>
+		/// Returns the new skier's index in GetSkiers(), or -1 when the ghost data fails
+		/// validation, the lane index is outside the curves or flags, or the lane has no curve or
+		/// flag set. Creates the camera rig on first use.
+		/// </summary>
+		public int CreateSkier(global::Appearance.RaceGhostData A_1, bool isGhost)
+		{
+			if (cameraRig == null)
+			{
+				cameraRig = new CameraRig(CameraObject);
+			}
+			ModeGameRace modeGameRace = State.ar<global::ModeGameRace>();
+			string CurrentTrackName = modeGameRace.CurrentTrackName;
+			Magic.Game.Common.User.Weather CurrentWeather = modeGameRace.CurrentWeather;
+			global::Game.RaceKey settings = A_1.Settings();
+			if (isGhost && !settings.A(gameMode, CurrentTrackName, CurrentWeather))
+			{
+				AppGlobals.LogError("CreateSkier: ghost could not be created, invalid ski data", null);
+				return -1;
+			}
+			string text = isGhost ? "SkierGhost_" : "SkierLive_";
+			text += GetSkiers().Count;
+			bool isOnlyLine = false;
+			// A ghost is shown as a line only when ghosts are hidden but ghost lines are enabled,
+			// and never in a replay.
+			if (isGhost && !modeGameRace.IsReplay && !userConfig.ShowGhost && userConfig.ShowGhostLine)
+			{
+				isOnlyLine = true;
+			}
+			XmlAppTrack track = State.ar<global::GameArgumentsBase>().Edition.GetTrack(CurrentTrackName);
+			XmlAppTrackAirfriction[] Airfrictions = track.Airfrictions;
+			int laneIdx = A_1.FirstLap().laneIdx;
+			// The lane must exist both as a track curve and as a flag set.
+			if (laneIdx < 0 || laneIdx >= trackCurve.qq.Count || laneIdx >= physicFlags.qE.Count)
+			{
+				AppGlobals.LogError("invalid lane idx " + laneIdx, null);
+				return -1;
+			}
+			AppGlobals.TraceCategory(LogCat.PHYSICS, "skier " + text + " on lane " + laneIdx, null);
+			Splines.SplineCurve curve = trackCurve.qq[laneIdx];
+			LaneFlag chSnapshot = physicFlags.qE[laneIdx];
+			if (curve == null || chSnapshot == null)
+			{
+				AppGlobals.NoOp();
+				return -1;
+			}
+			Game.SkiPlayer player = global::Game.SkiPlayer.CreateWithData(gameMode, GetRaceClock(), modeGameRace.RaceInfo, false, CurrentTrackName, curve);
+			// Start speed is rounded to two decimals before use.
+			double num = f.MathUtil.j(track.StartSpeed * 100.0) / 100.0;
+			AppGlobals.TraceCategory(LogCat.PHYSICS, "startspeed = " + num, null);
+			SkierPhysic skier = new SkierPhysic("SkierModel", text, GetRaceClock(), A_1, CurrentWeather, player, this, isGhost, isOnlyLine, Airfrictions, false, num);
+			ConfigureSkierQuality(skier, isGhost);
+			skier.Load(isGhost);
+			skier.BaseInstance.transform.parent = worldRoot.transform;
+			if (trackCurve == null)
+			{
+				AppGlobals.LogError("mPhysicTrackCurve == null", null);
+				return -1;
+			}
+			if (physicFlags == null)
+			{
+				AppGlobals.LogError("mPhysicFlags == null", null);
+				return -1;
+			}
+			skier.splineTrack = curve;
+			skier.GetData().CrashMap = CrashMap;
+			skier.GetData().ScoreMap = GroundMap;
+			skier.GetData().CheckpointTimes = checkpoints;
+			skier.GetData().Flags = chSnapshot.qg;
+			skier.GetData().ZoneList = EndPositions.A(laneIdx);
+			skier.GetData().SetCurrentState(global::Game.SkiPlayer.RunState.Running);
+			// The skier is placed on the start and simulated once at zero time, so it has a pose
+			// before the race runs.
+			skier.BeamToStart();
+			skier.Simulate(0.0, 1.0, false);
+			skier.GetData().OnCrashStateChanged(false);
+			// The index is taken before Add, so it equals the skier's position in the list.
+			int count = GetSkiers().Count;
+			GetSkiers().Add(skier);
+			skier.SetLineColor(GetLaneColor(count));
+			skier.ghostOffsetFrames = 0;
+			if (isGhost && !modeGameRace.IsReplay)
+			{
+				// Converts the configured offset with a factor of 0.0333, truncating toward zero.
+				// For example, 90 becomes 2 (2.997 truncated) and 20 becomes 0, so small offsets
+				// give no delay.
+				int num2 = userConfig.GhostOffset;
+				if (num2 > 0)
+				{
+					num2 = (int)((float)num2 * 0.0333f);
+					if (num2 > 0)
+					{
+						skier.ghostOffsetFrames = num2;
+					}
+				}
+			}
+
+			if (!isGhost)
+			{
+				// Outside a replay the live skier's own line is fully transparent.
+				if (!modeGameRace.IsReplay)
+				{
+				skier.SetLineColor(new UnityEngine.Color((float)0, (float)0, (float)0, (float)0));
+				}
+				setCamSkier(skier);
+				liveSkierIndex = count;
+				setLiveSkier(skier);
+				cameraRig.SetSkier(getCamSkier());
+				cameraRig.TrySelectCamera(CameraRig.CameraType.CAM_THIRD_PERSON);
+				cameraRig.IsPaused = false;
+				UnityEngine.GameObject startHutCam = RaceWorld.FindLaneObject("StartHutCam", laneIdx);
+				if (startHutCam != null)
+				{
+					cameraRig.SetFixedStartCamTransform(startHutCam.transform);
+				}
+				cameraDetached = false;
+				// The live skier becomes both camera and steering target. Its index is kept so
+				// SelectNextSkier and GetLiveSkierIndex stay consistent.
+				getCamSkier().GetData().OnCrashStateChanged(true);
+			}
+			return count;
+		}
+		public void ResetRace()
+		{
+			Reset();
+			GetRaceClock().A();
+		}
+		/// <summary>
+		/// For lane 0 the bare name is tried first, then its lowercase form. Every lane then tries
+		/// the name with the lane number appended, then that in lowercase. For example,
+		/// "StartHutCam" and 2 gives "StartHutCam2", then "starthutcam2".
+		/// </summary>
+		public static UnityEngine.GameObject FindLaneObject(string A_0, int A_1)
+		{
+			if (A_1 == 0)
+			{
+				UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find(A_0);
+				if (gameObject == null)
+				{
+					gameObject = UnityEngine.GameObject.Find(A_0.ToLower());
+				}
+				if (gameObject != null)
+				{
+					return gameObject;
+				}
+			}
+			A_0 += A_1;
+			UnityEngine.GameObject gameObject2 = UnityEngine.GameObject.Find(A_0);
+			if (gameObject2 != null)
+			{
+				return gameObject2;
+			}
+			return UnityEngine.GameObject.Find(A_0.ToLower());
+		}
+		public int GetLaneCount()
+		{
+			if (trackCurve == null)
+			{
+				return 0;
+			}
+			return trackCurve.qq.Count;
+		}
+		public CameraRig GetCameraRig()
+		{
+			return cameraRig;
+		}
+		/// <summary>
+		/// Rewinds only when no skier is stopped and none would be crashing at the target snapshot.
+		/// The first stopped skier returns true without rewinding anyone, and the first crashing
+		/// one returns false with nothing changed.
+		/// </summary>
+		public bool gotoSnapShot(int targetSnapShot)
+		{
+			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					SkierPhysic skier = enumerator.Current;
+					if (skier.IsStopped())
+					{
+						return true;
+					}
+					if (skier.GetSnapShotStatus(targetSnapShot) == SkierBase.SkierStatus.CRASHING)
+					{
+						return false;
+					}
+				}
+			}
+			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator2 = GetSkiers().GetEnumerator())
+			{
+				while (enumerator2.MoveNext())
+				{
+					SkierPhysic current = enumerator2.Current;
+					current.gotoSnapShot(targetSnapShot);
+					current.Simulate(0.0, 1.0, false);
+				}
+			}
+			// In a live race, recorded data past the snapshot is dropped and the clock frame is
+			// set to the live skier's frame, so the clock follows that skier.
+			if (!modeGameRace.IsReplay)
+			{
+				getLiveSkier().removeData();
+				GetRaceClock().BDA = getLiveSkier().currentFrame;
+				modeGameRace.LiveControls.a();
+			}
+			State.ar<global::Hud>().RefreshRaceState();
+			this.RaceTime = GetRaceClock().C();
+			// A rewind to time zero leaves RaceTime at -1, the same value Reset uses, and freezes
+			// the desktop camera.
+			if (this.RaceTime == 0.0)
+			{
+				this.RaceTime -= 1.0;
+				cameraRig.FreezeDesktopCam();
+			}
+			UpdateCamera(0f, (float)this.RaceTime);
+			return true;
+		}
+		public void SetGhostTargets()
+		{
+			if (getCamSkier() != null && GetSkiers().Count > 1)
+			{
+				foreach (SkierPhysic current in GetSkiers())
+				{
+					if (current != getCamSkier())
+					{
+						GhostAlphaBlender[] componentsInChildren = current.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
+						if (componentsInChildren != null)
+						{
+							GhostAlphaBlender[] array = componentsInChildren;
+							for (int i = 0; i < array.Length; i++)
+							{
+								GhostAlphaBlender ghostAlphaBlender = array[i];
+								ghostAlphaBlender.Target = getCamSkier().SkierRig.transform;
+							}
+						}
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// On a failed curve or flag load, the race mode is told and initialization stops, so
+		/// FinishCurves and EndPositions stay unset. A failed TrackPhysics load only leaves it
+		/// null.
+		/// </summary>
+		public void InitPhysicTrack()
+		{
+			Utilities.AppGlobals.TraceCategory(LogCat.PHYSICS, "GameRaceWorld.InitPhysicTrack: Initialized PhysicManager.", null);
+			SetTrackPhysics(new TrackPhysics(GetRaceClock(), trackName, false));
+			bool flag = GetTrackPhysics().A(UnityEngine.Application.isEditor);
+			if (!flag)
+			{
+				SetTrackPhysics(null);
+			}
+			else
+			{
+				GetTrackPhysics().A();
+			}
+			trackCurve = new TrackCurve(trackName);
+			flag = trackCurve.A();
+			if (!flag)
+			{
+				Utilities.AppGlobals.LogError("Init track curve failed.", null);
+				modeGameRace.ah();
+				return;
+			}
+			physicFlags = new PhysicFlags(GetRaceClock(), trackName, trackCurve.qq, false);
+			flag = physicFlags.a();
+			if (!flag)
+			{
+				Utilities.AppGlobals.LogError("Init flags failed.", null);
+				modeGameRace.ah();
+				return;
+			}
+			FinishCurves = new FinishCurveSet();
+			FinishCurves.A();
+			EndPositions = new Game.EndPositionSet();
+			EndPositions.A();
+			// Each lane should have an end position or a finish curve. A lane with neither only
+			// logs a warning.
+			for (int i = 0; i < trackCurve.qq.Count; i++)
+			{
+				if (EndPositions.A(i) == null && FinishCurves.A(i) == null)
+				{
+					Utilities.AppGlobals.TraceWarningMessage("neither EndPosition nor FinishCurves specified for lane " + i, null);
+				}
+			}
+		}
+		public void InitWorld(UnityEngine.GameObject A_1)
+		{
+			worldRoot = A_1;
+			Utilities.AppGlobals.TraceCategory(LogCat.PHYSICS, "GameRaceWorld.InitWorld: Initialized PhysicTrack.", null);
+			if (GetTrackPhysics() == null)
+			{
+				Utilities.AppGlobals.TraceWarningCategory(LogCat.PHYSICS, "trackphysics is null, creating new trackphysics", null);
+				SetTrackPhysics(new TrackPhysics(GetRaceClock(), trackName, false));
+				GetTrackPhysics().A(true);
+			}
+			CameraObject = A_1.transform.Find("Camera").gameObject;
+			CameraObject.GetComponentInChildren<UnityEngine.Camera>().enabled = true;
+			SplineStartPos = 0.0;
+			XmlAppTrack track = State.ar<GameArgumentsBase>().Edition.GetTrack(trackName);
+			if (track != null)
+			{
+				SplineStartPos = f.MathUtil.j(track.SplineStartPos * 100.0) / 100.0;
+				AppGlobals.TraceCategory(LogCat.PHYSICS, "SplineStartPos = " + SplineStartPos, null);
+				for (int i = 0; i <= track.Checkpoints.Length - 1; i++)
+				{
+					checkpoints.Add((double)track.Checkpoints[i]);
+				}
+			}
+			// A missing crash map aborts initialization unless the runtime flag allows continuing.
+			// IsWorldInitialized stays false on abort.
+			if (!LoadCrashMap())
+			{
+				Utilities.AppGlobals.LogError("Init crash map failed.", null);
+				if (!Utilities.AppGlobals.IsRuntimeFlagEnabled(CrashFlags.aiF))
+				{
+					modeGameRace.ah();
+					return;
+				}
+			}
+			IsWorldInitialized = true;
+		}
+		public void ApplyGhostTargets()
+		{
+			SetGhostTargets();
+		}
+		public void RefreshSkiers()
+		{
+			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					SkierPhysic current = enumerator.Current;
+					if (current != null)
+					{
+						current.ResetPhysics();
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Clears every skier and drops the camera rig entirely, so the next CreateSkier builds a
+		/// fresh rig. RaceTime -1 keeps the clock from stepping until time passes zero.
+		/// </summary>
+		public void Reset()
+		{
+			foreach (SkierPhysic current in GetSkiers())
+			{
+				current.Cleanup();
+				current.currentFrame = 0;
+			}
+			GetSkiers().Clear();
+			setCamSkier(null);
+			setLiveSkier(null);
+			RaceTime = -1.0;
+			GetRaceClock().BDA = 0;
+			GetRaceClock().Reset();
+			if (GetTrackPhysics() != null)
+			{
+				GetTrackPhysics().A();
+			}
+			if (cameraRig != null)
+			{
+				cameraRig.SetSkier(null);
+				cameraRig.DestroyTrigger();
+				cameraRig = null;
+			}
+			SetRunning(false);
+		}
+		public void ResetSkiers()
+		{
+			foreach (SkierPhysic current in GetSkiers())
+			{
+				current.Reset();
+			}
+		}
+		public void SetCameraLocked(bool A_1)
+		{
+			cameraRig.SetPaused(!A_1);
+			if (A_1)
+			{
+				cameraRig.UpdateCamera(0f, 0f, 0f);
+			}
+		}
+		public void SetLiveSkierLane(int A_1)
+		{
+			if (getLiveSkier() != null)
+			{
+				getLiveSkier().SetCredit(A_1);
+			}
+		}
+		/// <summary>
+		/// FindIndex gives -1 when no skier is followed, so selection then starts at index 0. Past
+		/// the last skier it wraps to 0.
+		/// </summary>
+		public void SelectNextSkier()
+		{
+			int num = GetSkiers().FindIndex(new System.Predicate<SkierPhysic>(IsCamSkier));
+			num++;
+			num = ((num < GetSkiers().Count) ? num : 0);
+			liveSkierIndex = num;
+			SwitchCamSkier(GetSkiers()[num]);
+		}
+		/// <summary>
+		/// Ghosts are attached to the track and use the ghost quality setting. The followed skier
+		/// uses the full skier quality.
+		/// </summary>
+		public void ConfigureSkierQuality(SkierBase A_1, bool isGhost)
+		{
+		   A_1.IsTrackAttached = isGhost;
+		   if (isGhost)
+		   {
+				A_1.Quality = ((XmlGameUserConfig)State.ar<UserConfigManager>().Config).SkierGhostQuality;
+		   }
+		   else
+		   {
+		   A_1.Quality = ((XmlGameUserConfig)State.ar<UserConfigManager>().Config).SkierQuality;
+		   }
+		}
+		public void StartSkiers()
+		{
+			SetRunning(true);
+			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					SkierPhysic current = enumerator.Current;
+					// Only skiers that have not reached RUNNING are started, so calling this twice
+					// does not restart anyone.
+					if (current.GetStatus() < SkierBase.SkierStatus.RUNNING)
+					{
+						current.Start();
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Every skier's frame counter moves before the clock's frame counter and before any Tick,
+		/// so during Tick all skiers and the clock agree on the frame number.
+		/// </summary>
+		protected void AdvanceFrame()
+		{
+			foreach (SkierPhysic current in GetSkiers())
+			{
+				current.ReadSettings();
+				current.currentFrame++;
+			}
+			GetRaceClock().BDA++;
+			foreach (SkierPhysic current2 in GetSkiers())
+			{
+				current2.Tick();
+			}
+			// While detached, the rig keeps its last targets, and a null rig is never touched
+			// here.
+			if (cameraDetached)
+			{
+				return;
+			}
+			cameraRig.UpdateTargets((float)GetRaceClock().c());
+		}
+		public void DetachCamera()
+		{
+			cameraDetached = true;
+			cameraRig.SetSkier(null);
+		}
+		/// <summary>
+		/// The first recorded end frame wins; later calls keep it unless it is still zero or
+		/// negative.
+		/// </summary>
+		public void RecordReplayEnd()
+		{
+			if (modeGameRace.IsReplay)
+			{
+				return;
+			}
+			if (getLiveSkier().Race.FirstLap().maxFrameForReplay <= 0)
+			{
+				getLiveSkier().Race.FirstLap().maxFrameForReplay = GetRaceClock().BDA;
+			}
+		}
+		/// <summary>
+		/// In MINIMODE_EXTREME the camera can be cycled backward but not forward.
+		/// </summary>
+		public void SetCameraEnabled(bool A_1)
+		{
+			if (A_1)
+			{
+					if (gameMode != Magic.Game.Common.User.GameMode.MINIMODE_EXTREME)
+					{
+					cameraRig.CycleCamera(A_1);
+					}
+			}
+			else
+			{
+					cameraRig.CycleCamera(A_1);
+			}
+		}
+		public bool TrySetCameraType(CameraRig.CameraType A_1)
+		{
+			return cameraRig.TrySelectCamera(A_1);
+		}
+		public void Update()
+		{
+			if (!IsRunning())
+			{
+				foreach (SkierPhysic current in GetSkiers())
+				{
+					current.Simulate(FrameDeltaTime, 1.0, false);
+				}
+				return;
+			}
+			FrameDeltaTime = UnityEngine.Time.deltaTime;
+			if (frameStepper.Vx)
+			{
+				FrameDeltaTime = frameStepper.A();
+			}
+			// The cap bounds how many AdvanceFrame calls one slow render frame can trigger: at 0.1
+			// s and a 0.02 s step, at most about 5.
+			if (FrameDeltaTime > maxFrameDelta)
+			{
+				FrameDeltaTime = maxFrameDelta;
+			}
+			RaceTime += FrameDeltaTime;
+			// Whole clock steps owed since the last stepped frame. With a step of 0.02 s and 0.05
+			// s of unstepped time, 2 frames run now and the remaining 0.01 s becomes a blend of
+			// 0.5 below.
+			double num2 = RaceTime - GetRaceClock().C();
+			int num3 = (int)(num2 / GetRaceClock().c());
+			for (int i = 0; i < num3; i++)
+			{
+				AdvanceFrame();
+			}
+			if (num3 > 0)
+			{
+				UpdateFrameStepping();
+			}
+			// Fraction of the next step already elapsed, clamped to 0..1, so each skier is drawn
+			// between its last two physics frames.
+			float num4 = (float)((RaceTime - GetRaceClock().C()) / GetRaceClock().c());
+			num4 = Mathf.Clamp01(num4);
+			using (List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					var current = enumerator.Current;
+					int num7 = current.Race.FirstLap().maxFrameForReplay;
+					if (num7 > 0)
+					{
+						// Only ghosts with a recorded end frame not yet reached by the clock are
+						// culled, and never the followed skier. Squared distances are compared, so
+						// no square root is taken.
+						if (current != getCamSkier() && getCamSkier() != null && num7 > 0 && num7 >= GetRaceClock().BDA)
+						{
+							Vector3D pos = current.Input.b();
+							var vector = pos.ToVector3() - getCamSkier().Input.b().ToVector3();
+							if (!current.isInVisible && vector.sqrMagnitude > current.MaxLodDistance * current.MaxLodDistance)
+							{
+								current.Hide();
+							}
+							else if (current.isInVisible && vector.sqrMagnitude < current.MaxLodDistance * current.MaxLodDistance)
+							{
+								current.Show();
+							}
+						}
+						if (num7 < GetRaceClock().BDA)
+						{
+							current.setGhostOff();
+							Time.timeScale = 0f;
+						}
+					}
+					// Line-only ghosts have their body turned off on every frame, not just once.
+					if (current.isOnlyLine)
+					{
+						current.setGhostOff();
+					}
+					current.Simulate(FrameDeltaTime, num4, false);
+				}
+			}
+			UpdateCamera(num4, (float)RaceTime);
+		}
+		public void FinishSkiers()
+		{
+			foreach (SkierPhysic current in GetSkiers())
+			{
+				if (current != null)
+				{
+					current.SelectModel();
+				}
+			}
+		}
+		public void StopTimer()
+		{
+			this.frameStepper.b();
+		}
+		private void UpdateFrameStepping()
+		{
+			int num = 0;
+			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					SkierPhysic current = enumerator.Current;
+					// Invisible skiers drop their pending ragdoll setup and do not trigger the
+					// stepper.
+					if (!frameStepper.VY && current.NeedsRagdollSetup)
+					{
+						bool flag = true;
+						if(current.isInVisible)
+						{
+						flag = false;
+						current.NeedsRagdollSetup = false;
+
+						}
+						if (flag)
+						{
+							this.frameStepper.a();
+						}
+					}
+					if (frameStepper.VY && current.NeedsRagdollSetup)
+					{
+						current.EnableRagdoll(false);
+					}
+					if (current.GetIsRacing())
+					{
+						num++;
+					}
+				}
+			}
+			// Once no skier is racing, the stepper is switched back.
+			if (frameStepper.VY && num <= 0)
+			{
+				this.frameStepper.B();
+			}
+		}
+		/// <summary>
+		/// Lanes 0 to 3 get fixed colors, and any later index is grey. All colors are drawn at a
+		/// quarter alpha.
+		/// </summary>
+		private UnityEngine.Color GetLaneColor(int A_1)
+		{
+			int num = A_1;
+			UnityEngine.Color result;
+			switch (num)
+			{
+			case 0:
+				result = UnityEngine.Color.red;
+				break;
+			case 1:
+				result = UnityEngine.Color.blue;
+				break;
+			case 2:
+				result = UnityEngine.Color.green;
+				break;
+			case 3:
+				result = UnityEngine.Color.magenta;
+				break;
+			default:
+				result = UnityEngine.Color.grey;
+				break;
+			}
+			result.a = 0.25f;
+			return result;
+		}
+		/// <summary>
+		/// A single FeatureMap on posMap0 is used whatever its name. With several, the last one
+		/// named "CrashMap" wins.
+		/// </summary>
+		private bool LoadCrashMap()
+		{
+			UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("posMap0");
+			if (gameObject == null)
+			{
+				Utilities.AppGlobals.LogError("posMap0 not found.", null);
+				return false;
+			}
+			FeatureMap[] components = gameObject.GetComponents<FeatureMap>();
+			if (components.Length == 1)
+			{
+				CrashMap = components[0];
+			}
+			else
+			{
+				FeatureMap[] array = components;
+				for (int i = 0; i < array.Length; i++)
+				{
+					FeatureMap featureMap = array[i];
+					if (featureMap.Name == "CrashMap")
+					{
+						CrashMap = featureMap;
+					}
+				}
+			}
+			if (CrashMap == null)
+			{
+				Utilities.AppGlobals.LogError("could not find FeatureMap on posMap0 object", null);
+				return false;
+			}
+			return true;
+		}
+		private bool LoadGroundMap()
+		{
+			UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("posMap0");
+			if (gameObject == null)
+			{
+				return false;
+			}
+			global::ModeGameRace modeGameRace = State.ar<global::ModeGameRace>();
+			FeatureMap[] components = gameObject.GetComponents<FeatureMap>();
+			FeatureMap[] array = components;
+			for (int i = 0; i < array.Length; i++)
+			{
+				FeatureMap featureMap = array[i];
+				if (featureMap.Name == "GroundFeatureMap")
+				{
+					this.GroundMap = featureMap;
+				}
+			}
+			if (GroundMap == null)
+			{
+				return false;
+			}
+			// Weather picks the texture set: ICE and SNOW have their own, and any other weather
+			// uses SUN.
+			if (GroundMap.TextureSwitchAndLoad != null)
+			{
+				string state = "SUN";
+				if (modeGameRace.CurrentWeather == global::Magic.Game.Common.User.Weather.ICE)
+				{
+					state = "ICE";
+				}
+				else if (modeGameRace.CurrentWeather == global::Magic.Game.Common.User.Weather.SNOW)
+				{
+					state = "SNOW";
+				}
+				this.GroundMap.TextureSwitchAndLoad.e(state);
+				this.GroundMap.InitializeBounds();
+			}
+			return true;
+		}
+		/// <summary>
+		/// The previous camera skier falls back to ghost quality and aims its ghost fade at the new
+		/// skier. The new skier gets full quality and crash handling. The race state is updated
+		/// too.
+		/// </summary>
+		private void SwitchCamSkier(SkierPhysic A_1)
+		{
+			if (A_1 == null)
+			{
+				return;
+			}
+			SkierPhysic previous = getCamSkier();
+			ConfigureSkierQuality(previous, true);
+			previous.ApplyQuality();
+			previous.SetGhostTarget(A_1);
+			previous.GetData().OnCrashStateChanged(false);
+			ConfigureSkierQuality(A_1, false);
+			A_1.ApplyQuality();
+			A_1.SetGhostTarget(null);
+			A_1.GetData().OnCrashStateChanged(true);
+			cameraRig.SetSkier(A_1);
+			setCamSkier(A_1);
+			State.ar<Magic.Game.StateGameRaceRacing>().camSkier = A_1;
+		}
+		private void UpdateCamera(float A_1, float A_2)
+		{
+			if (cameraDetached)
+			{
+				return;
+			}
+			cameraRig.UpdateCamera(A_1, (float)this.FrameDeltaTime, A_2);
+			cameraRig.IsJitterEnabled = userConfig.CamJitter;
+		}
+		private bool IsCamSkier(SkierPhysic A_1)
+		{
+			return A_1 == getCamSkier();
+		}
+	}
+}

@@ -1,0 +1,124 @@
+using System.Linq;
+using Magic.Gui.Unity.Controls;
+
+namespace DragInput
+{
+	/// <summary>
+	/// Wraps a canvas using its first Button, first Label, first Image and an optional second
+	/// Image.
+	/// </summary>
+	public class ToggleButton
+	{
+		private System.Action mCallback;
+		private Button mButton;
+		private Image mSecondImage;
+
+		private Canvas mCanvas;
+		private Image mFirstImage;
+		private Label mLabel;
+		private bool mIsOn;
+
+		public ToggleButton(Canvas mainControl, System.Action aFunc = null)
+		{
+			mCallback = aFunc;
+			mCanvas = mainControl;
+
+			mButton = mainControl.GetAllControlsByType<Button>().FirstOrDefault();
+			mLabel = mainControl.GetAllControlsByType<Label>().FirstOrDefault();
+			var aList = mainControl.GetAllControlsByType<Image>().ToList();
+			// The canvas must contain at least one Image and one Button; otherwise construction
+			// fails.
+			mFirstImage = aList[0];
+			if (aList.Count > 1)
+			{
+				mSecondImage = aList[1];
+			}
+
+			mIsOn = false;
+			mButton.OnClick = HandleButtonPressed;
+		}
+
+		public bool IsInputActive()
+		{
+			return mCanvas.IsClickableFunctionality();
+		}
+
+		public void SetActive(bool aD)
+		{
+			if (mSecondImage != null)
+			{
+				// Inactive means half alpha on both images.
+				mSecondImage.mStyleVertical.a = !aD ? 0.5f : 1f;
+			}
+			mFirstImage.mStyleVertical.a = !aD ? 0.5f : 1f;
+			mCanvas.SetClickableFunctionality(aD);
+		}
+
+		public bool IsOn()
+		{
+			return mIsOn;
+		}
+
+		public bool IsEnabled()
+		{
+			return mCanvas.Clickable;
+		}
+
+		public void SetAlpha(float aF)
+		{
+			UpdateAlpha(mCanvas, aF);
+		}
+
+		public void SetOn(bool aH)
+		{
+			mIsOn = aH;
+			// The two images always get opposite Clickable values.
+			mFirstImage.Clickable = mIsOn;
+			if (mSecondImage != null)
+				mSecondImage.Clickable = !mIsOn;
+		}
+
+		public void SetButtonText(string aK)
+		{
+			mButton.SetText(aK);
+		}
+
+		public void SetLabelText(string aL)
+		{
+			mLabel.SetText(aL);
+		}
+
+		public void SetEnabled(bool aM)
+		{
+			mCanvas.Clickable = aM;
+		}
+
+		private void UpdateAlpha(Control aControl, float aAlpha)
+		{
+			var aDiff = aAlpha > aControl.mStyleVertical.a;
+			// When alpha rises, the image belonging to the inactive state stays unclickable.
+			var aIsHighlighted = aDiff && ((aControl == mSecondImage && IsOn()) || (aControl == mFirstImage && !IsOn()));
+			aControl.mStyleVertical.a = aAlpha;
+			aControl.Clickable = aAlpha > 0 && !aIsHighlighted;
+			foreach (var aSubview in aControl.GetSubviews())
+			{
+				UpdateAlpha(aSubview, aAlpha);
+			}
+		}
+
+		private void HandleAction()
+		{
+			// The state flips before the callback, so the callback sees the new value.
+			SetOn(!mIsOn);
+			if (mCallback != null)
+			{
+				mCallback();
+			}
+		}
+
+		private void HandleButtonPressed(Button aButton)
+		{
+			HandleAction();
+		}
+	}
+}

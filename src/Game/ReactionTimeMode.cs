@@ -1,0 +1,27 @@
+using Nullables;
+using UnityEngine;
+
+namespace Game
+{
+	public class ReactionTimeMode : SkiPlayer
+	{
+		public ReactionTimeMode()
+		{
+			this.SpeedFactor = 3.0;
+		}
+
+		/// <summary>
+		/// A positive base score is passed with 0.25 taken off to f.MathUtil.e alongside 0; zero or
+		/// negative scores are returned unchanged.
+		/// </summary>
+		public override double GetScoreValue()
+		{
+			double score = base.GetScoreValue();
+			if (score > 0.0)
+			{
+				score = f.MathUtil.e(0.0, score - 0.25);
+			}
+			return score;
+		}
+	}
+}

@@ -1,0 +1,530 @@
+namespace Magic.Gui.Unity.Controls
+{
+  using global::Magic.Gui.Unity.Controls;
+  using global::Magic.Gui.Unity.Reader;
+  using System;
+  using System.Collections.Generic;
+  using System.Xml;
+  using UnityEngine;
+
+  /// <summary>
+  /// This object makes button control.
+  /// </summary>
+  public class Button : TextControl
+  {
+    /// <summary>
+    /// The maximum idle seconds to be allowed for double click operation.
+    /// </summary>
+    private const float DoubleClickInterval = 2.0f;
+
+    /// <summary>
+    /// Action to invoke on click event.
+    /// </summary>
+    public Action<Button> OnClick;
+
+    /// <summary>
+    /// Action to invoke on double click event.
+    /// </summary>
+    public Action<Button> OnDoubleClick;
+
+    /// <summary>
+    /// If this is true, click event will repeat while the button is held.
+    /// </summary>
+    protected bool AutoRepeat;
+
+    /// <summary>
+    /// Style used to draw the text outline.
+    /// </summary>
+    protected GUIStyle OutlineStyle;
+
+    /// <summary>
+    /// Name of the game object whose audio source is played on click.
+    /// </summary>
+    protected string ClickSoundName;
+
+    /// <summary>
+    /// Style used while the button is disabled.
+    /// </summary>
+    protected GUIStyle DisabledStyle;
+
+    /// <summary>
+    /// Color of the text outline.
+    /// </summary>
+    protected Color OutlineColor;
+
+    /// <summary>
+    /// True if the text is drawn with an outline.
+    /// </summary>
+    protected bool HasOutline;
+
+    /// <summary>
+    /// Time to be memoized the execution of last click action.
+    /// </summary>
+    private float _mouseUpTime;
+
+    /// <summary>
+    /// Repeat rate of the button.
+    /// </summary>
+    public float RepeatRate = 1f;
+
+    /// <summary>
+    /// True if the button allows input.
+    /// </summary>
+    public bool AllowsInput = true;
+
+    /// <summary>
+    /// If false, clicks on the button are ignored.
+    /// </summary>
+    public bool ClickEnabled = true;
+
+    /// <summary>
+    /// Placeholder for memoize the applicable button textures.
+    /// </summary>
+    private string TextureNamesStacked = string.Empty;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="Button"/> class.
+    /// </summary>
+    /// <param name="state">State to check the button action.</param>
+    /// <param name="xmlNodeReferenced">XML node to read preference.</param>
+    protected Button(State state, XmlNode xmlNodeReferenced)
+      : base(state, xmlNodeReferenced, "button")
+    {
+      if (xmlNodeReferenced == null)
+      {
+        return;
+      }
+    }
+
+    /// <summary>
+    /// Copy constructor to make a copy of given input instance.
+    /// </summary>
+    /// <param name="referencedObject">Instance of self to make a copy.</param>
+    public Button(Button referencedObject)
+      : base(referencedObject)
+    {
+    }
+
+    /// <summary>
+    /// Gets the name of the style used by the button.
+    /// </summary>
+    /// <returns>Name of the style.</returns>
+    protected override string GetStyleName()
+    {
+      return "bold";
+    }
+
+    /// <summary>
+    /// The get preferred size.
+    /// </summary>
+    /// <returns>
+    /// The <see cref="Vector2"/>.
+    /// </returns>
+    public override Vector2 GetPreferredSize()
+    {
+      return this.HeightGui.CalcSize(new GUIContent(this.Text));
+    }
+
+    /// <summary>
+    /// Reads the attributes of the XML declaration.
+    /// </summary>
+    public override void ReadAttributes()
+    {
+      base.ReadAttributes();
+
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "autoRepeat", out this.AutoRepeat, false);
+      
+      //// Events
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "clickSound", out this.ClickSoundName, string.Empty);
+
+      string textAlign;
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "textAlign", out textAlign, "center");
+      this.HeightGui.alignment = textAlign == "left" ? TextAnchor.MiddleLeft :
+        textAlign == "center" ? TextAnchor.MiddleCenter : TextAnchor.MiddleRight;
+
+      //// Texture of skin
+      string normalTextureFileName;
+      string onNormalTextureFileName;
+      string activeTextureFileName;
+      string disabledTextureFileName;
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "upSkin", out normalTextureFileName, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "overSkin", out onNormalTextureFileName, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "downSkin", out activeTextureFileName, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "disabledSkin", out disabledTextureFileName, string.Empty);
+
+      //// Colors      
+      string rollOverColor;
+      string selectedColor;
+      string disabledColor;
+      string borderColor;
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "textRollOverColor", out rollOverColor, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "textSelectedColor", out selectedColor, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "disabledColor", out disabledColor, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "textBorderColor", out borderColor, string.Empty);
+
+      ////// Check textures, analyse the headers...
+      Dictionary<string, string> borderOffsets = new Dictionary<string, string>();
+      Texture2D normalTexture = GuiHelper.ConvertTexture(this.AdaptedState, normalTextureFileName, borderOffsets, true);
+      Texture2D onNormalTexture = GuiHelper.ConvertTexture(this.AdaptedState, onNormalTextureFileName, true);
+      Texture2D activeTexture = GuiHelper.ConvertTexture(this.AdaptedState, activeTextureFileName, true);
+      Texture2D disabledTexture = GuiHelper.ConvertTexture(this.AdaptedState, disabledTextureFileName, true);
+      this.HeightGui.normal.background = normalTexture        ?? this.HeightGui.normal.background;
+      // Hover and pressed states fall back to the normal texture when their own is missing.
+      this.HeightGui.hover.background = onNormalTexture       ?? normalTexture ?? this.HeightGui.hover.background;
+      this.HeightGui.active.background = activeTexture        ?? normalTexture ?? this.HeightGui.active.background;
+      GuiHelper.ReleaseReaderOps(borderOffsets, normalTexture, this.HeightGui.border);
+
+      ////// Apply the colors
+      this.HeightGui.hover.textColor = 
+        string.IsNullOrEmpty(rollOverColor) ? 
+        this.HeightGui.normal.textColor : 
+        GuiHelper.ConvertHexTo(rollOverColor);
+      this.HeightGui.active.textColor =
+        string.IsNullOrEmpty(selectedColor) ?
+        this.HeightGui.normal.textColor :
+        GuiHelper.ConvertHexTo(selectedColor);
+
+      if (!string.IsNullOrEmpty(borderColor))
+      {
+        this.HasOutline = true;
+        this.OutlineColor = GuiHelper.ConvertHexTo(borderColor);
+      }
+
+      //// Paddings
+      float? padding;
+      float? padding2;
+      float? padding3;
+      float? padding4;
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingLeft", out padding);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingRight", out padding2);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingTop", out padding3);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingBottom", out padding4);
+      this.PaddingLeft = !padding.HasValue ? this.PaddingLeft : padding.Value;
+      this.PaddingRight = !padding2.HasValue ? this.PaddingRight : padding2.Value;
+      this.PaddingTop = !padding3.HasValue ? this.PaddingTop : padding3.Value;
+      this.PaddingBottom = !padding4.HasValue ? this.PaddingBottom : padding4.Value;
+      // Horizontal padding is fixed here; PaddingLeft and PaddingRight are stored but not written
+      // into the style.
+      this.HeightGui.padding.left = -4;
+      this.HeightGui.padding.right = 0;
+      this.HeightGui.padding.top = (int)this.PaddingTop;
+      this.HeightGui.padding.bottom = (int)this.PaddingBottom;
+
+      ////// Disabled texture used by the button
+      if (disabledTexture != null)
+      {
+        // The disabled style copies the current style, so it must be created after colors and
+        // padding are set.
+        this.DisabledStyle = new GUIStyle(this.HeightGui);
+        this.DisabledStyle.normal.background = disabledTexture;
+        this.DisabledStyle.hover.background = disabledTexture;
+        if (!string.IsNullOrEmpty(disabledColor))
+        {
+          this.DisabledStyle.normal.textColor = this.DisabledStyle.hover.textColor = 
+            GuiHelper.ConvertHexTo(disabledColor);
+        }
+      }
+
+      // Applies a default size of 65 by 22, presumably when the XML gives none.
+      this.ReshapeAttr(65, 22);
+    }
+
+    /// <summary>
+    /// This is the interface of drawing.
+    /// It draws current status of control.
+    /// </summary>
+    public override void Render()
+    {
+      base.Render();
+      this.DrawControl();
+    }
+
+    /// <summary>
+    /// Applies the style font, also to the disabled style.
+    /// </summary>
+    /// <param name="textInput">First value passed to the base.</param>
+    /// <param name="fieldId">Second value passed to the base.</param>
+    /// <param name="fieldTargetId">Flag passed to the base.</param>
+    protected override void ApplyStyleFont(int textInput, int fieldId, bool fieldTargetId)
+    {
+      base.ApplyStyleFont(textInput, fieldId, fieldTargetId);
+
+      if (this.DisabledStyle != null)
+      {
+        this.DisabledStyle.font = this.DisabledStyle.font;
+      }
+    }
+
+    /// <summary>
+    /// A string representation of Button.
+    /// </summary>
+    /// <returns>Human readable class description.</returns>
+    public override string ToString()
+    {
+      return base.ToString() + (!this.AutoRepeat ? string.Empty : " autorepeat ");
+    }
+
+    /// <summary>
+    /// Handles a click, detecting double clicks.
+    /// </summary>
+    public void HandleClick()
+    {
+      if (!this.IsClickable())
+      {
+        return;
+      }
+
+      // A second click within DoubleClickInterval seconds becomes a double click only when
+      // OnDoubleClick is set; otherwise every click is a single click.
+      if (this._mouseUpTime > 0)
+      {
+        //// If the button was clicked shortly before then it's double click...
+        float floatTime = global::Utilities.AppGlobals.RealtimeSinceStartup() - this._mouseUpTime;
+
+        if (floatTime < DoubleClickInterval && this.OnDoubleClick != null)
+        {
+          this.Diagnostics();
+          // Resetting the time stops a third quick click from counting as another double click.
+          this._mouseUpTime = 0;
+          return;
+        }
+      }
+
+      // Recording the time before scheduling lets the next click be measured against this one.
+      this._mouseUpTime = global::Utilities.AppGlobals.RealtimeSinceStartup();
+      // The click is deferred through RootNode.GuiAction, so only the last action scheduled in a
+      // frame runs.
+      RootNode.GuiAction = this.TriggerClickAction;
+    }
+
+    /// <summary>
+    /// Schedules the double click action.
+    /// </summary>
+    public void Diagnostics()
+    {
+      if (!this.IsClickable())
+      {
+        return;
+      }
+
+      RootNode.GuiAction = this.TriggerDoubleClickInBackground;
+    }
+
+    /// <summary>
+    /// Creates instance of Button.
+    /// </summary>
+    /// <param name="state">State to check the button action.</param>
+    /// <param name="xmlNode">XML node to read preference.</param>
+    /// <returns>Newly built self instance.</returns>
+    public static Control CreateFromXml(State state, XmlNode xmlNode)
+    {
+      if (xmlNode == null || xmlNode.Name != "mx:Button")
+      {
+        return null;
+      }
+
+      return new Button(state, xmlNode);
+    }
+
+    /// <summary>
+    /// Draws the text with an outline.
+    /// </summary>
+    /// <param name="getButtonStateV">Style of the button text.</param>
+    protected void DrawOutline(GUIStyle getButtonStateV)
+    {
+      if (!this.HasOutline)
+      {
+        return;
+      }
+
+      // The style is rebuilt on every draw from the given style, with backgrounds removed so only
+      // text is drawn.
+      this.OutlineStyle = new GUIStyle(getButtonStateV);
+      this.OutlineStyle.normal.textColor = this.OutlineColor;
+      this.OutlineStyle.normal.background = null;
+      this.OutlineStyle.hover.background = null;
+      this.OutlineStyle.active.background = null;
+      Rect r = new Rect(this.Bounds);
+
+      // Eight copies are drawn at one-pixel offsets around the bounds in outline color, then the
+      // text is drawn at the original position in its normal color on top.
+      r.x -= 1;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+
+      r.y -= 1;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+
+      r.x += 1;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+
+      r.x += 1;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+
+      r.y += 1;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+
+      r.y += 1;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+
+      r.x -= 1;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+
+      r.x -= 1;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+
+      r.x += 1;
+      r.y -= 1;
+      this.OutlineStyle.normal.textColor = getButtonStateV.normal.textColor;
+      GUI.Label(r, this.Text, this.OutlineStyle);
+    }
+
+    /// <summary>
+    /// A method to distinguish whether the click event should be fired..
+    /// </summary>
+    /// <returns>True if the click event should be fired.</returns>
+    public bool IsClickable()
+    {
+      // All conditions must hold; the global State flags block every button at once.
+      return this.OnClick != null &&
+        this.Enabled &&
+        this.IsActive() &&
+        !this.AdaptedState.IsDisabledByModalState &&
+        !State.ButtonsDeactivated &&
+        !State.ButtonsDisabled;
+    }
+
+    /// <summary>
+    /// Draws the button and handles its click.
+    /// </summary>
+    protected virtual void DrawControl()
+    {
+      bool playOnClickAudio = true;
+      // A disabled button with a disabled style draws only that style and returns; without one it
+      // still draws but without the click sound reference in the tooltip.
+      if (!this.Enabled || this.AdaptedState.IsDisabledByModalState || State.ButtonsDisabled)
+      {
+        if (this.DisabledStyle != null)
+        {
+          GUI.enabled = true;
+          GUI.Box(this.Bounds, this.Text, this.DisabledStyle);
+          return;
+        }
+
+        playOnClickAudio = false;
+      }
+            
+      if (this._hiddenValue)
+      {
+        GUI.enabled = true;
+        GUI.Label(this.Bounds, this.Text, this.HeightGui);
+        this.DrawOutline(this.HeightGui);
+        return;
+      }
+
+      // The global flag also greys out the IMGUI button itself.
+      GUI.enabled = GUI.enabled && !State.ButtonsDisabled;
+      GUI.SetNextControlName(this.RefData);
+      bool result = !this.AutoRepeat ?
+        GUI.Button(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.ContainsRef()), this.Adapt(this.HeightGui)) :
+        GUI.RepeatButton(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.ContainsRef()), this.Adapt(this.HeightGui));
+      // ClickEnabled drops the click after the button was drawn, so the button still looks and
+      // behaves pressable.
+      result &= this.ClickEnabled;
+      this.DrawOutline(this.HeightGui);
+
+      // With ButtonsDeactivated the press is ignored and no sound plays.
+      if (result && !State.ButtonsDeactivated)
+      {
+        this.HandleClick();
+        if (!string.IsNullOrEmpty(this.ClickSoundName))
+        {
+          // The sound plays only if a scene object with this name has an AudioSource with a clip.
+          GameObject resourcesAudio = GameObject.Find(this.ClickSoundName);
+          if (resourcesAudio != null)
+          {
+            if (resourcesAudio.GetComponent<AudioSource>() != null)
+            {
+              if (resourcesAudio.GetComponent<AudioSource>().clip != null)
+              {
+                resourcesAudio.GetComponent<AudioSource>().PlayOneShot(resourcesAudio.GetComponent<AudioSource>().clip);
+              }
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Sets the given texture as background of all button states.
+    /// </summary>
+    /// <param name="texture">Texture to show.</param>
+    public virtual void SetBackground(Texture2D texture)
+    {
+      this.HeightGui.normal.background = texture;
+      this.HeightGui.hover.background = texture;
+      this.HeightGui.active.background = texture;
+    }
+
+    /// <summary>
+    /// Loads and applies the textures of all button states.
+    /// </summary>
+    /// <param name="textureTypeNameToDraw">Prefix type of the texture to apply.</param>
+    /// <param name="textureExtName">Suffix type of the texture to apply.</param>
+    public virtual void SetTextures(string textureTypeNameToDraw, string textureExtName)
+    {
+      string newTextureNamesToLoad = textureTypeNameToDraw + textureExtName;
+      // The same name pair is not reloaded; the first call always loads because the stored name
+      // starts empty.
+      if (this.TextureNamesStacked.Equals(newTextureNamesToLoad))
+      {
+        return;
+      }
+      
+      this.TextureNamesStacked = newTextureNamesToLoad;
+      
+      string texturePath = "Textures/";
+      // Builds names like "Textures/name.ext", "Textures/nameOver.ext", "Textures/nameDown.ext"
+      // and "Textures/nameDisabled.ext".
+      string normal = texturePath + textureTypeNameToDraw + "." + textureExtName;
+      string onNormal = texturePath + textureTypeNameToDraw + "Over." + textureExtName;
+      string active = texturePath + textureTypeNameToDraw + "Down." + textureExtName;
+      string onDisabled = texturePath + textureTypeNameToDraw + "Disabled." + textureExtName;
+      Texture2D normalTexture = GuiHelper.ConvertTexture(this.AdaptedState, normal, true);
+      Texture2D onNormalTexture = GuiHelper.ConvertTexture(this.AdaptedState, onNormal, false);
+      Texture2D activeTexture = GuiHelper.ConvertTexture(this.AdaptedState, active, true);                  
+      Texture2D onDisabledTexture = GuiHelper.ConvertTexture(this.AdaptedState, onDisabled, false);
+      this.HeightGui.normal.background = normalTexture       ?? this.HeightGui.normal.background;
+      this.HeightGui.hover.background = onNormalTexture      ?? normalTexture ?? this.HeightGui.hover.background;
+      this.HeightGui.active.background = activeTexture       ?? normalTexture ?? this.HeightGui.active.background;
+
+      if (onDisabledTexture != null)
+      {
+        // A disabled style is created only when a disabled texture exists, so buttons without one
+        // keep drawing normally when disabled.
+        if (this.DisabledStyle == null)
+        {
+          this.DisabledStyle = new GUIStyle(this.HeightGui);
+        }
+
+        this.DisabledStyle.normal.background = onDisabledTexture;
+        this.DisabledStyle.hover.background = onDisabledTexture;       
+      }
+    }
+
+    /// <summary>
+    /// Invokes the double click action.
+    /// </summary>
+    private void TriggerDoubleClickInBackground()
+    {
+      this.OnDoubleClick(this);
+    }
+
+    /// <summary>
+    /// Invokes the click action.
+    /// </summary>
+    private void TriggerClickAction()
+    {
+      this.OnClick(this);
+    }
+  }
+}

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Magic.Common.Util.Debug;
+using System.Xml;
+using Ski.Physic;
+using Magic.Gui.Unity.Reader;
+using Magic.Gui.Unity.Util;
+using UnityEngine;
+
+namespace Magic.Gui.Unity.Controls {
+
+  public class RadioButton : Button {
+
+    public string GroupName;
+
+    public bool IsSoleInGroup;
+    private bool selected;
+    private UnityEngine.GUIStyle selectedStyle;
+
+    private RadioButton(State state, XmlNode node) : base(state, node) {
+
+    }
+    public RadioButton(RadioButton other) : base(other) { }
+
+    public bool Selected {
+      get {
+        return selected;
+      }
+      set {
+        if (selected != value) {
+          selected = value;
+          // A button alone in its group never clears others, so it can be switched on and off
+          // freely.
+          if (selected && !IsSoleInGroup) {
+            // Turning one button on walks the tree from the control returned by n() and clears
+            // every other selected button in the same group.
+            this.DeselectOthers(this.n());
+          }
+        }
+      }
+    }
+
+    public override void ReadAttributes() {
+      base.ReadAttributes();
+      GuiReader.A(this.BAZ, "groupName", out GroupName, string.Empty);
+      // This writes the backing field directly, so a button selected in markup does not deselect
+      // its group while being read.
+      GuiReader.A(this.BAZ, "selected", out selected, false);
+      string selectedSkin;
+      GuiReader.A(this.BAZ, "selectedSkin", out selectedSkin, string.Empty);
+      string selectedColor;
+      GuiReader.A(this.BAZ, "selectedColor", out selectedColor, string.Empty);
+      Texture2D selectedTexture = GuiHelper.A(this.P(), selectedSkin, true);
+      RadioButton self = this;
+      // The selected look copies the normal style but shows the pressed background; a selectedSkin
+      // texture, when found, replaces that background and may recolour the text.
+      GUIStyle style = new GUIStyle(this.BaC);
+      style.normal.background = this.BaC.active.background;
+      style.hover.background = this.BaC.active.background;
+      self.selectedStyle = style;
+      if (selectedTexture != null) {
+        this.selectedStyle.normal.background = selectedTexture;
+        this.selectedStyle.hover.background = selectedTexture;
+        if (!string.IsNullOrEmpty(selectedColor)) {
+          GUIStyleState normalState = this.selectedStyle.normal;
+          Color color = GuiHelper.a(selectedColor);
+          this.selectedStyle.hover.textColor = color;
+          normalState.textColor = color;
+        }
+      }
+    }
+
+    public override void ReloadStyle() {
+      base.ReloadStyle();
+      // The selected style is a separate copy, so its font size has to follow the base style after
+      // every reload.
+      this.selectedStyle.fontSize = this.BaC.fontSize;
+    }
+
+    protected override void DrawControl() {
+      bool enabled = true;
+      if (!((Control)this).I() || this.P().IsDisabledByModalState || State.ButtonsDisabled) {
+        if (this.DisabledStyle != null) {
+          UnityEngine.GUI.enabled = true;
+          UnityEngine.GUI.Box(this.azO, this.I(), this.DisabledStyle);
+          return;
+        }
+        enabled = false;
+      }
+      if (this.aZY) {
+        UnityEngine.GUI.enabled = true;
+        UnityEngine.GUI.Label(this.azO, this.I(), this.BaC);
+        this.DrawOutline(this.BaC);
+        return;
+      }
+      UnityEngine.GUI.enabled = UnityEngine.GUI.enabled && !State.ButtonsDisabled;
+      UnityEngine.GUI.SetNextControlName(this.K());
+      bool clicked = UnityEngine.GUI.Button(this.azO, new UnityEngine.GUIContent(this.I(), !enabled ? string.Empty : this.p()), !Selected ? ((Control)this).A(this.BaC) : this.selectedStyle);
+      this.DrawOutline(this.BaC);
+      if (clicked && !State.ButtonsDeactivated) {
+        // A click only toggles an unselected button or a sole one; clicking an already selected
+        // group member does nothing unless the W() condition holds while an action is pending.
+        bool toggle = (clicked && !Selected) || IsSoleInGroup;
+        if (toggle || this.RootNode.GuiAction != null && this.W()) {
+          Selected = !Selected;
+          if (this.OnClick != null) {
+            // The click handler is queued on the root node rather than called here, so it runs
+            // outside this draw pass.
+            this.RootNode.GuiAction = new System.Action(this.InvokeClick);
+          }
+          if (!string.IsNullOrEmpty(this.ClickSoundName)) {
+            GameObject soundObject = GameObject.Find(this.ClickSoundName);
+            if (soundObject != null && soundObject.GetComponent<AudioSource>() != null && soundObject.GetComponent<AudioSource>().clip != null) {
+              soundObject.GetComponent<AudioSource>().PlayOneShot(soundObject.GetComponent<AudioSource>().clip);
+            }
+          }
+        }
+      }
+    }
+
+    protected override void ApplyStyleFont(int width, int height, bool rescale) {
+      base.ApplyStyleFont(width, height, rescale);
+      // Group membership is settled at layout time: an empty group name, or no other button with
+      // the same name under n(), makes this button sole.
+      IsSoleInGroup = string.IsNullOrEmpty(GroupName) || !this.HasGroupMember(this, this.n());
+    }
+
+    public override void SetTextures(string name, string extension) {
+      base.SetTextures(name, extension);
+      this.selectedStyle = new GUIStyle(this.BaC);
+      string folder = "Textures/";
+      string path = folder + name + "Selected." + extension;
+      Texture2D selectedTexture = GuiHelper.A(this.P(), path, false);
+      // Without a "<name>Selected" texture the selected style falls back to the pressed
+      // background.
+      this.selectedStyle.normal.background = selectedTexture ?? this.BaC.active.background;
+      this.selectedStyle.hover.background = selectedTexture ?? this.BaC.active.background;
+    }
+
+    public override string ToString() {
+      return base.ToString() + " groupName " + GroupName;
+    }
+
+    public static Control CreateFromXml(State state, XmlNode node) {
+      return node == null || !(node.Name == "mx:RadioButton") ? null : new RadioButton(state, node);
+    }
+
+    private bool HasGroupMember(RadioButton anchor, Control control) {
+      RadioButton radioButton;
+      // Searches depth first for another radio button with the anchor's group name; the anchor
+      // itself never counts.
+      return (radioButton = (object)control as RadioButton) != null && (radioButton != anchor && radioButton.GroupName == anchor.GroupName) || control.h().Any(child => this.HasGroupMember(anchor, child));
+    }
+
+    private void DeselectOthers(Control parent) {
+      if (parent != null && !string.IsNullOrEmpty(GroupName) && !IsSoleInGroup) {
+        Control child;
+        using (List<Control>.Enumerator enumerator = parent.h().GetEnumerator()) {
+          while (enumerator.MoveNext()) {
+            child = enumerator.Current;
+            RadioButton radioButton = (object)child as RadioButton;
+            // Only buttons currently selected are changed, so deselecting never triggers further
+            // group walks.
+            if (radioButton != null && (object)radioButton != (object)this && (radioButton.Selected && radioButton.GroupName == GroupName)) {
+              radioButton.Selected = false;
+            }
+            this.DeselectOthers(child);
+          }
+        }
+      }
+    }
+
+    private void InvokeClick() {
+      this.OnClick.Invoke((Button)this);
+    }
+  }
+
+}

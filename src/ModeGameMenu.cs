@@ -1,0 +1,94 @@
+using System;
+using Magic;
+using Magic.Game;
+using UnityEngine;
+using Utilities;
+using RaceControls;
+
+[ObfuscatorSkipFields]
+[ObfuscatorSkipType]
+[ObfuscatorSkipProperties]
+public class ModeGameMenu : ModeMenu
+{
+	public string NotUsedButInMonoBehaviour;
+
+	private Camera mCameraAds;
+
+	/// <summary>
+	/// Reads false and ignores writes until OnLateEnable has found a "CameraAds" object with a
+	/// Camera.
+	/// </summary>
+	public bool EnabledCameraAds
+	{
+		get
+		{
+			return this.mCameraAds != null && this.mCameraAds.enabled;
+		}
+		set
+		{
+			if (this.mCameraAds != null)
+			{
+				this.mCameraAds.enabled = value;
+			}
+		}
+	}
+
+	public override void OnRefresh()
+	{
+		base.OnRefresh();
+	}
+
+	public override void OnExit()
+	{
+		// Cleared before the "Menu" object is destroyed so the property never touches a destroyed
+		// camera.
+		this.mCameraAds = null;
+		UnityEngine.Object.Destroy(GameObject.Find("Menu"));
+		base.OnExit();
+	}
+
+	protected override void OnSetup()
+	{
+		base.OnSetup();
+	}
+
+	public override void OnEnter()
+	{
+		base.OnEnter();
+		AvatarPreferences instance = AvatarPreferences.GetInstance();
+		instance.InitializeColors();
+		// Re-enters the previously recorded state when there is one, otherwise starts at the main
+		// menu.
+		base.d(this.aWV ?? State.ar<StateGameMenuMain>());
+		this.B("Menu", false);
+	}
+
+	public override void OnBackPressed(object sender, ref bool handled)
+	{
+		base.OnBackPressed(sender, ref handled);
+	}
+
+	protected override void OnLateEnable()
+	{
+		base.OnLateEnable();
+		// Also called on every state change so the menu audio listener stays on after switching
+		// screens.
+		this.SetMenuVisible();
+		GameObject g = GameObject.Find("CameraAds");
+		if (g != null)
+		{
+			this.mCameraAds = g.GetComponent<Camera>();
+		}
+	}
+
+	protected override void OnStateChanged(string stateName)
+	{
+		base.OnStateChanged(stateName);
+		this.SetMenuVisible();
+	}
+
+	protected virtual void SetMenuVisible()
+	{
+		AppGlobals.SetAudioListenerEnabled("Menu", true);
+	}
+}

@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Debug helper that snapshots every live Unity object and later logs objects created since the
+/// snapshot or still alive by name.
+/// </summary>
+public class ObjectTracker : State
+{
+    public delegate bool ObjectFilter(UnityEngine.Object obj);
+
+	private List<int> m_ids;
+	private List<string> m_names;
+	private ObjectTracker.ObjectFilter m_currentFilter;
+
+	public ObjectTracker()
+	{
+	}
+
+	/// <summary>
+	/// Returns every loaded Unity object; objects for which the current filter returns true are
+	/// excluded, so the filter names what to ignore.
+	/// </summary>
+	public List<UnityEngine.Object> FindTrackedObjects()
+	{
+		List<UnityEngine.Object> list = new List<UnityEngine.Object>(UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.Object)));
+		if (this.m_currentFilter != null)
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (this.m_currentFilter(list[i]))
+				{
+					// Decrementing i after RemoveAt keeps the loop from skipping the element that
+					// shifts into the removed slot.
+					list.RemoveAt(i--);
+				}
+			}
+		}
+		return list;
+	}
+
+	public void LogNewObjects()
+	{
+		// Collecting first lets freed managed wrappers go before the scan, so they are not
+		// reported.
+		GC.Collect();
+		// Nothing is logged until TakeSnapshot has run once.
+		if (this.m_ids == null)
+		{
+			return;
+		}
+		List<UnityEngine.Object> list = this.FindTrackedObjects();
+		for (int i = 0; i < list.Count; i++)
+		{
+			// Instance IDs present in the snapshot are dropped, leaving only objects created after
+			// it.
+			if (this.m_ids.Any((int instanceId) => instanceId == list[i].GetInstanceID()))
+			{
+				list.RemoveAt(i--);
+			}
+		}
+		List<string> list2 = new List<string>(list.Count);
+		list2.AddRange(from t in list
+		select string.Concat(new object[]
+		{
+			t.name,
+			" (",
+			t.GetType(),
+			") ID: ",
+			t.GetInstanceID()
+		}));
+		list2.Sort((string a, string b) => a.CompareTo(b));
+		foreach (string text in list2)
+		{
+			global::Utilities.AppGlobals.LogError(text, null);
+		}
+	}
+
+	/// <summary>
+	/// Matches by name rather than ID, so an object that was destroyed and recreated under the same
+	/// name counts as already present.
+	/// </summary>
+	public void LogLeakedObjects()
+	{
+		GC.Collect();
+		if (this.m_names == null)
+		{
+			return;
+		}
+		List<UnityEngine.Object> currentTrackedObjects = this.FindTrackedObjects();
+		List<string> list = new List<string>(currentTrackedObjects.Count);
+		List<string> list2 = new List<string>(this.m_names);
+		list.AddRange(from t in currentTrackedObjects
+		select this.GetObjectName(t));
+		list.Sort((string a, string b) => a.CompareTo(b));
+		for (int i = 0; i < list.Count; i++)
+		{
+			for (int j = 0; j < list2.Count; j++)
+			{
+				// Each snapshot name is consumed once, so three live objects named "A" against two
+				// in the snapshot leave one "A" logged.
+				int num = list2.FindIndex((string e) => e.Equals(list[i]));
+				if (num >= 0)
+				{
+					list.RemoveAt(i--);
+					list2.RemoveAt(num);
+					break;
+				}
+			}
+		}
+		foreach (string text in list)
+		{
+			global::Utilities.AppGlobals.LogError(text, null);
+		}
+	}
+
+	/// <summary>
+	/// The filter is kept and also applies to later LogNewObjects and LogLeakedObjects calls.
+	/// </summary>
+	public void TakeSnapshot(ObjectTracker.ObjectFilter filter = null)
+	{
+		this.m_currentFilter = filter;
+		GC.Collect();
+		List<UnityEngine.Object> currentTrackedObjects = this.FindTrackedObjects();
+		this.m_ids = new List<int>(currentTrackedObjects.Count);
+		this.m_names = new List<string>(currentTrackedObjects.Count);
+		foreach (UnityEngine.Object @object in currentTrackedObjects)
+		{
+			this.m_ids.Add(@object.GetInstanceID());
+			this.m_names.Add(this.GetObjectName(@object));
+		}
+		this.m_names.Sort((string a, string b) => a.CompareTo(b));
+	}
+
+	/// <summary>
+	/// GameObjects get their full parent path joined by "|", e.g. "Root|Panel|Button"; components
+	/// get their type and owning GameObject name.
+	/// </summary>
+	private string GetObjectName(UnityEngine.Object obj)
+	{
+		string text = obj.name;
+		GameObject gameObject = obj as GameObject;
+		if (gameObject)
+		{
+			for (UnityEngine.Transform transform = gameObject.transform.parent; transform; transform = transform.gameObject.transform.parent)
+			{
+				text = transform.gameObject.name + "|" + text;
+			}
+		}
+		else
+		{
+			Component component = obj as Component;
+			if (component && component.gameObject)
+			{
+				text = string.Concat(new object[]
+				{
+					text,
+					"(",
+					obj.GetType(),
+					") on '",
+					component.gameObject.name,
+					"'"
+				});
+			}
+			else
+			{
+				text = text + " (" + obj.GetType() + ")";
+			}
+		}
+		return text;
+	}
+}

@@ -1,0 +1,139 @@
+using System;
+using Geometry;
+using J;
+using UnityEngine;
+using Utilities;
+
+[ExecuteInEditMode, ObfuscatorSkipMonoBehaviour]
+public class PhysicsSceneObject : MonoBehaviour
+{
+	private Transform cachedTransform;
+
+	public int Id = -1;
+
+	public PhysicsObjectData PhysicsObjectInfo;
+
+	private PhysicsBodyState physicsBody;
+
+	private static double sampleTime;
+
+	public PhysicsSceneObject()
+	{
+	}
+
+	private PhysicsBodyState GetPhysicsBody()
+	{
+		return this.physicsBody;
+	}
+
+	public void SetPhysicsBody(PhysicsBodyState body)
+	{
+		this.physicsBody = body;
+	}
+
+	private static double GetSampleTime()
+	{
+		return PhysicsSceneObject.sampleTime;
+	}
+
+	public static void SetSampleTime(double time)
+	{
+		PhysicsSceneObject.sampleTime = time;
+	}
+
+	public void Awake()
+	{
+		this.cachedTransform = base.transform;
+		PhysicsSceneObject[] physicsSceneObjectArray = UnityEngine.Object.FindObjectsOfType<PhysicsSceneObject>();
+		if (this.Id == -1)
+		{
+			// Unassigned Ids take the count of objects found so far minus one; with three objects
+			// in the scene this gives 2. Clashes are only logged below, not resolved.
+			this.Id = (int)physicsSceneObjectArray.Length - 1;
+		}
+		PhysicsSceneObject[] physicsSceneObjectArray1 = physicsSceneObjectArray;
+		for (int i = 0; i < (int)physicsSceneObjectArray1.Length; i++)
+		{
+			PhysicsSceneObject physicsSceneObject = physicsSceneObjectArray1[i];
+			if (physicsSceneObject.Id == this.Id && physicsSceneObject != this)
+			{
+				AppGlobals.LogErrorCategory(LogCat.PHYSICS, string.Concat("PhysicsSceneObject on ", physicsSceneObject.gameObject.name, " has to same Id as ", base.gameObject.name), physicsSceneObject.gameObject);
+			}
+		}
+		Rigidbody component = base.GetComponent<Rigidbody>();
+		if (component == null)
+		{
+			AppGlobals.LogErrorCategory(LogCat.PHYSICS, string.Concat("PhysicsSceneObject on ", base.gameObject.name, " needs a Rigidbody component."), base.gameObject);
+			// This removes only this component; the game object and its other components stay.
+			UnityEngine.Object.Destroy(this);
+		}
+		else if (base.GetComponent<Collider>() == null)
+		{
+			AppGlobals.LogErrorCategory(LogCat.PHYSICS, string.Concat("PhysicsSceneObject on ", base.gameObject.name, " needs a Collider component."), base.gameObject);
+			UnityEngine.Object.Destroy(this);
+		}
+	}
+
+	public void LateUpdate()
+	{
+		// Objects without a simulated body keep whatever pose they already have.
+		if (this.GetPhysicsBody() == null)
+		{
+			return;
+		}
+		Anchor rigidBodyTransform = this.GetPhysicsBody().BcM;
+		Quaternion quaternion = rigidBodyTransform.a(PhysicsSceneObject.GetSampleTime()).A();
+		Vector3 vector3 = Vector3.zero;
+		if (this.PhysicsObjectInfo != null)
+		{
+			// The stored offset is rotated into world space so that the offset point, not the
+			// pivot, sits on the simulated position. With no rotation, offset (0,1,0) and body at
+			// (5,5,0), the transform lands at (5,4,0).
+			vector3 = quaternion * this.PhysicsObjectInfo.BcR.ToVector3();
+		}
+		this.cachedTransform.rotation = quaternion;
+		this.cachedTransform.position = rigidBodyTransform.A(PhysicsSceneObject.GetSampleTime()).ToVector3() - vector3;
+	}
+
+	public void Start()
+	{
+		Rigidbody component = base.GetComponent<Rigidbody>();
+		// The simulation drives the pose, so Unity's own physics must not move the body.
+		if (component != null && !component.isKinematic)
+		{
+			AppGlobals.TraceWarningCategory(LogCat.PHYSICS, string.Concat("Rigidbody on ", base.gameObject.name, " is not Kinematic, forcing kinematic"), base.gameObject);
+			component.isKinematic = true;
+		}
+	}
+
+	public static void SyncAllPhysicsObjects()
+	{
+		PhysicsSceneObject[] physicsSceneObjectArray = UnityEngine.Object.FindObjectsOfType<PhysicsSceneObject>();
+		if (physicsSceneObjectArray == null || (int)physicsSceneObjectArray.Length == 0)
+		{
+			return;
+		}
+		PhysicsSceneObject[] physicsSceneObjectArray1 = physicsSceneObjectArray;
+		int num = 0;
+		while (num < (int)physicsSceneObjectArray1.Length)
+		{
+			PhysicsSceneObject physicsSceneObject = physicsSceneObjectArray1[num];
+			PhysicsBodyState rigidBodyDynamic = physicsSceneObject.GetPhysicsBody();
+			if (rigidBodyDynamic == null)
+			{
+				num++;
+				continue;
+			}
+			Anchor rigidBodyTransform = rigidBodyDynamic.BcM;
+			// Unlike LateUpdate, this needs PhysicsObjectInfo on every object that has a body.
+			rigidBodyTransform.A(physicsSceneObject.PhysicsObjectInfo.BcQ);
+			rigidBodyTransform.A(physicsSceneObject.PhysicsObjectInfo.Bcq);
+			rigidBodyDynamic.g();
+			rigidBodyDynamic.c(Vector3D.Zero);
+			rigidBodyDynamic.B(Vector3D.Zero);
+			rigidBodyDynamic.a();
+			rigidBodyDynamic.A();
+			num++;
+		}
+	}
+}

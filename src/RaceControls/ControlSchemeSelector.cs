@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Xml.Schema;
+using System.Xml.Serialization;
+using RaceControls;
+using Appearance;
+using Cameras;
+using Game;
+using h;
+using ProtoBuf;
+using UnityEngine;
+
+namespace RaceControls
+{
+    /// <summary>
+    /// Picks one of a fixed list of steering schemes and reads its input into the shared control
+    /// values each frame. The chosen index and the camera tilt flag come from the current profile.
+    /// </summary>
+    public class ControlSchemeSelector : RaceControlBase
+    {
+        private bool cameraTilt;
+        
+        /// <summary>
+        /// The order matters here: LoadSettings matches the saved name against the list, so the
+        /// list has to be built first.
+        /// </summary>
+        public ControlSchemeSelector()
+        {
+            // Index 0 is the fallback when the profile names no scheme or names one that is not in
+            // the list.
+            lastFrame = 0;
+            CreateDefaultControls();
+            LoadSettings();
+        }
+        
+        public ControlScheme ResetInitialSent()
+        {
+            return controls[lastFrame];
+        }
+        
+        public int GetCurrentIndex()
+        {
+            return lastFrame;
+        }
+        
+        public List<ControlScheme> GetControls()
+        {
+            return controls;
+        }
+        
+        public bool GetCameraTilt()
+        {
+            return cameraTilt;
+        }
+        
+        /// <summary>
+        /// These names are stored in the profile under "CurrentScheme", so renaming one stops older
+        /// profiles from matching it. List order sets the index that LoadSettings returns.
+        /// </summary>
+        public void CreateDefaultControls()
+        {
+            controls = new List<ControlScheme>();
+            controls.Add(new TiltSteeringControl("TiltAuto", true));
+            controls.Add(new TiltSteeringControl("TiltMan", false));
+            controls.Add(new DigitalSteeringControl("Digital"));
+            controls.Add(new CG("PadAuto", true));
+            controls.Add(new CG("PadMan", false));
+        }
+        
+        public void LoadSettings()
+        {
+            // The profile dictionary holds only strings, so the tilt flag is stored as text and
+            // read back with bool.Parse. Any text other than "True" or "False" throws.
+            XmlDictionary<string> settings = State.ar<ProfileManager>().CurrentProfile.Controls;
+            string value = string.Empty;
+            cameraTilt = false;
+            if (settings.TryGetValue("CameraTilt", out value))
+            {
+                cameraTilt = bool.Parse(value);
+            }
+            // When the key is missing, value stays as the empty string from above, no name
+            // matches, and the previous index is kept.
+            settings.TryGetValue("CurrentScheme", out value);
+            for (int i = 0; i < controls.Count; i++)
+            {
+                ControlScheme scheme = controls[i];
+                // B() runs on every scheme, not just the matching one.
+                scheme.B();
+                if (scheme.Ma == value)
+                {
+                    lastFrame = i;
+                }
+            }
+        }
+        
+        protected override void SampleControls()
+        {
+            readControlValues();
+        }
+        
+        /// <summary>
+        /// Writes the options screen choices into the profile and returns true when anything
+        /// changed. The profile is always saved, even if nothing changed.
+        /// </summary>
+        public bool SaveSettings()
+        {
+            StateGameMobileOptions stateGameMobileOptions = State.ar<StateGameMobileOptions>();
+            XmlDictionary<string> controls = State.ar<ProfileManager>().CurrentProfile.Controls;
+            bool flag = false;
+            string value = string.Empty;
+            if (controls.TryGetValue("CameraTilt", out value))
+            {
+                // A missing key counts as a change, so the first save always reports true.
+                flag |= !value.Equals(stateGameMobileOptions.CamTilt.ToString());
+            }
+            else
+            {
+                flag = true;
+            }
+            controls["CameraTilt"] = stateGameMobileOptions.CamTilt.ToString();
+            string value2 = string.Empty;
+            if (controls.TryGetValue("CurrentScheme", out value2))
+            {
+                flag |= !value2.Equals(stateGameMobileOptions.CurrentRaceControlUnit.an);
+            }
+            else
+            {
+                flag = true;
+            }
+            controls["CurrentScheme"] = stateGameMobileOptions.CurrentRaceControlUnit.an;
+            foreach (StateGameMobileOptions.ax current in stateGameMobileOptions.RaceControlUnits)
+            {
+                ControlScheme scheme = current.ao;
+                // Each scheme's own b() result can mark the settings as changed even when tilt and
+                // scheme name are the same.
+                flag |= scheme.b();
+            }
+            if (flag)
+            {
+                // Reloads so the selector reflects the values it just wrote.
+                LoadSettings();
+            }
+            State.ar<ProfileManager>().save();
+            return flag;
+        }
+        
+        protected void readControlValues()
+        {
+            ResetInitialSent().Update();
+            // Axis values are stored as ints in thousandths, so 0.25 becomes 250. Slot 3 is not
+            // written here.
+            curControlValues[0] = (int)(ResetInitialSent().e() * 1000f);
+            curControlValues[1] = (int)(ResetInitialSent().d() * 1000f);
+            curControlValues[2] = (int)(ResetInitialSent().getJump() * 1000f);
+            curControlValues[4] = (int)(ResetInitialSent().E() * 1000f);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Racing
+{
+    /// <summary>
+    /// Request carrying one State in PrimaryState.
+    /// </summary>
+    public class IStateReplaceRequest
+    {
+        public State PrimaryState;
+    }
+}

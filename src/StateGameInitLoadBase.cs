@@ -1,0 +1,32 @@
+using System;
+using Utilities;
+
+public class StateGameInitLoadBase : StateInitLoad
+{
+  public StateGameInitLoadBase() {}
+  
+  public override void OnStart()
+  {
+    base.OnStart();
+
+    // Profile, offline profile and user config managers are added after the base startup has run.
+    ControlNode.aR().d(State.ar<ProfileManager>());
+    ControlNode.aR().d(State.ar<OfflineProfileManager>());
+    ControlNode.aR().d(State.ar<UserConfigManager>());
+  }
+  
+  protected override void OnAssetLoadFailed(string bundleName)
+  {
+    // A missing ad bundle is only a warning and goes to M; any other failed bundle takes the base
+    // failure path.
+    if (bundleName.StartsWith("Ads_"))
+    {
+      AppGlobals.TraceWarningMessage("could not load adbundle " + bundleName, null);
+      M(bundleName);
+    }
+    else
+    {
+      base.OnAssetLoadFailed(bundleName);
+    }
+  }
+}

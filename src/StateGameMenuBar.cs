@@ -1,0 +1,27 @@
+using System;
+
+public class StateGameMenuBar : StateMenuBar
+{
+  public StateGameMenuBar() {}
+
+  protected override void PopThenInvoke(Action action, bool closeState = true)
+  {
+    // Keeps the action so it can run after the save step.
+    this.pendingSaveAction = action;
+    if (closeState)
+      this.TryCloseState();
+    StateGameMenuBar.PushState((State) this);
+  }
+
+  public static void PushState(State state)
+  {
+    if (state == null)
+    {
+      return;
+    }
+
+    // aH runs on the queue manager before the save state is opened.
+    State.ar<StateQueueManager>().aH();
+    state.aK<StateGameSaveGame>().y();
+  }
+}

@@ -1,0 +1,44 @@
+using System;
+
+using Magic.Game.Common.User;
+using Magic.Gui.Unity.Controls;
+using Magic.Gui.Unity.Reader;
+using Magic.Gui.Unity.Util;
+using Magic.Util;
+using UnityEngine;
+
+public class StateGameMobileMenuMain : StateGameMenuMain {
+
+  public Button ButtonCuche;
+
+  protected XmlGameEdition Edition;
+
+  protected override bool Initialize() {
+    if (!base.Initialize()) {
+      return false;
+    }
+
+    // Assumes the edition in the game arguments is an XmlGameEdition; any other type makes the
+    // cast throw.
+    Edition = (XmlGameEdition)State.ar<GameArgumentsBase>().Edition;
+    // The companion button's click opens the "togc21:" URL scheme on the device.
+    this.ButtonCuche.OnClick = new System.Action<Button>(this.OnButtonCucheClicked);
+    this.ButtonCuche.azb = true;
+    return true;
+  }
+
+  protected override void OnLeave() {
+    base.OnLeave();
+  }
+
+  private void OnButtonCucheClicked(Button button) {
+    Application.OpenURL("togc21:");
+  }
+
+
+  public override void HandleEvent(object eventData, ref bool handled) {
+    base.HandleEvent(eventData, ref handled);
+  }
+
+
+}

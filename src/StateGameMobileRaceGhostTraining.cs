@@ -1,0 +1,305 @@
+using System;
+using Appearance;
+using DragInput;
+using Magic.Game.Common.User;
+using Magic.Gui.Unity.Reader;
+using Magic.Gui.Unity.Controls;
+using Utilities;
+
+/// <summary>
+/// Mobile ghost training screen. Settings are edited locally and written to the user config only
+/// when the state is left.
+/// </summary>
+public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
+{
+	public Button ButtonDelete;
+	public Button ButtonReplayOwnGhost;
+	public Canvas CanvasAutoGhost;
+	public Canvas CanvasShowGhostLine;
+	public TextInput TextInputGhostOffset;
+	public TextInput TextInputGhostDetail;
+
+	private ToggleButton ElementAutoGhost;
+	private ToggleButton ElementShowGhostLine;
+
+	protected XmlGameUserConfig UserConfig;
+	protected XmlGameOfflineProfile OfflineProfile;
+	protected ModeGameRace RaceMode;
+
+	/// <summary>
+	/// Ghost visibility as one value: 0 = nothing, 1 = ghost only, 2 = racing line only, 3 = ghost
+	/// and line. It is also the suffix of the label localization key.
+	/// </summary>
+	protected int isShowGhost;
+	/// <summary>
+	/// Auto-ghost mode cycles "" → FIRST → NEXT → OWN → NICK → TIME → "". Only NICK and TIME use
+	/// the detail text input.
+	/// </summary>
+	protected string isAutoGhost;
+	protected string autoGhostNick;
+	protected int autoGhostTime;
+
+	public StateGameMobileRaceGhostTraining() { }
+
+	public override void Leave()
+	{
+		// Runs before base.Leave so the open text inputs are still read and the config is written
+		// while this state is active.
+		saveData();
+		base.Leave();
+	}
+
+	public override void Enter() {
+		base.Enter();
+
+		RaceMode = State.get<ModeGameRace>();
+
+		initHead((GuiLayout) GuiReader.Read(this, "StateGameRaceGhostTraining", null));
+
+		UserConfig = (XmlGameUserConfig) State.get<UserConfigManager>().Config;
+
+		ElementAutoGhost = new ToggleButton(CanvasAutoGhost, new Action(setAutoGhost));
+		ElementShowGhostLine = new ToggleButton(CanvasShowGhostLine, new Action(setShowGhost));
+
+		ButtonReplayOwnGhost.OnClick = new Action<Button>(playGhost);
+		ButtonDelete.OnClick = new Action<Button>(deleteGhost);
+
+		// Folds the two config booleans into the 0..3 code. Both set gives 3, line only gives 2.
+		isShowGhost = 0;
+		if (UserConfig.ShowGhost) {
+			if (UserConfig.ShowGhostLine) {
+				isShowGhost = 3;
+			} else {
+				isShowGhost = 1;
+			}
+		} else if (UserConfig.ShowGhostLine) {
+			isShowGhost = 2;
+		}
+		ElementShowGhostLine.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.ShowGhostLine." + isShowGhost));
+
+		isAutoGhost = UserConfig.GhostAutoChange;
+		autoGhostNick = UserConfig.GhostAutoNick;
+		autoGhostTime = UserConfig.GhostAutoTime;
+		ElementAutoGhost.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.AutoGhost." + isAutoGhost));
+
+		// Resets the mode's ghost load timer each time the screen is entered.
+		RaceMode.nextGhostLoad = 0f;
+
+		showDetail();
+
+		int offset = UserConfig.GhostOffset;
+		TextInputGhostOffset.setString(offset.ToString());
+
+		string track = RaceMode.CurrentTrackName;
+		Weather weather = RaceMode.CurrentWeather;
+		GameMode gameMode = RaceMode.CurrentGameMode;
+
+		bool trainingGhostExists = false;
+		// Reloads the profile from storage so the button state matches the saved ghosts, not an
+		// older in-memory copy.
+		State.get<OfflineProfileManager>().load();
+		OfflineProfile = (XmlGameOfflineProfile) State.get<OfflineProfileManager>().CurrentProfile;
+		XmlGameOfflineProfile.GhostDataPair gd = OfflineProfile.GetTrainingGhost(track, weather, gameMode);
+		// An entry whose Data is null or empty counts as no ghost, so replay and delete stay
+		// disabled.
+		if (gd != null) {
+			trainingGhostExists = !string.IsNullOrEmpty(gd.Data);
+		}
+		ButtonReplayOwnGhost.SetEnabled(trainingGhostExists);
+		ButtonDelete.SetEnabled(trainingGhostExists);
+	}
+
+	private void saveData()
+	{
+		// The detail input may hold an unsaved edit for the current mode. Read it first, or
+		// leaving while on NICK or TIME would lose it.
+		string oldString = isAutoGhost;
+		if (oldString.Equals("NICK")) {
+			autoGhostNick = TextInputGhostDetail.getString();
+		} else if (oldString.Equals("TIME")) {
+			// Text that cannot be parsed keeps the previous time.
+			autoGhostTime = timeToInt(TextInputGhostDetail.getString(), autoGhostTime);
+		}
+
+		var uc = this.UserConfig;
+		if (uc != null) {
+			uc.ShowGhost = false;
+			uc.ShowGhostLine = false;
+			if (isShowGhost == 3) {
+				uc.ShowGhost = true;
+				uc.ShowGhostLine = true;
+			} else if (isShowGhost == 2) {
+				uc.ShowGhostLine = true;
+			} else if (isShowGhost == 1) {
+				uc.ShowGhost = true;
+			}
+			uc.GhostAutoChange = oldString;
+			uc.GhostAutoNick = autoGhostNick;
+			uc.GhostAutoTime = autoGhostTime;
+
+			int intResult;
+			// An offset that is not an integer, including an empty field, is saved as 0.
+			if (!int.TryParse(TextInputGhostOffset.getString(), out intResult)) {
+				intResult = 0;
+			}
+			uc.GhostOffset = intResult;
+
+			State.get<UserConfigManager>().save();
+		}
+
+	}
+
+	private void startReplay(string ghostData)
+	{
+		var startReplayMode = State.get<StateGameRaceStartReplay>();
+		// TryLoad writes straight into the replay state's ReplayData. On failure only an error
+		// state is pushed and the race mode is left untouched.
+		if (RaceGhostData.TryLoad(ghostData, out startReplayMode.ReplayData)) {
+			startReplayMode.IsSingleGhostReplay = 1;
+			// The current run is disqualified before switching, so starting a replay never counts
+			// as a result.
+			RaceMode.disqualify();
+			RaceMode.ChangeState(startReplayMode);
+		} else {
+			this.PushState<StateError>().Text.setText(Localizer.Translate("StateGameRaceGhost.InvalidGhost"));
+		}
+	}
+
+	private void deleteGhost(Button b)
+	{
+		string track = RaceMode.CurrentTrackName;
+		Weather weather = RaceMode.CurrentWeather;
+		GameMode gameMode = RaceMode.CurrentGameMode;
+		// Saved at once, so the deletion persists even if the screen is never left normally.
+		OfflineProfile.RemoveTrainingGhost(track, weather, gameMode);
+		State.get<OfflineProfileManager>().save();
+		ButtonReplayOwnGhost.SetEnabled(false);
+		ButtonDelete.SetEnabled(false);
+	}
+
+	private void playGhost(Button b)
+	{
+		// Reloads the profile for the same reason as in Enter. Nothing happens if no entry exists
+		// for track, weather and mode.
+		State.get<OfflineProfileManager>().load();
+		OfflineProfile = (XmlGameOfflineProfile) State.get<OfflineProfileManager>().CurrentProfile;
+		string track = RaceMode.CurrentTrackName;
+		Weather weather = RaceMode.CurrentWeather;
+		GameMode gameMode = RaceMode.CurrentGameMode;
+
+		string gameData = string.Empty;
+		XmlGameOfflineProfile.GhostDataPair gd = OfflineProfile.GetTrainingGhost(track, weather, gameMode);
+		if (gd != null) {
+			gameData = gd.Data;
+			startReplay(gameData);
+		}
+	}
+
+	private void setShowGhost()
+	{
+		int newValue = isShowGhost + 1;
+		// Wraps 3 back to 0, so the button cycles through all four visibility codes.
+		if (newValue < 0 || newValue > 3) {
+			isShowGhost = 0;
+		} else {
+			isShowGhost = newValue;
+		}
+		ElementShowGhostLine.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.ShowGhostLine." + isShowGhost));
+	}
+
+	private void setAutoGhost()
+	{
+		string oldString = isAutoGhost;
+		if (oldString.Equals("")) {
+			isAutoGhost = "FIRST";
+		} else if (oldString.Equals("FIRST")) {
+			isAutoGhost = "NEXT";
+		} else if (oldString.Equals("NEXT")) {
+			isAutoGhost = "OWN";
+		} else if (oldString.Equals("OWN")) {
+			isAutoGhost = "NICK";
+		} else if (oldString.Equals("NICK")) {
+			autoGhostNick = TextInputGhostDetail.getString();
+			isAutoGhost = "TIME";
+		} else {
+			autoGhostTime = timeToInt(TextInputGhostDetail.getString(), autoGhostTime);
+			isAutoGhost = "";
+		}
+		ElementAutoGhost.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.AutoGhost." + isAutoGhost));
+
+		showDetail();
+	}
+
+	private void showDetail()
+	{
+		string newString = isAutoGhost;
+		if (newString.Equals("NICK")) {
+			TextInputGhostDetail.setString(autoGhostNick);
+			TextInputGhostDetail.Enabled = true;
+		} else if (newString.Equals("TIME")) {
+			TextInputGhostDetail.setString(timeToString(autoGhostTime));
+			TextInputGhostDetail.Enabled = true;
+		} else {
+			TextInputGhostDetail.Enabled = false;
+		}
+	}
+
+	/// <summary>
+	/// Milliseconds to M:SS.mmm, e.g. 83456 → "1:23.456". Minutes are not capped.
+	/// </summary>
+	private static string timeToString(int timeInt)
+	{
+		int minutes = timeInt / (1000 * 60);
+		int seconds = (timeInt - minutes * 1000 * 60) / 1000;
+		int millis = timeInt % 1000;
+
+		string result = minutes + ":" + seconds.ToString("00") + "." + millis.ToString("000");
+		return result;
+	}
+
+	/// <summary>
+	/// Parses "M:SS" with an optional fraction of 1 to 3 digits. A single minute digit is expected.
+	/// Any other shape returns timeOld.
+	/// </summary>
+	private static int timeToInt(string timeNew, int timeOld)
+	{
+		int sizeNew = timeNew.Length;
+
+		int minutes;
+		int seconds;
+		int millis;
+		if (sizeNew >= 4 && timeNew.Substring(1, 1).Equals(":")
+			&& int.TryParse(timeNew.Substring(0, 1), out minutes)
+			&& int.TryParse(timeNew.Substring(2, 2), out seconds)) {
+
+			// The fraction is scaled by its digit count: "1:23.4" → 83400, "1:23.45" → 83450,
+			// "1:23.456" → 83456.
+			if (sizeNew >= 6 && timeNew.Substring(4, 1).Equals(".")) {
+				if (sizeNew <= 6) {
+					int intResult;
+					if (!int.TryParse(timeNew.Substring(5), out intResult)) {
+						return timeOld;
+					}
+					millis = intResult * 100;
+				} else if (sizeNew <= 7) {
+					int intResult;
+					if (!int.TryParse(timeNew.Substring(5), out intResult)) {
+						return timeOld;
+					}
+					millis = intResult * 10;
+				} else {
+					int intResult;
+					if (!int.TryParse(timeNew.Substring(5), out intResult)) {
+						return timeOld;
+					}
+					millis = intResult;
+				}
+			} else {
+				millis = 0;
+			}
+			return (minutes * 1000 * 60) + (seconds * 1000) + millis;
+		}
+
+		return timeOld;
+	}
+}

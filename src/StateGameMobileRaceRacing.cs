@@ -1,0 +1,180 @@
+using System;
+using UnityEngine;
+using Magic.Game.Common;
+using Magic.Game.Common.User;
+using Magic.Game.Common.Profile;
+
+/// <summary>
+/// The racing state used in mobile mode.
+/// </summary>
+public class StateGameMobileRaceRacing : StateGameRaceRacing
+{
+    /// <summary>
+    /// The hud in mobile mode.
+    /// </summary>
+    public MobileHud mobileHud;
+
+    /// <summary>
+    /// Removes the control hint before the race is paused.
+    /// </summary>
+    protected override void PauseRace()
+    {
+        // The hint is found by type among the child nodes; it is removed only when present so the
+        // pause state does not stack on top of it.
+        if (this.A((ControlNode node) => node is StateGameMobileRaceControlHint) != null)
+        {
+            this.e(State.ar<StateGameMobileRaceControlHint>());
+        }
+        base.PauseRace();
+    }
+
+    /// <summary>
+    /// Shows the ski setups of the loaded ghosts.
+    /// </summary>
+    private void UpdateDescripredTraining()
+    {
+        string text = string.Empty;
+        bool skipEnter = false;
+
+        for (int index = 0; index < raceMode.RaceInfo.getSkierCount(); ++index)
+        {
+            global::Appearance.RaceInfo.SkierData skierData = raceMode.RaceInfo.readData(index);
+            // In a single-ghost replay every entry is shown, even one whose first lap has no final
+            // time; otherwise only ghosts that finished a lap.
+            if (IsSingleGhostReplay != 0 || skierData.data.FirstLap().finalTime != 0)
+            {
+                global::Appearance.RaceGhostData ghostData = skierData.data;
+                if (ghostData != null && ghostData.Settings() != null)
+                {
+                    string ski = ghostData.Settings().carve + "-" + ghostData.Settings().grip + "-" + ghostData.Settings().speed;
+                    string start = ghostData.Settings().control;
+                    if (!String.IsNullOrEmpty(start)) ski = ski + "-" + start;
+                    string name = ghostData.SkiSetup.awP;
+                    // A line break goes before every entry except the first, so the text never
+                    // starts or ends with an empty line.
+                    if (skipEnter) text = text + "\n";
+                    text = text + global::Utilities.Localizer.C("StateNotificationPopup.TextDesc.Decryptor").Replace("%name%", global::Utilities.Localizer.C(name)).Replace("%ski%", ski);
+                    skipEnter = true;
+                }
+            }
+        }
+
+        // Nothing is enqueued when no ghost qualified, so no empty popup appears.
+        if (!String.IsNullOrEmpty(text))
+        {
+            StateNotificationPopup popup = State.ar<StateNotificationPopup>();
+            StateNotificationPopup.NotificationData notification = new StateNotificationPopup.NotificationData();
+            notification.Message = text;
+            notification.IconPath = global::Utilities.Localizer.C("StateNotificationPopup.IconPath.Decryptor");
+            popup.EnqueueNotification(notification);
+        }
+    }
+
+    /// <summary>
+    /// Called when the state is left.
+    /// </summary>
+    public override void OnExit()
+    {
+        base.OnExit();
+    }
+
+    /// <summary>
+    /// Called when the state is loaded.
+    /// </summary>
+    public override void OnLoad()
+    {
+        base.OnLoad();
+    }
+
+    /// <summary>
+    /// Called when state becomes actived.
+    /// </summary>
+    public override void aRest()
+    {
+        base.aRest();
+
+        // Runs after the base has loaded the ghosts into RaceInfo, so the popup lists this race's
+        // ghosts.
+        UpdateDescripredTraining();
+
+        mobileHud = State.ar<Hud>() as MobileHud;
+
+        global::RaceControls.ControlSchemeSelector liveControls = raceMode.LiveControls as global::RaceControls.ControlSchemeSelector;
+
+        // Enable tilt when necessary.
+        if (liveControls != null && liveControls.GetCameraTilt() && liveControls.ResetInitialSent() is global::Game.TiltSteeringControl)
+        {
+            // Tilt is enabled only for a live race; a replay keeps the camera fixed even when tilt
+            // steering is configured.
+            MobileTiltCam tiltCam = raceMode.RaceWorld.tA.GetComponentInChildren<MobileTiltCam>();
+            if (tiltCam != null && !raceMode.IsReplay)
+            {
+                tiltCam.Enabled = true;
+            }
+        }
+
+        // request control hint
+        if (!raceMode.IsReplay)
+        {
+          this.aK<StateGameMobileRaceControlHint>();
+        }
+
+        // Index 3 is the 1x entry of the list set up in InitReplaySpeeds, so the replay starts at
+        // "1x".
+        if (raceMode.IsReplay) {
+            replaySpeedIndex = 3;
+            mobileHud.showReplayFactor(replaySpeeds[replaySpeedIndex] + "x");
+        }
+  }
+
+    /// <summary>
+    /// Changes the replay speed unless the game is frozen.
+    /// </summary>
+    /// <param name="boost">True if the replay has to be sped up, False to slow it down.</param>
+    protected override void ChangeReplaySpeed(bool boost)
+    {
+        // While time is frozen (pause), a speed change would also set the game speed and undo the
+        // pause, so it is ignored.
+        if (Time.timeScale == 0f)
+            return;
+        
+        base.ChangeReplaySpeed(boost);
+    }
+
+    /// <summary>
+    /// Notifications sent by child controls.
+    /// </summary>
+    /// <param name="sender">The sender of the notification.</param>
+    /// <param name="handled">If set to true, no one else will be notified about this notification.</param>
+    public override void OnEventReceived(object sender, ref bool handled)
+    {
+        base.OnEventReceived(sender, ref handled);
+
+        // Update the tilt camera when settings change.
+        if (sender is StateGameMobileOptions.aw && raceMode != null && raceMode.LiveControls != null)
+        {
+            global::RaceControls.ControlSchemeSelector liveControls = raceMode.LiveControls as global::RaceControls.ControlSchemeSelector;
+            MobileTiltCam tiltCam = raceMode.RaceWorld.tA.GetComponentInChildren<MobileTiltCam>();
+            // Re-evaluated on every options event, so turning tilt steering or camera tilt off
+            // also disables the camera.
+            if (tiltCam != null && !raceMode.IsReplay)
+            {
+                bool isTiltCamEnabled = liveControls.ResetInitialSent() is global::Game.TiltSteeringControl && liveControls.GetCameraTilt();
+                tiltCam.Enabled = isTiltCamEnabled;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Removes the control hint before the race starts.
+    /// </summary>
+    public override void StartRace()
+    {
+        // The hint must go before the base call sets the HUD to STARTING.
+        if (this.A((ControlNode node) => node is StateGameMobileRaceControlHint) != null)
+        {
+            this.e(State.ar<StateGameMobileRaceControlHint>());
+        }
+        base.StartRace();
+    }
+}

@@ -1,0 +1,598 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Magic.Gui.Unity;
+using Magic.Gui.Unity.Controls;
+
+/// <summary>
+/// End-of-race state: saves the practice ghost, uploads the result, then after a delay shows
+/// summary or ranking and the menu bar.
+/// </summary>
+public class StateGameRaceFinished : StateGameMenuBar
+{
+	private Transform ClonedCameraOriginal;
+	private Transform ClonedCameraParent;
+
+	public Button ButtonReplay;
+	public Button ButtonRestart;
+	public Button ButtonBack;
+	public Button ButtonSettings;
+	public Canvas CanvasContainer;
+	public RadioButton RadioButtonRanking;
+	public RadioButton RadioButtonSummary;
+	public Canvas CanvasCats;
+
+	public int IsSingleGhostReplay = 0;
+	public Appearance.RaceGhostData fastestGhost;
+	public string rankingType;
+
+	private bool rankingReady = false;
+	private bool replayDataReady = false;
+	private bool summaryFinished = false;
+	private bool FirstUpdate;
+	private Hud hud;
+	private bool uploadDialog;
+	private List<DelayedCallback> commands = new List<DelayedCallback>();
+
+	private ModeGameRace mode;
+	private StateTopBar topbar;
+	private Canvas CanvasView;
+	public List<int> StatusList;
+
+	public StateGameRaceFinished()
+	{
+	}
+
+	protected override void SwitchToState(State subState)
+	{
+		base.SwitchToState(subState);
+		if (subState is StateGameRaceRanking)
+		{
+			CanvasContent.visible = true;
+			RadioButtonRanking.Selected = true;
+			CanvasView = getFirstStateOfType<StateGameRaceRanking>().CanvasRankingRoot;
+		} else if (subState is StateGameRaceSummary) {
+			CanvasContent.visible = true;
+			RadioButtonSummary.Selected = true;
+			CanvasView = getFirstStateOfType<StateGameRaceSummary>().CanvasSummary;
+		} else {
+			CanvasContent.visible = false;
+			CanvasView = null;
+		}
+	}
+
+	private State getNextState()
+	{
+		if (mode.IsReplay)
+		{
+			return null;
+		}
+		if ((RadioButtonRanking != null) && RadioButtonRanking.Selected)
+		{
+			return getFirstStateOfType<StateGameRaceRanking>();
+		} else {
+			return getFirstStateOfType<StateGameRaceSummary>();
+		}
+	}
+
+	protected override void OnRefreshRequested()
+	{
+		State NewState = getNextState();
+		// Pressing back while already on the target view restarts to the start menu.
+		if (CurrentState() == NewState)
+		{
+			PopThenInvoke(actionBackToRace, true);
+		}
+		else if (TryCloseState())
+		{
+			if (NewState != null)
+			{
+				SwitchToState(NewState);
+			}
+		} else {
+			PopThenInvoke(actionBackOld, true);
+		}
+	}
+
+	public override void OnControlNodeChanged(ControlNode Node)
+	{
+		base.OnControlNodeChanged(Node);
+	}
+
+	public override void ClearState()
+	{
+		getFirstStateOfType<MenuBarManager>().removeReference(this);
+		base.ClearState();
+
+		rankingReady = false;
+		replayDataReady = false;
+		summaryFinished = false;
+
+		commands.Clear();
+
+		// Puts the skier camera back under its own parent; without it the camera stays attached to
+		// the end-camera object.
+		if ((ClonedCameraOriginal != null) && (ClonedCameraParent != null))
+		{
+			ClonedCameraOriginal.parent = ClonedCameraParent;
+		}
+		ClonedCameraOriginal = null;
+		ClonedCameraParent = null;
+	}
+
+	public override void OnEnter()
+	{
+		StateGameRaceFinished me = this;
+		base.OnEnter();
+		mode = getFirstStateOfType<ModeGameRace>();
+		topbar = getFirstStateOfType<StateTopBar>();
+		CanvasView = null;
+
+		getFirstStateOfType<MenuBarManager>().addReference(this);
+
+		hud = getFirstStateOfType<Hud>();
+		FirstUpdate = true;
+		uploadDialog = false;
+		rankingType = "1";
+
+		changeSubState<Hud>().SetState(Hud.HudState.FINISHED);
+
+		GameObject endCamera = GameObject.Find("EndCamera");
+		if (endCamera != null)
+		{
+			mode.RaceWorld.setSkierCameraDisabled();
+			mode.RaceWorld.SkierCamera.GetComponent<TargetCameraBase>().Pause = true;
+			ClonedCameraOriginal = mode.RaceWorld.SkierCamera.transform;
+			ClonedCameraParent = ClonedCameraOriginal.parent;
+			// Moves the skier camera onto the end-camera pose by reparenting with an identity
+			// local transform.
+			ClonedCameraOriginal.parent = endCamera.transform;
+			ClonedCameraOriginal.localPosition = Vector3.zero;
+			ClonedCameraOriginal.localRotation = Quaternion.identity;
+			ClonedCameraOriginal.localScale = Vector3.one;
+		}
+		if (!rankingReady)
+		{
+			rankingReady = true;
+			postGameRanking();
+		}
+
+		// Without an upload dialog, the delayed result path is scheduled at once with ranking type
+		// "1".
+		if (!uploadDialog)
+		{
+			me.uploadResult("1");
+		}
+	}
+
+	protected virtual float GetCallbackDelay()
+	{
+		return 5.0f;
+	}
+
+	public override void HandleBlockedKey(ref bool Discard)
+	{
+		// Swallows the first press after unblocking so the click that caused the block does not
+		// act again.
+		if (IsGuiActionKeyBlocked)  // first time pressed key (example: buttonclick/ touch) should not show consume event (because of edge detection)
+		{
+			IsGuiActionKeyBlocked = false;
+			return;
+		}
+		base.HandleBlockedKey(ref Discard);
+	}
+
+	public override void ReportMenuActive(ref bool Discard)
+	{
+		// While the web view is in front, the menu key is passed on instead of consumed.
+		if (this.getFirstStateOfType<WebViewPluginManager>().IsInForeground()) {
+			Discard = false;
+			return;
+		}
+		if (IsGuiActionKeyBlocked)  // first time pressed key (example: buttonclick/ touch) should not show consume event (because of edge detection)
+		{
+			IsGuiActionKeyBlocked = false;
+			return;
+		}
+
+		if (!CanvasMenuBar.visible)
+		{
+			return;
+		}
+		Discard = true;
+
+		OnRefreshRequested();
+	}
+
+	protected override bool TryCloseState()
+	{
+		if (base.TryCloseState())
+		{
+			return true;
+		}
+		
+		return false;
+	}
+
+	public override void UpdateOrdered()
+	{
+		base.UpdateOrdered();
+
+		DelayedCallback Command = null;
+		if (this.commands.Count > 0)
+		{
+			Command = this.commands[0];
+		}
+
+		// Replay data counts as ready once the win flag is clear; after that a set flag ends the
+		// pending command at once.
+		if (!Splines.GameStateFlags.IsWinFlagSet())
+		{
+			this.replayDataReady = true;
+		}
+		else
+		{
+			if (this.replayDataReady && Command != null)
+			{
+				this.IsGuiActionKeyBlocked = this.isGuiActionKeyBlocked();
+				Command.Finish();
+				this.commands.Clear();
+				Command = null;
+			}
+		}
+
+		// Only the head command advances, and it is removed once its countdown stops.
+		if (!IsDisabledByModalState && Command != null)
+		{
+			bool result = Command.Update();
+			if (result)
+			{
+				commands.RemoveAt(0);
+			}
+		}
+
+		if ((CanvasContainer != null) && (CanvasView != null))
+		{
+			// Keeps the shown sub-view aligned with the container each frame.
+			CanvasView.moveY(CanvasContainer.get().y);
+		}
+	}
+
+	protected void RestartRace()
+	{
+		TryCloseState();
+		changeState<StateGameRaceRestart>();
+	}
+
+	protected virtual void SetupButtons()
+	{
+		setRootControl(Magic.Gui.Unity.Reader.GuiReader.read(this, "StateGameRaceFinished"));
+		InitializeMenu();
+		ButtonRestart.OnClick = on_ButtonRestart_clicked;
+		// Restart is only available when the credit value is zero.
+		ButtonRestart.enabled = (mode.credit3TC == 0);
+
+		ButtonReplay.OnClick = on_ButtonReplay_Clicked;
+		ButtonBack.OnClick = on_ButtonBack_Clicked;
+		ButtonSettings.OnClick = on_ButtonSettings_Clicked;
+		RadioButtonRanking.OnClick = on_RadioButtonRanking_Clicked;
+		RadioButtonSummary.OnClick = on_RadioButtonSummary_Clicked;
+		CanvasContent.visible = false;
+		CanvasMenuBar.visible = false;
+	}
+
+	protected virtual bool ShouldSkipSummary()
+	{
+		return false;
+	}
+
+	private void actionRestart(bool Replay)
+	{
+		TryCloseState();
+		if (Replay)
+		{
+			ModeGameRace mge = getFirstStateOfType<ModeGameRace>();
+			StateGameRaceStartReplay sgrsr = getFirstStateOfType<StateGameRaceStartReplay>();
+			sgrsr.ReplayData = mge.RaceWorld.getLiveSkier().Race;
+			sgrsr.IsSingleGhostReplay = IsSingleGhostReplay;
+			changeState<StateGameRaceStartReplay>();
+		} else {
+			changeState<StateGameRaceStartMenu>();
+		}
+	}
+
+	private void postGameRanking()
+	{
+		if (mode.IsReplay)
+		{
+			return;
+		}
+
+		// reset state
+		getFirstStateOfType<StateGameRaceRanking>().cachedResult = null;
+		getFirstStateOfType<StateGameRaceSummary>().pbData = null;
+
+		Appearance.RaceGhostData LiveSkier = this.mode.RaceWorld.getLiveSkier().Race;
+
+		var profile = (XmlGameOfflineProfile)getFirstStateOfType<OfflineProfileManager>().CurrentProfile;
+		// A null pair means no earlier practice run, so this run is always stored as the training
+		// ghost.
+		var ghostPair = profile.GetTrainingGhost(mode.CurrentTrackName, mode.CurrentWeather, mode.CurrentGameMode);
+
+		bool uploadTrainingGhost = ghostPair == null;
+		if (ghostPair != null)
+		{
+			// Terrain type 0 is a jump, where a larger total counts as better; otherwise a smaller
+			// time does.
+			if (mode.RaceWorld.getEntries()[0].GetData().getTerrainType() == 0) // jump
+			{
+				uploadTrainingGhost = LiveSkier.TotalFinalTime() > ghostPair.Time;
+			}
+			else // downhill
+			{
+				uploadTrainingGhost = LiveSkier.TotalFinalTime() < ghostPair.Time;
+			}
+		}
+
+		LiveSkier.Settings().control = (mode.LiveControls as RaceControls.ControlSchemeSelector).getControl().descShort;
+		LiveSkier.credit = (int)mode.credit3TC;
+		// Stores whole minutes since the Unix epoch, e.g. 120000 ms gives 2.
+		LiveSkier.timestamp = (int)(Utilities.DelayTimer.UnixTimeMillis() / 60000);
+
+		LiveSkier.FirstLap().raceData.optimizeGhostData();
+
+		if (LiveSkier.FirstLap().raceData.isRewinded())
+		{
+			Utilities.AppGlobals.LogCategory(LogCat.GAMEPLAY, "ghost is marked as rewinded");
+			uploadTrainingGhost = false;
+			// Rewound runs are marked with a timestamp of 8, which also keeps them out of the
+			// ranking upload below.
+			LiveSkier.timestamp = 8;
+		}
+
+		var newGhostPair = new XmlGameOfflineProfile.GhostDataPair() { Data = LiveSkier.CreateSerializedString(), Track = mode.CurrentTrackName, Weather = mode.CurrentWeather, GameMode = mode.CurrentGameMode, Time = LiveSkier.TotalFinalTime() };
+
+		fastestGhost = this.getFastestGhost();
+
+		if (uploadTrainingGhost)
+		{
+			profile.SetTrainingGhost(newGhostPair);
+			Utilities.AppGlobals.LogCategory(LogCat.GAMEPLAY, "saving a training ghost");
+		}
+		else
+		{
+			// A run that does not beat the stored one goes to the default profile instead.
+			profile = (XmlGameOfflineProfile)getFirstStateOfType<OfflineProfileManager>().DefaultProfile;
+			profile.SetTrainingGhost(newGhostPair);
+		}
+
+		getFirstStateOfType<OfflineProfileManager>().save();
+
+		// post ranking
+		if (LiveSkier.timestamp != 8)
+		{
+			int[] checkpoints;
+			string racedata = PlayerPrefs.GetString("password", null);
+			// Uploading happens only when a stored value exists; otherwise no upload dialog
+			// appears.
+			if (!string.IsNullOrEmpty(racedata))
+			{
+				getFirstStateOfType<MyStateUpload>().url = ((XmlGameUserConfig)this.getFirstStateOfType<UserConfigManager>().Config).ServerURL;
+				getFirstStateOfType<MyStateUpload>().nick = LiveSkier.SkiSetup.nick;
+				if (mode.RaceWorld.getEntries()[0].GetData().getTerrainType() == 0) // jump
+				{
+					// Jump runs carry only their total in the last slot; the other five stay zero.
+					checkpoints = new int[6];
+					checkpoints[5] = LiveSkier.TotalFinalTime();
+				}
+				else
+				{
+					// Downhill runs need at least six checkpoints or the indexing below throws.
+					checkpoints = LiveSkier.raceData[0].checkPointList.ToArray();
+				}
+
+				// Fields are pipe-separated in a fixed order that must stay unchanged.
+				racedata += "|" + 19;
+				racedata += "|" + LiveSkier.SkiSetup.nick;
+				racedata += "|" + LiveSkier.Settings().ToUpload();
+				racedata += "|" + LiveSkier.SkiSetup.YYMMDD;
+				racedata += "|" + LiveSkier.timestamp;
+				racedata += "|" + checkpoints[0];
+				racedata += "|" + checkpoints[1];
+				racedata += "|" + checkpoints[2];
+				racedata += "|" + checkpoints[3];
+				racedata += "|" + checkpoints[4];
+				racedata += "|" + checkpoints[5];
+				racedata += "|" + LiveSkier.credit;
+
+                // uploading....
+				getFirstStateOfType<MyStateUpload>().raceData = racedata;
+				getFirstStateOfType<MyStateUpload>().ghostData = LiveSkier.CreateSerializedString();
+				getFirstStateOfType<MyStateUpload>().parentState = this;
+				getFirstStateOfType<MyStateUpload>().MyStateUploadCallback = this.uploadResult;
+				this.changeSubState<MyStateUpload>();
+				uploadDialog = true;
+			}
+		}
+	}
+
+	void uploadResult(string result)
+	{
+		rankingType = result;
+		AlwaysReceiveKeyEscEvent = true;
+		// Waits GetCallbackDelay seconds, five by default, before showing results.
+		commands.Add(new DelayedCallback(true, actionBackToRankingDone, GetCallbackDelay()));
+	}
+
+	void initRankingDone()
+	{
+		if (!mode.IsReplay)
+		{
+			SwitchToState(getFirstStateOfType<StateGameRaceRanking>());
+		}
+	}
+
+	void initSummaryCallback()
+	{
+
+	}
+
+	void initSummaryDone()
+	{
+		if (mode.IsReplay)
+		{
+			return;
+		}
+		if (!summaryFinished)
+		{
+			summaryFinished = true;
+			getFirstStateOfType<StateGameRaceSummary>().CallbackFinishedAnimation = new System.Action(initSummaryCallback);
+			SwitchToState(getFirstStateOfType<StateGameRaceSummary>());
+		}
+	}
+
+	private void actionBackToRace()
+	{
+		actionRestart(false);
+	}
+
+	private void actionBackOld()
+	{
+		actionRestart(false);
+	}
+
+	private void actionBackToRankingDone()
+	{
+		// Does nothing while the top bar is in front.
+		if (topbar.IsInForeground())
+		{
+			return;
+		}
+
+		SetupButtons();
+
+		CanvasContent.visible = true;
+		CanvasMenuBar.visible = true;
+		changeSubState<StateTopBar>();
+
+		hud.HideAllHudObjects();
+
+		if (mode.IsReplay)
+		{
+			CanvasMenuBar.visible = true;
+			CanvasContent.visible = false;
+		}
+		else if (!ShouldSkipSummary())
+		{
+			initSummaryDone();
+		}
+	}
+
+	private void on_ButtonRestart_clicked(Button Sender)
+	{
+		this.PopThenInvoke(actionRestartRace, true);
+	}
+
+	private void on_ButtonReplay_Clicked(Button Sender)
+	{
+		this.PopThenInvoke(actionBackToSettings, true);
+	}
+
+	private void on_ButtonBack_Clicked(Button Sender)
+	{
+		OnRefreshRequested();
+	}
+
+	private void on_ButtonSettings_Clicked(Button Sender)
+	{
+		this.SwitchToState(getFirstStateOfType<StateGameOptions>());
+	}
+
+	private void on_RadioButtonRanking_Clicked(Button Sender)
+	{
+		this.SwitchToState(getFirstStateOfType<StateGameRaceRanking>());
+	}
+
+	private void on_RadioButtonSummary_Clicked(Button Sender)
+	{
+		this.SwitchToState(getFirstStateOfType<StateGameRaceSummary>());
+	}
+
+	private void actionRestartRace()
+	{
+		RestartRace();
+	}
+
+	private void actionBackToSettings()
+	{
+		actionRestart(true);
+	}
+
+	private Appearance.RaceGhostData getFastestGhost()
+	{
+		Appearance.RaceGhostData Ghost = null;
+		// Start value above any expected time, so the first non-live entry always wins.
+		int BestTime = 99999999;
+		Appearance.RaceGhostData RawGhost;
+		foreach (Cameras.SkierPhysic Entry in mode.RaceWorld.getEntries())
+		{
+			if (Entry.isLiveSkier)
+			{
+				continue;
+			}
+			RawGhost = Entry.Race;
+			int Time = RawGhost.TotalFinalTime();
+			if (Time < BestTime)
+			{
+				BestTime = Time;
+				Ghost = RawGhost;
+			}
+		}
+		if (Ghost == null)
+		{
+			XmlGameOfflineProfile.GhostDataPair GhostDataPair;
+			bool IsPeakTime;
+			GhostDataPair = XmlGameOfflineProfile.GetTrainingGhostForRacing(mode.CurrentTrackName, mode.CurrentWeather, mode.CurrentGameMode, out IsPeakTime);
+			Appearance.RaceGhostData g;
+			if (
+				GhostDataPair != null &&
+				Appearance.RaceGhostData.TryLoad(GhostDataPair.Data, out g) &&
+				g.Version == 5)
+			{
+				Ghost = g;
+			}
+		}
+		return Ghost;
+	}
+
+	/// <summary>
+	/// Wraps a countdown that runs an action when it ends; Finish ends it early.
+	/// </summary>
+	public class DelayedCallback
+	{
+		private bool restart;
+		private DragInput.CountdownTimer mCountDown;
+
+		public DelayedCallback(bool Restart, Action Action, float Duration)
+		{
+			this.mCountDown = new DragInput.CountdownTimer(Duration, Action);
+			this.restart = Restart;
+			this.mCountDown.Start();
+		}
+
+		public void Finish()
+		{
+			if (mCountDown != null)
+			{
+				mCountDown.endOp(restart);
+			}
+		}
+
+		public bool Update()
+		{
+			mCountDown.Update(UnityEngine.Time.deltaTime);
+			bool hasFinished = !mCountDown.IsAnimating();
+			return hasFinished;
+		}
+	}
+}

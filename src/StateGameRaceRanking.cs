@@ -1,0 +1,488 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Utilities;
+using Replay;
+using Appearance;
+using Gui = Magic.Gui.Unity;
+
+///	レース結果画面
+public class StateGameRaceRanking : State
+{
+	public Magic.Gui.Unity.Controls.Canvas CanvasContent;
+	public Magic.Gui.Unity.Controls.Canvas CanvasRank;
+	public Magic.Gui.Unity.Controls.Canvas CanvasRanking;
+	public Magic.Gui.Unity.Controls.Canvas CanvasRankingRoot;
+	public Magic.Gui.Unity.Controls.Label LabelRankTitle;
+	public Magic.Gui.Unity.Controls.Button ButtonWebRanking;
+	public RaceGhostData GhostDataTraining;
+	public string cachedResult;
+
+	//----------------------------------------
+	/// レース場での参加者情報
+	class RankingData
+	{
+		public List<RaceRankInfo> Entries = null;
+		public int HighlightIndex = -1;
+
+		public RankingData ()
+		{
+		}
+
+		public RankingData (List<RaceRankInfo> entries, int highlightIndex)
+		{
+			Entries = entries;
+			HighlightIndex = highlightIndex;
+		}
+	}
+
+	//----------------------------------------
+	XmlAppEdition edition;
+	int currentRank;
+	bool inWebView = false;
+	List<Gui.Controls.Canvas> rankingRows = new List<Gui.Controls.Canvas> ();
+
+	//----------------------------------------
+	public StateGameRaceRanking()
+	{
+		edition = ar<GameArgumentsBase> ().Edition;
+		this.cachedResult = null;
+	}
+	public override void OnControlNodeChanged(ControlNode node)
+	{
+		base.OnControlNodeChanged(node);
+	}
+	public override void ClearState()
+	{
+		this.rankingRows.Clear ();
+		base.ClearState();
+	}
+	public override void OnEnter()
+	{
+		base.OnEnter();
+		base.A((GuiLayout) Magic.Gui.Unity.Reader.GuiReader.A((State)this, "StateGameRaceRanking", (List<string>)null));
+
+		this.inWebView = false;
+		StateGameRaceRanking state = this;
+		string one, urlcheck, url;
+		webRanking web = new webRanking ();
+		web.raceRanking = this;
+		if (!ar<ModeGameRace>().IsReplay)
+			{
+				// A stored password is taken to mean an online account; without one, the web
+				// button is hidden and the run is compared with the training ghost.
+				if (!string.IsNullOrEmpty (PlayerPrefs.GetString ("password", null)))
+				{
+					one = (ar<UserConfigManager> ().Config as XmlGameUserConfig).ServerURL;
+						ar<MyStateRanking> ().url = one;
+						ar<MyStateRanking> ().nick = ar<ProfileManager> ().CurrentProfile.Player.Nickname;
+						urlcheck = ar<ModeGameRace> ().RaceWorld.getLiveSkier().qV.Settings().ToMessage() + ":";
+						urlcheck += ar<ProfileManager> ().CurrentProfile.Player.Nickname + ":";
+						urlcheck += ar<StateGameRaceFinished> ().rankingType;
+						url = one + "/oc/ranking.php?data="+urlcheck;
+					web.url = url;
+						ButtonWebRanking.OnClick = web.showWebView;
+						// A cached reply is reused when the screen is entered again, so the server
+						// is asked only once per result.
+						if (string.IsNullOrEmpty (cachedResult)) {
+							ar<MyStateRanking> ().data = urlcheck;
+							ar<MyStateRanking> ().parentState = ar<StateGameMobileRaceFinished> ();
+							ar<MyStateRanking> ().MyStateRankingCallback = rankingResult;
+							aK<MyStateRanking> ();
+						} else {
+							state.rankingResult (cachedResult);
+						}
+				}
+				else
+				{
+					ButtonWebRanking.azb = false;
+						ShowTrainingRanking();
+				}
+			}
+	}
+
+	public override void UpdateOrdered()
+	{
+		base.UpdateOrdered();
+
+		WebViewPluginManager wvm = ar<WebViewPluginManager> ();
+
+		// The web view state is checked every frame, and the results content, category canvas and
+		// top bar buttons are switched only when that state changes.
+		if (!wvm.au())
+			{
+				if (this.inWebView)
+				{
+					this.inWebView = false;
+
+					this.CanvasContent.azb = true;
+					ar<StateGameRaceFinished>().CanvasCats.azb = true;
+
+					StateTopBar stateTopBar = ar<StateTopBar>();
+					stateTopBar.ButtonProfile.A(true);
+					stateTopBar.ButtonAvatar.A(true);
+
+					ar<MenuBarManager>().B(this);
+				}
+			}
+		else
+			{
+				if (!this.inWebView)
+				{
+					this.inWebView = true;
+
+					this.CanvasContent.azb = false;
+					ar<StateGameRaceFinished>().CanvasCats.azb = false;
+
+					StateTopBar stateTopBar = ar<StateTopBar>();
+					stateTopBar.ButtonProfile.A(false);
+					stateTopBar.ButtonAvatar.A(false);
+
+					ar<MenuBarManager>().a((State)this);
+				}
+			}
+	}
+
+	//----------------------------------------
+	/// レース場での参加者情報表示
+	void ShowRanking(RankingData data)
+	{
+		if (data == null || data.Entries == null)
+			{
+				return;
+			}
+		this.rankingRows.Clear ();
+		int n = data.Entries.Count;
+		this.CanvasRank.azb = (n > 0);
+		float? y = this.CanvasRank.Q();
+
+		// Row 0 reuses CanvasRank itself as the template, so clones start from index 1 and each is
+		// moved down by one template height below the previous row.
+		for (int i = 1; i < n; i++)
+			{
+				Gui.Controls.Canvas k = this.CanvasRank.b(true) as Gui.Controls.Canvas;
+
+				if (k != null)
+					{
+			float? x = y;
+			// If the template has no position, every following row also gets none.
+			y = (x.HasValue ? x + this.CanvasRank.J() : null);
+						k.c(y);
+						k.A(i < n);
+
+						if (k.I())
+							{
+								AppGlobals.trace(LogCat.DEFAULT, data.Entries[i].ToString());
+								SetRowData((Magic.Gui.Unity.Controls.Control)k, data.Entries [i], i, data.HighlightIndex == i);
+							}
+						this.CanvasRank.M().A((Gui.Controls.Control)k);
+						this.rankingRows.Add (k);
+					}
+			}
+
+		// The template is filled last, after being cloned, so the clones do not copy its data.
+		if (n > 0)
+			{
+				this.SetRowData((Magic.Gui.Unity.Controls.Control)this.CanvasRank, data.Entries [0], 0, data.HighlightIndex == 0);
+			}
+
+	}
+
+	//----------------------------------------
+	void SetRowData(Magic.Gui.Unity.Controls.Control row, RaceRankInfo info, int index, bool highlight)
+	{
+		Gui.Controls.Image image = row.GetControlById<Gui.Controls.Image> ("ImageHighlight");
+		if (image != null)
+			{
+				image.azb = highlight;
+			}
+		Gui.Controls.Label label = row.GetControlById<Gui.Controls.Label> ("LabelRank");
+		if (label != null)
+			{
+				if (info.arv > 0)
+				{
+					label.A (info.arv.ToString ());
+				}
+				else
+				{
+					label.A ("--");
+				}
+			}
+		Gui.Controls.Image image2 = row.GetControlById<Gui.Controls.Image> ("ImageFlag");
+		if (image2 != null)
+			{
+				image2.A(GetFlagTexture (info));
+			}
+		label = row.GetControlById<Gui.Controls.Label> ("LabelName");
+		if (label != null)
+			{
+				Color color = label.i();
+				color.a = 1f;
+				label.A (color);
+				label.A (Localizer.a (info.aru, info.aru));
+			}
+		label = row.GetControlById<Gui.Controls.Label> ("LabelResult");
+		if (label != null)
+			{
+				if (info.arw > 0)
+				{
+					label.A (this.FormatTime ((float)info.arw / 1000f));
+				}
+				else
+				{
+					label.A ("--:--.---");
+				}
+			}
+	}
+	//----------------------------------------
+	/// 所属地域の旗画像を取得する
+	Texture2D GetFlagTexture(RaceRankInfo info)
+	{
+		int location = info.arU;
+		return this.GetFlagTexture (this.edition, location);
+
+	}
+
+	//----------------------------------------
+	/// 所属地域の旗画像を取得する
+	Texture2D GetFlagTexture(XmlAppEdition appEdition, int location)
+	{
+		string path = string.Empty;
+
+		if (appEdition != null)
+			{
+				if (appEdition.Locations.Length > 0)
+				{
+					path = appEdition.GetLocationFlag(location);
+				}
+				else
+				{
+					path = appEdition.Flag;
+				}
+			}
+
+		// An empty flag path falls back to the "INT" flag.
+		return AssetBundleManager.A(this, "Gui/Textures/Avatar/Flag/" + (path.Length <= 0 ? "INT" : path) + ".png", true) as Texture2D;
+	}
+	//----------------------------------------
+	/// 初期化
+	void ShowTrainingRanking() {
+		string name;
+		RaceGhostData live = ar<ModeGameRace> ().RaceWorld.getLiveSkier().qV;
+		this.currentRank = 1;
+		if (GhostDataTraining != null)
+			{
+				// In Normal mode a lower total time wins; in any other mode a higher total wins,
+				// so the comparison is reversed.
+				if (ar<ModeGameRace> ().RaceWorld.c () [0].d ().c () == GameMode.Normal)
+					{
+						if (live.TotalFinalTime () < GhostDataTraining.TotalFinalTime ())
+							{
+								this.currentRank++;
+							}
+					}
+				else
+					{
+						if (live.TotalFinalTime () > GhostDataTraining.TotalFinalTime ())
+							{
+								this.currentRank++;
+							}
+					}
+			}
+		RaceRankInfo userData = new RaceRankInfo {
+			aru = live.aws.awP,
+			ars = live.aws.awo,
+			arU = live.aws.awO,
+			arw = live.TotalFinalTime (),
+			arv = this.currentRank,
+			arV = -1f
+		};
+		List<RaceRankInfo> list = new List<RaceRankInfo> ();
+		list.Add (userData);
+		List<RaceRankInfo> list2 = list;
+		RaceRankInfo ghostData = new RaceRankInfo ();
+		int num = 0;
+
+		if (GhostDataTraining != null)
+			{
+				ghostData.aru = GhostDataTraining.aws.awP;
+				ghostData.ars = GhostDataTraining.aws.awo;
+				ghostData.arU = GhostDataTraining.aws.awO;
+				ghostData.arw = GhostDataTraining.TotalFinalTime ();
+				// The ghost rank is the opposite of the player's, so the two entries always hold
+				// ranks 1 and 2.
+				ghostData.arv = ((this.currentRank == 1) ? 2 : 1);
+				ghostData.arV = -1f;
+
+				// When the player is second, the ghost is placed first and the highlight moves to
+				// index 1 so it stays on the player.
+				if (this.currentRank != 2)
+					{
+						list2.Add (ghostData);
+					}
+				else
+					{
+						list2.Insert (0, ghostData);
+						num++;
+					}
+			}
+		this.ShowRanking (new RankingData (list2, num));
+		name = Localizer.C("Training") + " " + Localizer.C(ar<ModeGameRace>().CurrentTrackName);
+		this.LabelRankTitle.A(name);
+	}
+	//----------------------------------------
+	string FormatTime(float seconds)
+	{
+		// Splits seconds into minutes and the rest, e.g. 75.5 gives "1:15.500".
+		int num = (int)(seconds / 60f);
+		seconds -= (float)(num * 60);
+
+		return num + ":" + seconds.ToString ("00.000");
+	}
+
+	//----------------------------------------
+	public void rankingResult(string result)
+	{
+		StateGameRaceRanking state = this;
+		this.cachedResult = result;
+		string[] optionData = result.Split(new char[]{'='});
+		if (optionData.Length == 3)
+			{
+				// The server reply is expected as three '='-separated parts: the player's own
+				// record, the flat top list, and the ranking type key; any other shape leaves the
+				// screen unchanged, though the reply is still cached.
+				string[] user = optionData [0].Split(new char[]{'|'});
+				string[] top = optionData [1].Split(new char[]{'|'});
+
+				//	checkUser
+				top = state.makeList (user, top);
+				List<RaceRankInfo> list = new List<RaceRankInfo> ();
+				int highlight = 0;
+
+				// The top list is read in triples of score, name and location; a trailing partial
+				// triple would index past the end, so makeList must return a length that is a
+				// multiple of three.
+				for (int i = 0, n = top.Length; i < n; i += 3)
+					{
+						int rank;
+						// An empty score marks the slot makeList reserved for the player, so the
+						// row's score comes from the player's own record and that row is
+						// highlighted.
+						if (string.IsNullOrEmpty (top [i]))
+							{
+								highlight = i / 3;
+								rank = 0;
+								if (!int.TryParse (user [0], out rank))
+									rank = 0;
+							}
+						else
+							{
+								if (!int.TryParse (top [i], out rank))
+									rank = 0;
+							}
+						int locate;
+						if (!int.TryParse (top [i + 2], out locate))
+							{
+								locate = 0;
+							}
+						RaceRankInfo data = new RaceRankInfo ();
+						// The parsed score goes into the time field, which SetRowData divides by
+						// 1000, so the server value is treated as milliseconds.
+						data.arw = rank;
+						data.aru = top [i + 1];
+						data.arU = locate;
+
+						if (string.IsNullOrEmpty (top [i]))
+							{
+								int myRank;
+								// The player's real rank comes from the fourth field of the
+								// record; when it does not parse it becomes 9999, so the row still
+								// shows a number instead of "--".
+								if (!int.TryParse (user [3], out myRank))
+									{
+										myRank = 9999;
+									}
+								data.arv = myRank;
+							}
+						else
+							{
+								// Other rows get their position from the triple index, e.g. i = 6
+								// gives rank 3.
+								data.arv = i / 3 + 1;
+							}
+
+						data.arV = -1f;
+						data.ars = null;
+						list.Add (data);
+					}
+				this.removeControls();
+				this.ShowRanking (new RankingData (list, highlight));
+
+				if (!RootControl.w())
+					this.CanvasRanking.U ();
+
+				String title = Localizer.C("rankingtype." + optionData [2]) + " " + Localizer.C(ar<ModeGameRace>().CurrentTrackName);
+				LabelRankTitle.A(title);
+			}
+	}
+
+	//----------------------------------------
+	/// 自分の記録をランキングに組み込む
+	public string[] makeList(string[] user, string[] top)
+	{
+		// Fewer than three entries cannot hold one triple, so an empty list is returned and
+		// nothing is drawn.
+		if (top.Length < 3)
+			{
+				return new string[0];
+			}
+		// A player record must have exactly four fields: score, name, location and rank; otherwise
+		// the top list is shown without marking the player.
+		if (user.Length != 4)
+			{
+				return top;
+			}
+		int myrank;
+		if(!int.TryParse(user[3], out myrank)){
+			myrank = 9999;
+		}
+		// A player outside the top ten takes over the tenth triple, at index 27, so the list needs
+		// at least thirty entries for this write to stay in bounds.
+		if (myrank < 1 || myrank > 10)
+			{
+				top [(10-1) * 3] = "";
+				top [(10-1) * 3 + 1] = user [1];
+				top [(10-1) * 3 + 2] = user [2];
+			}
+		else
+			{
+				// A rank from 1 to 10 only blanks the score of that triple, marking the existing
+				// row as the player's.
+				top [(myrank-1) * 3] = "";
+			}
+		return top;
+	}
+
+	//----------------------------------------
+	/// 前回作成したコントロールの削除
+	public void removeControls()
+	{
+		foreach(Gui.Controls.Canvas c in this.rankingRows){
+			c.T ();
+		}
+	}
+
+	//----------------------------------------
+	sealed class webRanking
+	{
+		internal string url;
+		internal StateGameRaceRanking raceRanking;
+		public webRanking()
+		{
+		}
+		internal void showWebView(Magic.Gui.Unity.Controls.Button button)
+		{
+			this.raceRanking.aK<WebViewPluginManager>().J(url);
+		}
+	}
+}

@@ -1,0 +1,32 @@
+public class StateGameRaceRestart : State
+{
+	public StateGameRaceRestart()
+	{
+	}
+
+	/// <summary>
+	/// Resets the race mode first so StateGameRaceRacing starts from a fresh state.
+	/// </summary>
+	public override void OnEnter()
+	{
+		base.OnEnter();
+		ModeGameRace modeGameRace = State.ar<ModeGameRace>();
+		modeGameRace.aE();
+		modeGameRace.C(false);
+		modeGameRace.ag(false);
+		StartRacing();
+	}
+
+	protected void ResumePlayIfLoaded()
+	{
+		if (!State.ar<StateLoading>().au())
+		{
+			State.ar<ModePlay>().ae();
+		}
+	}
+
+	private void StartRacing()
+	{
+		aL<StateGameRaceRacing>();
+	}
+}

@@ -1,0 +1,97 @@
+using Utilities;
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Loads configuration, strings, GUI and fonts, waiting for the UpdateManager first when it is
+/// enabled.
+/// </summary>
+public class StateInitLoad : State
+{
+	protected UpdateManager PendingUpdateManager;
+
+	private float m_startLoadTime;
+
+	private bool m_doInit;
+
+	public StateInitLoad()
+	{
+	}
+
+	public override void OnEnter(ControlNode inBehaviour)
+	{
+		base.OnEnter(inBehaviour);
+		this.StartLoading();
+	}
+
+	public override void OnStart()
+	{
+		base.OnStart();
+		// Must run before the managers start, since it may delete stored profile and config files.
+		this.checkOcVersion();
+		ControlNode.aR().d(State.ar<AssetBundleManager>());
+		ControlNode.aR().d(this.PendingUpdateManager = State.ar<UpdateManager>());
+		this.m_startLoadTime = global::Utilities.AppGlobals.RealtimeSinceStartup();
+		// Without the update manager, loading starts at once instead of waiting in UpdateOrdered.
+		if (!global::Utilities.AppGlobals.Settings().GsEnableUpdateManager)
+		{
+			this.PendingUpdateManager = null;
+			this.StartLoading();
+		}
+	}
+
+	protected override void OnReady()
+	{
+		base.OnReady();
+		global::Nullables.ConfigLoader.a(true);
+		State.ar<ApplicationArguments>().aG();
+		global::Utilities.Localizer.A();
+		this.m_doInit = true;
+	}
+
+	protected override void OnError(LoadError failureReason)
+	{
+		global::Utilities.AppGlobals.LogError(failureReason.ToString(), null);
+		this.aK<StateInitRetry>();
+	}
+
+	public override void UpdateOrdered()
+	{
+		base.UpdateOrdered();
+		if (this.PendingUpdateManager != null && this.PendingUpdateManager.IsInitialized())
+		{
+			this.StartLoading();
+			this.PendingUpdateManager = null;
+		}
+		if (this.m_doInit)
+		{
+			this.a(State.ar<StateInitApplication>());
+		}
+	}
+
+	protected virtual void StartLoading()
+	{
+		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "StateInitLoad.StartLoading()", null);
+		this.j("AppConfig");
+		this.j("Strings");
+		this.j("Gui");
+		this.j("Fonts");
+	}
+
+	private void checkOcVersion()
+	{
+		string @string = PlayerPrefs.GetString("ocversion", null);
+		// A missing or different stored marker clears saved credentials and profile files, then
+		// records the current marker so this runs once.
+		if (string.IsNullOrEmpty(@string) || !"OC21PROD".Equals(@string))
+		{
+			PlayerPrefs.SetString("password", null);
+			PlayerPrefs.SetString("nickname", null);
+			File.Delete(global::Utilities.AppGlobals.DataDirectory() + "/Profiles.xml");
+			File.Delete(global::Utilities.AppGlobals.DataDirectory() + "/UserConfig.xml");
+			File.Delete(global::Utilities.AppGlobals.DataDirectory() + "/OfflineProfiles.xml");
+			PlayerPrefs.SetString("ocversion", "OC21PROD");
+		}
+	}
+}

@@ -1,0 +1,93 @@
+using UnityEngine;
+
+/// <summary>
+/// Shown when a download fails; offers retry, or cancel which enables safe mode.
+/// </summary>
+public class StateInitRetry : State
+{
+	private Texture2D m_backgroundTexture;
+
+	private Rect m_rectButtonRetry;
+
+	private Rect m_rectButtonCancel;
+
+	private Rect m_rectLabelRequest;
+
+	private GUIStyle m_textStyle;
+
+	private bool m_abort;
+
+	public StateInitRetry()
+	{
+	}
+
+	public override void DrawScreen()
+	{
+		base.DrawScreen();
+		// A missing background sets m_abort, so loading is not attempted again each frame.
+		if (!this.m_abort && this.m_backgroundTexture == null)
+		{
+			this.m_backgroundTexture = StateInitBackground.LoadTexture("SplashLoading.png");
+			this.m_abort = (this.m_backgroundTexture == null);
+		}
+		// Layout is computed once on the first frame with a GuiSkin and is not updated on later
+		// resizes.
+		if (MagicApplication.ag().GuiSkin != null && this.m_textStyle == null)
+		{
+			this.m_textStyle = new GUIStyle(MagicApplication.ag().GuiSkin.FindStyle("Label"))
+			{
+				alignment = TextAnchor.MiddleCenter,
+				normal = 
+				{
+					textColor = Color.black
+				}
+			};
+			float num = (float)Screen.height / 320f;
+			this.m_rectLabelRequest = new Rect(0f, (float)Screen.height - 50f * num, (float)Screen.width, 25f * num);
+			// Buttons are 100 units wide each side of centre with a 20 unit gap, scaled by screen
+			// height over 320.
+			this.m_rectButtonRetry = new Rect((float)Screen.width / 2f - 110f * num, (float)Screen.height - 25f * num, 100f * num, 25f * num);
+			this.m_rectButtonCancel = new Rect((float)Screen.width / 2f + 10f * num, (float)Screen.height - 25f * num, 100f * num, 25f * num);
+		}
+		GUI.Label(this.m_rectLabelRequest, this.GetRequestText(), this.m_textStyle);
+		if (GUI.Button(this.m_rectButtonRetry, this.GetRetryText()))
+		{
+			this.b();
+		}
+		if (GUI.Button(this.m_rectButtonCancel, this.GetCancelText()))
+		{
+			State.ar<UpdateManager>().EnableSafeMode();
+			MagicApplication.aH();
+		}
+	}
+
+	private string GetCancelText()
+	{
+		SystemLanguage systemLanguage = Application.systemLanguage;
+		if (systemLanguage == SystemLanguage.German)
+		{
+			return "Abbrechen";
+		}
+		return "Cancel";
+	}
+
+	private string GetRequestText()
+	{
+		SystemLanguage systemLanguage = Application.systemLanguage;
+		if (systemLanguage == SystemLanguage.German)
+		{
+			return "Download fehlgeschlagen";
+		}
+		return "Download failed";
+	}
+
+	private string GetRetryText()
+	{
+		SystemLanguage systemLanguage = Application.systemLanguage;
+		if (systemLanguage == SystemLanguage.German)
+		{
+			return "Wiederholen";
+		}
+		return "Retry";
+	}
+}

@@ -1,0 +1,316 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Magic.Game.Common.Profile;
+using Magic.Gui.Unity.Controls;
+using UnityEngine;
+using Utilities;
+using Canvas = Magic.Gui.Unity.Controls.Canvas;
+
+/// <summary>Shows player profile, where you can edit nickname, access registration and login or logout.</summary>
+public class StatePlayerProfile : StateGameMenuBar
+{
+  public Canvas CanvasStats;
+  public Canvas CanvasContent;
+  public Image ImageFlag;
+  public Label LabelUsername;
+  public Label LabelEnterNick;
+  public Label LabelEnterPass;
+  public TextInput TextInputEnterNick;
+  public TextInput TextInputEnterPass;
+  public Button ButtonLogin;
+  public Button ButtonRegister;
+  private XmlProfile currentProfile;
+  private XmlOfflineProfile currentOfflineProfile;
+  private List<Label> labels = new List<Label>();
+  private string lastNick;
+  private bool inWebView = false;
+
+  protected override void OnRootControlUpdated() {
+    base.OnRootControlUpdated();
+  }
+
+  public override void ClearState()
+  {
+
+    if (checkNickname())
+    {
+      string nick = TextInputEnterNick.I();
+      if (XmlProfile.IsDefaultNickname(nick))
+      {
+        // A default nickname is replaced on leaving, e.g. "PLAY_" plus a random file name cut to
+        // 13 characters, the longest length checkNickname accepts.
+        nick = ("PLAY_" + Path.GetRandomFileName()).Substring(0, 13);
+      }
+      saveNickname(nick);
+      // A nickname other than the one stored at login clears the saved password, so the profile
+      // shows as logged out.
+      if (!nick.Equals(PlayerPrefs.GetString("nickname", null)))
+      {
+        PlayerPrefs.SetString("password", null);
+      }
+    }
+    base.ClearState();
+  }
+
+  public override void HandleMessage(object message, ref bool handled)
+  {
+    base.HandleMessage(message, ref handled);
+
+    if (message is CultureResolver.languageChange)
+    {
+      RefreshView();
+    }
+  }
+
+  public override void UpdateOrdered()
+  {
+    base.UpdateOrdered();
+    // Content and top bar profile and avatar buttons are hidden while the web view is visible, and
+    // restored once when it closes; inWebView keeps this to one switch per change.
+    if (!State.ar<WebViewPluginManager>().au())
+    {
+      if (inWebView)
+      {
+        inWebView = false; //Show again
+
+        CanvasContent.azb = true;
+        StateTopBar topBa = State.ar<StateTopBar>();
+        topBa.ButtonProfile.A(true);
+        topBa.ButtonAvatar.A(true);
+
+        State.ar<MenuBarManager>().B(this);
+      }
+    }
+    else
+    {
+      if (!inWebView)
+      {
+        inWebView = true;
+        CanvasContent.azb = false;
+
+        StateTopBar topBa = State.ar<StateTopBar>();
+        topBa.ButtonProfile.A(false);
+        topBa.ButtonAvatar.A(false);
+
+        State.ar<MenuBarManager>().a(this);
+      }
+    }
+  }
+
+  protected virtual void OnChildAdded(ControlNode node) {}
+
+  protected virtual bool CanAddChild(ControlNode node)
+  {
+    return true;
+  }
+
+  protected virtual void RefreshView() {
+    string nickname = currentProfile.Player.Nickname;
+    TextInputEnterNick.A(nickname);
+    ImageFlag.A(getFlagTexture());
+
+    LabelEnterNick.A("Nickname");
+    LabelEnterPass.A("Password");
+    string password = PlayerPrefs.GetString("password", null);
+    if (String.IsNullOrEmpty(password))
+    {
+      LabelUsername.A(nickname);
+      ButtonLogin.A("Login");
+    }
+    else
+    {
+      LabelUsername.A(nickname + " (online)");
+      ButtonLogin.A("Logout");
+    }
+    ButtonRegister.A("Register");
+
+    updateStats();
+  }
+
+  /// <summary>
+  /// Splits seconds into hours, minutes and seconds, e.g. 3725 gives "1h 02m 05s"; hours are not
+  /// wrapped at 24.
+  /// </summary>
+  private string formatDuration(int durationSeconds)
+  {
+    int totalSeconds = durationSeconds;
+    int totalMinutes = totalSeconds / 60;
+    int hours = totalMinutes / 60;
+    int minutes = totalMinutes - hours * 60;
+    int seconds = totalSeconds - (hours * 3600 + minutes * 60);
+    StringBuilder stringBuilder = new StringBuilder();
+    stringBuilder.Append(hours);
+    stringBuilder.Append("h ");
+    stringBuilder.Append(minutes.ToString("00"));
+    stringBuilder.Append("m ");
+    stringBuilder.Append(seconds.ToString("00"));
+    stringBuilder.Append("s");
+    return stringBuilder.ToString();
+  }
+
+  private void showRegistration()
+  {
+    this.aK<WebViewPluginManager>().J((State.ar<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/oc/register.php");
+  }
+
+  private void toggleLogin()
+  {
+    string password = PlayerPrefs.GetString("password", null);
+    if (String.IsNullOrEmpty(password))
+    {
+      //show login dialog
+
+      if (checkNickname())
+      {
+        doLogin();
+      }
+    }
+    else
+    {
+      PlayerPrefs.SetString("password", null);
+      State.ar<StateTopBar>().z();
+      RefreshView();
+    }
+  }
+
+  private void doLogin()
+  {
+    // The nickname is saved before the login attempt, whatever its result.
+    string nick = TextInputEnterNick.I();
+    saveNickname(nick);
+    
+    State.ar<MyStateLogin>().url = (State.ar<UserConfigManager>().Config as XmlGameUserConfig).ServerURL;
+    State.ar<MyStateLogin>().nick = nick;
+    State.ar<MyStateLogin>().password = TextInputEnterPass.I();
+    List<State> bs = State.ar<MenuBarManager>().BarStates;
+    if (bs.Count > 0)
+    {
+      //Pass to last bar state so we return nicely into full menu.
+      State.ar<MyStateLogin>().parentState = bs[bs.Count - 1];
+    }
+    else
+    {
+      State.ar<MyStateLogin>().parentState = this;
+    }
+    State.ar<MyStateLogin>().MyStateLoginCallback = loginResult;
+
+    this.aK<MyStateLogin>();
+  }
+
+  /// <summary>
+  /// Expects result to hold at least three '='-separated parts: index 1 is stored as the password,
+  /// index 2 as the offline profile token.
+  /// </summary>
+  public void loginResult(string result)
+  {
+    string[] splits = result.Split('=');
+    PlayerPrefs.SetString("password", splits[1]);
+    PlayerPrefs.SetString("nickname", this.currentOfflineProfile.Nickname);
+
+    State.ar<OfflineProfileManager>().CurrentProfile.Token = splits[2];
+    State.ar<OfflineProfileManager>().save();
+
+    State.ar<StateTopBar>().z();
+    RefreshView();
+  }
+
+  private void showToast(string text) {
+    StateToast stateToast = State.ar<StateToast>();
+    // A toast already showing is closed first so the new text replaces it.
+    if (stateToast.au()) {
+      stateToast.b();
+    }
+    // The toast is shown for 2.5 seconds.
+    stateToast.Visiblity = 2.5f;
+    ControlNode.aR().d(stateToast);
+    stateToast.Text.A(text);
+  }
+
+  private void saveNickname(string nick) {
+    this.currentProfile.Player.Nickname = nick;
+    this.currentOfflineProfile.Nickname = nick;
+    State.ar<ProfileManager>().save();
+    State.ar<OfflineProfileManager>().save();
+    State.ar<StateTopBar>().z();
+  }
+
+  private Texture2D getFlagTexture() {
+    int location = this.currentProfile.Player.Location;
+    string flag = string.Empty;
+    XmlAppEdition edition = State.ar<GameArgumentsBase>().Edition;
+    if (edition != null) {
+      // Editions with locations pick the flag by the player's location, others use one edition
+      // flag; an empty flag falls back to "INT".
+      if (edition.Locations.Length > 0)
+        flag = edition.GetLocationFlag(location);
+      else
+        flag = edition.Flag;
+    }
+    return AssetBundleManager.A((MagicBehaviour) this, "Gui/Textures/Avatar/Flag/" + (flag.Length <= 0 ? "INT" : flag) + ".png", true) as Texture2D;
+  }
+
+  /// <summary>
+  /// Fills the first two unused labels with caption and value, shows them, and drops them from the
+  /// pool; returns null once fewer than two are left.
+  /// </summary>
+  private Label addStatLine(string caption, string value) {
+    if (this.labels.Count >= 2) {
+      Label label1 = this.labels[0];
+      Label label2 = this.labels[1];
+      label1.A(caption);
+      label2.A(value);
+      label1.azb = true;
+      label2.azb = true;
+      this.labels.RemoveAt(0);
+      this.labels.RemoveAt(0);
+      return label2;
+    }
+    return (Label) null;
+  }
+
+  private void updateStats()
+  {
+    // All stat labels are hidden first, so lines that find no free labels stay hidden.
+    labels = CanvasStats.GetAllControlsByType<Label>().ToList();
+    foreach (Label control in labels)
+    {
+      control.azb = false;
+    }
+
+    PlayStatistics playStatistics = StatisticsHolder.B() as PlayStatistics;
+
+    SessionStatistics model = playStatistics.B();
+
+    string playtimeCaption = Localizer.C("StatePlayerProfile.StatsPlaytime");
+    string playtime = formatDuration(model.e());
+    addStatLine(playtimeCaption, playtime);
+    // Distance is divided by 1000 for km, e.g. 12345 becomes "12.35 km".
+    string distance = string.Empty + (model.a() * 0.001f).ToString("0.00") + " km";
+    addStatLine(Localizer.C("StatePlayerProfile.StatsDistance"), distance);
+    // An empty pair leaves a blank row between the groups.
+    addStatLine(string.Empty, string.Empty);
+    addStatLine(Localizer.C("StatePlayerProfile.StatsStart"), string.Empty + model.F());
+    addStatLine(Localizer.C("StatePlayerProfile.StatsFinished"), string.Empty + model.C());
+    addStatLine(Localizer.C("StatePlayerProfile.StatsCrashes"), string.Empty + model.A());
+    string jump = string.Empty + (model.E() * 0.001f).ToString("0.00") + " m";
+    addStatLine(Localizer.C("StatePlayerProfile.StatsJump"), string.Empty + jump);
+    // Speed is multiplied by 3.6 and divided by 1000 and shown without sign, e.g. 10000 becomes
+    // "36.00 km/h".
+    string speed = string.Empty + (Mathf.Abs(model.f() * 3.6f * 0.001f)).ToString("0.00") + " km/h";
+    addStatLine(Localizer.C("StatePlayerProfile.StatsSpeed"), string.Empty + speed);
+  }
+
+  private bool checkNickname()
+  {
+    string nick = TextInputEnterNick.I();
+    bool isMatch = false;
+    // Allows 3 to 13 ASCII letters, digits or underscores, and the input must also pass its own
+    // length check.
+    isMatch = Regex.IsMatch(nick, "^[A-Za-z0-9_]{3,13}$");
+    return isMatch && TextInputEnterNick.IsValidLength();
+  }
+}

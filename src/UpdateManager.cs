@@ -1,0 +1,243 @@
+using Utilities;
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Tracks the cached content version on disk and the bundle version history used to look up bundle
+/// URLs.
+/// </summary>
+public class UpdateManager : State
+{
+	private XmlCachedVersionInfo real_cachedVersionInfo;
+
+	private bool isInit;
+
+	private f.VersionHistory _versionHistory;
+
+	private string StoragePath
+	{
+		get
+		{
+			return global::Utilities.AppGlobals.DataDirectory() + "/UpdateManager";
+		}
+	}
+
+	public int ClientVersion
+	{
+		get
+		{
+			// Reading this may create and save a cached version file when none exists.
+			return this.CachedVersionInfo(true).Id;
+		}
+	}
+
+	public override void Initialize()
+	{
+		base.Initialize();
+		this.CachedVersionInfo(true);
+		this.LoadHistory();
+		this.isInit = true;
+	}
+
+	public bool TryGetBundle(string bundleName, out string url, out int versionNumber, out int bundleSize)
+	{
+		url = null;
+		versionNumber = 0;
+		bundleSize = 0;
+		if (this._versionHistory == null)
+		{
+			return false;
+		}
+		// versionNumber is first the client version, then replaced by the version the history
+		// lookup returns.
+		versionNumber = this.CachedVersionInfo(true).Id;
+		XmlBundle xmlBundle = this._versionHistory.A(bundleName, versionNumber, out versionNumber);
+		if (xmlBundle == null)
+		{
+			return false;
+		}
+		url = xmlBundle.UrlLive;
+		// Size is narrowed to int, so values beyond int range wrap.
+		bundleSize = (int)xmlBundle.Size;
+		return true;
+	}
+
+	public XmlAppServer[] GetServers2()
+	{
+		if (this._versionHistory == null)
+		{
+			return null;
+		}
+		XmlVersion version = this._versionHistory.A();
+		if (version == null)
+		{
+			global::Utilities.AppGlobals.AssertFail("GetServers() failed, history without versions");
+			return null;
+		}
+		return version.Servers;
+	}
+
+	public bool IsInitialized()
+	{
+		return this.isInit;
+	}
+
+	public void EnableSafeMode()
+	{
+		this.SetCachedVersion(this.ClientVersion, true);
+	}
+
+	/// <summary>
+	/// When no file can be read and doReload is true, the build's main bundle version is stored
+	/// with safe mode off.
+	/// </summary>
+	private XmlCachedVersionInfo CachedVersionInfo(bool doReload)
+	{
+		if (this.real_cachedVersionInfo == null)
+		{
+			this.real_cachedVersionInfo = this.LoadCachedVersionInfo();
+		}
+		if (this.real_cachedVersionInfo == null && doReload)
+		{
+			this.SetCachedVersion(State.ar<ApplicationArguments>().BuildInfo.MainBundleVersion, false);
+		}
+		return this.real_cachedVersionInfo;
+	}
+
+	/// <summary>
+	/// If the history reports a value above the client version, the result is capped one below it;
+	/// e.g. client 5, latest 9, value 7 gives 6.
+	/// </summary>
+	private int GetMaxReachableVersion()
+	{
+		int num = this.ClientVersion;
+		int id = this._versionHistory.A().Id;
+		int id2 = id;
+		int id3 = this._versionHistory.a();
+		if (id3 > num && id2 > id3 - 1)
+		{
+			id2 = id3 - 1;
+		}
+		return id2;
+	}
+
+	/// <summary>
+	/// Requires _versionHistory to be set; marks the cached bundle for each name at the reachable
+	/// version as used.
+	/// </summary>
+	public int MarkBundlesAsUsed()
+	{
+		int id = this._versionHistory.A().Id;
+		int id2 = this.GetMaxReachableVersion();
+		AssetBundleManager assetBundleManager = State.ar<AssetBundleManager>();
+		foreach (string name in this._versionHistory.A(id))
+		{
+			int time;
+			XmlBundle xmlBundle = this._versionHistory.A(name, id2, out time);
+			if (xmlBundle != null)
+			{
+				Caching.MarkAsUsed(xmlBundle.UrlLive, time);
+			}
+		}
+		return id2;
+	}
+
+	private void LoadHistory()
+	{
+		string text = this.StoragePath + "/CachedVersionHistory.xml";
+		// The downloaded history on disk wins; the packaged resource is only a fallback.
+		if (File.Exists(text))
+		{
+			global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateOrdered() - Version History loading from cache, path='" + text + "'", null);
+			this.LoadHistoryFomFile(new f.VersionHistory(text));
+		}
+		if (this._versionHistory == null)
+		{
+			TextAsset textAsset = Resources.Load("__VERSIONHISTORY__/clientversionhistory") as TextAsset;
+			if (textAsset != null)
+			{
+				byte[] bytes = textAsset.bytes;
+				global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateOrdered() - Loading precached version history", null);
+				this.LoadHistoryFomFile(new f.VersionHistory(bytes));
+			}
+			else
+			{
+				global::Utilities.AppGlobals.LogError("UpdateManager.UpdateOrdered() - failed to load precached version history __VERSIONHISTORY__/clientversionhistory", null);
+				f.VersionHistory versionHistory = new f.VersionHistory();
+				// Last resort builds a default history so the manager still has one.
+				versionHistory.A(true, true, null);
+				this.LoadHistoryFomFile(versionHistory);
+			}
+		}
+		if (this._versionHistory == null)
+		{
+			global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateOrdered() - No cached version history, UpdateManager not functional.", null);
+		}
+	}
+
+	private XmlCachedVersionInfo LoadCachedVersionInfo()
+	{
+		XmlCachedVersionInfo result = null;
+		// A missing directory or unreadable file yields null, which callers treat as no cached
+		// version.
+		if (!Directory.Exists(this.StoragePath))
+		{
+			return null;
+		}
+		string text = this.StoragePath + "/cachedversion.xml";
+		FileInfo fileInfo = new FileInfo(text);
+		if (fileInfo.Exists)
+		{
+			try
+			{
+				global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.LoadCachedVersionInfo() - loading cached version info: " + text, null);
+				result = (XmlTools.LoadXml(text, null, true) as XmlCachedVersionInfo);
+			}
+			catch (Exception)
+			{
+				global::Utilities.AppGlobals.LogErrorCategory(LogCat.STREAMING, "UpdateManager.LoadCachedVersionInfo() - unable to read cached version file: " + text, null);
+			}
+		}
+		return result;
+	}
+
+	private void SetCachedVersion(int versionNumber, bool safeMode)
+	{
+		if (this.real_cachedVersionInfo == null)
+		{
+			this.real_cachedVersionInfo = new XmlCachedVersionInfo();
+		}
+		this.real_cachedVersionInfo.Id = versionNumber;
+		this.real_cachedVersionInfo.SafeMode = safeMode;
+		this.real_cachedVersionInfo.BuildId = State.ar<ApplicationArguments>().BuildInfo.BuildId;
+		// The directory is created before saving, so the first save on a fresh install succeeds.
+		DirectoryInfo directoryInfo = new DirectoryInfo(this.StoragePath);
+		if (!directoryInfo.Exists)
+		{
+			global::Utilities.AppGlobals.CreateDirectory(this.StoragePath);
+		}
+		string text = this.StoragePath + "/cachedversion.xml";
+		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, string.Concat(new object[]
+		{
+			"UpdateManager.SetCachedVersion() - saving new cached version info, id: ",
+			this.real_cachedVersionInfo.Id,
+			" to: ",
+			text
+		}), null);
+		XmlTools.SaveXml(text, this.real_cachedVersionInfo);
+	}
+
+	private void LoadHistoryFomFile(f.VersionHistory dataFile)
+	{
+		this._versionHistory = dataFile;
+		int num = this.MarkBundlesAsUsed();
+		// The cached version only moves forward here; a lower reachable version never downgrades
+		// it.
+		if (num > this.ClientVersion)
+		{
+			this.SetCachedVersion(num, false);
+		}
+		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateHistory() - maxReachableVersion: " + num, null);
+	}
+}
