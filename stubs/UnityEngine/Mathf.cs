@@ -1,0 +1,1 @@
+// The engine stand-in (UnityEngine): not the engine; only what src calls.
