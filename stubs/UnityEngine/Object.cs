@@ -1,0 +1,228 @@
+// The engine stand-in (UnityEngine): not the engine; only what src calls.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    /// <summary>Base of everything the engine owns: an instance id, a name, and Unity's "destroyed equals null".</summary>
+    public class Object
+    {
+        private static int nextInstanceId;
+        /// <summary>Every live object (scene objects, components and assets), in creation order.</summary>
+        internal static readonly List<Object> All = new List<Object>();
+
+        private readonly int instanceId;
+        private string objectName = string.Empty;
+        internal bool destroyed;
+
+        public Object()
+        {
+            this.instanceId = ++nextInstanceId;
+            All.Add(this);
+        }
+
+        public virtual string name
+        {
+            get { return this.objectName; }
+            set { this.objectName = value; }
+        }
+
+        public HideFlags hideFlags { get; set; }
+
+        public int GetInstanceID()
+        {
+            return this.instanceId;
+        }
+
+        public override string ToString()
+        {
+            return this.name + " (" + this.GetType().FullName + ")";
+        }
+
+        public override bool Equals(object other)
+        {
+            Object o = other as Object;
+            if (o == null && other != null)
+                return false;
+            return this == o;
+        }
+
+        public override int GetHashCode()
+        {
+            return this.instanceId;
+        }
+
+        private static bool IsNull(Object o)
+        {
+            return ReferenceEquals(o, null) || o.destroyed;
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = IsNull(a), bNull = IsNull(b);
+            if (aNull || bNull)
+                return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b)
+        {
+            return !(a == b);
+        }
+
+        public static implicit operator bool(Object o)
+        {
+            return !IsNull(o);
+        }
+
+        /// <summary>Destroys at the end of the current frame's phase (or after t seconds), as Unity does.</summary>
+        public static void Destroy(Object obj, float t)
+        {
+            if (!IsNull(obj))
+                EngineHost.ScheduleDestroy(obj, t);
+        }
+
+        public static void Destroy(Object obj)
+        {
+            Destroy(obj, 0f);
+        }
+
+        /// <summary>The old name of Destroy.</summary>
+        public static void DestroyObject(Object obj)
+        {
+            Destroy(obj, 0f);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (!IsNull(obj))
+                obj.DestroyNow();
+        }
+
+        /// <summary>Destroys this object now: a GameObject takes its components and children with it.</summary>
+        internal virtual void DestroyNow()
+        {
+            this.destroyed = true;
+            All.Remove(this);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject;
+            Component c = target as Component;
+            if (c != null)
+                go = c.gameObject;
+            if (go != null)
+                go.transform.root.gameObject.keepOnLoad = true;
+        }
+
+        public static Object Instantiate(Object original)
+        {
+            if (IsNull(original))
+                throw new ArgumentException("The Object you want to instantiate is null.");
+            Component component = original as Component;
+            if (component != null)
+            {
+                GameObject copy = (GameObject)Instantiate(component.gameObject);
+                int index = component.gameObject.components.IndexOf(component);
+                return copy.components[index];
+            }
+            GameObject go = original as GameObject;
+            if (go == null)
+            {
+                Object clone = original.CloneObject();
+                clone.name = original.name + "(Clone)";
+                return clone;
+            }
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+            GameObject result = go.CloneHierarchy(null, map);
+            result.name = go.name + "(Clone)";
+            foreach (Object clone in map.Values)
+                RemapReferences(clone, map);
+            result.RunCreationMessages();
+            return result;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Instantiate((Object)original);
+        }
+
+        /// <summary>A shallow copy registered as a new object with its own id.</summary>
+        internal Object CloneObject()
+        {
+            Object clone = (Object)this.MemberwiseClone();
+            typeof(Object).GetField("instanceId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(clone, ++nextInstanceId);
+            All.Add(clone);
+            return clone;
+        }
+
+        /// <summary>Fields of a copied component that pointed into the original hierarchy point into the copy.</summary>
+        private static void RemapReferences(Object clone, Dictionary<Object, Object> map)
+        {
+            if (!(clone is Component) || clone is Transform)
+                return;
+            for (Type t = clone.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!typeof(Object).IsAssignableFrom(f.FieldType))
+                        continue;
+                    Object value = f.GetValue(clone) as Object;
+                    Object mapped;
+                    if (!ReferenceEquals(value, null) && map.TryGetValue(value, out mapped))
+                        f.SetValue(clone, mapped);
+                }
+            }
+        }
+
+        /// <summary>Every live object of the type; components and game objects only while active, as Unity does.</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            List<Object> found = new List<Object>();
+            foreach (Object o in All)
+            {
+                if (o.destroyed || !type.IsInstanceOfType(o))
+                    continue;
+                Component c = o as Component;
+                if (c != null && !c.gameObject.activeInHierarchy)
+                    continue;
+                GameObject go = o as GameObject;
+                if (go != null && !go.activeInHierarchy)
+                    continue;
+                found.Add(o);
+            }
+            Array array = Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++)
+                array.SetValue(found[i], i);
+            return (Object[])array;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return (T[])FindObjectsOfType(typeof(T));
+        }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            Object[] found = FindObjectsOfType(type);
+            return found.Length > 0 ? found[0] : null;
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+    }
+
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+        HideInInspector = 2,
+        DontSaveInEditor = 4,
+        NotEditable = 8,
+    }
+}
