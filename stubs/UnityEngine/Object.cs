@@ -144,6 +144,19 @@ namespace UnityEngine
             return result;
         }
 
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            Object clone = Instantiate(original);
+            GameObject go = clone as GameObject;
+            Transform t = go != null ? go.transform : clone is Component ? ((Component)clone).transform : null;
+            if (t != null)
+            {
+                t.position = position;
+                t.rotation = rotation;
+            }
+            return clone;
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Instantiate((Object)original);
