@@ -334,6 +334,9 @@ namespace UnityEngine
                 // A press that no control took takes the keyboard focus away, as in Unity.
                 if (type == EventType.MouseDown && e.type != EventType.Used)
                     GUIUtility.keyboardControl = 0;
+                // A release ends any hold, also of a control that is no longer drawn.
+                if (type == EventType.MouseUp)
+                    GUIUtility.hotControl = 0;
             }
             GuiPass(gui, new Event { type = EventType.Layout, mousePosition = GuiMouse() });
             GuiPass(gui, new Event { type = EventType.Repaint, mousePosition = GuiMouse() });
