@@ -1,0 +1,39 @@
+// The engine stand-in (UnityEngine): not the engine; only what src calls.
+
+namespace UnityEngine
+{
+	/// <summary>Column-vector 4x4 matrix (mRowColumn), as Unity's.</summary>
+	public struct Matrix4x4
+	{
+		public float m00, m01, m02, m03;
+		public float m10, m11, m12, m13;
+		public float m20, m21, m22, m23;
+		public float m30, m31, m32, m33;
+
+		public Vector4 GetColumn(int index)
+		{
+			switch (index)
+			{
+				case 0: return new Vector4(m00, m10, m20, m30);
+				case 1: return new Vector4(m01, m11, m21, m31);
+				case 2: return new Vector4(m02, m12, m22, m32);
+				case 3: return new Vector4(m03, m13, m23, m33);
+				default: throw new System.IndexOutOfRangeException("Invalid column index!");
+			}
+		}
+
+		/// <summary>Translation * rotation * scale.</summary>
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			Vector3 xAxis = q * new Vector3(s.x, 0f, 0f);
+			Vector3 yAxis = q * new Vector3(0f, s.y, 0f);
+			Vector3 zAxis = q * new Vector3(0f, 0f, s.z);
+			Matrix4x4 m;
+			m.m00 = xAxis.x; m.m01 = yAxis.x; m.m02 = zAxis.x; m.m03 = pos.x;
+			m.m10 = xAxis.y; m.m11 = yAxis.y; m.m12 = zAxis.y; m.m13 = pos.y;
+			m.m20 = xAxis.z; m.m21 = yAxis.z; m.m22 = zAxis.z; m.m23 = pos.z;
+			m.m30 = 0f; m.m31 = 0f; m.m32 = 0f; m.m33 = 1f;
+			return m;
+		}
+	}
+}

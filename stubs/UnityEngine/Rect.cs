@@ -1,0 +1,44 @@
+// The engine stand-in (UnityEngine): not the engine; only what src calls.
+
+namespace UnityEngine
+{
+	public struct Rect
+	{
+		public float x;
+		public float y;
+		public float width;
+		public float height;
+
+		public Rect(float x, float y, float width, float height)
+		{
+			this.x = x;
+			this.y = y;
+			this.width = width;
+			this.height = height;
+		}
+
+		public Rect(Rect source)
+		{
+			x = source.x;
+			y = source.y;
+			width = source.width;
+			height = source.height;
+		}
+
+		public float xMin { get { return x; } }
+		public float yMin { get { return y; } }
+		public float xMax { get { return x + width; } }
+		public float yMax { get { return y + height; } }
+
+		/// <summary>Min edges inclusive, max edges exclusive.</summary>
+		public bool Contains(Vector2 point)
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
+		public override string ToString()
+		{
+			return "(x:" + x.ToString("F2") + ", y:" + y.ToString("F2") + ", width:" + width.ToString("F2") + ", height:" + height.ToString("F2") + ")";
+		}
+	}
+}

@@ -1,0 +1,78 @@
+// The engine stand-in (UnityEngine): not the engine; only what src calls.
+using System;
+
+namespace UnityEngine
+{
+	public struct Vector2
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y)
+		{
+			this.x = x;
+			this.y = y;
+		}
+
+		public void Set(float newX, float newY)
+		{
+			x = newX;
+			y = newY;
+		}
+
+		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+
+		public float sqrMagnitude { get { return x * x + y * y; } }
+		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+
+		public static Vector2 operator +(Vector2 a, Vector2 b)
+		{
+			return new Vector2(a.x + b.x, a.y + b.y);
+		}
+
+		public static Vector2 operator -(Vector2 a, Vector2 b)
+		{
+			return new Vector2(a.x - b.x, a.y - b.y);
+		}
+
+		public static Vector2 operator *(Vector2 a, float d)
+		{
+			return new Vector2(a.x * d, a.y * d);
+		}
+
+		public static Vector2 operator /(Vector2 a, float d)
+		{
+			return new Vector2(a.x / d, a.y / d);
+		}
+
+		public static bool operator ==(Vector2 a, Vector2 b)
+		{
+			return (a - b).sqrMagnitude < 9.99999944E-11f;
+		}
+
+		public static bool operator !=(Vector2 a, Vector2 b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object other)
+		{
+			if (!(other is Vector2))
+			{
+				return false;
+			}
+			Vector2 v = (Vector2)other;
+			return x.Equals(v.x) && y.Equals(v.y);
+		}
+
+		public override int GetHashCode()
+		{
+			return x.GetHashCode() ^ (y.GetHashCode() << 2);
+		}
+
+		public override string ToString()
+		{
+			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")";
+		}
+	}
+}
