@@ -93,3 +93,23 @@ public class ObfuscatorSkipMethodAttribute : ObfuscatorSkipInsideClassAttribute
 public class ObfuscatorSkipMethodsAttribute : ObfuscatorSkipMethodAttribute
 {
 }
+
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public class ObfuscatorSkipFieldsAttribute : ObfuscatorSkipFieldAttribute
+{
+}
+
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public class ObfuscatorSkipPropertiesAttribute : ObfuscatorSkipPropertyAttribute
+{
+}
+
+[AttributeUsage(AttributeTargets.Class)]
+public class ObfuscatorSkipTypeNameAttribute : ObfuscatorAttribute
+{
+}
+
+[AttributeUsage(AttributeTargets.Class)]
+public class ObfuscatorSkipMonoBehaviourAttribute : ObfuscatorAttribute
+{
+}

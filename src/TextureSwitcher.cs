@@ -51,8 +51,3 @@ public class TextureSwitcher : MonoBehaviour
 
 	protected MaterialSwitcher[] MaterialSwitchers;
 }
-
-[AttributeUsage(AttributeTargets.Class)]
-public class ObfuscatorSkipMonoBehaviourAttribute : ObfuscatorAttribute
-{
-}

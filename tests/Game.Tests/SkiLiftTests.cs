@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SkiLiftTests : IDisposable
+{
+    private readonly string temp = Path.Combine(Path.GetTempPath(), "skilift-" + Guid.NewGuid().ToString("N"));
+
+    public SkiLiftTests()
+    {
+        EngineHost.Start(this.temp, this.temp, 960, 640);
+    }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(this.temp))
+        {
+            Directory.Delete(this.temp, true);
+        }
+    }
+
+    /// <summary>
+    /// A lift with towers placed along -z, each as a child carrying a SkiLiftTowerConfig.
+    /// </summary>
+    private static SkiLift Lift(params float[] towerZ)
+    {
+        GameObject lift = new GameObject("Lift");
+        for (int i = 0; i < towerZ.Length; i++)
+        {
+            GameObject tower = new GameObject("Tower" + i);
+            tower.transform.parent = lift.transform;
+            tower.transform.position = new Vector3(0f, 0f, towerZ[i]);
+            tower.AddComponent<SkiLiftTowerConfig>();
+        }
+        lift.AddComponent<SkiLift>();
+        return lift.GetComponent<SkiLift>();
+    }
+
+    [Fact]
+    public void BuildsRopeSpansBetweenPlacedTowers()
+    {
+        // Tower0's end handles (z -0.35) are 30 m from Tower1's start handles (z -30.7 + 0.35).
+        SkiLift lift = Lift(0f, -30.7f);
+        float left = 0f, right = 0f;
+        lift.ComputeRopeLengths(ref left, ref right);
+        float span = left - 0.7f;
+        Assert.InRange(span, 30.04f, 30.06f);
+        Assert.Equal(left, right);
+
+        // The control points sag by 30 / 3 * 0.1 = 1 m, so the middle of the rope hangs 0.75 m low.
+        Vector3 forward = Vector3.zero;
+        Vector3 middle = lift.SampleBezierPoint(new Vector3(-0.4f, 0.5f, -0.35f), new Vector3(-0.4f, 0.5f, -30.35f), 1f, 0.5f, ref forward);
+        Assert.Equal(0.5f - 0.75f, middle.y, 4);
+        Assert.Equal(0f, forward.y, 4);
+
+        lift.BuildRopeMeshes();
+        Transform ropes = lift.transform.Find("RopeMeshes");
+        Assert.Equal(1, ropes.childCount);
+        Mesh mesh = ropes.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal("Tower1Mesh", mesh.name);
+        // Per strand: 11 rings along the curve and 1 at the end handle, 3 vertices each; 11 tube
+        // sections of 6 triangles between them.
+        Assert.Equal(2 * 12 * 3, mesh.vertices.Length);
+        Assert.Equal(mesh.vertices.Length, mesh.normals.Length);
+        Assert.Equal(mesh.vertices.Length, mesh.uv.Length);
+        Assert.Equal(2 * 11 * 6 * 3, mesh.triangles.Length);
+        Assert.Equal(36, mesh.triangles.Skip(198).Min());
+        Assert.Equal(71, mesh.triangles.Max());
+        Assert.InRange(mesh.vertices.Min(v => v.y), 0.5f - 0.75f - 0.1f, 0.5f - 0.75f);
+    }
+
+    [Fact]
+    public void SpansFollowTheTowerChildrenOnly()
+    {
+        SkiLift lift = Lift(0f, -20f, -40f);
+        new GameObject("Cable car station").transform.parent = lift.transform;
+        lift.RebuildTowerEntries();
+        lift.LeftRopeLooseness = 0f;
+        lift.BuildRopeMeshes();
+        Transform ropes = lift.transform.Find("RopeMeshes");
+        Assert.Equal(new[] { "Tower1Mesh", "Tower2Mesh" }, Enumerable.Range(0, ropes.childCount).Select(i => ropes.GetChild(i).name));
+        float left = 0f, right = 0f;
+        lift.ComputeRopeLengths(ref left, ref right);
+        // Without looseness the left rope runs straight: two sections of 0.7 m and two spans of 19.3 m.
+        Assert.Equal(2 * 0.7f + 2 * 19.3f, left, 3);
+        Assert.True(right > left);
+    }
+}
