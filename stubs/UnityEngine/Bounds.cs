@@ -7,12 +7,6 @@ namespace UnityEngine
 		public Vector3 center;
 		public Vector3 extents;
 
-		public Bounds(Vector3 center, Vector3 size)
-		{
-			this.center = center;
-			extents = size * 0.5f;
-		}
-
 		public void SetMinMax(Vector3 min, Vector3 max)
 		{
 			extents = (max - min) * 0.5f;
@@ -22,7 +16,6 @@ namespace UnityEngine
 		public Vector3 size
 		{
 			get { return extents * 2f; }
-			set { extents = value * 0.5f; }
 		}
 	}
 }

@@ -75,10 +75,5 @@ namespace UnityEngine
 		{
 			return new Color(c.r / d, c.g / d, c.b / d, c.a / d);
 		}
-
-		public override string ToString()
-		{
-			return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")";
-		}
 	}
 }

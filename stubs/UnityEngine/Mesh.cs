@@ -34,11 +34,6 @@ namespace UnityEngine
 			set { triangleArray = (int[])value.Clone(); }
 		}
 
-		public int vertexCount
-		{
-			get { return vertexArray.Length; }
-		}
-
 		public Bounds bounds { get; set; }
 
 		/// <summary>Bounds of the vertices.</summary>
@@ -46,7 +41,7 @@ namespace UnityEngine
 		{
 			if (vertexArray.Length == 0)
 			{
-				bounds = new Bounds(Vector3.zero, Vector3.zero);
+				bounds = new Bounds();
 				return;
 			}
 			Vector3 min = vertexArray[0];

@@ -52,7 +52,7 @@ namespace UnityEngine
 			}
 		}
 
-		public static Quaternion Euler(Vector3 euler)
+		private static Quaternion Euler(Vector3 euler)
 		{
 			return AngleAxis(euler.y, Vector3.up) * AngleAxis(euler.x, Vector3.right) * AngleAxis(euler.z, Vector3.forward);
 		}
@@ -156,11 +156,6 @@ namespace UnityEngine
 				(1f - (yy + zz)) * v.x + (xy - wz) * v.y + (xz + wy) * v.z,
 				(xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
 				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
-		}
-
-		public override string ToString()
-		{
-			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ", " + w.ToString("F1") + ")";
 		}
 	}
 }

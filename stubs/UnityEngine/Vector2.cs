@@ -23,7 +23,6 @@ namespace UnityEngine
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 
 		public float sqrMagnitude { get { return x * x + y * y; } }
-		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 
 		public static Vector2 operator +(Vector2 a, Vector2 b)
 		{
@@ -38,11 +37,6 @@ namespace UnityEngine
 		public static Vector2 operator *(Vector2 a, float d)
 		{
 			return new Vector2(a.x * d, a.y * d);
-		}
-
-		public static Vector2 operator /(Vector2 a, float d)
-		{
-			return new Vector2(a.x / d, a.y / d);
 		}
 
 		public static bool operator ==(Vector2 a, Vector2 b)

@@ -16,13 +16,6 @@ namespace UnityEngine
 			this.z = z;
 		}
 
-		public Vector3(float x, float y)
-		{
-			this.x = x;
-			this.y = y;
-			z = 0f;
-		}
-
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
@@ -41,11 +34,6 @@ namespace UnityEngine
 				float length = magnitude;
 				return length > 1E-05f ? this / length : zero;
 			}
-		}
-
-		public void Normalize()
-		{
-			this = normalized;
 		}
 
 		public static float Dot(Vector3 a, Vector3 b)
@@ -103,27 +91,6 @@ namespace UnityEngine
 		public static Vector3 operator /(Vector3 a, float d)
 		{
 			return new Vector3(a.x / d, a.y / d, a.z / d);
-		}
-
-		/// <summary>Unity compares with a tolerance: equal when the difference is shorter than 1e-5.</summary>
-		public static bool operator ==(Vector3 a, Vector3 b)
-		{
-			return (a - b).sqrMagnitude < 9.99999944E-11f;
-		}
-
-		public static bool operator !=(Vector3 a, Vector3 b)
-		{
-			return !(a == b);
-		}
-
-		public static implicit operator Vector3(Vector2 v)
-		{
-			return new Vector3(v.x, v.y, 0f);
-		}
-
-		public static implicit operator Vector2(Vector3 v)
-		{
-			return new Vector2(v.x, v.y);
 		}
 
 		public override bool Equals(object other)
