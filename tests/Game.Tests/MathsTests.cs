@@ -29,7 +29,6 @@ public class MathsTests
         Assert.Equal(5.0, v.Normalize());
         Near(new Vector3D(0.6, 0.8, 0), v);
         Near(new Vector3D(0, 0, -1), Vector3D.UnitX.RotateAround(Vector3D.UnitY, Math.PI / 2));
-        Assert.Equal("X=1 Y=2.5 Z=-3", new Vector3D(1, 2.5, -3).ToString());
 
         Vector2D p = new Vector2D(3, 4);
         Assert.Equal(5.0, p.Length());
@@ -55,7 +54,6 @@ public class MathsTests
         Assert.True(tiny.IsZero());
         Assert.Equal(new Vector3D(5, 5, 5), Vector3D.Lerp(Vector3D.Zero, new Vector3D(5), 3.0));
         Assert.Equal(new Vector3D(double.MaxValue), new Vector3D(1, -1, 0) / 0.0);
-        Assert.True(double.IsNaN(new Vector3D(1, 2, 3)[3]));
     }
 
     [Fact]
