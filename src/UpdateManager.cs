@@ -100,7 +100,7 @@ public class UpdateManager : State
 		}
 		if (this.real_cachedVersionInfo == null && doReload)
 		{
-			this.SetCachedVersion(State.ar<ApplicationArguments>().BuildInfo.MainBundleVersion, false);
+			this.SetCachedVersion(State.FetchOrCreate<ApplicationArguments>().BuildInfo.MainBundleVersion, false);
 		}
 		return this.real_cachedVersionInfo;
 	}
@@ -130,14 +130,14 @@ public class UpdateManager : State
 	{
 		int id = this._versionHistory.A().Id;
 		int id2 = this.GetMaxReachableVersion();
-		AssetBundleManager assetBundleManager = State.ar<AssetBundleManager>();
+		AssetBundleManager assetBundleManager = State.FetchOrCreate<AssetBundleManager>();
 		foreach (string name in this._versionHistory.A(id))
 		{
 			int time;
 			XmlBundle xmlBundle = this._versionHistory.A(name, id2, out time);
 			if (xmlBundle != null)
 			{
-				Caching.MarkAsUsed(xmlBundle.UrlLive, time);
+				UnityEngine.Caching.MarkAsUsed(xmlBundle.UrlLive, time);
 			}
 		}
 		return id2;
@@ -210,7 +210,7 @@ public class UpdateManager : State
 		}
 		this.real_cachedVersionInfo.Id = versionNumber;
 		this.real_cachedVersionInfo.SafeMode = safeMode;
-		this.real_cachedVersionInfo.BuildId = State.ar<ApplicationArguments>().BuildInfo.BuildId;
+		this.real_cachedVersionInfo.BuildId = State.FetchOrCreate<ApplicationArguments>().BuildInfo.BuildId;
 		// The directory is created before saving, so the first save on a fresh install succeeds.
 		DirectoryInfo directoryInfo = new DirectoryInfo(this.StoragePath);
 		if (!directoryInfo.Exists)

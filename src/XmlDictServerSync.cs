@@ -13,7 +13,7 @@ using System.Runtime.Serialization;
 /// Integer counters in two layers. EntriesSynced holds the last server state and EntriesLocal the
 /// pending changes. Reads merge the two by each key's policy.
 /// </summary>
-[XmlTypeAttribute("DictServerSync")]
+[XmlRoot("DictServerSync")]
 [ProtoBuf.ProtoContract()]
 public class XmlDictServerSync : IXmlSerializable
 {
@@ -307,7 +307,7 @@ public class XmlDictServerSync : IXmlSerializable
 
 		DictServerSyncUpdatedEvent arguments = new DictServerSyncUpdatedEvent();
 		arguments.Id = id;
-		ControlNode.A(arguments, true);
+		ControlNode.PostMessage(arguments, true);
 	}
 
 	public void SetFromServer(XmlDictServerSync serverSyncDict)
@@ -320,7 +320,7 @@ public class XmlDictServerSync : IXmlSerializable
 
 		DictServerSyncUpdatedEvent arguments = new DictServerSyncUpdatedEvent();
 		arguments.Id = id;
-		ControlNode.A(arguments, true);
+		ControlNode.PostMessage(arguments, true);
 	}
 
 	/// <summary>

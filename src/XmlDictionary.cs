@@ -231,7 +231,7 @@ public class XmlDictionary<TValue> : IXmlSerializable
 		{
 			return s;
 		}
-		hJ scrambler = new hJ(Nickname, true);
+		EntryCodec scrambler = new EntryCodec(Nickname, true);
 		return scrambler.A(s);
 	}
 	
@@ -241,7 +241,7 @@ public class XmlDictionary<TValue> : IXmlSerializable
 		{
 			return s;
 		}
-		hJ scrambler = new hJ(Nickname, true);
+		EntryCodec scrambler = new EntryCodec(Nickname, true);
 		return scrambler.a(s);
 	}
 

@@ -6,7 +6,6 @@ using System.Xml;
 using ProtoBuf;
 
 using Magic.Game.Common.User;
-using Magic.Common.Util.Debug;
 
 [System.Xml.Serialization.XmlType("GameEdition")]
 [ProtoContract]

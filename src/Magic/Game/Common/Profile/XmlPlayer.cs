@@ -1,4 +1,3 @@
-using Magic.App.Entities;
 using ProtoBuf;
 using System;
 using System.Linq;
@@ -42,7 +41,7 @@ namespace Magic.Game.Common.Profile
 			// Reading this getter can change RawLocation and OnlineSaved.
 			get
 			{
-				var locations = State.ar<GameArgumentsBase>().Edition.Locations;
+				var locations = State.FetchOrCreate<GameArgumentsBase>().Edition.Locations;
 				if (locations.Length > 0)
 				{
 					if (locations.Any(l => l.Id == RawLocation))

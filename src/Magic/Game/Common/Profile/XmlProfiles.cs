@@ -4,10 +4,6 @@ using System.Xml;
 using ProtoBuf;
 using UnityEngine;
 
-using Magic.Game.Common.Stage;
-using Magic.Game.Common.Profile.Util;
-using Magic.Common.Util.Extensions;
-using Magic.Common.File;
 
 
 namespace Magic.Game.Common.Profile {
