@@ -14,7 +14,7 @@ public class MyStateMessage : State
 	public override void OnExit()
 	{
 		// Unregistered from the menu bar before the base exit.
-		ar<MenuBarManager>().B(this);
+		FetchOrCreate<MenuBarManager>().Show(this);
 		base.OnExit();
 	}
 
@@ -23,15 +23,15 @@ public class MyStateMessage : State
 		base.OnEnter();
 		// Set modal before the layout is loaded and registered with the menu bar.
 		this.IsModal = true;
-		base.A((GuiLayout)GuiReader.A(this, "StateConfirm", null));
-		ar<MenuBarManager>().a(this);
+		base.SetGuiLayout(GuiReader.ReadRoot(this, "StateConfirm"));
+		FetchOrCreate<MenuBarManager>().Hide(this);
 		this.ButtonOk.OnClick = new Action<Button>(this.OnOkClicked);
 		// The message offers only OK, so the cancel button is hidden.
-		this.ButtonCancel.azb = false;
+		this.ButtonCancel.IsVisible = false;
 	}
 
 	private void OnOkClicked(Button button)
 	{
-		this.b();
+		this.Close();
 	}
 }

@@ -26,12 +26,12 @@ public class StateError : State
 
     #region Methods
 
-    public override void OnClose()
+    public override void OnExit()
     {
-        Find<MenuBarManager>().Show(this);
+        FetchOrCreate<MenuBarManager>().Show(this);
         
         // Call the base dispose method which deletes all children
-        base.OnClose();
+        base.OnExit();
     }
 
     public override void OnEnter()
@@ -39,12 +39,12 @@ public class StateError : State
         IsModal = true;
 
         GuiLayout dialogRoot = GuiReader.ReadRoot(this, GetLayoutName());
-        Assign(dialogRoot);
+        SetGuiLayout(dialogRoot);
 
 
-        // Hidden only after the layout is assigned; OnClose shows it again, so the two calls stay
+        // Hidden only after the layout is assigned; OnExit shows it again, so the two calls stay
         // paired.
-        Find<MenuBarManager>().Hide(this);
+        FetchOrCreate<MenuBarManager>().Hide(this);
 
         ButtonOk.OnClick = handleOkButtonClick;
     

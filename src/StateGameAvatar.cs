@@ -670,7 +670,7 @@ public partial class StateGameAvatar : State
 			NumVariations = 2
 		};
 		FlagNames = new List<string>();
-		foreach (XmlAppLocation location in State.GetService<GameArgumentsBase>().Edition.Locations)
+		foreach (XmlAppLocation location in State.FetchOrCreate<GameArgumentsBase>().Edition.Locations)
 		{
 			FlagNames.Add(location.Flag);
 		}
@@ -1107,15 +1107,15 @@ public partial class StateGameAvatar : State
 		IsLoaded = false;
 		GhostHidden = false;
 		DestroyAll();
-		State.GetService<MenuBarManager>().Remove(this);
+		State.FetchOrCreate<MenuBarManager>().Remove(this);
 		base.ExitState();
 	}
 
 	public override void ResolveServices()
 	{
 		base.ResolveServices();
-		ProfileSource = State.GetService<ProfileManager>();
-		GameEdition = (XmlGameEdition)State.GetService<GameArgumentsBase>().Edition;
+		ProfileSource = State.FetchOrCreate<ProfileManager>();
+		GameEdition = (XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition;
 	}
 
 	public override void HandleEvent(object eventData, ref bool handled)
@@ -1200,7 +1200,7 @@ public partial class StateGameAvatar : State
 			ScrollController.ContentReleased = SelectItemAt;
 			NeedsHitRefresh = false;
 		}
-		Vector2 allScreenTouchPos = Control.GetTouchPosition();
+		Vector2 allScreenTouchPos = RootNode.MousePosition;
 		foreach (AvatarItem item in AvatarItems)
 		{
 			item.Over = item.Button != null && item.Button.Bounds.Contains(allScreenTouchPos);
@@ -1247,19 +1247,19 @@ public partial class StateGameAvatar : State
 
 	protected RaceKey BuildRaceSetup()
 	{
-		XmlUserConfig config = State.GetService<UserConfigManager>().Config;
+		XmlUserConfig config = State.FetchOrCreate<UserConfigManager>().Config;
 		return new RaceKey(config.GameMode, config.TrackName, (Weather)config.Weather);
 	}
 
 	protected string GetFlagCode()
 	{
 		string text = string.Empty;
-		XmlAppEdition edition = State.GetService<GameArgumentsBase>().Edition;
+		XmlAppEdition edition = State.FetchOrCreate<GameArgumentsBase>().Edition;
 		if (edition != null)
 		{
 			if (edition.Locations.Length > 0)
 			{
-				text = edition.GetLocationFlag(State.GetService<ProfileManager>().CurrentProfile.Player.Location);
+				text = edition.GetLocationFlag(State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location);
 			}
 			else
 			{
@@ -1522,11 +1522,11 @@ public partial class StateGameAvatar : State
 		CanvasMenuBar.Visible = visible;
 		if (visible)
 		{
-			State.GetService<MenuBarManager>().Add(this);
+			State.FetchOrCreate<MenuBarManager>().Add(this);
 		}
 		else
 		{
-			State.GetService<MenuBarManager>().Remove(this);
+			State.FetchOrCreate<MenuBarManager>().Remove(this);
 		}
 	}
 
@@ -1826,14 +1826,14 @@ public partial class StateGameAvatar : State
 
 	private int GetLocationId(string flagName)
 	{
-		XmlAppLocation location = State.GetService<GameArgumentsBase>().Edition.Locations.FirstOrDefault((XmlAppLocation candidate) => candidate.Flag == flagName);
+		XmlAppLocation location = State.FetchOrCreate<GameArgumentsBase>().Edition.Locations.FirstOrDefault((XmlAppLocation candidate) => candidate.Flag == flagName);
 		AppGlobals.AssertWithMessage(!(location == null), "Such a flag name was found in the appearance that this edition does not contain: " + flagName);
 		return location.Id;
 	}
 
 	private int GetFlagIndexById(int flagId)
 	{
-		XmlAppLocation location = State.GetService<GameArgumentsBase>().Edition.Locations.FirstOrDefault((XmlAppLocation candidate) => candidate.Id == flagId);
+		XmlAppLocation location = State.FetchOrCreate<GameArgumentsBase>().Edition.Locations.FirstOrDefault((XmlAppLocation candidate) => candidate.Id == flagId);
 		AppGlobals.AssertWithMessage(!(location == null), "Such a flag id was found in the profile that this edition does not contain: " + flagId);
 		return FlagNames.IndexOf(location.Flag);
 	}
@@ -1899,7 +1899,7 @@ public partial class StateGameAvatar : State
 
 	private YieldInstruction LoadGui()
 	{
-		base.SetGuiLayout((GuiLayout)GuiReader.Load(this, "StateGameAvatar", null));
+		base.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameAvatar"));
 		((Control)RootControl).LayoutChanged = ArrangeVariationPages;
 		RootControl.Initialize();
 		spinnerRotator = new ImageRotator(ImageSpinner);

@@ -36,9 +36,9 @@ public class StateGameMenuLoading : StateLoading
 	private bool hintsActive;
 	private System.Random random = new System.Random();
 
-	public override void OnClose()
+	public override void OnExit()
 	{
-		base.OnClose();
+		base.OnExit();
 		// Called before hintsActive is cleared so the closing screen stops rotating hints.
 		AssetBundleManager.aG();
 		this.hintsActive = false;
@@ -49,38 +49,38 @@ public class StateGameMenuLoading : StateLoading
 		base.SetupLoadingScreen();
 		this.hintsActive = true;
 		this.hintTimer = 0.0f;
-		this.UserConfig = (XmlGameUserConfig)State.ar<UserConfigManager>().Config;
+		this.UserConfig = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
 		// Must be set before GetModeName is called further down, which reads it.
-		this.ParallelTrack = ((XmlGameEdition)State.ar<GameArgumentsBase>().Edition).IsParallelTrack(UserConfig.TrackName);
+		this.ParallelTrack = ((XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition).IsParallelTrack(UserConfig.TrackName);
 		string description = string.Empty;
 		if (this.ImageLoadingscreen != null)
 		{
 			Texture2D texture = this.LoadLoadingTexture(UserConfig.TrackName);
 			if (texture != null)
 			{
-				this.ImageLoadingscreen.A(texture);
+				this.ImageLoadingscreen.SetImage(texture);
 			}
-			this.LabelTrack.A(Localizer.C(UserConfig.TrackName));
+			this.LabelTrack.Text = Localizer.Translate(UserConfig.TrackName);
 			// The description becomes "mode, weather"; the weather part is appended after
 			// InitHints even when there is no loading image.
 			description = GetModeName() + ", ";
-			XmlAppEdition edition = State.ar<GameArgumentsBase>().Edition as XmlAppEdition;
+			XmlAppEdition edition = State.FetchOrCreate<GameArgumentsBase>().Edition as XmlAppEdition;
 			XmlAppTrack track = edition.GetTrack(UserConfig.TrackName);
 			if (track != null)
 			{
 				string country = edition.GetTrack(UserConfig.TrackName).Country;
-				texture = AssetBundleManager.A(this, "Gui/Textures/Avatar/Flag/" + country + ".png", true) as Texture2D;
+				texture = AssetBundleManager.LoadAsset(this, "Gui/Textures/Avatar/Flag/" + country + ".png", true) as Texture2D;
 			}
 			// If the track is unknown, texture still holds the loading picture and that gets shown
 			// as the flag.
 			if (texture != null)
 			{
-				this.ImageFlag.A(texture);
+				this.ImageFlag.SetImage(texture);
 			}
 		}
 		this.InitHints();
 		description += this.GetWeatherName(UserConfig.Weather);
-		this.LabelDescription.A(description);
+		this.LabelDescription.Text = description;
 	}
 
 	public override void UpdateOrdered()
@@ -100,7 +100,7 @@ public class StateGameMenuLoading : StateLoading
 
 	protected virtual Texture2D LoadLoadingTexture(string trackName)
 	{
-		return AssetBundleManager.A(this, "Gui/Textures/Loading" + ResolveUnityTrack(trackName) + ".jpg", true) as Texture2D;
+		return AssetBundleManager.LoadAsset(this, "Gui/Textures/Loading" + ResolveUnityTrack(trackName) + ".jpg", true) as Texture2D;
 	}
 
 	/// <summary>
@@ -109,7 +109,7 @@ public class StateGameMenuLoading : StateLoading
 	/// </summary>
 	protected string ResolveUnityTrack(string trackName)
 	{
-		XmlAppTrack track = State.ar<GameArgumentsBase>().Edition.GetTracks().Find((XmlAppTrack candidate) => candidate.Name.Equals(trackName));
+		XmlAppTrack track = State.FetchOrCreate<GameArgumentsBase>().Edition.GetTracks().Find((XmlAppTrack candidate) => candidate.Name.Equals(trackName));
 		string unityTrack = trackName;
 		if (track != null && !string.IsNullOrEmpty(track.UnityTrack))
 		{
@@ -125,8 +125,8 @@ public class StateGameMenuLoading : StateLoading
 
 	private string FormatDate(DateTime date)
 	{
-		string language = State.ar<UserConfigManager>().Config.Language;
-		string culture = State.ar<GameArgumentsBase>().Edition.Culture;
+		string language = State.FetchOrCreate<UserConfigManager>().Config.Language;
+		string culture = State.FetchOrCreate<GameArgumentsBase>().Edition.Culture;
 		System.Globalization.CultureInfo cultureInfo = CultureResolver.A(culture, language);
 		return date.ToString("g", cultureInfo);
 	}
@@ -135,9 +135,9 @@ public class StateGameMenuLoading : StateLoading
 	{
 		if (this.ParallelTrack)
 		{
-			return Localizer.C("StateMenuModeSelection.ModeParallel");
+			return Localizer.Translate("StateMenuModeSelection.ModeParallel");
 		}
-		return Localizer.C("StateMenuModeSelection." + this.UserConfig.GameMode);
+		return Localizer.Translate("StateMenuModeSelection." + this.UserConfig.GameMode);
 	}
 
 	/// <summary>
@@ -155,7 +155,7 @@ public class StateGameMenuLoading : StateLoading
 		int unseenIndex = -1;
 		// Generic hints are keys matching the hint text's own id followed by a dot and digits; the
 		// previously shown hint is left out so it is not repeated twice in a row.
-		List<KeyValuePair<string, string>> entries = Localizer.a("^" + this.TextHint.i() + ".\\d+");
+		List<KeyValuePair<string, string>> entries = Localizer.Search("^" + this.TextHint.Id + ".\\d+");
 		foreach (KeyValuePair<string, string> entry in entries)
 		{
 			if (lastHint != entry.Key)
@@ -165,7 +165,7 @@ public class StateGameMenuLoading : StateLoading
 		}
 		// Mode and race-type specific hints are added afterwards; the last one not yet in
 		// SeenLoadingHints becomes the first hint shown, otherwise a random one is picked.
-		entries = Localizer.a("^StateLoading." + this.UserConfig.GameMode + "." + this.UserConfig.RaceType);
+		entries = Localizer.Search("^StateLoading." + this.UserConfig.GameMode + "." + this.UserConfig.RaceType);
 		foreach (KeyValuePair<string, string> entry in entries)
 		{
 			if (lastHint != entry.Key)
@@ -201,7 +201,7 @@ public class StateGameMenuLoading : StateLoading
 		{
 			this.UserConfig.SeenLoadingHints.Add(hint.HintKey);
 		}
-		this.TextHint.A(this.FormatHintText(hint.Text));
+		this.TextHint.Text = this.FormatHintText(hint.Text);
 		// Stored before removal so the next loading screen skips this hint.
 		this.UserConfig.LastLoadingHint = this.hints[index].HintKey;
 		this.hints.RemoveAt(index);
@@ -214,11 +214,11 @@ public class StateGameMenuLoading : StateLoading
 		switch (this.UserConfig.Weather)
 		{
 		case 2:
-			return Localizer.C(Magic.Game.Common.User.Weather.ICE.ToString());
+			return Localizer.Translate(Magic.Game.Common.User.Weather.ICE.ToString());
 		case 4:
-			return Localizer.C(Magic.Game.Common.User.Weather.SNOW.ToString());
+			return Localizer.Translate(Magic.Game.Common.User.Weather.SNOW.ToString());
 		default:
-			return Localizer.C(Magic.Game.Common.User.Weather.SUN.ToString());
+			return Localizer.Translate(Magic.Game.Common.User.Weather.SUN.ToString());
 		}
 	}
 }

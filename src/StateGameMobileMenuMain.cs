@@ -3,8 +3,6 @@ using System;
 using Magic.Game.Common.User;
 using Magic.Gui.Unity.Controls;
 using Magic.Gui.Unity.Reader;
-using Magic.Gui.Unity.Util;
-using Magic.Util;
 using UnityEngine;
 
 public class StateGameMobileMenuMain : StateGameMenuMain {
@@ -20,15 +18,15 @@ public class StateGameMobileMenuMain : StateGameMenuMain {
 
     // Assumes the edition in the game arguments is an XmlGameEdition; any other type makes the
     // cast throw.
-    Edition = (XmlGameEdition)State.ar<GameArgumentsBase>().Edition;
+    Edition = (XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition;
     // The companion button's click opens the "togc21:" URL scheme on the device.
     this.ButtonCuche.OnClick = new System.Action<Button>(this.OnButtonCucheClicked);
-    this.ButtonCuche.azb = true;
+    this.ButtonCuche.IsVisible = true;
     return true;
   }
 
-  protected override void OnLeave() {
-    base.OnLeave();
+  public override void OnExit() {
+    base.OnExit();
   }
 
   private void OnButtonCucheClicked(Button button) {

@@ -38,10 +38,10 @@ public class StateGameMobileRaceControlHint : State
 		// instead of the whole app time.
 		lastTime = -1;
 
-		setRootControl(Magic.Gui.Unity.Reader.GuiReader.read(this, "StateGameRaceControlHint"));
+		SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceControlHint"));
 
-		ModeGameRace mode = getFirstStateOfType<ModeGameRace>();
-		XmlGameUserConfig cfg = (XmlGameUserConfig)getFirstStateOfType<UserConfigManager>().Config;
+		ModeGameRace mode = FetchOrCreate<ModeGameRace>();
+		XmlGameUserConfig cfg = (XmlGameUserConfig)FetchOrCreate<UserConfigManager>().Config;
 		// The hint only shows when the user wants it and a live control exists; otherwise the
 		// whole canvas is hidden.
 		if (cfg.ShowControlHint && (mode.LiveControls != null))

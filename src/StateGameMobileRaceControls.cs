@@ -65,7 +65,7 @@ public class StateGameMobileRaceControls : State
 			bool isOnline = controlSelector.isOnline();
 			if (isOnline)
 			{
-				getFirstStateOfType<Hud>().setControl(controlSelector.getControl());
+				FetchOrCreate<Hud>().setControl(controlSelector.getControl());
 				ControlNode.PostMessage(new ControlsPopup(), true);
 			}
 			if (userWasOnline)
@@ -85,13 +85,13 @@ public class StateGameMobileRaceControls : State
 	public override void OnEnter()
 	{
 		base.OnEnter();
-		mode = getFirstStateOfType<ModeGameRace>();
+		mode = FetchOrCreate<ModeGameRace>();
 		controlSelector = mode.LiveControls as RaceControls.ControlSchemeSelector;
-		cs = getFirstStateOfType<ProfileManager>().CurrentProfile.Controls;
+		cs = FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
 
 		userWasOnline = cs.OnlineSaved.HasValue() && cs.OnlineSaved.GetValue();
 
-		setRootControl(Magic.Gui.Unity.Reader.GuiReader.read(this, "StateGameRaceControls"));
+		SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceControls"));
 
 		((Control)RootControl).enabledChanged = LayoutSwipeUnits;
 

@@ -54,7 +54,7 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 
 		RaceMode = State.get<ModeGameRace>();
 
-		initHead((GuiLayout) GuiReader.Read(this, "StateGameRaceGhostTraining", null));
+		SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceGhostTraining"));
 
 		UserConfig = (XmlGameUserConfig) State.get<UserConfigManager>().Config;
 

@@ -50,11 +50,11 @@ public class StateGameRaceFinished : StateGameMenuBar
 		{
 			CanvasContent.visible = true;
 			RadioButtonRanking.Selected = true;
-			CanvasView = getFirstStateOfType<StateGameRaceRanking>().CanvasRankingRoot;
+			CanvasView = FetchOrCreate<StateGameRaceRanking>().CanvasRankingRoot;
 		} else if (subState is StateGameRaceSummary) {
 			CanvasContent.visible = true;
 			RadioButtonSummary.Selected = true;
-			CanvasView = getFirstStateOfType<StateGameRaceSummary>().CanvasSummary;
+			CanvasView = FetchOrCreate<StateGameRaceSummary>().CanvasSummary;
 		} else {
 			CanvasContent.visible = false;
 			CanvasView = null;
@@ -69,9 +69,9 @@ public class StateGameRaceFinished : StateGameMenuBar
 		}
 		if ((RadioButtonRanking != null) && RadioButtonRanking.Selected)
 		{
-			return getFirstStateOfType<StateGameRaceRanking>();
+			return FetchOrCreate<StateGameRaceRanking>();
 		} else {
-			return getFirstStateOfType<StateGameRaceSummary>();
+			return FetchOrCreate<StateGameRaceSummary>();
 		}
 	}
 
@@ -101,7 +101,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 	public override void ClearState()
 	{
-		getFirstStateOfType<MenuBarManager>().removeReference(this);
+		FetchOrCreate<MenuBarManager>().removeReference(this);
 		base.ClearState();
 
 		rankingReady = false;
@@ -124,13 +124,13 @@ public class StateGameRaceFinished : StateGameMenuBar
 	{
 		StateGameRaceFinished me = this;
 		base.OnEnter();
-		mode = getFirstStateOfType<ModeGameRace>();
-		topbar = getFirstStateOfType<StateTopBar>();
+		mode = FetchOrCreate<ModeGameRace>();
+		topbar = FetchOrCreate<StateTopBar>();
 		CanvasView = null;
 
-		getFirstStateOfType<MenuBarManager>().addReference(this);
+		FetchOrCreate<MenuBarManager>().addReference(this);
 
-		hud = getFirstStateOfType<Hud>();
+		hud = FetchOrCreate<Hud>();
 		FirstUpdate = true;
 		uploadDialog = false;
 		rankingType = "1";
@@ -185,7 +185,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 	public override void ReportMenuActive(ref bool Discard)
 	{
 		// While the web view is in front, the menu key is passed on instead of consumed.
-		if (this.getFirstStateOfType<WebViewPluginManager>().IsInForeground()) {
+		if (State.FetchOrCreate<WebViewPluginManager>().IsInForeground()) {
 			Discard = false;
 			return;
 		}
@@ -266,7 +266,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 	protected virtual void SetupButtons()
 	{
-		setRootControl(Magic.Gui.Unity.Reader.GuiReader.read(this, "StateGameRaceFinished"));
+		SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceFinished"));
 		InitializeMenu();
 		ButtonRestart.OnClick = on_ButtonRestart_clicked;
 		// Restart is only available when the credit value is zero.
@@ -291,8 +291,8 @@ public class StateGameRaceFinished : StateGameMenuBar
 		TryCloseState();
 		if (Replay)
 		{
-			ModeGameRace mge = getFirstStateOfType<ModeGameRace>();
-			StateGameRaceStartReplay sgrsr = getFirstStateOfType<StateGameRaceStartReplay>();
+			ModeGameRace mge = FetchOrCreate<ModeGameRace>();
+			StateGameRaceStartReplay sgrsr = FetchOrCreate<StateGameRaceStartReplay>();
 			sgrsr.ReplayData = mge.RaceWorld.getLiveSkier().Race;
 			sgrsr.IsSingleGhostReplay = IsSingleGhostReplay;
 			changeState<StateGameRaceStartReplay>();
@@ -309,12 +309,12 @@ public class StateGameRaceFinished : StateGameMenuBar
 		}
 
 		// reset state
-		getFirstStateOfType<StateGameRaceRanking>().cachedResult = null;
-		getFirstStateOfType<StateGameRaceSummary>().pbData = null;
+		FetchOrCreate<StateGameRaceRanking>().cachedResult = null;
+		FetchOrCreate<StateGameRaceSummary>().pbData = null;
 
 		Appearance.RaceGhostData LiveSkier = this.mode.RaceWorld.getLiveSkier().Race;
 
-		var profile = (XmlGameOfflineProfile)getFirstStateOfType<OfflineProfileManager>().CurrentProfile;
+		var profile = (XmlGameOfflineProfile)FetchOrCreate<OfflineProfileManager>().CurrentProfile;
 		// A null pair means no earlier practice run, so this run is always stored as the training
 		// ghost.
 		var ghostPair = profile.GetTrainingGhost(mode.CurrentTrackName, mode.CurrentWeather, mode.CurrentGameMode);
@@ -362,11 +362,11 @@ public class StateGameRaceFinished : StateGameMenuBar
 		else
 		{
 			// A run that does not beat the stored one goes to the default profile instead.
-			profile = (XmlGameOfflineProfile)getFirstStateOfType<OfflineProfileManager>().DefaultProfile;
+			profile = (XmlGameOfflineProfile)FetchOrCreate<OfflineProfileManager>().DefaultProfile;
 			profile.SetTrainingGhost(newGhostPair);
 		}
 
-		getFirstStateOfType<OfflineProfileManager>().save();
+		FetchOrCreate<OfflineProfileManager>().save();
 
 		// post ranking
 		if (LiveSkier.timestamp != 8)
@@ -377,8 +377,8 @@ public class StateGameRaceFinished : StateGameMenuBar
 			// appears.
 			if (!string.IsNullOrEmpty(racedata))
 			{
-				getFirstStateOfType<MyStateUpload>().url = ((XmlGameUserConfig)this.getFirstStateOfType<UserConfigManager>().Config).ServerURL;
-				getFirstStateOfType<MyStateUpload>().nick = LiveSkier.SkiSetup.nick;
+				FetchOrCreate<MyStateUpload>().url = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).ServerURL;
+				FetchOrCreate<MyStateUpload>().nick = LiveSkier.SkiSetup.nick;
 				if (mode.RaceWorld.getEntries()[0].GetData().getTerrainType() == 0) // jump
 				{
 					// Jump runs carry only their total in the last slot; the other five stay zero.
@@ -406,10 +406,10 @@ public class StateGameRaceFinished : StateGameMenuBar
 				racedata += "|" + LiveSkier.credit;
 
                 // uploading....
-				getFirstStateOfType<MyStateUpload>().raceData = racedata;
-				getFirstStateOfType<MyStateUpload>().ghostData = LiveSkier.CreateSerializedString();
-				getFirstStateOfType<MyStateUpload>().parentState = this;
-				getFirstStateOfType<MyStateUpload>().MyStateUploadCallback = this.uploadResult;
+				FetchOrCreate<MyStateUpload>().raceData = racedata;
+				FetchOrCreate<MyStateUpload>().ghostData = LiveSkier.CreateSerializedString();
+				FetchOrCreate<MyStateUpload>().parentState = this;
+				FetchOrCreate<MyStateUpload>().MyStateUploadCallback = this.uploadResult;
 				this.changeSubState<MyStateUpload>();
 				uploadDialog = true;
 			}
@@ -428,7 +428,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 	{
 		if (!mode.IsReplay)
 		{
-			SwitchToState(getFirstStateOfType<StateGameRaceRanking>());
+			SwitchToState(FetchOrCreate<StateGameRaceRanking>());
 		}
 	}
 
@@ -446,8 +446,8 @@ public class StateGameRaceFinished : StateGameMenuBar
 		if (!summaryFinished)
 		{
 			summaryFinished = true;
-			getFirstStateOfType<StateGameRaceSummary>().CallbackFinishedAnimation = new System.Action(initSummaryCallback);
-			SwitchToState(getFirstStateOfType<StateGameRaceSummary>());
+			FetchOrCreate<StateGameRaceSummary>().CallbackFinishedAnimation = new System.Action(initSummaryCallback);
+			SwitchToState(FetchOrCreate<StateGameRaceSummary>());
 		}
 	}
 
@@ -505,17 +505,17 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 	private void on_ButtonSettings_Clicked(Button Sender)
 	{
-		this.SwitchToState(getFirstStateOfType<StateGameOptions>());
+		this.SwitchToState(FetchOrCreate<StateGameOptions>());
 	}
 
 	private void on_RadioButtonRanking_Clicked(Button Sender)
 	{
-		this.SwitchToState(getFirstStateOfType<StateGameRaceRanking>());
+		this.SwitchToState(FetchOrCreate<StateGameRaceRanking>());
 	}
 
 	private void on_RadioButtonSummary_Clicked(Button Sender)
 	{
-		this.SwitchToState(getFirstStateOfType<StateGameRaceSummary>());
+		this.SwitchToState(FetchOrCreate<StateGameRaceSummary>());
 	}
 
 	private void actionRestartRace()

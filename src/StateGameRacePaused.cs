@@ -47,7 +47,7 @@ public class StateGameRacePaused : StateGameMenuBar
     protected override void SwitchToState(State state)
     {
         // The overlay is hidden before switching, so the other state does not show over it.
-        State.ar<StateGameRaceOverlay>().D(false);
+        State.FetchOrCreate<StateGameRaceOverlay>().D(false);
         base.SwitchToState(state);
         // Cleared after the switch, since the base switch may still consult the menu state.
         this.isOpen = false;
@@ -62,7 +62,7 @@ public class StateGameRacePaused : StateGameMenuBar
         // save and the start menu.
         if (this.TryCloseState())
         {
-            State.ar<StateGameRaceOverlay>().D(true);
+            State.FetchOrCreate<StateGameRaceOverlay>().D(true);
         }
         else
         {
@@ -84,8 +84,8 @@ public class StateGameRacePaused : StateGameMenuBar
         base.ClearState();
         // Pause is kept only when leaving towards the resume state; any other exit unpauses the
         // mode.
-        State.ar<ModeGameRace>().SetPaused(this.isResuming);
-        State.ar<MenuBarManager>().B(this);
+        State.FetchOrCreate<ModeGameRace>().SetPaused(this.isResuming);
+        State.FetchOrCreate<MenuBarManager>().B(this);
         this.isOpen = false;
     }
 
@@ -98,10 +98,10 @@ public class StateGameRacePaused : StateGameMenuBar
         this.isResuming = false;
         base.OnLoad();
         this.aK<StateTopBar>().y();
-        State.ar<MenuBarManager>().a(this);
-        this.A((global::Utilities.GuiLayout)GuiReader.A(this, "StateGameRacePaused", null));
+        State.FetchOrCreate<MenuBarManager>().a(this);
+        this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRacePaused"));
         this.InitializeMenu();
-        this.raceMode = State.ar<ModeGameRace>();
+        this.raceMode = State.FetchOrCreate<ModeGameRace>();
         // The mode is paused as soon as the menu opens; ClearState decides whether it stays
         // paused.
         this.raceMode.SetPaused(true);
@@ -112,7 +112,7 @@ public class StateGameRacePaused : StateGameMenuBar
         // Restart is offered only while credit3TC is zero.
         this.ButtonRestart.A(this.raceMode.credit3TC == 0L);
         this.ButtonReplay.A(this.raceMode.RaceWorld.B());
-        this.Parent.a(State.ar<StateGameRaceOverlay>(), this);
+        this.Parent.a(State.FetchOrCreate<StateGameRaceOverlay>(), this);
         this.isOpen = true;
     }
 
@@ -122,14 +122,14 @@ public class StateGameRacePaused : StateGameMenuBar
     public override void ReportMenuActive(ref bool handled)
     {
         // The menu key is ignored unless azb is set, and is then left unhandled for others.
-        if (!CanvasMenuBar.azb)
+        if (!CanvasMenuBar.IsVisible)
         {
             return;
         }
         handled = true;
         if (this.TryCloseState())
         {
-            State.ar<StateGameRaceOverlay>().D(true);
+            State.FetchOrCreate<StateGameRaceOverlay>().D(true);
         }
         else
         {
@@ -164,7 +164,7 @@ public class StateGameRacePaused : StateGameMenuBar
     /// </summary>
     public void ResumeRace()
     {
-        this.Parent.e(State.ar<StateGameRaceOverlay>());
+        this.Parent.e(State.FetchOrCreate<StateGameRaceOverlay>());
         this.TryCloseState();
         // Set before entering the resume state so ClearState keeps the mode paused until the
         // resume finishes.
@@ -187,12 +187,12 @@ public class StateGameRacePaused : StateGameMenuBar
     {
         if (this.Parent is State)
         {
-            ModeGameRace race = State.ar<ModeGameRace>();
+            ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
             race.RaceWorld.K();
-            StateGameRaceStartReplay startReplay = State.ar<StateGameRaceStartReplay>();
+            StateGameRaceStartReplay startReplay = State.FetchOrCreate<StateGameRaceStartReplay>();
             // A ghost replay plays the first ghost's recorded events; otherwise the live skier's
             // run is replayed.
-            if (State.ar<StateGameRaceRacing>().IsSingleGhostReplay != 0)
+            if (State.FetchOrCreate<StateGameRaceRacing>().IsSingleGhostReplay != 0)
             {
                 startReplay.ReplayData = race.RaceInfo.readData(race.RaceInfo.searchSkierIdx(0)).eventData;
             }
@@ -202,7 +202,7 @@ public class StateGameRacePaused : StateGameMenuBar
             }
             // Passed on so the next racing state keeps IsSingleGhostReplay (0, 1 or 2) and skips
             // loading all profile ghosts.
-            startReplay.IsSingleGhostReplay = State.ar<StateGameRaceRacing>().IsSingleGhostReplay;
+            startReplay.IsSingleGhostReplay = State.FetchOrCreate<StateGameRaceRacing>().IsSingleGhostReplay;
             State parentState = this.Parent as State;
             parentState.aL<StateGameRaceStartReplay>();
         }
@@ -262,6 +262,6 @@ public class StateGameRacePaused : StateGameMenuBar
 
     private void OnSettingsClicked(Magic.Gui.Unity.Controls.Button button)
     {
-        this.SwitchToState(State.ar<StateGameOptions>());
+        this.SwitchToState(State.FetchOrCreate<StateGameOptions>());
     }
 }

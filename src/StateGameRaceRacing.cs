@@ -144,7 +144,7 @@ public class StateGameRaceRacing : State
             // result is saved here.
             if (!isShowedRanking)
             {
-                State.ar<StateSaveGame>().SaveToDisk();
+                State.FetchOrCreate<StateSaveGame>().SaveToDisk();
             }
         }
 
@@ -166,7 +166,7 @@ public class StateGameRaceRacing : State
         if (raceMode.StartBeepActive)
             raceMode.SoundScriptBeep.Stop();
         RestoreStartCamera();
-        State.ar<Hud>().ResetControls();
+        State.FetchOrCreate<Hud>().ResetControls();
         raceMode = null;
     }
 
@@ -176,20 +176,20 @@ public class StateGameRaceRacing : State
     public override void OnLoad()
     {
         base.OnLoad();
-        userConfig = (XmlGameUserConfig)State.ar<UserConfigManager>().Config;
+        userConfig = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
         loadProfile();
     }
 
     private void showToast(string text)
     {
-        StateToast stateToast = State.ar<StateToast>();
+        StateToast stateToast = State.FetchOrCreate<StateToast>();
         if (stateToast.au())
         {
             stateToast.b();
         }
 
         stateToast.Visiblity = 1.5F;
-        ControlNode.aR().d(stateToast);
+        ControlNode.Instance.d(stateToast);
         stateToast.Text.A(text);
     }
 
@@ -203,8 +203,8 @@ public class StateGameRaceRacing : State
         // Restores 1x speed on every entry, since replay speed may have been changed earlier.
         InitReplaySpeeds();
 
-        raceMode = State.ar<ModeGameRace>();
-        hud = State.ar<Hud>();
+        raceMode = State.FetchOrCreate<ModeGameRace>();
+        hud = State.FetchOrCreate<Hud>();
 
         // Counted down only once the skier has reached a finished status; GetFinishDelay gives one
         // second.
@@ -215,7 +215,7 @@ public class StateGameRaceRacing : State
         this.d(true);
 
         // Set up game state
-        this.A((global::Utilities.GuiLayout)GuiReader.A(this, "StateGameRaceRacing", null));
+        this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceRacing"));
         skierStatus = global::Cameras.SkierBase.SkierStatus.UNINITIALIZED;
         raceMode.SetGameSpeed(1f);  // Set speed to 1
 
@@ -258,20 +258,20 @@ public class StateGameRaceRacing : State
                     }
                     else
                     {
-                        showToast(global::Utilities.Localizer.C("StateGameRaceRacing.WrongVersion"));
+                        showToast(global::Utilities.Localizer.Translate("StateGameRaceRacing.WrongVersion"));
                     }
                 }
             }
         }
 
-        if (State.ar<OfflineProfileManager>().isMultiGhost)
+        if (State.FetchOrCreate<OfflineProfileManager>().isMultiGhost)
         {
             if (!raceMode.IsReplay || IsSingleGhostReplay == 1)
             {
                 // Turning 1 into 2 means a later entry with the same flag loads no profile ghosts
                 // again.
                 if (IsSingleGhostReplay == 1) { IsSingleGhostReplay = 2; }  //ignore loading all ghosts from current profile during ghost replay
-                XmlGameOfflineProfile ghostChiefAnalystProfile = (XmlGameOfflineProfile)State.ar<OfflineProfileManager>().J("CHIEFANALYSTPROFIL");
+                XmlGameOfflineProfile ghostChiefAnalystProfile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().J("CHIEFANALYSTPROFIL");
                 if (ghostChiefAnalystProfile != null)
                 {
                     for (int index = 0; index < ghostChiefAnalystProfile.TrainingGhosts.Count; ++index)
@@ -332,20 +332,20 @@ public class StateGameRaceRacing : State
     /// </summary>
     public void loadProfile()
     {
-        if (!State.ar<ModeGameRace>().IsReplay)
+        if (!State.FetchOrCreate<ModeGameRace>().IsReplay)
         {
-            State.ar<OfflineProfileManager>().load();
+            State.FetchOrCreate<OfflineProfileManager>().load();
             lastChangeTime = readProfileTime();
-            float nextGhostLoad = State.ar<ModeGameRace>().nextGhostLoad;
+            float nextGhostLoad = State.FetchOrCreate<ModeGameRace>().nextGhostLoad;
             // A ghost is requested at most once every 60 seconds of real time; the delay is set
             // before the request.
             if (!(nextGhostLoad > global::Utilities.AppGlobals.RealtimeSinceStartup()))
             {
                 string data = userConfig.GhostAutoChange;
-                if (!string.IsNullOrEmpty(data) && State.ar<ModeGameRace>().credit3TC == 0L)
+                if (!string.IsNullOrEmpty(data) && State.FetchOrCreate<ModeGameRace>().credit3TC == 0L)
                 {
-                    State.ar<ModeGameRace>().nextGhostLoad = global::Utilities.AppGlobals.RealtimeSinceStartup() + 60f;
-                    global::Game.RaceKey raceKey = State.ar<ModeGameRace>().ai();
+                    State.FetchOrCreate<ModeGameRace>().nextGhostLoad = global::Utilities.AppGlobals.RealtimeSinceStartup() + 60f;
+                    global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().ai();
                     bool skipTrainingGhost;
                     XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(raceKey.track, raceKey.weather, raceKey.gameMode, out skipTrainingGhost);
                     int ghostTime = trainingGhost != null ? trainingGhost.Time : 0;
@@ -353,8 +353,8 @@ public class StateGameRaceRacing : State
                     // no profile polling follows.
                     if (!string.IsNullOrEmpty(PlayerPrefs.GetString("password", null)))
                     {
-                        string nickname = State.ar<ProfileManager>().CurrentProfile.Player.Nickname;
-                        MyStateGhostDownload ghostDownload = State.ar<MyStateGhostDownload>();
+                        string nickname = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname;
+                        MyStateGhostDownload ghostDownload = State.FetchOrCreate<MyStateGhostDownload>();
                         ghostDownload.url = userConfig.ServerURL;
                         ghostDownload.nick = nickname;
                         // The message is colon-separated: auto-change value, race key, nickname,
@@ -386,8 +386,8 @@ public class StateGameRaceRacing : State
     {
         if (!string.IsNullOrEmpty(result))
         {
-            XmlGameOfflineProfile profile = (XmlGameOfflineProfile)State.ar<OfflineProfileManager>().CurrentProfile;
-            global::Game.RaceKey raceKey = State.ar<ModeGameRace>().ai();
+            XmlGameOfflineProfile profile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
+            global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().ai();
             // The answer is expected as "time|data"; without a '|' parts[1] throws, and a
             // non-numeric time makes ToInt32 throw.
             string[] parts = result.Split('|');
@@ -400,7 +400,7 @@ public class StateGameRaceRacing : State
             profile.SetTrainingGhost(pair);
         }
         // The profile is saved even for an empty answer.
-        State.ar<OfflineProfileManager>().save();
+        State.FetchOrCreate<OfflineProfileManager>().save();
     }
 
     public void checkProfile()
@@ -416,7 +416,7 @@ public class StateGameRaceRacing : State
         // once and polling ends.
         if (lastChangeTime != readProfileTime()) {
             countCheck = 9999;
-            State.ar<OfflineProfileManager>().loadcheck();
+            State.FetchOrCreate<OfflineProfileManager>().loadcheck();
         }
     }
 
@@ -592,7 +592,7 @@ public class StateGameRaceRacing : State
             replay = 1;
         }
 
-        global::Geometry.Gw.RaceResult rankInfo = State.ar<AdManagerIga>().aM().a().A(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
+        global::Geometry.Gw.RaceResult rankInfo = State.FetchOrCreate<AdManagerIga>().aM().a().A(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
 
         return rankInfo;
     }
@@ -651,10 +651,10 @@ public class StateGameRaceRacing : State
             }
         }
 
-        State.ar<StateGameRaceRanking>().GhostDataTraining = ghost;
+        State.FetchOrCreate<StateGameRaceRanking>().GhostDataTraining = ghost;
         // Marked before leaving so OnExit skips saving the game.
         isShowedRanking = true;
-        State.ar<StateGameRaceFinished>().IsSingleGhostReplay = this.IsSingleGhostReplay;
+        State.FetchOrCreate<StateGameRaceFinished>().IsSingleGhostReplay = this.IsSingleGhostReplay;
         this.aL<StateGameRaceFinished>();
     }
 
@@ -761,11 +761,11 @@ public class StateGameRaceRacing : State
 
             if (eventData is global::Game.EventCheckPoint)
             {
-                State.ar<Hud>().OnCheckPoint(eventData as global::Game.EventCheckPoint);
+                State.FetchOrCreate<Hud>().OnCheckPoint(eventData as global::Game.EventCheckPoint);
             }
             else if (eventData is global::Game.EventJump)
             {
-                State.ar<Hud>().OnJump(eventData as global::Game.EventJump);
+                State.FetchOrCreate<Hud>().OnJump(eventData as global::Game.EventJump);
             }
             else if (eventData is global::Game.EventVibrate)
             {
@@ -773,7 +773,7 @@ public class StateGameRaceRacing : State
             }
             else if (eventData is global::Game.EventAddBonusTime)
             {
-                State.ar<Hud>().OnBonusTime(eventData as global::Game.EventAddBonusTime);
+                State.FetchOrCreate<Hud>().OnBonusTime(eventData as global::Game.EventAddBonusTime);
             }
         }
     }
@@ -797,7 +797,7 @@ public class StateGameRaceRacing : State
             userConfig.ShowControlHint = false;
         }
 
-        State.ar<Hud>().SetState(Hud.HudState.STARTING);
+        State.FetchOrCreate<Hud>().SetState(Hud.HudState.STARTING);
         raceMode.RaceWorld.i();
     }
 

@@ -45,7 +45,7 @@ public class StateGameRaceRanking : State
 	//----------------------------------------
 	public StateGameRaceRanking()
 	{
-		edition = ar<GameArgumentsBase> ().Edition;
+		edition = FetchOrCreate<GameArgumentsBase> ().Edition;
 		this.cachedResult = null;
 	}
 	public override void OnControlNodeChanged(ControlNode node)
@@ -60,34 +60,34 @@ public class StateGameRaceRanking : State
 	public override void OnEnter()
 	{
 		base.OnEnter();
-		base.A((GuiLayout) Magic.Gui.Unity.Reader.GuiReader.A((State)this, "StateGameRaceRanking", (List<string>)null));
+		base.SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceRanking"));
 
 		this.inWebView = false;
 		StateGameRaceRanking state = this;
 		string one, urlcheck, url;
 		webRanking web = new webRanking ();
 		web.raceRanking = this;
-		if (!ar<ModeGameRace>().IsReplay)
+		if (!FetchOrCreate<ModeGameRace>().IsReplay)
 			{
 				// A stored password is taken to mean an online account; without one, the web
 				// button is hidden and the run is compared with the training ghost.
 				if (!string.IsNullOrEmpty (PlayerPrefs.GetString ("password", null)))
 				{
-					one = (ar<UserConfigManager> ().Config as XmlGameUserConfig).ServerURL;
-						ar<MyStateRanking> ().url = one;
-						ar<MyStateRanking> ().nick = ar<ProfileManager> ().CurrentProfile.Player.Nickname;
-						urlcheck = ar<ModeGameRace> ().RaceWorld.getLiveSkier().qV.Settings().ToMessage() + ":";
-						urlcheck += ar<ProfileManager> ().CurrentProfile.Player.Nickname + ":";
-						urlcheck += ar<StateGameRaceFinished> ().rankingType;
+					one = (FetchOrCreate<UserConfigManager> ().Config as XmlGameUserConfig).ServerURL;
+						FetchOrCreate<MyStateRanking> ().url = one;
+						FetchOrCreate<MyStateRanking> ().nick = FetchOrCreate<ProfileManager> ().CurrentProfile.Player.Nickname;
+						urlcheck = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().qV.Settings().ToMessage() + ":";
+						urlcheck += FetchOrCreate<ProfileManager> ().CurrentProfile.Player.Nickname + ":";
+						urlcheck += FetchOrCreate<StateGameRaceFinished> ().rankingType;
 						url = one + "/oc/ranking.php?data="+urlcheck;
 					web.url = url;
 						ButtonWebRanking.OnClick = web.showWebView;
 						// A cached reply is reused when the screen is entered again, so the server
 						// is asked only once per result.
 						if (string.IsNullOrEmpty (cachedResult)) {
-							ar<MyStateRanking> ().data = urlcheck;
-							ar<MyStateRanking> ().parentState = ar<StateGameMobileRaceFinished> ();
-							ar<MyStateRanking> ().MyStateRankingCallback = rankingResult;
+							FetchOrCreate<MyStateRanking> ().data = urlcheck;
+							FetchOrCreate<MyStateRanking> ().parentState = FetchOrCreate<StateGameMobileRaceFinished> ();
+							FetchOrCreate<MyStateRanking> ().MyStateRankingCallback = rankingResult;
 							aK<MyStateRanking> ();
 						} else {
 							state.rankingResult (cachedResult);
@@ -95,7 +95,7 @@ public class StateGameRaceRanking : State
 				}
 				else
 				{
-					ButtonWebRanking.azb = false;
+					ButtonWebRanking.IsVisible = false;
 						ShowTrainingRanking();
 				}
 			}
@@ -105,7 +105,7 @@ public class StateGameRaceRanking : State
 	{
 		base.UpdateOrdered();
 
-		WebViewPluginManager wvm = ar<WebViewPluginManager> ();
+		WebViewPluginManager wvm = FetchOrCreate<WebViewPluginManager> ();
 
 		// The web view state is checked every frame, and the results content, category canvas and
 		// top bar buttons are switched only when that state changes.
@@ -115,14 +115,14 @@ public class StateGameRaceRanking : State
 				{
 					this.inWebView = false;
 
-					this.CanvasContent.azb = true;
-					ar<StateGameRaceFinished>().CanvasCats.azb = true;
+					this.CanvasContent.IsVisible = true;
+					FetchOrCreate<StateGameRaceFinished>().CanvasCats.IsVisible = true;
 
-					StateTopBar stateTopBar = ar<StateTopBar>();
+					StateTopBar stateTopBar = FetchOrCreate<StateTopBar>();
 					stateTopBar.ButtonProfile.A(true);
 					stateTopBar.ButtonAvatar.A(true);
 
-					ar<MenuBarManager>().B(this);
+					FetchOrCreate<MenuBarManager>().B(this);
 				}
 			}
 		else
@@ -131,14 +131,14 @@ public class StateGameRaceRanking : State
 				{
 					this.inWebView = true;
 
-					this.CanvasContent.azb = false;
-					ar<StateGameRaceFinished>().CanvasCats.azb = false;
+					this.CanvasContent.IsVisible = false;
+					FetchOrCreate<StateGameRaceFinished>().CanvasCats.IsVisible = false;
 
-					StateTopBar stateTopBar = ar<StateTopBar>();
+					StateTopBar stateTopBar = FetchOrCreate<StateTopBar>();
 					stateTopBar.ButtonProfile.A(false);
 					stateTopBar.ButtonAvatar.A(false);
 
-					ar<MenuBarManager>().a((State)this);
+					FetchOrCreate<MenuBarManager>().a((State)this);
 				}
 			}
 	}
@@ -153,7 +153,7 @@ public class StateGameRaceRanking : State
 			}
 		this.rankingRows.Clear ();
 		int n = data.Entries.Count;
-		this.CanvasRank.azb = (n > 0);
+		this.CanvasRank.IsVisible = (n > 0);
 		float? y = this.CanvasRank.Q();
 
 		// Row 0 reuses CanvasRank itself as the template, so clones start from index 1 and each is
@@ -194,7 +194,7 @@ public class StateGameRaceRanking : State
 		Gui.Controls.Image image = row.GetControlById<Gui.Controls.Image> ("ImageHighlight");
 		if (image != null)
 			{
-				image.azb = highlight;
+				image.IsVisible = highlight;
 			}
 		Gui.Controls.Label label = row.GetControlById<Gui.Controls.Label> ("LabelRank");
 		if (label != null)
@@ -268,13 +268,13 @@ public class StateGameRaceRanking : State
 	/// 初期化
 	void ShowTrainingRanking() {
 		string name;
-		RaceGhostData live = ar<ModeGameRace> ().RaceWorld.getLiveSkier().qV;
+		RaceGhostData live = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().qV;
 		this.currentRank = 1;
 		if (GhostDataTraining != null)
 			{
 				// In Normal mode a lower total time wins; in any other mode a higher total wins,
 				// so the comparison is reversed.
-				if (ar<ModeGameRace> ().RaceWorld.c () [0].d ().c () == GameMode.Normal)
+				if (FetchOrCreate<ModeGameRace> ().RaceWorld.c () [0].d ().c () == GameMode.Normal)
 					{
 						if (live.TotalFinalTime () < GhostDataTraining.TotalFinalTime ())
 							{
@@ -327,7 +327,7 @@ public class StateGameRaceRanking : State
 					}
 			}
 		this.ShowRanking (new RankingData (list2, num));
-		name = Localizer.C("Training") + " " + Localizer.C(ar<ModeGameRace>().CurrentTrackName);
+		name = Localizer.Translate("Training") + " " + Localizer.Translate(FetchOrCreate<ModeGameRace>().CurrentTrackName);
 		this.LabelRankTitle.A(name);
 	}
 	//----------------------------------------
@@ -421,7 +421,7 @@ public class StateGameRaceRanking : State
 				if (!RootControl.w())
 					this.CanvasRanking.U ();
 
-				String title = Localizer.C("rankingtype." + optionData [2]) + " " + Localizer.C(ar<ModeGameRace>().CurrentTrackName);
+				String title = Localizer.Translate("rankingtype." + optionData [2]) + " " + Localizer.Translate(FetchOrCreate<ModeGameRace>().CurrentTrackName);
 				LabelRankTitle.A(title);
 			}
 	}

@@ -151,10 +151,10 @@ public class StateGameRaceSummary : StateGameMenuBar
 		string notification = PlayerPrefs.GetString("notification");
 		if (!string.IsNullOrEmpty(notification))
 		{
-			State.ar<StateGameMobileRaceFinished>().aK<MyStateMessage>().Text.A(notification);
+			State.FetchOrCreate<StateGameMobileRaceFinished>().aK<MyStateMessage>().Text.A(notification);
 			PlayerPrefs.SetString("notification", null);
 		}
-		modeGameRace = State.ar<ModeGameRace>();
+		modeGameRace = State.FetchOrCreate<ModeGameRace>();
 		ownRaceData = null;
 		ghostRaceData = null;
 		// Without a live skier no own or ghost data is set, and the title stays the plain finished
@@ -162,7 +162,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 		if (modeGameRace.RaceWorld != null && modeGameRace.RaceWorld.getLiveSkier() != null)
 		{
 			ownRaceData = modeGameRace.RaceWorld.getLiveSkier().Race;
-			ghostRaceData = State.ar<StateGameRaceFinished>().fastestGhost;
+			ghostRaceData = State.FetchOrCreate<StateGameRaceFinished>().fastestGhost;
 			// Loaded only once, before this race may overwrite it, so the PB columns compare
 			// against the previous record.
 			if (pbData == null)
@@ -170,8 +170,8 @@ public class StateGameRaceSummary : StateGameMenuBar
 				pbData = getPersonalBest();
 			}
 		}
-		A((GuiLayout)GuiReader.A(this, "StateGameRaceSummary", null));
-		string title = Localizer.C("StateGameRaceSummary.Finished");
+		SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceSummary"));
+		string title = Localizer.Translate("StateGameRaceSummary.Finished");
 		if (ownRaceData != null)
 		{
 			// The PB check runs before the rewind check, so a rewound run can still set isPB but
@@ -179,12 +179,12 @@ public class StateGameRaceSummary : StateGameMenuBar
 			isPB = checkPersonalBest();
 			if (ownRaceData.FirstLap().raceData.isRewinded())
 			{
-				title = Localizer.C("StateGameRaceSummary.Rewinded");
+				title = Localizer.Translate("StateGameRaceSummary.Rewinded");
 			}
 			else if (isPB)
 			{
 				setPersonalBest();
-				title = Localizer.C("StateGameRaceSummary.PersonalBest");
+				title = Localizer.Translate("StateGameRaceSummary.PersonalBest");
 			}
 			else if (pbData[5] > 0)
 			{
@@ -217,7 +217,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 		// Key is mode, track and weather joined with no separator; setPersonalBest must build it
 		// the same way.
 		string key = string.Concat(raceKey.gameMode, raceKey.track, raceKey.weather);
-		return State.ar<UserConfigManager>().Config.get_PB(key);
+		return State.FetchOrCreate<UserConfigManager>().Config.get_PB(key);
 	}
 
 	private bool checkPersonalBest()
@@ -256,8 +256,8 @@ public class StateGameRaceSummary : StateGameMenuBar
 			list.Add(ownRaceData.TotalFinalTime());
 			value = list;
 		}
-		State.ar<UserConfigManager>().Config.set_PB(key, value);
-		State.ar<UserConfigManager>().save();
+		State.FetchOrCreate<UserConfigManager>().Config.set_PB(key, value);
+		State.FetchOrCreate<UserConfigManager>().save();
 	}
 
 	/// <summary>
@@ -265,7 +265,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 	/// </summary>
 	private bool isTimeBomb()
 	{
-		if (SkiPlayer.Create(State.ar<ModeGameRace>().CurrentGameMode, string.Empty, null).GetStatusKind() == 0)
+		if (SkiPlayer.Create(State.FetchOrCreate<ModeGameRace>().CurrentGameMode, string.Empty, null).GetStatusKind() == 0)
 		{
 			return true;
 		}
@@ -275,7 +275,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 	private bool isBetter(int time, int reference)
 	{
 		// Same mode test as isTimeBomb: in survival a higher time wins, otherwise a lower one.
-		if (SkiPlayer.Create(State.ar<ModeGameRace>().CurrentGameMode, string.Empty, null).GetStatusKind() == 0)
+		if (SkiPlayer.Create(State.FetchOrCreate<ModeGameRace>().CurrentGameMode, string.Empty, null).GetStatusKind() == 0)
 		{
 			return time > reference;
 		}

@@ -41,7 +41,7 @@ public class StateLoading : State
 
 #region Methods
 
-    public override void OnClose()
+    public override void OnExit()
     {
         FallbackState = null;
         FallbackAction = null;
@@ -52,7 +52,7 @@ public class StateLoading : State
         labelPreparing = string.Empty;
         
         // Call the base dispose method which deletes all children
-        base.OnClose();
+        base.OnExit();
     }
 
     /// <summary>
@@ -75,9 +75,9 @@ public class StateLoading : State
         SetupLoadingScreen();
     }
 
-    public override void OnEvent(object inputState, ref bool markInputAsHandled)
+    public override void HandleEvent(object inputState, ref bool markInputAsHandled)
     {
-        base.OnEvent(inputState, ref markInputAsHandled);
+        base.HandleEvent(inputState, ref markInputAsHandled);
 
         if (inputState is LoadError)
         {
@@ -193,11 +193,11 @@ public class StateLoading : State
 
         // Call the base method to get all children for the read resource
         GuiLayout childrenRoot = GuiReader.ReadRoot(this, "StateLoading");
-        Assign(childrenRoot);
+        SetGuiLayout(childrenRoot);
 
         if (RootControl != null)
         {
-            RootControl.UpdateMethod = RefreshProgress;
+            RootControl.LayoutChanged = RefreshProgress;
             RootControl.HandleControlNotClicked();
         }
 
@@ -242,16 +242,16 @@ public class StateLoading : State
     /// </summary>
     protected virtual void UpdateProgressDisplay()
     {
-        // Labels are cached in statics and cleared in OnClose so the next loading screen localizes
+        // Labels are cached in statics and cleared in OnExit so the next loading screen localizes
         // them afresh.
         if (string.IsNullOrEmpty(labelLoading))
         {
-            labelLoading = Localizer.Format(LabelTitel.Text);
+            labelLoading = Localizer.Translate(LabelTitel.Text);
         }
 
         if (string.IsNullOrEmpty(labelPreparing))
         {
-            labelPreparing = Localizer.Format(LabelTitel.Text + ".Preparing");
+            labelPreparing = Localizer.Translate(LabelTitel.Text + ".Preparing");
         }
 
         // Cycles 0 to 3 once per second, giving the title zero to three trailing dots.
@@ -272,7 +272,7 @@ public class StateLoading : State
         int targetLoading;
         int curAssets;
         int targetAssets;
-        Find<AssetBundleManager>().GetManagerState(out curLoading, out targetLoading, out curAssets, out targetAssets);
+        FetchOrCreate<AssetBundleManager>().GetManagerState(out curLoading, out targetLoading, out curAssets, out targetAssets);
 
         // While bundles are still loading, progress is bundles done over bundle target; otherwise
         // assets done over asset target, and with no asset target the bar is full. For example, 3
@@ -286,10 +286,10 @@ public class StateLoading : State
         CanvasCancelLoading.IsVisible = hasBundleLoadLimit;
         LabelPercentage.Text = !hasBundleLoadLimit ? string.Empty : StateInitBackground.FormatProgress(curLoading, targetLoading);
 
-        ImageLoading.SetWidth(ImageBackground.Size.width * targetValue);
+        ImageLoading.SetWidth(ImageBackground.Bounds.width * targetValue);
         // The bar shows only for asset progress and only when it has a width; the percentage label
         // shows during bundle progress.
-        ImageLoading.IsVisible = !hasBundleLoadLimit && ImageLoading.Size.width > 0f;
+        ImageLoading.IsVisible = !hasBundleLoadLimit && ImageLoading.Bounds.width > 0f;
     }
 
     private void handleCancelButtonClick(Button button)

@@ -294,7 +294,7 @@ public class StateMenuBar : State
                 );
         }
 
-        this.RootControl.onUpdate = this.OnRootControlUpdated;
+        this.RootControl.LayoutChanged = this.OnRootControlUpdated;
 
         if (this.CanvasUiHint != null)
         {
@@ -346,7 +346,7 @@ public class StateMenuBar : State
     protected virtual void OpenSaveGameThen(Action afterSave)
     {
         this.pendingSaveAction = afterSave;
-        this.GetState<StateSaveGame>().SaveAndClose();
+        State.FetchOrCreate<StateSaveGame>().SaveAndClose();
     }
 
     protected virtual void SetHintVisible(HintEntry hint, bool show)
@@ -440,7 +440,7 @@ public class StateMenuBar : State
             {
                 this.displayedUiHints.Level++;
                 this.displayedUiHints.SeenHints.Clear();
-                State.GetSystem<UserConfigManager>().save();
+                State.FetchOrCreate<UserConfigManager>().save();
             }
         }
     }
@@ -454,7 +454,7 @@ public class StateMenuBar : State
             return;
         }
 
-        XmlUserConfig config = State.GetSystem<UserConfigManager>().Config;
+        XmlUserConfig config = State.FetchOrCreate<UserConfigManager>().Config;
         // Hint progress is kept per state name in the user config; a state with no record starts
         // at level 1.
         this.displayedUiHints = config.UiHints.Find(this.IsCorrectRecord);
@@ -487,7 +487,7 @@ public class StateMenuBar : State
                     continue;
                 }
 
-                Control hintCanvas = this.CanvasUiHint.CreateInstance(true);
+                Control hintCanvas = this.CanvasUiHint.Clone(true);
                 this.CanvasUiHint.Parent.Add(hintCanvas);
 
                 // The cloned hint canvas is labelled with the target's title plus "UiHint".

@@ -23,31 +23,31 @@ public class StateMenuCredits : State
 	{
 		string webSiteUrl = string.Concat(new object[]
 		{
-			(State.ar<UserConfigManager>().Config as XmlGameUserConfig).ServerURL,
+			(State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL,
 			"/web",
 			"/index.php?nav=home"
 		});
-		base.A((GuiLayout)GuiReader.A(this, "StateMenuCredits", null));
+		base.SetGuiLayout(GuiReader.ReadRoot(this, "StateMenuCredits"));
 		this.ButtonBack.OnClick = delegate(Button button)
 		{
 			this.a(this.PreviousState);
 		};
 		this.ButtonWeb.OnClick = delegate(Button button)
 		{
-			this.aK<WebViewPluginManager>().J(webSiteUrl);
+			this.PushState<WebViewPluginManager>().J(webSiteUrl);
 		};
 		this.ButtonMail.OnClick = delegate(Button button)
 		{
 			StateMenuCredits.SendFeedbackMail();
 		};
-		this.TextRevision.A("OC:21 Mobile  v3.2");
+		this.TextRevision.Text = "OC:21 Mobile  v3.2";
 		Control rc = this.RootControl as Control;
 		if (rc != null)
 		{
 			this.mScrollingTexts = new LinkedList<Text>();
 			this.mScrollingTexts.AddFirst(rc.GetControlById<Text>("Text"));
 			// The root control re-runs the scroll layout through this callback.
-			rc.aZy = new Action(this.ScrollCredits);
+			rc.LayoutChanged = new Action(this.ScrollCredits);
 		}
 		this.mScrollOffset = 0f;
 		// Scroll speed is a tenth of the screen height per second, so the pass takes the same time
@@ -56,10 +56,10 @@ public class StateMenuCredits : State
 		this.ScrollCredits();
 	}
 
-	public override void OnBackRequested(ref bool handled)
+	public override void ConsumeBackKey(ref bool handled)
 	{
 		// While the web view is open the back key goes to it, not to this page.
-		if (!State.ar<WebViewPluginManager>().au())
+		if (!State.FetchOrCreate<WebViewPluginManager>().IsAttached())
 		{
 			handled = true;
 			this.a(this.PreviousState);
@@ -73,18 +73,18 @@ public class StateMenuCredits : State
 	public override void UpdateOrdered()
 	{
 		base.UpdateOrdered();
-		if (!State.ar<WebViewPluginManager>().au())
+		if (!State.FetchOrCreate<WebViewPluginManager>().IsAttached())
 		{
-			this.CanvasMenuBar.azb = true;
+			this.CanvasMenuBar.IsVisible = true;
 			this.mScrollOffset += Time.deltaTime * this.mScrollSpeed;
 			this.ScrollCredits();
 		}
 		else
 		{
-			this.CanvasMenuBar.azb = false;
+			this.CanvasMenuBar.IsVisible = false;
 		}
 		// A tap in the click area leaves the credits, but not while the web view is open.
-		if (Input.GetMouseButtonDown(0) && this.CanvasClickArea.W() && !State.ar<WebViewPluginManager>().au())
+		if (Input.GetMouseButtonDown(0) && this.CanvasClickArea.IsClicked && !State.FetchOrCreate<WebViewPluginManager>().IsAttached())
 		{
 			this.a(this.PreviousState);
 		}
@@ -100,8 +100,8 @@ public class StateMenuCredits : State
 		foreach (Text txt in this.mScrollingTexts)
 		{
 			// Text starts at the bottom edge and rises by mScrollOffset pixels.
-			txt.c((float)Screen.height - this.mScrollOffset + 0.5f);
-			isInView |= (txt.m().y + txt.m().height > 0f);
+			txt.SetY((float)Screen.height - this.mScrollOffset + 0.5f);
+			isInView |= (txt.Bounds.y + txt.Bounds.height > 0f);
 		}
 		// Once every text has scrolled fully above the top, the page returns to the previous
 		// state.
@@ -115,12 +115,12 @@ public class StateMenuCredits : State
 	{
 		string platform = "Android";
 		// Uses a platform-specific body when localised, falling back to the generic body.
-		string body = Localizer.a("FeedbackBody." + platform, Localizer.C("FeedbackBody"));
-		string subject = Localizer.C("FeedbackSubject");
+		string body = Localizer.a("FeedbackBody." + platform, Localizer.Translate("FeedbackBody"));
+		string subject = Localizer.Translate("FeedbackSubject");
 		string email = "service@support.example";
 		body = body.Replace("%product%", "ValmeBex OC:21");
 		body = body.Replace("%platform%", platform);
-		body = body.Replace("%device%", DeviceInfo.D());
+		body = body.Replace("%device%", DeviceInfo.GetDeviceModel());
 		body = body.Replace("%version%", "v3.2");
 		// EscapeURL encodes spaces as "+", which mail clients take literally, so they are
 		// rewritten to "%20".

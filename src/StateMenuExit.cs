@@ -6,7 +6,7 @@ public class StateMenuExit : State
 	public override void OnEnter()
 	{
 		base.OnEnter();
-		this.aK<StateConfirm>().Text.A(Localizer.C("StateMenuExit.Text"));
+		this.PushState<StateConfirm>().Text.Text = Localizer.Translate("StateMenuExit.Text");
 	}
 
 	public override void OnChildClosed(ControlNode child)
@@ -23,7 +23,7 @@ public class StateMenuExit : State
 			}
 			else
 			{
-				this.b();
+				this.Close();
 			}
 		}
 	}

@@ -169,7 +169,7 @@ public class StateNotificationPopup : State
     {
         // Starts from the dialog's current position, so the same method serves both sliding in and
         // sliding out.
-        openAnimationStart = new Vector2(CanvasDialog.Size.x, CanvasDialog.Size.y);
+        openAnimationStart = new Vector2(CanvasDialog.Bounds.x, CanvasDialog.Bounds.y);
         openAnimationEnd = endPosition;
         openAnimationDistance = openAnimationEnd - openAnimationStart;
 
@@ -183,13 +183,13 @@ public class StateNotificationPopup : State
 
         // Call the base method to get all children for the read resource
         GuiLayout childrenRoot = GuiReader.ReadRoot(this, "StateNotificationPopup");
-        Assign(childrenRoot);
+        SetGuiLayout(childrenRoot);
 
         RootControl.HandleControlNotClicked();
 
-        originalPosition = CanvasDialog.Size.y;
+        originalPosition = CanvasDialog.Bounds.y;
         // The resting position sits one dialog height below the origin, off screen.
-        sleepOverPosition = new Vector2(CanvasDialog.Size.x, -CanvasDialog.Size.height);
+        sleepOverPosition = new Vector2(CanvasDialog.Bounds.x, -CanvasDialog.Bounds.height);
 
         AppGlobals.TraceCategory(LogCat.GUI, "(Re)creating Notification Dialog!", null);
     }
@@ -235,12 +235,12 @@ public class StateNotificationPopup : State
 
         float targetY = originalPosition;
 
-        openPosition = new Vector2(CanvasDialog.Size.x, targetY);
+        openPosition = new Vector2(CanvasDialog.Bounds.x, targetY);
 
         // Load icon texture
         if (!string.IsNullOrEmpty(settings.IconPath))
         {
-            var sprite = AssetBundleManager.Load(this, settings.IconPath, true) as Texture2D;
+            var sprite = AssetBundleManager.LoadAsset(this, settings.IconPath, true) as Texture2D;
 
             ImageIcon.SetImage(sprite);
         }
@@ -251,7 +251,7 @@ public class StateNotificationPopup : State
         LabelStage.Text = settings.StageName;
         LabelStage.IsVisible = !string.IsNullOrEmpty(settings.StageName);
 
-        CanvasDialog.Show();
+        CanvasDialog.IsVisible = true;
         CanvasDialog.SetX(sleepOverPosition.x);
         CanvasDialog.SetY(sleepOverPosition.y);
 

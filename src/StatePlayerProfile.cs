@@ -71,18 +71,18 @@ public class StatePlayerProfile : StateGameMenuBar
     base.UpdateOrdered();
     // Content and top bar profile and avatar buttons are hidden while the web view is visible, and
     // restored once when it closes; inWebView keeps this to one switch per change.
-    if (!State.ar<WebViewPluginManager>().au())
+    if (!State.FetchOrCreate<WebViewPluginManager>().au())
     {
       if (inWebView)
       {
         inWebView = false; //Show again
 
-        CanvasContent.azb = true;
-        StateTopBar topBa = State.ar<StateTopBar>();
+        CanvasContent.IsVisible = true;
+        StateTopBar topBa = State.FetchOrCreate<StateTopBar>();
         topBa.ButtonProfile.A(true);
         topBa.ButtonAvatar.A(true);
 
-        State.ar<MenuBarManager>().B(this);
+        State.FetchOrCreate<MenuBarManager>().B(this);
       }
     }
     else
@@ -90,13 +90,13 @@ public class StatePlayerProfile : StateGameMenuBar
       if (!inWebView)
       {
         inWebView = true;
-        CanvasContent.azb = false;
+        CanvasContent.IsVisible = false;
 
-        StateTopBar topBa = State.ar<StateTopBar>();
+        StateTopBar topBa = State.FetchOrCreate<StateTopBar>();
         topBa.ButtonProfile.A(false);
         topBa.ButtonAvatar.A(false);
 
-        State.ar<MenuBarManager>().a(this);
+        State.FetchOrCreate<MenuBarManager>().a(this);
       }
     }
   }
@@ -154,7 +154,7 @@ public class StatePlayerProfile : StateGameMenuBar
 
   private void showRegistration()
   {
-    this.aK<WebViewPluginManager>().J((State.ar<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/oc/register.php");
+    this.aK<WebViewPluginManager>().J((State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/oc/register.php");
   }
 
   private void toggleLogin()
@@ -172,7 +172,7 @@ public class StatePlayerProfile : StateGameMenuBar
     else
     {
       PlayerPrefs.SetString("password", null);
-      State.ar<StateTopBar>().z();
+      State.FetchOrCreate<StateTopBar>().z();
       RefreshView();
     }
   }
@@ -183,20 +183,20 @@ public class StatePlayerProfile : StateGameMenuBar
     string nick = TextInputEnterNick.I();
     saveNickname(nick);
     
-    State.ar<MyStateLogin>().url = (State.ar<UserConfigManager>().Config as XmlGameUserConfig).ServerURL;
-    State.ar<MyStateLogin>().nick = nick;
-    State.ar<MyStateLogin>().password = TextInputEnterPass.I();
-    List<State> bs = State.ar<MenuBarManager>().BarStates;
+    State.FetchOrCreate<MyStateLogin>().url = (State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL;
+    State.FetchOrCreate<MyStateLogin>().nick = nick;
+    State.FetchOrCreate<MyStateLogin>().password = TextInputEnterPass.I();
+    List<State> bs = State.FetchOrCreate<MenuBarManager>().BarStates;
     if (bs.Count > 0)
     {
       //Pass to last bar state so we return nicely into full menu.
-      State.ar<MyStateLogin>().parentState = bs[bs.Count - 1];
+      State.FetchOrCreate<MyStateLogin>().parentState = bs[bs.Count - 1];
     }
     else
     {
-      State.ar<MyStateLogin>().parentState = this;
+      State.FetchOrCreate<MyStateLogin>().parentState = this;
     }
-    State.ar<MyStateLogin>().MyStateLoginCallback = loginResult;
+    State.FetchOrCreate<MyStateLogin>().MyStateLoginCallback = loginResult;
 
     this.aK<MyStateLogin>();
   }
@@ -211,37 +211,37 @@ public class StatePlayerProfile : StateGameMenuBar
     PlayerPrefs.SetString("password", splits[1]);
     PlayerPrefs.SetString("nickname", this.currentOfflineProfile.Nickname);
 
-    State.ar<OfflineProfileManager>().CurrentProfile.Token = splits[2];
-    State.ar<OfflineProfileManager>().save();
+    State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Token = splits[2];
+    State.FetchOrCreate<OfflineProfileManager>().save();
 
-    State.ar<StateTopBar>().z();
+    State.FetchOrCreate<StateTopBar>().z();
     RefreshView();
   }
 
   private void showToast(string text) {
-    StateToast stateToast = State.ar<StateToast>();
+    StateToast stateToast = State.FetchOrCreate<StateToast>();
     // A toast already showing is closed first so the new text replaces it.
     if (stateToast.au()) {
       stateToast.b();
     }
     // The toast is shown for 2.5 seconds.
     stateToast.Visiblity = 2.5f;
-    ControlNode.aR().d(stateToast);
+    ControlNode.Instance.d(stateToast);
     stateToast.Text.A(text);
   }
 
   private void saveNickname(string nick) {
     this.currentProfile.Player.Nickname = nick;
     this.currentOfflineProfile.Nickname = nick;
-    State.ar<ProfileManager>().save();
-    State.ar<OfflineProfileManager>().save();
-    State.ar<StateTopBar>().z();
+    State.FetchOrCreate<ProfileManager>().save();
+    State.FetchOrCreate<OfflineProfileManager>().save();
+    State.FetchOrCreate<StateTopBar>().z();
   }
 
   private Texture2D getFlagTexture() {
     int location = this.currentProfile.Player.Location;
     string flag = string.Empty;
-    XmlAppEdition edition = State.ar<GameArgumentsBase>().Edition;
+    XmlAppEdition edition = State.FetchOrCreate<GameArgumentsBase>().Edition;
     if (edition != null) {
       // Editions with locations pick the flag by the player's location, others use one edition
       // flag; an empty flag falls back to "INT".
@@ -263,8 +263,8 @@ public class StatePlayerProfile : StateGameMenuBar
       Label label2 = this.labels[1];
       label1.A(caption);
       label2.A(value);
-      label1.azb = true;
-      label2.azb = true;
+      label1.IsVisible = true;
+      label2.IsVisible = true;
       this.labels.RemoveAt(0);
       this.labels.RemoveAt(0);
       return label2;
@@ -278,30 +278,30 @@ public class StatePlayerProfile : StateGameMenuBar
     labels = CanvasStats.GetAllControlsByType<Label>().ToList();
     foreach (Label control in labels)
     {
-      control.azb = false;
+      control.IsVisible = false;
     }
 
     PlayStatistics playStatistics = StatisticsHolder.B() as PlayStatistics;
 
     SessionStatistics model = playStatistics.B();
 
-    string playtimeCaption = Localizer.C("StatePlayerProfile.StatsPlaytime");
+    string playtimeCaption = Localizer.Translate("StatePlayerProfile.StatsPlaytime");
     string playtime = formatDuration(model.e());
     addStatLine(playtimeCaption, playtime);
     // Distance is divided by 1000 for km, e.g. 12345 becomes "12.35 km".
     string distance = string.Empty + (model.a() * 0.001f).ToString("0.00") + " km";
-    addStatLine(Localizer.C("StatePlayerProfile.StatsDistance"), distance);
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsDistance"), distance);
     // An empty pair leaves a blank row between the groups.
     addStatLine(string.Empty, string.Empty);
-    addStatLine(Localizer.C("StatePlayerProfile.StatsStart"), string.Empty + model.F());
-    addStatLine(Localizer.C("StatePlayerProfile.StatsFinished"), string.Empty + model.C());
-    addStatLine(Localizer.C("StatePlayerProfile.StatsCrashes"), string.Empty + model.A());
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsStart"), string.Empty + model.F());
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsFinished"), string.Empty + model.C());
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsCrashes"), string.Empty + model.A());
     string jump = string.Empty + (model.E() * 0.001f).ToString("0.00") + " m";
-    addStatLine(Localizer.C("StatePlayerProfile.StatsJump"), string.Empty + jump);
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsJump"), string.Empty + jump);
     // Speed is multiplied by 3.6 and divided by 1000 and shown without sign, e.g. 10000 becomes
     // "36.00 km/h".
     string speed = string.Empty + (Mathf.Abs(model.f() * 3.6f * 0.001f)).ToString("0.00") + " km/h";
-    addStatLine(Localizer.C("StatePlayerProfile.StatsSpeed"), string.Empty + speed);
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsSpeed"), string.Empty + speed);
   }
 
   private bool checkNickname()

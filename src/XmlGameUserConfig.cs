@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Xml.Serialization;
+using Magic.Game.Common.User;
 
 [XmlDynamicType]
 [XmlType("GameUserConfig")]
@@ -9,4 +11,28 @@ public class XmlGameUserConfig : XmlUserConfig
 	/// </summary>
 	[XmlAttribute]
 	public string ServerURL;
+
+	/// <summary>
+	/// The track, mode, race type and weather (2 ice, 4 snow, else sun) of the next race.
+	/// </summary>
+	[XmlAttribute]
+	public string TrackName;
+
+	[XmlAttribute]
+	public GameMode GameMode;
+
+	[XmlAttribute]
+	public RaceType RaceType;
+
+	[XmlAttribute]
+	public int Weather;
+
+	/// <summary>
+	/// The loading hint shown last, and the mode hints the user has seen.
+	/// </summary>
+	[XmlAttribute]
+	public string LastLoadingHint;
+
+	[XmlArray]
+	public List<string> SeenLoadingHints = new List<string>();
 }

@@ -106,7 +106,7 @@ namespace DragInput
 			if (Input.GetMouseButton(0) && IsInputEnabled)
 			{
 				Vector2 dir = Vector2.zero;
-				Vector2 mousePos = Control.GetMousePosition();
+				Vector2 mousePos = RootNode.MousePosition;
 				// Clicks are tested against the enabling control if given, else the wheel itself.
 				Rect r = (m_WheelBackground == null) ? m_WheelColorRect : m_WheelBackground.GetRect();
 				if (r.Contains(mousePos))

@@ -55,18 +55,18 @@ namespace DragInput
         {
             if (this.axis == DragAxis.Horizontal)
             {
-                return control.m().x;
+                return control.Bounds.x;
             }
-            return control.m().y;
+            return control.Bounds.y;
         }
 
         protected float GetControlSize(Control control)
         {
             if (this.axis == DragAxis.Horizontal)
             {
-                return control.m().width;
+                return control.Bounds.width;
             }
-            return control.m().height;
+            return control.Bounds.height;
         }
 
         protected float GetAxisComponent(Vector2 vector)
@@ -83,7 +83,7 @@ namespace DragInput
             this.isInitialized = true;
             // The bounds are taken once at activation and are not refreshed, so a drag can only
             // start inside the area the canvas had then.
-            this.bounds = this.activeCanvas.m();
+            this.bounds = this.activeCanvas.Bounds;
         }
 
         protected virtual void OnHorizontalMove(float deltaTime)
@@ -211,14 +211,14 @@ namespace DragInput
             if (this.currentState.isPressed && Input.GetMouseButtonUp(0))
             {
                 this.currentState.phase = DragPhase.Ended;
-                this.currentState.position = Control.V();
+                this.currentState.position = RootNode.MousePosition;
                 this.currentState.isPressed = false;
                 return;
             }
-            if (Input.GetMouseButtonDown(0) && this.bounds.Contains(Control.V()) && this.canStartDrag)
+            if (Input.GetMouseButtonDown(0) && this.bounds.Contains(RootNode.MousePosition) && this.canStartDrag)
             {
                 this.currentState.phase = DragPhase.Began;
-                this.currentState.position = Control.V();
+                this.currentState.position = RootNode.MousePosition;
                 this.currentState.startPosition = this.currentState.position;
                 this.currentState.lastPosition = this.currentState.position;
                 this.currentState.isPressed = true;
@@ -227,7 +227,7 @@ namespace DragInput
             if (this.currentState.isPressed)
             {
                 this.currentState.phase = DragPhase.Moved;
-                this.currentState.position = Control.V();
+                this.currentState.position = RootNode.MousePosition;
                 // The delta is measured from the start point, not from the last frame. It is a
                 // total offset.
                 this.currentState.delta = this.currentState.position - this.currentState.startPosition;
@@ -243,9 +243,9 @@ namespace DragInput
                 if (touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled)
                 {
                     // A touch is taken up when it begins inside the bounds, or when it is the
-                    // finger already being tracked. The bounds test uses Control.V(), not this
+                    // finger already being tracked. The bounds test uses RootNode.MousePosition, not this
                     // touch's position.
-                    if ((touch.phase == TouchPhase.Began && this.bounds.Contains(Control.V())) || fingerId == this.currentState.touchId)
+                    if ((touch.phase == TouchPhase.Began && this.bounds.Contains(RootNode.MousePosition)) || fingerId == this.currentState.touchId)
                     {
                         this.currentState.touchId = fingerId;
                         // The touch id is stored even when canStartDrag is false. In that case the

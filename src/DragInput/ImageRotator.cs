@@ -27,7 +27,7 @@ namespace DragInput
 			this.Image = image;
 			if (this.Image != null)
 			{
-				this.Image.azb = false;
+				this.Image.IsVisible = false;
 			}
 		}
 
@@ -35,7 +35,7 @@ namespace DragInput
 		{
 			get
 			{
-				return this.Image != null && this.Image.azb;
+				return this.Image != null && this.Image.IsVisible;
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace DragInput
 			this.progress = 0f;
 			if (this.Image != null)
 			{
-				this.Image.azb = true;
+				this.Image.IsVisible = true;
 			}
 		}
 
@@ -54,13 +54,13 @@ namespace DragInput
 		{
 			if (this.Image != null)
 			{
-				this.Image.azb = false;
+				this.Image.IsVisible = false;
 			}
 		}
 
 		public void Update()
 		{
-			if (this.Image != null && this.Image.azb)
+			if (this.Image != null && this.Image.IsVisible)
 			{
 				if (this.lastTime < 0f)
 				{

@@ -445,7 +445,7 @@ namespace DragInput
 				}
 			}
 
-			AppGlobals.LogCategory(LogCat.GUI, "SwipeAnimator MoveTo " + mainControl.GetId() + " not found");
+			AppGlobals.LogCategory(LogCat.GUI, "SwipeAnimator MoveTo " + mainControl.Id + " not found");
 		}
 
 		public bool MoveToIndex(int aIndex)
@@ -503,7 +503,7 @@ namespace DragInput
 			var aChildren = mContent.GetSubviews();
 			foreach (var aControl in aChildren)
 			{
-				if (aControl.GetId().StartsWith("Content") || aControl.GetId().StartsWith("CanvasContent"))
+				if (aControl.Id.StartsWith("Content") || aControl.Id.StartsWith("CanvasContent"))
 				{
 					mItems.Add(aControl);
 					mButtons.AddRange(GetSubControlButtons(aControl));
@@ -648,7 +648,7 @@ namespace DragInput
 
 		private void MoveTo(Control aControl, int aIndex, bool aJumpToNextElement = true)
 		{
-			AppGlobals.LogCategory(LogCat.GUI, "Snap to: " + aControl.GetId());
+			AppGlobals.LogCategory(LogCat.GUI, "Snap to: " + aControl.Id);
 			mCurrentItem = aControl;
 			// Setting Cancelled makes OnCancelled ease the content toward this item on the
 			// following frames.

@@ -27,7 +27,7 @@ namespace Racing {
       this.TargetValue = targetValue;
       this.OnComplete = onComplete;
       this.delayTimer = new DragInput.CountdownTimer(this.StartDelay, new System.Action(this.OnDelayFinished));
-      float current = this.Control.aZw.a;
+      float current = this.Control.Color.a;
       float difference = this.TargetValue - current;
       // The speed comes from the alpha at construction time, not at Start; fading 0.2 to 1.0 over
       // 2 seconds gives 0.4 per second. A duration of zero divides by zero.
@@ -54,14 +54,14 @@ namespace Racing {
       }
       if (this.isFading) {
         float step = this.speed * Time.deltaTime;
-        this.SetAlpha(this.Control, this.Control.aZw.a + step);
+        this.SetAlpha(this.Control, this.Control.Color.a + step);
         // The tween ends once alpha passes the target in the direction of travel, or at once when
         // the speed is zero, and the target is then set exactly.
-        bool reachedFromAbove = (this.speed < 0f) && this.Control.aZw.a <= this.TargetValue;
-        bool reachedFromBelow = (this.speed > 0f) && this.Control.aZw.a >= this.TargetValue;
+        bool reachedFromAbove = (this.speed < 0f) && this.Control.Color.a <= this.TargetValue;
+        bool reachedFromBelow = (this.speed > 0f) && this.Control.Color.a >= this.TargetValue;
         bool notMoving = !(this.speed < 0f) && !(this.speed > 0f);
         if (reachedFromAbove || reachedFromBelow || notMoving) {
-          this.Control.aZw.a = this.TargetValue;
+          this.Control.Color.a = this.TargetValue;
           this.isFading = false;
           // The hold timer is created and started only after the fade ends, so the hold counts
           // from that moment.
@@ -90,9 +90,9 @@ namespace Racing {
 
     private void SetAlpha(Magic.Gui.Unity.Controls.Control control, float alpha) {
       // Children take the same alpha value as the parent, not a value scaled by it.
-      control.aZw.a = alpha;
-      for (int index = 0; index < control.h().Count; index++) {
-        this.SetAlpha(control.h()[index], alpha);
+      control.Color.a = alpha;
+      for (int index = 0; index < control.GetSubviews().Count; index++) {
+        this.SetAlpha(control.GetSubviews()[index], alpha);
       }
     }
   }

@@ -30,7 +30,7 @@ namespace Racing
             // Replaces any click handler already on the button.
             this.toggleButton.OnClick = new Action<Button>(this.OnButtonClick);
             this.onToggle = onToggle;
-            this.canvas.azb = false;
+            this.canvas.IsVisible = false;
             this.onLayout = onLayout;
             // A negative value marks that no Update has run yet, so the first Update measures zero
             // elapsed time.
@@ -97,7 +97,7 @@ namespace Racing
             if (this.progress == 1f)
             {
                 this.targetOpen = false;
-                this.canvas.azb = true;
+                this.canvas.IsVisible = true;
                 return true;
             }
             return false;
@@ -108,7 +108,7 @@ namespace Racing
             // With nothing pending, a hidden menu (progress 0) opens and any other position
             // closes. Mid-transition, the pending direction is reversed.
             this.targetOpen = new bool?(!this.targetOpen.HasValue ? (this.progress == 0f) : !this.targetOpen.Value);
-            this.canvas.azb = true;
+            this.canvas.IsVisible = true;
             if (this.onToggle != null)
             {
                 this.onToggle();
@@ -135,7 +135,7 @@ namespace Racing
             }
             if ((this.targetOpen == true) || (this.progress == 1f))
             {
-                if (Splines.GameStateFlags.E() && !this.canvas.W() && !this.toggleButton.W())
+                if (Splines.GameStateFlags.E() && !this.canvas.IsClicked && !this.toggleButton.IsClicked)
                 {
                     this.ToggleTarget();
                 }
@@ -155,7 +155,7 @@ namespace Racing
                 // A forced call re-reads the layout and leaves progress unchanged. The hidden
                 // position is the bottom edge of the screen.
                 this.hiddenY = Screen.height;
-                this.shownY = this.canvas.m().y;
+                this.shownY = this.canvas.Bounds.y;
                 if (this.onLayout != null)
                 {
                     this.onLayout(this.shownY);
@@ -169,7 +169,7 @@ namespace Racing
             }
             // Linear interpolation: hiddenY 1080, shownY 600 and progress 0.5 give 840.
             this.canvas.c((this.hiddenY * (1f - this.progress)) + (this.shownY * this.progress));
-            this.canvas.azb = this.progress != 0f;
+            this.canvas.IsVisible = this.progress != 0f;
             if (this.indicator != null)
             {
                 // The argument goes from 0 when hidden to 180 when shown.

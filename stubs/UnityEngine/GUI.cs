@@ -16,11 +16,19 @@ namespace UnityEngine
         static GUI()
         {
             enabled = true;
+            color = Color.white;
+            matrix = Matrix4x4.identity;
         }
 
         public static bool enabled { get; set; }
 
         public static bool changed { get; set; }
+
+        /// <summary>The tint of what is drawn next (the recorded screen does not show it).</summary>
+        public static Color color { get; set; }
+
+        /// <summary>The transform of what is drawn next (recorded rects and hit tests leave it out).</summary>
+        public static Matrix4x4 matrix { get; set; }
 
         public static GUISkin skin
         {
@@ -32,6 +40,8 @@ namespace UnityEngine
         internal static void ResetState()
         {
             enabled = true;
+            color = Color.white;
+            matrix = Matrix4x4.identity;
             currentSkin = null;
             nextControlName = null;
         }
@@ -390,6 +400,14 @@ namespace UnityEngine
         public static int GetControlID(int hint, FocusType focus)
         {
             return ++controlCounter;
+        }
+
+        /// <summary>Rotates what is drawn next by angle degrees (clockwise on screen) around pivot (GUI points).</summary>
+        public static void RotateAroundPivot(float angle, Vector2 pivot)
+        {
+            Quaternion rotation = Quaternion.AngleAxis(angle, Vector3.forward);
+            Vector3 point = new Vector3(pivot.x, pivot.y, 0f);
+            GUI.matrix = Matrix4x4.TRS(point - (rotation * point), rotation, new Vector3(1f, 1f, 1f)) * GUI.matrix;
         }
 
         /// <summary>One object of the type per control id, kept across frames.</summary>

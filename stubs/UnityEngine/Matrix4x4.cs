@@ -22,6 +22,31 @@ namespace UnityEngine
 			}
 		}
 
+		public static Matrix4x4 identity
+		{
+			get { return TRS(Vector3.zero, Quaternion.identity, new Vector3(1f, 1f, 1f)); }
+		}
+
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+		{
+			float[] x = a.Values(), y = b.Values(), r = new float[16];
+			for (int row = 0; row < 4; row++)
+				for (int column = 0; column < 4; column++)
+					for (int k = 0; k < 4; k++)
+						r[(row * 4) + column] += x[(row * 4) + k] * y[(k * 4) + column];
+			Matrix4x4 m;
+			m.m00 = r[0]; m.m01 = r[1]; m.m02 = r[2]; m.m03 = r[3];
+			m.m10 = r[4]; m.m11 = r[5]; m.m12 = r[6]; m.m13 = r[7];
+			m.m20 = r[8]; m.m21 = r[9]; m.m22 = r[10]; m.m23 = r[11];
+			m.m30 = r[12]; m.m31 = r[13]; m.m32 = r[14]; m.m33 = r[15];
+			return m;
+		}
+
+		private float[] Values()
+		{
+			return new[] { m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33 };
+		}
+
 		/// <summary>Translation * rotation * scale.</summary>
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{

@@ -62,6 +62,13 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        /// <summary>Forgets the loaded assets that have been destroyed since.</summary>
+        public static void UnloadUnusedAssets()
+        {
+            foreach (string key in loaded.Where(pair => pair.Value == null).Select(pair => pair.Key).ToList())
+                loaded.Remove(key);
+        }
+
         internal static void Reset()
         {
             loaded.Clear();

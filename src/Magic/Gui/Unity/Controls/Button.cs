@@ -164,15 +164,15 @@ namespace Magic.Gui.Unity.Controls
 
       ////// Check textures, analyse the headers...
       Dictionary<string, string> borderOffsets = new Dictionary<string, string>();
-      Texture2D normalTexture = GuiHelper.ConvertTexture(this.AdaptedState, normalTextureFileName, borderOffsets, true);
-      Texture2D onNormalTexture = GuiHelper.ConvertTexture(this.AdaptedState, onNormalTextureFileName, true);
-      Texture2D activeTexture = GuiHelper.ConvertTexture(this.AdaptedState, activeTextureFileName, true);
-      Texture2D disabledTexture = GuiHelper.ConvertTexture(this.AdaptedState, disabledTextureFileName, true);
+      Texture2D normalTexture = GuiHelper.GetTextureImage(this.AdaptedState, normalTextureFileName, borderOffsets, true);
+      Texture2D onNormalTexture = GuiHelper.GetTextureImage(this.AdaptedState, onNormalTextureFileName, true);
+      Texture2D activeTexture = GuiHelper.GetTextureImage(this.AdaptedState, activeTextureFileName, true);
+      Texture2D disabledTexture = GuiHelper.GetTextureImage(this.AdaptedState, disabledTextureFileName, true);
       this.HeightGui.normal.background = normalTexture        ?? this.HeightGui.normal.background;
       // Hover and pressed states fall back to the normal texture when their own is missing.
       this.HeightGui.hover.background = onNormalTexture       ?? normalTexture ?? this.HeightGui.hover.background;
       this.HeightGui.active.background = activeTexture        ?? normalTexture ?? this.HeightGui.active.background;
-      GuiHelper.ReleaseReaderOps(borderOffsets, normalTexture, this.HeightGui.border);
+      GuiHelper.GetBorder(borderOffsets, normalTexture, this.HeightGui.border);
 
       ////// Apply the colors
       this.HeightGui.hover.textColor = 
@@ -226,7 +226,7 @@ namespace Magic.Gui.Unity.Controls
       }
 
       // Applies a default size of 65 by 22, presumably when the XML gives none.
-      this.ReshapeAttr(65, 22);
+      this.SetNewRect(65, 22);
     }
 
     /// <summary>
@@ -251,7 +251,7 @@ namespace Magic.Gui.Unity.Controls
 
       if (this.DisabledStyle != null)
       {
-        this.DisabledStyle.font = this.DisabledStyle.font;
+        this.DisabledStyle.font = this.HeightGui.font;
       }
     }
 
@@ -423,7 +423,7 @@ namespace Magic.Gui.Unity.Controls
 
       // The global flag also greys out the IMGUI button itself.
       GUI.enabled = GUI.enabled && !State.ButtonsDisabled;
-      GUI.SetNextControlName(this.RefData);
+      GUI.SetNextControlName(this.Id);
       bool result = !this.AutoRepeat ?
         GUI.Button(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.ContainsRef()), this.Adapt(this.HeightGui)) :
         GUI.RepeatButton(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.ContainsRef()), this.Adapt(this.HeightGui));
@@ -489,10 +489,10 @@ namespace Magic.Gui.Unity.Controls
       string onNormal = texturePath + textureTypeNameToDraw + "Over." + textureExtName;
       string active = texturePath + textureTypeNameToDraw + "Down." + textureExtName;
       string onDisabled = texturePath + textureTypeNameToDraw + "Disabled." + textureExtName;
-      Texture2D normalTexture = GuiHelper.ConvertTexture(this.AdaptedState, normal, true);
-      Texture2D onNormalTexture = GuiHelper.ConvertTexture(this.AdaptedState, onNormal, false);
-      Texture2D activeTexture = GuiHelper.ConvertTexture(this.AdaptedState, active, true);                  
-      Texture2D onDisabledTexture = GuiHelper.ConvertTexture(this.AdaptedState, onDisabled, false);
+      Texture2D normalTexture = GuiHelper.GetTextureImage(this.AdaptedState, normal, true);
+      Texture2D onNormalTexture = GuiHelper.GetTextureImage(this.AdaptedState, onNormal, false);
+      Texture2D activeTexture = GuiHelper.GetTextureImage(this.AdaptedState, active, true);                  
+      Texture2D onDisabledTexture = GuiHelper.GetTextureImage(this.AdaptedState, onDisabled, false);
       this.HeightGui.normal.background = normalTexture       ?? this.HeightGui.normal.background;
       this.HeightGui.hover.background = onNormalTexture      ?? normalTexture ?? this.HeightGui.hover.background;
       this.HeightGui.active.background = activeTexture       ?? normalTexture ?? this.HeightGui.active.background;

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Magic.Common.Util.Debug;
 using System.Xml;
-using Ski.Physic;
 using Magic.Gui.Unity.Reader;
-using Magic.Gui.Unity.Util;
 using UnityEngine;
 
 namespace Magic.Gui.Unity.Controls {
@@ -33,9 +30,9 @@ namespace Magic.Gui.Unity.Controls {
           // A button alone in its group never clears others, so it can be switched on and off
           // freely.
           if (selected && !IsSoleInGroup) {
-            // Turning one button on walks the tree from the control returned by n() and clears
+            // Turning one button on walks the tree from the layout root (RootParent) and clears
             // every other selected button in the same group.
-            this.DeselectOthers(this.n());
+            this.DeselectOthers(this.RootParent);
           }
         }
       }
@@ -43,28 +40,28 @@ namespace Magic.Gui.Unity.Controls {
 
     public override void ReadAttributes() {
       base.ReadAttributes();
-      GuiReader.A(this.BAZ, "groupName", out GroupName, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "groupName", out GroupName, string.Empty);
       // This writes the backing field directly, so a button selected in markup does not deselect
       // its group while being read.
-      GuiReader.A(this.BAZ, "selected", out selected, false);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "selected", out selected, false);
       string selectedSkin;
-      GuiReader.A(this.BAZ, "selectedSkin", out selectedSkin, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "selectedSkin", out selectedSkin, string.Empty);
       string selectedColor;
-      GuiReader.A(this.BAZ, "selectedColor", out selectedColor, string.Empty);
-      Texture2D selectedTexture = GuiHelper.A(this.P(), selectedSkin, true);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "selectedColor", out selectedColor, string.Empty);
+      Texture2D selectedTexture = GuiHelper.GetTextureImage(this.AdaptedState, selectedSkin, true);
       RadioButton self = this;
       // The selected look copies the normal style but shows the pressed background; a selectedSkin
       // texture, when found, replaces that background and may recolour the text.
-      GUIStyle style = new GUIStyle(this.BaC);
-      style.normal.background = this.BaC.active.background;
-      style.hover.background = this.BaC.active.background;
+      GUIStyle style = new GUIStyle(this.HeightGui);
+      style.normal.background = this.HeightGui.active.background;
+      style.hover.background = this.HeightGui.active.background;
       self.selectedStyle = style;
       if (selectedTexture != null) {
         this.selectedStyle.normal.background = selectedTexture;
         this.selectedStyle.hover.background = selectedTexture;
         if (!string.IsNullOrEmpty(selectedColor)) {
           GUIStyleState normalState = this.selectedStyle.normal;
-          Color color = GuiHelper.a(selectedColor);
+          Color color = GuiHelper.ConvertHexTo(selectedColor);
           this.selectedStyle.hover.textColor = color;
           normalState.textColor = color;
         }
@@ -75,39 +72,39 @@ namespace Magic.Gui.Unity.Controls {
       base.ReloadStyle();
       // The selected style is a separate copy, so its font size has to follow the base style after
       // every reload.
-      this.selectedStyle.fontSize = this.BaC.fontSize;
+      this.selectedStyle.fontSize = this.HeightGui.fontSize;
     }
 
     protected override void DrawControl() {
       bool enabled = true;
-      if (!((Control)this).I() || this.P().IsDisabledByModalState || State.ButtonsDisabled) {
+      if (!this.Enabled || this.AdaptedState.IsDisabledByModalState || State.ButtonsDisabled) {
         if (this.DisabledStyle != null) {
           UnityEngine.GUI.enabled = true;
-          UnityEngine.GUI.Box(this.azO, this.I(), this.DisabledStyle);
+          UnityEngine.GUI.Box(this.Bounds, this.Text, this.DisabledStyle);
           return;
         }
         enabled = false;
       }
-      if (this.aZY) {
+      if (this._hiddenValue) {
         UnityEngine.GUI.enabled = true;
-        UnityEngine.GUI.Label(this.azO, this.I(), this.BaC);
-        this.DrawOutline(this.BaC);
+        UnityEngine.GUI.Label(this.Bounds, this.Text, this.HeightGui);
+        this.DrawOutline(this.HeightGui);
         return;
       }
       UnityEngine.GUI.enabled = UnityEngine.GUI.enabled && !State.ButtonsDisabled;
-      UnityEngine.GUI.SetNextControlName(this.K());
-      bool clicked = UnityEngine.GUI.Button(this.azO, new UnityEngine.GUIContent(this.I(), !enabled ? string.Empty : this.p()), !Selected ? ((Control)this).A(this.BaC) : this.selectedStyle);
-      this.DrawOutline(this.BaC);
+      UnityEngine.GUI.SetNextControlName(this.Id);
+      bool clicked = UnityEngine.GUI.Button(this.Bounds, new UnityEngine.GUIContent(this.Text, !enabled ? string.Empty : this.ContainsRef()), !Selected ? this.Adapt(this.HeightGui) : this.selectedStyle);
+      this.DrawOutline(this.HeightGui);
       if (clicked && !State.ButtonsDeactivated) {
         // A click only toggles an unselected button or a sole one; clicking an already selected
-        // group member does nothing unless the W() condition holds while an action is pending.
+        // group member does nothing unless the pointer is held on it while an action is pending.
         bool toggle = (clicked && !Selected) || IsSoleInGroup;
-        if (toggle || this.RootNode.GuiAction != null && this.W()) {
+        if (toggle || RootNode.GuiAction != null && this.IsClicked) {
           Selected = !Selected;
           if (this.OnClick != null) {
             // The click handler is queued on the root node rather than called here, so it runs
             // outside this draw pass.
-            this.RootNode.GuiAction = new System.Action(this.InvokeClick);
+            RootNode.GuiAction = new System.Action(this.InvokeClick);
           }
           if (!string.IsNullOrEmpty(this.ClickSoundName)) {
             GameObject soundObject = GameObject.Find(this.ClickSoundName);
@@ -122,20 +119,20 @@ namespace Magic.Gui.Unity.Controls {
     protected override void ApplyStyleFont(int width, int height, bool rescale) {
       base.ApplyStyleFont(width, height, rescale);
       // Group membership is settled at layout time: an empty group name, or no other button with
-      // the same name under n(), makes this button sole.
-      IsSoleInGroup = string.IsNullOrEmpty(GroupName) || !this.HasGroupMember(this, this.n());
+      // the same name under the layout root, makes this button sole.
+      IsSoleInGroup = string.IsNullOrEmpty(GroupName) || !this.HasGroupMember(this, this.RootParent);
     }
 
     public override void SetTextures(string name, string extension) {
       base.SetTextures(name, extension);
-      this.selectedStyle = new GUIStyle(this.BaC);
+      this.selectedStyle = new GUIStyle(this.HeightGui);
       string folder = "Textures/";
       string path = folder + name + "Selected." + extension;
-      Texture2D selectedTexture = GuiHelper.A(this.P(), path, false);
+      Texture2D selectedTexture = GuiHelper.GetTextureImage(this.AdaptedState, path, false);
       // Without a "<name>Selected" texture the selected style falls back to the pressed
       // background.
-      this.selectedStyle.normal.background = selectedTexture ?? this.BaC.active.background;
-      this.selectedStyle.hover.background = selectedTexture ?? this.BaC.active.background;
+      this.selectedStyle.normal.background = selectedTexture ?? this.HeightGui.active.background;
+      this.selectedStyle.hover.background = selectedTexture ?? this.HeightGui.active.background;
     }
 
     public override string ToString() {
@@ -150,13 +147,13 @@ namespace Magic.Gui.Unity.Controls {
       RadioButton radioButton;
       // Searches depth first for another radio button with the anchor's group name; the anchor
       // itself never counts.
-      return (radioButton = (object)control as RadioButton) != null && (radioButton != anchor && radioButton.GroupName == anchor.GroupName) || control.h().Any(child => this.HasGroupMember(anchor, child));
+      return (radioButton = (object)control as RadioButton) != null && (radioButton != anchor && radioButton.GroupName == anchor.GroupName) || control.GetSubviews().Any(child => this.HasGroupMember(anchor, child));
     }
 
     private void DeselectOthers(Control parent) {
       if (parent != null && !string.IsNullOrEmpty(GroupName) && !IsSoleInGroup) {
         Control child;
-        using (List<Control>.Enumerator enumerator = parent.h().GetEnumerator()) {
+        using (List<Control>.Enumerator enumerator = parent.GetSubviews().GetEnumerator()) {
           while (enumerator.MoveNext()) {
             child = enumerator.Current;
             RadioButton radioButton = (object)child as RadioButton;

@@ -49,19 +49,19 @@ namespace Magic.Gui.Unity.Controls
 			// treated as vertical.
 			IsHorizontal = aXml.Name == "mx:HSlider";
 
-			GuiReader.FetchAttributeValueFloat(aXml, "minimum", out MinValue, 0);
-			GuiReader.FetchAttributeValueFloat(aXml, "maximum", out MaxValue, 10);
-			GuiReader.FetchAttributeValueFloat(aXml, "snapInterval", out SnapInterval, 0);
+			GuiReader.AssignIfHasAttribute(aXml, "minimum", out MinValue, 0);
+			GuiReader.AssignIfHasAttribute(aXml, "maximum", out MaxValue, 10);
+			GuiReader.AssignIfHasAttribute(aXml, "snapInterval", out SnapInterval, 0);
 			// The default value falls back to MinValue, so "minimum" must be read before "value".
-			GuiReader.FetchAttributeValueFloat(aXml, "value", out Value, MinValue);
+			GuiReader.AssignIfHasAttribute(aXml, "value", out Value, MinValue);
 			string aThumbUpStyle;
-			GuiReader.FetchAttributeValueString(aXml, "thumbUpSkin", out aThumbUpStyle, string.Empty);
+			GuiReader.AssignIfHasAttribute(aXml, "thumbUpSkin", out aThumbUpStyle, string.Empty);
 			string aThumbOverStyle;
-			GuiReader.FetchAttributeValueString(aXml, "thumbOverSkin", out aThumbOverStyle, string.Empty);
+			GuiReader.AssignIfHasAttribute(aXml, "thumbOverSkin", out aThumbOverStyle, string.Empty);
 			string aThumbDownStyle;
-			GuiReader.FetchAttributeValueString(aXml, "thumbDownSkin", out aThumbDownStyle, string.Empty);
+			GuiReader.AssignIfHasAttribute(aXml, "thumbDownSkin", out aThumbDownStyle, string.Empty);
 			string aTrackStyle;
-			GuiReader.FetchAttributeValueString(aXml, "trackSkin", out aTrackStyle, string.Empty);
+			GuiReader.AssignIfHasAttribute(aXml, "trackSkin", out aTrackStyle, string.Empty);
 
 			mStyleTrack = GuiHelper.GetBuiltinStyle("horizontalslider");
 			mStyleThumb = GuiHelper.GetBuiltinStyle("horizontalsliderthumb");
@@ -73,9 +73,9 @@ namespace Magic.Gui.Unity.Controls
 				return;
 			}
 
-			var aTextureThumbUp = GuiHelper.GetTextureImage(State, aThumbUpStyle, aStyles, true);
-			var aTextureThumbOver = GuiHelper.GetTextureImage(State, aThumbOverStyle, aStyles, true);
-			var aTextureThumbDown = GuiHelper.GetTextureImage(State, aThumbDownStyle, aStyles, true);
+			var aTextureThumbUp = GuiHelper.GetTextureImage(AdaptedState, aThumbUpStyle, aStyles, true);
+			var aTextureThumbOver = GuiHelper.GetTextureImage(AdaptedState, aThumbOverStyle, aStyles, true);
+			var aTextureThumbDown = GuiHelper.GetTextureImage(AdaptedState, aThumbDownStyle, aStyles, true);
 
 			// Each skin replaces the builtin background only if its texture loaded; otherwise the
 			// builtin look stays.
@@ -89,7 +89,7 @@ namespace Magic.Gui.Unity.Controls
 				mThumbSize = new Vector2(aTextureThumbUp.width, aTextureThumbUp.height);
 			}
 
-			var aTexture = GuiHelper.GetTextureImage(State, aTrackStyle, aStyles, true);
+			var aTexture = GuiHelper.GetTextureImage(AdaptedState, aTrackStyle, aStyles, true);
 			mStyleTrack.normal.background = aTexture ?? mStyleTrack.normal.background;
 
 			if (aTexture != null)
@@ -113,7 +113,7 @@ namespace Magic.Gui.Unity.Controls
 				// A vertical slider is laid out as a horizontal one with width and height swapped
 				// and the origin moved down by the old height. It is then rotated by 270 degrees,
 				// so the drawing code can stay horizontal.
-				DisplayRect = new Rect(DisplayRect.x, DisplayRect.y + DisplayRect.height, DisplayRect.height, DisplayRect.width);
+				Bounds = new Rect(Bounds.x, Bounds.y + Bounds.height, Bounds.height, Bounds.width);
 				SetRotation(270, false);
 			}
 
@@ -122,10 +122,10 @@ namespace Magic.Gui.Unity.Controls
 				// Track height equals the thumb texture height, scaled by control height over
 				// design height unless in full design. Example: a 24 px texture with a 80/160
 				// ratio gives 12.
-				var aHeight = mStyleThumb.normal.background.height * (IsFullDesign ? 1f : (GetRect().height / ParentRootNode.DesignDisplayRect.height));
+				var aHeight = mStyleThumb.normal.background.height * (IsFullDesign ? 1f : (Bounds.height / RootParent.DesignDisplayRect.height));
 				// Keeps the strip centred on the original middle line.
-				DisplayRect.y = DisplayRect.y + 0.5f * DisplayRect.height - 0.5f * aHeight;
-				DisplayRect.height = aHeight;
+				Bounds.y = Bounds.y + 0.5f * Bounds.height - 0.5f * aHeight;
+				Bounds.height = aHeight;
 			}
 
 			if (!IsFullDesign)
@@ -134,14 +134,14 @@ namespace Magic.Gui.Unity.Controls
 				{
 					// Scales the thumb uniformly to the control height. Example: a 20x40 thumb on
 					// a rect 20 high becomes 10x20.
-					var aSizeRatio = GetRect().height / mThumbSize.y;
+					var aSizeRatio = Bounds.height / mThumbSize.y;
 					mStyleThumb.fixedWidth = mThumbSize.x * aSizeRatio;
 					mStyleThumb.fixedHeight = mThumbSize.y * aSizeRatio;
 				}
 
 				if (mStyleThumbSize.y != -1)
 				{
-					mStyleTrack.fixedHeight = mStyleThumbSize.y * GetRect().height / ParentRootNode.DesignDisplayRect.height;
+					mStyleTrack.fixedHeight = mStyleThumbSize.y * Bounds.height / RootParent.DesignDisplayRect.height;
 				}
 			}
 		}
@@ -156,16 +156,16 @@ namespace Magic.Gui.Unity.Controls
 			base.ResetDragState();
 		}
 
-		public override void DrawSlider()
+		public override void Render()
 		{
-			base.DrawSlider();
-			if (Disabled)
+			base.Render();
+			if (!Enabled)
 			{
 				// Forcing GUI.enabled draws the disabled slider with its own skins. Labels are
 				// used so the slider takes no input.
 				GUI.enabled = true;
-				GUI.Label(DisplayRect, string.Empty, mStyleTrack);
-				var aThumbRect = new Rect(DisplayRect);
+				GUI.Label(Bounds, string.Empty, mStyleTrack);
+				var aThumbRect = new Rect(Bounds);
 				// Thumb offset is proportional to the value. Example: width 200, thumb 20, value 5
 				// in 0..10 gives x + 90.
 				aThumbRect.x += (aThumbRect.width - mStyleThumb.fixedWidth) * (Value - MinValue) / (MaxValue - MinValue);
@@ -175,13 +175,13 @@ namespace Magic.Gui.Unity.Controls
 				mMouseClicked = false;
 				return;
 			}
-			GUI.SetNextControlName(GetId());
+			GUI.SetNextControlName(Id);
 			var aMouseClicked = HasTouchInput();
 			if (!mSliding)
 			{
 				// A drag starts only on the frame a touch begins inside the rect. A touch that
 				// starts elsewhere and slides in does not start one.
-				mSliding = Clickable && aMouseClicked && !mMouseClicked && DisplayRect.Contains(GetMousePosition());
+				mSliding = Clickable && aMouseClicked && !mMouseClicked && Bounds.Contains(RootNode.MousePosition);
 			}
 			else
 			{
@@ -190,7 +190,7 @@ namespace Magic.Gui.Unity.Controls
 			}
 			mMouseClicked = aMouseClicked;
 			// HorizontalSlider is also used for vertical sliders, because the layout rotates them.
-			var aValue = GUI.HorizontalSlider(GetRect(), Value, MinValue, MaxValue, mStyleTrack, GenStyle(mStyleThumb));
+			var aValue = GUI.HorizontalSlider(Bounds, Value, MinValue, MaxValue, mStyleTrack, Adapt(mStyleThumb));
 			if (Value != aValue)
 			{
 				Value = aValue;

@@ -259,18 +259,18 @@ namespace Magic.Gui.Unity.Controls
       string focus;
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "borderSkin", out border, string.Empty);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "focusSkin", out focus, string.Empty);
-      Texture2D borderTexture = GuiHelper.ConvertTexture(this.AdaptedState, border, borderOffsets, true);
-      Texture2D focusSkin = GuiHelper.ConvertTexture(this.AdaptedState, focus, borderOffsets, true);
+      Texture2D borderTexture = GuiHelper.GetTextureImage(this.AdaptedState, border, borderOffsets, true);
+      Texture2D focusSkin = GuiHelper.GetTextureImage(this.AdaptedState, focus, borderOffsets, true);
       this.HeightGui.normal.background = borderTexture     ?? this.HeightGui.normal.background;
       this.HeightGui.hover.background = focusSkin           ?? this.HeightGui.hover.background;
       this.HeightGui.focused.background = focusSkin         ?? this.HeightGui.focused.background;
       this.HeightGui.onNormal.background = focusSkin        ?? this.HeightGui.onNormal.background;
       if (borderTexture != null)
       {
-        GuiHelper.ReleaseReaderOps(borderOffsets, borderTexture, this.HeightGui.border);
+        GuiHelper.GetBorder(borderOffsets, borderTexture, this.HeightGui.border);
       }
       // Applies a default size of 160 by 22, presumably when the XML gives none.
-      this.ReshapeAttr(160, 22);
+      this.SetNewRect(160, 22);
     }
 
     /// <summary>
@@ -289,7 +289,7 @@ namespace Magic.Gui.Unity.Controls
       if (this.ConstraintType == "digits")
       {
         // Digits mode instead strips every non-digit from the whole text.
-        this.TextSet(Regex.Replace(this.Text, "\\D", string.Empty));
+        this.Text = Regex.Replace(this.Text, "\\D", string.Empty);
       }
       else if (this.ConstraintType == "nickname")
       {
@@ -300,7 +300,7 @@ namespace Magic.Gui.Unity.Controls
           lastTypedChar == '_';
         if (!isAllowed)
         {
-          this.TextSet(this.Text.Substring(0, this.Text.Length - 1));
+          this.Text = this.Text.Substring(0, this.Text.Length - 1);
         }
       }
       else if (this.ConstraintType == "email")
@@ -316,7 +316,7 @@ namespace Magic.Gui.Unity.Controls
 
         if (!isAllowed)
         {
-          this.TextSet(this.Text.Substring(0, this.Text.Length - 1));
+          this.Text = this.Text.Substring(0, this.Text.Length - 1);
         }
       }
       else if (this.ConstraintType == "zip")
@@ -330,13 +330,13 @@ namespace Magic.Gui.Unity.Controls
 
         if (!isAllowed)
         {
-          this.TextSet(this.Text.Substring(0, this.Text.Length - 1));
+          this.Text = this.Text.Substring(0, this.Text.Length - 1);
         }
       }
       else
       {
         // Without a known constraint, only line breaks are removed so the field stays single-line.
-        this.TextSet(this.Text.Replace("\n", string.Empty));
+        this.Text = this.Text.Replace("\n", string.Empty);
       }
     }
 
@@ -361,10 +361,10 @@ namespace Magic.Gui.Unity.Controls
       //// Assign the reference of another programmed element
       if (this._enterState == null && !string.IsNullOrEmpty(this._enterStateId))
       {
-        this._enterState = this.RootState().GetControlById<Button>(this._enterStateId);
+        this._enterState = this.RootParent.GetControlById<Button>(this._enterStateId);
         if (this._enterState == null)
         {
-          global::Utilities.AppGlobals.LogErrorCategory(LogCat.GUI, string.Format("Failed to set '{0}' as button enter for input '{1}'", this._enterStateId, this.RefData), null);
+          global::Utilities.AppGlobals.LogErrorCategory(LogCat.GUI, string.Format("Failed to set '{0}' as button enter for input '{1}'", this._enterStateId, this.Id), null);
         }
 
         this._enterStateId = string.Empty;
@@ -454,8 +454,8 @@ namespace Magic.Gui.Unity.Controls
       Color? cachedSelectionColor = null;
       if (this._focusTextColor.HasValue || this._selectionTextColor.HasValue)
       {
-        cachedCursorColor = MagicApplication.GetApplication().GuiSkin.settings.cursorColor;
-        cachedSelectionColor = MagicApplication.GetApplication().GuiSkin.settings.selectionColor;
+        cachedCursorColor = State.FetchOrCreate<MagicApplication>().GuiSkin.settings.cursorColor;
+        cachedSelectionColor = State.FetchOrCreate<MagicApplication>().GuiSkin.settings.selectionColor;
         GUI.skin.settings.cursorColor = this._focusTextColor.HasValue ?
           this._focusTextColor.Value : GUI.skin.settings.cursorColor;
         GUI.skin.settings.selectionColor = this._selectionTextColor.HasValue ?
@@ -466,10 +466,10 @@ namespace Magic.Gui.Unity.Controls
       if (this.Text == null)
       {
         // GUI.TextField cannot take a null string, so an unset text is drawn as empty.
-        this.TextSet(string.Empty);
+        this.Text = string.Empty;
       }
 
-      GUI.SetNextControlName(this.RefData);
+      GUI.SetNextControlName(this.Id);
       // The field returns the edited string every frame; comparing it with Text below is how a
       // change is detected, so Text must not be null here.
       this._toDisplayText = !this.IsPassword ? 
@@ -481,7 +481,7 @@ namespace Magic.Gui.Unity.Controls
       if (this._setFocus)
       {
         this._setFocus = false;
-        GUI.FocusControl(this.RefData);
+        GUI.FocusControl(this.Id);
         // The editor is kept so OnFocusLost can tell it that focus went away.
         this._textEditor = (TextEditor)GUIUtility.GetStateObject(typeof(TextEditor), GUIUtility.keyboardControl);
         this._textEditor.SelectNone();
@@ -493,12 +493,12 @@ namespace Magic.Gui.Unity.Controls
       // unfocused.
       if (this.OnFocusChanged != null)
       {
-        if (GUI.GetNameOfFocusedControl() == this.RefData && !this._hasFocus)
+        if (GUI.GetNameOfFocusedControl() == this.Id && !this._hasFocus)
         {
           this._hasFocus = true;
           this.OnFocusChanged(this._hasFocus);          
         }
-        else if (GUI.GetNameOfFocusedControl() != this.RefData && this._hasFocus)
+        else if (GUI.GetNameOfFocusedControl() != this.Id && this._hasFocus)
         {
           this._hasFocus = false;
           this.OnFocusChanged(this._hasFocus);          
@@ -511,7 +511,7 @@ namespace Magic.Gui.Unity.Controls
         // restores them there.
         this._cursorIndex = this._toDisplayText.Length;
         this._selectIndex = this._toDisplayText.Length;
-        this.TextSet(this._toDisplayText);
+        this.Text = this._toDisplayText;
         // Remembers the keyboard control that was focused when editing began; it stays set until
         // focus moves away and OnEditEnded fires.
         if (this._guiFocusId == null)
@@ -526,7 +526,7 @@ namespace Magic.Gui.Unity.Controls
         //// there may have been restrictions
         if (this.Text != null && this.Text.Length > this.MaxChars)
         {
-          this.TextSet(this.Text.Substring(0, this.MaxChars));
+          this.Text = this.Text.Substring(0, this.MaxChars);
         }
       }
       else if (this._guiFocusId != null)
@@ -552,7 +552,7 @@ namespace Magic.Gui.Unity.Controls
 
       // Enter fires the linked button only if it is enabled, has Status set and has a click
       // action.
-      if (this._enterState != null && this._enterState.Enabled && this._enterState.Status &&
+      if (this._enterState != null && this._enterState.Enabled && this._enterState.IsActive() &&
         this._enterState.OnClick != null)
       {
         // Requires KeyUp of Return while this field still holds the focus recorded at edit start,
