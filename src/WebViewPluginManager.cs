@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utilities;
 
 /// <summary>
 /// Shows a web page in the native web view over the game; the state is attached while the page is
@@ -14,7 +13,7 @@ public class WebViewPluginManager : State
     /// </summary>
     public void J(string url)
     {
-        AppGlobals.TraceCategory(LogCat.GUI, "WebViewPluginManager: open " + url, null);
+        Debug.Log("WebViewPluginManager: open " + url);
         if (this.view == null)
         {
             this.view = new WebView();
