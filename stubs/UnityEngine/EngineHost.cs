@@ -390,7 +390,8 @@ namespace UnityEngine
                 LoadLevelNow(name);
         }
 
-        /// <summary>Destroys every object not kept by DontDestroyOnLoad, then builds the registered scene.</summary>
+        /// <summary>Destroys every object not kept by DontDestroyOnLoad, then builds the registered scene (scenes the
+        /// host did not register have no content).</summary>
         private static void LoadLevelNow(string name)
         {
             foreach (Object o in Object.All.ToArray())
@@ -399,14 +400,12 @@ namespace UnityEngine
                 if (go != null && !go.destroyed && go.transform.parent == null && !go.keepOnLoad)
                     go.DestroyNow();
             }
-            Action create;
-            if (!scenes.TryGetValue(name, out create))
-            {
-                Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-                return;
-            }
             Application.loadedLevelName = name;
-            create();
+            Action create;
+            if (scenes.TryGetValue(name, out create))
+                create();
+            else
+                Debug.Log("Application.LoadLevel: level '" + name + "' has no scene here; nothing is built");
         }
 
         internal static void AddLog(string line)
