@@ -220,7 +220,7 @@ public abstract class Hud : State
 			ResetControls();
 		}
 		camSkier = raceMode.RaceWorld.getCamSkier();
-		playerName = Localizer.C(camSkier.Race.SkiSetup.awP);
+		playerName = Localizer.Translate(camSkier.Race.SkiSetup.awP);
 	}
 	
 	public override void UpdateOrdered()
@@ -434,7 +434,7 @@ public abstract class Hud : State
 	public virtual void initHud()
 	{
 		AppGlobals.LogCategory(LogCat.HUD, "initHud");
-		raceMode = State.ar<ModeGameRace>();
+		raceMode = State.FetchOrCreate<ModeGameRace>();
 		liveControls = null;
 	}
 	
@@ -467,7 +467,7 @@ public abstract class Hud : State
 		camSkier = raceMode.RaceWorld.getCamSkier();
 		if (isReplay)
 		{
-            if (State.ar<OfflineProfileManager>().isShowControls)
+            if (State.FetchOrCreate<OfflineProfileManager>().isShowControls)
             {
                 ((Game.ReplayHud)liveControls).setCamSkierControl(camSkier.GetData());
             }

@@ -21,14 +21,14 @@ public class MagicGame : MagicApplication
         base.a();
         this.readStrings();
         this.ApplySoundVolumes();
-        ControlNode.aR().d(State.ar<MenuBarManager>());
-        State.ar<ModeMenu>().GotoModePlayAction = new Action(this.GotoModePlay);
-        State.ar<ModePlay>().GotoModeMenuAction = new Action(this.GotoModeMenu);
+        ControlNode.Instance.AddChild(State.FetchOrCreate<MenuBarManager>());
+        State.FetchOrCreate<ModeMenu>().GotoModePlayAction = new Action(this.GotoModePlay);
+        State.FetchOrCreate<ModePlay>().GotoModeMenuAction = new Action(this.GotoModeMenu);
     }
 
-    public override void A(object obj, ref bool flag)
+    public override void HandleEvent(object obj, ref bool flag)
     {
-        base.A(obj, ref flag);
+        base.HandleEvent(obj, ref flag);
     }
 
     public override void UpdateOrdered()
@@ -54,13 +54,13 @@ public class MagicGame : MagicApplication
     {
         this.readStrings();
         Utilities.Localizer.b();
-        Magic.Gui.Unity.Controls.Control.A(ControlNode.aR());
+        Magic.Gui.Unity.Controls.Control.A(ControlNode.Instance);
     }
 
     public void ApplySoundVolumes()
     {
         UnityEngine.AudioListener.volume = this.GetSoundVolume("VOLUME");
-        SoundGroupManager soundGroup = State.ar<SoundGroupManager>();
+        SoundGroupManager soundGroup = State.FetchOrCreate<SoundGroupManager>();
         float value = this.GetSoundVolume(SoundGroupManager.SoundGroup.AMBIENCE.ToString());
         soundGroup.a(SoundGroupManager.SoundGroup.AMBIENCE, value);
         soundGroup.a(SoundGroupManager.SoundGroup.MUSIC, this.GetSoundVolume(SoundGroupManager.SoundGroup.MUSIC.ToString()));
@@ -74,14 +74,14 @@ public class MagicGame : MagicApplication
     /// </summary>
     private float GetSoundVolume(string id)
     {
-        SoundGroupPair pair = State.ar<UserConfigManager>().Config.SoundVolumes.Find(p => p.Id == id) ?? Nullables.ConfigLoader.B<XmlUserConfig>().SoundVolumes.Find(p => p.Id == id);
+        SoundGroupPair pair = State.FetchOrCreate<UserConfigManager>().Config.SoundVolumes.Find(p => p.Id == id) ?? Nullables.ConfigLoader.B<XmlUserConfig>().SoundVolumes.Find(p => p.Id == id);
         return (pair != null) ? pair.Value : 1f;
     }
 
     private void readStrings()
     {
-        XmlUserConfig config = State.ar<UserConfigManager>().Config;
-        GameArgumentsBase game = State.ar<GameArgumentsBase>();
+        XmlUserConfig config = State.FetchOrCreate<UserConfigManager>().Config;
+        GameArgumentsBase game = State.FetchOrCreate<GameArgumentsBase>();
         XmlAppEdition edition = game.Edition;
         Utilities.Localizer.C();
         Utilities.Localizer.A("language", config.Language);

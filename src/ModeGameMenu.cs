@@ -59,13 +59,13 @@ public class ModeGameMenu : ModeMenu
 		instance.InitializeColors();
 		// Re-enters the previously recorded state when there is one, otherwise starts at the main
 		// menu.
-		base.d(this.aWV ?? State.ar<StateGameMenuMain>());
+		base.AddChild(this.aWV ?? State.FetchOrCreate<StateGameMenuMain>());
 		this.B("Menu", false);
 	}
 
-	public override void OnBackPressed(object sender, ref bool handled)
+	public override void ConsumeBackKey(ref bool handled)
 	{
-		base.OnBackPressed(sender, ref handled);
+		base.ConsumeBackKey(ref handled);
 	}
 
 	protected override void OnLateEnable()

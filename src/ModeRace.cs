@@ -39,9 +39,9 @@ public abstract class ModeRace : ModePlay
 		}
 	}
 
-	public override void Enter()
+	public override void OnEnter()
 	{
-		base.Enter();
+		base.OnEnter();
 		this.CurrentGameMode = GameMode.DEFAULT;
 		this.pausedTimeScale = 1f;
 		LevelOfDetail.Enabled = false;

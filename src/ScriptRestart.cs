@@ -13,7 +13,7 @@ public class ScriptRestart : MagicBehaviour
     {
         // Takes the current ControlNode instance as the one to keep before the duplicates are
         // removed.
-        ControlNode.Get().AwakeControlNode();
+        ControlNode.Instance.AwakeControlNode();
 
         Localizer.Reset();
 
@@ -21,7 +21,7 @@ public class ScriptRestart : MagicBehaviour
         {
             // Any ControlNode other than that instance is destroyed immediately, so the reloaded
             // scene finds only one.
-            if (other != ControlNode.Get())
+            if (other != ControlNode.Instance)
             {
                 GameObject.DestroyImmediate(other.gameObject);
             }

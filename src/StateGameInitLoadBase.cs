@@ -10,9 +10,9 @@ public class StateGameInitLoadBase : StateInitLoad
     base.OnStart();
 
     // Profile, offline profile and user config managers are added after the base startup has run.
-    ControlNode.aR().d(State.ar<ProfileManager>());
-    ControlNode.aR().d(State.ar<OfflineProfileManager>());
-    ControlNode.aR().d(State.ar<UserConfigManager>());
+    ControlNode.Instance.AddChild(State.FetchOrCreate<ProfileManager>());
+    ControlNode.Instance.AddChild(State.FetchOrCreate<OfflineProfileManager>());
+    ControlNode.Instance.AddChild(State.FetchOrCreate<UserConfigManager>());
   }
   
   protected override void OnAssetLoadFailed(string bundleName)

@@ -21,7 +21,7 @@ public class StateGameMenuBar : StateMenuBar
     }
 
     // aH runs on the queue manager before the save state is opened.
-    State.ar<StateQueueManager>().aH();
+    State.FetchOrCreate<StateQueueManager>().aH();
     state.aK<StateGameSaveGame>().y();
   }
 }

@@ -23,7 +23,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
         // pause state does not stack on top of it.
         if (this.A((ControlNode node) => node is StateGameMobileRaceControlHint) != null)
         {
-            this.e(State.ar<StateGameMobileRaceControlHint>());
+            this.e(State.FetchOrCreate<StateGameMobileRaceControlHint>());
         }
         base.PauseRace();
     }
@@ -53,7 +53,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
                     // A line break goes before every entry except the first, so the text never
                     // starts or ends with an empty line.
                     if (skipEnter) text = text + "\n";
-                    text = text + global::Utilities.Localizer.C("StateNotificationPopup.TextDesc.Decryptor").Replace("%name%", global::Utilities.Localizer.C(name)).Replace("%ski%", ski);
+                    text = text + global::Utilities.Localizer.Translate("StateNotificationPopup.TextDesc.Decryptor").Replace("%name%", global::Utilities.Localizer.Translate(name)).Replace("%ski%", ski);
                     skipEnter = true;
                 }
             }
@@ -62,10 +62,10 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
         // Nothing is enqueued when no ghost qualified, so no empty popup appears.
         if (!String.IsNullOrEmpty(text))
         {
-            StateNotificationPopup popup = State.ar<StateNotificationPopup>();
+            StateNotificationPopup popup = State.FetchOrCreate<StateNotificationPopup>();
             StateNotificationPopup.NotificationData notification = new StateNotificationPopup.NotificationData();
             notification.Message = text;
-            notification.IconPath = global::Utilities.Localizer.C("StateNotificationPopup.IconPath.Decryptor");
+            notification.IconPath = global::Utilities.Localizer.Translate("StateNotificationPopup.IconPath.Decryptor");
             popup.EnqueueNotification(notification);
         }
     }
@@ -97,7 +97,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
         // ghosts.
         UpdateDescripredTraining();
 
-        mobileHud = State.ar<Hud>() as MobileHud;
+        mobileHud = State.FetchOrCreate<Hud>() as MobileHud;
 
         global::RaceControls.ControlSchemeSelector liveControls = raceMode.LiveControls as global::RaceControls.ControlSchemeSelector;
 
@@ -173,7 +173,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
         // The hint must go before the base call sets the HUD to STARTING.
         if (this.A((ControlNode node) => node is StateGameMobileRaceControlHint) != null)
         {
-            this.e(State.ar<StateGameMobileRaceControlHint>());
+            this.e(State.FetchOrCreate<StateGameMobileRaceControlHint>());
         }
         base.StartRace();
     }

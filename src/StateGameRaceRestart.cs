@@ -10,7 +10,7 @@ public class StateGameRaceRestart : State
 	public override void OnEnter()
 	{
 		base.OnEnter();
-		ModeGameRace modeGameRace = State.ar<ModeGameRace>();
+		ModeGameRace modeGameRace = State.FetchOrCreate<ModeGameRace>();
 		modeGameRace.aE();
 		modeGameRace.C(false);
 		modeGameRace.ag(false);
@@ -19,9 +19,9 @@ public class StateGameRaceRestart : State
 
 	protected void ResumePlayIfLoaded()
 	{
-		if (!State.ar<StateLoading>().au())
+		if (!State.FetchOrCreate<StateLoading>().au())
 		{
-			State.ar<ModePlay>().ae();
+			State.FetchOrCreate<ModePlay>().ae();
 		}
 	}
 

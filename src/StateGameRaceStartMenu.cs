@@ -52,8 +52,8 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	protected override void SwitchToState(State state) {
 		if (state is StateGameSki) {
 			// Before entering the ski editor it is handed a value from the race mode.
-			StateGameSki stateskifirst = State.ar<StateGameSki>();
-			stateskifirst.A(State.ar<ModeGameRace>().ai());
+			StateGameSki stateskifirst = State.FetchOrCreate<StateGameSki>();
+			stateskifirst.A(State.FetchOrCreate<ModeGameRace>().ai());
 		}
 		base.SwitchToState(state);
 	}
@@ -69,10 +69,10 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	}
 	
 	public override void ClearState() {
-		State.ar<MenuBarManager>().B(this);
+		State.FetchOrCreate<MenuBarManager>().B(this);
 		base.ClearState();
 		
-		State.ar<StateIga>().B(this);
+		State.FetchOrCreate<StateIga>().B(this);
 		
 		// Stops the preview animation and puts the racer back under its saved parent.
 		if (SkiRacerInstanceOld!=null) {
@@ -90,7 +90,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		
 		aK<StateTopBar>(); 
 		
-		mMenuBar = State.ar<MenuBarManager>();
+		mMenuBar = State.FetchOrCreate<MenuBarManager>();
 		mMenuBar.a(this);
 		
 		// Stores the modal state to detect changes in UpdateOrdered.
@@ -98,13 +98,13 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		
 		mAvatarModifierList = new List<string>();
 		
-		State.ar<ModeGameRace>().SetGameSpeed(1.0f);
+		State.FetchOrCreate<ModeGameRace>().SetGameSpeed(1.0f);
 		
-		StateLoading stateLoading = State.ar<StateLoading>();
+		StateLoading stateLoading = State.FetchOrCreate<StateLoading>();
 		// If loading is still running, buttons are set up once the race mode reports InitScene.
 		if (stateLoading.au())
 		{
-			State.ar<ModeGameRace>().A("InitScene", () => SetupButtons());
+			State.FetchOrCreate<ModeGameRace>().A("InitScene", () => SetupButtons());
 		}
 		else
 		{	
@@ -131,17 +131,17 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		{
 			if (state is StateGameAvatar)
 			{
-				State.ar<ModeGameRace>().al();
+				State.FetchOrCreate<ModeGameRace>().al();
 			}
 			else if (state is StateGameSki)
 			{
-				StateGameSki stateSki = State.ar<StateGameSki>();
+				StateGameSki stateSki = State.FetchOrCreate<StateGameSki>();
 				// Changes from a locked ski are not applied.
 				if (!stateSki.WasLocked)
 				{
-					ModeGameRace modeGameRace = State.ar<ModeGameRace>();
+					ModeGameRace modeGameRace = State.FetchOrCreate<ModeGameRace>();
 					RaceKey skiDef = stateSki.EditedSki;
-					XmlDictionary<string> settings = State.ar<ProfileManager>().CurrentProfile.Settings;
+					XmlDictionary<string> settings = State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings;
 					bool HasOnlineSaved = settings.OnlineSaved.HasValue() && settings.OnlineSaved.GetValue();
 					// A ski that does not fit the current mode, track and weather gets skiDef.a()
 					// before it is applied.
@@ -186,7 +186,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		// grants credit above zero.
 		if( Button3TC != button )
 		{
-			ModeGameRace modeRace = State.ar<ModeGameRace>();
+			ModeGameRace modeRace = State.FetchOrCreate<ModeGameRace>();
 			modeRace.credit3TC = 0;
 		}
 		else
@@ -204,15 +204,15 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	
 	protected virtual long getCredit3TC() {
 		StateGameRaceStartMenu stateRSM= this;
-		ModeGameRace modeRace = State.ar<ModeGameRace>();
+		ModeGameRace modeRace = State.FetchOrCreate<ModeGameRace>();
 		long credit=0;
 		
 		int weather = (int)modeRace.CurrentWeather;
 		
-		XmlPlayer player = State.ar<ProfileManager>().CurrentProfile.Player;
-		OfflineProfile offProfile = State.ar<OfflineProfileManager>().CurrentProfile;
+		XmlPlayer player = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player;
+		XmlOfflineProfile offProfile = State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
 		
-		String url= State.ar<ProfileManager>().Config.CreditURL; 
+		String url= State.FetchOrCreate<ProfileManager>().Config.CreditURL; 
 		
 		url= url + "?nick="+player.Nickname;
 		url= url + "&token="+offProfile.Token;
@@ -238,12 +238,12 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 			
 			int play= AppGlobals.ParseInt(results[1], 0, 10);
 			
-			stateRSM.showToast( Localizer.C("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
+			stateRSM.showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
 		} else if( results.Length==2 && results[0].Equals("error")) {
 			// The error key picks the localized message.
-			stateRSM.showToast(  Localizer.C("getCredit3TC."+results[1]) );
+			stateRSM.showToast(  Localizer.Translate("getCredit3TC."+results[1]) );
 		} else {
-			stateRSM.showToast(  Localizer.C("getCredit3TC.invalid") );
+			stateRSM.showToast(  Localizer.Translate("getCredit3TC.invalid") );
 		}
 		
 		// Stored even when zero, so a failed check clears earlier credit.
@@ -252,7 +252,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	}
 	
 	private void showToast(String text) {
-		StateToast stateToast = State.ar<StateToast>();
+		StateToast stateToast = State.FetchOrCreate<StateToast>();
 		// A toast already showing is closed before the new one opens.
 		if (stateToast.au())
 		{
@@ -261,7 +261,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		
 		// Shown for 2.5 seconds.
 		stateToast.Visiblity = 2.5f;
-		ControlNode.aR().d(stateToast);
+		ControlNode.Instance.d(stateToast);
 		
 		stateToast.Text.A( text );
 	}
@@ -273,9 +273,9 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	
 	protected void ReturnToPlay() {
 		// Play mode is only re-entered when no loading is running.
-		if (!State.ar<StateLoading>().au())
+		if (!State.FetchOrCreate<StateLoading>().au())
 		{
-			State.ar<ModePlay>().ae();
+			State.FetchOrCreate<ModePlay>().ae();
 		}
 	}
 	#region Button events
@@ -292,17 +292,17 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	
 	private void OnSettingsClicked(Magic.Gui.Unity.Controls.Button button) {
 		DismissHintFor(ButtonSettings);
-		SwitchToState(State.ar<StateGameOptions>());
+		SwitchToState(State.FetchOrCreate<StateGameOptions>());
 	}
 	
 	private void OnSkiClicked(Magic.Gui.Unity.Controls.Button button) {
 		DismissHintFor(ButtonSki);
-		SwitchToState(State.ar<StateGameSki>());
+		SwitchToState(State.FetchOrCreate<StateGameSki>());
 	}
 	
 	private void OnGhostClicked(Magic.Gui.Unity.Controls.Button button) {
 		DismissHintFor(ButtonGhost);
-		SwitchToState(State.ar<StateGameRaceGhostTraining>());
+		SwitchToState(State.FetchOrCreate<StateGameRaceGhostTraining>());
 	}
 	#endregion
 }

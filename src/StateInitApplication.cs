@@ -15,27 +15,27 @@ public class StateInitApplication : State
 	/// Adds the application when allowed and, once loading finished without an error, proceeds;
 	/// nothing happens until a GuiSkin exists.
 	/// </summary>
-	public override void UpdateState()
+	public override void UpdateOrdered()
 	{
 		base.UpdateOrdered();
-		if (MagicApplication.ag().GuiSkin == null)
+		if (State.FetchOrCreate<MagicApplication>().GuiSkin == null)
 		{
 			return;
 		}
 		bool flag = this.ChildList.Count != 0;
 		// The application is added only if not already active and either no children are running
 		// or the flag permits it.
-		if (!MagicApplication.ag().au() && (!flag || this.CanAddApplicationWhileChildrenActive))
+		if (!State.FetchOrCreate<MagicApplication>().IsAttached() && (!flag || this.CanAddApplicationWhileChildrenActive))
 		{
-			ControlNode.aFD.d(MagicApplication.ag());
+			ControlNode.Instance.AddChild(State.FetchOrCreate<MagicApplication>());
 		}
 		if (flag)
 		{
 			return;
 		}
-		if (ControlNode.aFD.af() == LoadingPhase.FINISHED && !this.m_retryAbort)
+		if (ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && !this.m_retryAbort)
 		{
-			this.b();
+			this.Close();
 		}
 	}
 
@@ -62,11 +62,11 @@ public class StateInitApplication : State
 		// finished step until ResetState.
 		if (inEvent is LoadError)
 		{
-			this.d(State.ar<StateInitRetry>());
-			MagicApplication magicApplication = State.ar<MagicApplication>();
-			if (magicApplication.au())
+			this.AddChild(State.FetchOrCreate<StateInitRetry>());
+			MagicApplication magicApplication = State.FetchOrCreate<MagicApplication>();
+			if (magicApplication.IsAttached())
 			{
-				ControlNode.aFD.e(State.ar<MagicApplication>());
+				ControlNode.Instance.CloseState(State.FetchOrCreate<MagicApplication>());
 			}
 			this.m_retryAbort = true;
 		}

@@ -56,7 +56,7 @@ public class StateInitBackground : State
 	{
 		// Requires the application GuiSkin to be set here; DrawScreen rebuilds this style later
 		// once layout is prepared.
-		this.m_loadingInfoStyle = new GUIStyle(MagicApplication.ag().GuiSkin.FindStyle("Label"))
+		this.m_loadingInfoStyle = new GUIStyle(State.FetchOrCreate<MagicApplication>().GuiSkin.FindStyle("Label"))
 		{
 			alignment = TextAnchor.MiddleCenter,
 			normal = 
@@ -73,9 +73,9 @@ public class StateInitBackground : State
 		// Runs before anything else so m_prepareLayout reflects a screen size change on this
 		// frame.
 		this.UpdateLayoutIfNeeded();
-		if (MagicApplication.ag().GuiSkin == null)
+		if (State.FetchOrCreate<MagicApplication>().GuiSkin == null)
 		{
-			MagicApplication.ag().GuiSkin = GUI.skin;
+			State.FetchOrCreate<MagicApplication>().GuiSkin = GUI.skin;
 		}
 		// Once a texture fails to load, the screen stops drawing for good; m_abort is never
 		// cleared.
@@ -119,16 +119,16 @@ public class StateInitBackground : State
 		GUI.DrawTexture(this.m_rectBackground, this.m_backgroundTexture, ScaleMode.ScaleAndCrop);
 		// While the retry screen is active only the background is drawn, so its buttons are not
 		// covered.
-		if (State.ar<StateInitRetry>().au())
+		if (State.FetchOrCreate<StateInitRetry>().IsAttached())
 		{
 			return;
 		}
 		// Frame index stays in range because UpdateOrdered wraps the timestamp below frame count
 		// times seconds per frame.
 		GUI.DrawTexture(this.LoadingFrameRect, this.LoadingTextures[(int)(this.m_loadingAnimTimeStamp / StateInitBackground.m_loadingAnimSecondsPerFrame)]);
-		if (MagicApplication.ag().GuiSkin != null && (this.m_loadingInfoStyle == null || this.m_prepareLayout))
+		if (State.FetchOrCreate<MagicApplication>().GuiSkin != null && (this.m_loadingInfoStyle == null || this.m_prepareLayout))
 		{
-			this.m_loadingInfoStyle = new GUIStyle(MagicApplication.ag().GuiSkin.FindStyle("Label"))
+			this.m_loadingInfoStyle = new GUIStyle(State.FetchOrCreate<MagicApplication>().GuiSkin.FindStyle("Label"))
 			{
 				alignment = TextAnchor.MiddleCenter,
 				normal = 
@@ -148,7 +148,7 @@ public class StateInitBackground : State
 			int num3;
 			int numArchivesFailed;
 			int numArchivesTotal;
-			State.ar<AssetBundleManager>().A(out num2, out num3, out numArchivesFailed, out numArchivesTotal);
+			State.FetchOrCreate<AssetBundleManager>().GetManagerState(out num2, out num3, out numArchivesFailed, out numArchivesTotal);
 			// Progress and cancel are shown only while a total is known and the download is not
 			// complete.
 			if (num3 > 0 && num3 != num2)
@@ -158,8 +158,8 @@ public class StateInitBackground : State
 				{
 					// Cancelling stores the current version in safe mode before the application
 					// call that follows.
-					State.ar<UpdateManager>().EnableSafeMode();
-					MagicApplication.aH();
+					State.FetchOrCreate<UpdateManager>().EnableSafeMode();
+					ControlNode.Instance.ReloadApplication();
 				}
 			}
 		}

@@ -30,8 +30,8 @@ public class StateInitLoad : State
 		base.OnStart();
 		// Must run before the managers start, since it may delete stored profile and config files.
 		this.checkOcVersion();
-		ControlNode.aR().d(State.ar<AssetBundleManager>());
-		ControlNode.aR().d(this.PendingUpdateManager = State.ar<UpdateManager>());
+		ControlNode.Instance.AddChild(State.FetchOrCreate<AssetBundleManager>());
+		ControlNode.Instance.AddChild(this.PendingUpdateManager = State.FetchOrCreate<UpdateManager>());
 		this.m_startLoadTime = global::Utilities.AppGlobals.RealtimeSinceStartup();
 		// Without the update manager, loading starts at once instead of waiting in UpdateOrdered.
 		if (!global::Utilities.AppGlobals.Settings().GsEnableUpdateManager)
@@ -45,7 +45,7 @@ public class StateInitLoad : State
 	{
 		base.OnReady();
 		global::Nullables.ConfigLoader.a(true);
-		State.ar<ApplicationArguments>().aG();
+		State.FetchOrCreate<ApplicationArguments>().aG();
 		global::Utilities.Localizer.A();
 		this.m_doInit = true;
 	}
@@ -53,7 +53,7 @@ public class StateInitLoad : State
 	protected override void OnError(LoadError failureReason)
 	{
 		global::Utilities.AppGlobals.LogError(failureReason.ToString(), null);
-		this.aK<StateInitRetry>();
+		this.PushState<StateInitRetry>();
 	}
 
 	public override void UpdateOrdered()
@@ -66,7 +66,7 @@ public class StateInitLoad : State
 		}
 		if (this.m_doInit)
 		{
-			this.a(State.ar<StateInitApplication>());
+			this.a(State.FetchOrCreate<StateInitApplication>());
 		}
 	}
 

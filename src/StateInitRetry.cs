@@ -32,9 +32,9 @@ public class StateInitRetry : State
 		}
 		// Layout is computed once on the first frame with a GuiSkin and is not updated on later
 		// resizes.
-		if (MagicApplication.ag().GuiSkin != null && this.m_textStyle == null)
+		if (State.FetchOrCreate<MagicApplication>().GuiSkin != null && this.m_textStyle == null)
 		{
-			this.m_textStyle = new GUIStyle(MagicApplication.ag().GuiSkin.FindStyle("Label"))
+			this.m_textStyle = new GUIStyle(State.FetchOrCreate<MagicApplication>().GuiSkin.FindStyle("Label"))
 			{
 				alignment = TextAnchor.MiddleCenter,
 				normal = 
@@ -52,12 +52,12 @@ public class StateInitRetry : State
 		GUI.Label(this.m_rectLabelRequest, this.GetRequestText(), this.m_textStyle);
 		if (GUI.Button(this.m_rectButtonRetry, this.GetRetryText()))
 		{
-			this.b();
+			this.Close();
 		}
 		if (GUI.Button(this.m_rectButtonCancel, this.GetCancelText()))
 		{
-			State.ar<UpdateManager>().EnableSafeMode();
-			MagicApplication.aH();
+			State.FetchOrCreate<UpdateManager>().EnableSafeMode();
+			ControlNode.Instance.ReloadApplication();
 		}
 	}
 

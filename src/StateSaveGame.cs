@@ -33,7 +33,7 @@ public class StateSaveGame : State
     {
         AppGlobals.LogCategory(LogCat.MENU, "Save to Disk");
 
-        Find<ProfileManager>().save();
+        FetchOrCreate<ProfileManager>().save();
     }
 
     #endregion

@@ -75,7 +75,7 @@ namespace Appearance
 		/// </summary>
 		public AvatarAppearance(XmlDictionary<string> entries)
 		{
-			for (var featureId = CustomAvatar.FeatureId.Dress; featureId < CustomAvatar.FeatureId.__Max; featureId = featureId + 1)
+			for (var featureId = CustomAvatar.FeatureId.Dress; featureId < CustomAvatar.FeatureId.NumberOfFeatures; featureId = featureId + 1)
 			{
 				string entry;
 				switch (featureId)
@@ -119,7 +119,7 @@ namespace Appearance
 		public void CopyFrom(AvatarAppearance other)
 		{
 			// Copies every feature, including the colours and Flag, through the indexer.
-			for (var featureId = CustomAvatar.FeatureId.Dress; featureId < CustomAvatar.FeatureId.__Max; featureId = featureId + 1)
+			for (var featureId = CustomAvatar.FeatureId.Dress; featureId < CustomAvatar.FeatureId.NumberOfFeatures; featureId = featureId + 1)
 			{
 				this[featureId] = other[featureId];
 			}
@@ -351,7 +351,7 @@ namespace Appearance
 		public override string ToString()
 		{
 			string text = string.Empty;
-			for (var featureId = CustomAvatar.FeatureId.Dress; featureId < CustomAvatar.FeatureId.__Max; featureId = featureId + 1)
+			for (var featureId = CustomAvatar.FeatureId.Dress; featureId < CustomAvatar.FeatureId.NumberOfFeatures; featureId = featureId + 1)
 			{
 				text = text + featureId.ToString(string.Empty) + "=" + this[featureId] + "|";
 			}

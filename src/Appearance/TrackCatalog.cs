@@ -62,8 +62,8 @@ namespace Appearance
 			{
 				AppGlobals.LogErrorCategory(LogCat.MENU, "TrackCatalog: necessary CanvasSwipeContent or CanvasPage not found", null);
 			}
-			XmlGameEdition edition = (XmlGameEdition)State.ar<GameArgumentsBase>().Edition;
-			XmlGameUserConfig config = State.ar<UserConfigManager>().Config as XmlGameUserConfig;
+			XmlGameEdition edition = (XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition;
+			XmlGameUserConfig config = State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig;
 			this.PageCanvas = canvas;
 			this.Pages = new System.Collections.Generic.List<TrackPage>();
 			System.Collections.Generic.List<XmlAppTrack> tracks = edition.GetTracksByGameType(config.GameType).ToList<XmlAppTrack>();

@@ -18,7 +18,7 @@ namespace Cameras
 
         public RaceControlBase()
         {
-            this.raceMode = State.ar<ModeGameRace>();
+            this.raceMode = State.FetchOrCreate<ModeGameRace>();
         }
 
         public void ResetInitialSent()

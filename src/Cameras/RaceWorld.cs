@@ -32,7 +32,7 @@ namespace Cameras
 		public double maxFrameDelta = 0.1;
 		private XmlGameUserConfig userConfig;
 		private int liveSkierIndex;
-		private global::ModeGameRace modeGameRace = State.ar<global::ModeGameRace>();
+		private global::ModeGameRace modeGameRace = State.FetchOrCreate<global::ModeGameRace>();
 		private Magic.Game.Common.User.GameMode gameMode;
 		private PhysicFlags physicFlags;
 		private TrackCurve trackCurve;
@@ -119,7 +119,7 @@ namespace Cameras
 			double num = 0.02;
 			frameStepper = new FrameStepper((float)num, 0.1f);
 			frameStepper.B();
-			userConfig = (XmlGameUserConfig)State.ar<UserConfigManager>().Config;
+			userConfig = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
 		}
 		/// <summary>
 		/// Returns the new skier's index in GetSkiers(), or -1 when the ghost data fails
@@ -132,7 +132,7 @@ namespace Cameras
 			{
 				cameraRig = new CameraRig(CameraObject);
 			}
-			ModeGameRace modeGameRace = State.ar<global::ModeGameRace>();
+			ModeGameRace modeGameRace = State.FetchOrCreate<global::ModeGameRace>();
 			string CurrentTrackName = modeGameRace.CurrentTrackName;
 			Magic.Game.Common.User.Weather CurrentWeather = modeGameRace.CurrentWeather;
 			global::Game.RaceKey settings = A_1.Settings();
@@ -150,7 +150,7 @@ namespace Cameras
 			{
 				isOnlyLine = true;
 			}
-			XmlAppTrack track = State.ar<global::GameArgumentsBase>().Edition.GetTrack(CurrentTrackName);
+			XmlAppTrack track = State.FetchOrCreate<global::GameArgumentsBase>().Edition.GetTrack(CurrentTrackName);
 			XmlAppTrackAirfriction[] Airfrictions = track.Airfrictions;
 			int laneIdx = A_1.FirstLap().laneIdx;
 			// The lane must exist both as a track curve and as a flag set.
@@ -326,7 +326,7 @@ namespace Cameras
 				GetRaceClock().BDA = getLiveSkier().currentFrame;
 				modeGameRace.LiveControls.a();
 			}
-			State.ar<global::Hud>().RefreshRaceState();
+			State.FetchOrCreate<global::Hud>().RefreshRaceState();
 			this.RaceTime = GetRaceClock().C();
 			// A rewind to time zero leaves RaceTime at -1, the same value Reset uses, and freezes
 			// the desktop camera.
@@ -421,7 +421,7 @@ namespace Cameras
 			CameraObject = A_1.transform.Find("Camera").gameObject;
 			CameraObject.GetComponentInChildren<UnityEngine.Camera>().enabled = true;
 			SplineStartPos = 0.0;
-			XmlAppTrack track = State.ar<GameArgumentsBase>().Edition.GetTrack(trackName);
+			XmlAppTrack track = State.FetchOrCreate<GameArgumentsBase>().Edition.GetTrack(trackName);
 			if (track != null)
 			{
 				SplineStartPos = f.MathUtil.j(track.SplineStartPos * 100.0) / 100.0;
@@ -534,11 +534,11 @@ namespace Cameras
 		   A_1.IsTrackAttached = isGhost;
 		   if (isGhost)
 		   {
-				A_1.Quality = ((XmlGameUserConfig)State.ar<UserConfigManager>().Config).SkierGhostQuality;
+				A_1.Quality = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).SkierGhostQuality;
 		   }
 		   else
 		   {
-		   A_1.Quality = ((XmlGameUserConfig)State.ar<UserConfigManager>().Config).SkierQuality;
+		   A_1.Quality = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).SkierQuality;
 		   }
 		}
 		public void StartSkiers()
@@ -828,7 +828,7 @@ namespace Cameras
 			{
 				return false;
 			}
-			global::ModeGameRace modeGameRace = State.ar<global::ModeGameRace>();
+			global::ModeGameRace modeGameRace = State.FetchOrCreate<global::ModeGameRace>();
 			FeatureMap[] components = gameObject.GetComponents<FeatureMap>();
 			FeatureMap[] array = components;
 			for (int i = 0; i < array.Length; i++)
@@ -883,7 +883,7 @@ namespace Cameras
 			A_1.GetData().OnCrashStateChanged(true);
 			cameraRig.SetSkier(A_1);
 			setCamSkier(A_1);
-			State.ar<Magic.Game.StateGameRaceRacing>().camSkier = A_1;
+			State.FetchOrCreate<Magic.Game.StateGameRaceRacing>().camSkier = A_1;
 		}
 		private void UpdateCamera(float A_1, float A_2)
 		{

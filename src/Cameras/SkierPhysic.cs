@@ -92,7 +92,7 @@ namespace Cameras {
             // The configured interval is clamped to 1..1000 and divided by a 0.0333 frame step, so
             // it becomes a frame count; for example an interval of 2 gives about 60 frames between
             // snapshots.
-            this.snapShotInterval = (int)(Mathf.Clamp(((XmlGameUserConfig)State.ar<UserConfigManager>().Config).SnapShotInterval, 1f, 1000f) / 0.0333f);
+            this.snapShotInterval = (int)(Mathf.Clamp(((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).SnapShotInterval, 1f, 1000f) / 0.0333f);
 			// The skier counts as live only when the first lap has no recorded positions yet;
 			// otherwise it replays and checks against them.
 			if (Race.FirstLap().raceData.positionCount() == 0) {
@@ -480,7 +480,7 @@ namespace Cameras {
 			if (distance < 0.0) {
 				distance = 0.0;
 			}
-			ModeGameRace modeGameRace = State.ar<ModeGameRace>();
+			ModeGameRace modeGameRace = State.FetchOrCreate<ModeGameRace>();
 			if (modeGameRace.CurrentGameMode != GameMode.MINIMODE_ROWDY && this.GetData().Flags.Count > 0) {
 				double nextFlagTime = this.GetData().GetNextFlagTime();
 				if (nextFlagTime > 0.0 && nextFlagTime < distance) {

@@ -570,7 +570,7 @@ namespace CustomAvatar
 
 		private void ApplyFeatureVariants(AvatarAppearance appearance)
 		{
-			for (var featureId = CustomAvatar.FeatureId.Dress; featureId < CustomAvatar.FeatureId.__Max; featureId = featureId + 1)
+			for (var featureId = CustomAvatar.FeatureId.Dress; featureId < CustomAvatar.FeatureId.NumberOfFeatures; featureId = featureId + 1)
 			{
 				AvatarFeature avatarFeature;
 				switch (featureId)

@@ -81,7 +81,7 @@ namespace Game
         /// </summary>
         public TiltSteeringControl(string controlKey, bool analog) : base(controlKey, (!analog) ? "TM" : "TA", analog)
         {
-            float adjust = ((XmlGameUserConfig)State.ar<UserConfigManager>().Config).AdjustSensor;
+            float adjust = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).AdjustSensor;
             if (UnityEngine.Screen.orientation == UnityEngine.ScreenOrientation.LandscapeLeft)
             {
                 adjustX = adjust * -1f;
@@ -159,7 +159,7 @@ namespace Game
         public override void B()
         {
             base.B();
-            XmlDictionary<string> xmlDictionary = State.ar<ProfileManager>().CurrentProfile.Controls;
+            XmlDictionary<string> xmlDictionary = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             string value;
             if (xmlDictionary.TryGetValue(this.ControlKey + "Sensitivity", out value))
             {
@@ -180,7 +180,7 @@ namespace Game
         public override bool b()
         {
             base.b();
-            XmlDictionary<string> xmlDictionary = State.ar<ProfileManager>().CurrentProfile.Controls;
+            XmlDictionary<string> xmlDictionary = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             string value;
             bool result;
             if (xmlDictionary.TryGetValue(this.ControlKey + "Sensitivity", out value))
@@ -255,7 +255,7 @@ namespace Game
         public override bool b()
         {
             base.b();
-            XmlDictionary<string> xmlDictionary = State.ar<ProfileManager>().CurrentProfile.Controls;
+            XmlDictionary<string> xmlDictionary = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             string value;
             bool result;
             if (xmlDictionary.TryGetValue("DigitalButtonSize", out value))

@@ -234,13 +234,13 @@ namespace RaceControls
 				switch (f)
 				{
 					case CustomAvatar.FeatureId.DressColor1:
-						SetColor(f.ToString(), (Color)dress.GetValueOf(f));
+						SetColor(f.ToString(), (Color)dress[f]);
 						break;
 					case CustomAvatar.FeatureId.DressColor2:
-						SetColor(f.ToString(), (Color)dress.GetValueOf(f));
+						SetColor(f.ToString(), (Color)dress[f]);
 						break;
 					default:
-						SetPersistent(f.ToString(), dress.GetValueOf(f).ToString());
+						SetPersistent(f.ToString(), dress[f].ToString());
 						break;
 				}
 			}
@@ -253,14 +253,14 @@ namespace RaceControls
 				switch (f)
 				{
 					case CustomAvatar.FeatureId.DressColor1:
-						dressValues.SetValueOf(f, GetOrCreateColor(f.ToString()));
+						dressValues[f] = GetOrCreateColor(f.ToString());
 						break;
 					case CustomAvatar.FeatureId.DressColor2:
-						dressValues.SetValueOf(f, GetOrCreateColor(f.ToString()));
+						dressValues[f] = GetOrCreateColor(f.ToString());
 						break;
 					default:
 						// The default value of each feature is the range for its random pick.
-						dressValues.SetValueOf(f, GetIndex(f.ToString(), (int)defaults.GetValueOf(f)));
+						dressValues[f] = GetIndex(f.ToString(), (int)defaults[f]);
 						break;
 				}
 			}

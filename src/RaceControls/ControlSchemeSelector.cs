@@ -71,7 +71,7 @@ namespace RaceControls
         {
             // The profile dictionary holds only strings, so the tilt flag is stored as text and
             // read back with bool.Parse. Any text other than "True" or "False" throws.
-            XmlDictionary<string> settings = State.ar<ProfileManager>().CurrentProfile.Controls;
+            XmlDictionary<string> settings = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             string value = string.Empty;
             cameraTilt = false;
             if (settings.TryGetValue("CameraTilt", out value))
@@ -104,8 +104,8 @@ namespace RaceControls
         /// </summary>
         public bool SaveSettings()
         {
-            StateGameMobileOptions stateGameMobileOptions = State.ar<StateGameMobileOptions>();
-            XmlDictionary<string> controls = State.ar<ProfileManager>().CurrentProfile.Controls;
+            StateGameMobileOptions stateGameMobileOptions = State.FetchOrCreate<StateGameMobileOptions>();
+            XmlDictionary<string> controls = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             bool flag = false;
             string value = string.Empty;
             if (controls.TryGetValue("CameraTilt", out value))
@@ -140,7 +140,7 @@ namespace RaceControls
                 // Reloads so the selector reflects the values it just wrote.
                 LoadSettings();
             }
-            State.ar<ProfileManager>().save();
+            State.FetchOrCreate<ProfileManager>().save();
             return flag;
         }
         

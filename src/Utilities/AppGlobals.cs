@@ -302,7 +302,9 @@ namespace Utilities
                 return default(T);
             }
 
+#pragma warning disable SYSLIB0011 // BinaryFormatter: gone from .NET 9 on (it throws there); DeepCopy has no caller
             System.Runtime.Serialization.IFormatter formatter = new BinaryFormatter();
+#pragma warning restore SYSLIB0011
             System.IO.Stream stream = new MemoryStream();
             using (stream)
             {
@@ -670,10 +672,10 @@ namespace Utilities
                 else if (checkAmbiguity && !candidate.IsAssignableFrom(leafType))
                 {
                     // search for the one leaf implementing the base type
-                    string.Format("GetLeafType<{0}>: multiple possible types found: {1}, {2}",
+                    AppGlobals.LogError(string.Format("GetLeafType<{0}>: multiple possible types found: {1}, {2}",
                                   baseType.Name,
                                   leafType.Name,
-                                  candidate.Name);
+                                  candidate.Name));
                 }
             }
 
@@ -893,7 +895,7 @@ namespace Utilities
         {
             if (node == null)
             {
-                node = ControlNode.aR();
+                node = ControlNode.Instance;
             }
 
             var builder = new StringBuilder();
@@ -1495,7 +1497,7 @@ namespace Utilities
                 AppGlobals.LogError(
                     string.Format(
                         "cached settings out of date, open/focus the build dialog for automatic synchronization ({0}, {1}, {2})",
-                        AppGlobals.Settings().GsRuntimeGroups != null ? AppGlobals.Settings().GsRuntimeGroups.ToString() : "null",
+                        AppGlobals.Settings().GsRuntimeGroups != null ? AppGlobals.Settings().GsRuntimeGroups.Length.ToString() : "null",
                         AppGlobals.Settings().RuntimeFlagsGroup != null ? AppGlobals.Settings().RuntimeFlagsGroup.Length.ToString() : "null",
                         AppGlobals.Settings().GsRuntimeFlags != null ? AppGlobals.Settings().GsRuntimeFlags.Length.ToString() : "null"));
 

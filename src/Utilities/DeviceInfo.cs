@@ -131,8 +131,7 @@ namespace Utilities
         }
 
         /// <summary>
-        /// Only the first character is parsed, so "10.3" yields 1. Returns -1 off iOS, and 0 when
-        /// that character is not a digit.
+        /// The major version, "10.3" yields 10. Returns -1 off iOS, and 0 when it is not a number.
         /// </summary>
         public static float GetIosVersion()
         {
@@ -140,7 +139,7 @@ namespace Utilities
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
                 string str = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-                float.TryParse(str.Substring(0, 1), out result);
+                float.TryParse(str.Split('.')[0], out result);
             }
             return result;
         }

@@ -56,7 +56,7 @@ namespace Runtime.Vegetation
         /// </summary>
         public void SetupQualityLevel()
         {
-            this.mCurrentQuality = ((XmlGameUserConfig)State.ar<UserConfigManager>().Config).TreeQuality;
+            this.mCurrentQuality = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).TreeQuality;
         }
 
         public void EditorCreateFromString(string text)

@@ -1,0 +1,16 @@
+using System;
+
+/// <summary>
+/// The play mode (a race); ModeRace and its game leaf fill it in.
+/// </summary>
+public class ModePlay : State
+{
+    /// <summary>
+    /// Set by the application: goes back to the menu mode.
+    /// </summary>
+    public Action GotoModeMenuAction;
+
+    protected ModePlay()
+    {
+    }
+}
