@@ -1,6 +1,5 @@
 using Nullables;
 using UnityEngine;
-using Utilities;
 
 /// <summary>
 /// What the application runs with: the build info (read on first use, since the UpdateManager
@@ -34,6 +33,6 @@ public class ApplicationArguments : State
 	public void aG()
 	{
 		this.Edition = ConfigLoader.B<XmlAppEdition>();
-		AppGlobals.TraceCategory(LogCat.DEFAULT, "ApplicationArguments: edition " + this.Edition.Id + ", build " + this.BuildInfo.BuildId, null);
+		Debug.Log("ApplicationArguments: edition " + this.Edition.Id + ", build " + this.BuildInfo.BuildId);
 	}
 }

@@ -53,7 +53,7 @@ public class ProfileManager : State
 			this.config.ProfilList.Add(profile);
 			this.save();
 		}
-		AppGlobals.TraceCategory(LogCat.DEFAULT, "ProfileManager: " + this.config.ProfilList.Count + " profiles, current " + this.config.CurrentProfile, null);
+		UnityEngine.Debug.Log("ProfileManager: " + this.config.ProfilList.Count + " profiles, current " + this.config.CurrentProfile);
 	}
 
 	public void save()

@@ -45,6 +45,6 @@ public class UserConfigManager : State
 			XmlTools.SaveXml(UserConfigManager.FilePath, ConfigLoader.B<XmlUserConfig>());
 			this.config = (XmlUserConfig)XmlTools.LoadXml(UserConfigManager.FilePath, null, true);
 		}
-		AppGlobals.TraceCategory(LogCat.DEFAULT, "UserConfigManager: language " + this.config.Language, null);
+		UnityEngine.Debug.Log("UserConfigManager: language " + this.config.Language);
 	}
 }

@@ -25,7 +25,7 @@ namespace Nullables
 			{
 				ConfigLoader.documents.Add(XmlTools.ReadXml(text, null));
 			}
-			global::Utilities.AppGlobals.TraceCategory(LogCat.DEFAULT, "ConfigLoader: " + ConfigLoader.documents.Count + " config documents loaded", null);
+			UnityEngine.Debug.Log("ConfigLoader: " + ConfigLoader.documents.Count + " config documents loaded");
 		}
 
 		/// <summary>

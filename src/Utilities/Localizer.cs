@@ -34,7 +34,7 @@ namespace Utilities
 			{
 				Localizer.AddTable(text);
 			}
-			global::Utilities.AppGlobals.TraceCategory(LogCat.DEFAULT, "Localizer: " + Localizer.tables.Count + " string tables loaded", null);
+			UnityEngine.Debug.Log("Localizer: " + Localizer.tables.Count + " string tables loaded");
 		}
 
 		/// <summary>
