@@ -39,7 +39,7 @@ public class DataStartTests
             host.Reach<StateGameMenuMain>();
             Assert.Equal("OC21PROD", PlayerPrefs.GetString("ocversion"));
             Assert.Equal("", PlayerPrefs.GetString("nickname"));
-            Assert.False(File.Exists(Path.Combine(host.Save, "OfflineProfiles.xml")));
+            Assert.Equal("DefaultUser", State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Nickname);
             Assert.Equal("en", SavedLanguage(host));
             Assert.Equal("DefaultUser", State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname);
 
