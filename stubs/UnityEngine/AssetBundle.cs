@@ -30,12 +30,6 @@ namespace UnityEngine
             return new AssetBundle(full);
         }
 
-        /// <summary>The old name of LoadFromFile.</summary>
-        public static AssetBundle CreateFromFile(string path)
-        {
-            return LoadFromFile(path);
-        }
-
         private string FindAsset(string assetName)
         {
             string direct = Resources.FindFile(this.folder, assetName);
@@ -44,11 +38,6 @@ namespace UnityEngine
             string name = Path.GetFileNameWithoutExtension(assetName);
             return Directory.GetFiles(this.folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
                 .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        public bool Contains(string assetName)
-        {
-            return this.FindAsset(assetName) != null;
         }
 
         public Object LoadAsset(string assetName, Type type)
@@ -71,39 +60,11 @@ namespace UnityEngine
             return this.LoadAsset(assetName, typeof(Object));
         }
 
-        public T LoadAsset<T>(string assetName) where T : Object
-        {
-            return this.LoadAsset(assetName, typeof(T)) as T;
-        }
-
-        /// <summary>The old name of LoadAsset.</summary>
-        public Object Load(string assetName, Type type)
-        {
-            return this.LoadAsset(assetName, type);
-        }
-
-        public Object Load(string assetName)
-        {
-            return this.LoadAsset(assetName, typeof(Object));
-        }
-
         public Object[] LoadAllAssets()
         {
             return Directory.GetFiles(this.folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => this.LoadAsset(f.Substring(this.folder.Length).TrimStart('/', '\\'), typeof(Object)))
                 .Where(a => a != null).ToArray();
-        }
-
-        /// <summary>Forgets the bundle; with unloadAllLoadedObjects its loaded assets are destroyed too.</summary>
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects)
-            {
-                foreach (Object asset in this.loaded.Values)
-                    DestroyImmediate(asset);
-            }
-            this.loaded.Clear();
-            DestroyImmediate(this);
         }
     }
 }

@@ -36,11 +36,6 @@ namespace UnityEngine
             set { this.owner.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.owner.CompareTag(tag);
-        }
-
         public Component GetComponent(Type type)
         {
             return this.owner.GetComponent(type);
@@ -107,11 +102,6 @@ namespace UnityEngine
                 this.enabledFlag = value;
                 this.OnEnabledChanged();
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return this.enabledFlag && this.owner != null && this.owner.activeInHierarchy; }
         }
 
         internal virtual void OnEnabledChanged()

@@ -120,7 +120,6 @@ namespace UnityEngine
             Resources.Reset();
             UnityEngine.Screen.width = width;
             UnityEngine.Screen.height = height;
-            UnityEngine.Screen.dpi = 160f;
             UnityEngine.Screen.orientation = width >= height ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
             Application.SetFolders(dataFolder, saveFolder);
             AudioListener.volume = 1f;
@@ -167,12 +166,12 @@ namespace UnityEngine
             Vector2 screenPos = new Vector2(x, UnityEngine.Screen.height - y);
             Input.mousePosition = new Vector3(screenPos.x, screenPos.y, 0f);
             Input.buttonHeld[0] = Input.buttonDown[0] = true;
-            Input.touchList = new Touch[] { new Touch { fingerId = 0, position = screenPos, phase = TouchPhase.Began, tapCount = 1, deltaTime = Time.FrameStep } };
+            Input.touchList = new Touch[] { new Touch { fingerId = 0, position = screenPos, phase = TouchPhase.Began } };
             pendingEvents.Add(new Event { type = EventType.MouseDown, mousePosition = gui, button = 0 });
             RunFrame();
             Input.buttonHeld[0] = false;
             Input.buttonUp[0] = true;
-            Input.touchList = new Touch[] { new Touch { fingerId = 0, position = screenPos, phase = TouchPhase.Ended, tapCount = 1, deltaTime = Time.FrameStep } };
+            Input.touchList = new Touch[] { new Touch { fingerId = 0, position = screenPos, phase = TouchPhase.Ended } };
             pendingEvents.Add(new Event { type = EventType.MouseUp, mousePosition = gui, button = 0 });
             RunFrame();
         }
@@ -213,7 +212,6 @@ namespace UnityEngine
             pendingEvents.Add(new Event { type = EventType.KeyDown, keyCode = key, character = c, mousePosition = GuiMouse() });
             RunFrame();
             Input.keysHeld.Remove(key);
-            Input.keysUp.Add(key);
             pendingEvents.Add(new Event { type = EventType.KeyUp, keyCode = key, mousePosition = GuiMouse() });
             RunFrame();
         }
@@ -234,7 +232,6 @@ namespace UnityEngine
             for (int i = 0; i < 3; i++)
                 Input.buttonDown[i] = Input.buttonUp[i] = false;
             Input.keysDown.Clear();
-            Input.keysUp.Clear();
             Input.inputString = string.Empty;
             List<Touch> still = new List<Touch>();
             foreach (Touch t in Input.touchList)
@@ -243,7 +240,6 @@ namespace UnityEngine
                     continue;
                 Touch held = t;
                 held.phase = TouchPhase.Stationary;
-                held.deltaPosition = Vector2.zero;
                 still.Add(held);
             }
             Input.touchList = still.ToArray();

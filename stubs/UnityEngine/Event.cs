@@ -17,16 +17,6 @@ namespace UnityEngine
 
         public char character { get; set; }
 
-        public bool isMouse
-        {
-            get { return this.type == EventType.MouseDown || this.type == EventType.MouseUp || this.type == EventType.MouseDrag || this.type == EventType.MouseMove; }
-        }
-
-        public bool isKey
-        {
-            get { return this.type == EventType.KeyDown || this.type == EventType.KeyUp; }
-        }
-
         /// <summary>Marks the event as handled: the controls after this one see Used.</summary>
         public void Use()
         {

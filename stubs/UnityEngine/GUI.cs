@@ -81,29 +81,14 @@ namespace UnityEngine
             return id;
         }
 
-        public static void Label(Rect position, string text)
-        {
-            Label(position, new GUIContent(text), skin.label);
-        }
-
         public static void Label(Rect position, string text, GUIStyle style)
         {
             Label(position, new GUIContent(text), style);
         }
 
-        public static void Label(Rect position, Texture image)
-        {
-            Label(position, new GUIContent(image), skin.label);
-        }
-
         public static void Label(Rect position, GUIContent content, GUIStyle style)
         {
-            Record("Label", position, content.text, content.image != null ? content.image.name : BackgroundName(style));
-        }
-
-        public static void Box(Rect position, string text)
-        {
-            Box(position, new GUIContent(text), skin.box);
+            Record("Label", position, content.text, BackgroundName(style));
         }
 
         public static void Box(Rect position, string text, GUIStyle style)
@@ -113,7 +98,7 @@ namespace UnityEngine
 
         public static void Box(Rect position, GUIContent content, GUIStyle style)
         {
-            Record("Box", position, content.text, content.image != null ? content.image.name : BackgroundName(style));
+            Record("Box", position, content.text, BackgroundName(style));
         }
 
         public static void DrawTexture(Rect position, Texture image)
@@ -137,24 +122,9 @@ namespace UnityEngine
             return Button(position, new GUIContent(text), skin.button);
         }
 
-        public static bool Button(Rect position, string text, GUIStyle style)
-        {
-            return Button(position, new GUIContent(text), style);
-        }
-
-        public static bool Button(Rect position, Texture image)
-        {
-            return Button(position, new GUIContent(image), skin.button);
-        }
-
         public static bool Button(Rect position, GUIContent content, GUIStyle style)
         {
             return DoButton("Button", position, content, style, false);
-        }
-
-        public static bool RepeatButton(Rect position, string text)
-        {
-            return RepeatButton(position, new GUIContent(text), skin.button);
         }
 
         public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style)
@@ -192,28 +162,10 @@ namespace UnityEngine
                         e.Use();
                     return false;
                 case EventType.Repaint:
-                    Record(kind, position, content.text, content.image != null ? content.image.name : BackgroundName(style));
+                    Record(kind, position, content.text, BackgroundName(style));
                     return repeat && GUIUtility.hotControl == id && position.Contains(e.mousePosition);
             }
             return false;
-        }
-
-        public static bool Toggle(Rect position, bool value, string text)
-        {
-            return Toggle(position, value, new GUIContent(text), skin.toggle);
-        }
-
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style)
-        {
-            return Toggle(position, value, new GUIContent(text), style);
-        }
-
-        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style)
-        {
-            bool clicked = DoButton(value ? "Toggle(on)" : "Toggle", position, content, style, false);
-            if (clicked)
-                changed = true;
-            return clicked ? !value : value;
         }
 
         public static void SetNextControlName(string name)
@@ -249,19 +201,9 @@ namespace UnityEngine
             return string.Empty;
         }
 
-        public static string TextField(Rect position, string text)
-        {
-            return TextField(position, text, skin.textField);
-        }
-
         public static string TextField(Rect position, string text, GUIStyle style)
         {
             return DoTextField("TextField", position, text, style, '\0');
-        }
-
-        public static string PasswordField(Rect position, string password, char maskChar)
-        {
-            return PasswordField(position, password, maskChar, skin.textField);
         }
 
         public static string PasswordField(Rect position, string password, char maskChar, GUIStyle style)
@@ -321,24 +263,9 @@ namespace UnityEngine
             return text;
         }
 
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
-        {
-            return HorizontalSlider(position, value, leftValue, rightValue, skin.horizontalSlider, skin.horizontalSliderThumb);
-        }
-
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb)
         {
             return DoSlider("HorizontalSlider", position, value, leftValue, rightValue, slider, true);
-        }
-
-        public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue)
-        {
-            return VerticalSlider(position, value, topValue, bottomValue, skin.verticalSlider, skin.verticalSliderThumb);
-        }
-
-        public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue, GUIStyle slider, GUIStyle thumb)
-        {
-            return DoSlider("VerticalSlider", position, value, topValue, bottomValue, slider, false);
         }
 
         /// <summary>Pressed inside or dragged while held: the value under the mouse.</summary>
@@ -393,11 +320,6 @@ namespace UnityEngine
         /// <summary>Ids are handed out in drawing order, from 1 in each GUI pass, so a control keeps its id from
         /// one pass to the next as long as the same controls are drawn.</summary>
         public static int GetControlID(FocusType focus)
-        {
-            return ++controlCounter;
-        }
-
-        public static int GetControlID(int hint, FocusType focus)
         {
             return ++controlCounter;
         }

@@ -1,6 +1,5 @@
 // The engine stand-in (UnityEngine): not the engine; only what src calls.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,13 +14,8 @@ namespace UnityEngine
             this.active = new GUIStyleState();
             this.focused = new GUIStyleState();
             this.onNormal = new GUIStyleState();
-            this.onHover = new GUIStyleState();
-            this.onActive = new GUIStyleState();
-            this.onFocused = new GUIStyleState();
             this.border = new RectOffset();
             this.padding = new RectOffset();
-            this.margin = new RectOffset();
-            this.overflow = new RectOffset();
         }
 
         /// <summary>A copy; its states and offsets are copies too.</summary>
@@ -35,13 +29,8 @@ namespace UnityEngine
             this.active = new GUIStyleState(other.active);
             this.focused = new GUIStyleState(other.focused);
             this.onNormal = new GUIStyleState(other.onNormal);
-            this.onHover = new GUIStyleState(other.onHover);
-            this.onActive = new GUIStyleState(other.onActive);
-            this.onFocused = new GUIStyleState(other.onFocused);
             this.border = new RectOffset(other.border);
             this.padding = new RectOffset(other.padding);
-            this.margin = new RectOffset(other.margin);
-            this.overflow = new RectOffset(other.overflow);
             this.alignment = other.alignment;
             this.font = other.font;
             this.fontSize = other.fontSize;
@@ -56,13 +45,8 @@ namespace UnityEngine
         public GUIStyleState active { get; set; }
         public GUIStyleState focused { get; set; }
         public GUIStyleState onNormal { get; set; }
-        public GUIStyleState onHover { get; set; }
-        public GUIStyleState onActive { get; set; }
-        public GUIStyleState onFocused { get; set; }
         public RectOffset border { get; set; }
         public RectOffset padding { get; set; }
-        public RectOffset margin { get; set; }
-        public RectOffset overflow { get; set; }
         public TextAnchor alignment { get; set; }
         public Font font { get; set; }
         public int fontSize { get; set; }
@@ -70,20 +54,10 @@ namespace UnityEngine
         public float fixedWidth { get; set; }
         public float fixedHeight { get; set; }
 
-        public static GUIStyle none
-        {
-            get { return new GUIStyle(); }
-        }
-
-        /// <summary>The size the content would take: an image's size, or the text at about 0.55 × font size a character.</summary>
+        /// <summary>The size the text would take, at about 0.55 × font size a character.</summary>
         public Vector2 CalcSize(GUIContent content)
         {
             float w = 0f, h = 0f;
-            if (content != null && content.image != null)
-            {
-                w = content.image.width;
-                h = content.image.height;
-            }
             if (content != null && !string.IsNullOrEmpty(content.text))
             {
                 int size = this.fontSize > 0 ? this.fontSize : 13;
@@ -156,7 +130,6 @@ namespace UnityEngine
         public GUIContent()
         {
             this.text = string.Empty;
-            this.tooltip = string.Empty;
         }
 
         public GUIContent(string text) : this()
@@ -166,46 +139,21 @@ namespace UnityEngine
 
         public GUIContent(string text, string tooltip) : this(text)
         {
-            this.tooltip = tooltip;
-        }
-
-        public GUIContent(Texture image) : this()
-        {
-            this.image = image;
-        }
-
-        public GUIContent(string text, Texture image) : this(text)
-        {
-            this.image = image;
         }
 
         public string text { get; set; }
-        public Texture image { get; set; }
-        public string tooltip { get; set; }
-
-        public static GUIContent none
-        {
-            get { return new GUIContent(); }
-        }
     }
 
-    /// <summary>The styles of the built-in controls and named custom ones.</summary>
+    /// <summary>The styles of the built-in controls.</summary>
     public sealed class GUISkin : Object
     {
         public GUISkin()
         {
-            this.box = Named("box");
             this.button = Named("button");
             this.label = Named("label");
             this.textField = Named("textfield");
-            this.textArea = Named("textarea");
-            this.toggle = Named("toggle");
-            this.window = Named("window");
             this.horizontalSlider = Named("horizontalslider");
             this.horizontalSliderThumb = Named("horizontalsliderthumb");
-            this.verticalSlider = Named("verticalslider");
-            this.verticalSliderThumb = Named("verticalsliderthumb");
-            this.customStyles = new GUIStyle[0];
             this.settings = new GUISettings();
         }
 
@@ -216,41 +164,22 @@ namespace UnityEngine
             return style;
         }
 
-        public Font font { get; set; }
-        public GUIStyle box { get; set; }
         public GUIStyle button { get; set; }
         public GUIStyle label { get; set; }
         public GUIStyle textField { get; set; }
-        public GUIStyle textArea { get; set; }
-        public GUIStyle toggle { get; set; }
-        public GUIStyle window { get; set; }
         public GUIStyle horizontalSlider { get; set; }
         public GUIStyle horizontalSliderThumb { get; set; }
-        public GUIStyle verticalSlider { get; set; }
-        public GUIStyle verticalSliderThumb { get; set; }
-        public GUIStyle[] customStyles { get; set; }
         public GUISettings settings { get; private set; }
 
-        /// <summary>The style of that name (built-in or custom, case ignored), or null.</summary>
+        /// <summary>The built-in style of that name (case ignored), or null.</summary>
         public GUIStyle FindStyle(string styleName)
         {
-            List<GUIStyle> all = new List<GUIStyle> { this.box, this.button, this.label, this.textField, this.textArea, this.toggle,
-                this.window, this.horizontalSlider, this.horizontalSliderThumb, this.verticalSlider, this.verticalSliderThumb };
-            all.AddRange(this.customStyles);
-            foreach (GUIStyle style in all)
+            foreach (GUIStyle style in new[] { this.button, this.label, this.textField, this.horizontalSlider, this.horizontalSliderThumb })
             {
                 if (style != null && string.Equals(style.name, styleName, StringComparison.OrdinalIgnoreCase))
                     return style;
             }
             return null;
-        }
-
-        public GUIStyle GetStyle(string styleName)
-        {
-            GUIStyle style = this.FindStyle(styleName);
-            if (style == null)
-                Debug.LogError("Unable to find style '" + styleName + "' in skin '" + this.name + "'");
-            return style ?? new GUIStyle();
         }
     }
 

@@ -88,11 +88,6 @@ namespace UnityEngine
                 this.PropagateActive(!was);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         /// <summary>Runs Awake/OnEnable (becoming active) or OnDisable (becoming inactive) down the hierarchy.</summary>
         internal void PropagateActive(bool nowActive)
         {
@@ -251,11 +246,6 @@ namespace UnityEngine
         {
             GameObject[] found = FindGameObjectsWithTag(tag);
             return found.Length > 0 ? found[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

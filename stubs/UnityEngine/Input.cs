@@ -11,7 +11,6 @@ namespace UnityEngine
         internal static readonly bool[] buttonUp = new bool[3];
         internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         internal static Touch[] touchList = new Touch[0];
 
         /// <summary>In screen pixels, y up from the bottom (GUI points have y down from the top).</summary>
@@ -46,29 +45,9 @@ namespace UnityEngine
             return keysDown.Contains(key);
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return keysUp.Contains(key);
-        }
-
-        public static bool anyKey
-        {
-            get { return keysHeld.Count > 0 || buttonHeld[0] || buttonHeld[1] || buttonHeld[2]; }
-        }
-
         public static Touch[] touches
         {
             get { return (Touch[])touchList.Clone(); }
-        }
-
-        public static int touchCount
-        {
-            get { return touchList.Length; }
-        }
-
-        public static Touch GetTouch(int index)
-        {
-            return touchList[index];
         }
 
         internal static void Reset()
@@ -77,7 +56,6 @@ namespace UnityEngine
                 buttonHeld[i] = buttonDown[i] = buttonUp[i] = false;
             keysHeld.Clear();
             keysDown.Clear();
-            keysUp.Clear();
             touchList = new Touch[0];
             mousePosition = Vector3.zero;
             acceleration = new Vector3(0f, 0f, -1f);
@@ -90,12 +68,6 @@ namespace UnityEngine
         public int fingerId { get; set; }
 
         public Vector2 position { get; set; }
-
-        public Vector2 deltaPosition { get; set; }
-
-        public float deltaTime { get; set; }
-
-        public int tapCount { get; set; }
 
         public TouchPhase phase { get; set; }
     }

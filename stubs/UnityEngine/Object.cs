@@ -215,17 +215,6 @@ namespace UnityEngine
         {
             return (T[])FindObjectsOfType(typeof(T));
         }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] found = FindObjectsOfType(type);
-            return found.Length > 0 ? found[0] : null;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
     }
 
     [Flags]

@@ -21,11 +21,6 @@ namespace UnityEngine
             return Load(path, typeof(Object));
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
-        }
-
         /// <summary>The asset at path (no extension) of the type, the same object on each call; null if none.</summary>
         public static Object Load(string path, Type type)
         {
@@ -37,29 +32,6 @@ namespace UnityEngine
             if (asset != null)
                 loaded[key] = asset;
             return asset;
-        }
-
-        public static Object[] LoadAll(string path)
-        {
-            return LoadAll(path, typeof(Object));
-        }
-
-        /// <summary>Every asset of the type in the folder at path.</summary>
-        public static Object[] LoadAll(string path, Type type)
-        {
-            string folder = Path.Combine(Root, path);
-            List<Object> found = new List<Object>();
-            if (Directory.Exists(folder))
-            {
-                foreach (string file in Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal))
-                {
-                    string name = Path.GetFileNameWithoutExtension(file);
-                    Object asset = Load(path.TrimEnd('/') + "/" + name, type);
-                    if (asset != null && type.IsInstanceOfType(asset))
-                        found.Add(asset);
-                }
-            }
-            return found.ToArray();
         }
 
         /// <summary>Forgets the loaded assets that have been destroyed since.</summary>

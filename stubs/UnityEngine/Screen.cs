@@ -8,8 +8,6 @@ namespace UnityEngine
 
         public static int height { get; internal set; }
 
-        public static float dpi { get; internal set; }
-
         public static ScreenOrientation orientation { get; set; }
     }
 

@@ -41,11 +41,6 @@ namespace UnityEngine
             return this.children.ToArray().GetEnumerator();
         }
 
-        public void SetParent(Transform newParent)
-        {
-            this.SetParent(newParent, true);
-        }
-
         /// <summary>Moves this object under newParent (null: a root); keeps the world pose if asked.</summary>
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -155,16 +150,6 @@ namespace UnityEngine
             Vector3 inParent = this.parentTransform == null ? point : this.parentTransform.InverseTransformPoint(point);
             Vector3 v = Inverse(this.localRot) * (inParent - this.localPos);
             return new Vector3(v.x / this.localScl.x, v.y / this.localScl.y, v.z / this.localScl.z);
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return this.rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Inverse(this.rotation) * direction;
         }
 
         private static Quaternion Inverse(Quaternion q)

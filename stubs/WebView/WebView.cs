@@ -12,16 +12,10 @@ public class WebView
     /// </summary>
     public static readonly List<string> OpenedUrls = new List<string>();
 
-    /// <summary>
-    /// The page shown, or null.
-    /// </summary>
-    public string Url { get; private set; }
-
     public bool IsOpen { get; private set; }
 
     public void Open(string url)
     {
-        this.Url = url;
         this.IsOpen = true;
         OpenedUrls.Add(url);
     }
