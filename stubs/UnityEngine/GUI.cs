@@ -265,11 +265,11 @@ namespace UnityEngine
 
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb)
         {
-            return DoSlider("HorizontalSlider", position, value, leftValue, rightValue, slider, true);
+            return DoSlider("HorizontalSlider", position, value, leftValue, rightValue, slider);
         }
 
         /// <summary>Pressed inside or dragged while held: the value under the mouse.</summary>
-        private static float DoSlider(string kind, Rect position, float value, float start, float end, GUIStyle style, bool horizontal)
+        private static float DoSlider(string kind, Rect position, float value, float start, float end, GUIStyle style)
         {
             int id = ControlId(FocusType.Passive);
             Event e = Event.current;
@@ -284,7 +284,7 @@ namespace UnityEngine
                     {
                         GUIUtility.hotControl = id;
                         e.Use();
-                        float t = horizontal ? (e.mousePosition.x - position.x) / position.width : (e.mousePosition.y - position.y) / position.height;
+                        float t = (e.mousePosition.x - position.x) / position.width;
                         float v = start + Mathf.Clamp01(t) * (end - start);
                         if (v != value)
                             changed = true;
