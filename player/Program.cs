@@ -29,6 +29,11 @@ internal static class Program
                 return 2;
             }
         }
+        if (script != null && !File.Exists(script) || File.Exists(save))
+        {
+            Console.Error.WriteLine(File.Exists(save) ? "--save: " + save + " is a file, not a folder" : "--script: no such file: " + script);
+            return 2;
+        }
         string data = FindData(AppContext.BaseDirectory) ?? FindData(Directory.GetCurrentDirectory());
         if (data == null)
         {

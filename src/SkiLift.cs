@@ -402,7 +402,7 @@ using Runtime.Splines;
 	{
 		
 		// no+1 is the following axis direction
-		Vector3 no = Vector3.Cross ( firstDerivitiveNorm, Vector3.up ); 
+		Vector3 no = Vector3.Cross ( firstDerivitiveNorm, Vector3.up ).normalized; 
 		// If the rope points straight up, the cross product with Vector3.up is zero and the ring
 		// collapses to a point.
 		Vector3 no1 = Vector3.Cross ( no, firstDerivitiveNorm );

@@ -72,6 +72,19 @@ public class SkiLiftTests : IDisposable
     }
 
     [Fact]
+    public void RopeRingsKeepTheRopeRadiusOnASlopedSpan()
+    {
+        SkiLift lift = Lift(0f, -30.7f, -47.4f);
+        lift.transform.GetChild(2).position = new Vector3(0f, 12f, -47.4f);
+        lift.RopeRadius = 0.1f;
+        lift.BuildRopeMeshes();
+        Mesh sloped = lift.transform.Find("RopeMeshes").GetChild(1).GetComponent<MeshFilter>().sharedMesh;
+        Vector3 centre = (sloped.vertices[0] + sloped.vertices[1] + sloped.vertices[2]) / 3f;
+        Assert.Equal(0.1f, (sloped.vertices[0] - centre).magnitude, 4);
+        Assert.Equal(1f, sloped.normals[0].magnitude, 4);
+    }
+
+    [Fact]
     public void SpansFollowTheTowerChildrenOnly()
     {
         SkiLift lift = Lift(0f, -20f, -40f);
