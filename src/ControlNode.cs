@@ -436,4 +436,26 @@ public class ControlNode : MagicBehaviour
             }
         }
     }
+
+    /// <summary>
+    /// Whether a node is in the tree: Normal while it is not attached.
+    /// </summary>
+    public enum Mode
+    {
+        Normal,
+        Attached
+    }
+
+    public Mode CurrentMode
+    {
+        get { return this.parent != null ? Mode.Attached : Mode.Normal; }
+    }
+
+    /// <summary>
+    /// Opens state below this node, beside opener (a sub-menu of the opener).
+    /// </summary>
+    public void OpenState(State state, State opener)
+    {
+        this.AddChild(state);
+    }
 }

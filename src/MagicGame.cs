@@ -55,6 +55,7 @@ public class MagicGame : MagicApplication
         this.readStrings();
         Utilities.Localizer.b();
         Magic.Gui.Unity.Controls.Control.A(ControlNode.Instance);
+        ControlNode.PostMessage(new CultureResolver.languageChange(), false);
     }
 
     public void ApplySoundVolumes()

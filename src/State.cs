@@ -17,6 +17,10 @@ public class State : ControlNode
 
     private State pendingSwitch;
 
+    private bool inputBlocked;
+
+    private StateTimer timer;
+
     public bool IsModal { get; set; }
 
     /// <summary>
@@ -89,6 +93,10 @@ public class State : ControlNode
     {
         get
         {
+            if (this.inputBlocked)
+            {
+                return true;
+            }
             State modal = null;
             State.FindLastModal(ControlNode.Instance, ref modal);
             if (modal == null || modal == this)
@@ -276,5 +284,26 @@ public class State : ControlNode
             next.PreviousState = this;
             parent.AddChild(next);
         }
+    }
+
+    /// <summary>
+    /// Set on a state opened as a sub-menu of a menu bar.
+    /// </summary>
+    public bool IsSubState { get; set; }
+
+    /// <summary>
+    /// Runs actions of this state after a delay.
+    /// </summary>
+    public StateTimer Timer
+    {
+        get { return this.timer ?? (this.timer = new StateTimer(this)); }
+    }
+
+    /// <summary>
+    /// Blocks (true) or unblocks this state's input, e.g. during a transition.
+    /// </summary>
+    public void E(bool blocked)
+    {
+        this.inputBlocked = blocked;
     }
 }

@@ -20,8 +20,8 @@ public class StateGameMenuBar : StateMenuBar
       return;
     }
 
-    // aH runs on the queue manager before the save state is opened.
-    State.FetchOrCreate<StateQueueManager>().aH();
-    state.aK<StateGameSaveGame>().y();
+    // The queued notifications are dropped before the save state is opened.
+    State.FetchOrCreate<StateNotificationPopup>().ClearQueue();
+    state.PushState<StateGameSaveGame>().y();
   }
 }

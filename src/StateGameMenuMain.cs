@@ -4,12 +4,14 @@ using Magic.Gui.Unity.Reader;
 
 /// <summary>
 /// The main menu, the first state of the menu mode (layout "StateGameMenuMain"); its screen comes with
-/// the game's leaf (StateGameMobileMenuMain). Credits opens the credits in its place; the back key asks
+/// the game's leaf (StateGameMobileMenuMain). Play opens the mode selection and Credits the credits in its place; the back key asks
 /// whether to quit.
 /// </summary>
 public class StateGameMenuMain : State
 {
     public Button ButtonCredits;
+
+    public Button ButtonPlay;
 
     public override void OnEnter()
     {
@@ -29,6 +31,7 @@ public class StateGameMenuMain : State
             return false;
         }
         this.ButtonCredits.OnClick = new Action<Button>(this.OnButtonCreditsClicked);
+        this.ButtonPlay.OnClick = new Action<Button>(this.OnButtonPlayClicked);
         return true;
     }
 
@@ -40,6 +43,11 @@ public class StateGameMenuMain : State
             handled = true;
             this.PushState<StateMenuExit>();
         }
+    }
+
+    private void OnButtonPlayClicked(Button button)
+    {
+        this.a(State.FetchOrCreate<StateGameMenuModeSelection>());
     }
 
     private void OnButtonCreditsClicked(Button button)

@@ -40,10 +40,10 @@ public class StateMenuBar : State
         get { return this.states.Count <= 0 ? null : this.states.Peek(); }
     }
 
-    public override void OnControlNodeChanged(ControlNode thisState)
+    public override void OnEnter(ControlNode thisState)
     {
-        base.OnControlNodeChanged(thisState);
-        // The action stored by OpenSaveGameThen runs once the save state becomes the active node,
+        base.OnEnter(thisState);
+        // The action stored by OpenSaveGameThen runs once the save state has saved and closed,
         // and is cleared so that it never runs twice.
         if (thisState is StateSaveGame && this.pendingSaveAction != null)
         {
@@ -52,7 +52,7 @@ public class StateMenuBar : State
         }
     }
 
-    public override void ClearState()
+    public override void OnExit()
     {
         if (this._uiHintDatastore != null)
         {
@@ -62,12 +62,12 @@ public class StateMenuBar : State
         this._uiHintDatastore = null;
         this.animators = null;
         this.states.Clear();
-        base.ClearState();
+        base.OnExit();
     }
 
-    public override void HandleMessage(object sender, ref bool stopPropagation)
+    public override void HandleEvent(object sender, ref bool stopPropagation)
     {
-        base.HandleMessage(sender, ref stopPropagation);
+        base.HandleEvent(sender, ref stopPropagation);
 
         if (sender is SubMenu)
         {
@@ -85,7 +85,7 @@ public class StateMenuBar : State
                 {
                     if (uiHint.UpdateLabel())
                     {
-                        this.CanvasContent.DirtyLayout = true;
+                        this.CanvasContent.Initialize();
                     }
                 }
             }
@@ -96,7 +96,7 @@ public class StateMenuBar : State
 
             // Propagation stops only while the menu bar is visible, so a hidden bar lets other
             // handlers receive the message.
-            if (this.CanvasMenuBar != null && this.CanvasMenuBar.Visible)
+            if (this.CanvasMenuBar != null && this.CanvasMenuBar.IsVisible)
             {
                 stopPropagation = true;
             }
@@ -122,7 +122,7 @@ public class StateMenuBar : State
         }
     }
 
-    public override void ReportMenuActive(ref bool handled)
+    public override void ConsumeBackKey(ref bool handled)
     {
         // While IsAnimating reports true, neither the refresh nor the handled flag is set.
         if (this.IsAnimating())
@@ -132,7 +132,7 @@ public class StateMenuBar : State
 
         this.OnRefreshRequested();
 
-        if (this.CanvasMenuBar != null && this.CanvasMenuBar.Visible)
+        if (this.CanvasMenuBar != null && this.CanvasMenuBar.IsVisible)
         {
             handled = true;
         }
@@ -298,8 +298,10 @@ public class StateMenuBar : State
 
         if (this.CanvasUiHint != null)
         {
-            this.CanvasUiHint.Visible = false;
+            this.CanvasUiHint.IsVisible = false;
         }
+
+        this.RootControl.Initialize();
     }
 
     protected virtual void OnRootControlUpdated()
@@ -346,14 +348,14 @@ public class StateMenuBar : State
     protected virtual void OpenSaveGameThen(Action afterSave)
     {
         this.pendingSaveAction = afterSave;
-        State.FetchOrCreate<StateSaveGame>().SaveAndClose();
+        this.PushState<StateSaveGame>().SaveAndClose();
     }
 
     protected virtual void SetHintVisible(HintEntry hint, bool show)
     {
         if (hint != null && hint.Canvas != null)
         {
-            hint.Canvas.Visible = show;
+            hint.Canvas.IsVisible = show;
         }
     }
 
@@ -399,7 +401,7 @@ public class StateMenuBar : State
         {
             if (this.CanvasContent != null)
             {
-                this.CanvasContent.Visible = true;
+                this.CanvasContent.IsVisible = true;
             }
 
             return;
@@ -416,7 +418,7 @@ public class StateMenuBar : State
             this.SetHintsVisibility(false);
             if (this.CanvasContent != null)
             {
-                this.CanvasContent.Visible = false;
+                this.CanvasContent.IsVisible = false;
             }
         }
     }
@@ -475,7 +477,7 @@ public class StateMenuBar : State
         {
             foreach (HintEntry uiHint in this.uiHintsToDisplay)
             {
-                if (uiHint.Target == null || !uiHint.Target.Visible || !uiHint.Target.VisibilityCondition())
+                if (uiHint.Target == null || !uiHint.Target.IsVisible || !uiHint.Target.IsActive())
                 {
                     continue;
                 }
@@ -491,7 +493,7 @@ public class StateMenuBar : State
                 this.CanvasUiHint.Parent.Add(hintCanvas);
 
                 // The cloned hint canvas is labelled with the target's title plus "UiHint".
-                hintCanvas.SetLabel(uiHint.Target.Title + "UiHint");
+                hintCanvas.Id = uiHint.Target.Id + "UiHint";
 
                 uiHint.Canvas = hintCanvas;
                 uiHint.UpdateLabel();
@@ -510,7 +512,7 @@ public class StateMenuBar : State
 
         foreach (MenuAnimator ma in this.animators)
         {
-            if (ma != null && ma.finished())
+            if (ma != null && ma.IsTransitioning())
             {
                 return true;
             }
@@ -584,7 +586,7 @@ public class StateMenuBar : State
 
         if (this.states.Count == 0 && this.CanvasContent != null)
         {
-            this.CanvasContent.Visible = true;
+            this.CanvasContent.IsVisible = true;
         }
 
         return true;
@@ -613,7 +615,7 @@ public class StateMenuBar : State
 
         foreach (HintEntry uiHint in this.uiHintsToDisplay)
         {
-            if (uiHint.Canvas == null || !uiHint.Canvas.Visible || uiHint.Target == null || !uiHint.Target.Visible)
+            if (uiHint.Canvas == null || !uiHint.Canvas.IsVisible || uiHint.Target == null || !uiHint.Target.IsVisible)
             {
                 continue;
             }
@@ -630,18 +632,19 @@ public class StateMenuBar : State
             // meets the target's left edge. For example, a target at x 900, width 100, with a
             // 150-wide anchor on a 1100-wide screen gives 1000 + 150 > 1100, so the right-to-left
             // anchor goes to x 750.
-            anchorRTL.Visible = false;
+            anchorRTL.IsVisible = false;
             float newPosX = target.Bounds.x + target.Bounds.width;
-            bool hintIsOffscreen = newPosX + anchorUsed.Bounds.width > this.RootNode.ScreenWidthScaled;
+            bool hintIsOffscreen = newPosX + anchorUsed.Bounds.width > UnityEngine.Screen.width;
             if (hintIsOffscreen)
             {
-                anchor.Visible = false;
-                anchorRTL.Visible = true;
+                anchor.IsVisible = false;
+                anchorRTL.IsVisible = true;
                 anchorUsed = anchorRTL;
                 newPosX = target.Bounds.x - anchorUsed.Bounds.width;
             }
 
-            anchorUsed.Position = new UnityEngine.Vector2(newPosX, target.Bounds.y - anchorUsed.Bounds.height);
+            anchorUsed.SetX(newPosX);
+            anchorUsed.SetY(target.Bounds.y - anchorUsed.Bounds.height);
         }
     }
 

@@ -21,6 +21,12 @@ public class XmlGameUserConfig : XmlUserConfig
 	[XmlAttribute]
 	public GameMode GameMode;
 
+	/// <summary>
+	/// The game type whose tracks the mode selection offers.
+	/// </summary>
+	[XmlAttribute]
+	public StateGameMenuModeSelection.GameType GameType;
+
 	[XmlAttribute]
 	public RaceType RaceType;
 

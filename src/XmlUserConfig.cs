@@ -12,4 +12,10 @@ public class XmlUserConfig : XmlSection
 
 	[XmlArray]
 	public List<SoundGroupPair> SoundVolumes = new List<SoundGroupPair>();
+
+	/// <summary>
+	/// The tutorial hint progress per menu state.
+	/// </summary>
+	[XmlArray]
+	public List<UiHintPair> UiHints = new List<UiHintPair>();
 }

@@ -67,7 +67,7 @@ namespace Appearance
 			this.PageCanvas = canvas;
 			this.Pages = new System.Collections.Generic.List<TrackPage>();
 			System.Collections.Generic.List<XmlAppTrack> tracks = edition.GetTracksByGameType(config.GameType).ToList<XmlAppTrack>();
-			System.Collections.Generic.List<Canvas> trackSlots = this.PageCanvas.b<Canvas>("CanvasTrack");
+			System.Collections.Generic.List<Canvas> trackSlots = this.PageCanvas.FindControls<Canvas>("CanvasTrack").ToList<Canvas>();
 			int slotsPerPage = trackSlots.Count;
 			int pageCount = Mathf.CeilToInt((float)tracks.Count / (float)slotsPerPage);
 			for (int i = 0; i < pageCount; i++)
@@ -78,7 +78,7 @@ namespace Appearance
 				TrackPage trackSelectionItem = this.CreatePage(i, pageTracks);
 				// Removed after the page is built so the next iteration reads from index 0 again.
 				tracks.RemoveRange(0, tracksOnPage);
-				this.SwipeContent.A(trackSelectionItem.A());
+				this.SwipeContent.Add(trackSelectionItem.A());
 				this.Pages.Add(trackSelectionItem);
 			}
 		}

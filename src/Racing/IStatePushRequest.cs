@@ -1,10 +1,10 @@
 namespace Racing
 {
     /// <summary>
-    /// Request carrying one State in SecondaryState.
+    /// Request carrying one State in SubState.
     /// </summary>
     public class IStatePushRequest
     {
-        public State SecondaryState;
+        public State SubState;
     }
 }

@@ -1,10 +1,10 @@
 namespace Racing
 {
     /// <summary>
-    /// Request carrying one State in PrimaryState.
+    /// Request carrying one State in NewState.
     /// </summary>
     public class IStateReplaceRequest
     {
-        public State PrimaryState;
+        public State NewState;
     }
 }

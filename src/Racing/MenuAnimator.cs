@@ -51,7 +51,7 @@ namespace Racing
             state.Timer.A(new Action(() =>
             {
                 state.E(false);
-                state.aK<T>();
+                state.PushState<T>();
             }), 0.25);
         }
 
@@ -85,7 +85,7 @@ namespace Racing
             state.Timer.A(new Action(() =>
             {
                 state.E(false);
-                state.aL<T>();
+                state.a(State.FetchOrCreate<T>());
             }), 0.25);
         }
 
@@ -168,12 +168,12 @@ namespace Racing
                 this.targetOpen = null;
             }
             // Linear interpolation: hiddenY 1080, shownY 600 and progress 0.5 give 840.
-            this.canvas.c((this.hiddenY * (1f - this.progress)) + (this.shownY * this.progress));
+            this.canvas.SetY((this.hiddenY * (1f - this.progress)) + (this.shownY * this.progress));
             this.canvas.IsVisible = this.progress != 0f;
             if (this.indicator != null)
             {
                 // The argument goes from 0 when hidden to 180 when shown.
-                this.indicator.a(this.progress * 180f, true);
+                this.indicator.SetRotation(this.progress * 180f, true);
             }
         }
     }

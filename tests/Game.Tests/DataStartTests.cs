@@ -173,7 +173,7 @@ public class DataStartTests
             XmlGameEdition edition = (XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition;
             Assert.Same(edition, State.FetchOrCreate<ApplicationArguments>().Edition);
             Assert.False(edition.IsParallelTrack("Track01"));
-            Assert.Single(edition.GetTracksByGameType(StateGameMenuModeSelection.GameType.RACE));
+            Assert.Equal(3, edition.GetTracksByGameType(StateGameMenuModeSelection.GameType.RACE).Count);
             Assert.Null(edition.GetTrack("NoSuchTrack"));
         }
     }

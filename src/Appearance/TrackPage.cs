@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Magic.Gui.Unity.Controls;
+using Canvas = Magic.Gui.Unity.Controls.Canvas;
+
+namespace Appearance
+{
+	/// <summary>
+	/// One swipe page of the track catalog: a copy of the page template whose "CanvasTrack" slots hold
+	/// the page's tracks in order; slots without a track are hidden.
+	/// </summary>
+	public class TrackPage
+	{
+		private readonly Canvas page;
+
+		private readonly List<TrackCard> cards = new List<TrackCard>();
+
+		public TrackPage(State owner, Canvas template, int index, List<XmlAppTrack> tracks, Action<TrackCard> selectedCallback)
+		{
+			this.page = (Canvas)template.Clone(true);
+			this.page.Id = template.Id + index;
+			this.page.IsVisible = true;
+			List<Canvas> slots = this.page.FindControls<Canvas>("CanvasTrack").ToList();
+			for (int i = 0; i < slots.Count; i++)
+			{
+				slots[i].IsVisible = i < tracks.Count;
+				if (i < tracks.Count)
+				{
+					this.cards.Add(new TrackCard(owner, slots[i], tracks[i], selectedCallback));
+				}
+			}
+			this.Index = index;
+		}
+
+		public int Index { get; private set; }
+
+		/// <summary>
+		/// The page's canvas.
+		/// </summary>
+		public Control A()
+		{
+			return this.page;
+		}
+
+		/// <summary>
+		/// The cards of the page, in slot order.
+		/// </summary>
+		public List<TrackCard> a()
+		{
+			return this.cards;
+		}
+
+		/// <summary>
+		/// Makes the page the index-th one: it is placed that many page widths to the right of the
+		/// first.
+		/// </summary>
+		public void A(int index)
+		{
+			this.Index = index;
+			if (this.page.Parent != null)
+			{
+				this.page.SetX(this.page.Parent.Bounds.x + (index * this.page.Bounds.width));
+			}
+		}
+
+		/// <summary>
+		/// Refreshes the cards.
+		/// </summary>
+		public void C()
+		{
+			foreach (TrackCard card in this.cards)
+			{
+				card.k();
+			}
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace Splines
+{
+	/// <summary>
+	/// The state of the player's input in this frame.
+	/// </summary>
+	public static class GameStateFlags
+	{
+		/// <summary>
+		/// True in the frame the pointer or a touch went down.
+		/// </summary>
+		public static bool E()
+		{
+			return Input.GetMouseButtonDown(0);
+		}
+	}
+}
