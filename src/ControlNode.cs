@@ -262,6 +262,21 @@ public class ControlNode : MagicBehaviour
         this.CloseAllChildren();
     }
 
+    /// <summary>
+    /// Each frame once loading has finished, after the late enabling; the base refreshes the
+    /// children.
+    /// </summary>
+    public virtual void RefreshAfterLoad()
+    {
+        foreach (ControlNode child in this.childList.ToArray())
+        {
+            if (child.parent == this)
+            {
+                child.RefreshAfterLoad();
+            }
+        }
+    }
+
     public virtual void OnChildAttached(ControlNode child)
     {
     }

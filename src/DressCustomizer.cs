@@ -101,7 +101,7 @@ public abstract class DressCustomizer : MonoBehaviour
 			if (defaultShirtTexture == null)
 			{
 				// Fetched once and cached; later calls reuse it unless the fetch returned null.
-				defaultShirtTexture = AssetBundleManager.FetchOptionalAsset<Texture2D>(null, defaultShirtTextureId);
+				defaultShirtTexture = AssetBundleManager.LoadAsset(null, defaultShirtTextureId, true) as Texture2D;
 
 				// broken link in configuration?
 				if (defaultShirtTexture == null)
@@ -118,7 +118,7 @@ public abstract class DressCustomizer : MonoBehaviour
 			if (shirtTextureIds.ContainsKey(colorblendIndex))
 			{
 				assetName = shirtTextureIds[colorblendIndex];
-				texture = AssetBundleManager.FetchOptionalAsset<Texture2D>(null, assetName);
+				texture = AssetBundleManager.LoadAsset(null, assetName, true) as Texture2D;
 			}
 
 			if (texture != null)

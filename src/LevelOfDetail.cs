@@ -12,4 +12,9 @@ public class LevelOfDetail : MonoBehaviour
     /// The camera the detail is measured from; null until the race camera sets it.
     /// </summary>
     public static Transform CameraTransform;
+
+    /// <summary>
+    /// The roots of the detail levels, the most detailed first.
+    /// </summary>
+    public System.Collections.Generic.List<Transform> LodRoot = new System.Collections.Generic.List<Transform>();
 }

@@ -174,6 +174,7 @@ public class RootNode : ControlNode
         {
             this.LateEnableTree();
             this.LoadingPhase = LoadingPhase.FINISHED;
+            this.RefreshAfterLoad();
         }
         if (this.LoadingPhase != this.loggedPhase)
         {

@@ -248,10 +248,65 @@ public class State : ControlNode
 
     #endregion
 
+    #region Scenes
+
+    /// <summary>
+    /// Loads the scene: beside what is there when additive, else in place of it.
+    /// </summary>
+    public void LoadScene(string scene, bool additive)
+    {
+        if (additive)
+        {
+            Application.LoadLevelAdditive(scene);
+        }
+        else
+        {
+            Application.LoadLevel(scene);
+        }
+    }
+
+    /// <summary>
+    /// Loads the scene beside what is there, then calls onLoaded from the next frame on until it
+    /// returns true.
+    /// </summary>
+    public void LoadAssetScene(string scene, SceneInitializer onLoaded)
+    {
+        this.LoadScene(scene, true);
+        this.StartCoroutine(this.InitializeScene(onLoaded));
+    }
+
+    private System.Collections.IEnumerator InitializeScene(SceneInitializer onLoaded)
+    {
+        do
+        {
+            yield return null;
+        }
+        while (!onLoaded());
+    }
+
+    /// <summary>
+    /// Stops what the state runs and drops its layout.
+    /// </summary>
+    public void DestroyAll()
+    {
+        this.StopAllCoroutines();
+        this.RootControl = null;
+    }
+
+    #endregion
+
+    /// <summary>
+    /// On each attach, before the other attach hooks: fetches the managers the state works with.
+    /// </summary>
+    public virtual void ResolveServices()
+    {
+    }
+
     protected override void OnAttached()
     {
         base.OnAttached();
         this.pendingSwitch = null;
+        this.ResolveServices();
     }
 
     protected override void UpdateNode()

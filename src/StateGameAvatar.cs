@@ -68,7 +68,7 @@ public partial class StateGameAvatar : State
 			Prefix = featureId.ToString(string.Empty);
 			if (avatarCustomizer.TryGetFeature(featureId, out Feature))
 			{
-				NumVariations = Feature.VariantCount();
+				NumVariations = Feature.VariantCount;
 			}
 		}
 
@@ -134,19 +134,19 @@ public partial class StateGameAvatar : State
 					mImagePath = value;
 					if (ImageIcon != null)
 					{
-						ImageIcon.SetImage(AssetBundleManager.Load(mState, "Gui/Textures/" + mImagePath + ".png", true) as Texture2D);
+						ImageIcon.SetImage(AssetBundleManager.LoadAsset(mState, "Gui/Textures/" + mImagePath + ".png", true) as Texture2D);
 					}
 					if (ImageOver != null)
 					{
-						ImageOver.SetImage(AssetBundleManager.Load(mState, "Gui/Textures/Avatar/ButtonAvaCustOver.png", true) as Texture2D);
+						ImageOver.SetImage(AssetBundleManager.LoadAsset(mState, "Gui/Textures/Avatar/ButtonAvaCustOver.png", true) as Texture2D);
 					}
 					if (ImageSelected != null)
 					{
-						ImageSelected.SetImage(AssetBundleManager.Load(mState, "Gui/Textures/Avatar/ButtonAvaItemDown.png", true) as Texture2D);
+						ImageSelected.SetImage(AssetBundleManager.LoadAsset(mState, "Gui/Textures/Avatar/ButtonAvaItemDown.png", true) as Texture2D);
 					}
 					if (ImageLocked != null)
 					{
-						ImageLocked.SetImage(AssetBundleManager.Load(mState, "Gui/Textures/Avatar/ArticleLock.png", true) as Texture2D);
+						ImageLocked.SetImage(AssetBundleManager.LoadAsset(mState, "Gui/Textures/Avatar/ArticleLock.png", true) as Texture2D);
 					}
 				}
 			}
@@ -181,15 +181,15 @@ public partial class StateGameAvatar : State
 				mSelected = value;
 				if (ImageSelected != null)
 				{
-					ImageSelected.Visible = (flag = mSelected);
+					ImageSelected.IsVisible = (flag = mSelected);
 				}
 				if (ImageOver != null)
 				{
-					ImageOver.Visible = (flag2 = !flag && !mSelected && mOver);
+					ImageOver.IsVisible = (flag2 = !flag && !mSelected && mOver);
 				}
 				if (Image != null)
 				{
-					Image.Visible = !flag2 && !flag && (!mSelected || !mOver || ImageOver == null);
+					Image.IsVisible = !flag2 && !flag && (!mSelected || !mOver || ImageOver == null);
 				}
 			}
 		}
@@ -228,8 +228,8 @@ public partial class StateGameAvatar : State
 			// The item's canvas coordinates are scaled by the ratio of its laid-out width to its
 			// design width, then offset by its cell.
 			float num = Canvas.Bounds.width / Canvas.CanvasWidth.Value;
-			Canvas.X = Canvas.CanvasX.Value * num + Canvas.CanvasParent.Bounds.xMin + Canvas.Bounds.width * (float)mCol;
-			Canvas.Y = Canvas.CanvasY.Value * num + Canvas.CanvasParent.Bounds.yMin + Canvas.Bounds.height * (float)mRow;
+			Canvas.SetX(Canvas.CanvasX.Value * num + Canvas.Parent.Bounds.xMin + Canvas.Bounds.width * (float)mCol);
+			Canvas.SetY(Canvas.CanvasY.Value * num + Canvas.Parent.Bounds.yMin + Canvas.Bounds.height * (float)mRow);
 		}
 
 		public void RefreshBoughtState()
@@ -237,7 +237,7 @@ public partial class StateGameAvatar : State
 			mOwnsItem = true;
 			if (ImageLocked != null)
 			{
-				ImageLocked.Visible = !mOwnsItem;
+				ImageLocked.IsVisible = !mOwnsItem;
 			}
 		}
 
@@ -470,14 +470,14 @@ public partial class StateGameAvatar : State
 			ActiveFeature = descriptor;
 			if (descriptor.SecondaryCanvas != null)
 			{
-				descriptor.SecondaryCanvas.Visible = true;
+				descriptor.SecondaryCanvas.IsVisible = true;
 			}
 			if (descriptor.BeforeOpened != null)
 			{
 				descriptor.BeforeOpened(descriptor);
 			}
-			CanvasMain.Visible = false;
-			descriptor.MainCanvas.Visible = true;
+			CanvasMain.IsVisible = false;
+			descriptor.MainCanvas.IsVisible = true;
 			SetMenuVisible();
 		}
 	}
@@ -487,7 +487,7 @@ public partial class StateGameAvatar : State
 		SetFeatureValue(descriptor, value);
 		// The flag index is read back after the set, so the location saved in the preferences
 		// follows the clamped value rather than the raw one.
-		int num = (int)CurrentConfig.GetValue(FeatureId.Flag);
+		int num = (int)CurrentConfig[FeatureId.Flag];
 		AvatarPreferences.GetInstance().SetLocation(GetLocationId(FlagNames[num]));
 	}
 
@@ -495,16 +495,16 @@ public partial class StateGameAvatar : State
 	{
 		// The old jersey image is hidden before the index changes, because the control id is built
 		// from the current index. Changing the order would leave two jersey images showing.
-		Image controlById = CanvasStartingNumber.GetControlById<Image>("ImageJersey" + descriptor.Feature.VariantIndex());
+		Image controlById = CanvasStartingNumber.GetControlById<Image>("ImageJersey" + descriptor.Feature.VariantIndex);
 		if (controlById != null)
 		{
-			controlById.Visible = false;
+			controlById.IsVisible = false;
 		}
-		descriptor.Feature.VariantIndex((int)value);
-		Image controlById2 = CanvasStartingNumber.GetControlById<Image>("ImageJersey" + descriptor.Feature.VariantIndex());
+		descriptor.Feature.VariantIndex = (int)value;
+		Image controlById2 = CanvasStartingNumber.GetControlById<Image>("ImageJersey" + descriptor.Feature.VariantIndex);
 		if (controlById2 != null)
 		{
-			controlById2.Visible = true;
+			controlById2.IsVisible = true;
 		}
 	}
 
@@ -512,7 +512,7 @@ public partial class StateGameAvatar : State
 	{
 		// Equal values return at once and do not arm the refresh. The cast to int means this
 		// method only accepts int features; colour features go through SetDressColor instead.
-		if ((int)CurrentConfig.GetValue(descriptor.FeatureId) == (int)value)
+		if ((int)CurrentConfig[descriptor.FeatureId] == (int)value)
 		{
 			return;
 		}
@@ -528,10 +528,10 @@ public partial class StateGameAvatar : State
 			value = Mathf.Clamp((int)value, 0, descriptor.NumVariations - 1);
 			if (descriptor.Feature != null)
 			{
-				descriptor.Feature.IsDirty(true);
+				descriptor.Feature.IsDirty = true;
 			}
 		}
-		CurrentConfig.SetValue(descriptor.FeatureId, value);
+		CurrentConfig[descriptor.FeatureId] = value;
 	}
 
 	protected void SetDressVariation(AvatarFeatureDescriptor descriptor, object value)
@@ -539,17 +539,17 @@ public partial class StateGameAvatar : State
 		int num = (int)value;
 		if (CurrentConfig.Dress != num)
 		{
-			if (descriptor.MainCanvas.Visible)
+			if (descriptor.MainCanvas.IsVisible)
 			{
 				// Variations 9 and 10 hide the colour panel and every other variation shows it.
 				// SetupDressColors applies the same range test, and the two must be kept in step.
 				if (num > 10 || num <= 8)
 				{
-					descriptor.SecondaryCanvas.Visible = true;
+					descriptor.SecondaryCanvas.IsVisible = true;
 				}
 				else
 				{
-					descriptor.SecondaryCanvas.Visible = false;
+					descriptor.SecondaryCanvas.IsVisible = false;
 				}
 			}
 			SetFeatureValue(descriptor, value);
@@ -692,11 +692,11 @@ public partial class StateGameAvatar : State
 		// The loop covers the ids from Dress up to, but not including, DummyEnd. The default
 		// stored for each id is its variation count, which is one past the last valid index; ids
 		// that have no descriptor get 0.
-		for (FeatureId featureId = FeatureId.Dress; featureId < FeatureId.DummyEnd; featureId++)
+		for (FeatureId featureId = FeatureId.Dress; featureId < FeatureId.NumberOfFeatures; featureId++)
 		{
 			try
 			{
-				DefaultConfig.SetValue(featureId, (!FeatureDescriptors.ContainsKey(featureId)) ? 0 : FeatureDescriptors[featureId].NumVariations);
+				DefaultConfig[featureId] = (!FeatureDescriptors.ContainsKey(featureId)) ? 0 : FeatureDescriptors[featureId].NumVariations;
 			}
 			catch (FormatException)
 			{
@@ -722,11 +722,11 @@ public partial class StateGameAvatar : State
 			}
 			if (value.MainCanvas != null)
 			{
-				value.MainCanvas.Visible = false;
+				value.MainCanvas.IsVisible = false;
 			}
 			if (value.SecondaryCanvas != null)
 			{
-				value.SecondaryCanvas.Visible = false;
+				value.SecondaryCanvas.IsVisible = false;
 			}
 			if (value.Feature != null)
 			{
@@ -734,7 +734,7 @@ public partial class StateGameAvatar : State
 			}
 			// A feature whose open button is hidden gets no randomizer, and neither do the
 			// features living on its secondary canvas. RandomizeAll then leaves them alone.
-			if (value.OpenButton != null && !value.OpenButton.Visible)
+			if (value.OpenButton != null && !value.OpenButton.IsVisible)
 			{
 				value.Randomize = null;
 				foreach (KeyValuePair<FeatureId, AvatarFeatureDescriptor> item2 in FeatureDescriptors)
@@ -784,25 +784,25 @@ public partial class StateGameAvatar : State
 
 	protected void SetupDressColors(AvatarFeatureDescriptor Descriptor)
 	{
-		int value = (int)SavedConfig.GetValue(Descriptor.FeatureId);
+		int value = (int)SavedConfig[Descriptor.FeatureId];
 		if (value > 10 || value <= 8)
 		{
-			Descriptor.SecondaryCanvas.Visible = true;
+			Descriptor.SecondaryCanvas.IsVisible = true;
 		}
 		else
 		{
-			Descriptor.SecondaryCanvas.Visible = false;
+			Descriptor.SecondaryCanvas.IsVisible = false;
 		}
 		ButtonDressColor1.OnClick = (ButtonDressColor2.OnClick = OnDressColorButton);
 		ShowVariationPage(Descriptor, 1);
 		AppGlobals.AssertWithMessage(DressCustomizers != null && DressCustomizers.Length > 0, "No mCustomizerNodes[] for the skier!");
 		ActiveColorFeature = FeatureId.DressColor1;
 		Descriptor = FeatureDescriptors[ActiveColorFeature];
-		Color color = (Color)CurrentConfig.GetValue(Descriptor.FeatureId);
+		Color color = (Color)CurrentConfig[Descriptor.FeatureId];
 		ColorWheel.SetColor(color);
 		ApplyDressColor(Descriptor, color);
 		Descriptor = FeatureDescriptors[FeatureId.DressColor2];
-		color = (Color)CurrentConfig.GetValue(Descriptor.FeatureId);
+		color = (Color)CurrentConfig[Descriptor.FeatureId];
 		ApplyDressColor(Descriptor, color);
 	}
 
@@ -815,18 +815,18 @@ public partial class StateGameAvatar : State
 			ColorWheel.SetColor(color);
 		}
 		Image controlById = CanvasDressColors.GetControlById<Image>("Image" + descriptor.Prefix);
-		controlById.ImageColor = ColorWheel.ToNormalizedColor(color);
+		controlById.Color = ColorWheel.ToNormalizedColor(color);
 	}
 
 	protected void RestoreDressColors(AvatarFeatureDescriptor descriptor, bool cancel)
 	{
 		if (cancel)
 		{
-			descriptor.SwitchTo(descriptor, SavedConfig.GetValue(descriptor.FeatureId));
+			descriptor.SwitchTo(descriptor, SavedConfig[descriptor.FeatureId]);
 			descriptor = FeatureDescriptors[FeatureId.DressColor1];
-			descriptor.SwitchTo(descriptor, (Color)SavedConfig.GetValue(descriptor.FeatureId));
+			descriptor.SwitchTo(descriptor, (Color)SavedConfig[descriptor.FeatureId]);
 			descriptor = FeatureDescriptors[FeatureId.DressColor2];
-			descriptor.SwitchTo(descriptor, (Color)SavedConfig.GetValue(descriptor.FeatureId));
+			descriptor.SwitchTo(descriptor, (Color)SavedConfig[descriptor.FeatureId]);
 		}
 	}
 
@@ -835,9 +835,9 @@ public partial class StateGameAvatar : State
 		if (!IsDisabledByModalState)
 		{
 			ActiveColorFeature = ((button == ButtonDressColor1) ? FeatureId.DressColor1 : FeatureId.DressColor2);
-			ColorWheel.SetColor((Color)CurrentConfig.GetValue(ActiveColorFeature));
+			ColorWheel.SetColor((Color)CurrentConfig[ActiveColorFeature]);
 			Image controlById = CanvasDressColors.GetControlById<Image>("Image" + ActiveColorFeature);
-			controlById.ImageColor = ColorWheel.GetDisplayColor();
+			controlById.Color = ColorWheel.GetDisplayColor();
 		}
 	}
 
@@ -859,13 +859,13 @@ public partial class StateGameAvatar : State
 			CurrentConfig.PlayerModel = num;
 			if (descriptor.Feature != null)
 			{
-				descriptor.Feature.VariantIndex(num);
-				descriptor.Feature.IsDirty(true);
+				descriptor.Feature.VariantIndex = num;
+				descriptor.Feature.IsDirty = true;
 			}
 			descriptor = FeatureDescriptors[FeatureId.SkinTone];
 			if (descriptor.Feature != null)
 			{
-				descriptor.Feature.IsDirty(true);
+				descriptor.Feature.IsDirty = true;
 			}
 			if (ActiveFeature == descriptor)
 			{
@@ -889,9 +889,9 @@ public partial class StateGameAvatar : State
 	{
 		if (cancel)
 		{
-			descriptor.SwitchTo(descriptor, SavedConfig.GetValue(descriptor.FeatureId));
+			descriptor.SwitchTo(descriptor, SavedConfig[descriptor.FeatureId]);
 			descriptor = FeatureDescriptors[FeatureId.PlayerModel];
-			descriptor.SwitchTo(descriptor, SavedConfig.GetValue(descriptor.FeatureId));
+			descriptor.SwitchTo(descriptor, SavedConfig[descriptor.FeatureId]);
 		}
 	}
 
@@ -947,7 +947,7 @@ public partial class StateGameAvatar : State
 		{
 			// The jersey cycles through 0..5 and wraps from 5 back to 0; 6 is
 			// JerseyVariationCount.
-			int num = (int)CurrentConfig.GetValue(FeatureId.Jersey) + 1;
+			int num = (int)CurrentConfig[FeatureId.Jersey] + 1;
 			AvatarFeatureDescriptor descriptor = FeatureDescriptors[FeatureId.Jersey];
 			if (num >= 6)
 			{
@@ -1047,7 +1047,7 @@ public partial class StateGameAvatar : State
 		}
 	}
 
-	public override void ExitState()
+	public override void OnExit()
 	{
 		// The appearance is saved with force on exit, whether or not it changed.
 		SaveAppearance(true);
@@ -1107,8 +1107,8 @@ public partial class StateGameAvatar : State
 		IsLoaded = false;
 		GhostHidden = false;
 		DestroyAll();
-		State.FetchOrCreate<MenuBarManager>().Remove(this);
-		base.ExitState();
+		State.FetchOrCreate<MenuBarManager>().Show(this);
+		base.OnExit();
 	}
 
 	public override void ResolveServices()
@@ -1139,12 +1139,12 @@ public partial class StateGameAvatar : State
 
 	public override void UpdateOrdered()
 	{
-		if (spinnerRotator != null && ImageSpinner != null && ImageSpinner.Visible)
+		if (spinnerRotator != null && ImageSpinner != null && ImageSpinner.IsVisible)
 		{
 			spinnerRotator.Update();
 			if (ImageProgress != null)
 			{
-				ImageProgress.Width = progressBounds.width * Progress;
+				ImageProgress.SetWidth(progressBounds.width * Progress);
 			}
 		}
 		if (FeatureDescriptors == null || ScrollController == null || ColorWheel == null)
@@ -1162,7 +1162,7 @@ public partial class StateGameAvatar : State
 			avatarFeatureDescriptor = FeatureDescriptors[ActiveColorFeature];
 			// The wheel is polled every frame, and a change is applied only when the wheel colour
 			// differs from the stored one.
-			if ((Color)CurrentConfig.GetValue(ActiveColorFeature) != ColorWheel.GetColor())
+			if ((Color)CurrentConfig[ActiveColorFeature] != ColorWheel.GetColor())
 			{
 				avatarFeatureDescriptor.SwitchTo(avatarFeatureDescriptor, ColorWheel.GetColor());
 			}
@@ -1172,7 +1172,7 @@ public partial class StateGameAvatar : State
 		// re-enables both.
 		if (mouseDown && !wasMouseDown)
 		{
-			if (SliderBrightness != null && SliderBrightness.IsDragging())
+			if (SliderBrightness != null && SliderBrightness.IsDragging)
 			{
 				ColorWheel.IsInputEnabled = false;
 				ScrollController.canStartDrag = false;
@@ -1247,7 +1247,7 @@ public partial class StateGameAvatar : State
 
 	protected RaceKey BuildRaceSetup()
 	{
-		XmlUserConfig config = State.FetchOrCreate<UserConfigManager>().Config;
+		XmlGameUserConfig config = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
 		return new RaceKey(config.GameMode, config.TrackName, (Weather)config.Weather);
 	}
 
@@ -1274,7 +1274,7 @@ public partial class StateGameAvatar : State
 	{
 		ItemsPerPage = ItemsPerRow * rows;
 		PageRows = rows;
-		int value = (int)CurrentConfig.GetValue(avatarFeatureDescriptor.FeatureId);
+		int value = (int)CurrentConfig[avatarFeatureDescriptor.FeatureId];
 		for (int i = 0; i < avatarFeatureDescriptor.NumVariations; i++)
 		{
 			AvatarItem avatarItem = new AvatarItem(this, CanvasOneVariation);
@@ -1313,15 +1313,15 @@ public partial class StateGameAvatar : State
 		rect.width = PageCanvases.Count * 0.1f;
 		ImageDots.UnscaledBounds = rect;
 		ScrollController.Refresh();
-		CanvasOneVariation.Visible = false;
-		CanvasOneVariationPage.Visible = false;
-		CanvasSwipeContent.Visible = true;
+		CanvasOneVariation.IsVisible = false;
+		CanvasOneVariationPage.IsVisible = false;
+		CanvasSwipeContent.IsVisible = true;
 		CanvasDots.AlignToParent();
 		ArrangeVariationPages();
 		SelectedItem = AvatarItems.Find((AvatarItem item) => item.Selected);
 		if (SelectedItem != null)
 		{
-			ScrollController.GetControlSize(SelectedItem.Canvas.CanvasParent);
+			ScrollController.GetControlSize(SelectedItem.Canvas.Parent);
 			SetMenuVisible();
 		}
 	}
@@ -1365,7 +1365,7 @@ public partial class StateGameAvatar : State
 		float num = CanvasOneVariationPage.Bounds.xMin;
 		foreach (Canvas page in PageCanvases)
 		{
-			page.X = num;
+			page.SetX(num);
 			num += CanvasOneVariationPage.Bounds.width;
 		}
 		foreach (AvatarItem item in AvatarItems)
@@ -1376,11 +1376,11 @@ public partial class StateGameAvatar : State
 		{
 			Rect bounds = ImageDots.Bounds;
 			float num2 = bounds.width * (1f - ImageDots.UnscaledBounds.width) * 0.5f;
-			CanvasDots.X = CanvasDots.Bounds.xMin + num2;
+			CanvasDots.SetX(CanvasDots.Bounds.xMin + num2);
 			// With fewer than 3 rows the viewport, the pages and the dots shrink by one item
 			// height per missing row. Skin tone uses 2 rows, so they shrink by one item height.
 			num2 = (float)(3 - PageRows) * CanvasOneVariation.Bounds.height;
-			CanvasDots.Y = CanvasDots.Bounds.yMin - num2;
+			CanvasDots.SetY(CanvasDots.Bounds.yMin - num2);
 			CanvasViewport.SetHeight(CanvasVariationChooser.Bounds.height - num2, false);
 			foreach (Canvas page2 in PageCanvases)
 			{
@@ -1389,7 +1389,7 @@ public partial class StateGameAvatar : State
 			Image controlById = CanvasDots.GetControlById<Image>("ImageBevel");
 			if (controlById != null)
 			{
-				controlById.Width = controlById.Bounds.width * ImageDots.UnscaledBounds.width;
+				controlById.SetWidth(controlById.Bounds.width * ImageDots.UnscaledBounds.width);
 			}
 		}
 		if (ScrollController != null)
@@ -1453,7 +1453,7 @@ public partial class StateGameAvatar : State
 				ActiveFeature.Randomize(ActiveFeature, true);
 				// The selection is looked up again by the newly randomized value. -1 matches no
 				// item, so when no items exist SelectedItem becomes null.
-				int targetVariation = ((AvatarItems.Count <= 0) ? (-1) : ((int)CurrentConfig.GetValue(ActiveFeature.FeatureId)));
+				int targetVariation = ((AvatarItems.Count <= 0) ? (-1) : ((int)CurrentConfig[ActiveFeature.FeatureId]));
 				SelectedItem = AvatarItems.Find((AvatarItem candidate) => candidate.Variation == targetVariation);
 			}
 			foreach (KeyValuePair<FeatureId, AvatarFeatureDescriptor> item2 in FeatureDescriptors)
@@ -1468,7 +1468,7 @@ public partial class StateGameAvatar : State
 			if (SelectedItem != null)
 			{
 				SelectedItem.Selected = true;
-				ScrollController.GetControlSize(SelectedItem.Canvas.CanvasParent);
+				ScrollController.GetControlSize(SelectedItem.Canvas.Parent);
 				SetMenuVisible();
 			}
 		}
@@ -1494,8 +1494,8 @@ public partial class StateGameAvatar : State
 		}
 		PageCanvases.Clear();
 		SelectedItem = null;
-		CanvasOneVariation.Visible = true;
-		CanvasOneVariationPage.Visible = true;
+		CanvasOneVariation.IsVisible = true;
+		CanvasOneVariationPage.IsVisible = true;
 	}
 
 	public virtual void SaveAppearance(bool force = false)
@@ -1513,20 +1513,20 @@ public partial class StateGameAvatar : State
 	{
 		if (visible)
 		{
-			ButtonOkay.Visible = !hideOkay;
+			ButtonOkay.IsVisible = !hideOkay;
 		}
-		if (CanvasMenuBar.Visible == visible)
+		if (CanvasMenuBar.IsVisible == visible)
 		{
 			return;
 		}
-		CanvasMenuBar.Visible = visible;
+		CanvasMenuBar.IsVisible = visible;
 		if (visible)
 		{
-			State.FetchOrCreate<MenuBarManager>().Add(this);
+			State.FetchOrCreate<MenuBarManager>().Hide(this);
 		}
 		else
 		{
-			State.FetchOrCreate<MenuBarManager>().Remove(this);
+			State.FetchOrCreate<MenuBarManager>().Show(this);
 		}
 	}
 
@@ -1559,11 +1559,11 @@ public partial class StateGameAvatar : State
 			AvatarFeature avatarFeature = FeatureDescriptors[FeatureId.StartingNumber].Feature;
 			if (avatarFeature != null)
 			{
-				avatarFeature.IsDirty(force);
+				avatarFeature.IsDirty = force;
 				Image controlById = CanvasStartingNumber.GetControlById<Image>("ImageStartingNumber");
 				if (controlById != null && avatarFeature.Patches.Count > 0)
 				{
-					controlById.SetImage(avatarFeature.Patches[0].Variations[avatarFeature.VariantIndex()]);
+					controlById.SetImage(avatarFeature.Patches[0].Variations[avatarFeature.VariantIndex]);
 				}
 			}
 			if (LabelStartingNumberFrontPage != null)
@@ -1590,9 +1590,9 @@ public partial class StateGameAvatar : State
 
 	protected virtual void SetDressColor(FeatureId featureId, Color color)
 	{
-		if ((Color)CurrentConfig.GetValue(featureId) != color)
+		if ((Color)CurrentConfig[featureId] != color)
 		{
-			CurrentConfig.SetValue(featureId, color);
+			CurrentConfig[featureId] = color;
 			RefreshCountdown = 1;
 		}
 		if (DressCustomizers != null)
@@ -1621,7 +1621,7 @@ public partial class StateGameAvatar : State
 		IEnumerable<AvatarFeatureDescriptor> enumerable = FeatureDescriptors.Select((KeyValuePair<FeatureId, AvatarFeatureDescriptor> pair) => pair.Value);
 		foreach (AvatarFeatureDescriptor item in enumerable.Where((AvatarFeatureDescriptor descriptor) => descriptor.SwitchTo != null))
 		{
-			item.SwitchTo(item, appearance.GetValue(item.FeatureId));
+			item.SwitchTo(item, appearance[item.FeatureId]);
 		}
 		CurrentConfig.Jersey = AvatarPreferences.GetInstance().GetFeatureIndex(FeatureId.Jersey);
 		SetJerseyNumber(FeatureDescriptors[FeatureId.Jersey], CurrentConfig.Jersey);
@@ -1646,7 +1646,7 @@ public partial class StateGameAvatar : State
 		{
 			return;
 		}
-		int value = (int)CurrentConfig.GetValue(ActiveFeature.FeatureId);
+		int value = (int)CurrentConfig[ActiveFeature.FeatureId];
 		// This indexer throws if the value is outside the built items, for example when no feature
 		// page is open with items. It does not return null.
 		AvatarItem avatarItem = AvatarItems[value];
@@ -1730,10 +1730,10 @@ public partial class StateGameAvatar : State
 		LoadFromProfile();
 		yield return NextStep("UpdateModelFromProfile");
 		SetMenuVisible(false, false);
-		CanvasSpinner.Visible = false;
-		ImageBackground.Visible = true;
-		CanvasMain.Visible = true;
-		ButtonRandomize.Visible = true;
+		CanvasSpinner.IsVisible = false;
+		ImageBackground.IsVisible = true;
+		CanvasMain.IsVisible = true;
+		ButtonRandomize.IsVisible = true;
 		spinnerRotator.Stop();
 		loadRoutine = null;
 		SkierClone.transform.localPosition = Vector3.zero;
@@ -1924,9 +1924,9 @@ public partial class StateGameAvatar : State
 		ColorWheel = new ColorWheel(ImageColorWheel, ImageColorPicker, SliderBrightness, CanvasWheelActiveArea, null);
 		ColorWheel.ValueRange.Set(0.098f, 0.745f);
 		ActiveFeature = null;
-		CanvasVariationChooser.Visible = false;
-		CanvasSwipeContent.Visible = false;
-		CanvasOneVariation.Visible = false;
+		CanvasVariationChooser.IsVisible = false;
+		CanvasSwipeContent.IsVisible = false;
+		CanvasOneVariation.IsVisible = false;
 		ButtonCancel.OnClick = (ButtonOkay.OnClick = OnCloseButton);
 		ButtonRandomize.OnClick = OnRandomizeButton;
 		return NextStep("StepPrepareTheControls");
@@ -1945,13 +1945,13 @@ public partial class StateGameAvatar : State
 		Image image = CanvasMain.FindControls<Image>("ImageButton" + avatarFeatureDescriptor.FeatureId).FirstOrDefault();
 		if (image != null)
 		{
-			image.Visible = true;
+			image.IsVisible = true;
 			string text = num.ToString();
 			if (button == ButtonFlag)
 			{
 				text = GetFlagCode();
 				Image controlById = CanvasMain.GetControlById<Image>("ImageFlagBackground");
-				controlById.Visible = true;
+				controlById.IsVisible = true;
 			}
 			else if (button == ButtonSkinTone)
 			{
@@ -1964,7 +1964,7 @@ public partial class StateGameAvatar : State
 				return;
 			}
 			AppGlobals.LogCategory(LogCat.GUI, "featureId " + avatarFeatureDescriptor.FeatureId + " value " + text);
-			image.SetImage(GuiHelper.Load(this, "Textures/Avatar/" + avatarFeatureDescriptor.FeatureId.ToString(string.Empty) + "/" + text + ".png", true));
+			image.SetImage(GuiHelper.GetTextureImage(this, "Textures/Avatar/" + avatarFeatureDescriptor.FeatureId.ToString(string.Empty) + "/" + text + ".png", true));
 		}
 		else
 		{

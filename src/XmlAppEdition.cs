@@ -30,6 +30,28 @@ public class XmlAppEdition
 	[XmlArray]
 	public List<XmlTrackSetting> TrackSettings = new List<XmlTrackSetting>();
 
+	/// <summary>
+	/// The edition's flag where it has no locations to choose from.
+	/// </summary>
+	[ProtoMember(6)]
+	[XmlAttribute]
+	public string Flag;
+
+	/// <summary>
+	/// The flag of the location with that id; empty when the edition has no such location.
+	/// </summary>
+	public string GetLocationFlag(int locationId)
+	{
+		foreach (XmlAppLocation location in this.Locations)
+		{
+			if (location.Id == locationId)
+			{
+				return location.Flag;
+			}
+		}
+		return string.Empty;
+	}
+
 	public List<XmlAppTrack> GetTracks()
 	{
 		foreach (XmlAppTrack track in this.Tracks)

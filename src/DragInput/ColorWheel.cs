@@ -87,10 +87,10 @@ namespace DragInput
 		public void UpdateLayout()
 		{
 			// Update marker image Offset
-			m_WheelOffset = new Vector2(-m_WheelMarker.GetRect().width * 0.5F, -m_WheelMarker.GetRect().height * 0.5F);
+			m_WheelOffset = new Vector2(-m_WheelMarker.Bounds.width * 0.5F, -m_WheelMarker.Bounds.height * 0.5F);
 
 			// Store wheel Rect
-			m_WheelColorRect = m_WheelColor.GetRect();
+			m_WheelColorRect = m_WheelColor.Bounds;
 
 			// Store wheel Center to calculate dragging positions.
 			m_WheelCenter = new Vector2(m_WheelColorRect.x + m_WheelColorRect.width * 0.5F, m_WheelColorRect.y + m_WheelColorRect.height * 0.5F);
@@ -108,7 +108,7 @@ namespace DragInput
 				Vector2 dir = Vector2.zero;
 				Vector2 mousePos = RootNode.MousePosition;
 				// Clicks are tested against the enabling control if given, else the wheel itself.
-				Rect r = (m_WheelBackground == null) ? m_WheelColorRect : m_WheelBackground.GetRect();
+				Rect r = (m_WheelBackground == null) ? m_WheelColorRect : m_WheelBackground.Bounds;
 				if (r.Contains(mousePos))
 				{
 					m_WheelMarkerClicked = true;
@@ -147,8 +147,8 @@ namespace DragInput
 			Vector2 pos = new Vector2(cos, sin) * (m_WheelColorRect.width - RadiusInset) * m_HSBcolor.Saturation * .5f;
 
 			// reset marker to center + position.
-			m_WheelMarker.PosX = m_WheelCenter.x + m_WheelOffset.x + pos.x;
-			m_WheelMarker.PosY = m_WheelCenter.y + m_WheelOffset.y + pos.y;
+			m_WheelMarker.SetX(m_WheelCenter.x + m_WheelOffset.x + pos.x);
+			m_WheelMarker.SetY(m_WheelCenter.y + m_WheelOffset.y + pos.y);
 
 			Color pickedColor = m_HSBcolor.ToColor();
 			m_WheelMarker.Color = lerp(ValueRange.x, ValueRange.y, pickedColor);

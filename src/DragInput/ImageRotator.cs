@@ -78,7 +78,7 @@ namespace DragInput
 					this.progress = 0f;
 				}
 
-				this.Image.a(this.progress * DegreesPerTurn, true);
+				this.Image.SetRotation(this.progress * DegreesPerTurn, true);
 			}
 		}
 	}

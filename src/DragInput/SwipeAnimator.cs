@@ -71,7 +71,7 @@ namespace DragInput
 			}
 
 			mDotSelected = mainControl.GetControlById<Image>("ImageDotSelected");
-			if (mDotSelected != null) mDotSelected.Clickable = false;
+			if (mDotSelected != null) mDotSelected.IsVisible = false;
 
 			// Items must be collected before any MoveTo, since MoveTo indexes mItems.
 			SwipeActions();
@@ -112,38 +112,38 @@ namespace DragInput
 			{
 				// At activation the content is shifted by 30% of the total content size along the
 				// axis.
-				mContent.SetX(mContent.GetRect().x + (ContentSize * 0.3f));
+				mContent.SetX(mContent.Bounds.x + (ContentSize * 0.3f));
 			}
 			else
 			{
-				mContent.SetY(mContent.GetRect().y + (ContentSize * 0.3f));
+				mContent.SetY(mContent.Bounds.y + (ContentSize * 0.3f));
 			}
 		}
 
 		protected override void OnHorizontalMove(float aDelta)
 		{
 			base.OnHorizontalMove(aDelta);
-			var aDistance = currentState.InputPos.x - previousState.InputPos.x;
+			var aDistance = currentState.delta.x - previousState.delta.x;
 			if (aDistance != 0f)
 			{
-				currentState.MovedDir = aDistance > 0 ? DragDirection.Forward : DragDirection.Backward;
+				currentState.direction = aDistance > 0 ? DragDirection.Positive : DragDirection.Negative;
 			}
-			currentState.MovedSpeed = aDistance / aDelta;
-			currentState.PressedTime = 0;
-			currentState.oldPosition = currentState.CurrentPosition;
+			currentState.travel = aDistance / aDelta;
+			currentState.accumulated = 0;
+			currentState.lastPosition = currentState.position;
 			// Content stays put until the offset passes the threshold. From then on, the direction
 			// is locked for the rest of the drag.
-			if (currentState.bMovingHolded || Math.Abs(currentState.InputPos.x) > SwipeThreshold)
+			if (currentState.wasHandled || Math.Abs(currentState.delta.x) > SwipeThreshold)
 			{
-				if (!currentState.bMovingHolded)
+				if (!currentState.wasHandled)
 				{
-					currentState.HoldedDir = currentState.MovedDir;
-					currentState.bMovingHolded = true;
+					currentState.lastDirection = currentState.direction;
+					currentState.wasHandled = true;
 				}
 				// The held direction's integer value scales the threshold that is added to the
 				// position.
-				var aDirFactor = SwipeThreshold * (int)currentState.HoldedDir;
-				var aX = startPoint.x + currentState.InputPos.x + aDirFactor;
+				var aDirFactor = SwipeThreshold * (int)currentState.lastDirection;
+				var aX = startPoint.x + currentState.delta.x + aDirFactor;
 
 				if (mItems.Count > 0)
 				{
@@ -164,25 +164,25 @@ namespace DragInput
 		protected override void OnVerticalMove(float aDelta)
 		{
 			base.OnVerticalMove(aDelta);
-			var aDistance = currentState.InputPos.y - previousState.InputPos.y;
+			var aDistance = currentState.delta.y - previousState.delta.y;
 			if (aDistance != 0f)
 			{
-				currentState.MovedDir = aDistance > 0 ? DragDirection.Forward : DragDirection.Backward;
+				currentState.direction = aDistance > 0 ? DragDirection.Positive : DragDirection.Negative;
 			}
-			currentState.MovedSpeed = aDistance / aDelta;
-			currentState.PressedTime = 0;
-			currentState.oldPosition = currentState.CurrentPosition;
-			if (currentState.bMovingHolded || Math.Abs(currentState.InputPos.y) > SwipeThreshold)
+			currentState.travel = aDistance / aDelta;
+			currentState.accumulated = 0;
+			currentState.lastPosition = currentState.position;
+			if (currentState.wasHandled || Math.Abs(currentState.delta.y) > SwipeThreshold)
 			{
-				if (!currentState.bMovingHolded)
+				if (!currentState.wasHandled)
 				{
-					currentState.HoldedDir = currentState.MovedDir;
-					currentState.bMovingHolded = true;
+					currentState.lastDirection = currentState.direction;
+					currentState.wasHandled = true;
 				}
-				var aDirFactor = SwipeThreshold * (int)currentState.HoldedDir;
+				var aDirFactor = SwipeThreshold * (int)currentState.lastDirection;
 				// Touch y runs opposite to mouse y, so the vertical offset is negated for touch.
 				var aInputFlip = !useTouchInput ? 1 : -1;
-				var aY = startPoint.y + ((currentState.InputPos.y + aDirFactor) * aInputFlip);
+				var aY = startPoint.y + ((currentState.delta.y + aDirFactor) * aInputFlip);
 				mContent.SetY(aY);
 			}
 		}
@@ -191,12 +191,12 @@ namespace DragInput
 		{
 			base.OnEnded(aDelta);
 
-			currentState.bMovingHolded = false;
-			currentState.PressedTime += aDelta;
+			currentState.wasHandled = false;
+			currentState.accumulated += aDelta;
 			var aIndex = ComputeItemOffset();
 			SettleOnIndex(aIndex);
 			// Cleared only after settling, because MoveTo reads the release position.
-			currentState.ReleasePosition = Vector2.zero;
+			currentState.startPosition = Vector2.zero;
 		}
 
 		protected override void OnCancelled(float aDelta)
@@ -209,7 +209,7 @@ namespace DragInput
 			// Within half a pixel of the target the snap ends by setting the phase to None.
 			if (Math.Abs(aDiff) <= 0.5f)
 			{
-				currentState.MovedState = DragPhase.None;
+				currentState.phase = DragPhase.None;
 			}
 
 			// Eases toward the target. Example: a diff of 100 at a delta of 0.016 moves 6.4 px
@@ -227,11 +227,11 @@ namespace DragInput
 
 			if (axis == DragAxis.Horizontal)
 			{
-				mContent.SetX(mContent.GetRect().x + aDistanceInPixels);
+				mContent.SetX(mContent.Bounds.x + aDistanceInPixels);
 			}
 			else
 			{
-				mContent.SetY(mContent.GetRect().y + aDistanceInPixels);
+				mContent.SetY(mContent.Bounds.y + aDistanceInPixels);
 			}
 		}
 
@@ -240,7 +240,7 @@ namespace DragInput
 			base.OnBegan(aDelta);
 			mAccumulatedDistance = 0;
 			// Drag positions are applied relative to where the content was when the drag began.
-			startPoint = new Vector2(mContent.GetRect().x, mContent.GetRect().y);
+			startPoint = new Vector2(mContent.Bounds.x, mContent.Bounds.y);
 		}
 
 		public override void HandlePhase(float aDelta)
@@ -254,7 +254,7 @@ namespace DragInput
 			base.HandlePhase(aDelta);
 			// Buttons inside items are disabled while dragging, so releasing a drag does not click
 			// them.
-			mButtonsClickable = !currentState.bMovingHolded;
+			mButtonsClickable = !currentState.wasHandled;
 			foreach (var aButton in mButtons)
 			{
 				aButton.ClickEnabled = mButtonsClickable;
@@ -265,13 +265,13 @@ namespace DragInput
 
 		protected virtual int ComputeItemOffset()
 		{
-			var aPosDiff = currentState.CurrentPosition - currentState.oldPosition;
+			var aPosDiff = currentState.position - currentState.lastPosition;
 			// OnEnded adds the frame delta to PressedTime before this call, and moves reset it to
 			// 0. The divisor is therefore the time since the last move.
-			var aPosSpeed = GetAxisComponent(aPosDiff) / currentState.PressedTime;
-			AppGlobals.LogCategory(LogCat.GUI, "posdiff: " + aPosDiff + " time: " + currentState.PressedTime + " speed: " + aPosSpeed + " movedSpeed: " + currentState.MovedSpeed);
+			var aPosSpeed = GetAxisComponent(aPosDiff) / currentState.accumulated;
+			AppGlobals.LogCategory(LogCat.GUI, "posdiff: " + aPosDiff + " time: " + currentState.accumulated + " speed: " + aPosSpeed + " movedSpeed: " + currentState.travel);
 			// The faster of the two speeds wins.
-			if (Mathf.Abs(aPosSpeed) < Mathf.Abs(currentState.MovedSpeed)) aPosSpeed = currentState.MovedSpeed;
+			if (Mathf.Abs(aPosSpeed) < Mathf.Abs(currentState.travel)) aPosSpeed = currentState.travel;
 			var aIsPositiveAnimation = aPosSpeed > 0;
 			aPosSpeed *= aPosSpeed > 0 ? -1 : 1;
 			var aDistance = aPosSpeed / mMoveSpeed;
@@ -366,7 +366,7 @@ namespace DragInput
 			{
 				// A drag within the threshold snaps to the nearest item instead of jumping by the
 				// offset.
-				if (Math.Abs(GetAxisComponent(currentState.InputPos)) <= SwipeThreshold)
+				if (Math.Abs(GetAxisComponent(currentState.delta)) <= SwipeThreshold)
 				{
 					aIndex = 0;
 				}
@@ -382,28 +382,28 @@ namespace DragInput
 
 			if (aIndex == 0)
 			{
-				if (GetAxisComponent(currentState.InputPos) != 0)
+				if (GetAxisComponent(currentState.delta) != 0)
 				{
 					if (axis == DragAxis.Vertical)
 					{
 						// Negates vertical touch so that a positive sign means the same as with
 						// the mouse.
-						currentState.InputPos *= (!useTouchInput ? 1 : -1);
+						currentState.delta *= (!useTouchInput ? 1 : -1);
 					}
 
-					var aIsPositive = GetAxisComponent(currentState.InputPos) > 0;
+					var aIsPositive = GetAxisComponent(currentState.delta) > 0;
 					var aClosestControl = FindNearestItem(aIsPositive, out aIndex);
 					var aJumpToNextElement = true;
 					// A small drag that ends on the current item is treated as a release, not a
 					// page change.
-					if (aClosestControl == mCurrentItem && Math.Abs(GetAxisComponent(currentState.InputPos)) <= SwipeThreshold) aJumpToNextElement = false;
+					if (aClosestControl == mCurrentItem && Math.Abs(GetAxisComponent(currentState.delta)) <= SwipeThreshold) aJumpToNextElement = false;
 					MoveTo(aClosestControl, aIndex, aJumpToNextElement);
 				}
 				else
 				{
 					// No movement means a tap. The tapped item becomes the target; if nothing was
 					// hit, the current item is kept.
-					var aPosition = currentState.ReleasePosition;
+					var aPosition = currentState.startPosition;
 					var aControl = FindClosestControl(ref aPosition);
 					var aIndex2 = 0;
 					bool aJumpToNextElement;
@@ -531,12 +531,12 @@ namespace DragInput
 					// axis.
 					if (axis == DragAxis.Vertical)
 					{
-						aElement.SetY(aElement.GetRect().y - aControl.GetRect().height);
+						aElement.SetY(aElement.Bounds.y - aControl.Bounds.height);
 					}
 				}
 				mItems.Remove(aControl);
 				activeCanvas.GetSubviews().Remove(aControl);
-				aControl.Remove();
+				aControl.Destroy();
 				var aContentSize = 0.0f;
 				if (mItems.Count > 0)
 				{
@@ -567,7 +567,7 @@ namespace DragInput
 			for (var i = 0; i < mItems.Count; i++)
 			{
 				var aText = mItems[i];
-				if (aText.GetRect().Contains(aPosition))
+				if (aText.Bounds.Contains(aPosition))
 				{
 					return aText;
 				}
@@ -598,20 +598,20 @@ namespace DragInput
 					var aIsRight = aPos - aCenter > 0;
 					if (aIsRight)
 					{
-						var aLeft = aScrollEndPos + (mainControl.GetRect().width * 0.5f);
+						var aLeft = aScrollEndPos + (mainControl.Bounds.width * 0.5f);
 						var aRange = aLeft - aCenter;
 						// Alpha falls linearly from 1 at the centre to 0 half an item beyond the
 						// viewport edge. Example: centre 200, edge 400, width 100 gives a range of
 						// 250, so an item at 325 gets 0.5.
 						var aAlpha = (aPos - aCenter) / aRange;
-						mainControl.mStyleVertical.a = 1 - aAlpha;
+						mainControl.Color.a = 1 - aAlpha;
 					}
 					else
 					{
-						var aRight = aScrollPos - (mainControl.GetRect().width * 0.5f);
+						var aRight = aScrollPos - (mainControl.Bounds.width * 0.5f);
 						var aRange = aCenter - aRight;
 						var aAlpha = (aCenter - aPos) / aRange;
-						mainControl.mStyleVertical.a = 1 - aAlpha;
+						mainControl.Color.a = 1 - aAlpha;
 					}
 				}
 			}
@@ -636,7 +636,7 @@ namespace DragInput
 			get
 			{
 				// Still means within 5 px on both axes.
-				var aBool = Mathf.Abs(currentState.InputPos.x) < 5f && Mathf.Abs(currentState.InputPos.y) < 5f;
+				var aBool = Mathf.Abs(currentState.delta.x) < 5f && Mathf.Abs(currentState.delta.y) < 5f;
 				return aBool;
 			}
 		}
@@ -652,25 +652,25 @@ namespace DragInput
 			mCurrentItem = aControl;
 			// Setting Cancelled makes OnCancelled ease the content toward this item on the
 			// following frames.
-			currentState.MovedState = DragPhase.Cancelled;
+			currentState.phase = DragPhase.Cancelled;
 			var aLastIndex = mCurrentIndex;
 			mCurrentIndex = aIndex;
 
-			if (mButtonLess != null) mButtonLess.SetClickableFunctionality(mCurrentIndex > 0);
-			if (mButtonMore != null) mButtonMore.SetClickableFunctionality(mCurrentIndex < mItems.Count - 1);
+			if (mButtonLess != null) mButtonLess.Enabled = mCurrentIndex > 0;
+			if (mButtonMore != null) mButtonMore.Enabled = mCurrentIndex < mItems.Count - 1;
 
 			if (mDotSelected != null)
 			{
-				mDotSelected.Clickable = true;
-				var aSize = mDotSelected.GetRect();
+				mDotSelected.IsVisible = true;
+				var aSize = mDotSelected.Bounds;
 				var aDotSize = aSize.width;
 				// Dot i sits at the dots' x plus i dot widths.
-				mDotSelected.SetX(mDots.GetRect().x + (aDotSize * mCurrentIndex));
+				mDotSelected.SetX(mDots.Bounds.x + (aDotSize * mCurrentIndex));
 			}
 
 			if (!aJumpToNextElement)
 			{
-				var aPosition = currentState.ReleasePosition;
+				var aPosition = currentState.startPosition;
 				var aControl2 = FindClosestControl(ref aPosition);
 				// A release over another item with snapping on redirects the move there; otherwise
 				// the release is reported.

@@ -40,7 +40,7 @@ namespace DragInput
 
 		public bool IsInputActive()
 		{
-			return mCanvas.IsClickableFunctionality();
+			return mCanvas.Enabled;
 		}
 
 		public void SetActive(bool aD)
@@ -48,10 +48,10 @@ namespace DragInput
 			if (mSecondImage != null)
 			{
 				// Inactive means half alpha on both images.
-				mSecondImage.mStyleVertical.a = !aD ? 0.5f : 1f;
+				mSecondImage.Color.a = !aD ? 0.5f : 1f;
 			}
-			mFirstImage.mStyleVertical.a = !aD ? 0.5f : 1f;
-			mCanvas.SetClickableFunctionality(aD);
+			mFirstImage.Color.a = !aD ? 0.5f : 1f;
+			mCanvas.Enabled = aD;
 		}
 
 		public bool IsOn()
@@ -61,7 +61,7 @@ namespace DragInput
 
 		public bool IsEnabled()
 		{
-			return mCanvas.Clickable;
+			return mCanvas.IsVisible;
 		}
 
 		public void SetAlpha(float aF)
@@ -72,34 +72,34 @@ namespace DragInput
 		public void SetOn(bool aH)
 		{
 			mIsOn = aH;
-			// The two images always get opposite Clickable values.
-			mFirstImage.Clickable = mIsOn;
+			// The two images are always shown opposite.
+			mFirstImage.IsVisible = mIsOn;
 			if (mSecondImage != null)
-				mSecondImage.Clickable = !mIsOn;
+				mSecondImage.IsVisible = !mIsOn;
 		}
 
 		public void SetButtonText(string aK)
 		{
-			mButton.SetText(aK);
+			mButton.Text = aK;
 		}
 
 		public void SetLabelText(string aL)
 		{
-			mLabel.SetText(aL);
+			mLabel.Text = aL;
 		}
 
 		public void SetEnabled(bool aM)
 		{
-			mCanvas.Clickable = aM;
+			mCanvas.IsVisible = aM;
 		}
 
 		private void UpdateAlpha(Control aControl, float aAlpha)
 		{
-			var aDiff = aAlpha > aControl.mStyleVertical.a;
+			var aDiff = aAlpha > aControl.Color.a;
 			// When alpha rises, the image belonging to the inactive state stays unclickable.
 			var aIsHighlighted = aDiff && ((aControl == mSecondImage && IsOn()) || (aControl == mFirstImage && !IsOn()));
-			aControl.mStyleVertical.a = aAlpha;
-			aControl.Clickable = aAlpha > 0 && !aIsHighlighted;
+			aControl.Color.a = aAlpha;
+			aControl.IsVisible = aAlpha > 0 && !aIsHighlighted;
 			foreach (var aSubview in aControl.GetSubviews())
 			{
 				UpdateAlpha(aSubview, aAlpha);

@@ -81,6 +81,12 @@ namespace UnityEngine
         {
             EngineHost.RequestLevel(name);
         }
+
+        /// <summary>Builds the scene the host registered beside what is there, at once.</summary>
+        public static void LoadLevelAdditive(string name)
+        {
+            EngineHost.LoadLevelAdditive(name);
+        }
     }
 
     public enum RuntimePlatform

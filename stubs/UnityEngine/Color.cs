@@ -61,6 +61,11 @@ namespace UnityEngine
 			}
 		}
 
+		public static Color operator +(Color x, Color y)
+		{
+			return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
+		}
+
 		public static Color operator -(Color x, Color y)
 		{
 			return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
@@ -74,6 +79,34 @@ namespace UnityEngine
 		public static Color operator /(Color c, float d)
 		{
 			return new Color(c.r / d, c.g / d, c.b / d, c.a / d);
+		}
+
+		/// <summary>Equal when the four channels differ by almost nothing, as Unity compares colours.</summary>
+		public static bool operator ==(Color x, Color y)
+		{
+			Color d = x - y;
+			return d.r * d.r + d.g * d.g + d.b * d.b + d.a * d.a < 9.99999944E-11f;
+		}
+
+		public static bool operator !=(Color x, Color y)
+		{
+			return !(x == y);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Color && this == (Color)other;
+		}
+
+		public override int GetHashCode()
+		{
+			return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
+		}
+
+		/// <summary>As Unity prints it: RGBA(0.500, 0.500, 0.500, 1.000).</summary>
+		public override string ToString()
+		{
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 		}
 	}
 }

@@ -23,6 +23,11 @@ namespace UnityEngine
 			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
 		}
 
+		public static implicit operator Color(Color32 c)
+		{
+			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+		}
+
 		private static byte ToByte(float value)
 		{
 			return (byte)Mathf.RoundToInt(Mathf.Clamp01(value) * 255f);

@@ -404,6 +404,16 @@ namespace UnityEngine
                 Debug.Log("Application.LoadLevel: level '" + name + "' has no scene here; nothing is built");
         }
 
+        internal static void LoadLevelAdditive(string name)
+        {
+            LoadedLevels.Add(name);
+            Action create;
+            if (scenes.TryGetValue(name, out create))
+                create();
+            else
+                Debug.Log("Application.LoadLevelAdditive: level '" + name + "' has no scene here; nothing is built");
+        }
+
         internal static void AddLog(string line)
         {
             Log.Add(line);

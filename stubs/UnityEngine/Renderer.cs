@@ -6,6 +6,8 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public Material sharedMaterial { get; set; }
+
+		public bool enabled { get; set; } = true;
 	}
 
 	public class MeshRenderer : Renderer

@@ -24,6 +24,69 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
+
+        public FilterMode filterMode { get; set; }
+
+        public TextureWrapMode wrapMode { get; set; }
+
+        private Color[] pixels;
+
+        /// <summary>The pixels, row by row from the bottom; a new texture is clear (0, 0, 0, 0).</summary>
+        public Color[] GetPixels()
+        {
+            if (this.pixels == null)
+                this.pixels = new Color[this.width * this.height];
+            return (Color[])this.pixels.Clone();
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != this.width * this.height)
+                throw new System.ArgumentException("SetPixels: " + colors.Length + " pixels for a " + this.width + "x" + this.height + " texture");
+            this.pixels = (Color[])colors.Clone();
+        }
+
+        public Color32[] GetPixels32()
+        {
+            return System.Array.ConvertAll(this.GetPixels(), c => (Color32)c);
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            this.SetPixels(System.Array.ConvertAll(colors, c => (Color)c));
+        }
+
+        /// <summary>Uploading does nothing here: the pixels stay readable.</summary>
+        public void Apply()
+        {
+        }
+
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
+        {
+        }
+
+        /// <summary>A new size; the pixels are undefined afterwards (here: clear).</summary>
+        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
+        {
+            this.width = width;
+            this.height = height;
+            this.format = format;
+            this.pixels = null;
+            return true;
+        }
+    }
+
+    public enum FilterMode
+    {
+        Point = 0,
+        Bilinear = 1,
+        Trilinear = 2,
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1,
     }
 
     public enum TextureFormat

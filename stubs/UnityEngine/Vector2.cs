@@ -68,5 +68,10 @@ namespace UnityEngine
 		{
 			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")";
 		}
+
+		public static implicit operator Vector3(Vector2 v)
+		{
+			return new Vector3(v.x, v.y, 0f);
+		}
 	}
 }

@@ -315,6 +315,24 @@ namespace Magic.Gui.Unity.Controls
       this.Relayout();
     }
 
+    /// <summary>
+    /// Sets the height, in design units or else in screen units; the children follow.
+    /// </summary>
+    public void SetHeight(float height, bool designUnits)
+    {
+      this.designRect.height = designUnits ? height : height / this.LayoutScale.y;
+      this.hasHeight = true;
+      this.Relayout();
+    }
+
+    /// <summary>
+    /// Places the control again by its layout values inside its parent.
+    /// </summary>
+    public void AlignToParent()
+    {
+      this.Relayout();
+    }
+
     public List<Control> GetSubviews()
     {
       return this.children;
@@ -382,11 +400,11 @@ namespace Magic.Gui.Unity.Controls
     }
 
     /// <summary>
-    /// Every control below this one that is a T, in layout order.
+    /// This control if it is a T, then every control below it that is a T, in layout order.
     /// </summary>
-    public List<T> GetAllControlsByType<T>() where T : Control
+    public LinkedList<T> GetAllControlsByType<T>() where T : Control
     {
-      return this.Descendants().OfType<T>().ToList();
+      return new LinkedList<T>(new[] { this }.Concat(this.Descendants()).OfType<T>());
     }
 
     /// <summary>

@@ -21,7 +21,14 @@ namespace Magic.Gui.Unity.Controls
       : base(other)
     {
       this.texture = other.texture;
+      this.UnscaledBounds = other.UnscaledBounds;
     }
+
+    /// <summary>
+    /// The part of the picture that is shown, as fractions of its width and height (all of it by
+    /// default); the shown part keeps its scale, so it covers the same part of the bounds.
+    /// </summary>
+    public Rect UnscaledBounds = new Rect(0f, 0f, 1f, 1f);
 
     public static Control CreateFromXml(State state, XmlNode node)
     {
@@ -51,7 +58,9 @@ namespace Magic.Gui.Unity.Controls
       base.Render();
       if (this.texture != null)
       {
-        GUI.DrawTexture(this.Bounds, this.texture);
+        Rect shown = this.UnscaledBounds;
+        GUI.DrawTexture(new Rect(this.Bounds.x + (this.Bounds.width * shown.x), this.Bounds.y + (this.Bounds.height * shown.y),
+          this.Bounds.width * shown.width, this.Bounds.height * shown.height), this.texture);
       }
     }
   }

@@ -1,0 +1,16 @@
+namespace CustomAvatar
+{
+	/// <summary>
+	/// The texture switcher of one avatar feature: one texture per variant.
+	/// </summary>
+	[ObfuscatorSkipMonoBehaviour]
+	public class AvatarFeatureTextureSwitcher : TextureSwitcher
+	{
+		public FeatureId Id;
+
+		public void A(int variant)
+		{
+			ApplyTexture(variant);
+		}
+	}
+}

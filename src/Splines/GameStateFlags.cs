@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace Splines
+{
+	/// <summary>
+	/// The pointer input of the frame as the screens test it.
+	/// </summary>
+	public static class GameStateFlags
+	{
+		/// <summary>
+		/// True while the pointer is held: the mouse button or a finger is down.
+		/// </summary>
+		public static bool B()
+		{
+			return Input.GetMouseButton(0) || RootNode.TouchInputs.Length > 0;
+		}
+	}
+}
