@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Splines
 {
 	/// <summary>
-	/// The state of the player's input in this frame.
+	/// The pointer input of the frame as the screens test it.
 	/// </summary>
 	public static class GameStateFlags
 	{
@@ -13,6 +13,14 @@ namespace Splines
 		public static bool E()
 		{
 			return Input.GetMouseButtonDown(0);
+		}
+
+		/// <summary>
+		/// True while the pointer is held: the mouse button or a finger is down.
+		/// </summary>
+		public static bool B()
+		{
+			return Input.GetMouseButton(0) || RootNode.TouchInputs.Length > 0;
 		}
 	}
 }
