@@ -35,4 +35,10 @@ public class XmlGameUserConfig : XmlUserConfig
 
 	[XmlArray]
 	public List<string> SeenLoadingHints = new List<string>();
+
+	/// <summary>
+	/// How the forests are drawn (TreeSystem): OFF, LOW (half the trees, no shadows) or HIGH.
+	/// </summary>
+	[XmlAttribute]
+	public Runtime.Vegetation.TreeSystem.TreeQuality TreeQuality = Runtime.Vegetation.TreeSystem.TreeQuality.HIGH;
 }

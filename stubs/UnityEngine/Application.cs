@@ -33,9 +33,10 @@ namespace UnityEngine
             get { return false; }
         }
 
+        /// <summary>False in the editor outside play mode (EngineHost.EditMode).</summary>
         public static bool isPlaying
         {
-            get { return true; }
+            get { return !EngineHost.EditMode; }
         }
 
         public static bool isWebPlayer

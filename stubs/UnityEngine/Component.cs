@@ -85,6 +85,12 @@ namespace UnityEngine
             if (!this.owner.dying)
                 this.owner.components.Remove(this);
         }
+
+        /// <summary>The old shortcut: the object's Renderer.</summary>
+        public Renderer renderer
+        {
+            get { return this.GetComponent<Renderer>(); }
+        }
     }
 
     /// <summary>A component that can be switched on and off.</summary>

@@ -52,6 +52,10 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>The editor outside play mode: Application.isPlaying is false and only [ExecuteInEditMode] scripts get
+        /// their messages.</summary>
+        public static bool EditMode { get; set; }
+
         /// <summary>Debug.Log lines also go to standard output.</summary>
         public static bool EchoLog { get; set; }
 
@@ -113,6 +117,7 @@ namespace UnityEngine
             LoadedLevels.Clear();
             Log.Clear();
             QuitRequested = false;
+            EditMode = false;
             Time.Reset();
             Input.Reset();
             GUI.ResetState();
@@ -132,7 +137,7 @@ namespace UnityEngine
                 RunFrame();
         }
 
-        /// <summary>One frame: Start, Update, coroutines, LateUpdate, OnGUI (Layout and each input event, then Layout
+        /// <summary>One frame: Start, Update, coroutines, LateUpdate, the cameras' rendering, OnGUI (Layout and each input event, then Layout
         /// and Repaint), end-of-frame coroutines, a requested level load; time advances 1/30 s × timeScale.</summary>
         public static void RunFrame()
         {
@@ -144,6 +149,9 @@ namespace UnityEngine
             StepCoroutines(false);
             ProcessDestroys();
             ForEachBehaviour("LateUpdate");
+            ProcessDestroys();
+            drawing = new List<DrawItem>();
+            RenderCameras();
             ProcessDestroys();
             RunGui();
             ProcessDestroys();
@@ -309,6 +317,25 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Each enabled camera renders (there is nothing to draw): OnPreRender, then OnPostRender, of the
+        /// scripts on its object.</summary>
+        private static void RenderCameras()
+        {
+            foreach (Camera camera in Object.FindObjectsOfType<Camera>())
+            {
+                if (!camera.enabled)
+                    continue;
+                foreach (string message in new[] { "OnPreRender", "OnPostRender" })
+                {
+                    foreach (MonoBehaviour b in camera.GetComponents<MonoBehaviour>())
+                    {
+                        if (Alive(b) && b.started)
+                            b.SendEngineMessage(message);
+                    }
+                }
+            }
+        }
+
         /// <summary>OnGUI of every live script: for each input event a Layout pass and the event's pass, then a
         /// Layout and a Repaint pass; the Repaint pass's draw calls become the frame's Screen.</summary>
         private static void RunGui()
@@ -321,7 +348,6 @@ namespace UnityEngine
                 if (Alive(b) && b.started && b.HasMessage("OnGUI"))
                     gui.Add(b);
             }
-            drawing = new List<DrawItem>();
             foreach (Event e in events)
             {
                 EventType type = e.type;

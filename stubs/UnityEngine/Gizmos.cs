@@ -10,5 +10,9 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 from, Vector3 to)
 		{
 		}
+
+		public static void DrawCube(Vector3 center, Vector3 size)
+		{
+		}
 	}
 }

@@ -56,7 +56,7 @@ namespace UnityEngine
         internal void SendEngineMessage(string message, bool arg)
         {
             MethodInfo m = this.FindMessage(message);
-            if (m == null)
+            if (m == null || (EngineHost.EditMode && !this.GetType().IsDefined(typeof(ExecuteInEditMode), false)))
                 return;
             try
             {

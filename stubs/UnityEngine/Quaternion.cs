@@ -52,7 +52,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static Quaternion Euler(Vector3 euler)
+		public static Quaternion Euler(Vector3 euler)
 		{
 			return AngleAxis(euler.y, Vector3.up) * AngleAxis(euler.x, Vector3.right) * AngleAxis(euler.z, Vector3.forward);
 		}
@@ -156,6 +156,28 @@ namespace UnityEngine
 				(1f - (yy + zz)) * v.x + (xy - wz) * v.y + (xz + wy) * v.z,
 				(xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
 				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
+		}
+
+		/// <summary>Spherical interpolation along the shorter arc; t is clamped to 0..1.</summary>
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			float dot = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+			if (dot < 0f)
+			{
+				dot = -dot;
+				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+			}
+			float wa = 1f - t, wb = t;
+			if (dot < 0.9995f)
+			{
+				float angle = (float)Math.Acos(dot), sin = (float)Math.Sin(angle);
+				wa = (float)Math.Sin(wa * angle) / sin;
+				wb = (float)Math.Sin(wb * angle) / sin;
+			}
+			Quaternion q = new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
+			float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
+			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
 		}
 	}
 }

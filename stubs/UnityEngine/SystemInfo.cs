@@ -84,9 +84,10 @@ namespace UnityEngine
             get { return false; }
         }
 
+        /// <summary>Render textures are plain pixel buffers here (see RenderTexture).</summary>
         public static bool supportsRenderTextures
         {
-            get { return false; }
+            get { return true; }
         }
 
         public static bool supportsImageEffects

@@ -157,5 +157,14 @@ namespace UnityEngine
             float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                Matrix4x4 local = Matrix4x4.TRS(this.localPos, this.localRot, this.localScl);
+                return this.parentTransform == null ? local : this.parentTransform.localToWorldMatrix * local;
+            }
+        }
     }
 }

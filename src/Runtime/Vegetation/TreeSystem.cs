@@ -263,9 +263,9 @@ namespace Runtime.Vegetation
             var cnt = 0;
             foreach (var ti in this.TreeData.TreeInstances)
             {
-                // Tilt is dropped and only the yaw is kept. The stored instance is overwritten
-                // with the upright rotation.
-                var euler = ti.Rotation.ToEulerAngles();
+                // Tilt is dropped and only the yaw (in degrees) is kept. The stored instance is
+                // overwritten with the upright rotation.
+                var euler = ti.Rotation.eulerAngles;
                 ti.Rotation = Quaternion.AngleAxis(euler.y, Vector3.up);
 
                 treeMeshes[cnt].AddTreeData(new TreeSystem.TreeInstance(ti));
