@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Runtime.Splines;
 using Runtime.Vegetation;
 using UnityEngine;
 using Xunit;
@@ -86,5 +87,154 @@ public class SceneTests
             Assert.Equal(12, parts[0].GetComponent<MeshFilter>().sharedMesh.vertices.Length);
             Assert.Empty(parts[1].GetComponent<MeshFilter>().sharedMesh.vertices);
         }
+    }
+}
+
+public class SplineTests : System.IDisposable
+{
+    private readonly string temp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "spline-" + System.Guid.NewGuid().ToString("N"));
+
+    public SplineTests()
+    {
+        EngineHost.Start(this.temp, this.temp, 960, 640);
+    }
+
+    public void Dispose()
+    {
+        System.IO.Directory.Delete(this.temp, true);
+    }
+
+    /// <summary>
+    /// A spline through control points on the x axis (handles along x), a segment between each
+    /// pair, as the spline editor lays them out.
+    /// </summary>
+    public static SplineSetup Spline(params float[] xs)
+    {
+        SplineSetup spline = new GameObject("Spline").AddComponent<SplineSetup>();
+        ControlPointSetup previous = null;
+        foreach (float x in xs)
+        {
+            ControlPointSetup point = new GameObject("Point").AddComponent<ControlPointSetup>();
+            point.transform.parent = spline.transform;
+            point.transform.position = new Vector3(x, 0f, 0f);
+            if (previous != null)
+            {
+                SegmentSetup segment = new GameObject("Segment").AddComponent<SegmentSetup>();
+                segment.transform.parent = spline.transform;
+                segment.StartPoint = previous;
+                segment.EndPoint = point;
+                previous.PostSegment = segment;
+                point.PreSegment = segment;
+                spline.Segments.Add(segment);
+            }
+            previous = point;
+        }
+        return spline;
+    }
+
+    // Spline tools in the editor: handles keep their mode, a moved point re-samples the spline,
+    // constant-speed and closest-point queries follow the arc length.
+    [Fact]
+    public void EditedSplineAnswersConstantSpeedAndClosestPointQueries()
+    {
+        EngineHost.EditMode = true;
+        SplineSetup spline = Spline(0f, 10f, 40f);
+        EngineHost.RunFrame();
+        Assert.Equal(40f, spline.ArcLength, 3);
+        Assert.Equal(20f, spline.GetPositionConstantSpeed(0.5f).x, 1);
+        Assert.Equal(1f, spline.GetVelocityConstantSpeed(0.5f).normalized.x, 3);
+        float t;
+        int segment;
+        Vector3 closest = spline.FindClosestPointOnSpline(out t, out segment, new Vector3(25f, 5f, 0f));
+        Assert.Equal(25f, closest.x, 2);
+        Assert.Equal(0.625f, t, 3);
+        Assert.Equal(1, segment);
+
+        ControlPointSetup last = spline.GetComponentsInChildren<ControlPointSetup>()[2];
+        last.Mode = ControlPointSetup.ControlPointMode.MIRRORED;
+        last.HandleA = new Vector3(-2f, 0f, 0f);
+        Assert.Equal(new Vector3(2f, 0f, 0f), last.HandleB);
+        last.transform.position = new Vector3(50f, 0f, 0f);
+        EngineHost.RunFrame();
+        Assert.Equal(50f, spline.ArcLength, 3);
+    }
+}
+
+public class MeshCombinerTests : System.IDisposable
+{
+    private readonly string temp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "combine-" + System.Guid.NewGuid().ToString("N"));
+
+    public MeshCombinerTests()
+    {
+        EngineHost.Start(this.temp, this.temp, 960, 640);
+    }
+
+    public void Dispose()
+    {
+        System.IO.Directory.Delete(this.temp, true);
+    }
+
+    /// <summary>
+    /// A combiner that runs when its scene loads, over triangles at these x positions, of
+    /// material Snow, one of them Rock and the last one skinned.
+    /// </summary>
+    private static GameObject Scene(SplineSetup spline, params float[] xs)
+    {
+        GameObject root = new GameObject("Props");
+        root.SetActive(false);
+        Material snow = new Material { name = "Snow" }, rock = new Material { name = "Rock" };
+        for (int i = 0; i < xs.Length; i++)
+        {
+            GameObject prop = new GameObject("Prop" + i);
+            prop.transform.parent = root.transform;
+            prop.transform.position = new Vector3(xs[i], 0f, 0f);
+            Mesh mesh = new Mesh();
+            mesh.vertices = new[] { new Vector3(-1f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(0f, 1f, 0f) };
+            mesh.triangles = new[] { 0, 1, 2 };
+            Renderer renderer;
+            if (i == xs.Length - 1)
+            {
+                SkinnedMeshRenderer skin = prop.AddComponent<SkinnedMeshRenderer>();
+                skin.sharedMesh = mesh;
+                renderer = skin;
+            }
+            else
+            {
+                prop.AddComponent<MeshFilter>().sharedMesh = mesh;
+                renderer = prop.AddComponent<MeshRenderer>();
+            }
+            renderer.sharedMaterial = i == 1 ? rock : snow;
+        }
+        Runtime.MeshProcessing.MeshCombiner combiner = root.AddComponent<Runtime.MeshProcessing.MeshCombiner>();
+        combiner.ExecuteOnSceneLoad = true;
+        combiner.SliceGeometry = spline != null;
+        combiner.SlicingGuideSpline = spline;
+        root.SetActive(true);
+        EngineHost.RunFrame();
+        return GameObject.Find("NewCombinedMesh");
+    }
+
+    // Mesh combiner: on scene load the props merge into one mesh with a submesh per material, or
+    // into one such object per 10 m slice along the guide spline.
+    [Fact]
+    public void PropsMergeByMaterialAndSliceAlongTheSpline()
+    {
+        GameObject all = Scene(null, 5f, 15f, 17f, 35f);
+        Mesh mesh = all.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(new[] { "Snow", "Rock" }, all.GetComponent<MeshRenderer>().sharedMaterials.Select(m => m.name));
+        Assert.Equal(2, mesh.subMeshCount);
+        Assert.Equal(12, mesh.vertices.Length);
+        Assert.Equal(new[] { 5f, 15f, 17f, 35f }, mesh.vertices.Where(v => v.y == 1f).Select(v => v.x).OrderBy(x => x));
+        Object.DestroyImmediate(all);
+
+        SplineSetup spline = SplineTests.Spline(0f, 10f, 40f);
+        EngineHost.RunFrame();
+        GameObject sliced = Scene(spline, 5f, 15f, 17f, 35f);
+        Transform[] subs = Enumerable.Range(0, sliced.transform.childCount).Select(sliced.transform.GetChild).ToArray();
+        Assert.Equal(new[] { "Sub", "Sub", "Sub" }, subs.Select(s => s.name));
+        // The first slice holds one material only: its mesh is the result and stays.
+        Assert.True(subs[0].GetComponent<MeshFilter>().sharedMesh);
+        Assert.Equal(new[] { 3, 6, 3 }, subs.Select(s => s.GetComponent<MeshFilter>().sharedMesh.vertices.Length));
+        Assert.Equal(2, subs[1].GetComponent<MeshRenderer>().sharedMaterials.Length);
     }
 }

@@ -205,9 +205,13 @@ namespace Runtime.MeshProcessing
 				DestroyObject(bm);
 			}
 
+			// With one group its mesh is the result and stays.
 			foreach(Mesh m in meshes)
 			{
-				DestroyObject(m);
+				if (m != finalMesh)
+				{
+					DestroyObject(m);
+				}
 			}
 
 			return original;
