@@ -5,6 +5,24 @@ using Runtime.Vegetation;
 using UnityEngine;
 using Xunit;
 
+/// <summary>
+/// A fresh world with no game in it, for scene components built on their own.
+/// </summary>
+public abstract class SceneTest : System.IDisposable
+{
+    private readonly string temp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "scene-" + System.Guid.NewGuid().ToString("N"));
+
+    protected SceneTest()
+    {
+        EngineHost.Start(this.temp, this.temp, 960, 640);
+    }
+
+    public void Dispose()
+    {
+        System.IO.Directory.Delete(this.temp, true);
+    }
+}
+
 public class SceneTests
 {
     private static Mesh MeshOf(string name, params Vector3[] vertices)
@@ -90,20 +108,8 @@ public class SceneTests
     }
 }
 
-public class SplineTests : System.IDisposable
+public class SplineTests : SceneTest
 {
-    private readonly string temp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "spline-" + System.Guid.NewGuid().ToString("N"));
-
-    public SplineTests()
-    {
-        EngineHost.Start(this.temp, this.temp, 960, 640);
-    }
-
-    public void Dispose()
-    {
-        System.IO.Directory.Delete(this.temp, true);
-    }
-
     /// <summary>
     /// A spline through control points on the x axis (handles along x), a segment between each
     /// pair, as the spline editor lays them out.
@@ -160,20 +166,8 @@ public class SplineTests : System.IDisposable
     }
 }
 
-public class MeshCombinerTests : System.IDisposable
+public class MeshCombinerTests : SceneTest
 {
-    private readonly string temp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "combine-" + System.Guid.NewGuid().ToString("N"));
-
-    public MeshCombinerTests()
-    {
-        EngineHost.Start(this.temp, this.temp, 960, 640);
-    }
-
-    public void Dispose()
-    {
-        System.IO.Directory.Delete(this.temp, true);
-    }
-
     /// <summary>
     /// A combiner that runs when its scene loads, over triangles at these x positions, of
     /// material Snow, one of them Rock and the last one skinned.
@@ -236,5 +230,35 @@ public class MeshCombinerTests : System.IDisposable
         Assert.True(subs[0].GetComponent<MeshFilter>().sharedMesh);
         Assert.Equal(new[] { 3, 6, 3 }, subs.Select(s => s.GetComponent<MeshFilter>().sharedMesh.vertices.Length));
         Assert.Equal(2, subs[1].GetComponent<MeshRenderer>().sharedMaterials.Length);
+    }
+}
+
+public class ImageEffectTests : SceneTest
+{
+    // Image effects: the chain renders the camera into a screen-sized texture, runs its enabled
+    // effects in order, and the final blit puts the last one's image on the screen.
+    [Fact]
+    public void ChainRunsItsEffectsInOrderAndTheResultReachesTheScreen()
+    {
+        Camera camera = new GameObject("Main Camera").AddComponent<Camera>();
+        ImageEffectChain chain = camera.gameObject.AddComponent<ImageEffectChain>();
+        ImageEffectBase bloom = new GameObject("Bloom").AddComponent<ImageEffectBase>();
+        ImageEffectBase vignette = new GameObject("Vignette").AddComponent<ImageEffectBase>();
+        chain.Cameras = new List<Camera> { camera };
+        chain.PostFx = new List<ImageEffectBase> { bloom, vignette };
+        new GameObject("Screen Camera").AddComponent<Camera>().gameObject.AddComponent<FinalBlitToScreen>().ImageEffectChain = chain;
+        EngineHost.RunFrame();
+        Assert.Equal(960, camera.targetTexture.width);
+        Assert.Equal(640, camera.targetTexture.height);
+        Assert.Equal("Vignette", chain.TargetTexture.name);
+        Assert.Equal("Blit [0,0 960x640] <Vignette>", EngineHost.ScreenText().Trim());
+
+        vignette.enabled = false;
+        EngineHost.RunFrame();
+        Assert.Equal("Blit [0,0 960x640] <Bloom>", EngineHost.ScreenText().Trim());
+        chain.enabled = false;
+        EngineHost.RunFrame();
+        Assert.Null(camera.targetTexture);
+        Assert.Empty(EngineHost.Screen);
     }
 }
