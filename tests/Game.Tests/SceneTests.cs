@@ -262,3 +262,37 @@ public class ImageEffectTests : SceneTest
         Assert.Empty(EngineHost.Screen);
     }
 }
+
+public class TextureSwitcherTests : SceneTest
+{
+    // Texture switching: the weather variant replaces the texture on the switcher's materials that
+    // show the current one (other slots keep theirs); the switcher puts a variant on the renderer.
+    [Fact]
+    public void VariantTexturesReplaceTheCurrentOneOnTheSwitchersMaterials()
+    {
+        Texture sun = new Texture2D(1, 1) { name = "Sun" }, ice = new Texture2D(1, 1) { name = "Ice" }, snow = new Texture2D(1, 1) { name = "Snow" };
+        Material opaque = new Material { name = "Opaque" }, transparent = new Material { name = "Transparent" }, decal = new Material { name = "Decal" };
+        opaque.SetTexture("_MainTex", sun);
+        transparent.SetTexture("_MainTex", sun);
+        decal.SetTexture("_MainTex", new Texture2D(1, 1));
+        GameObject flag = new GameObject("Flag");
+        MeshRenderer renderer = flag.AddComponent<MeshRenderer>();
+        renderer.sharedMaterials = new[] { decal, opaque };
+        MaterialSwitcher materials = flag.AddComponent<MaterialSwitcher>();
+        materials.Materials = new[] { opaque, transparent, decal };
+        materials.OriginalMaterial = opaque;
+        TextureSwitcher textures = flag.AddComponent<TextureSwitcher>();
+        textures.OriginalTexture = sun;
+        textures.Textures = new List<Texture> { sun, ice, snow };
+
+        textures.ApplyTexture(2);
+        Assert.Equal(new[] { "Snow", "Snow" }, new[] { opaque, transparent }.Select(m => m.GetTexture("_MainTex").name));
+        textures.ApplyTexture(1);
+        textures.ApplyTexture(3);
+        Assert.Equal(new[] { "Ice", "Ice", "" }, materials.Materials.Select(m => m.GetTexture("_MainTex").name));
+
+        materials.SetMaterial(MaterialSwitcher.EMaterial.TRANSPARENT, false);
+        Assert.Equal(new[] { decal, transparent }, renderer.sharedMaterials);
+        Assert.False(renderer.enabled);
+    }
+}
