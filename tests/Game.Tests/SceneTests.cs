@@ -296,3 +296,38 @@ public class TextureSwitcherTests : SceneTest
         Assert.False(renderer.enabled);
     }
 }
+
+public class SplineControllerTests : SceneTest
+{
+    // Spline controller: the child nodes make a spline placed by chord length; moving along it
+    // carries the controlled object through the nodes, facing the next one, and stops at the end.
+    [Fact]
+    public void ControlledObjectFollowsTheNodesAndStopsAtTheEnd()
+    {
+        GameObject path = new GameObject("Path");
+        foreach (Vector3 p in new[] { Vector3.zero, new Vector3(3f, 0f, 0f), new Vector3(3f, 4f, 0f) })
+        {
+            GameObject node = new GameObject("Node");
+            node.transform.parent = path.transform;
+            node.transform.position = p;
+        }
+        path.AddComponent<DSplineInterpolator>();
+        DSplineController controller = path.AddComponent<DSplineController>();
+        GameObject sled = new GameObject("Sled");
+        controller.ControlledObject = sled;
+        controller.OrientationMode = EOrientationMode.TANGENT;
+        controller.HideControlPoints = true;
+        controller.Speed = 1f / 7f;
+        EngineHost.RunFrame();
+        Assert.False(path.transform.GetChild(0).gameObject.activeSelf);
+
+        // The second node sits 3 m into the 7 m of chords.
+        controller.MoveAlongSpline(3f);
+        Assert.Equal(0f, (sled.transform.position - new Vector3(3f, 0f, 0f)).magnitude, 3);
+        Assert.Equal(1f, (sled.transform.rotation * Vector3.forward).y, 3);
+        controller.MoveAlongSpline(1.5f);
+        Assert.InRange(sled.transform.position.y, 1f, 3f);
+        controller.MoveAlongSpline(10f);
+        Assert.Equal(0f, (sled.transform.position - new Vector3(3f, 4f, 0f)).magnitude, 3);
+    }
+}

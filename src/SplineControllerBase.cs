@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The settings and state of a spline controller: its child transforms are the spline's nodes, aKc
+/// is the controlled object's parameter on the spline (0..1).
+/// </summary>
+public class SplineControllerBase : MonoBehaviour
+{
+    public GameObject ControlledObject;
+    public float Speed = 0.1f;
+    public bool AutoClose;
+    public bool HideControlPoints;
+    public EOrientationMode OrientationMode = EOrientationMode.NODE;
+    public WrapMode WrapMode = WrapMode.Once;
+    public float DrawSteps = 100f;
+
+    [HideInInspector]
+    public bool ChangedChildsInEditor;
+
+    protected Transform[] aKD;
+    protected double aKc;
+
+    /// <summary>
+    /// The node transforms: the children, in order.
+    /// </summary>
+    protected Transform[] a()
+    {
+        List<Transform> nodes = new List<Transform>();
+        for (int i = 0; i < base.transform.childCount; i++)
+        {
+            nodes.Add(base.transform.GetChild(i));
+        }
+        return nodes.ToArray();
+    }
+}
