@@ -1,0 +1,9 @@
+namespace Timing
+{
+	/// <summary>
+	/// A job held by a TimingHub.
+	/// </summary>
+	public class Job
+	{
+	}
+}

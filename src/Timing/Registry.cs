@@ -1,0 +1,9 @@
+namespace Timing
+{
+	/// <summary>
+	/// The registry of the live instances of T.
+	/// </summary>
+	public class Registry<T>
+	{
+	}
+}

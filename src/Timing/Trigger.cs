@@ -1,0 +1,9 @@
+namespace Timing
+{
+	/// <summary>
+	/// A trigger held by a TimingHub.
+	/// </summary>
+	public class Trigger
+	{
+	}
+}
