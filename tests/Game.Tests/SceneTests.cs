@@ -331,3 +331,26 @@ public class SplineControllerTests : SceneTest
         Assert.Equal(0f, (sled.transform.position - new Vector3(3f, 4f, 0f)).magnitude, 3);
     }
 }
+
+public class TiltCamTests : SceneTest
+{
+    // Tilt camera: switched on after its start, it rolls against the sideways tilt (1 = 90°),
+    // damped over the frames; switched off it levels.
+    [Fact]
+    public void CameraRollsAgainstTheTiltOnceSwitchedOn()
+    {
+        MobileTiltCam cam = new GameObject("CameraInternal").AddComponent<MobileTiltCam>();
+        cam.Enabled = true;
+        EngineHost.Tilt(new Vector3(0.5f, 0f, -1f));
+        EngineHost.RunFrame();
+        Assert.Equal(0f, cam.Angle);
+        cam.Enabled = true;
+        EngineHost.RunFrame();
+        Assert.Equal(-0.5f / 30f, cam.Angle, 4);
+        cam.Damping = 0f;
+        EngineHost.RunFrame();
+        Assert.Equal(360f - 45f, cam.transform.localRotation.eulerAngles.z, 2);
+        cam.Enabled = false;
+        Assert.Equal(Quaternion.identity, cam.transform.localRotation);
+    }
+}
