@@ -106,6 +106,29 @@ public class SceneTests
             Assert.Empty(parts[1].GetComponent<MeshFilter>().sharedMesh.vertices);
         }
     }
+
+    // In the editor the forest shows only when asked, with the camera found by name, and goes
+    // again when no longer asked.
+    [Fact]
+    public void ForestShowsInTheEditorOnlyWhenAsked()
+    {
+        using (GameHost host = new GameHost())
+        {
+            host.Reach<StateGameMenuMain>();
+            EngineHost.EditMode = true;
+            TreeSystem trees = Forest(null);
+            EngineHost.RunFrames(2);
+            Assert.Equal(0, trees.transform.childCount);
+            GameObject camera = new GameObject("CameraInternal");
+            trees.ShowInEditor = true;
+            EngineHost.RunFrame();
+            Assert.Same(camera, trees.Camera);
+            Assert.Equal(3, trees.transform.childCount);
+            trees.ShowInEditor = false;
+            EngineHost.RunFrame();
+            Assert.Equal(0, trees.transform.childCount);
+        }
+    }
 }
 
 public class SplineTests : SceneTest
