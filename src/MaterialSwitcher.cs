@@ -1,32 +1,43 @@
 using UnityEngine;
 
 /// <summary>
-/// The materials one renderer can show, by EMaterial slot (opaque, transparent, legacy transparent,
-/// the dress customizer's), and the switch that puts one of them on the renderer.
+/// Switches a material slot of the renderer on its object between variants: Materials holds them
+/// by EMaterial. The slot is the one that holds OriginalMaterial, then the variant set last.
 /// </summary>
 [ObfuscatorSkipMonoBehaviour]
 public class MaterialSwitcher : MonoBehaviour
 {
 	public enum EMaterial
 	{
-		OPAQUE,
-		TRANSPARENT,
-		TRANSPARENT_LEGACY,
-		CUSTOMIZER
+		OPAQUE = 0,
+		TRANSPARENT = 1,
+		TRANSPARENT_LEGACY = 2,
+		CUSTOMIZER = 3
 	}
 
-	public Material[] Materials = new Material[0];
+	public Material[] Materials;
+
+	public Material OriginalMaterial;
+
+	private Material current;
 
 	/// <summary>
-	/// Shows the material of that slot on this object's renderer; visible false hides the renderer.
+	/// Puts the variant into the slot; visible false hides the renderer.
 	/// </summary>
 	public void SetMaterial(EMaterial material, bool visible)
 	{
-		Renderer renderer = GetComponent<Renderer>();
-		if (renderer != null)
+		Renderer renderer = base.GetComponent<Renderer>();
+		Material[] slots = renderer.sharedMaterials;
+		Material next = this.Materials[(int)material];
+		for (int i = 0; i < slots.Length; i++)
 		{
-			renderer.sharedMaterial = Materials[(int)material];
-			renderer.enabled = visible;
+			if (slots[i] == (this.current ?? this.OriginalMaterial))
+			{
+				slots[i] = next;
+			}
 		}
+		this.current = next;
+		renderer.sharedMaterials = slots;
+		renderer.enabled = visible;
 	}
 }

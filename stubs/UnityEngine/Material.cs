@@ -9,9 +9,20 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
+		public Material()
+		{
+		}
+
 		public Material(Shader shader)
 		{
 			this.shader = shader;
+		}
+
+		public Material(Material source)
+		{
+			name = source.name;
+			shader = source.shader;
+			properties = new Dictionary<string, object>(source.properties);
 		}
 
 		public Shader shader { get; set; }
@@ -36,6 +47,11 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture)
 		{
 			this.properties[propertyName] = texture;
+		}
+
+		public void SetFloat(string propertyName, float value)
+		{
+			this.properties[propertyName] = value;
 		}
 
 		public Color GetColor(string propertyName)
