@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,4 +13,80 @@ public class LevelOfDetail : MonoBehaviour
     /// The camera the detail is measured from; null until the race camera sets it.
     /// </summary>
     public static Transform CameraTransform;
+
+    /// <summary>
+    /// The distance up to which each level (child of this object, finest first) is shown; the
+    /// coarsest level is shown beyond the last distance that has a level.
+    /// </summary>
+    public float[] Distances = new float[0];
+
+    /// <summary>
+    /// The levels: the object's children, finest first.
+    /// </summary>
+    public IEnumerable<Transform> LodRoot
+    {
+        get
+        {
+            for (int i = 0; i < this.transform.childCount; i++)
+            {
+                yield return this.transform.GetChild(i);
+            }
+        }
+    }
+
+    public void Start()
+    {
+        this.Refresh();
+    }
+
+    public void Update()
+    {
+        if (Enabled)
+        {
+            this.Refresh();
+        }
+    }
+
+    /// <summary>
+    /// Shows the level for the camera's distance (the finest one without a camera); a disabled
+    /// component leaves the renderers as they are.
+    /// </summary>
+    public void Refresh()
+    {
+        if (!this.enabled)
+        {
+            return;
+        }
+        float distance = CameraTransform == null ? 0f : Vector3.Distance(CameraTransform.position, this.transform.position);
+        int level = 0;
+        while (level < Distances.Length - 1 && level < this.transform.childCount - 1 && distance > Distances[level])
+        {
+            level++;
+        }
+        int index = 0;
+        foreach (Transform root in this.LodRoot)
+        {
+            foreach (Renderer renderer in B(root))
+            {
+                renderer.enabled = index == level;
+            }
+            index++;
+        }
+    }
+
+    /// <summary>
+    /// Applies the level now.
+    /// </summary>
+    public void a()
+    {
+        this.Refresh();
+    }
+
+    /// <summary>
+    /// The renderers of one level.
+    /// </summary>
+    public static IEnumerable<Renderer> B(Transform root)
+    {
+        return root.GetComponentsInChildren<Renderer>();
+    }
 }

@@ -98,6 +98,15 @@ public class RacingLine : MonoBehaviour
 		this.endAnchor.A(end, frame);
 	}
 
+	/// <summary>
+	/// The line's two edges at a point: LineWidth apart along the side direction.
+	/// </summary>
+	public void SetCentre(Vector3D centre, Vector3D side)
+	{
+		Vector3D half = side * (this.LineWidth * 0.5);
+		this.SetEndpoints(centre - half, centre + half);
+	}
+
 	public void ExtendLine(Vector3 start, Vector3 end)
 	{
 		if (this.decalMesh == null)

@@ -48,7 +48,7 @@ public class TargetCameraBase : MonoBehaviour
 	{
 		if (!(Target == null) && !Pause)
 		{
-			CameraTransform.position = PathCursor.b().A();
+			CameraTransform.position = PathCursor.b().ToVector3();
 			CameraTransform.rotation = PathCursor.C().A();
 		}
 	}
@@ -68,7 +68,7 @@ public class TargetCameraBase : MonoBehaviour
 	{
 		if (!(Target == null) && !Pause && !IsPathMissing)
 		{
-			CameraTransform.position = PathCursor.A(time).A();
+			CameraTransform.position = PathCursor.A(time).ToVector3();
 			CameraTransform.rotation = PathCursor.a(time).A();
 		}
 	}

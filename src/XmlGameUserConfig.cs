@@ -35,4 +35,44 @@ public class XmlGameUserConfig : XmlUserConfig
 
 	[XmlArray]
 	public List<string> SeenLoadingHints = new List<string>();
+
+	/// <summary>
+	/// Ghosts are shown, or (ShowGhostLine) only their racing lines; a ghost starts GhostOffset
+	/// ms ahead.
+	/// </summary>
+	[XmlAttribute]
+	public bool ShowGhost = true;
+
+	[XmlAttribute]
+	public bool ShowGhostLine;
+
+	[XmlAttribute]
+	public int GhostOffset;
+
+	/// <summary>
+	/// The model detail of the followed skier and of the others.
+	/// </summary>
+	[XmlAttribute]
+	public Cameras.SkierBase.SkierQuality SkierQuality = Cameras.SkierBase.SkierQuality.HIGH;
+
+	[XmlAttribute]
+	public Cameras.SkierBase.SkierQuality SkierGhostQuality = Cameras.SkierBase.SkierQuality.MEDIUM;
+
+	/// <summary>
+	/// The first-person camera shakes on the snow.
+	/// </summary>
+	[XmlAttribute]
+	public bool CamJitter;
+
+	/// <summary>
+	/// Seconds between the race's rewind points.
+	/// </summary>
+	[XmlAttribute]
+	public float SnapShotInterval = 2f;
+
+	/// <summary>
+	/// The tilt that counts as straight (the device's calibration).
+	/// </summary>
+	[XmlAttribute]
+	public float AdjustSensor;
 }

@@ -4,7 +4,6 @@ using Magic.Game.Common.User;
 using Game;
 using Racing;
 using Utilities;
-using Magic.Utility;
 using ProtoBuf;
 using UnityEngine;
 

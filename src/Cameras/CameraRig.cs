@@ -356,8 +356,8 @@ namespace Cameras
 		/// </summary>
 		public void AttachToRig()
 		{
-			mFirstPersonCam.A(mSkier.Input);
-			mFollowCam.A(mSkier.Input);
+			mFirstPersonCam.SetCameraPath(mSkier.Input);
+			mFollowCam.SetCameraPath(mSkier.Input);
 		}
 
 		public void UpdateCamera(float time, float deltaTime, float blend)

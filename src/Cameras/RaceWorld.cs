@@ -6,9 +6,7 @@ using Magic.Game.Common.User;
 using Utilities;
 using Splines;
 using f;
-using k;
 using Geometry;
-using Magic.Game.Common.Environment;
 using Appearance;
 using Game;
 using J;
@@ -135,7 +133,7 @@ namespace Cameras
 			ModeGameRace modeGameRace = State.FetchOrCreate<global::ModeGameRace>();
 			string CurrentTrackName = modeGameRace.CurrentTrackName;
 			Magic.Game.Common.User.Weather CurrentWeather = modeGameRace.CurrentWeather;
-			global::Game.RaceKey settings = A_1.Settings();
+			global::Game.RaceKey settings = A_1.Settings;
 			if (isGhost && !settings.A(gameMode, CurrentTrackName, CurrentWeather))
 			{
 				AppGlobals.LogError("CreateSkier: ghost could not be created, invalid ski data", null);
@@ -152,7 +150,7 @@ namespace Cameras
 			}
 			XmlAppTrack track = State.FetchOrCreate<global::GameArgumentsBase>().Edition.GetTrack(CurrentTrackName);
 			XmlAppTrackAirfriction[] Airfrictions = track.Airfrictions;
-			int laneIdx = A_1.FirstLap().laneIdx;
+			int laneIdx = A_1.FirstLap.laneIdx;
 			// The lane must exist both as a track curve and as a flag set.
 			if (laneIdx < 0 || laneIdx >= trackCurve.qq.Count || laneIdx >= physicFlags.qE.Count)
 			{
@@ -324,7 +322,7 @@ namespace Cameras
 			{
 				getLiveSkier().removeData();
 				GetRaceClock().BDA = getLiveSkier().currentFrame;
-				modeGameRace.LiveControls.a();
+				modeGameRace.LiveControls.ResetInitialSent();
 			}
 			State.FetchOrCreate<global::Hud>().RefreshRaceState();
 			this.RaceTime = GetRaceClock().C();
@@ -457,7 +455,7 @@ namespace Cameras
 					SkierPhysic current = enumerator.Current;
 					if (current != null)
 					{
-						current.ResetPhysics();
+						((SkierBase)current).ResetPhysics();
 					}
 				}
 			}
@@ -549,9 +547,9 @@ namespace Cameras
 				while (enumerator.MoveNext())
 				{
 					SkierPhysic current = enumerator.Current;
-					// Only skiers that have not reached RUNNING are started, so calling this twice
+					// Only skiers that have not reached STARTANIMATION are started, so calling this twice
 					// does not restart anyone.
-					if (current.GetStatus() < SkierBase.SkierStatus.RUNNING)
+					if (((SkierBase)current).GetStatus() < SkierBase.SkierStatus.STARTANIMATION)
 					{
 						current.Start();
 					}
@@ -597,9 +595,9 @@ namespace Cameras
 			{
 				return;
 			}
-			if (getLiveSkier().Race.FirstLap().maxFrameForReplay <= 0)
+			if (getLiveSkier().Race.FirstLap.maxFrameForReplay <= 0)
 			{
-				getLiveSkier().Race.FirstLap().maxFrameForReplay = GetRaceClock().BDA;
+				getLiveSkier().Race.FirstLap.maxFrameForReplay = GetRaceClock().BDA;
 			}
 		}
 		/// <summary>
@@ -667,7 +665,7 @@ namespace Cameras
 				while (enumerator.MoveNext())
 				{
 					var current = enumerator.Current;
-					int num7 = current.Race.FirstLap().maxFrameForReplay;
+					int num7 = current.Race.FirstLap.maxFrameForReplay;
 					if (num7 > 0)
 					{
 						// Only ghosts with a recorded end frame not yet reached by the clock are
@@ -679,7 +677,7 @@ namespace Cameras
 							var vector = pos.ToVector3() - getCamSkier().Input.b().ToVector3();
 							if (!current.isInVisible && vector.sqrMagnitude > current.MaxLodDistance * current.MaxLodDistance)
 							{
-								current.Hide();
+								((SkierBase)current).Hide();
 							}
 							else if (current.isInVisible && vector.sqrMagnitude < current.MaxLodDistance * current.MaxLodDistance)
 							{
@@ -708,7 +706,7 @@ namespace Cameras
 			{
 				if (current != null)
 				{
-					current.SelectModel();
+					((SkierBase)current).SelectModel();
 				}
 			}
 		}
@@ -744,7 +742,7 @@ namespace Cameras
 					{
 						current.EnableRagdoll(false);
 					}
-					if (current.GetIsRacing())
+					if (((SkierBase)current).GetIsRacing())
 					{
 						num++;
 					}
@@ -874,16 +872,16 @@ namespace Cameras
 			}
 			SkierPhysic previous = getCamSkier();
 			ConfigureSkierQuality(previous, true);
-			previous.ApplyQuality();
+			((SkierBase)previous).ApplyQuality();
 			previous.SetGhostTarget(A_1);
 			previous.GetData().OnCrashStateChanged(false);
 			ConfigureSkierQuality(A_1, false);
-			A_1.ApplyQuality();
+			((SkierBase)A_1).ApplyQuality();
 			A_1.SetGhostTarget(null);
 			A_1.GetData().OnCrashStateChanged(true);
 			cameraRig.SetSkier(A_1);
 			setCamSkier(A_1);
-			State.FetchOrCreate<Magic.Game.StateGameRaceRacing>().camSkier = A_1;
+			State.FetchOrCreate<global::StateGameRaceRacing>().camSkier = A_1;
 		}
 		private void UpdateCamera(float A_1, float A_2)
 		{

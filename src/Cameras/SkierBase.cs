@@ -91,7 +91,7 @@ namespace Cameras
     /// finish animation.
     /// </summary>
     protected const double GroundClearance = 0.1;
-    protected SkierBase(string skierPrefabName, string modelName, RaceClock clock, RaceGhostData race, Weather weather, SkierPlayer data, RaceWorld raceContext, bool isGhost, bool isOnlyLine)
+    protected SkierBase(string skierPrefabName, string modelName, RaceClock clock, RaceGhostData race, Weather weather, SkiPlayer data, RaceWorld raceContext, bool isGhost, bool isOnlyLine)
     {
       this.SkierPrefabName = skierPrefabName;
       this.ModelName = modelName;
@@ -113,9 +113,9 @@ namespace Cameras
     protected string SkierPrefabName;
     private bool ModelJustCreated;
 
-    public SkierPlayer GetData() { return this.PlayerData; }
+    public SkiPlayer GetData() { return this.PlayerData; }
 
-    protected void SetData(SkierPlayer data) => this.PlayerData = data;
+    protected void SetData(SkiPlayer data) => this.PlayerData = data;
 
     public virtual void OnBeforeRace()
     {
@@ -124,7 +124,7 @@ namespace Cameras
     public virtual void Reset()
     {
       // Rewinds the first lap's recorded data to event 0 so a later run replays from the start.
-      this.Race.FirstLap().raceData.moveEventBackward(0);
+      this.Race.FirstLap.raceData.moveEventBackward(0);
     }
 
     public virtual void Cleanup()
@@ -375,7 +375,7 @@ namespace Cameras
     protected RacingLine RacingLine;
 
     private SkierBase.SkierStatus Status = SkierBase.SkierStatus.BEFORE_START;
-    private SkierPlayer PlayerData;
+    private SkiPlayer PlayerData;
 
     /// <summary>
     /// Turning the ragdoll off always unfreezes it. A change in racing state either rebuilds the

@@ -77,7 +77,7 @@ namespace Cameras {
 		
 		protected J.Jm obstacleMap;
 		
-		public SkierPhysic(string name, string modelName, RaceClock clock, RaceGhostData ghostData, Weather weather, SkierPlayer player, RaceWorld world, bool isGhost, bool isOnlyLine, XmlAppTrackAirfriction[] airFrictions, bool reserved = false, double initialSpeed = 5.0) : base(name, modelName, clock, ghostData, weather, player, world, isGhost, isOnlyLine) {
+		public SkierPhysic(string name, string modelName, RaceClock clock, RaceGhostData ghostData, Weather weather, SkiPlayer player, RaceWorld world, bool isGhost, bool isOnlyLine, XmlAppTrackAirfriction[] airFrictions, bool reserved = false, double initialSpeed = 5.0) : base(name, modelName, clock, ghostData, weather, player, world, isGhost, isOnlyLine) {
             startSpeed = initialSpeed;
 			// A non-positive initial speed falls back to 5.0, so the start always gives the skier
 			// forward velocity.
@@ -86,7 +86,7 @@ namespace Cameras {
 			}
 			this.GetData().SetSkierPhysics(this);
 			this.physics = new BoardPhysics(clock, weather, false);
-			this.physics.SetSurface(ghostData.Settings(), this.GetData().SpeedFactor);
+			this.physics.SetSurface(ghostData.Settings, this.GetData().SpeedFactor);
 			this.skierAnimator = new global::SkierAnimator(this, this.physics, base.WeatherType);
 			this.snapShotList = new List<snapShot>();
             // The configured interval is clamped to 1..1000 and divided by a 0.0333 frame step, so
@@ -95,15 +95,15 @@ namespace Cameras {
             this.snapShotInterval = (int)(Mathf.Clamp(((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).SnapShotInterval, 1f, 1000f) / 0.0333f);
 			// The skier counts as live only when the first lap has no recorded positions yet;
 			// otherwise it replays and checks against them.
-			if (Race.FirstLap().raceData.positionCount() == 0) {
+			if (Race.FirstLap.raceData.positionCount() == 0) {
 				this.isLiveSkier = true;
 			}
 			this.ResetRaceStats();
 			this.airFrictions = airFrictions;
 			this.airFrictionIndex = -1;
 			this.finishSequence = new FinishSequence(this.Clock, this, this.physics);
-			this.finishSequence.ST = this.RaceContext.FinishCurves.A(ghostData.FirstLap().laneIdx);
-			this.finishSequence.St = this.RaceContext.EndPositions.A(ghostData.FirstLap().laneIdx);
+			this.finishSequence.ST = this.RaceContext.FinishCurves.A(ghostData.FirstLap.laneIdx);
+			this.finishSequence.St = this.RaceContext.EndPositions.A(ghostData.FirstLap.laneIdx);
 		}
 		
 		public Vector3D GetStatus() {
@@ -151,6 +151,14 @@ namespace Cameras {
 		}
 		
 		public Vector3D SelectModel() {
+			return this.physics.GetPreviousPosition();
+		}
+		
+		public Vector3D GetPosition() {
+			return this.physics.GetPosition();
+		}
+		
+		public Vector3D GetPreviousPosition() {
 			return this.physics.GetPreviousPosition();
 		}
 		
@@ -222,12 +230,12 @@ namespace Cameras {
 			if (base.ShadowCaster != null) {
 				Vector3D shadowPosition = this.physics.GetBeamTarget();
 				shadowPosition.Y += 0.15;
-				base.ShadowCaster.A(shadowPosition, this.physics.GetGroundNormal(), (float)this.physics.GetFrictionMultiplier());
+				base.ShadowCaster.SetSamples(shadowPosition, this.physics.GetGroundNormal(), (float)this.physics.GetFrictionMultiplier());
 			}
 			if (base.RacingLine != null) {
 				Vector3D linePosition = this.physics.GetBeamTarget();
 				linePosition.Y += 0.125;
-				base.RacingLine.A(linePosition, this.physics.GetRightAxis());
+				base.RacingLine.SetCentre(linePosition, this.physics.GetRightAxis());
 			}
 			if (base.IsEnabled) {
 				this.skierAnimator.A(base.currentFrame);
@@ -277,14 +285,14 @@ namespace Cameras {
 					// A live skier records its position every 300 clock frames; the recorded
 					// positions are checked later by replays.
 					if (this.Clock.BDA % 300 == 0) {
-						Race.FirstLap().raceData.addPosition(this.Clock.BDA, this.physics.GetPosition());
+						Race.FirstLap.raceData.addPosition(this.Clock.BDA, this.physics.GetPosition());
 						return;
 					}
 				} else {
 					// In a replay, each recorded position is compared exactly with the simulated
 					// one; any difference is logged as the simulation drifting from the recording.
 					Vector3D recordedPosition;
-					bool found = Race.FirstLap().raceData.readPosition(base.currentFrame, out recordedPosition);
+					bool found = Race.FirstLap.raceData.readPosition(base.currentFrame, out recordedPosition);
 					if (found && recordedPosition != this.physics.GetPosition()) {
 						AppGlobals.LogError("Physic is asynchron! " + base.currentFrame, null);
 						AppGlobals.LogError(recordedPosition.ToString(), null);
@@ -302,20 +310,20 @@ namespace Cameras {
 				if (base.ShadowCaster) {
 					// Each trail is set twice at the restored pose so it has no segment joining it
 					// to the pre-rewind position.
-					base.ShadowCaster.A(this.physics.GetBeamTarget(), this.physics.GetGroundNormal(), 0f);
-					base.ShadowCaster.A(this.physics.GetBeamTarget(), this.physics.GetGroundNormal(), 0f);
+					base.ShadowCaster.SetSamples(this.physics.GetBeamTarget(), this.physics.GetGroundNormal(), 0f);
+					base.ShadowCaster.SetSamples(this.physics.GetBeamTarget(), this.physics.GetGroundNormal(), 0f);
 				}
 				if (base.RacingLine) {
-					base.RacingLine.A(this.physics.GetBeamTarget(), this.physics.GetRightAxis());
-					base.RacingLine.A(this.physics.GetBeamTarget(), this.physics.GetRightAxis());
-					base.RacingLine.A(false, false);
+					base.RacingLine.SetCentre(this.physics.GetBeamTarget(), this.physics.GetRightAxis());
+					base.RacingLine.SetCentre(this.physics.GetBeamTarget(), this.physics.GetRightAxis());
+					base.RacingLine.AddStripe(false, false);
 				}
 			}
 			base.BaseTransform.position = base.Input.A(interpolation).ToVector3();
 			base.BaseTransform.rotation = base.Input.a(interpolation).A();
 			base.Simulate(deltaTime, interpolation, ghostOffset);
 			if (base.ShadowCaster != null) {
-				base.ShadowCaster.A((float)interpolation);
+				base.ShadowCaster.UpdateManual((float)interpolation);
 			}
 			this.UpdateTracks(ghostOffset);
 			this.UpdateRacingLine(interpolation);
@@ -419,7 +427,7 @@ namespace Cameras {
 		
 		public void removeData() {
 			int currentFrame = this.currentFrame;
-			Race.FirstLap().raceData.removeEventsAndPositions(currentFrame);
+			Race.FirstLap.raceData.removeEventsAndPositions(currentFrame);
 			// This walks from the end and drops every snapshot taken after the current frame,
 			// stopping at the first one that is not, which relies on the list being sorted by
 			// Frame.
@@ -450,11 +458,11 @@ namespace Cameras {
 				// positions backward, and any later one moves them forward, so the race data stays
 				// in step with the restored frame.
 				if (snapShot <= this.currentSnapShot) {
-					Race.FirstLap().raceData.moveEventBackward(this.currentFrame);
-					Race.FirstLap().raceData.movePositionBackward(this.currentFrame);
+					Race.FirstLap.raceData.moveEventBackward(this.currentFrame);
+					Race.FirstLap.raceData.movePositionBackward(this.currentFrame);
 				} else {
-					Race.FirstLap().raceData.moveEventForward(this.currentFrame);
-					Race.FirstLap().raceData.movePositionForward(this.currentFrame);
+					Race.FirstLap.raceData.moveEventForward(this.currentFrame);
+					Race.FirstLap.raceData.movePositionForward(this.currentFrame);
 				}
 				this.currentSnapShot = snapShot;
 				// The clock frame counter is set to the restored frame so the snapshot interval
@@ -619,7 +627,7 @@ namespace Cameras {
 		    {
 		        EventVibrate item = new EventVibrate();
 		        GetData().PassEvents.Add(item);
-		        this.Race.FirstLap().crashCounter++;
+		        this.Race.FirstLap.crashCounter++;
 		        double sShakeTime = 0.0;
 		        double sShakeFrames = 0.0;
 		        // A saved position gives both the wait time and the exact restart distance;
@@ -638,12 +646,12 @@ namespace Cameras {
 		}
 		
 		private void ResetRaceStats() {
-			this.Race.FirstLap().checkPointList.Clear();
-			this.Race.FirstLap().crashCounter = 0;
-			this.Race.FirstLap().distance = 0;
-			this.Race.FirstLap().finalTime = 0;
-			this.Race.FirstLap().maxJumpDistance = 0;
-			this.Race.FirstLap().maxSpeed = 0;
+			this.Race.FirstLap.checkPointList.Clear();
+			this.Race.FirstLap.crashCounter = 0;
+			this.Race.FirstLap.distance = 0;
+			this.Race.FirstLap.finalTime = 0;
+			this.Race.FirstLap.maxJumpDistance = 0;
+			this.Race.FirstLap.maxSpeed = 0;
 		}
 		
 		private void FinishRace(bool isTimeBomb) {
@@ -671,7 +679,7 @@ namespace Cameras {
         {
             // Past the replay's last recorded frame the skier is stopped and no more physics steps
             // run.
-            if ((this.Race.FirstLap().maxFrameForReplay > 0) && (this.currentFrame > this.Race.FirstLap().maxFrameForReplay))
+            if ((this.Race.FirstLap.maxFrameForReplay > 0) && (this.currentFrame > this.Race.FirstLap.maxFrameForReplay))
             {
                 if (base.GetStatus() < SkierStatus.STOPPED)
                 {
@@ -823,19 +831,19 @@ namespace Cameras {
 				// Jump distance and speed are stored as integers in thousandths; 12.3456 becomes
 				// 12345.
 				int jumpDistance = (int)(this.physics.GetBeamDistance() * 1000.0);
-				if (jumpDistance > this.Race.FirstLap().maxJumpDistance)
-					this.Race.FirstLap().maxJumpDistance = jumpDistance;
+				if (jumpDistance > this.Race.FirstLap.maxJumpDistance)
+					this.Race.FirstLap.maxJumpDistance = jumpDistance;
 			}
 			int speed = (int)(this.physics.GetLongitudinalSpeed() * 1000.0);
-			if (speed > this.Race.FirstLap().maxSpeed) {
-				this.Race.FirstLap().maxSpeed = speed;
+			if (speed > this.Race.FirstLap.maxSpeed) {
+				this.Race.FirstLap.maxSpeed = speed;
 			}
 		}
 		
 		private void UpdateTrackDistance() {
 			this.SetPreviousSpeed(this.TrackDistance());
 			this.SetTrackDistance(this.GetData().ComputeSnapDistance());
-			this.Race.FirstLap().distance = (int)this.TrackDistance();
+			this.Race.FirstLap.distance = (int)this.TrackDistance();
 		}
 
 		private void UpdateAirFriction()
@@ -944,13 +952,13 @@ namespace Cameras {
 			Vector3D direction;
 			// At lateral speed above 10 with noticeable velocity, the head trail faces the
 			// direction of travel instead of the board's axis.
-			if (MathUtil.C(this.physics.GetLateralSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
+			if (MathUtil.e(this.physics.GetLateralSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
 				direction = this.physics.GetVelocity();
 			} else {
 				direction = this.physics.GetForwardAxis();
 			}
 			Quaternion rotation = Quaternion.LookRotation(direction.ToVector3());
-			float compression = (this.Motion != null) ? this.Motion.get_Compression() : 0.5f;
+			float compression = (this.Motion != null) ? this.Motion.Compression : 0.5f;
 			// The head height goes from 1.6 upright to 1.1 fully compressed; without Motion the
 			// midpoint 0.5 gives 1.35.
 			this.headHeight = Mathf.Lerp(1.6f, 1.1f, compression);
@@ -981,7 +989,7 @@ namespace Cameras {
 		
 		private void UpdateRacingLine(double interpolation) {
 			if (base.RacingLine != null) {
-				base.RacingLine.A((float)interpolation);
+				base.RacingLine.Advance((float)interpolation);
 			}
 		}
 		
@@ -1059,7 +1067,7 @@ namespace Cameras {
 			
 			private bool hasCrashed;
 			
-			private SkierPlayer.SaveState playerState;
+			private SkiPlayer.SaveState playerState;
 			
 			private List<int> checkPoints;
 			
@@ -1102,13 +1110,13 @@ namespace Cameras {
 				skier.SetStatus(this.Status);
 				skier.HasCrashed = this.hasCrashed;
 				this.playerState.readData(skier.GetData());
-				skier.Race.FirstLap().checkPointList.Clear();
-				skier.Race.FirstLap().checkPointList.AddRange(this.checkPoints);
-				skier.Race.FirstLap().crashCounter = this.crashCounter;
-				skier.Race.FirstLap().distance = this.distance;
-				skier.Race.FirstLap().finalTime = this.finalTime;
-				skier.Race.FirstLap().maxJumpDistance = this.maxJumpDistance;
-				skier.Race.FirstLap().maxSpeed = this.maxSpeed;
+				skier.Race.FirstLap.checkPointList.Clear();
+				skier.Race.FirstLap.checkPointList.AddRange(this.checkPoints);
+				skier.Race.FirstLap.crashCounter = this.crashCounter;
+				skier.Race.FirstLap.distance = this.distance;
+				skier.Race.FirstLap.finalTime = this.finalTime;
+				skier.Race.FirstLap.maxJumpDistance = this.maxJumpDistance;
+				skier.Race.FirstLap.maxSpeed = this.maxSpeed;
 				this.animatorState.Restore(skier.Motion);
 			}
 			
@@ -1136,12 +1144,12 @@ namespace Cameras {
 				// The checkpoints are copied into a new list so later race progress does not
 				// change the saved state.
 				this.checkPoints = new List<int>();
-				this.checkPoints.AddRange(skier.Race.FirstLap().checkPointList);
-				this.crashCounter = skier.Race.FirstLap().crashCounter;
-				this.distance = skier.Race.FirstLap().distance;
-				this.finalTime = skier.Race.FirstLap().finalTime;
-				this.maxJumpDistance = skier.Race.FirstLap().maxJumpDistance;
-				this.maxSpeed = skier.Race.FirstLap().maxSpeed;
+				this.checkPoints.AddRange(skier.Race.FirstLap.checkPointList);
+				this.crashCounter = skier.Race.FirstLap.crashCounter;
+				this.distance = skier.Race.FirstLap.distance;
+				this.finalTime = skier.Race.FirstLap.finalTime;
+				this.maxJumpDistance = skier.Race.FirstLap.maxJumpDistance;
+				this.maxSpeed = skier.Race.FirstLap.maxSpeed;
 				this.animatorState = default(SkierAnimator.AnimatorSnapshot);
 				this.animatorState.Capture(skier.Motion);
 			}

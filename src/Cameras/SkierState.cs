@@ -25,6 +25,13 @@ namespace Cameras
 		{
 		}
 
+		/// <summary>
+		/// Stops the effects for good.
+		/// </summary>
+		public virtual void A()
+		{
+		}
+
 		protected SkierPhysic context;
 
 		protected Magic.Game.Common.User.Weather weather;

@@ -30,7 +30,7 @@ namespace Game
 
 		public override double ComputeSnapDistance()
 		{
-			return this.skierPhysics.sK.a(this.skierPhysics.I(), false);
+			return this.skierPhysics.splineTrack.GetLengthFromPosition(this.skierPhysics.GetPosition(), false);
 		}
 	}
 }

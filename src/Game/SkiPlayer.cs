@@ -205,7 +205,7 @@ namespace Game
                 Color color;
                 // The shadow position is sampled from the crash map; a missing sample or an alpha
                 // below crashLimit means the skier is off the allowed surface.
-                bool found = CrashMap.TryGetFeature(skierPhysics.StopShadow(), out color, false);
+                bool found = CrashMap.TryGetFeature(skierPhysics.GetPosition(), out color, false);
                 // With crashLimit 1.0 only a fully opaque sample keeps the skier alive.
                 if (!found || !(color.a >= crashLimit))
                 {
@@ -411,7 +411,7 @@ namespace Game
             Color color;
             // Returns -1 when no score map exists or the sample fails, so callers must treat
             // negatives as no value.
-            bool found = ScoreMap.TryGetFeature(skierPhysics.StopShadow(), out color, true);
+            bool found = ScoreMap.TryGetFeature(skierPhysics.GetPosition(), out color, true);
             if (!found)
             {
                 return -1.0;
@@ -465,13 +465,13 @@ namespace Game
                 int timeMillis = (int)(crossTime * 1000.0);
                 EventCheckPoint item = new EventCheckPoint(checkpointIndex, timeMillis, false);
                 PassEvents.Add(item);
-                skierPhysics.Race.a().checkPointList.Add(timeMillis);
+                skierPhysics.Race.FirstLap.checkPointList.Add(timeMillis);
                 checkpointIndex++;
                 if (checkpointIndex >= CheckpointTimes.Count)
                 {
                     AppGlobals.LogCategory(LogCat.PHYSICS, "Finish, finaltime = " + timeMillis);
-                    skierPhysics.Race.a().finalTime = timeMillis;
-                    int difference = bestFinishTime - skierPhysics.Race.d();
+                    skierPhysics.Race.FirstLap.finalTime = timeMillis;
+                    int difference = bestFinishTime - skierPhysics.Race.TotalFinalTime();
                     // FinishStatus is 0 only when a best time exists and this run is slower than
                     // it; a first run (best 0) or an equal or faster run gives 1.
                     FinishStatus = (bestFinishTime != 0 && difference < 0) ? 0 : 1;
@@ -513,7 +513,7 @@ namespace Game
             int eventValue;
             // Reads every event for the current frame; unknown types, including the rewind marker
             // 255, are consumed and ignored.
-            for (bool hasEvent = skierPhysics.Race.a().raceData.readEvent(((SkierBase)skierPhysics).GetCurrentFrame(), out eventType, out eventValue); hasEvent; hasEvent = skierPhysics.Race.a().raceData.readEvent(((SkierBase)skierPhysics).GetCurrentFrame(), out eventType, out eventValue))
+            for (bool hasEvent = skierPhysics.Race.FirstLap.raceData.readEvent(((SkierBase)skierPhysics).GetCurrentFrame(), out eventType, out eventValue); hasEvent; hasEvent = skierPhysics.Race.FirstLap.raceData.readEvent(((SkierBase)skierPhysics).GetCurrentFrame(), out eventType, out eventValue))
             {
                 switch (eventType)
                 {
@@ -584,7 +584,7 @@ namespace Game
         {
             // The search window spans twice the distance between the stop shadow and the model,
             // plus one unit each side, clamped to the track length.
-            double step = (skierPhysics.StopShadow() - skierPhysics.SelectModel()).Magnitude();
+            double step = (skierPhysics.GetPosition() - skierPhysics.GetPreviousPosition()).Magnitude();
             double range = 2.0 * step;
             double start = skierPhysics.TrackDistance() - range - 1.0;
             double end = skierPhysics.TrackDistance() + range + 1.0;
@@ -592,7 +592,7 @@ namespace Game
             start = global::f.MathUtil.F(start, skierPhysics.splineTrack.GetLength());
             end = global::f.MathUtil.e(end, 0.0);
             end = global::f.MathUtil.F(end, skierPhysics.splineTrack.GetLength());
-            double result = skierPhysics.splineTrack.GetLengthInRange(skierPhysics.StopShadow(), start, end, false);
+            double result = skierPhysics.splineTrack.GetLengthInRange(skierPhysics.GetPosition(), start, end, false);
             return result;
         }
 

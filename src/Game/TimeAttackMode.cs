@@ -103,15 +103,15 @@ namespace Game
 		protected override bool TryPassCheckpoint()
 		{
 			double checkpointTime = this.CheckpointTimes[this.checkpointIndex];
-			if (this.skierPhysics.k() >= checkpointTime)
+			if (this.skierPhysics.TrackDistance() >= checkpointTime)
 			{
 				// Fraction of the last physics step that lay past the checkpoint, used to date the
 				// crossing inside the frame.
-				double fraction = (checkpointTime - this.skierPhysics.l()) / (this.skierPhysics.k() - this.skierPhysics.l());
+				double fraction = (checkpointTime - this.skierPhysics.LastSpeed()) / (this.skierPhysics.TrackDistance() - this.skierPhysics.LastSpeed());
 				double overshoot = (double)this.timeline.c() * fraction;
 				double currentTime = this.skierPhysics.CurrentTime();
 				int checkpointMs = (int)((currentTime + overshoot) * 1000.0);
-				this.skierPhysics.qV.a().checkPointList.Add(checkpointMs);
+				this.skierPhysics.Race.FirstLap.checkPointList.Add(checkpointMs);
 				this.checkpointIndex++;
 				// The overshoot belongs to the next segment, but the segment is reset to the full
 				// 240 seconds straight after.
@@ -147,7 +147,7 @@ namespace Game
 				// bonuses shrink by the lap penalty.
 				if (this.checkpointIndex >= this.CheckpointTimes.Count)
 				{
-					this.skierPhysics.a(10.0, false);
+					this.skierPhysics.BeamToTrack(10.0, false);
 					this.checkpointIndex = 0;
 					this.flagIndex = 0;
 					this.flagWindowIndex = 0;
@@ -205,9 +205,9 @@ namespace Game
 				this.messageTimer = 10.0;
 				// Adding the negative remainder removes the time overrun in this frame, so the
 				// final time is when the countdown hit zero.
-				this.skierPhysics.qV.a().finalTime = (int)((this.elapsedTime + this.remainingTime) * 1000.0);
+				this.skierPhysics.Race.FirstLap.finalTime = (int)((this.elapsedTime + this.remainingTime) * 1000.0);
 				AppGlobals.TraceCategory(LogCat.GAMEPLAY, "finaltime = " + (int)((this.elapsedTime + this.remainingTime) * 1000.0), null);
-				int timeDifference = this.skierPhysics.qV.a().finalTime - this.bestFinishTime;
+				int timeDifference = this.skierPhysics.Race.FirstLap.finalTime - this.bestFinishTime;
 				// A zero best time means no record, so the run cannot beat it; a lower total time
 				// also counts as not beating it.
 				if (this.bestFinishTime != 0 && timeDifference < 0)
@@ -241,9 +241,9 @@ namespace Game
 			/// Restores the countdown, lap and timer fields so a resumed run continues the same
 			/// countdown; other player types get only the base state.
 			/// </summary>
-			public virtual void ApplyTo(SkiPlayer player)
+			public override void readData(SkiPlayer player)
 			{
-				base.ApplyTo(player);
+				base.readData(player);
 				if (player is TimeAttackMode)
 				{
 					TimeAttackMode mode = player as TimeAttackMode;
@@ -256,9 +256,9 @@ namespace Game
 				}
 			}
 
-			public virtual void CaptureFrom(SkiPlayer player)
+			public override void saveData(SkiPlayer player)
 			{
-				base.CaptureFrom(player);
+				base.saveData(player);
 				if (player is TimeAttackMode)
 				{
 					TimeAttackMode mode = player as TimeAttackMode;

@@ -214,6 +214,15 @@ namespace Game
         private TouchButton rightButton;
         private static float buttonSize;
 
+        /// <summary>
+        /// Steering buttons on the left and the right half of the touch range.
+        /// </summary>
+        public DigitalSteeringControl(string controlKey) : base(controlKey, "D", false)
+        {
+            this.leftButton = new TouchButton("Left", new Rect(0f, 0f, (float)Screen.width * 0.5f, this.touchRange));
+            this.rightButton = new TouchButton("Right", new Rect((float)Screen.width * 0.5f, 0f, (float)Screen.width * 0.5f, this.touchRange));
+        }
+
         public TouchButton GetLeftButton()
         {
             return this.leftButton;

@@ -104,7 +104,7 @@ namespace RaceControls
         /// </summary>
         public bool SaveSettings()
         {
-            StateGameMobileOptions stateGameMobileOptions = State.FetchOrCreate<StateGameMobileOptions>();
+            StateGameMobileRaceControls stateGameMobileOptions = State.FetchOrCreate<StateGameMobileRaceControls>();
             XmlDictionary<string> controls = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             bool flag = false;
             string value = string.Empty;
@@ -121,16 +121,16 @@ namespace RaceControls
             string value2 = string.Empty;
             if (controls.TryGetValue("CurrentScheme", out value2))
             {
-                flag |= !value2.Equals(stateGameMobileOptions.CurrentRaceControlUnit.an);
+                flag |= !value2.Equals(stateGameMobileOptions.CurrentSwipeUnit.schemeName);
             }
             else
             {
                 flag = true;
             }
-            controls["CurrentScheme"] = stateGameMobileOptions.CurrentRaceControlUnit.an;
-            foreach (StateGameMobileOptions.ax current in stateGameMobileOptions.RaceControlUnits)
+            controls["CurrentScheme"] = stateGameMobileOptions.CurrentSwipeUnit.schemeName;
+            foreach (StateGameMobileRaceControls.SwipeUnit current in stateGameMobileOptions.SwipeUnits)
             {
-                ControlScheme scheme = current.ao;
+                ControlScheme scheme = current.scheme;
                 // Each scheme's own b() result can mark the settings as changed even when tilt and
                 // scheme name are the same.
                 flag |= scheme.b();

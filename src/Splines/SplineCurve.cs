@@ -97,6 +97,38 @@ namespace Splines
             Initialize(splineController, spacing);
         }
 
+        /// <summary>
+        /// A curve through the points (straight between them), sampled spacing apart along it; the
+        /// parameter of a sample is its share of the whole length.
+        /// </summary>
+        public SplineCurve(Geometry.Vector3D[] points, double spacing)
+        {
+            sampleSpacing = spacing;
+            startTangent = new Splines.SplineCurve.PackedPoint(points[0]);
+            endPoint = new Splines.SplineCurve.PackedPoint(points[points.Length - 1]);
+            double total = 0d;
+            for (int i = 1; i < points.Length; i++)
+            {
+                total += (points[i] - points[i - 1]).Magnitude();
+            }
+            List<Splines.SplineCurve.CurveSample> list = new List<Splines.SplineCurve.CurveSample>();
+            double start = 0d;
+            for (int i = 1; i < points.Length; i++)
+            {
+                double segment = (points[i] - points[i - 1]).Magnitude();
+                for (double at = list.Count * spacing; at < start + segment; at = list.Count * spacing)
+                {
+                    Splines.SplineCurve.CurveSample sample;
+                    sample.Point = new Splines.SplineCurve.PackedPoint(Geometry.Vector3D.Lerp(points[i - 1], points[i], (at - start) / segment));
+                    sample.Parameter = at / total;
+                    list.Add(sample);
+                }
+                start += segment;
+            }
+            samples = list.ToArray();
+            curveLength = (samples.Length - 1) * spacing + (endPoint.ToVector3D() - samples[samples.Length - 1].Point.ToVector3D()).Magnitude();
+        }
+
         [ProtoBuf.ProtoMember(1)]
         public bool IsLooped
         {

@@ -46,5 +46,61 @@ namespace f
 			}
 			return value;
 		}
+
+		/// <summary>
+		/// Rounded down.
+		/// </summary>
+		public static double j(double value)
+		{
+			return Math.Floor(value);
+		}
+
+		/// <summary>
+		/// The smaller of two values.
+		/// </summary>
+		public static double F(double a, double b)
+		{
+			return Math.Min(a, b);
+		}
+
+		/// <summary>
+		/// The larger of two values.
+		/// </summary>
+		public static double e(double a, double b)
+		{
+			return Math.Max(a, b);
+		}
+
+		/// <summary>
+		/// Absolute value.
+		/// </summary>
+		public static double e(double value)
+		{
+			return Math.Abs(value);
+		}
+
+		/// <summary>
+		/// The sign: -1, 0 or 1.
+		/// </summary>
+		public static int g(double value)
+		{
+			return Math.Sign(value);
+		}
+
+		/// <summary>
+		/// The larger of two integers.
+		/// </summary>
+		public static int A(int a, int b)
+		{
+			return Math.Max(a, b);
+		}
+
+		/// <summary>
+		/// The smaller of two integers.
+		/// </summary>
+		public static int a(int a, int b)
+		{
+			return Math.Min(a, b);
+		}
 	}
 }

@@ -6,6 +6,28 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public Material sharedMaterial { get; set; }
+
+		public bool enabled { get; set; } = true;
+
+		/// <summary>The renderer's own material (the shared one until set).</summary>
+		public Material material
+		{
+			get { return sharedMaterial; }
+			set { sharedMaterial = value; }
+		}
+	}
+
+	public enum SkinQuality
+	{
+		Auto = 0,
+		Bone1 = 1,
+		Bone2 = 2,
+		Bone4 = 4,
+	}
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public SkinQuality quality { get; set; }
 	}
 
 	public class MeshRenderer : Renderer
@@ -20,5 +42,6 @@ namespace UnityEngine
 	/// <summary>The legacy particle emitter; there are no particles to emit.</summary>
 	public class ParticleEmitter : Component
 	{
+		public bool emit { get; set; }
 	}
 }

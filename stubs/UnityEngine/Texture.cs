@@ -24,6 +24,34 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
+
+        private Color[] pixels;
+
+        /// <summary>The pixel at (x, y), clamped to the texture; white where nothing was set.</summary>
+        public Color GetPixel(int x, int y)
+        {
+            if (pixels == null)
+                return Color.white;
+            x = Mathf.Clamp(x, 0, width - 1);
+            y = Mathf.Clamp(y, 0, height - 1);
+            return pixels[y * width + x];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (pixels == null)
+            {
+                pixels = new Color[width * height];
+                for (int i = 0; i < pixels.Length; i++)
+                    pixels[i] = Color.white;
+            }
+            if (x >= 0 && y >= 0 && x < width && y < height)
+                pixels[y * width + x] = color;
+        }
+
+        public void Apply()
+        {
+        }
     }
 
     public enum TextureFormat

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// A free camera for looking at a replay; it starts where it is put.
+/// </summary>
+public class DebugReplayCam : TargetCameraBase
+{
+	public void A(Vector3 position)
+	{
+		transform.position = position;
+	}
+}

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using Cameras;
+using Game;
+using Geometry;
+using J;
+using Splines;
+
+/// <summary>
+/// The run-out after the finish line: the skier brakes along the lane's finish curve (ST) and
+/// stops in an end zone (St) or when slow; then the finish animation plays, won (Su) or lost.
+/// </summary>
+public class FinishSequence
+{
+	public SplineCurve ST;
+	public List<SplineCurve> St;
+	public bool Su;
+
+	private const double Braking = 6.0;
+	private const double ZoneRadius = 3.0;
+	private readonly RaceClock clock;
+	private readonly SkierPhysic skier;
+	private readonly BoardPhysics board;
+
+	public FinishSequence(RaceClock clock, SkierPhysic skier, BoardPhysics board)
+	{
+		this.clock = clock;
+		this.skier = skier;
+		this.board = board;
+	}
+
+	public void Update(double dt)
+	{
+		if (((SkierBase)skier).GetStatus() != SkierBase.SkierStatus.FINISHED)
+		{
+			return;
+		}
+		Vector3D position = board.GetPosition();
+		Vector3D velocity = board.GetVelocity();
+		double speed = velocity.Magnitude() - Braking * dt;
+		if (speed < 1.0 || InEndZone(position))
+		{
+			board.TeleportTo(Vector3D.Zero);
+			board.IsFrozen = true;
+			skier.SetStatus(SkierBase.SkierStatus.FINISHANIMATION);
+			if (skier.Motion != null)
+			{
+				skier.Motion.FinishWon = Su;
+			}
+			return;
+		}
+		Vector3D direction = velocity;
+		if (ST != null)
+		{
+			// Heads for the point of the curve 10 ahead of the one nearest to the skier.
+			direction = ST.GetPositionAtLength(ST.GetLengthFromPosition(position, true) + 10.0) - position;
+			direction.Y = velocity.Y;
+		}
+		direction.Normalize();
+		board.TeleportTo(direction * speed);
+	}
+
+	private bool InEndZone(Vector3D position)
+	{
+		if (St == null)
+		{
+			return false;
+		}
+		foreach (SplineCurve zone in St)
+		{
+			if (zone.DistanceToPosition(position, true) < ZoneRadius)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Game
+{
+	/// <summary>
+	/// A crash: the device vibrates.
+	/// </summary>
+	public class EventVibrate : RaceEvent
+	{
+	}
+}

@@ -1,0 +1,97 @@
+using System;
+
+namespace Geometry
+{
+	/// <summary>
+	/// An orientation as a unit quaternion in doubles.
+	/// </summary>
+	public struct Frame3D
+	{
+		public double X;
+		public double Y;
+		public double Z;
+		public double W;
+
+		public static readonly Frame3D Identity = new Frame3D(0.0, 0.0, 0.0, 1.0);
+
+		public Frame3D(double x, double y, double z, double w)
+		{
+			X = x;
+			Y = y;
+			Z = z;
+			W = w;
+		}
+
+		public Frame3D(UnityEngine.Quaternion q) : this(q.x, q.y, q.z, q.w)
+		{
+		}
+
+		public UnityEngine.Quaternion A()
+		{
+			return new UnityEngine.Quaternion((float)X, (float)Y, (float)Z, (float)W);
+		}
+
+		public static Frame3D A(AxisFrame axes)
+		{
+			Frame3D result;
+			A(ref axes, out result);
+			return result;
+		}
+
+		/// <summary>
+		/// The orientation whose x, y and z axes are the frame's rows.
+		/// </summary>
+		public static void A(ref AxisFrame f, out Frame3D result)
+		{
+			// Rotation matrix with the axes as columns: m[r][c] = axis c, component r.
+			double m00 = f.aOd, m10 = f.aOE, m20 = f.aOe;
+			double m01 = f.aOF, m11 = f.aOf, m21 = f.aOG;
+			double m02 = f.aOg, m12 = f.aOH, m22 = f.aOh;
+			double trace = m00 + m11 + m22;
+			if (trace > 0.0)
+			{
+				double s = Math.Sqrt(trace + 1.0) * 2.0;
+				result = new Frame3D((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25 * s);
+			}
+			else if (m00 > m11 && m00 > m22)
+			{
+				double s = Math.Sqrt(1.0 + m00 - m11 - m22) * 2.0;
+				result = new Frame3D(0.25 * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
+			}
+			else if (m11 > m22)
+			{
+				double s = Math.Sqrt(1.0 + m11 - m00 - m22) * 2.0;
+				result = new Frame3D((m01 + m10) / s, 0.25 * s, (m12 + m21) / s, (m02 - m20) / s);
+			}
+			else
+			{
+				double s = Math.Sqrt(1.0 + m22 - m00 - m11) * 2.0;
+				result = new Frame3D((m02 + m20) / s, (m12 + m21) / s, 0.25 * s, (m10 - m01) / s);
+			}
+		}
+
+		/// <summary>
+		/// Spherical interpolation from a to b (the shorter way round).
+		/// </summary>
+		public static Frame3D Slerp(Frame3D a, Frame3D b, double t)
+		{
+			double dot = a.X * b.X + a.Y * b.Y + a.Z * b.Z + a.W * b.W;
+			if (dot < 0.0)
+			{
+				b = new Frame3D(-b.X, -b.Y, -b.Z, -b.W);
+				dot = -dot;
+			}
+			double wa = 1.0 - t, wb = t;
+			if (dot < 0.9995)
+			{
+				double angle = Math.Acos(dot);
+				double sin = Math.Sin(angle);
+				wa = Math.Sin(wa * angle) / sin;
+				wb = Math.Sin(wb * angle) / sin;
+			}
+			Frame3D r = new Frame3D(a.X * wa + b.X * wb, a.Y * wa + b.Y * wb, a.Z * wa + b.Z * wb, a.W * wa + b.W * wb);
+			double len = Math.Sqrt(r.X * r.X + r.Y * r.Y + r.Z * r.Z + r.W * r.W);
+			return len > 0.0 ? new Frame3D(r.X / len, r.Y / len, r.Z / len, r.W / len) : Identity;
+		}
+	}
+}

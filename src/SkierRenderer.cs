@@ -1,0 +1,48 @@
+using Cameras;
+using Magic.Game.Common.User;
+using UnityEngine;
+
+/// <summary>
+/// The live skier's effects: the model's snow spray runs while it skis on the ground, and a
+/// close pass at a gate plays the flag-hit sound node. There is no sound device, so the nodes are
+/// only switched on and off.
+/// </summary>
+public class SkierRenderer : SkierState
+{
+	public SkierRenderer(SkierPhysic physic, Weather weather) : base(physic, weather)
+	{
+	}
+
+	public override void Update(bool triggerFlagSound)
+	{
+		bool spray = !this.context.GetIsRacing() && !this.context.IsStopped();
+		if (this.context.Setup != null && this.context.Setup.SkierSnowParticles != null)
+		{
+			foreach (ParticleEmitter emitter in this.context.Setup.SkierSnowParticles)
+			{
+				if (emitter != null)
+				{
+					emitter.emit = spray;
+				}
+			}
+		}
+		if (this.context.BaseSetup != null && this.context.BaseSetup.SoundFlagHit != null)
+		{
+			this.context.BaseSetup.SoundFlagHit.gameObject.SetActive(triggerFlagSound);
+		}
+	}
+
+	public override void A()
+	{
+		if (this.context.Setup != null && this.context.Setup.SkierSnowParticles != null)
+		{
+			foreach (ParticleEmitter emitter in this.context.Setup.SkierSnowParticles)
+			{
+				if (emitter != null)
+				{
+					emitter.emit = false;
+				}
+			}
+		}
+	}
+}

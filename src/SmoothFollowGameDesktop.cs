@@ -1,0 +1,25 @@
+using Geometry;
+using UnityEngine;
+
+/// <summary>
+/// The desktop's follow camera: as SmoothFollowGame, but it waits at the fixed start camera's
+/// place until the race frees it (a()).
+/// </summary>
+public class SmoothFollowGameDesktop : SmoothFollowGame
+{
+	public Transform FixedStartCamTransform;
+
+	/// <summary>
+	/// Back to the start camera's place (or a fresh follow position without one).
+	/// </summary>
+	public void a()
+	{
+		hasPosition = FixedStartCamTransform != null;
+		if (hasPosition)
+		{
+			cameraPosition = FixedStartCamTransform.position;
+			PathCursor.A(new Vector3D(cameraPosition));
+			PathCursor.A(new Frame3D(FixedStartCamTransform.rotation));
+		}
+	}
+}
