@@ -36,7 +36,9 @@ public class FinishSequence
 		}
 		Vector3D position = board.GetPosition();
 		Vector3D velocity = board.GetVelocity();
-		double speed = velocity.Magnitude() - Braking * dt;
+		Vector3D heading = velocity;
+		heading.Y = 0.0;
+		double speed = heading.Magnitude() - Braking * dt;
 		if (speed < 1.0 || InEndZone(position))
 		{
 			board.TeleportTo(Vector3D.Zero);
@@ -48,15 +50,16 @@ public class FinishSequence
 			}
 			return;
 		}
-		Vector3D direction = velocity;
 		if (ST != null)
 		{
 			// Heads for the point of the curve 10 ahead of the one nearest to the skier.
-			direction = ST.GetPositionAtLength(ST.GetLengthFromPosition(position, true) + 10.0) - position;
-			direction.Y = velocity.Y;
+			heading = ST.GetPositionAtLength(ST.GetLengthFromPosition(position, true) + 10.0) - position;
+			heading.Y = 0.0;
 		}
-		direction.Normalize();
-		board.TeleportTo(direction * speed);
+		heading.Normalize();
+		Vector3D braked = heading * speed;
+		braked.Y = velocity.Y;
+		board.TeleportTo(braked);
 	}
 
 	private bool InEndZone(Vector3D position)

@@ -1,0 +1,147 @@
+using System;
+using System.Linq;
+using Appearance;
+using Cameras;
+using Game;
+using Magic.Game.Common.User;
+using RaceControls;
+using UnityEngine;
+using Xunit;
+
+public class RaceTests
+{
+    /// <summary>Drives the race each frame as the race mode does: the live skier's controls are recorded for
+    /// its frame, then the world steps.</summary>
+    private sealed class RaceDriver : MonoBehaviour
+    {
+        public RaceWorld World;
+
+        public void Update()
+        {
+            SkierPhysic live = World.getLiveSkier();
+            State.FetchOrCreate<ModeGameRace>().LiveControls.Update(ref live.Race.FirstLap.raceData, live.currentFrame);
+            World.Update();
+        }
+    }
+
+    /// <summary>A new recording (one lap on lane 0) with the race's settings.</summary>
+    private static RaceGhostData NewRun(GameMode mode)
+    {
+        RaceGhostData data = new RaceGhostData();
+        data.raceData.Add(new RaceLapData());
+        data.SetSettings(new RaceKey(mode, "Track01", Weather.SUN));
+        return data;
+    }
+
+    /// <summary>The race as the race mode sets it up: the level, the world, the live skier and the ghosts, the
+    /// live controls, the skiers started and the camera free; frames then drive it.</summary>
+    private static RaceWorld StartRace(GameHost host, GameMode mode, params RaceGhostData[] ghosts)
+    {
+        host.Reach<StateGameMenuMain>();
+        ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
+        race.CurrentTrackName = "Track01";
+        race.CurrentWeather = Weather.SUN;
+        race.CurrentGameMode = mode;
+        Application.LoadLevel("Track01");
+        RaceWorld world = new RaceWorld("Track01", mode);
+        race.RaceWorld = world;
+        world.InitPhysicTrack();
+        world.InitWorld(GameObject.Find("World"));
+        Assert.Equal(0, world.CreateSkier(NewRun(mode), false));
+        foreach (RaceGhostData ghost in ghosts)
+        {
+            Assert.True(world.CreateSkier(ghost, true) > 0);
+        }
+        race.LiveControls = new ControlSchemeSelector();
+        world.StartSkiers();
+        new GameObject("Driver").AddComponent<RaceDriver>().World = world;
+        EngineHost.RunFrame();
+        world.SetCameraLocked(true);
+        return world;
+    }
+
+    private static SkierBase.SkierStatus Status(SkierPhysic skier)
+    {
+        return ((SkierBase)skier).GetStatus();
+    }
+
+    private static bool Finished(SkierPhysic skier)
+    {
+        return Status(skier) >= SkierBase.SkierStatus.FINISHED;
+    }
+
+    // Job 1: the world is built (track physics, lane, gates, crash map), the live skier and a ghost stand at
+    // the start and start; a track without data gives up the race as the code says.
+    [Fact]
+    public void WorldIsBuiltWithLiveSkierAndGhostOnTheStart()
+    {
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT, NewRun(GameMode.DEFAULT));
+            Assert.True(world.IsWorldInitialized);
+            Assert.Equal(1, world.GetLaneCount());
+            Assert.Equal("CrashMap", world.CrashMap.Name);
+            Assert.Equal(6, world.checkpoints.Count);
+            SkierPhysic live = world.getLiveSkier();
+            Assert.Equal(2, world.GetSkiers().Count);
+            Assert.NotNull(GameObject.Find("SkierLive_0"));
+            Assert.NotNull(GameObject.Find("SkierGhost_1"));
+            Assert.Equal(5, live.GetData().Flags.Count);
+            Assert.InRange(live.TrackDistance(), 2.0, 2.5);
+            Assert.All(world.GetSkiers(), s => Assert.Equal(SkierBase.SkierStatus.STARTING, Status(s)));
+            Assert.InRange(live.GetPosition().Y, -1.0, 0.0);
+
+            RaceWorld missing = new RaceWorld("NoSuchTrack", GameMode.DEFAULT);
+            missing.InitPhysicTrack();
+            Assert.Null(missing.GetTrackPhysics());
+            Assert.Null(missing.FinishCurves);
+            Assert.Contains(EngineHost.Log, l => l.Contains("Init track curve failed."));
+            Assert.Contains(EngineHost.Log, l => l.Contains("could not be started"));
+        }
+    }
+
+    // Job 2: steering recorded from the tilt scheme turns the skier; a touch brakes; it slides down under
+    // the board physics, passes the gates and checkpoints and finishes; speed, jump and distance are counted.
+    [Fact]
+    public void SkierSkisTheRunWithRecordedSteeringAndFinishes()
+    {
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT);
+            SkierPhysic live = world.getLiveSkier();
+            Replay.KeyEventStream events = live.Race.FirstLap.raceData;
+            host.RunUntil(() => live.CurrentTime() > 3.2, 200);
+            double speedBefore = live.Speed();
+            EngineHost.Click(640, 320);
+            Assert.True(live.Speed() < speedBefore + 0.1, "a touch brakes");
+            EngineHost.Tilt(new Vector3(0.5f, 0f, 0f));
+            host.RunUntil(() => false, 20);
+            double x = live.GetPosition().X;
+            EngineHost.Tilt(new Vector3(-0.5f, 0f, 0f));
+            host.RunUntil(() => false, 25);
+            EngineHost.Tilt(Vector3.zero);
+            Assert.True(x > 0.3, "steered right to " + x);
+            Assert.True(host.RunUntil(() => Finished(live), 1500), Status(live) + " at " + live.TrackDistance());
+            RaceLapData lap = live.Race.FirstLap;
+            Assert.Equal(6, lap.checkPointList.Count);
+            Assert.Equal(lap.checkPointList.Last(), lap.finalTime);
+            Assert.InRange(lap.finalTime, 20000, 60000);
+            Assert.Equal(5, live.GetData().GetFlagsPassed());
+            Assert.Equal(0, lap.crashCounter);
+            Assert.True(lap.maxSpeed > 15000 && lap.maxJumpDistance > 5000 && lap.distance >= 470, lap.ToString());
+            int steer = 0, brake = 0;
+            events.moveEventBackward(0);
+            for (int frame = 0; frame <= live.currentFrame; frame++)
+            {
+                int type, value;
+                while (events.readEvent(frame, out type, out value))
+                {
+                    steer += type == 0 && value > 0 ? 1 : 0;
+                    brake += type == 1 && value < 0 ? 1 : 0;
+                }
+            }
+            Assert.True(steer > 0 && brake > 0, "steer " + steer + " brake " + brake);
+            Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.FINISHANIMATION, 200));
+        }
+    }
+}
