@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Switches a material slot of the renderer on its object between variants: Materials holds them
-/// by EMaterial. The slot is the one that holds OriginalMaterial, then the variant set last.
+/// by EMaterial. The slot is the one that holds OriginalMaterial, then the variant set last; a
+/// renderer with one slot gets the variant whatever it holds.
 /// </summary>
 [ObfuscatorSkipMonoBehaviour]
 public class MaterialSwitcher : MonoBehaviour
@@ -15,9 +16,11 @@ public class MaterialSwitcher : MonoBehaviour
 		CUSTOMIZER = 3
 	}
 
-	public Material[] Materials;
+	public Material[] Materials = new Material[0];
 
 	public Material OriginalMaterial;
+
+	public EMaterial Current;
 
 	private Material current;
 
@@ -26,18 +29,26 @@ public class MaterialSwitcher : MonoBehaviour
 	/// </summary>
 	public void SetMaterial(EMaterial material, bool visible)
 	{
+		this.Current = material;
 		Renderer renderer = base.GetComponent<Renderer>();
-		Material[] slots = renderer.sharedMaterials;
-		Material next = this.Materials[(int)material];
-		for (int i = 0; i < slots.Length; i++)
+		if (renderer == null)
 		{
-			if (slots[i] == (this.current ?? this.OriginalMaterial))
-			{
-				slots[i] = next;
-			}
+			return;
 		}
-		this.current = next;
-		renderer.sharedMaterials = slots;
+		Material next = (int)material < this.Materials.Length ? this.Materials[(int)material] : null;
+		if (next != null)
+		{
+			Material[] slots = renderer.sharedMaterials;
+			for (int i = 0; i < slots.Length; i++)
+			{
+				if (slots.Length == 1 || slots[i] == (this.current ?? this.OriginalMaterial))
+				{
+					slots[i] = next;
+				}
+			}
+			this.current = next;
+			renderer.sharedMaterials = slots;
+		}
 		renderer.enabled = visible;
 	}
 }

@@ -1,12 +1,20 @@
 using Magic.Game.Common.User;
 using UnityEngine;
+using Utilities;
 
 /// <summary>
 /// The game's race mode, the leaf of ModePlay: entered with the track, mode and weather the user
-/// chose (user config), behind the loading screen. The back key leaves for the menu mode.
+/// chose (user config), behind the loading screen. It holds the race world, the race's skiers and
+/// the live skier's controls. The back key leaves for the menu mode.
 /// </summary>
 public class ModeGameRace : ModeRace
 {
+	public Cameras.RaceWorld RaceWorld;
+
+	public Appearance.RaceInfo RaceInfo = new Appearance.RaceInfo();
+
+	public Cameras.RaceControlBase LiveControls;
+
 	public override void OnEnter()
 	{
 		base.OnEnter();
@@ -29,6 +37,19 @@ public class ModeGameRace : ModeRace
 		if (!handled)
 		{
 			handled = true;
+			this.GotoModeMenuAction();
+		}
+	}
+
+	/// <summary>
+	/// The race could not be set up (its track data failed to load): the race is given up and
+	/// the game goes back to the menu.
+	/// </summary>
+	public void ah()
+	{
+		AppGlobals.LogError("Race on track " + this.CurrentTrackName + " could not be started.", null);
+		if (this.GotoModeMenuAction != null)
+		{
 			this.GotoModeMenuAction();
 		}
 	}

@@ -1,55 +1,103 @@
 // The engine stand-in (UnityEngine): not the engine; only what src calls.
+// Clips are known by name and carry no motion; playing one only advances its time.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	/// <summary>A legacy animation: its clips by name and which one plays; nothing moves.</summary>
-	public class Animation : Behaviour
-	{
-		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+    public enum WrapMode
+    {
+        Default = 0,
+        Once = 1,
+        Loop = 2,
+        PingPong = 4,
+        ClampForever = 8,
+    }
 
-		/// <summary>The state of the clip of that name, or null.</summary>
-		public AnimationState this[string name]
-		{
-			get
-			{
-				AnimationState state;
-				return this.states.TryGetValue(name, out state) ? state : null;
-			}
-		}
+    public class AnimationClip : Object
+    {
+        public float frameRate = 30f;
+        public float length = 1f;
+    }
 
-		public bool isPlaying { get; private set; }
+    public class AnimationState
+    {
+        public bool enabled;
+        public float weight;
+        public float time;
+        public float speed = 1f;
+        public float length;
+        public AnimationClip clip;
+        public string name;
+    }
 
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			this.states[newName] = new AnimationState { clip = clip, name = newName };
-		}
+    /// <summary>The clips of a model by name (a placeholder model lists the names it has).</summary>
+    public class Animation : Behaviour
+    {
+        private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
-		/// <summary>Plays the clip alone; false if there is no clip of that name.</summary>
-		public bool Play(string animation)
-		{
-			AnimationState played = this[animation];
-			if (played == null)
-				return false;
-			foreach (AnimationState state in this.states.Values)
-				state.enabled = state == played;
-			this.isPlaying = true;
-			return true;
-		}
-	}
+        /// <summary>The state of the clip, or null when the model has no such clip.</summary>
+        public AnimationState this[string name]
+        {
+            get
+            {
+                AnimationState state;
+                return name != null && states.TryGetValue(name, out state) ? state : null;
+            }
+        }
 
-	public sealed class AnimationState
-	{
-		public AnimationClip clip { get; internal set; }
+        public void AddClip(AnimationClip clip, string name)
+        {
+            states[name] = new AnimationState { clip = clip, name = name, length = clip.length };
+        }
 
-		public string name { get; internal set; }
+        public bool Play(string name)
+        {
+            AnimationState state = this[name];
+            if (state == null)
+                return false;
+            foreach (AnimationState other in states.Values)
+                other.enabled = other == state;
+            state.time = 0f;
+            return true;
+        }
 
-		public float weight { get; set; }
+        public bool isPlaying
+        {
+            get
+            {
+                foreach (AnimationState state in states.Values)
+                {
+                    if (state.enabled && state.time < state.length)
+                        return true;
+                }
+                return false;
+            }
+        }
 
-		public bool enabled { get; set; }
-	}
+        public void Stop(string name)
+        {
+            AnimationState state = this[name];
+            if (state != null)
+            {
+                state.enabled = false;
+                state.time = 0f;
+            }
+        }
 
-	public sealed class AnimationClip : Object
-	{
-	}
+        public bool IsPlaying(string name)
+        {
+            AnimationState state = this[name];
+            return state != null && state.enabled && state.time < state.length;
+        }
+
+        /// <summary>Playing clips run on with the frame time.</summary>
+        public void Update()
+        {
+            foreach (AnimationState state in states.Values)
+            {
+                if (state.enabled)
+                    state.time += Time.deltaTime * state.speed;
+            }
+        }
+    }
 }

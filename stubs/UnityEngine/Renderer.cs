@@ -51,6 +51,21 @@ namespace UnityEngine
 				return world;
 			}
 		}
+
+		/// <summary>The renderer's own material (the shared one until set).</summary>
+		public Material material
+		{
+			get { return sharedMaterial; }
+			set { sharedMaterial = value; }
+		}
+	}
+
+	public enum SkinQuality
+	{
+		Auto = 0,
+		Bone1 = 1,
+		Bone2 = 2,
+		Bone4 = 4,
 	}
 
 	public class MeshRenderer : Renderer
@@ -72,5 +87,6 @@ namespace UnityEngine
 	/// <summary>The legacy particle emitter; there are no particles to emit.</summary>
 	public class ParticleEmitter : Component
 	{
+		public bool emit { get; set; }
 	}
 }

@@ -45,6 +45,8 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh { get; set; }
 
+		public SkinQuality quality { get; set; }
+
 		/// <summary>Writes the current pose into mesh.</summary>
 		public void BakeMesh(Mesh mesh)
 		{
