@@ -1,5 +1,5 @@
 // The engine stand-in (UnityEngine): not the engine; only what src calls.
-// Editor and inspector markers: they change nothing at run time.
+// Editor and inspector markers: they change nothing at run time, but RequireComponent, which AddComponent honours.
 using System;
 
 namespace UnityEngine
@@ -20,8 +20,12 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
+		/// <summary>AddComponent adds it first when the object has none.</summary>
+		public readonly Type m_Type0;
+
 		public RequireComponent(Type requiredComponent)
 		{
+			m_Type0 = requiredComponent;
 		}
 	}
 

@@ -115,6 +115,11 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (this.GetComponent(required.m_Type0) == null)
+                    this.AddComponent(required.m_Type0);
+            }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.owner = this;
             this.components.Add(c);

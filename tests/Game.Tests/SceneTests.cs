@@ -334,7 +334,6 @@ public class SplineControllerTests : SceneTest
             node.transform.parent = path.transform;
             node.transform.position = p;
         }
-        path.AddComponent<DSplineInterpolator>();
         DSplineController controller = path.AddComponent<DSplineController>();
         GameObject sled = new GameObject("Sled");
         controller.ControlledObject = sled;
