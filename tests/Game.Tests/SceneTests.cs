@@ -23,31 +23,19 @@ public abstract class SceneTest : System.IDisposable
     }
 }
 
-public class SceneTests
+public class ForestTests
 {
-    private static Mesh MeshOf(string name, params Vector3[] vertices)
-    {
-        Mesh mesh = new Mesh { name = name };
-        mesh.vertices = vertices;
-        mesh.triangles = Enumerable.Range(0, vertices.Length / 3 * 3).ToArray();
-        return mesh;
-    }
-
-    private static GameObject Model(string name, Mesh mesh, params Material[] materials)
-    {
-        GameObject go = new GameObject(name);
-        go.AddComponent<MeshFilter>().sharedMesh = mesh;
-        go.AddComponent<MeshRenderer>().sharedMaterials = materials;
-        return go;
-    }
-
     /// <summary>
     /// A forest as a scene holds it: the tree system with its repo of kinds (a pine with a 3D
     /// model, a birch without), the tree data shipped in data/, and the camera.
     /// </summary>
     private static TreeSystem Forest(GameObject camera)
     {
-        GameObject pine = Model("Pine_3d", MeshOf("Pine", new Vector3(-3f, 0f, 0f), new Vector3(3f, 0f, 0f), new Vector3(0f, 20f, 0f)), new Material { name = "Pine" });
+        GameObject pine = new GameObject("Pine_3d");
+        Mesh mesh = new Mesh();
+        mesh.vertices = new[] { new Vector3(-3f, 0f, 0f), new Vector3(3f, 0f, 0f), new Vector3(0f, 20f, 0f) };
+        pine.AddComponent<MeshFilter>().sharedMesh = mesh;
+        pine.AddComponent<MeshRenderer>().sharedMaterial = new Material();
         GameObject forest = new GameObject("Forest");
         TreeRepo repo = forest.AddComponent<TreeRepo>();
         repo.Trees3D = new List<GameObject> { pine };
