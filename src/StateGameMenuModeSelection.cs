@@ -112,8 +112,7 @@ public class StateGameMenuModeSelection : StateGameMenuBar
 		config.TrackName = card.D();
 		config.GameMode = this.gameMode;
 		config.Weather = (int)this.weather;
-		// Choosing a track is the screen's main action: its open hints are done.
-		this.DismissAllHints();
+		this.DismissHintFor(this.RootControl.GetControlById<Control>("CanvasSwipeContent"));
 		State.FetchOrCreate<UserConfigManager>().save();
 		AppGlobals.LogCategory(LogCat.MENU, "StateGameMenuModeSelection: " + config.TrackName + ", " + config.GameMode + ", " + this.weather);
 		this.PopThenInvoke(State.FetchOrCreate<ModeMenu>().GotoModePlayAction);

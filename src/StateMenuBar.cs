@@ -475,6 +475,8 @@ public class StateMenuBar : State
         // skips entries without a canvas.
         if (this._uiHintDatastore.TryGetValue(this.displayedUiHints.Level, out this.uiHintsToDisplay))
         {
+            // Hints closed before a restart are done; kept, they would hold the level back.
+            this.uiHintsToDisplay.RemoveAll(delegate (HintEntry hint) { return this.displayedUiHints.SeenHints.Contains(hint.uiHintKey); });
             foreach (HintEntry uiHint in this.uiHintsToDisplay)
             {
                 if (uiHint.Target == null || !uiHint.Target.IsVisible || !uiHint.Target.IsActive())
