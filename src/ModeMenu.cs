@@ -58,7 +58,8 @@ public class ModeMenu : State
     {
         base.OnChildAttached(child);
         State state = child as State;
-        if (state != null)
+        // A sub-menu is not resumed on its own; the menu bar that opened it is.
+        if (state != null && !state.IsSubState)
         {
             this.aWV = state;
             this.OnStateChanged(state.GetType().Name);

@@ -186,6 +186,7 @@ public class State : ControlNode
     {
         base.OnExit();
         this.RootControl = null;
+        this.IsSubState = false;
     }
 
     #endregion

@@ -412,9 +412,9 @@ public class StateMenuBar : State
         // left as it is.
         if (this.Parent != null && top != null && top.CurrentMode == ControlNode.Mode.Normal)
         {
+            top.IsSubState = true;
             this.Parent.OpenState(top, this);
 
-            top.IsSubState = true;
             this.SetHintsVisibility(false);
             if (this.CanvasContent != null)
             {

@@ -211,7 +211,8 @@ public class MenuTests
         }
     }
 
-    // Job 6: the top bar over the selection; Profile and Avatar open their screens as sub-menus.
+    // Job 6: the top bar over the selection; Profile and Avatar open their screens as sub-menus, which the
+    // menu mode does not resume on their own.
     [Fact]
     public void TopBarOpensProfileAndAvatarAsSubMenus()
     {
@@ -228,6 +229,10 @@ public class MenuTests
             Assert.True(EngineHost.Press("Avatar"));
             Assert.True(State.FetchOrCreate<StateGameAvatar>().IsAttached());
             Assert.False(profile.IsAttached());
+            EngineHost.Key(KeyCode.Escape);
+            EngineHost.Key(KeyCode.Escape);
+            Assert.True(Find(selection, "CanvasContent").IsVisible);
+            Assert.Same(selection, State.FetchOrCreate<ModeMenu>().aWV);
         }
     }
 }
