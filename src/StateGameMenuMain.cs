@@ -4,8 +4,8 @@ using Magic.Gui.Unity.Reader;
 
 /// <summary>
 /// The main menu, the first state of the menu mode (layout "StateGameMenuMain"); its screen comes with
-/// the game's leaf (StateGameMobileMenuMain). Play opens the mode selection and Credits the credits in its place; the back key asks
-/// whether to quit.
+/// the game's leaf (StateGameMobileMenuMain). Play opens the mode selection and Credits the credits in
+/// its place; the back key asks whether to quit.
 /// </summary>
 public class StateGameMenuMain : State
 {

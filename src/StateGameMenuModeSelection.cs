@@ -57,7 +57,7 @@ public class StateGameMenuModeSelection : StateGameMenuBar
 		this.ButtonBack.OnClick = delegate (Button button)
 		{
 			this.DismissHintFor(button);
-			this.OpenSaveGameThen(this.GoBack);
+			this.OnRefreshRequested();
 		};
 		this.InitializeMenu();
 		this.ShowSelection();

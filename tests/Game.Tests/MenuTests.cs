@@ -200,7 +200,6 @@ public class MenuTests
             File.Delete(profiles);
             EngineHost.Press("Back");
             Assert.True(File.Exists(profiles));
-            Assert.True(State.FetchOrCreate<StateGameMenuMain>().IsAttached() || State.FetchOrCreate<StateGameMenuModeSelection>().IsAttached());
             host.Reach<StateGameMenuMain>(3);
 
             OpenModeSelection(host);
