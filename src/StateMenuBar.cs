@@ -629,7 +629,7 @@ public class StateMenuBar : State
             Canvas anchorUsed = anchor;
 
             // Positions the hint at the target's right edge and lifts it by its own height so it
-            // sits just above the target. If the left-to-right anchor would cross the scaled
+            // sits just above the target. If the left-to-right anchor would cross the
             // screen width, the right-to-left anchor is used instead and placed so its right edge
             // meets the target's left edge. For example, a target at x 900, width 100, with a
             // 150-wide anchor on a 1100-wide screen gives 1000 + 150 > 1100, so the right-to-left
