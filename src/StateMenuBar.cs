@@ -412,9 +412,9 @@ public class StateMenuBar : State
         // left as it is.
         if (this.Parent != null && top != null && top.CurrentMode == ControlNode.Mode.Normal)
         {
+            top.IsSubState = true;
             this.Parent.OpenState(top, this);
 
-            top.IsSubState = true;
             this.SetHintsVisibility(false);
             if (this.CanvasContent != null)
             {
@@ -475,6 +475,8 @@ public class StateMenuBar : State
         // skips entries without a canvas.
         if (this._uiHintDatastore.TryGetValue(this.displayedUiHints.Level, out this.uiHintsToDisplay))
         {
+            // Hints closed before a restart are done; kept, they would hold the level back.
+            this.uiHintsToDisplay.RemoveAll(delegate (HintEntry hint) { return this.displayedUiHints.SeenHints.Contains(hint.uiHintKey); });
             foreach (HintEntry uiHint in this.uiHintsToDisplay)
             {
                 if (uiHint.Target == null || !uiHint.Target.IsVisible || !uiHint.Target.IsActive())
@@ -627,7 +629,7 @@ public class StateMenuBar : State
             Canvas anchorUsed = anchor;
 
             // Positions the hint at the target's right edge and lifts it by its own height so it
-            // sits just above the target. If the left-to-right anchor would cross the scaled
+            // sits just above the target. If the left-to-right anchor would cross the
             // screen width, the right-to-left anchor is used instead and placed so its right edge
             // meets the target's left edge. For example, a target at x 900, width 100, with a
             // 150-wide anchor on a 1100-wide screen gives 1000 + 150 > 1100, so the right-to-left
