@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Appearance;
+using DragInput;
 using Magic.Game.Common.User;
 using Magic.Gui.Unity.Controls;
 using Magic.Gui.Unity.Reader;
@@ -33,6 +34,8 @@ public class StateGameMenuModeSelection : StateGameMenuBar
 
 	protected TrackCatalog Catalog;
 
+	private SwipeAnimator swipe;
+
 	private GameMode gameMode;
 
 	private Weather weather;
@@ -54,14 +57,29 @@ public class StateGameMenuModeSelection : StateGameMenuBar
 		this.AddChoices(this.ButtonWeather, (Weather[])Enum.GetValues(typeof(Weather)), string.Empty, delegate (Weather value) { this.weather = value; });
 		this.Catalog = new TrackCatalog(this, this.OnTrackSelected);
 		this.Catalog.UpdatePageIndices();
+		this.swipe = new SwipeAnimator(this.CanvasContent, DragController.DragAxis.Horizontal, SwipeAnimator.Alignment.Middle);
 		this.ButtonBack.OnClick = delegate (Button button)
 		{
 			this.DismissHintFor(button);
 			this.OnRefreshRequested();
 		};
 		this.InitializeMenu();
+		this.swipe.Activate();
+		this.swipe.MoveToIndex(0);
 		this.ShowSelection();
 		AppGlobals.LogCategory(LogCat.MENU, "StateGameMenuModeSelection: " + modes.Count + " modes, " + this.Catalog.PageCount() + " track pages");
+	}
+
+	/// <summary>
+	/// The track pages swipe while the content is shown and no modal state blocks input.
+	/// </summary>
+	public override void UpdateOrdered()
+	{
+		base.UpdateOrdered();
+		if (this.swipe != null && this.CanvasContent.IsVisible && !this.IsDisabledByModalState)
+		{
+			this.swipe.Update();
+		}
 	}
 
 	/// <summary>

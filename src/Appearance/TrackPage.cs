@@ -8,7 +8,8 @@ namespace Appearance
 {
 	/// <summary>
 	/// One swipe page of the track catalog: a copy of the page template whose "CanvasTrack" slots hold
-	/// the page's tracks in order; slots without a track are hidden.
+	/// the page's tracks in order; slots without a track are removed (the swipe shows every control of a page
+	/// in view). The page's id starts with "CanvasContent", which makes it an item of the swipe.
 	/// </summary>
 	public class TrackPage
 	{
@@ -19,15 +20,18 @@ namespace Appearance
 		public TrackPage(State owner, Canvas template, int index, List<XmlAppTrack> tracks, Action<TrackCard> selectedCallback)
 		{
 			this.page = (Canvas)template.Clone(true);
-			this.page.Id = template.Id + index;
+			this.page.Id = "CanvasContentPage" + index;
 			this.page.IsVisible = true;
 			List<Canvas> slots = this.page.FindControls<Canvas>("CanvasTrack").ToList();
 			for (int i = 0; i < slots.Count; i++)
 			{
-				slots[i].IsVisible = i < tracks.Count;
 				if (i < tracks.Count)
 				{
 					this.cards.Add(new TrackCard(owner, slots[i], tracks[i], selectedCallback));
+				}
+				else
+				{
+					slots[i].Destroy();
 				}
 			}
 			this.Index = index;

@@ -33,8 +33,9 @@ public class MenuTests
         return state.RootControl.GetControlById<Canvas>(id);
     }
 
-    // Job 1: mode, weather and a track of seven (pages of 3, 3, 1) enter the race mode behind the loading
-    // screen with the choice stored; the back key returns to the menu, Back there to the main menu.
+    // Job 1: mode, weather and a track of seven (pages of 3, 3, 1; the arrow swipes to the second) enter the
+    // race mode behind the loading screen with the choice stored; the back key returns to the menu, Back there
+    // to the main menu.
     [Fact]
     public void ModeSelectionEntersTheRaceModeWithTheChoice()
     {
@@ -42,26 +43,29 @@ public class MenuTests
         {
             StateGameMenuModeSelection selection = OpenModeSelection(host);
             Canvas pages = Find(selection, "CanvasSwipeContent");
-            Assert.Equal(new[] { 3, 3, 1 }, pages.GetSubviews().Select(page => page.FindControls<Canvas>("CanvasTrack").Count(slot => slot.IsVisible)));
+            Assert.Equal(new[] { 3, 3, 1 }, pages.GetSubviews().Select(page => page.FindControls<Canvas>("CanvasTrack").Count()));
             Assert.Equal(pages.Bounds.x + pages.Bounds.width, pages.GetSubviews()[1].Bounds.x);
+            Assert.True(EngineHost.Press(">"));
+            EngineHost.RunFrames(90);
+            Assert.InRange(pages.GetSubviews()[1].Bounds.x - pages.Parent.Bounds.x, -0.5f, 0.5f);
             Assert.True(EngineHost.Press("Time attack"));
             EngineHost.Press("Weather");
             EngineHost.RunFrames(10);
             Assert.True(EngineHost.Press("Snow"));
             Assert.NotNull(Drawn("Time attack, Snow"));
 
-            Assert.True(EngineHost.Press("Streif"));
+            Assert.True(EngineHost.Press("Track05"));
             ModeGameRace race = State.FetchOrCreate<ModePlay>() as ModeGameRace;
             Assert.True(race.IsAttached());
-            Assert.Equal("Track02", race.CurrentTrackName);
-            Assert.Equal(2, race.CurrentTrackId);
+            Assert.Equal("Track05", race.CurrentTrackName);
+            Assert.Equal(5, race.CurrentTrackId);
             Assert.Equal(GameMode.MINIMODE_TIMEATTACK, race.CurrentGameMode);
             Assert.Equal(Weather.SNOW, race.CurrentWeather);
             StateGameMenuLoading loading = (StateGameMenuLoading)State.FetchOrCreate<StateLoading>();
             Assert.Same(race, loading.Parent);
-            Assert.Equal("Streif", loading.LabelTrack.Text);
+            Assert.Equal("Track05", loading.LabelTrack.Text);
             string saved = File.ReadAllText(Path.Combine(host.Save, "UserConfig.xml"));
-            Assert.Contains("TrackName=\"Track02\"", saved);
+            Assert.Contains("TrackName=\"Track05\"", saved);
             Assert.Contains("GameMode=\"MINIMODE_TIMEATTACK\"", saved);
             Assert.Contains("Weather=\"4\"", saved);
 
