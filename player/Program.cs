@@ -39,6 +39,7 @@ internal static class Program
         EngineHost.EchoLog = true;
         EngineHost.Start(data, save, width, height);
         EngineHost.RegisterScene(InitScene, () => new GameObject("Init").AddComponent<RootNode>());
+        AvatarScenes.Register();
         Application.LoadLevel(InitScene);
 
         TextReader input = script != null ? File.OpenText(script) : Console.In;

@@ -996,9 +996,9 @@ public partial class StateGameAvatar : State
 			startingNumberRoutine = null;
 		}
 		// On cancel the saved number is restored, and it is forced only if it differs from the
-		// current one. On OK the current number is applied without force, and the pending delayed
-		// routine is cancelled first so it cannot fire later.
-		SetStartingNumberValue((!cancel) ? CurrentConfig.StartingNumber : SavedConfig.StartingNumber, cancel && SavedConfig.StartingNumber != CurrentConfig.StartingNumber);
+		// current one. On OK the current number is applied with force, since the pending delayed
+		// routine that would have applied it is cancelled first so it cannot fire later.
+		SetStartingNumberValue((!cancel) ? CurrentConfig.StartingNumber : SavedConfig.StartingNumber, !cancel || SavedConfig.StartingNumber != CurrentConfig.StartingNumber);
 	}
 
 	protected virtual void OnSetupComplete()

@@ -587,11 +587,11 @@ namespace DragInput
 			// An item lying wholly outside the viewport is hidden.
 			if (aEndPos < aScrollPos || aStartPos > aScrollEndPos)
 			{
-				mainControl.IsVisible = false;
+				mainControl.IsCulled = true;
 			}
 			else
 			{
-				mainControl.IsVisible = true;
+				mainControl.IsCulled = false;
 
 				if (isActive)
 				{

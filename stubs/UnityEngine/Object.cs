@@ -170,7 +170,7 @@ namespace UnityEngine
             return clone;
         }
 
-        /// <summary>Fields of a copied component that pointed into the original hierarchy point into the copy.</summary>
+        /// <summary>Fields (and arrays) of a copied component that pointed into the original hierarchy point into the copy.</summary>
         private static void RemapReferences(Object clone, Dictionary<Object, Object> map)
         {
             if (!(clone is Component) || clone is Transform)
@@ -179,6 +179,18 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    if (f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()) && f.GetValue(clone) != null)
+                    {
+                        Array items = (Array)((Array)f.GetValue(clone)).Clone();
+                        for (int i = 0; i < items.Length; i++)
+                        {
+                            Object item = items.GetValue(i) as Object;
+                            Object mappedItem;
+                            if (!ReferenceEquals(item, null) && map.TryGetValue(item, out mappedItem))
+                                items.SetValue(mappedItem, i);
+                        }
+                        f.SetValue(clone, items);
+                    }
                     if (!typeof(Object).IsAssignableFrom(f.FieldType))
                         continue;
                     Object value = f.GetValue(clone) as Object;

@@ -47,6 +47,7 @@ public sealed class GameHost : IDisposable
     {
         EngineHost.Start(this.Data, this.Save, 960, 640);
         EngineHost.RegisterScene(InitScene, () => new GameObject("Init").AddComponent<RootNode>());
+        AvatarScenes.Register();
         Application.LoadLevel(InitScene);
     }
 

@@ -30,6 +30,12 @@ namespace Magic.Gui.Unity.Controls
     public object Tag;
 
     /// <summary>
+    /// Set by a scroller while the control lies outside its viewport: it is not drawn, whether it is
+    /// visible or not.
+    /// </summary>
+    public bool IsCulled;
+
+    /// <summary>
     /// Runs right after each layout pass started on this control (set on the layout root).
     /// </summary>
     public Action LayoutChanged;
@@ -42,6 +48,8 @@ namespace Magic.Gui.Unity.Controls
     private readonly List<Control> children = new List<Control>();
 
     private Rect designRect;
+
+    private Vector2 layoutPosition;
 
     private bool hasWidth;
 
@@ -79,6 +87,7 @@ namespace Magic.Gui.Unity.Controls
       this.Tag = other.Tag;
       this._hiddenValue = other._hiddenValue;
       this.designRect = other.designRect;
+      this.layoutPosition = other.layoutPosition;
       this.hasWidth = other.hasWidth;
       this.hasHeight = other.hasHeight;
       this.enabled = other.enabled;
@@ -219,6 +228,7 @@ namespace Magic.Gui.Unity.Controls
       this.designRect = new Rect(x ?? 0f, y ?? 0f, width ?? this.designRect.width, height ?? this.designRect.height);
       this.hasWidth |= width.HasValue;
       this.hasHeight |= height.HasValue;
+      this.layoutPosition = new Vector2(this.designRect.x, this.designRect.y);
     }
 
     /// <summary>
@@ -326,10 +336,12 @@ namespace Magic.Gui.Unity.Controls
     }
 
     /// <summary>
-    /// Places the control again by its layout values inside its parent.
+    /// Puts the control back at the position the layout gives it inside its parent.
     /// </summary>
     public void AlignToParent()
     {
+      this.designRect.x = this.layoutPosition.x;
+      this.designRect.y = this.layoutPosition.y;
       this.Relayout();
     }
 
@@ -500,7 +512,7 @@ namespace Magic.Gui.Unity.Controls
     /// </summary>
     internal void DrawTree(bool enabled)
     {
-      if (!this.IsVisible)
+      if (!this.IsVisible || this.IsCulled)
       {
         return;
       }
