@@ -80,6 +80,17 @@ public class AvatarTests
             Assert.False(GameObject.Find("Camera").GetComponent<Camera>().enabled);
             Assert.False(GameObject.Find("Light").GetComponent<Light>().enabled);
             Assert.True(GameObject.Find("OptionsAvatarCamera").GetComponent<Camera>().enabled);
+
+            // Closing puts the cameras and lights back and removes the stage; opening again reuses the kept skier.
+            avatar.Close();
+            EngineHost.RunFrame();
+            Assert.True(GameObject.Find("Camera").GetComponent<Camera>().enabled);
+            Assert.True(GameObject.Find("Light").GetComponent<Light>().enabled);
+            Assert.Null(GameObject.Find("OptionsAvatar"));
+            menu.Parent.AddChild(avatar);
+            Assert.True(host.RunUntil(() => Drawn("Helmet") != null, 30));
+            Assert.Equal(new[] { "OptionsAvatar", "InitScene" }, EngineHost.LoadedLevels.Skip(EngineHost.LoadedLevels.Count - 2));
+            Assert.NotNull(GameObject.Find("OptionsAvatarSkierModel"));
         }
     }
 
