@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	/// <summary>A legacy animation: its clips by name and which one plays; nothing moves.</summary>
+	/// <summary>A legacy animation: its clips by name and which one plays (is enabled); nothing moves.</summary>
 	public class Animation : Behaviour
 	{
 		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -18,11 +18,9 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isPlaying { get; private set; }
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			this.states[newName] = new AnimationState { clip = clip, name = newName };
+			this.states[newName] = new AnimationState();
 		}
 
 		/// <summary>Plays the clip alone; false if there is no clip of that name.</summary>
@@ -33,17 +31,12 @@ namespace UnityEngine
 				return false;
 			foreach (AnimationState state in this.states.Values)
 				state.enabled = state == played;
-			this.isPlaying = true;
 			return true;
 		}
 	}
 
 	public sealed class AnimationState
 	{
-		public AnimationClip clip { get; internal set; }
-
-		public string name { get; internal set; }
-
 		public float weight { get; set; }
 
 		public bool enabled { get; set; }

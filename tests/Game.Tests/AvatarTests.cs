@@ -138,6 +138,9 @@ public class AvatarTests
     {
         using (GameHost host = new GameHost())
         {
+            // A patterned dress (dresses 9 and 10 have no colours to choose).
+            host.Reach<StateGameMenuMain>();
+            AvatarPreferences.GetInstance().SetFeatureIndex(FeatureId.Dress, 0);
             StateGameAvatar avatar = OpenEditor(host);
             Color first = Body().GetColor("_Color");
             Assert.True(EngineHost.Press("Dress"));
