@@ -45,6 +45,7 @@ internal static class Program
         EngineHost.Start(data, save, width, height);
         EngineHost.RegisterScene(InitScene, () => new GameObject("Init").AddComponent<RootNode>());
         RaceLevel.Register(data);
+        AvatarScenes.Register();
         Application.LoadLevel(InitScene);
 
         TextReader input = script != null ? File.OpenText(script) : Console.In;
