@@ -94,6 +94,7 @@ public static class RaceLevel
     {
         SkierSetup setup = model.AddComponent<SkierSetup>();
         GameObject rig = Child(model, "Rig");
+        rig.transform.localPosition = new Vector3(0f, 1f, 0f);
         setup.SkierRig = rig.transform;
         setup.CamTargetRoot = Child(rig, "CamTargetRoot").transform;
         setup.LeftFoot = Child(rig, "LeftFoot").transform;

@@ -144,4 +144,61 @@ public class RaceTests
             Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.FINISHANIMATION, 200));
         }
     }
+
+    // Job 3: leaving the crash map crashes the skier (ragdoll on, crash counted) and the restart puts it
+    // back on the lane 20 behind; a missed gate sends it back before the gate to try again.
+    [Fact]
+    public void CrashMapCrashAndMissedGateSendTheSkierBack()
+    {
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT);
+            SkierPhysic live = world.getLiveSkier();
+            host.RunUntil(() => live.CurrentTime() > 3.2, 200);
+            EngineHost.Tilt(new Vector3(0.5f, 0f, 0f));
+            Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.CRASHING, 200));
+            Assert.InRange(live.GetPosition().X, 14.0, 20.0);
+            double crashedAt = live.TrackDistance();
+            EngineHost.Tilt(Vector3.zero);
+            EngineHost.RunFrame();
+            Assert.True(((SkierBase)live).GetIsRacing(), "ragdoll on");
+            Assert.False(live.ModelInstance.GetComponentInChildren<Rigidbody>().isKinematic);
+            Assert.Equal(1, live.Race.FirstLap.crashCounter);
+            Assert.Contains(live.GetData().PassEvents, e => e is EventVibrate);
+            Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.RACING, 200));
+            Assert.False(((SkierBase)live).GetIsRacing(), "ragdoll off");
+            Assert.Equal(0.0, live.GetPosition().X, 6);
+            Assert.InRange(live.TrackDistance(), crashedAt - 20.5, crashedAt - 19.5);
+
+            // Round the first gate on its right: steer out, straighten, and pass beside it.
+            EngineHost.Tilt(new Vector3(0.5f, 0f, 0f));
+            host.RunUntil(() => live.GetPosition().X > 5.0, 200);
+            EngineHost.Tilt(new Vector3(-0.5f, 0f, 0f));
+            host.RunUntil(() => live.Velocity().X < 0.5, 200);
+            EngineHost.Tilt(Vector3.zero);
+            Assert.True(host.RunUntil(() => live.GetPosition().Z > 61.0, 100));
+            Assert.True(live.GetPosition().X > 4.0, "beside the gate at " + live.GetPosition());
+            Assert.True(host.RunUntil(() => live.GetPosition().X == 0.0, 60), "not sent back");
+            double gate = live.GetData().Flags[0].Spacing;
+            Assert.InRange(live.TrackDistance(), gate - 20.5, gate - 19.5);
+            Assert.Equal(0, live.GetData().GetFlagsPassed());
+            Assert.True(host.RunUntil(() => live.GetData().GetFlagsPassed() == 1, 300));
+            Assert.Equal(1, live.Race.FirstLap.crashCounter);
+        }
+    }
+
+    // Job 3: a hut on the lane is hit by the look-ahead ray and crashes the skier.
+    [Fact]
+    public void HutOnTheLaneCrashesTheSkier()
+    {
+        string hut = "mesh trackColl 5\nquad 1 -3 -20 45 3 -20 45 3 0 45 -3 0 45\n";
+        using (GameHost host = new GameHost(data => System.IO.File.AppendAllText(System.IO.Path.Combine(data, "Resources", "Tracks", "Track01.txt"), hut)))
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT);
+            SkierPhysic live = world.getLiveSkier();
+            Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.CRASHING, 400));
+            Assert.InRange(live.GetPosition().Z, 38.0, 45.0);
+            Assert.InRange(live.GetPosition().X, -1.0, 1.0);
+        }
+    }
 }
