@@ -201,4 +201,45 @@ public class RaceTests
             Assert.InRange(live.GetPosition().X, -1.0, 1.0);
         }
     }
+
+    // Job 4: the mode chosen for the race makes its own rules: time attack counts down from the
+    // configured start and adds a bonus per checkpoint until the time runs out; rowdy judges no gates;
+    // extreme ice skis faster than a plain race.
+    [Fact]
+    public void MiniModesMakeTheirOwnRules()
+    {
+        double plainDistance;
+        using (GameHost host = new GameHost())
+        {
+            SkierPhysic live = StartRace(host, GameMode.DEFAULT).getLiveSkier();
+            host.RunUntil(() => false, 300);
+            plainDistance = live.TrackDistance();
+        }
+        using (GameHost host = new GameHost())
+        {
+            SkierPhysic live = StartRace(host, GameMode.MINIMODE_EXTREMEICE).getLiveSkier();
+            Assert.IsType<ReactionTimeMode>(live.GetData());
+            host.RunUntil(() => false, 300);
+            Assert.True(live.TrackDistance() > plainDistance + 5.0, live.TrackDistance() + " against " + plainDistance);
+        }
+        using (GameHost host = new GameHost())
+        {
+            SkierPhysic live = StartRace(host, GameMode.MINIMODE_ROWDY).getLiveSkier();
+            Assert.IsType<ContinuousMode>(live.GetData());
+            Assert.True(host.RunUntil(() => live.GetPosition().Z > 130.0, 600));
+            Assert.Equal(0, live.GetData().GetFlagsPassed());
+        }
+        using (GameHost host = new GameHost())
+        {
+            SkierPhysic live = StartRace(host, GameMode.MINIMODE_TIMEATTACK).getLiveSkier();
+            Assert.IsType<TimeAttackMode>(live.GetData());
+            host.RunUntil(() => false, 30);
+            Assert.InRange(live.GetData().LastTime, 8.5, 10.0);
+            Assert.True(host.RunUntil(() => Finished(live), 600), live.GetData().LastTime.ToString());
+            EventAddBonusTime bonus = live.GetData().PassEvents.OfType<EventAddBonusTime>().Single();
+            Assert.InRange(bonus.bonusTime, 2.5f, 3.0f);
+            Assert.InRange(live.Race.FirstLap.finalTime, 12000, 13500);
+            Assert.Single(live.Race.FirstLap.checkPointList);
+        }
+    }
 }
