@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Appearance;
 using Cameras;
@@ -240,6 +241,65 @@ public class RaceTests
             Assert.InRange(bonus.bonusTime, 2.5f, 3.0f);
             Assert.InRange(live.Race.FirstLap.finalTime, 12000, 13500);
             Assert.Single(live.Race.FirstLap.checkPointList);
+        }
+    }
+
+    // Job 5: the recorded run replayed as a ghost takes the same path and time, and a rewind to a
+    // snapshot puts every skier back to its state at that frame, after which the ghost goes on alike.
+    [Fact]
+    public void ReplayedRunTakesTheSamePathAndRewindRestoresEverySkier()
+    {
+        Dictionary<int, Geometry.Vector3D> path = new Dictionary<int, Geometry.Vector3D>();
+        RaceGhostData recorded;
+        int finalTime;
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT);
+            SkierPhysic live = world.getLiveSkier();
+            for (int frame = 0; frame < 1500 && !Finished(live); frame++)
+            {
+                EngineHost.Tilt(new Vector3(frame > 100 && frame < 115 ? 0.3f : frame >= 115 && frame < 128 ? -0.3f : 0f, 0f, 0f));
+                EngineHost.RunFrame();
+                path[live.currentFrame] = live.GetPosition();
+            }
+            host.RunUntil(() => false, 10);
+            world.RecordReplayEnd();
+            recorded = live.Race;
+            finalTime = recorded.FirstLap.finalTime;
+            Assert.True(finalTime > 0);
+        }
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT, recorded);
+            SkierPhysic ghost = world.GetSkiers()[1];
+            SkierPhysic live = world.getLiveSkier();
+            Dictionary<int, Geometry.Vector3D> livePath = new Dictionary<int, Geometry.Vector3D>();
+            int compared = 0;
+            Action follow = () =>
+            {
+                EngineHost.RunFrame();
+                Assert.Equal(path[ghost.currentFrame], ghost.GetPosition());
+                livePath[live.currentFrame] = live.GetPosition();
+                compared++;
+            };
+            while (ghost.currentFrame < 200)
+            {
+                follow();
+            }
+            Assert.True(world.gotoSnapShot(2));
+            Assert.Equal(120, ghost.currentFrame);
+            Assert.Equal(120, live.currentFrame);
+            Assert.Equal(120, world.GetRaceClock().BDA);
+            Assert.Equal(path[120], ghost.GetPosition());
+            Assert.Equal(livePath[120], live.GetPosition());
+            Assert.True(live.Race.FirstLap.raceData.isRewinded());
+            while (!Finished(ghost))
+            {
+                follow();
+            }
+            Assert.True(compared > 900);
+            Assert.Equal(finalTime, ghost.Race.FirstLap.finalTime);
+            Assert.DoesNotContain(EngineHost.Log, l => l.Contains("asynchron"));
         }
     }
 }
