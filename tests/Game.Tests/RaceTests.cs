@@ -302,4 +302,66 @@ public class RaceTests
             Assert.DoesNotContain(EngineHost.Log, l => l.Contains("asynchron"));
         }
     }
+
+    // Job 6: the camera follows the live skier behind and above, holds still while locked, switches to the
+    // crash camera while it crashes and back after; first person sits at the head and hides the body; the
+    // shadow blob and the racing line follow the skier; a ghost close to it fades out, a far one is opaque.
+    [Fact]
+    public void CamerasShadowLineAndGhostFollowTheSkier()
+    {
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT, NewRun(GameMode.DEFAULT));
+            world.ApplyGhostTargets();
+            SkierPhysic live = world.getLiveSkier();
+            Transform camera = world.CameraObject.transform;
+            host.RunUntil(() => false, 100);
+            Vector3 skier = live.GetPosition().ToVector3();
+            Assert.InRange(skier.z - camera.position.z, 3f, 8f);
+            Assert.InRange(camera.position.y - skier.y, 1f, 6f);
+            Assert.True(Vector3.Dot(camera.forward, Vector3.forward) > 0.5f);
+
+            Vector3[] blob = ((DecalMesh)GameObject.Find("ShadowBlobs (DecalMesh)").GetComponent(typeof(DecalMesh))).Decals[0].Vertices.ToArray();
+            Vector3 blobCentre = (blob[0] + blob[2]) * 0.5f;
+            Assert.InRange(Vector3.Distance(blobCentre, skier), 0f, 1f);
+            DecalBuilder line = ((DecalMesh)GameObject.Find("RacingLines (DecalMesh)").GetComponent(typeof(DecalMesh))).Decals.Last();
+            Assert.InRange(Vector3.Distance(line.Vertices[line.afT - 1], skier), 0f, 1.5f);
+            Assert.Contains(line.Vertices, v => v.z < skier.z - 10f);
+
+            GameObject ghostModel = GameObject.Find("SkierGhost_1").transform.Find("Ghost").gameObject;
+            Assert.Equal(0f, ghostModel.GetComponent<GhostAlphaBlender>().Alpha);
+            Assert.Equal(MaterialSwitcher.EMaterial.TRANSPARENT, ghostModel.GetComponent<MaterialSwitcher>().Current);
+            Assert.False(ghostModel.GetComponent<Renderer>().enabled);
+
+            world.SetCameraLocked(false);
+            Vector3 held = camera.position;
+            host.RunUntil(() => false, 10);
+            Assert.Equal(held, camera.position);
+            world.SetCameraLocked(true);
+
+            Renderer head = live.Setup.RenderersToDisableForFirstPersonMode[0];
+            Assert.True(world.TrySetCameraType(CameraRig.CameraType.CAM_FIRST_PERSON));
+            host.RunUntil(() => false, 2);
+            Assert.False(head.enabled);
+            Assert.False(live.Setup.MeshesRoot.GetComponent<LevelOfDetail>().enabled);
+            Assert.InRange(camera.position.y - live.GetPosition().ToVector3().y, 1f, 1.7f);
+            Assert.True(world.TrySetCameraType(CameraRig.CameraType.CAM_THIRD_PERSON));
+            Assert.True(head.enabled);
+
+            TargetCameraBase follow = world.CameraObject.GetComponent<SmoothFollowGame>();
+            TargetCameraBase crashCam = world.CameraObject.GetComponent<SmoothLookAtGame>();
+            EngineHost.Tilt(new Vector3(0.5f, 0f, 0f));
+            Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.CRASHING, 200));
+            EngineHost.Tilt(Vector3.zero);
+            host.RunUntil(() => false, 2);
+            Assert.False(crashCam.Pause);
+            Assert.True(follow.Pause);
+            Assert.Equal(1f, ghostModel.GetComponent<GhostAlphaBlender>().Alpha);
+            Assert.Equal(MaterialSwitcher.EMaterial.OPAQUE, ghostModel.GetComponent<MaterialSwitcher>().Current);
+            Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.RACING, 200));
+            host.RunUntil(() => false, 2);
+            Assert.True(crashCam.Pause);
+            Assert.False(follow.Pause);
+        }
+    }
 }
