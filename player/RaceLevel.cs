@@ -146,7 +146,7 @@ public static class RaceLevel
         GameObject ghost = Child(skierBase, "Ghost");
         ghost.AddComponent<MeshRenderer>();
         MaterialSwitcher materials = ghost.AddComponent<MaterialSwitcher>();
-        materials.Materials = new[] { new Material { name = "Opaque" }, new Material { name = "Transparent" } };
+        materials.Materials = new[] { new Material { name = "Opaque" }, new Material { name = "Transparent", color = Color.white } };
         ghost.AddComponent<GhostAlphaBlender>();
     }
 }

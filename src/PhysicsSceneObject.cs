@@ -13,7 +13,7 @@ public class PhysicsSceneObject : MonoBehaviour
 
 	public PhysicsObjectData PhysicsObjectInfo;
 
-	private PhysicsBodyState physicsBody;
+	private Jm physicsBody;
 
 	private static double sampleTime;
 
@@ -21,12 +21,12 @@ public class PhysicsSceneObject : MonoBehaviour
 	{
 	}
 
-	private PhysicsBodyState GetPhysicsBody()
+	private Jm GetPhysicsBody()
 	{
 		return this.physicsBody;
 	}
 
-	public void SetPhysicsBody(PhysicsBodyState body)
+	public void SetPhysicsBody(Jm body)
 	{
 		this.physicsBody = body;
 	}
@@ -118,7 +118,7 @@ public class PhysicsSceneObject : MonoBehaviour
 		while (num < (int)physicsSceneObjectArray1.Length)
 		{
 			PhysicsSceneObject physicsSceneObject = physicsSceneObjectArray1[num];
-			PhysicsBodyState rigidBodyDynamic = physicsSceneObject.GetPhysicsBody();
+			Jm rigidBodyDynamic = physicsSceneObject.GetPhysicsBody();
 			if (rigidBodyDynamic == null)
 			{
 				num++;

@@ -25,7 +25,7 @@ public class RaceTests
     }
 
     /// <summary>A new recording (one lap on lane 0) with the race's settings.</summary>
-    private static RaceGhostData NewRun(GameMode mode)
+    internal static RaceGhostData NewRun(GameMode mode)
     {
         RaceGhostData data = new RaceGhostData();
         data.raceData.Add(new RaceLapData());
@@ -35,7 +35,7 @@ public class RaceTests
 
     /// <summary>The race as the race mode sets it up: the level, the world, the live skier and the ghosts, the
     /// live controls, the skiers started and the camera free; frames then drive it.</summary>
-    private static RaceWorld StartRace(GameHost host, GameMode mode, params RaceGhostData[] ghosts)
+    internal static RaceWorld StartRace(GameHost host, GameMode mode, params RaceGhostData[] ghosts)
     {
         host.Reach<StateGameMenuMain>();
         ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
@@ -60,7 +60,7 @@ public class RaceTests
         return world;
     }
 
-    private static SkierBase.SkierStatus Status(SkierPhysic skier)
+    internal static SkierBase.SkierStatus Status(SkierPhysic skier)
     {
         return ((SkierBase)skier).GetStatus();
     }

@@ -364,3 +364,43 @@ public class TiltCamTests : SceneTest
         Assert.Equal(Quaternion.identity, cam.transform.localRotation);
     }
 }
+
+public class PhysicsSceneObjectTests : SceneTest
+{
+    // Physics prop: its rigidbody is made kinematic; the body it is handed places it (the body's centre
+    // sits at the stored offset from the pivot), blended between the body's last two steps at the sample
+    // time; a resync puts the body back to its stored pose. A prop without a collider drops the component.
+    [Fact]
+    public void PropFollowsItsBodyAndResyncsToTheStoredPose()
+    {
+        GameObject gate = new GameObject("Gate");
+        gate.AddComponent<Rigidbody>().isKinematic = false;
+        gate.AddComponent<Collider>();
+        PhysicsSceneObject prop = gate.AddComponent<PhysicsSceneObject>();
+        prop.PhysicsObjectInfo = new J.PhysicsObjectData { BcR = new Geometry.Vector3D(0.0, 1.0, 0.0), BcQ = new Geometry.Vector3D(5.0, 5.0, 0.0) };
+        GameObject loose = new GameObject("Loose");
+        loose.AddComponent<Rigidbody>();
+        loose.AddComponent<PhysicsSceneObject>();
+        EngineHost.RunFrame();
+        Assert.True(gate.GetComponent<Rigidbody>().isKinematic);
+        Assert.Null(loose.GetComponent<PhysicsSceneObject>());
+        Assert.Contains(EngineHost.Log, l => l.Contains("Loose needs a Collider"));
+
+        J.Jm body = new J.Jm();
+        prop.SetPhysicsBody(body);
+        PhysicsSceneObject.SyncAllPhysicsObjects();
+        EngineHost.RunFrame();
+        Assert.Equal(0f, (gate.transform.position - new Vector3(5f, 4f, 0f)).magnitude, 4);
+
+        body.BcM.A(new Geometry.Vector3D(7.0, 5.0, 0.0), new Geometry.Frame3D(Quaternion.AngleAxis(90f, Vector3.forward)));
+        PhysicsSceneObject.SetSampleTime(0.5);
+        EngineHost.RunFrame();
+        Assert.Equal(45f, gate.transform.rotation.eulerAngles.z, 2);
+        Assert.Equal(0f, (gate.transform.position - new Vector3(6f + 0.7071f, 5f - 0.7071f, 0f)).magnitude, 3);
+
+        PhysicsSceneObject.SyncAllPhysicsObjects();
+        EngineHost.RunFrame();
+        Assert.Equal(0f, (gate.transform.position - new Vector3(5f, 4f, 0f)).magnitude, 4);
+        Assert.Equal(Quaternion.identity, gate.transform.rotation);
+    }
+}
