@@ -26,4 +26,11 @@ public static class CultureResolver
         }
         return CultureInfo.InvariantCulture;
     }
+
+    /// <summary>
+    /// Posted to the states after the user's language has changed and the strings were read again.
+    /// </summary>
+    public class languageChange
+    {
+    }
 }
