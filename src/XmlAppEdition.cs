@@ -50,4 +50,20 @@ public class XmlAppEdition
 	{
 		return this.GetTracks().Find(track => track.Name == name);
 	}
+
+	/// <summary>
+	/// The edition's flag, for editions without locations.
+	/// </summary>
+	[ProtoMember(6)]
+	[XmlAttribute]
+	public string Flag = string.Empty;
+
+	/// <summary>
+	/// The flag of the location with that id; empty when there is none.
+	/// </summary>
+	public string GetLocationFlag(int locationId)
+	{
+		XmlAppLocation location = System.Array.Find(this.Locations, candidate => candidate.Id == locationId);
+		return (location != null) ? location.Flag : string.Empty;
+	}
 }
