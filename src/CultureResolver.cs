@@ -28,7 +28,7 @@ public static class CultureResolver
     }
 
     /// <summary>
-    /// Posted to the states after the user's language has changed and the strings were read again.
+    /// Posted to the states after the user's language changed and the texts were read again.
     /// </summary>
     public class languageChange
     {
