@@ -30,6 +30,28 @@ public class XmlAppEdition
 	[XmlArray]
 	public List<XmlTrackSetting> TrackSettings = new List<XmlTrackSetting>();
 
+	/// <summary>
+	/// The edition's flag where it has no locations to choose from.
+	/// </summary>
+	[ProtoMember(6)]
+	[XmlAttribute]
+	public string Flag;
+
+	/// <summary>
+	/// The flag of the location with that id; empty when the edition has no such location.
+	/// </summary>
+	public string GetLocationFlag(int locationId)
+	{
+		foreach (XmlAppLocation location in this.Locations)
+		{
+			if (location.Id == locationId)
+			{
+				return location.Flag;
+			}
+		}
+		return string.Empty;
+	}
+
 	public List<XmlAppTrack> GetTracks()
 	{
 		foreach (XmlAppTrack track in this.Tracks)
@@ -49,21 +71,5 @@ public class XmlAppEdition
 	public XmlAppTrack GetTrack(string name)
 	{
 		return this.GetTracks().Find(track => track.Name == name);
-	}
-
-	/// <summary>
-	/// The edition's flag, for editions without locations.
-	/// </summary>
-	[ProtoMember(6)]
-	[XmlAttribute]
-	public string Flag = string.Empty;
-
-	/// <summary>
-	/// The flag of the location with that id; empty when there is none.
-	/// </summary>
-	public string GetLocationFlag(int locationId)
-	{
-		XmlAppLocation location = System.Array.Find(this.Locations, candidate => candidate.Id == locationId);
-		return (location != null) ? location.Flag : string.Empty;
 	}
 }

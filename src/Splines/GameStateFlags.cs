@@ -14,5 +14,13 @@ namespace Splines
 		{
 			return Input.GetMouseButtonDown(0);
 		}
+
+		/// <summary>
+		/// True while the pointer is held: the mouse button or a finger is down.
+		/// </summary>
+		public static bool B()
+		{
+			return Input.GetMouseButton(0) || RootNode.TouchInputs.Length > 0;
+		}
 	}
 }
