@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The materials one renderer can show, by EMaterial slot (opaque, transparent, legacy transparent,
-/// the dress customizer's), and the switch that puts one of them on the renderer.
+/// Switches a renderer between its materials (opaque, transparent, transparent for old GPUs, the
+/// dress customizer's).
 /// </summary>
 [ObfuscatorSkipMonoBehaviour]
 public class MaterialSwitcher : MonoBehaviour
@@ -15,17 +15,25 @@ public class MaterialSwitcher : MonoBehaviour
 		CUSTOMIZER
 	}
 
+	public Material OriginalMaterial;
+
 	public Material[] Materials = new Material[0];
 
+	public EMaterial Current;
+
 	/// <summary>
-	/// Shows the material of that slot on this object's renderer; visible false hides the renderer.
+	/// Puts that material on the renderer; a model that is not visible has its renderer off.
 	/// </summary>
 	public void SetMaterial(EMaterial material, bool visible)
 	{
+		Current = material;
 		Renderer renderer = GetComponent<Renderer>();
 		if (renderer != null)
 		{
-			renderer.sharedMaterial = Materials[(int)material];
+			if ((int)material < Materials.Length)
+			{
+				renderer.sharedMaterial = Materials[(int)material];
+			}
 			renderer.enabled = visible;
 		}
 	}

@@ -31,6 +31,28 @@ namespace UnityEngine
 
         private Color[] pixels;
 
+        /// <summary>The pixel at (x, y), clamped to the texture; white where nothing was set.</summary>
+        public Color GetPixel(int x, int y)
+        {
+            if (pixels == null)
+                return Color.white;
+            x = Mathf.Clamp(x, 0, width - 1);
+            y = Mathf.Clamp(y, 0, height - 1);
+            return pixels[y * width + x];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (pixels == null)
+            {
+                pixels = new Color[width * height];
+                for (int i = 0; i < pixels.Length; i++)
+                    pixels[i] = Color.white;
+            }
+            if (x >= 0 && y >= 0 && x < width && y < height)
+                pixels[y * width + x] = color;
+        }
+
         /// <summary>The pixels, row by row from the bottom; a new texture is clear (0, 0, 0, 0).</summary>
         public Color[] GetPixels()
         {
