@@ -18,19 +18,19 @@ public class MyStateGhostDownload : State
 	WWW myWWW;
 
 	// Use this for initialization
-	override public void Enter ()
+	override public void OnEnter ()
 	{
-		base.Enter ();
+		base.OnEnter ();
 		doDownload ();
 	}
 	
-	override public void Exit ()
+	override public void OnExit ()
 	{
 		if (myWWW != null) {
 			myWWW = null;
 		}
 
-		base.Exit ();
+		base.OnExit ();
 	}
 
 	override public void UpdateOrdered ()
@@ -95,6 +95,6 @@ public class MyStateGhostDownload : State
 	{
 		// The callback must be set before the request ends, or this call throws.
 		MyStateGhostDownloadCallback (result);
-		endState ();
+		Close ();
 	}
 }
