@@ -33,8 +33,17 @@ public static class RaceLevel
         camera.AddComponent<SmoothFollowGame>();
         camera.AddComponent<FirstPersonCam>();
         camera.AddComponent<SmoothLookAtGame>();
-        foreach (string name in new[] { "StartHutCam", "StartCam", "EndCamera", "Hud", "HudAds" })
+        foreach (string name in new[] { "StartHutCam", "EndCamera", "HudAds" })
             Child(world, name);
+        // The start camera's intro: one clip of three seconds.
+        Child(world, "StartCam").AddComponent<Animation>().AddClip(new AnimationClip { length = 3f }, "StartCam");
+        GameObject beep = Child(world, "StartBeep");
+        beep.AddComponent<AudioSource>();
+        beep.AddComponent<ScriptSoundGroup>();
+        // The HUD's input view: the brake and throttle hints with their images.
+        GameObject input = Child(Child(world, "Hud"), "Input");
+        Child(Child(input, "InputBrake"), "Brake");
+        Child(Child(input, "InputThrottle"), "Throttle");
         Child(world, "ShadowBlobs (DecalMesh)").AddComponent<DecalMesh>().gameObject.AddComponent<MeshRenderer>();
         Child(world, "RacingLines (DecalMesh)").AddComponent<DecalMesh>().gameObject.AddComponent<MeshRenderer>();
         CrashMap(Child(world, "posMap0"), track);

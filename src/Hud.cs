@@ -38,14 +38,14 @@ public abstract class Hud : State
 			for (int i = skierData.Count - 1; i >= 0; i--)
 			{
                 RaceGhostData data = skierData[i].data;
-				AppGlobals.trace(LogCat.GAMEPLAY, data.SkiSetup.awP + " -> anzahl Checkpoints: " + data.FirstLap().checkPointList.Count, null);
-				if (data.FirstLap().checkPointList.Count > number)
+				AppGlobals.trace(LogCat.GAMEPLAY, data.SkiSetup.nick + " -> anzahl Checkpoints: " + data.FirstLap.checkPointList.Count, null);
+				if (data.FirstLap.checkPointList.Count > number)
 				{
-                    int num = data.FirstLap().checkPointList[number];
+                    int num = data.FirstLap.checkPointList[number];
 					// A time of 0 means the checkpoint was not reached, so the skier is left out.
 					if (num != 0)
 					{
-						string skierName = data.SkiSetup.awP;
+						string skierName = data.SkiSetup.nick;
 						// Insertion sort: step back past slower times, then insert after the last
 						// time that is not greater. For example, [10, 20] with 15 gives insertion
 						// index 1.
@@ -83,11 +83,11 @@ public abstract class Hud : State
 			for (int i = skierData.Count - 1; i >= 0; i--)
 			{
                 RaceGhostData data = skierData[i].data;
-				int finalTime = data.FirstLap().finalTime;
+				int finalTime = data.FirstLap.finalTime;
 				// 0 means the skier has not finished, so the skier is left out.
 				if (finalTime != 0)
 				{
-					string skierName = data.SkiSetup.awP;
+					string skierName = data.SkiSetup.nick;
 					int num = skierIdxList.Count - 1;
 					while (num >= 0 && finalTime < skierTimeList[num])
 					{
@@ -203,24 +203,24 @@ public abstract class Hud : State
 		}
 	}
 	
-	public override void Deactivate()
+	public override void OnExit()
 	{
         AppGlobals.trace(LogCat.HUD, "Hud void A()", null);
 		HideAllHudObjects();
-		base.Deactivate();
+		base.OnExit();
 	}
 	
-	public override void Activate()
+	public override void OnEnter()
 	{
         AppGlobals.trace(LogCat.HUD, "Hud void a()", null);
-		base.Activate();
+		base.OnEnter();
 		ResetState();
 		if (!raceMode.IsReplay)
 		{
 			ResetControls();
 		}
 		camSkier = raceMode.RaceWorld.getCamSkier();
-		playerName = Localizer.Translate(camSkier.Race.SkiSetup.awP);
+		playerName = Localizer.Translate(camSkier.Race.SkiSetup.nick);
 	}
 	
 	public override void UpdateOrdered()
@@ -287,7 +287,7 @@ public abstract class Hud : State
 
 	protected void UpdateFinishedStatus()
 	{
-		foreach (Cameras.SkierPhysic current in raceMode.RaceWorld.c())
+		foreach (Cameras.SkierPhysic current in raceMode.RaceWorld.GetSkiers())
 		{
 			// Sticky: once any skier has finished, this stays true until ResetState.
 			isOneSkierFinished |= (((Cameras.SkierBase)current).GetStatus() == Cameras.SkierBase.SkierStatus.FINISHED);
@@ -476,7 +476,7 @@ public abstract class Hud : State
                 ((Game.ReplayHud)liveControls).setCamSkierControl((Game.SkiPlayer)null);
             }
 		}
-		playerName = camSkier.Race.SkiSetup.awP;
+		playerName = camSkier.Race.SkiSetup.nick;
 		checkPointShowTime = 0f;
 		if (isExtreme)
 		{
@@ -497,14 +497,14 @@ public abstract class Hud : State
 		{
 			// Race time in seconds is clamped at 0, and checkpoint times are stored in
 			// milliseconds.
-			float b = (float)raceMode.RaceWorld.D().C();
+			float b = (float)raceMode.RaceWorld.GetRaceClock().C();
 			b = Mathf.Max(b, 0f);
-            float num3 = camSkier.Race.FirstLap().checkPointList[num] * 0.001f;
+            float num3 = camSkier.Race.FirstLap.checkPointList[num] * 0.001f;
 			// Within 3 s of the checkpoint, only the remaining part is shown. For example, 1.2 s
 			// after passing gives a 1.8 s display.
 			if (b - num3 < 3f)
 			{
-				eventCheckPoint = new Game.EventCheckPoint(num, camSkier.Race.FirstLap().checkPointList[num], false);
+				eventCheckPoint = new Game.EventCheckPoint(num, camSkier.Race.FirstLap.checkPointList[num], false);
 				SetState(HudState.CHECKPOINT);
 				checkPointShowTime = 3f - (b - num3);
 			}
@@ -675,7 +675,7 @@ public abstract class Hud : State
 		float num = (float)camSkier.GetData().LastTime;
 		// The countdown only shows during the last 5 seconds of the remaining time, outside the
 		// start sequence.
-		if (CurrentState != HudState.STARTING && raceMode.RaceWorld.B() && num >= 0f && num < 5f)
+		if (CurrentState != HudState.STARTING && raceMode.RaceWorld.IsRunning() && num >= 0f && num < 5f)
 		{
 			((MobileHud)this).showTimeBombMessage(num.ToString("0.0"));
 		}

@@ -1,11 +1,17 @@
+using System;
+using System.Collections.Generic;
+using Appearance;
+using Game;
 using Magic.Game.Common.User;
 using UnityEngine;
 using Utilities;
 
 /// <summary>
 /// The game's race mode, the leaf of ModePlay: entered with the track, mode and weather the user
-/// chose (user config), behind the loading screen. It holds the race world, the race's skiers and
-/// the live skier's controls. The back key leaves for the menu mode.
+/// chose (user config), behind the loading screen, which stays while the track's level loads. Once
+/// the level is there it builds the race world, the live controls and the HUD, reports "InitScene"
+/// and shows the start menu, its first child. Each frame it records the live skier's controls and
+/// steps the world; the camera rig follows in the late pass. The back key leaves for the menu mode.
 /// </summary>
 public class ModeGameRace : ModeRace
 {
@@ -14,6 +20,36 @@ public class ModeGameRace : ModeRace
 	public Appearance.RaceInfo RaceInfo = new Appearance.RaceInfo();
 
 	public Cameras.RaceControlBase LiveControls;
+
+	/// <summary>
+	/// The start beep of the level, or null.
+	/// </summary>
+	public ScriptSoundGroup SoundScriptBeep;
+
+	public bool StartBeepActive;
+
+	/// <summary>
+	/// The sponsored start's credit; 0 for a normal start.
+	/// </summary>
+	public long credit3TC;
+
+	/// <summary>
+	/// The real time from which a new training ghost may be requested.
+	/// </summary>
+	public float nextGhostLoad;
+
+	private readonly Dictionary<string, Action> sceneEvents = new Dictionary<string, Action>();
+
+	private GameObject worldRoot;
+
+	/// <summary>
+	/// The ski of the live skier: the race's mode, track and weather with the edited ski settings.
+	/// </summary>
+	private RaceKey skiDef;
+
+	private bool showGhostLine;
+
+	private bool showGhosts;
 
 	public override void OnEnter()
 	{
@@ -24,11 +60,91 @@ public class ModeGameRace : ModeRace
 		this.CurrentTrackId = track != null ? track.Id : 0;
 		this.CurrentGameMode = config.GameMode;
 		this.CurrentWeather = (Weather)config.Weather;
+		this.SetReplay(false);
+		this.credit3TC = 0;
+		this.skiDef = new RaceKey(this.CurrentGameMode, this.CurrentTrackName, this.CurrentWeather);
+		string storedSki;
+		if (State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings.TryGetValue(this.skiDef.SettingsKey(), out storedSki))
+		{
+			this.skiDef = RaceKey.decodeSettings(storedSki);
+		}
+		this.RaceInfo = new Appearance.RaceInfo();
 		Debug.Log("ModeGameRace: track " + this.CurrentTrackName + " (" + this.CurrentTrackId + "), mode " + this.CurrentGameMode + ", weather " + this.CurrentWeather);
 		StateLoading loading = State.FetchOrCreate<StateLoading>();
 		this.AddChild(loading);
 		// The loading screen closes itself when loading has finished; the mode stays.
 		loading.RemoveParent = false;
+		this.LoadAssetScene(this.CurrentTrackName, this.InitScene);
+		this.PushState<StateGameRaceStartMenu>();
+	}
+
+	/// <summary>
+	/// The level has loaded: the world, the controls and the HUD are built, then "InitScene" is
+	/// reported. A level without its world root gives the race up.
+	/// </summary>
+	private bool InitScene()
+	{
+		this.worldRoot = GameObject.Find("World");
+		if (this.worldRoot == null)
+		{
+			this.ah();
+			return true;
+		}
+		this.RaceWorld = new Cameras.RaceWorld(this.CurrentTrackName, this.CurrentGameMode);
+		this.RaceWorld.InitPhysicTrack();
+		this.RaceWorld.InitWorld(this.worldRoot);
+		this.LiveControls = new RaceControls.ControlSchemeSelector();
+		GameObject beep = GameObject.Find("StartBeep");
+		this.SoundScriptBeep = beep != null ? beep.GetComponent<ScriptSoundGroup>() : null;
+		State.FetchOrCreate<Hud>().initHud();
+		this.ak();
+		Debug.Log("ModeGameRace: scene " + this.CurrentTrackName + " initialised");
+		Action onInit;
+		if (this.sceneEvents.TryGetValue("InitScene", out onInit))
+		{
+			this.sceneEvents.Remove("InitScene");
+			onInit();
+		}
+		return true;
+	}
+
+	public override void UpdateOrdered()
+	{
+		if (this.RaceWorld != null && this.RaceWorld.IsWorldInitialized && this.RaceWorld.getLiveSkier() != null)
+		{
+			Cameras.SkierPhysic live = this.RaceWorld.getLiveSkier();
+			if (!this.IsReplay && !this.IsPaused && this.RaceWorld.IsRunning())
+			{
+				this.LiveControls.Update(ref live.Race.FirstLap.raceData, live.currentFrame);
+			}
+			this.RaceWorld.Update();
+		}
+		base.UpdateOrdered();
+	}
+
+	public void LateUpdate()
+	{
+		if (this.RaceWorld != null && this.RaceWorld.GetCameraRig() != null)
+		{
+			this.RaceWorld.GetCameraRig().LateUpdate();
+		}
+	}
+
+	public override void OnExit()
+	{
+		base.OnExit();
+		if (this.RaceWorld != null)
+		{
+			this.RaceWorld.Reset();
+			this.RaceWorld = null;
+		}
+		if (this.worldRoot != null)
+		{
+			UnityEngine.Object.Destroy(this.worldRoot);
+			this.worldRoot = null;
+		}
+		this.sceneEvents.Clear();
+		this.SetPaused(false);
 	}
 
 	public override void ConsumeBackKey(ref bool handled)
@@ -42,6 +158,107 @@ public class ModeGameRace : ModeRace
 	}
 
 	/// <summary>
+	/// Calls callback once when the event (the scene's "InitScene") is reported.
+	/// </summary>
+	public void A(string eventName, Action callback)
+	{
+		Action before;
+		this.sceneEvents.TryGetValue(eventName, out before);
+		this.sceneEvents[eventName] = before + callback;
+	}
+
+	/// <summary>
+	/// The live skier's ski, for the ski editor.
+	/// </summary>
+	public RaceKey ai()
+	{
+		return new RaceKey(this.skiDef);
+	}
+
+	/// <summary>
+	/// The edited ski becomes the live skier's from the next start.
+	/// </summary>
+	public void A(RaceKey ski)
+	{
+		this.skiDef = new RaceKey(ski);
+		Debug.Log("ModeGameRace: ski " + ski.carve + "-" + ski.grip + "-" + ski.speed);
+	}
+
+	/// <summary>
+	/// The avatar was edited: the skiers, and with them the avatar, are built anew.
+	/// </summary>
+	public void al()
+	{
+		this.ak();
+	}
+
+	/// <summary>
+	/// Resets the race: the skiers stand on the start again, the clock at zero.
+	/// </summary>
+	public void aE()
+	{
+		this.SetPaused(false);
+		this.ak();
+	}
+
+	/// <summary>
+	/// A restart is a live race again.
+	/// </summary>
+	public void C(bool replay)
+	{
+		this.SetReplay(replay);
+	}
+
+	/// <summary>
+	/// A restart races the ghosts again, not a single recorded one.
+	/// </summary>
+	public void ag(bool singleGhostReplay)
+	{
+		if (!singleGhostReplay)
+		{
+			State.FetchOrCreate<StateGameRaceRacing>().IsSingleGhostReplay = 0;
+		}
+	}
+
+	public void a(bool ghostLine)
+	{
+		this.showGhostLine = ghostLine;
+	}
+
+	public void E(bool ghosts)
+	{
+		this.showGhosts = ghosts;
+	}
+
+	/// <summary>
+	/// Builds the skiers of this run on the start: the live skier on a new recording with the race's
+	/// ski, then the ghosts of RaceInfo (only their line, or nothing, as the options say).
+	/// </summary>
+	public void ak()
+	{
+		this.RaceWorld.Reset();
+		Racing.ReplayHeader header = new Racing.ReplayHeader();
+		header.nick = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname;
+		header.YYMMDD = DateTime.Now.ToString("yyMMdd");
+		RaceGhostData run = new RaceGhostData(Racing.RaceData.DataType.DATATYPE_TRAINING, 0, header, null, this.skiDef, this.CurrentGameMode);
+		run.raceData.Add(new RaceLapData());
+		this.RaceWorld.CreateSkier(run, false);
+		if (this.showGhosts || this.showGhostLine)
+		{
+			foreach (Appearance.RaceInfo.SkierData ghost in this.RaceInfo.skierDataList)
+			{
+				int index = this.RaceWorld.CreateSkier(ghost.data, true);
+				if (index > 0)
+				{
+					this.RaceWorld.GetSkiers()[index].isOnlyLine = !this.showGhosts;
+				}
+			}
+		}
+		this.RaceWorld.SetCameraLocked(true);
+		Debug.Log("ModeGameRace: " + this.RaceWorld.GetSkiers().Count + " skiers on the start");
+	}
+
+	/// <summary>
 	/// The race could not be set up (its track data failed to load): the race is given up and
 	/// the game goes back to the menu.
 	/// </summary>
@@ -52,5 +269,34 @@ public class ModeGameRace : ModeRace
 		{
 			this.GotoModeMenuAction();
 		}
+	}
+
+	/// <summary>
+	/// A time, e.g. 83456 ms as "1:23.45".
+	/// </summary>
+	public static string c(int ms)
+	{
+		ms = Math.Max(ms, 0);
+		return (ms / 60000) + ":" + (ms / 1000 % 60).ToString("00") + "." + (ms / 10 % 100).ToString("00");
+	}
+
+	/// <summary>
+	/// A difference, e.g. -1234 ms as "-1.23", 61000 as "+1:01.00".
+	/// </summary>
+	public static string C(int ms)
+	{
+		string sign = ms < 0 ? "-" : "+";
+		ms = Math.Abs(ms);
+		string seconds = (ms / 1000 % 60) + "." + (ms / 10 % 100).ToString("00");
+		return sign + (ms >= 60000 ? (ms / 60000) + ":" + seconds.PadLeft(5, '0') : seconds);
+	}
+
+	/// <summary>
+	/// A running time, e.g. 83456 ms as "1:23.4".
+	/// </summary>
+	public static string D(int ms)
+	{
+		ms = Math.Max(ms, 0);
+		return (ms / 60000) + ":" + (ms / 1000 % 60).ToString("00") + "." + (ms / 100 % 10);
 	}
 }

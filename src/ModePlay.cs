@@ -13,4 +13,12 @@ public class ModePlay : State
     protected ModePlay()
     {
     }
+
+    /// <summary>
+    /// Leaves the play mode for the menu.
+    /// </summary>
+    public void ae()
+    {
+        this.GotoModeMenuAction();
+    }
 }

@@ -46,7 +46,51 @@ public class OfflineProfileManager : State
 		XmlTools.SaveXml(OfflineProfileManager.FilePath, this.Config);
 	}
 
-	private void Load()
+	/// <summary>
+	/// The profile of the default user.
+	/// </summary>
+	public XmlOfflineProfile DefaultProfile
+	{
+		get
+		{
+			return this.Config.ProfilList.Find(profile => profile.IsDefaultProfile);
+		}
+	}
+
+	/// <summary>
+	/// All ghosts of the analyst profile are raced (a setting of the save).
+	/// </summary>
+	public bool isMultiGhost
+	{
+		get
+		{
+			return this.Config.MultiGhost;
+		}
+	}
+
+	/// <summary>
+	/// Replays show the followed skier's recorded controls (a setting of the save).
+	/// </summary>
+	public bool isShowControls
+	{
+		get
+		{
+			return this.Config.ShowControls;
+		}
+	}
+
+	/// <summary>
+	/// The profile of that nickname, or null.
+	/// </summary>
+	public XmlOfflineProfile J(string nickname)
+	{
+		return this.Config.ProfilList.Find(profile => profile.Nickname == nickname);
+	}
+
+	/// <summary>
+	/// (Re)reads the save.
+	/// </summary>
+	public void Load()
 	{
 		this.config = XmlTools.LoadXml(OfflineProfileManager.FilePath, null, false) as XmlOfflineProfiles;
 		if (this.config == null)

@@ -361,4 +361,44 @@ public class State : ControlNode
     {
         this.inputBlocked = blocked;
     }
+
+    /// <summary>
+    /// The state is open and in front: attached, with no modal state over it.
+    /// </summary>
+    public bool IsInForeground()
+    {
+        return this.IsAttached() && !this.IsDisabledByModalState;
+    }
+
+    /// <summary>
+    /// Set while the press that ended a wait is still down, so that it does not act again.
+    /// </summary>
+    public bool IsGuiActionKeyBlocked { get; set; }
+
+    /// <summary>
+    /// The back key is down.
+    /// </summary>
+    public bool isGuiActionKeyBlocked()
+    {
+        return Input.GetKey(KeyCode.Escape);
+    }
+
+    /// <summary>
+    /// The state takes the back key even when it is not in front.
+    /// </summary>
+    public bool AlwaysReceiveKeyEscEvent { get; set; }
+
+    /// <summary>
+    /// A key that reached the state while its input was blocked.
+    /// </summary>
+    public virtual void HandleBlockedKey(ref bool discard)
+    {
+    }
+
+    /// <summary>
+    /// The state was hidden behind another one.
+    /// </summary>
+    public virtual void OnHidden()
+    {
+    }
 }

@@ -48,10 +48,10 @@ public class StateGameMobileRaceControlHint : State
 		{
 			// Assumes LiveControls is a ControlSchemeSelector; any other type gives null here and
 			// throws on getControl.
-			Game.ControlScheme control = (mode.LiveControls as RaceControls.ControlSchemeSelector).getControl();
+			Game.ControlScheme control = (mode.LiveControls as RaceControls.ControlSchemeSelector).ResetInitialSent();
 
-			Texture2D schemeTexture = AssetBundleManager.LoadAsset(this, "Gui/Textures/Scheme_" + control.nameShort + ".png") as Texture2D;
-			ImageControls.setTexture(schemeTexture);
+			Texture2D schemeTexture = AssetBundleManager.LoadAsset(this, "Gui/Textures/Scheme_" + control.Ma + ".png") as Texture2D;
+			ImageControls.SetImage(schemeTexture);
 
 			if (control is Game.TiltSteeringControl)
 			{
@@ -60,14 +60,14 @@ public class StateGameMobileRaceControlHint : State
 			} else {
 
 				moves = false;
-				ImageControls.setAngle(0.0f);  // set default angle
+				ImageControls.SetRotation(0.0f, true);  // set default angle
 
 			}
 
 		} else {
 
 			// hide complete dialog
-			CanvasControls.visible = false;
+			CanvasControls.IsVisible = false;
 		}
 	}
 
@@ -99,7 +99,7 @@ public class StateGameMobileRaceControlHint : State
 			float moveSpeed = deltaTime / moveDuration * ((!toLeft) ? 1 : -1);
 			direction += moveSpeed;
 			direction = Mathf.Clamp(direction, -1.0f, 1.0f);
-			ImageControls.setAngle(direction * swipeAngleRange);
+			ImageControls.SetRotation(direction * swipeAngleRange, true);
 		}
 	}
 

@@ -13,7 +13,7 @@ public class StateGameMobileRaceFinished : StateGameRaceFinished
 		base.SetupButtons();
 		// Runs after the base has loaded the layout, so the button field is bound by then.
 		ButtonSellenia.OnClick = on_ButtonSellenia_Clicked;
-		ButtonSellenia.visible = true;
+		ButtonSellenia.IsVisible = true;
 	}
 
 	private void on_ButtonSellenia_Clicked(Button Sender)

@@ -8,9 +8,9 @@ public class StateGameMobileRacePaused : StateGameRacePaused
 	public Magic.Gui.Unity.Controls.Button ButtonSellenia;
 	public StateGameMobileRacePaused() { }
 
-	public override void OnLoad()
+	public override void OnEnter()
 	{
-		base.OnLoad();
+		base.OnEnter();
 		ButtonSellenia.OnClick = new Action<Magic.Gui.Unity.Controls.Button>(openDrift21);
 		// The button is enabled on every load, regardless of earlier state.
 		ButtonSellenia.Enabled = true;

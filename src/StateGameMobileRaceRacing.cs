@@ -21,9 +21,9 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
     {
         // The hint is found by type among the child nodes; it is removed only when present so the
         // pause state does not stack on top of it.
-        if (this.A((ControlNode node) => node is StateGameMobileRaceControlHint) != null)
+        if (this.ChildList.Exists(node => node is StateGameMobileRaceControlHint))
         {
-            this.e(State.FetchOrCreate<StateGameMobileRaceControlHint>());
+            this.CloseState(State.FetchOrCreate<StateGameMobileRaceControlHint>());
         }
         base.PauseRace();
     }
@@ -41,15 +41,15 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
             global::Appearance.RaceInfo.SkierData skierData = raceMode.RaceInfo.readData(index);
             // In a single-ghost replay every entry is shown, even one whose first lap has no final
             // time; otherwise only ghosts that finished a lap.
-            if (IsSingleGhostReplay != 0 || skierData.data.FirstLap().finalTime != 0)
+            if (IsSingleGhostReplay != 0 || skierData.data.FirstLap.finalTime != 0)
             {
                 global::Appearance.RaceGhostData ghostData = skierData.data;
-                if (ghostData != null && ghostData.Settings() != null)
+                if (ghostData != null && ghostData.Settings != null)
                 {
-                    string ski = ghostData.Settings().carve + "-" + ghostData.Settings().grip + "-" + ghostData.Settings().speed;
-                    string start = ghostData.Settings().control;
+                    string ski = ghostData.Settings.carve + "-" + ghostData.Settings.grip + "-" + ghostData.Settings.speed;
+                    string start = ghostData.Settings.control;
                     if (!String.IsNullOrEmpty(start)) ski = ski + "-" + start;
-                    string name = ghostData.SkiSetup.awP;
+                    string name = ghostData.SkiSetup.nick;
                     // A line break goes before every entry except the first, so the text never
                     // starts or ends with an empty line.
                     if (skipEnter) text = text + "\n";
@@ -81,17 +81,17 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
     /// <summary>
     /// Called when the state is loaded.
     /// </summary>
-    public override void OnLoad()
+    public override void OnEnter()
     {
-        base.OnLoad();
+        base.OnEnter();
     }
 
     /// <summary>
     /// Called when state becomes actived.
     /// </summary>
-    public override void aRest()
+    public override void OnStart()
     {
-        base.aRest();
+        base.OnStart();
 
         // Runs after the base has loaded the ghosts into RaceInfo, so the popup lists this race's
         // ghosts.
@@ -106,7 +106,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
         {
             // Tilt is enabled only for a live race; a replay keeps the camera fixed even when tilt
             // steering is configured.
-            MobileTiltCam tiltCam = raceMode.RaceWorld.tA.GetComponentInChildren<MobileTiltCam>();
+            MobileTiltCam tiltCam = raceMode.RaceWorld.CameraObject.GetComponentInChildren<MobileTiltCam>();
             if (tiltCam != null && !raceMode.IsReplay)
             {
                 tiltCam.Enabled = true;
@@ -116,7 +116,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
         // request control hint
         if (!raceMode.IsReplay)
         {
-          this.aK<StateGameMobileRaceControlHint>();
+          this.PushState<StateGameMobileRaceControlHint>();
         }
 
         // Index 3 is the 1x entry of the list set up in InitReplaySpeeds, so the replay starts at
@@ -146,15 +146,15 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
     /// </summary>
     /// <param name="sender">The sender of the notification.</param>
     /// <param name="handled">If set to true, no one else will be notified about this notification.</param>
-    public override void OnEventReceived(object sender, ref bool handled)
+    public override void HandleEvent(object sender, ref bool handled)
     {
-        base.OnEventReceived(sender, ref handled);
+        base.HandleEvent(sender, ref handled);
 
         // Update the tilt camera when settings change.
-        if (sender is StateGameMobileOptions.aw && raceMode != null && raceMode.LiveControls != null)
+        if (sender is StateGameMobileRaceControls.ControlsPopup && raceMode != null && raceMode.LiveControls != null)
         {
             global::RaceControls.ControlSchemeSelector liveControls = raceMode.LiveControls as global::RaceControls.ControlSchemeSelector;
-            MobileTiltCam tiltCam = raceMode.RaceWorld.tA.GetComponentInChildren<MobileTiltCam>();
+            MobileTiltCam tiltCam = raceMode.RaceWorld.CameraObject.GetComponentInChildren<MobileTiltCam>();
             // Re-evaluated on every options event, so turning tilt steering or camera tilt off
             // also disables the camera.
             if (tiltCam != null && !raceMode.IsReplay)
@@ -171,9 +171,9 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
     public override void StartRace()
     {
         // The hint must go before the base call sets the HUD to STARTING.
-        if (this.A((ControlNode node) => node is StateGameMobileRaceControlHint) != null)
+        if (this.ChildList.Exists(node => node is StateGameMobileRaceControlHint))
         {
-            this.e(State.FetchOrCreate<StateGameMobileRaceControlHint>());
+            this.CloseState(State.FetchOrCreate<StateGameMobileRaceControlHint>());
         }
         base.StartRace();
     }

@@ -48,15 +48,15 @@ public class StateGameRaceFinished : StateGameMenuBar
 		base.SwitchToState(subState);
 		if (subState is StateGameRaceRanking)
 		{
-			CanvasContent.visible = true;
+			CanvasContent.IsVisible = true;
 			RadioButtonRanking.Selected = true;
 			CanvasView = FetchOrCreate<StateGameRaceRanking>().CanvasRankingRoot;
 		} else if (subState is StateGameRaceSummary) {
-			CanvasContent.visible = true;
+			CanvasContent.IsVisible = true;
 			RadioButtonSummary.Selected = true;
 			CanvasView = FetchOrCreate<StateGameRaceSummary>().CanvasSummary;
 		} else {
-			CanvasContent.visible = false;
+			CanvasContent.IsVisible = false;
 			CanvasView = null;
 		}
 	}
@@ -79,7 +79,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 	{
 		State NewState = getNextState();
 		// Pressing back while already on the target view restarts to the start menu.
-		if (CurrentState() == NewState)
+		if (CurrentState == NewState)
 		{
 			PopThenInvoke(actionBackToRace, true);
 		}
@@ -94,15 +94,15 @@ public class StateGameRaceFinished : StateGameMenuBar
 		}
 	}
 
-	public override void OnControlNodeChanged(ControlNode Node)
+	public override void OnEnter(ControlNode Node)
 	{
-		base.OnControlNodeChanged(Node);
+		base.OnEnter(Node);
 	}
 
-	public override void ClearState()
+	public override void OnExit()
 	{
-		FetchOrCreate<MenuBarManager>().removeReference(this);
-		base.ClearState();
+		FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
+		base.OnExit();
 
 		rankingReady = false;
 		replayDataReady = false;
@@ -128,21 +128,21 @@ public class StateGameRaceFinished : StateGameMenuBar
 		topbar = FetchOrCreate<StateTopBar>();
 		CanvasView = null;
 
-		FetchOrCreate<MenuBarManager>().addReference(this);
+		FetchOrCreate<MenuBarManager>().BarStates.Add(this);
 
 		hud = FetchOrCreate<Hud>();
 		FirstUpdate = true;
 		uploadDialog = false;
 		rankingType = "1";
 
-		changeSubState<Hud>().SetState(Hud.HudState.FINISHED);
+		PushState<Hud>().SetState(Hud.HudState.FINISHED);
 
 		GameObject endCamera = GameObject.Find("EndCamera");
 		if (endCamera != null)
 		{
-			mode.RaceWorld.setSkierCameraDisabled();
-			mode.RaceWorld.SkierCamera.GetComponent<TargetCameraBase>().Pause = true;
-			ClonedCameraOriginal = mode.RaceWorld.SkierCamera.transform;
+			mode.RaceWorld.DetachCamera();
+			mode.RaceWorld.CameraObject.GetComponent<TargetCameraBase>().Pause = true;
+			ClonedCameraOriginal = mode.RaceWorld.CameraObject.transform;
 			ClonedCameraParent = ClonedCameraOriginal.parent;
 			// Moves the skier camera onto the end-camera pose by reparenting with an identity
 			// local transform.
@@ -182,7 +182,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		base.HandleBlockedKey(ref Discard);
 	}
 
-	public override void ReportMenuActive(ref bool Discard)
+	public override void ConsumeBackKey(ref bool Discard)
 	{
 		// While the web view is in front, the menu key is passed on instead of consumed.
 		if (State.FetchOrCreate<WebViewPluginManager>().IsInForeground()) {
@@ -195,7 +195,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 			return;
 		}
 
-		if (!CanvasMenuBar.visible)
+		if (!CanvasMenuBar.IsVisible)
 		{
 			return;
 		}
@@ -226,7 +226,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 		// Replay data counts as ready once the win flag is clear; after that a set flag ends the
 		// pending command at once.
-		if (!Splines.GameStateFlags.IsWinFlagSet())
+		if (!Splines.GameStateFlags.B())
 		{
 			this.replayDataReady = true;
 		}
@@ -254,14 +254,14 @@ public class StateGameRaceFinished : StateGameMenuBar
 		if ((CanvasContainer != null) && (CanvasView != null))
 		{
 			// Keeps the shown sub-view aligned with the container each frame.
-			CanvasView.moveY(CanvasContainer.get().y);
+			CanvasView.SetY(CanvasContainer.Bounds.y);
 		}
 	}
 
 	protected void RestartRace()
 	{
 		TryCloseState();
-		changeState<StateGameRaceRestart>();
+		a(State.FetchOrCreate<StateGameRaceRestart>());
 	}
 
 	protected virtual void SetupButtons()
@@ -270,15 +270,15 @@ public class StateGameRaceFinished : StateGameMenuBar
 		InitializeMenu();
 		ButtonRestart.OnClick = on_ButtonRestart_clicked;
 		// Restart is only available when the credit value is zero.
-		ButtonRestart.enabled = (mode.credit3TC == 0);
+		ButtonRestart.Enabled = (mode.credit3TC == 0);
 
 		ButtonReplay.OnClick = on_ButtonReplay_Clicked;
 		ButtonBack.OnClick = on_ButtonBack_Clicked;
 		ButtonSettings.OnClick = on_ButtonSettings_Clicked;
 		RadioButtonRanking.OnClick = on_RadioButtonRanking_Clicked;
 		RadioButtonSummary.OnClick = on_RadioButtonSummary_Clicked;
-		CanvasContent.visible = false;
-		CanvasMenuBar.visible = false;
+		CanvasContent.IsVisible = false;
+		CanvasMenuBar.IsVisible = false;
 	}
 
 	protected virtual bool ShouldSkipSummary()
@@ -295,9 +295,9 @@ public class StateGameRaceFinished : StateGameMenuBar
 			StateGameRaceStartReplay sgrsr = FetchOrCreate<StateGameRaceStartReplay>();
 			sgrsr.ReplayData = mge.RaceWorld.getLiveSkier().Race;
 			sgrsr.IsSingleGhostReplay = IsSingleGhostReplay;
-			changeState<StateGameRaceStartReplay>();
+			a(State.FetchOrCreate<StateGameRaceStartReplay>());
 		} else {
-			changeState<StateGameRaceStartMenu>();
+			a(State.FetchOrCreate<StateGameRaceStartMenu>());
 		}
 	}
 
@@ -324,7 +324,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		{
 			// Terrain type 0 is a jump, where a larger total counts as better; otherwise a smaller
 			// time does.
-			if (mode.RaceWorld.getEntries()[0].GetData().getTerrainType() == 0) // jump
+			if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == 0) // jump
 			{
 				uploadTrainingGhost = LiveSkier.TotalFinalTime() > ghostPair.Time;
 			}
@@ -334,14 +334,14 @@ public class StateGameRaceFinished : StateGameMenuBar
 			}
 		}
 
-		LiveSkier.Settings().control = (mode.LiveControls as RaceControls.ControlSchemeSelector).getControl().descShort;
+		LiveSkier.Settings.control = (mode.LiveControls as RaceControls.ControlSchemeSelector).ResetInitialSent().descShort;
 		LiveSkier.credit = (int)mode.credit3TC;
 		// Stores whole minutes since the Unix epoch, e.g. 120000 ms gives 2.
 		LiveSkier.timestamp = (int)(Utilities.DelayTimer.UnixTimeMillis() / 60000);
 
-		LiveSkier.FirstLap().raceData.optimizeGhostData();
+		LiveSkier.FirstLap.raceData.optimizeGhostData();
 
-		if (LiveSkier.FirstLap().raceData.isRewinded())
+		if (LiveSkier.FirstLap.raceData.isRewinded())
 		{
 			Utilities.AppGlobals.LogCategory(LogCat.GAMEPLAY, "ghost is marked as rewinded");
 			uploadTrainingGhost = false;
@@ -379,7 +379,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 			{
 				FetchOrCreate<MyStateUpload>().url = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).ServerURL;
 				FetchOrCreate<MyStateUpload>().nick = LiveSkier.SkiSetup.nick;
-				if (mode.RaceWorld.getEntries()[0].GetData().getTerrainType() == 0) // jump
+				if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == 0) // jump
 				{
 					// Jump runs carry only their total in the last slot; the other five stay zero.
 					checkpoints = new int[6];
@@ -394,7 +394,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 				// Fields are pipe-separated in a fixed order that must stay unchanged.
 				racedata += "|" + 19;
 				racedata += "|" + LiveSkier.SkiSetup.nick;
-				racedata += "|" + LiveSkier.Settings().ToUpload();
+				racedata += "|" + LiveSkier.Settings.ToMessage();
 				racedata += "|" + LiveSkier.SkiSetup.YYMMDD;
 				racedata += "|" + LiveSkier.timestamp;
 				racedata += "|" + checkpoints[0];
@@ -410,7 +410,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 				FetchOrCreate<MyStateUpload>().ghostData = LiveSkier.CreateSerializedString();
 				FetchOrCreate<MyStateUpload>().parentState = this;
 				FetchOrCreate<MyStateUpload>().MyStateUploadCallback = this.uploadResult;
-				this.changeSubState<MyStateUpload>();
+				this.PushState<MyStateUpload>();
 				uploadDialog = true;
 			}
 		}
@@ -471,16 +471,16 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 		SetupButtons();
 
-		CanvasContent.visible = true;
-		CanvasMenuBar.visible = true;
-		changeSubState<StateTopBar>();
+		CanvasContent.IsVisible = true;
+		CanvasMenuBar.IsVisible = true;
+		PushState<StateTopBar>();
 
 		hud.HideAllHudObjects();
 
 		if (mode.IsReplay)
 		{
-			CanvasMenuBar.visible = true;
-			CanvasContent.visible = false;
+			CanvasMenuBar.IsVisible = true;
+			CanvasContent.IsVisible = false;
 		}
 		else if (!ShouldSkipSummary())
 		{
@@ -534,7 +534,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		// Start value above any expected time, so the first non-live entry always wins.
 		int BestTime = 99999999;
 		Appearance.RaceGhostData RawGhost;
-		foreach (Cameras.SkierPhysic Entry in mode.RaceWorld.getEntries())
+		foreach (Cameras.SkierPhysic Entry in mode.RaceWorld.GetSkiers())
 		{
 			if (Entry.isLiveSkier)
 			{

@@ -70,10 +70,10 @@ public class XmlGameOfflineProfile : XmlOfflineProfile
 	public static GhostDataPair GetTrainingGhostForRacing(string track, Weather weather, GameMode gameMode, out bool isTrainer)
 	{
 		isTrainer = false;
-		var uc = (XmlGameUserConfig)State.get<UserConfigManager>().Config;
-		XmlOfflineProfile currentProfile = State.get<OfflineProfileManager>().CurrentProfile;
+		var uc = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
+		XmlOfflineProfile currentProfile = State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
 		var nickname = currentProfile.Nickname;
-		XmlOfflineProfile matchingProfile = State.get<OfflineProfileManager>().Config.ProfilList.FirstOrDefault(it => it.Nickname.Equals(nickname));
+		XmlOfflineProfile matchingProfile = State.FetchOrCreate<OfflineProfileManager>().Config.ProfilList.FirstOrDefault(it => it.Nickname.Equals(nickname));
 		if (matchingProfile == null || (matchingProfile.IsDefaultProfile && !currentProfile.IsDefaultProfile)) {
 			AppGlobals.LogCategory(LogCat.GAMEPLAY, "online user wants to load ghost from defaultProfile, use current profile instead");
 			matchingProfile = currentProfile;

@@ -71,34 +71,34 @@ public class StateGameRacePaused : StateGameMenuBar
         }
     }
 
-    public override void OnControlNodeChanged(ControlNode node)
+    public override void OnEnter(ControlNode node)
     {
-        base.OnControlNodeChanged(node);
+        base.OnEnter(node);
     }
 
     /// <summary>
     /// Called when the state is cleared.
     /// </summary>
-    public override void ClearState()
+    public override void OnExit()
     {
-        base.ClearState();
+        base.OnExit();
         // Pause is kept only when leaving towards the resume state; any other exit unpauses the
         // mode.
         State.FetchOrCreate<ModeGameRace>().SetPaused(this.isResuming);
-        State.FetchOrCreate<MenuBarManager>().B(this);
+        State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
         this.isOpen = false;
     }
 
     /// <summary>
     /// Called when the state is loaded.
     /// </summary>
-    public override void OnLoad()
+    public override void OnEnter()
     {
         // Reset before loading so an earlier resume does not leak into this opening.
         this.isResuming = false;
-        base.OnLoad();
-        this.aK<StateTopBar>().y();
-        State.FetchOrCreate<MenuBarManager>().a(this);
+        base.OnEnter();
+        this.PushState<StateTopBar>().z();
+        State.FetchOrCreate<MenuBarManager>().BarStates.Add(this);
         this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRacePaused"));
         this.InitializeMenu();
         this.raceMode = State.FetchOrCreate<ModeGameRace>();
@@ -110,16 +110,16 @@ public class StateGameRacePaused : StateGameMenuBar
         this.ButtonReplay.OnClick = this.OnReplayClicked;
         this.ButtonSettings.OnClick = this.OnSettingsClicked;
         // Restart is offered only while credit3TC is zero.
-        this.ButtonRestart.A(this.raceMode.credit3TC == 0L);
-        this.ButtonReplay.A(this.raceMode.RaceWorld.B());
-        this.Parent.a(State.FetchOrCreate<StateGameRaceOverlay>(), this);
+        this.ButtonRestart.SetEnabled(this.raceMode.credit3TC == 0L);
+        this.ButtonReplay.SetEnabled(this.raceMode.RaceWorld.IsRunning());
+        this.Parent.OpenState(State.FetchOrCreate<StateGameRaceOverlay>(), this);
         this.isOpen = true;
     }
 
     /// <summary>
     /// Handles the menu key.
     /// </summary>
-    public override void ReportMenuActive(ref bool handled)
+    public override void ConsumeBackKey(ref bool handled)
     {
         // The menu key is ignored unless azb is set, and is then left unhandled for others.
         if (!CanvasMenuBar.IsVisible)
@@ -164,12 +164,12 @@ public class StateGameRacePaused : StateGameMenuBar
     /// </summary>
     public void ResumeRace()
     {
-        this.Parent.e(State.FetchOrCreate<StateGameRaceOverlay>());
+        this.Parent.CloseState(State.FetchOrCreate<StateGameRaceOverlay>());
         this.TryCloseState();
         // Set before entering the resume state so ClearState keeps the mode paused until the
         // resume finishes.
         this.isResuming = true;
-        this.aL<StateGameRaceResume>();
+        this.a(State.FetchOrCreate<StateGameRaceResume>());
     }
 
     /// <summary>
@@ -188,13 +188,13 @@ public class StateGameRacePaused : StateGameMenuBar
         if (this.Parent is State)
         {
             ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
-            race.RaceWorld.K();
+            race.RaceWorld.RecordReplayEnd();
             StateGameRaceStartReplay startReplay = State.FetchOrCreate<StateGameRaceStartReplay>();
             // A ghost replay plays the first ghost's recorded events; otherwise the live skier's
             // run is replayed.
             if (State.FetchOrCreate<StateGameRaceRacing>().IsSingleGhostReplay != 0)
             {
-                startReplay.ReplayData = race.RaceInfo.readData(race.RaceInfo.searchSkierIdx(0)).eventData;
+                startReplay.ReplayData = race.RaceInfo.readData(race.RaceInfo.searchSkierIdx(0)).data;
             }
             else
             {
@@ -204,7 +204,7 @@ public class StateGameRacePaused : StateGameMenuBar
             // loading all profile ghosts.
             startReplay.IsSingleGhostReplay = State.FetchOrCreate<StateGameRaceRacing>().IsSingleGhostReplay;
             State parentState = this.Parent as State;
-            parentState.aL<StateGameRaceStartReplay>();
+            parentState.a(State.FetchOrCreate<StateGameRaceStartReplay>());
         }
     }
 
@@ -217,7 +217,7 @@ public class StateGameRacePaused : StateGameMenuBar
         {
             this.DismissHintFor(this.ButtonRestart);
             State parentState = this.Parent as State;
-            parentState.aL<StateGameRaceRestart>();
+            parentState.a(State.FetchOrCreate<StateGameRaceRestart>());
         }
     }
 
@@ -229,7 +229,7 @@ public class StateGameRacePaused : StateGameMenuBar
         if (this.Parent is State)
         {
             State parentState = this.Parent as State;
-            parentState.aL<StateGameRaceStartMenu>();
+            parentState.a(State.FetchOrCreate<StateGameRaceStartMenu>());
         }
     }
 

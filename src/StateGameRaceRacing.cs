@@ -122,10 +122,10 @@ public class StateGameRaceRacing : State
     /// <summary>
     /// Called when a control node is added.
     /// </summary>
-    public override void OnControlAdded(ControlNode node)
+    public override void OnChildAttached(ControlNode node)
     {
-        base.OnControlAdded(node);
-        this.d(true);
+        base.OnChildAttached(node);
+        this.E(false);
     }
 
     /// <summary>
@@ -150,9 +150,9 @@ public class StateGameRaceRacing : State
 
         base.OnExit();
 
-        if (raceMode.RaceWorld != null && raceMode.RaceWorld.tA != null)
+        if (raceMode.RaceWorld != null && raceMode.RaceWorld.CameraObject != null)
         {
-            MobileTiltCam tiltCam = raceMode.RaceWorld.tA.GetComponentInChildren<MobileTiltCam>();
+            MobileTiltCam tiltCam = raceMode.RaceWorld.CameraObject.GetComponentInChildren<MobileTiltCam>();
             if (tiltCam != null)
             {
                 tiltCam.Enabled = false;
@@ -173,9 +173,9 @@ public class StateGameRaceRacing : State
     /// <summary>
     /// Called when the state is loaded.
     /// </summary>
-    public override void OnLoad()
+    public override void OnEnter()
     {
-        base.OnLoad();
+        base.OnEnter();
         userConfig = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
         loadProfile();
     }
@@ -183,20 +183,20 @@ public class StateGameRaceRacing : State
     private void showToast(string text)
     {
         StateToast stateToast = State.FetchOrCreate<StateToast>();
-        if (stateToast.au())
+        if (stateToast.IsAttached())
         {
-            stateToast.b();
+            stateToast.Close();
         }
 
         stateToast.Visiblity = 1.5F;
-        ControlNode.Instance.d(stateToast);
-        stateToast.Text.A(text);
+        ControlNode.Instance.AddChild(stateToast);
+        stateToast.Text.Text = text;
     }
 
     /// <summary>
     /// Called when the state is about to become active.
     /// </summary>
-    public override void aRest()
+    public override void OnStart()
     {
         isShowedRanking = false;
         wasInputReleased = false;
@@ -205,14 +205,16 @@ public class StateGameRaceRacing : State
 
         raceMode = State.FetchOrCreate<ModeGameRace>();
         hud = State.FetchOrCreate<Hud>();
+        // The ghosts are read anew for each run.
+        raceMode.RaceInfo.skierDataList.Clear();
 
         // Counted down only once the skier has reached a finished status; GetFinishDelay gives one
         // second.
         remainingTime = GetFinishDelay();
 
-        isFinishCameraAllowed = !(raceMode.RaceWorld.Tz.A(0) == null);
+        isFinishCameraAllowed = !(raceMode.RaceWorld.FinishCurves.A(0) == null);
 
-        this.d(true);
+        this.E(false);
 
         // Set up game state
         this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceRacing"));
@@ -225,7 +227,7 @@ public class StateGameRaceRacing : State
         {
             SoundGroupPair volume = userConfig.SoundVolumes.Find(delegate(SoundGroupPair pair)
             {
-                return pair.Key == "STARTBEEP";
+                return pair.Id == "STARTBEEP";
             });
             // The beep is played only when the volume is missing or exactly 1.0; any other value
             // silences it.
@@ -292,16 +294,16 @@ public class StateGameRaceRacing : State
                 }
             }
         }
-        raceMode.RaceWorld.a(true);
+        raceMode.RaceWorld.SetCameraLocked(true);
         this.raceMode.a(this.userConfig.ShowGhostLine);
         // Ghosts always show in a replay; in a live race only when the ghost or ghost line option
         // is set.
         this.raceMode.E(!this.raceMode.IsReplay && !this.userConfig.ShowGhost && !this.userConfig.ShowGhostLine ? false : true);
         this.raceMode.ak();
-        this.playerGo = this.raceMode.RaceWorld.tA;
+        this.playerGo = this.raceMode.RaceWorld.CameraObject;
         if (this.raceMode.IsReplay)
         {
-            this.raceMode.RaceWorld.A(global::Cameras.CameraRig.CameraType.CAM_REPLAY);
+            this.raceMode.RaceWorld.TrySetCameraType(global::Cameras.CameraRig.CameraType.CAM_REPLAY);
         }
         else
         {
@@ -316,12 +318,12 @@ public class StateGameRaceRacing : State
                 this.playerGo.transform.localRotation = Quaternion.identity;
                 this.playerGo.transform.localScale = Vector3.one;
                 // The world's camera is turned off while the start cam animation drives the view.
-                this.raceMode.RaceWorld.a(false);
+                this.raceMode.RaceWorld.SetCameraLocked(false);
                 this.startCamRootGo.GetComponent<Animation>().Play();
             }
         }
         this.camSkier = this.raceMode.RaceWorld.getCamSkier();
-        this.aK<Hud>().SetState(Hud.HudState.BEFORE_STARTING);
+        this.PushState<Hud>().SetState(Hud.HudState.BEFORE_STARTING);
         if (this.raceMode.StartBeepActive)
             this.raceMode.SoundScriptBeep.Play();
         this.isFinishTriggered = false;
@@ -334,7 +336,7 @@ public class StateGameRaceRacing : State
     {
         if (!State.FetchOrCreate<ModeGameRace>().IsReplay)
         {
-            State.FetchOrCreate<OfflineProfileManager>().load();
+            State.FetchOrCreate<OfflineProfileManager>().Load();
             lastChangeTime = readProfileTime();
             float nextGhostLoad = State.FetchOrCreate<ModeGameRace>().nextGhostLoad;
             // A ghost is requested at most once every 60 seconds of real time; the delay is set
@@ -368,7 +370,7 @@ public class StateGameRaceRacing : State
                         data = data + userConfig.GhostAutoTime;
                         ghostDownload.data = data;
                         ghostDownload.MyStateGhostDownloadCallback = loginResult;
-                        this.aK<MyStateGhostDownload>();
+                        this.PushState<MyStateGhostDownload>();
                         countCheck = 0;
                         return;
                     }
@@ -416,11 +418,11 @@ public class StateGameRaceRacing : State
         // once and polling ends.
         if (lastChangeTime != readProfileTime()) {
             countCheck = 9999;
-            State.FetchOrCreate<OfflineProfileManager>().loadcheck();
+            State.FetchOrCreate<OfflineProfileManager>().Load();
         }
     }
 
-    public override long readProfileTime() {
+    public long readProfileTime() {
         string profilePath1 = global::Utilities.AppGlobals.DataDirectory() + "/OfflineProfiles.xml";
         return new System.IO.FileInfo(profilePath1).LastWriteTime.Ticks;
     }
@@ -437,9 +439,9 @@ public class StateGameRaceRacing : State
 
     } 
 
-    public override void OnEventReceived(object sender, ref bool handled)
+    public override void HandleEvent(object sender, ref bool handled)
     {
-        base.OnEventReceived(sender, ref handled);
+        base.HandleEvent(sender, ref handled);
         if (sender is global::Utilities.PauseRequestEvent)
         {
             PauseIfRunning();
@@ -465,7 +467,7 @@ public class StateGameRaceRacing : State
         // A paused race does not use up the finish delay.
         float timePassed = raceMode.IsPaused ? 0f : Time.deltaTime;
 
-        if (!raceMode.RaceWorld.B())
+        if (!raceMode.RaceWorld.IsRunning())
         {
             if (this.startCamRootGo != null)
             {
@@ -513,17 +515,17 @@ public class StateGameRaceRacing : State
                 {
                     if (raceMode.CurrentGameMode == Magic.Game.Common.User.GameMode.MINIMODE_EXTREME)
                     {
-                        raceMode.RaceWorld.A(global::Cameras.CameraRig.CameraType.CAM_FIRST_PERSON);
+                        raceMode.RaceWorld.TrySetCameraType(global::Cameras.CameraRig.CameraType.CAM_FIRST_PERSON);
                         hud.setExtremeMode();
                         hud.ForceInputViewUpdate = true;
                     }
                     else
                     {
-                        raceMode.RaceWorld.A(!userConfig.FirstPerson ? global::Cameras.CameraRig.CameraType.CAM_THIRD_PERSON : global::Cameras.CameraRig.CameraType.CAM_FIRST_PERSON);
+                        raceMode.RaceWorld.TrySetCameraType(!userConfig.FirstPerson ? global::Cameras.CameraRig.CameraType.CAM_THIRD_PERSON : global::Cameras.CameraRig.CameraType.CAM_FIRST_PERSON);
                     }
                     break;
                 }
-                raceMode.RaceWorld.A((global::Cameras.CameraRig.CameraType)userConfig.ReplayCameraMode);
+                raceMode.RaceWorld.TrySetCameraType((global::Cameras.CameraRig.CameraType)userConfig.ReplayCameraMode);
                 break;
 
             case global::Cameras.SkierBase.SkierStatus.FINISHED:
@@ -536,9 +538,9 @@ public class StateGameRaceRacing : State
                     if (flag)
                     {
                         // Falls back to third person when the replay camera cannot be selected.
-                        if (!this.raceMode.RaceWorld.A(global::Cameras.CameraRig.CameraType.CAM_REPLAY))
+                        if (!this.raceMode.RaceWorld.TrySetCameraType(global::Cameras.CameraRig.CameraType.CAM_REPLAY))
                         {
-                            this.raceMode.RaceWorld.A(global::Cameras.CameraRig.CameraType.CAM_THIRD_PERSON);
+                            this.raceMode.RaceWorld.TrySetCameraType(global::Cameras.CameraRig.CameraType.CAM_THIRD_PERSON);
                         }
                         this.raceMode.SetGameSpeed(1f);
                     }
@@ -567,7 +569,7 @@ public class StateGameRaceRacing : State
         int trackId = raceMode.CurrentTrackId;
         int weather = (int)raceMode.CurrentWeather;
         GameMode gameMode = raceMode.CurrentGameMode;
-        float liveTimeSeconds = (float)this.raceMode.RaceWorld.D().C();
+        float liveTimeSeconds = (float)this.raceMode.RaceWorld.GetRaceClock().C();
 
         // The live clock is used, in milliseconds, when no overall time is recorded; e.g. 63.2 s
         // gives 63200; a positive final lap total replaces both.
@@ -655,7 +657,7 @@ public class StateGameRaceRacing : State
         // Marked before leaving so OnExit skips saving the game.
         isShowedRanking = true;
         State.FetchOrCreate<StateGameRaceFinished>().IsSingleGhostReplay = this.IsSingleGhostReplay;
-        this.aL<StateGameRaceFinished>();
+        this.a(State.FetchOrCreate<StateGameRaceFinished>());
     }
 
     /// <summary>
@@ -668,8 +670,8 @@ public class StateGameRaceRacing : State
             return;
 
         // Turned off before the pause state opens; OnControlAdded turns it on again.
-        this.d(false);
-        this.aK<StateGameRacePaused>();
+        this.E(true);
+        this.PushState<StateGameRacePaused>();
     }
 
     /// <summary>
@@ -677,7 +679,7 @@ public class StateGameRaceRacing : State
     /// </summary>
     protected void OpenRestart()
     {
-        this.aL<StateGameRaceRestart>();
+        this.a(State.FetchOrCreate<StateGameRaceRestart>());
     }
 
     /// <summary>
@@ -714,7 +716,7 @@ public class StateGameRaceRacing : State
     public void OnApplicationPause()
     {
         // Only acts while this state is active.
-        if (!this.au())
+        if (!this.IsAttached())
             return;
 
         if (this.raceMode != null && !this.raceMode.IsPaused)
@@ -748,7 +750,7 @@ public class StateGameRaceRacing : State
     {
         global::Cameras.SkierPhysic cameraSkier = this.raceMode.RaceWorld.getCamSkier();
 
-        var events = cameraSkier.GetData().Nt;
+        var events = cameraSkier.GetData().PassEvents;
         // Events are taken from the front in order; the raceMode check stops the loop if a handler
         // ended the state.
         while (events.Count > 0 && this.raceMode != null)
@@ -798,7 +800,7 @@ public class StateGameRaceRacing : State
         }
 
         State.FetchOrCreate<Hud>().SetState(Hud.HudState.STARTING);
-        raceMode.RaceWorld.i();
+        raceMode.RaceWorld.StartSkiers();
     }
 
     /// <summary>
@@ -819,7 +821,7 @@ public class StateGameRaceRacing : State
                 this.playerGo.transform.localScale = Vector3.one;
             }
 
-            this.raceMode.RaceWorld.a(true);
+            this.raceMode.RaceWorld.SetCameraLocked(true);
 
             // Cleared so later calls from UpdateOrdered and OnExit do nothing.
             this.startCamRootGo = null;

@@ -19,7 +19,7 @@ public class StateGameRaceRestart : State
 
 	protected void ResumePlayIfLoaded()
 	{
-		if (!State.FetchOrCreate<StateLoading>().au())
+		if (!State.FetchOrCreate<StateLoading>().IsAttached())
 		{
 			State.FetchOrCreate<ModePlay>().ae();
 		}
@@ -27,6 +27,6 @@ public class StateGameRaceRestart : State
 
 	private void StartRacing()
 	{
-		aL<StateGameRaceRacing>();
+		a(State.FetchOrCreate<StateGameRaceRacing>());
 	}
 }

@@ -64,13 +64,13 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		}
 	}
 	
-	public override void OnControlNodeChanged(ControlNode node) {
-		base.OnControlNodeChanged(node);
+	public override void OnEnter(ControlNode node) {
+		base.OnEnter(node);
 	}
 	
-	public override void ClearState() {
-		State.FetchOrCreate<MenuBarManager>().B(this);
-		base.ClearState();
+	public override void OnExit() {
+		State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
+		base.OnExit();
 		
 		State.FetchOrCreate<StateIga>().B(this);
 		
@@ -88,10 +88,10 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	public override void OnEnter() {
 		base.OnEnter();
 		
-		aK<StateTopBar>(); 
+		PushState<StateTopBar>(); 
 		
 		mMenuBar = State.FetchOrCreate<MenuBarManager>();
-		mMenuBar.a(this);
+		mMenuBar.BarStates.Add(this);
 		
 		// Stores the modal state to detect changes in UpdateOrdered.
 		mInputWasActive = IsDisabledByModalState;
@@ -102,7 +102,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		
 		StateLoading stateLoading = State.FetchOrCreate<StateLoading>();
 		// If loading is still running, buttons are set up once the race mode reports InitScene.
-		if (stateLoading.au())
+		if (stateLoading.IsAttached())
 		{
 			State.FetchOrCreate<ModeGameRace>().A("InitScene", () => SetupButtons());
 		}
@@ -112,10 +112,10 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		}
 	}
 	
-	public override void ReportMenuActive(ref bool handled)
+	public override void ConsumeBackKey(ref bool handled)
 	{
 		// Acts only when the menu bar canvas fires on release.
-		if ( !CanvasMenuBar.InputOnRelease )
+		if ( !CanvasMenuBar.IsVisible )
 			return;
 		
 		handled = true;
@@ -126,7 +126,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	protected override bool TryCloseState()
 	{
 		// Read before closing, since the base call changes the current child state.
-		State state = CurrentState();
+		State state = CurrentState;
 		if (base.TryCloseState())
 		{
 			if (state is StateGameAvatar)
@@ -171,12 +171,12 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		base.UpdateOrdered();
 		
 		if (RootControl != null 
-		&& CurrentState() == null 
+		&& CurrentState == null 
 		&& mInputWasActive != IsDisabledByModalState)
 		{
 			bool tmpWasActive = !IsDisabledByModalState;
 			mInputWasActive = IsDisabledByModalState;
-			mMenuBar.A(this, tmpWasActive);
+			if (tmpWasActive) { mMenuBar.Show(this); } else { mMenuBar.Hide(this); }
 		}
 	}
 	
@@ -254,16 +254,16 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	private void showToast(String text) {
 		StateToast stateToast = State.FetchOrCreate<StateToast>();
 		// A toast already showing is closed before the new one opens.
-		if (stateToast.au())
+		if (stateToast.IsAttached())
 		{
-			stateToast.b();
+			stateToast.Close();
 		}
 		
 		// Shown for 2.5 seconds.
 		stateToast.Visiblity = 2.5f;
-		ControlNode.Instance.d(stateToast);
+		ControlNode.Instance.AddChild(stateToast);
 		
-		stateToast.Text.A( text );
+		stateToast.Text.Text =  text ;
 	}
 	
 	protected virtual List<string> GetExtraMessages() {
@@ -273,7 +273,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	
 	protected void ReturnToPlay() {
 		// Play mode is only re-entered when no loading is running.
-		if (!State.FetchOrCreate<StateLoading>().au())
+		if (!State.FetchOrCreate<StateLoading>().IsAttached())
 		{
 			State.FetchOrCreate<ModePlay>().ae();
 		}
@@ -281,7 +281,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	#region Button events
 	
 	private void startRace() {
-		aL<StateGameRaceRacing>();
+		a(State.FetchOrCreate<StateGameRaceRacing>());
 		
 		AssetBundleManager.aG();
 	}

@@ -137,21 +137,21 @@ public class StateGameRaceSummary : StateGameMenuBar
 		pbData = null;
 	}
 
-	public override void ClearState()
+	public override void OnExit()
 	{
 		CallbackFinishedAnimation = null;
-		base.ClearState();
+		base.OnExit();
 	}
 
-	public override void EnterState()
+	public override void OnEnter()
 	{
-		base.EnterState();
+		base.OnEnter();
 		// A pending notification is shown once and then cleared so it does not reappear on the
 		// next summary.
 		string notification = PlayerPrefs.GetString("notification");
 		if (!string.IsNullOrEmpty(notification))
 		{
-			State.FetchOrCreate<StateGameMobileRaceFinished>().aK<MyStateMessage>().Text.A(notification);
+			State.FetchOrCreate<StateGameMobileRaceFinished>().PushState<MyStateMessage>().Text.Text = notification;
 			PlayerPrefs.SetString("notification", null);
 		}
 		modeGameRace = State.FetchOrCreate<ModeGameRace>();
@@ -177,7 +177,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 			// The PB check runs before the rewind check, so a rewound run can still set isPB but
 			// is never saved as a personal best.
 			isPB = checkPersonalBest();
-			if (ownRaceData.FirstLap().raceData.isRewinded())
+			if (ownRaceData.FirstLap.raceData.isRewinded())
 			{
 				title = Localizer.Translate("StateGameRaceSummary.Rewinded");
 			}
@@ -191,18 +191,18 @@ public class StateGameRaceSummary : StateGameMenuBar
 				title = title + " (pb: " + ModeGameRace.c(pbData[5]) + ")";
 			}
 		}
-		LabelTitle.A(title);
+		LabelTitle.Text = title;
 		// Survival mode fills only row six with totals; the earlier checkpoint rows stay empty.
 		if (isTimeBomb())
 		{
-			LabelTime6.A(ModeGameRace.c(ownRaceData.TotalFinalTime()));
+			LabelTime6.Text = ModeGameRace.c(ownRaceData.TotalFinalTime());
 			if (ghostRaceData != null)
 			{
-				LabelGhost6.A(ModeGameRace.c(ghostRaceData.TotalFinalTime()));
+				LabelGhost6.Text = ModeGameRace.c(ghostRaceData.TotalFinalTime());
 			}
 			if (pbData[5] > 0)
 			{
-				LabelPB6.A(ModeGameRace.c(pbData[5]));
+				LabelPB6.Text = ModeGameRace.c(pbData[5]);
 			}
 		}
 		else
@@ -213,7 +213,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 
 	private List<int> getPersonalBest()
 	{
-		RaceKey raceKey = ownRaceData.Settings();
+		RaceKey raceKey = ownRaceData.Settings;
 		// Key is mode, track and weather joined with no separator; setPersonalBest must build it
 		// the same way.
 		string key = string.Concat(raceKey.gameMode, raceKey.track, raceKey.weather);
@@ -234,7 +234,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 	private void setPersonalBest()
 	{
 		StateGameRaceSummary stateGameRaceSummary = this;
-		RaceKey raceKey = ownRaceData.Settings();
+		RaceKey raceKey = ownRaceData.Settings;
 		string key = string.Concat(raceKey.gameMode, raceKey.track, raceKey.weather);
 		List<int> value;
 		if (!stateGameRaceSummary.isTimeBomb())
@@ -287,7 +287,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 		RaceGhostData raceGhostData = null;
 		// Sentinel above any real race time, so the first ghost found always replaces it.
 		int bestTime = 99999999;
-		foreach (SkierPhysic skier in modeGameRace.RaceWorld.c())
+		foreach (SkierPhysic skier in modeGameRace.RaceWorld.GetSkiers())
 		{
 			if (!skier.isLiveSkier)
 			{
@@ -321,8 +321,8 @@ public class StateGameRaceSummary : StateGameMenuBar
 	private void fillRows(int[] ownTimes, int[] ghostTimes, int[] pbTimes)
 	{
 		int ownTime = ownTimes[0];
-		LabelTime1.A(ModeGameRace.c(ownTime));
-		LabelSector1.A(convertSectorTime(ownTime));
+		LabelTime1.Text = ModeGameRace.c(ownTime);
+		LabelSector1.Text = convertSectorTime(ownTime);
 		// Ghost and PB values carry over from the last filled row when an entry is zero, so sector
 		// colours then use the earlier value.
 		int ghostTime = default(int);
@@ -332,135 +332,135 @@ public class StateGameRaceSummary : StateGameMenuBar
 		if (pbTimes[0] != 0)
 		{
 			pbTime = pbTimes[0];
-			LabelPB1.A(ModeGameRace.c(pbTime));
-			LabelSectorPB1.A(convertSectorTime(pbTime));
-			LabelDiffPB1.A(ModeGameRace.C(ownTime - pbTime));
+			LabelPB1.Text = ModeGameRace.c(pbTime);
+			LabelSectorPB1.Text = convertSectorTime(pbTime);
+			LabelDiffPB1.Text = ModeGameRace.C(ownTime - pbTime);
 			setColor(LabelDiffPB1, ownTime, pbTime);
 		}
 		if (ghostTimes[0] != 0)
 		{
 			ghostTime = ghostTimes[0];
-			LabelGhost1.A(ModeGameRace.c(ghostTime));
-			LabelSectorGH1.A(convertSectorTime(ghostTime));
-			LabelDiff1.A(ModeGameRace.C(ownTime - ghostTime));
+			LabelGhost1.Text = ModeGameRace.c(ghostTime);
+			LabelSectorGH1.Text = convertSectorTime(ghostTime);
+			LabelDiff1.Text = ModeGameRace.C(ownTime - ghostTime);
 			setColor(LabelDiff1, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector1, LabelSectorGH1, LabelSectorPB1, ownTime, ghostTime, pbTime);
 		ownTime = ownTimes[1];
 		ownPrev = ownTimes[0];
-		LabelTime2.A(ModeGameRace.c(ownTime));
+		LabelTime2.Text = ModeGameRace.c(ownTime);
 		// Sector time is the difference of cumulative times, e.g. 45200 - 21500 = 23700 ms shown
 		// as "23.700".
-		LabelSector2.A(convertSectorTime(ownTime - ownPrev));
+		LabelSector2.Text = convertSectorTime(ownTime - ownPrev);
 		int pbPrev = default(int);
 		if (pbTimes[1] != 0)
 		{
 			pbTime = pbTimes[1];
 			pbPrev = pbTimes[0];
-			LabelPB2.A(ModeGameRace.c(pbTime));
-			LabelSectorPB2.A(convertSectorTime(pbTime - pbPrev));
-			LabelDiffPB2.A(ModeGameRace.C(ownTime - pbTime));
+			LabelPB2.Text = ModeGameRace.c(pbTime);
+			LabelSectorPB2.Text = convertSectorTime(pbTime - pbPrev);
+			LabelDiffPB2.Text = ModeGameRace.C(ownTime - pbTime);
 			setColor(LabelDiffPB2, ownTime, pbTime);
 		}
 		if (ghostTimes[1] != 0)
 		{
 			ghostTime = ghostTimes[1];
 			ghostPrev = ghostTimes[0];
-			LabelGhost2.A(ModeGameRace.c(ghostTime));
-			LabelSectorGH2.A(convertSectorTime(ghostTime - ghostPrev));
-			LabelDiff2.A(ModeGameRace.C(ownTime - ghostTime));
+			LabelGhost2.Text = ModeGameRace.c(ghostTime);
+			LabelSectorGH2.Text = convertSectorTime(ghostTime - ghostPrev);
+			LabelDiff2.Text = ModeGameRace.C(ownTime - ghostTime);
 			setColor(LabelDiff2, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector2, LabelSectorGH2, LabelSectorPB2, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
 		ownTime = ownTimes[2];
 		ownPrev = ownTimes[1];
-		LabelTime3.A(ModeGameRace.c(ownTime));
-		LabelSector3.A(convertSectorTime(ownTime - ownPrev));
+		LabelTime3.Text = ModeGameRace.c(ownTime);
+		LabelSector3.Text = convertSectorTime(ownTime - ownPrev);
 		if (pbTimes[2] != 0)
 		{
 			pbTime = pbTimes[2];
 			pbPrev = pbTimes[1];
-			LabelPB3.A(ModeGameRace.c(pbTime));
-			LabelSectorPB3.A(convertSectorTime(pbTime - pbPrev));
-			LabelDiffPB3.A(ModeGameRace.C(ownTime - pbTime));
+			LabelPB3.Text = ModeGameRace.c(pbTime);
+			LabelSectorPB3.Text = convertSectorTime(pbTime - pbPrev);
+			LabelDiffPB3.Text = ModeGameRace.C(ownTime - pbTime);
 			setColor(LabelDiffPB3, ownTime, pbTime);
 		}
 		if (ghostTimes[2] != 0)
 		{
 			ghostTime = ghostTimes[2];
 			ghostPrev = ghostTimes[1];
-			LabelGhost3.A(ModeGameRace.c(ghostTime));
-			LabelSectorGH3.A(convertSectorTime(ghostTime - ghostPrev));
-			LabelDiff3.A(ModeGameRace.C(ownTime - ghostTime));
+			LabelGhost3.Text = ModeGameRace.c(ghostTime);
+			LabelSectorGH3.Text = convertSectorTime(ghostTime - ghostPrev);
+			LabelDiff3.Text = ModeGameRace.C(ownTime - ghostTime);
 			setColor(LabelDiff3, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector3, LabelSectorGH3, LabelSectorPB3, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
 		ownTime = ownTimes[3];
 		ownPrev = ownTimes[2];
-		LabelTime4.A(ModeGameRace.c(ownTime));
-		LabelSector4.A(convertSectorTime(ownTime - ownPrev));
+		LabelTime4.Text = ModeGameRace.c(ownTime);
+		LabelSector4.Text = convertSectorTime(ownTime - ownPrev);
 		if (pbTimes[3] != 0)
 		{
 			pbTime = pbTimes[3];
 			pbPrev = pbTimes[2];
-			LabelPB4.A(ModeGameRace.c(pbTime));
-			LabelSectorPB4.A(convertSectorTime(pbTime - pbPrev));
-			LabelDiffPB4.A(ModeGameRace.C(ownTime - pbTime));
+			LabelPB4.Text = ModeGameRace.c(pbTime);
+			LabelSectorPB4.Text = convertSectorTime(pbTime - pbPrev);
+			LabelDiffPB4.Text = ModeGameRace.C(ownTime - pbTime);
 			setColor(LabelDiffPB4, ownTime, pbTime);
 		}
 		if (ghostTimes[3] != 0)
 		{
 			ghostTime = ghostTimes[3];
 			ghostPrev = ghostTimes[2];
-			LabelGhost4.A(ModeGameRace.c(ghostTime));
-			LabelSectorGH4.A(convertSectorTime(ghostTime - ghostPrev));
-			LabelDiff4.A(ModeGameRace.C(ownTime - ghostTime));
+			LabelGhost4.Text = ModeGameRace.c(ghostTime);
+			LabelSectorGH4.Text = convertSectorTime(ghostTime - ghostPrev);
+			LabelDiff4.Text = ModeGameRace.C(ownTime - ghostTime);
 			setColor(LabelDiff4, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector4, LabelSectorGH4, LabelSectorPB4, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
 		ownTime = ownTimes[4];
 		ownPrev = ownTimes[3];
-		LabelTime5.A(ModeGameRace.c(ownTime));
-		LabelSector5.A(convertSectorTime(ownTime - ownPrev));
+		LabelTime5.Text = ModeGameRace.c(ownTime);
+		LabelSector5.Text = convertSectorTime(ownTime - ownPrev);
 		if (pbTimes[4] != 0)
 		{
 			pbTime = pbTimes[4];
 			pbPrev = pbTimes[3];
-			LabelPB5.A(ModeGameRace.c(pbTime));
-			LabelSectorPB5.A(convertSectorTime(pbTime - pbPrev));
-			LabelDiffPB5.A(ModeGameRace.C(ownTime - pbTime));
+			LabelPB5.Text = ModeGameRace.c(pbTime);
+			LabelSectorPB5.Text = convertSectorTime(pbTime - pbPrev);
+			LabelDiffPB5.Text = ModeGameRace.C(ownTime - pbTime);
 			setColor(LabelDiffPB5, ownTime, pbTime);
 		}
 		if (ghostTimes[4] != 0)
 		{
 			ghostTime = ghostTimes[4];
 			ghostPrev = ghostTimes[3];
-			LabelGhost5.A(ModeGameRace.c(ghostTime));
-			LabelSectorGH5.A(convertSectorTime(ghostTime - ghostPrev));
-			LabelDiff5.A(ModeGameRace.C(ownTime - ghostTime));
+			LabelGhost5.Text = ModeGameRace.c(ghostTime);
+			LabelSectorGH5.Text = convertSectorTime(ghostTime - ghostPrev);
+			LabelDiff5.Text = ModeGameRace.C(ownTime - ghostTime);
 			setColor(LabelDiff5, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector5, LabelSectorGH5, LabelSectorPB5, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
 		ownTime = ownTimes[5];
 		ownPrev = ownTimes[4];
-		LabelTime6.A(ModeGameRace.c(ownTime));
-		LabelSector6.A(convertSectorTime(ownTime - ownPrev));
+		LabelTime6.Text = ModeGameRace.c(ownTime);
+		LabelSector6.Text = convertSectorTime(ownTime - ownPrev);
 		if (pbTimes[5] != 0)
 		{
 			pbTime = pbTimes[5];
 			pbPrev = pbTimes[4];
-			LabelPB6.A(ModeGameRace.c(pbTime));
-			LabelSectorPB6.A(convertSectorTime(pbTime - pbPrev));
-			LabelDiffPB6.A(ModeGameRace.C(ownTime - pbTime));
+			LabelPB6.Text = ModeGameRace.c(pbTime);
+			LabelSectorPB6.Text = convertSectorTime(pbTime - pbPrev);
+			LabelDiffPB6.Text = ModeGameRace.C(ownTime - pbTime);
 			setColor(LabelDiffPB6, ownTime, pbTime);
 		}
 		if (ghostTimes[5] != 0)
 		{
 			ghostTime = ghostTimes[5];
 			ghostPrev = ghostTimes[4];
-			LabelGhost6.A(ModeGameRace.c(ghostTime));
-			LabelSectorGH6.A(convertSectorTime(ghostTime - ghostPrev));
-			LabelDiff6.A(ModeGameRace.C(ownTime - ghostTime));
+			LabelGhost6.Text = ModeGameRace.c(ghostTime);
+			LabelSectorGH6.Text = convertSectorTime(ghostTime - ghostPrev);
+			LabelDiff6.Text = ModeGameRace.C(ownTime - ghostTime);
 			setColor(LabelDiff6, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector6, LabelSectorGH6, LabelSectorPB6, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
@@ -475,11 +475,11 @@ public class StateGameRaceSummary : StateGameMenuBar
 		{
 			if (own < ghost)
 			{
-				label.A(new Color(0.1f, 1f, 0.1f));
+				label.TextColor(new Color(0.1f, 1f, 0.1f));
 			}
 			else
 			{
-				label.A(new Color(1f, 0.1f, 0.1f));
+				label.TextColor(new Color(1f, 0.1f, 0.1f));
 			}
 		}
 	}
@@ -518,9 +518,9 @@ public class StateGameRaceSummary : StateGameMenuBar
 			slowest = pb;
 		}
 		// Fastest wins ties, so equal own and ghost times both show green.
-		labelOwn.A((own == fastest) ? green : ((own == slowest) ? red : blue));
-		labelGH.A((ghost == fastest) ? green : ((ghost == slowest) ? red : blue));
-		labelPB.A((pb == fastest) ? green : ((pb == slowest) ? red : blue));
+		labelOwn.TextColor((own == fastest) ? green : ((own == slowest) ? red : blue));
+		labelGH.TextColor((ghost == fastest) ? green : ((ghost == slowest) ? red : blue));
+		labelPB.TextColor((pb == fastest) ? green : ((pb == slowest) ? red : blue));
 	}
 
 	public static string convertSectorTime(int milliseconds)

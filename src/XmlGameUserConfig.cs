@@ -87,4 +87,34 @@ public class XmlGameUserConfig : XmlUserConfig
 	/// </summary>
 	[XmlAttribute]
 	public float AdjustSensor;
+
+	/// <summary>
+	/// The race's camera: first person, else third; the replay camera (a CameraRig.CameraType).
+	/// </summary>
+	[XmlAttribute]
+	public bool FirstPerson;
+
+	[XmlAttribute]
+	public int ReplayCameraMode = 3;
+
+	[XmlAttribute]
+	public bool Vibration = true;
+
+	/// <summary>
+	/// The steering hint shows at the start until a race has started.
+	/// </summary>
+	[XmlAttribute]
+	public bool ShowControlHint = true;
+
+	/// <summary>
+	/// Which training ghost the server picks for the next race ("" for none), with its nick or time.
+	/// </summary>
+	[XmlAttribute]
+	public string GhostAutoChange = string.Empty;
+
+	[XmlAttribute]
+	public string GhostAutoNick = string.Empty;
+
+	[XmlAttribute]
+	public int GhostAutoTime;
 }

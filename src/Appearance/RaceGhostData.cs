@@ -70,13 +70,11 @@ namespace Appearance
 		/// Settings are stored as an encoded string. These hooks convert it before writing and
 		/// after reading, so only decodedSettings is used at runtime.
 		/// </summary>
-		[ProtoBeforeSerialization]
-		private void encodeData()
+		protected override void encodeData()
 		{
 			this.encodedSettings = RaceKey.encodeSettings(this.decodedSettings);
 		}
-		[ProtoAfterDeserialization]
-		private void decodeData()
+		protected override void decodeData()
 		{
 			this.decodedSettings = RaceKey.decodeSettings(this.encodedSettings);
 		}

@@ -43,5 +43,23 @@ namespace DragInput
 				}
 			}
 		}
+
+		/// <summary>
+		/// Ends the countdown now; a running one calls its action when runAction is set.
+		/// </summary>
+		public void endOp(bool runAction)
+		{
+			bool wasRunning = this.running;
+			this.running = false;
+			if (wasRunning && runAction && this.onFinished != null)
+			{
+				this.onFinished();
+			}
+		}
+
+		public bool IsAnimating()
+		{
+			return this.running;
+		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Game
         public IntroOverlay(ControlScheme controlScheme)
             : base(controlScheme)
         {
-            this.singleButton = controlScheme.C();
+            this.singleButton = controlScheme.MF;
             if (this.singleButton)
             {
                 // Both branches place MP at the same spot; only the two-button layout also places

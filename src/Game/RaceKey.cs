@@ -54,6 +54,42 @@ namespace Game
 		}
 
 		/// <summary>
+		/// A ski of another race: its settings go back to the defaults.
+		/// </summary>
+		public void a()
+		{
+			this.control = string.Empty;
+			this.carve = 0.5;
+			this.grip = 0.5;
+			this.speed = 0.5;
+		}
+
+		/// <summary>
+		/// The profile's settings key of the ski of this mode, track and weather.
+		/// </summary>
+		public string SettingsKey()
+		{
+			return "Ski" + this.gameMode + this.track + this.weather;
+		}
+
+		/// <summary>
+		/// Stores the ski in the current profile's settings, for the races of its mode, track and
+		/// weather.
+		/// </summary>
+		public void B()
+		{
+			State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings[this.SettingsKey()] = RaceKey.encodeSettings(this);
+		}
+
+		/// <summary>
+		/// The settings as the server takes them: "mode,track,weather,control,carve,grip,speed".
+		/// </summary>
+		public string ToMessage()
+		{
+			return string.Join(",", (int)this.gameMode, this.track, (int)this.weather, this.control, Number(this.carve), Number(this.grip), Number(this.speed));
+		}
+
+		/// <summary>
 		/// The text stored in ghost data: "mode|track|weather|control|carve|grip|speed".
 		/// </summary>
 		public static string encodeSettings(RaceKey key)

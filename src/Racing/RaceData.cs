@@ -12,6 +12,7 @@ namespace Racing
     /// breaks strings already packed.
     /// </summary>
     [ProtoContract]
+    [ProtoInclude(10, typeof(Appearance.RaceGhostData))]
     public class RaceData
     {
         public enum DataType
@@ -64,6 +65,26 @@ namespace Racing
         private int version;
 
         public RaceData() {
+        }
+
+        /// <summary>
+        /// Serialization runs the callbacks of the hierarchy's base type only: these hand them to
+        /// the subtype's encodeData and decodeData.
+        /// </summary>
+        [ProtoBeforeSerialization]
+        private void beforeSerialization() {
+            encodeData();
+        }
+
+        [ProtoAfterDeserialization]
+        private void afterDeserialization() {
+            decodeData();
+        }
+
+        protected virtual void encodeData() {
+        }
+
+        protected virtual void decodeData() {
         }
 
         public RaceData(DataType dataType, int credit, ReplayHeader skiSetup, IAppearanceData racerSetup) {

@@ -8,5 +8,16 @@ namespace Racing
 	[ProtoContract]
 	public class ReplayHeader
 	{
+		/// <summary>
+		/// The skier's nickname, shown as the skier's name.
+		/// </summary>
+		[ProtoMember(1)]
+		public string nick;
+
+		/// <summary>
+		/// The day of the run.
+		/// </summary>
+		[ProtoMember(2)]
+		public string YYMMDD;
 	}
 }

@@ -24,5 +24,13 @@ namespace Splines
             }
             return addresses.ToArray();
         }
+
+        /// <summary>
+        /// Vibrates the device.
+        /// </summary>
+        public static void c()
+        {
+            UnityEngine.Handheld.Vibrate();
+        }
     }
 }

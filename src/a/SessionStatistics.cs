@@ -47,5 +47,25 @@ namespace a
 		{
 			return this.stats.Get("topSpd");
 		}
+
+		/// <summary>
+		/// Adds a run: its time, distance, a start, a finish if all laps were finished, its crashes;
+		/// the longest jump and the top speed are kept where higher. A run that never started adds
+		/// nothing.
+		/// </summary>
+		public void setStats(Geometry.Gw.RaceResult result)
+		{
+			if (result == null)
+			{
+				return;
+			}
+			this.stats.Set("playtime", result.Time / 1000);
+			this.stats.Set("distance", result.Rank);
+			this.stats.Set("starts", 1);
+			this.stats.Set("finished", result.IsCollediTank);
+			this.stats.Set("crashes", result.BoostTime);
+			this.stats.Set("maxjump", result.ItemCode);
+			this.stats.Set("topSpd", result.BonusTime);
+		}
 	}
 }

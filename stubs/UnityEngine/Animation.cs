@@ -90,6 +90,20 @@ namespace UnityEngine
             return state != null && state.enabled && state.time < state.length;
         }
 
+        /// <summary>Plays the first clip added (the default clip).</summary>
+        public bool Play()
+        {
+            foreach (string name in states.Keys)
+                return Play(name);
+            return false;
+        }
+
+        public void Stop()
+        {
+            foreach (string name in new List<string>(states.Keys))
+                Stop(name);
+        }
+
         /// <summary>Playing clips run on with the frame time.</summary>
         public void Update()
         {

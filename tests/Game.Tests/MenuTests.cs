@@ -65,8 +65,8 @@ public class MenuTests
             Assert.Contains("GameMode=\"MINIMODE_TIMEATTACK\"", saved);
             Assert.Contains("Weather=\"4\"", saved);
 
+            // Track02 has no level here: the race gives up and goes back to the menu.
             EngineHost.RunFrames(3);
-            EngineHost.Key(KeyCode.Escape);
             Assert.False(race.IsAttached());
             host.Reach<StateGameMenuModeSelection>(3);
             EngineHost.RunFrame();

@@ -12,6 +12,12 @@ namespace Magic.Game.Common.Profile
     [XmlAttribute]
     public int CurrentProfile;
 
+    [XmlAttribute]
+    public bool MultiGhost;
+
+    [XmlAttribute]
+    public bool ShowControls;
+
     public List<XmlOfflineProfile> ProfilList = new List<XmlOfflineProfile>();
   }
 }

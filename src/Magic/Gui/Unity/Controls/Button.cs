@@ -78,6 +78,11 @@ namespace Magic.Gui.Unity.Controls
     public bool ClickEnabled = true;
 
     /// <summary>
+    /// The button acts when it is released (as all IMGUI buttons do), not when pressed.
+    /// </summary>
+    public bool InputOnRelease = true;
+
+    /// <summary>
     /// Placeholder for memoize the applicable button textures.
     /// </summary>
     private string TextureNamesStacked = string.Empty;

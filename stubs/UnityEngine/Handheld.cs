@@ -1,0 +1,11 @@
+// The engine stand-in (UnityEngine): not the engine; only what src calls. There is no device to
+// vibrate.
+namespace UnityEngine
+{
+    public static class Handheld
+    {
+        public static void Vibrate()
+        {
+        }
+    }
+}
