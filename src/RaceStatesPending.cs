@@ -54,30 +54,6 @@ public class StateGameRaceStartReplay : State
 	public Appearance.RaceGhostData ReplayData;
 }
 
-/// <summary>
-/// Placeholder of MyStateUpload.cs: the result to upload.
-/// </summary>
-public class MyStateUpload : State
-{
-	public string url;
-	public string nick;
-	public string raceData;
-	public string ghostData;
-	public State parentState;
-	public System.Action<string> MyStateUploadCallback;
-}
-
-/// <summary>
-/// Placeholder of MyStateGhostDownload.cs: the request for a training ghost.
-/// </summary>
-public class MyStateGhostDownload : State
-{
-	public string url;
-	public string nick;
-	public string data;
-	public System.Action<string> MyStateGhostDownloadCallback;
-}
-
 namespace Game
 {
 	/// <summary>
