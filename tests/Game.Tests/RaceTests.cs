@@ -30,6 +30,7 @@ public class RaceTests
     {
         RaceGhostData data = new RaceGhostData();
         data.raceData.Add(new RaceLapData());
+        data.SkiSetup = new Racing.ReplayHeader();
         data.SetSettings(new RaceKey(mode, "Track01", Weather.SUN));
         return data;
     }
@@ -54,6 +55,7 @@ public class RaceTests
             Assert.True(world.CreateSkier(ghost, true) > 0);
         }
         race.LiveControls = new ControlSchemeSelector();
+        State.FetchOrCreate<Hud>().initHud();
         world.StartSkiers();
         new GameObject("Driver").AddComponent<RaceDriver>().World = world;
         EngineHost.RunFrame();
