@@ -240,6 +240,7 @@ public class ModeGameRace : ModeRace
 		Racing.ReplayHeader header = new Racing.ReplayHeader();
 		header.nick = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname;
 		header.YYMMDD = DateTime.Now.ToString("yyMMdd");
+		header.awO = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location;
 		RaceGhostData run = new RaceGhostData(Racing.RaceData.DataType.DATATYPE_TRAINING, 0, header, null, this.skiDef, this.CurrentGameMode);
 		run.raceData.Add(new RaceLapData());
 		this.RaceWorld.CreateSkier(run, false);

@@ -33,18 +33,6 @@ public class StateGameMobileRaceControls : State
 }
 
 /// <summary>
-/// Placeholder of StateGameRaceRanking.cs: the fields the race states set.
-/// </summary>
-public class StateGameRaceRanking : State
-{
-	public Appearance.RaceGhostData GhostDataTraining;
-
-	public string cachedResult;
-
-	public Magic.Gui.Unity.Controls.Canvas CanvasRankingRoot;
-}
-
-/// <summary>
 /// Placeholder of StateGameRaceStartReplay.cs: the run to replay.
 /// </summary>
 public class StateGameRaceStartReplay : State

@@ -48,14 +48,14 @@ public class StateGameRaceRanking : State
 		edition = FetchOrCreate<GameArgumentsBase> ().Edition;
 		this.cachedResult = null;
 	}
-	public override void OnControlNodeChanged(ControlNode node)
+	public override void OnEnter(ControlNode node)
 	{
-		base.OnControlNodeChanged(node);
+		base.OnEnter(node);
 	}
-	public override void ClearState()
+	public override void OnExit()
 	{
 		this.rankingRows.Clear ();
-		base.ClearState();
+		base.OnExit();
 	}
 	public override void OnEnter()
 	{
@@ -76,7 +76,7 @@ public class StateGameRaceRanking : State
 					one = (FetchOrCreate<UserConfigManager> ().Config as XmlGameUserConfig).ServerURL;
 						FetchOrCreate<MyStateRanking> ().url = one;
 						FetchOrCreate<MyStateRanking> ().nick = FetchOrCreate<ProfileManager> ().CurrentProfile.Player.Nickname;
-						urlcheck = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().qV.Settings().ToMessage() + ":";
+						urlcheck = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().Race.Settings.ToMessage() + ":";
 						urlcheck += FetchOrCreate<ProfileManager> ().CurrentProfile.Player.Nickname + ":";
 						urlcheck += FetchOrCreate<StateGameRaceFinished> ().rankingType;
 						url = one + "/oc/ranking.php?data="+urlcheck;
@@ -88,7 +88,7 @@ public class StateGameRaceRanking : State
 							FetchOrCreate<MyStateRanking> ().data = urlcheck;
 							FetchOrCreate<MyStateRanking> ().parentState = FetchOrCreate<StateGameMobileRaceFinished> ();
 							FetchOrCreate<MyStateRanking> ().MyStateRankingCallback = rankingResult;
-							aK<MyStateRanking> ();
+							PushState<MyStateRanking> ();
 						} else {
 							state.rankingResult (cachedResult);
 						}
@@ -109,7 +109,7 @@ public class StateGameRaceRanking : State
 
 		// The web view state is checked every frame, and the results content, category canvas and
 		// top bar buttons are switched only when that state changes.
-		if (!wvm.au())
+		if (!wvm.IsAttached())
 			{
 				if (this.inWebView)
 				{
@@ -119,10 +119,10 @@ public class StateGameRaceRanking : State
 					FetchOrCreate<StateGameRaceFinished>().CanvasCats.IsVisible = true;
 
 					StateTopBar stateTopBar = FetchOrCreate<StateTopBar>();
-					stateTopBar.ButtonProfile.A(true);
-					stateTopBar.ButtonAvatar.A(true);
+					stateTopBar.ButtonProfile.Enabled = true;
+					stateTopBar.ButtonAvatar.Enabled = true;
 
-					FetchOrCreate<MenuBarManager>().B(this);
+					FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
 				}
 			}
 		else
@@ -135,10 +135,10 @@ public class StateGameRaceRanking : State
 					FetchOrCreate<StateGameRaceFinished>().CanvasCats.IsVisible = false;
 
 					StateTopBar stateTopBar = FetchOrCreate<StateTopBar>();
-					stateTopBar.ButtonProfile.A(false);
-					stateTopBar.ButtonAvatar.A(false);
+					stateTopBar.ButtonProfile.Enabled = false;
+					stateTopBar.ButtonAvatar.Enabled = false;
 
-					FetchOrCreate<MenuBarManager>().a((State)this);
+					FetchOrCreate<MenuBarManager>().BarStates.Add(this);
 				}
 			}
 	}
@@ -154,28 +154,28 @@ public class StateGameRaceRanking : State
 		this.rankingRows.Clear ();
 		int n = data.Entries.Count;
 		this.CanvasRank.IsVisible = (n > 0);
-		float? y = this.CanvasRank.Q();
+		float? y = this.CanvasRank.Bounds.y;
 
 		// Row 0 reuses CanvasRank itself as the template, so clones start from index 1 and each is
 		// moved down by one template height below the previous row.
 		for (int i = 1; i < n; i++)
 			{
-				Gui.Controls.Canvas k = this.CanvasRank.b(true) as Gui.Controls.Canvas;
+				Gui.Controls.Canvas k = this.CanvasRank.Clone(true) as Gui.Controls.Canvas;
 
 				if (k != null)
 					{
 			float? x = y;
 			// If the template has no position, every following row also gets none.
-			y = (x.HasValue ? x + this.CanvasRank.J() : null);
-						k.c(y);
-						k.A(i < n);
+			y = (x.HasValue ? x + this.CanvasRank.Bounds.height : null);
+						k.SetY((float)y);
+						k.Enabled = i < n;
 
-						if (k.I())
+						if (k.IsVisible)
 							{
 								AppGlobals.trace(LogCat.DEFAULT, data.Entries[i].ToString());
 								SetRowData((Magic.Gui.Unity.Controls.Control)k, data.Entries [i], i, data.HighlightIndex == i);
 							}
-						this.CanvasRank.M().A((Gui.Controls.Control)k);
+						this.CanvasRank.Parent.Add((Gui.Controls.Control)k);
 						this.rankingRows.Add (k);
 					}
 			}
@@ -199,38 +199,38 @@ public class StateGameRaceRanking : State
 		Gui.Controls.Label label = row.GetControlById<Gui.Controls.Label> ("LabelRank");
 		if (label != null)
 			{
-				if (info.arv > 0)
+				if (info.Position > 0)
 				{
-					label.A (info.arv.ToString ());
+					label.Text = info.Position.ToString ();
 				}
 				else
 				{
-					label.A ("--");
+					label.Text = "--";
 				}
 			}
 		Gui.Controls.Image image2 = row.GetControlById<Gui.Controls.Image> ("ImageFlag");
 		if (image2 != null)
 			{
-				image2.A(GetFlagTexture (info));
+				image2.SetImage(GetFlagTexture (info));
 			}
 		label = row.GetControlById<Gui.Controls.Label> ("LabelName");
 		if (label != null)
 			{
-				Color color = label.i();
+				Color color = label.GetTextColor();
 				color.a = 1f;
-				label.A (color);
-				label.A (Localizer.a (info.aru, info.aru));
+				label.TextColor (color);
+				label.Text = Localizer.a (info.aru, info.aru);
 			}
 		label = row.GetControlById<Gui.Controls.Label> ("LabelResult");
 		if (label != null)
 			{
-				if (info.arw > 0)
+				if (info.Time > 0)
 				{
-					label.A (this.FormatTime ((float)info.arw / 1000f));
+					label.Text = this.FormatTime ((float)info.Time / 1000f);
 				}
 				else
 				{
-					label.A ("--:--.---");
+					label.Text = "--:--.---";
 				}
 			}
 	}
@@ -262,39 +262,39 @@ public class StateGameRaceRanking : State
 			}
 
 		// An empty flag path falls back to the "INT" flag.
-		return AssetBundleManager.A(this, "Gui/Textures/Avatar/Flag/" + (path.Length <= 0 ? "INT" : path) + ".png", true) as Texture2D;
+		return AssetBundleManager.LoadAsset(this, "Gui/Textures/Avatar/Flag/" + (path.Length <= 0 ? "INT" : path) + ".png", true) as Texture2D;
 	}
 	//----------------------------------------
 	/// 初期化
 	void ShowTrainingRanking() {
 		string name;
-		RaceGhostData live = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().qV;
+		RaceGhostData live = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().Race;
 		this.currentRank = 1;
 		if (GhostDataTraining != null)
 			{
-				// In Normal mode a lower total time wins; in any other mode a higher total wins,
-				// so the comparison is reversed.
-				if (FetchOrCreate<ModeGameRace> ().RaceWorld.c () [0].d ().c () == GameMode.Normal)
-					{
-						if (live.TotalFinalTime () < GhostDataTraining.TotalFinalTime ())
-							{
-								this.currentRank++;
-							}
-					}
-				else
+				// In Normal mode a lower total time wins, so a slower player is second; in any other
+				// mode a higher total wins, so the comparison is reversed.
+				if (FetchOrCreate<ModeGameRace> ().RaceWorld.GetSkiers () [0].GetData ().GetStatusKind () == Game.SkiPlayer.StatusKind.Normal)
 					{
 						if (live.TotalFinalTime () > GhostDataTraining.TotalFinalTime ())
 							{
 								this.currentRank++;
 							}
 					}
+				else
+					{
+						if (live.TotalFinalTime () < GhostDataTraining.TotalFinalTime ())
+							{
+								this.currentRank++;
+							}
+					}
 			}
 		RaceRankInfo userData = new RaceRankInfo {
-			aru = live.aws.awP,
-			ars = live.aws.awo,
-			arU = live.aws.awO,
-			arw = live.TotalFinalTime (),
-			arv = this.currentRank,
+			aru = live.SkiSetup.nick,
+			ars = live.SkiSetup.awo,
+			arU = live.SkiSetup.awO,
+			Time = live.TotalFinalTime (),
+			Position = this.currentRank,
 			arV = -1f
 		};
 		List<RaceRankInfo> list = new List<RaceRankInfo> ();
@@ -305,13 +305,13 @@ public class StateGameRaceRanking : State
 
 		if (GhostDataTraining != null)
 			{
-				ghostData.aru = GhostDataTraining.aws.awP;
-				ghostData.ars = GhostDataTraining.aws.awo;
-				ghostData.arU = GhostDataTraining.aws.awO;
-				ghostData.arw = GhostDataTraining.TotalFinalTime ();
+				ghostData.aru = GhostDataTraining.SkiSetup.nick;
+				ghostData.ars = GhostDataTraining.SkiSetup.awo;
+				ghostData.arU = GhostDataTraining.SkiSetup.awO;
+				ghostData.Time = GhostDataTraining.TotalFinalTime ();
 				// The ghost rank is the opposite of the player's, so the two entries always hold
 				// ranks 1 and 2.
-				ghostData.arv = ((this.currentRank == 1) ? 2 : 1);
+				ghostData.Position = ((this.currentRank == 1) ? 2 : 1);
 				ghostData.arV = -1f;
 
 				// When the player is second, the ghost is placed first and the highlight moves to
@@ -328,7 +328,7 @@ public class StateGameRaceRanking : State
 			}
 		this.ShowRanking (new RankingData (list2, num));
 		name = Localizer.Translate("Training") + " " + Localizer.Translate(FetchOrCreate<ModeGameRace>().CurrentTrackName);
-		this.LabelRankTitle.A(name);
+		this.LabelRankTitle.Text = name;
 	}
 	//----------------------------------------
 	string FormatTime(float seconds)
@@ -388,7 +388,7 @@ public class StateGameRaceRanking : State
 						RaceRankInfo data = new RaceRankInfo ();
 						// The parsed score goes into the time field, which SetRowData divides by
 						// 1000, so the server value is treated as milliseconds.
-						data.arw = rank;
+						data.Time = rank;
 						data.aru = top [i + 1];
 						data.arU = locate;
 
@@ -402,13 +402,13 @@ public class StateGameRaceRanking : State
 									{
 										myRank = 9999;
 									}
-								data.arv = myRank;
+								data.Position = myRank;
 							}
 						else
 							{
 								// Other rows get their position from the triple index, e.g. i = 6
 								// gives rank 3.
-								data.arv = i / 3 + 1;
+								data.Position = i / 3 + 1;
 							}
 
 						data.arV = -1f;
@@ -418,11 +418,11 @@ public class StateGameRaceRanking : State
 				this.removeControls();
 				this.ShowRanking (new RankingData (list, highlight));
 
-				if (!RootControl.w())
-					this.CanvasRanking.U ();
+				if (!RootControl.IsVisible)
+					this.CanvasRanking.Initialize ();
 
 				String title = Localizer.Translate("rankingtype." + optionData [2]) + " " + Localizer.Translate(FetchOrCreate<ModeGameRace>().CurrentTrackName);
-				LabelRankTitle.A(title);
+				LabelRankTitle.Text = title;
 			}
 	}
 
@@ -468,7 +468,7 @@ public class StateGameRaceRanking : State
 	public void removeControls()
 	{
 		foreach(Gui.Controls.Canvas c in this.rankingRows){
-			c.T ();
+			c.Destroy ();
 		}
 	}
 
@@ -482,7 +482,7 @@ public class StateGameRaceRanking : State
 		}
 		internal void showWebView(Magic.Gui.Unity.Controls.Button button)
 		{
-			this.raceRanking.aK<WebViewPluginManager>().J(url);
+			this.raceRanking.PushState<WebViewPluginManager>().J(url);
 		}
 	}
 }

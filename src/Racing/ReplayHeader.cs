@@ -19,5 +19,23 @@ namespace Racing
 		/// </summary>
 		[ProtoMember(2)]
 		public string YYMMDD;
+
+		/// <summary>
+		/// The skier's location (its flag), and its text.
+		/// </summary>
+		[ProtoMember(3)]
+		public int awO;
+
+		[ProtoMember(4)]
+		public string awo;
+
+		/// <summary>
+		/// The run's place, and the checkpoints it passed.
+		/// </summary>
+		[ProtoMember(5)]
+		public int MaxPosition;
+
+		[ProtoMember(6)]
+		public int NumCheckpoints;
 	}
 }

@@ -1,0 +1,22 @@
+namespace Replay
+{
+	/// <summary>
+	/// One row of a ranking, and the rank of a replayed run: position (rank), time (ms), checkpoints,
+	/// the skier's name (aru), its text (ars), location (arU) and score (arV, -1 for none).
+	/// </summary>
+	public class RaceRankInfo
+	{
+		public int Position;
+		public int Time;
+		public int NumCheckpoints;
+		public string aru;
+		public string ars;
+		public int arU;
+		public float arV;
+
+		public override string ToString()
+		{
+			return "RaceRankInfo: " + this.Position + " " + this.aru + " " + this.Time + " location " + this.arU;
+		}
+	}
+}
