@@ -243,6 +243,11 @@ public class ModeGameRace : ModeRace
 		header.awO = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location;
 		RaceGhostData run = new RaceGhostData(Racing.RaceData.DataType.DATATYPE_TRAINING, 0, header, null, this.skiDef, this.CurrentGameMode);
 		run.raceData.Add(new RaceLapData());
+		// A replay plays a copy of the recorded run (the recording itself is read from its start).
+		if (this.IsReplay && this.replayData != null)
+		{
+			RaceGhostData.TryLoad(this.replayData.CreateSerializedString(), out run);
+		}
 		this.RaceWorld.CreateSkier(run, false);
 		if (this.showGhosts || this.showGhostLine)
 		{
@@ -299,5 +304,46 @@ public class ModeGameRace : ModeRace
 	{
 		ms = Math.Max(ms, 0);
 		return (ms / 60000) + ":" + (ms / 1000 % 60).ToString("00") + "." + (ms / 100 % 10);
+	}
+
+	private RaceGhostData replayData;
+
+	/// <summary>
+	/// The run the next replay plays, and its rank.
+	/// </summary>
+	private Replay.RaceRankInfo replayRankInfo;
+
+	private bool singleGhostReplay;
+
+	public void SetReplayData(RaceGhostData data, Replay.RaceRankInfo rankInfo)
+	{
+		this.replayData = data;
+		this.replayRankInfo = rankInfo;
+	}
+
+	public void SetSingleGhostReplay(bool singleGhostReplay)
+	{
+		this.singleGhostReplay = singleGhostReplay;
+	}
+
+	/// <summary>
+	/// The live run so far does not count: it is marked as rewound, so it is neither kept as a
+	/// training ghost nor uploaded.
+	/// </summary>
+	public void disqualify()
+	{
+		Cameras.SkierPhysic live = this.RaceWorld != null ? this.RaceWorld.getLiveSkier() : null;
+		if (live != null)
+		{
+			live.Race.FirstLap.raceData.addEvent(live.currentFrame, 255, 1);
+		}
+	}
+
+	/// <summary>
+	/// Replaces the race's screen (the start menu, from its ghost options) by state.
+	/// </summary>
+	public void ChangeState(State state)
+	{
+		State.FetchOrCreate<StateGameRaceStartMenu>().a(state);
 	}
 }

@@ -32,16 +32,6 @@ public class StateGameMobileRaceControls : State
 	}
 }
 
-/// <summary>
-/// Placeholder of StateGameRaceStartReplay.cs: the run to replay.
-/// </summary>
-public class StateGameRaceStartReplay : State
-{
-	public int IsSingleGhostReplay;
-
-	public Appearance.RaceGhostData ReplayData;
-}
-
 namespace Game
 {
 	/// <summary>

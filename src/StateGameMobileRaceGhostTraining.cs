@@ -41,22 +41,22 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 
 	public StateGameMobileRaceGhostTraining() { }
 
-	public override void Leave()
+	public override void OnExit()
 	{
 		// Runs before base.Leave so the open text inputs are still read and the config is written
 		// while this state is active.
 		saveData();
-		base.Leave();
+		base.OnExit();
 	}
 
-	public override void Enter() {
-		base.Enter();
+	public override void OnEnter() {
+		base.OnEnter();
 
-		RaceMode = State.get<ModeGameRace>();
+		RaceMode = State.FetchOrCreate<ModeGameRace>();
 
 		SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceGhostTraining"));
 
-		UserConfig = (XmlGameUserConfig) State.get<UserConfigManager>().Config;
+		UserConfig = (XmlGameUserConfig) State.FetchOrCreate<UserConfigManager>().Config;
 
 		ElementAutoGhost = new ToggleButton(CanvasAutoGhost, new Action(setAutoGhost));
 		ElementShowGhostLine = new ToggleButton(CanvasShowGhostLine, new Action(setShowGhost));
@@ -88,7 +88,7 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		showDetail();
 
 		int offset = UserConfig.GhostOffset;
-		TextInputGhostOffset.setString(offset.ToString());
+		TextInputGhostOffset.Text = offset.ToString();
 
 		string track = RaceMode.CurrentTrackName;
 		Weather weather = RaceMode.CurrentWeather;
@@ -97,8 +97,8 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		bool trainingGhostExists = false;
 		// Reloads the profile from storage so the button state matches the saved ghosts, not an
 		// older in-memory copy.
-		State.get<OfflineProfileManager>().load();
-		OfflineProfile = (XmlGameOfflineProfile) State.get<OfflineProfileManager>().CurrentProfile;
+		State.FetchOrCreate<OfflineProfileManager>().Load();
+		OfflineProfile = (XmlGameOfflineProfile) State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
 		XmlGameOfflineProfile.GhostDataPair gd = OfflineProfile.GetTrainingGhost(track, weather, gameMode);
 		// An entry whose Data is null or empty counts as no ghost, so replay and delete stay
 		// disabled.
@@ -115,10 +115,10 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		// leaving while on NICK or TIME would lose it.
 		string oldString = isAutoGhost;
 		if (oldString.Equals("NICK")) {
-			autoGhostNick = TextInputGhostDetail.getString();
+			autoGhostNick = TextInputGhostDetail.Text;
 		} else if (oldString.Equals("TIME")) {
 			// Text that cannot be parsed keeps the previous time.
-			autoGhostTime = timeToInt(TextInputGhostDetail.getString(), autoGhostTime);
+			autoGhostTime = timeToInt(TextInputGhostDetail.Text, autoGhostTime);
 		}
 
 		var uc = this.UserConfig;
@@ -139,19 +139,19 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 
 			int intResult;
 			// An offset that is not an integer, including an empty field, is saved as 0.
-			if (!int.TryParse(TextInputGhostOffset.getString(), out intResult)) {
+			if (!int.TryParse(TextInputGhostOffset.Text, out intResult)) {
 				intResult = 0;
 			}
 			uc.GhostOffset = intResult;
 
-			State.get<UserConfigManager>().save();
+			State.FetchOrCreate<UserConfigManager>().save();
 		}
 
 	}
 
 	private void startReplay(string ghostData)
 	{
-		var startReplayMode = State.get<StateGameRaceStartReplay>();
+		var startReplayMode = State.FetchOrCreate<StateGameRaceStartReplay>();
 		// TryLoad writes straight into the replay state's ReplayData. On failure only an error
 		// state is pushed and the race mode is left untouched.
 		if (RaceGhostData.TryLoad(ghostData, out startReplayMode.ReplayData)) {
@@ -161,7 +161,7 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 			RaceMode.disqualify();
 			RaceMode.ChangeState(startReplayMode);
 		} else {
-			this.PushState<StateError>().Text.setText(Localizer.Translate("StateGameRaceGhost.InvalidGhost"));
+			this.PushState<StateError>().Text.Text = Localizer.Translate("StateGameRaceGhost.InvalidGhost");
 		}
 	}
 
@@ -172,7 +172,7 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		GameMode gameMode = RaceMode.CurrentGameMode;
 		// Saved at once, so the deletion persists even if the screen is never left normally.
 		OfflineProfile.RemoveTrainingGhost(track, weather, gameMode);
-		State.get<OfflineProfileManager>().save();
+		State.FetchOrCreate<OfflineProfileManager>().save();
 		ButtonReplayOwnGhost.SetEnabled(false);
 		ButtonDelete.SetEnabled(false);
 	}
@@ -181,8 +181,8 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 	{
 		// Reloads the profile for the same reason as in Enter. Nothing happens if no entry exists
 		// for track, weather and mode.
-		State.get<OfflineProfileManager>().load();
-		OfflineProfile = (XmlGameOfflineProfile) State.get<OfflineProfileManager>().CurrentProfile;
+		State.FetchOrCreate<OfflineProfileManager>().Load();
+		OfflineProfile = (XmlGameOfflineProfile) State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
 		string track = RaceMode.CurrentTrackName;
 		Weather weather = RaceMode.CurrentWeather;
 		GameMode gameMode = RaceMode.CurrentGameMode;
@@ -219,10 +219,10 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		} else if (oldString.Equals("OWN")) {
 			isAutoGhost = "NICK";
 		} else if (oldString.Equals("NICK")) {
-			autoGhostNick = TextInputGhostDetail.getString();
+			autoGhostNick = TextInputGhostDetail.Text;
 			isAutoGhost = "TIME";
 		} else {
-			autoGhostTime = timeToInt(TextInputGhostDetail.getString(), autoGhostTime);
+			autoGhostTime = timeToInt(TextInputGhostDetail.Text, autoGhostTime);
 			isAutoGhost = "";
 		}
 		ElementAutoGhost.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.AutoGhost." + isAutoGhost));
@@ -234,10 +234,10 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 	{
 		string newString = isAutoGhost;
 		if (newString.Equals("NICK")) {
-			TextInputGhostDetail.setString(autoGhostNick);
+			TextInputGhostDetail.Text = autoGhostNick;
 			TextInputGhostDetail.Enabled = true;
 		} else if (newString.Equals("TIME")) {
-			TextInputGhostDetail.setString(timeToString(autoGhostTime));
+			TextInputGhostDetail.Text = timeToString(autoGhostTime);
 			TextInputGhostDetail.Enabled = true;
 		} else {
 			TextInputGhostDetail.Enabled = false;

@@ -99,6 +99,8 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		mAvatarModifierList = new List<string>();
 		
 		State.FetchOrCreate<ModeGameRace>().SetGameSpeed(1.0f);
+		// A race started from here is live, also after a replay.
+		State.FetchOrCreate<ModeGameRace>().SetReplay(false);
 		
 		StateLoading stateLoading = State.FetchOrCreate<StateLoading>();
 		// If loading is still running, buttons are set up once the race mode reports InitScene.

@@ -9,19 +9,19 @@ public class StateGameRaceStartReplay : State
 
 	public StateGameRaceStartReplay() { }
 
-	public override void Leave()
+	public override void OnExit()
 	{
 		// The fields are cleared after base.Leave, so each replay start must set ReplayData again.
-		base.Leave();
+		base.OnExit();
 		this.ReplayData = null;
 		this.RankInfo = null;
 		this.IsSingleGhostReplay = 0;
 	}
 
-	public override void Enter()
+	public override void OnEnter()
 	{
-		base.Enter();
-		ModeGameRace modeGameRace = State.get<ModeGameRace>();
+		base.OnEnter();
+		ModeGameRace modeGameRace = State.FetchOrCreate<ModeGameRace>();
 		// A preset RankInfo is kept as is. Otherwise it is derived from ReplayData, which must not
 		// be null here.
 		if (this.RankInfo == null)
@@ -34,8 +34,8 @@ public class StateGameRaceStartReplay : State
 		modeGameRace.SetReplay(true);
 		modeGameRace.SetReplayData(this.ReplayData, this.RankInfo);
 		modeGameRace.SetSingleGhostReplay(this.IsSingleGhostReplay != 0);
-		StateGameRaceRacing stateGameRaceRacing = State.get<StateGameRaceRacing>();
+		StateGameRaceRacing stateGameRaceRacing = State.FetchOrCreate<StateGameRaceRacing>();
 		stateGameRaceRacing.IsSingleGhostReplay = this.IsSingleGhostReplay;
-		this.SwitchToState<StateGameRaceRacing>();
+		this.a(State.FetchOrCreate<StateGameRaceRacing>());
 	}
 }
