@@ -42,8 +42,15 @@ public static class RaceLevel
         beep.AddComponent<ScriptSoundGroup>();
         // The HUD's input view: the brake and throttle hints with their images.
         GameObject input = Child(Child(world, "Hud"), "Input");
-        Child(Child(input, "InputBrake"), "Brake");
-        Child(Child(input, "InputThrottle"), "Throttle");
+        Child(Child(input, "InputBrake"), "Brake").AddComponent<GUITexture>();
+        Child(Child(input, "InputThrottle"), "Throttle").AddComponent<GUITexture>();
+        // The replay's: the speed buttons and the speed read-out.
+        GameObject replay = Child(input, "Replay");
+        Child(Child(replay, "ButtonSlower"), "Slower").AddComponent<GUITexture>();
+        Child(Child(replay, "ButtonFaster"), "Faster").AddComponent<GUITexture>();
+        GameObject speed = Child(replay, "ReplaySpeed");
+        Child(speed, "Speed").AddComponent<GUITexture>();
+        Child(speed, "SpeedText").AddComponent<GUIText>();
         Child(world, "ShadowBlobs (DecalMesh)").AddComponent<DecalMesh>().gameObject.AddComponent<MeshRenderer>();
         Child(world, "RacingLines (DecalMesh)").AddComponent<DecalMesh>().gameObject.AddComponent<MeshRenderer>();
         CrashMap(Child(world, "posMap0"), track);

@@ -27,6 +27,11 @@ public class MobileHud : Hud
 	public Button ButtonPause;
 
 	/// <summary>
+	/// The replay speed buttons, in a replay.
+	/// </summary>
+	public Game.SpeedInput ReplaySpeed;
+
+	/// <summary>
 	/// A widget that is a control of the layout, on while visible.
 	/// </summary>
 	private class ControlWidget : HudWidget
@@ -80,6 +85,16 @@ public class MobileHud : Hud
 		if (!this.isReplay)
 		{
 			this.setControl(((RaceControls.ControlSchemeSelector)this.raceMode.LiveControls).ResetInitialSent());
+		}
+		else
+		{
+			// A replay's input view: the speed buttons (the race changes the speed by them) and the
+			// followed skier's recorded brake and throttle.
+			// The input tree is found by name, which finds only active objects: it is switched on
+			// again after the last race hid the HUD's objects.
+			this.getHudObject().transform.Find("Input").gameObject.SetActive(true);
+			this.ReplaySpeed = new Game.SpeedInput("ReplaySpeed");
+			this.liveControls = new Game.ReplayHud(this.ReplaySpeed);
 		}
 	}
 

@@ -32,15 +32,3 @@ public class StateGameMobileRaceControls : State
 	}
 }
 
-namespace Game
-{
-	/// <summary>
-	/// Placeholder of Game/ReplayHud.cs: the replay's input view.
-	/// </summary>
-	public class ReplayHud : FadingOverlay
-	{
-		public void setCamSkierControl(SkiPlayer control)
-		{
-		}
-	}
-}

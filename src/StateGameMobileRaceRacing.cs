@@ -166,6 +166,22 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
     }
 
     /// <summary>
+    /// In a replay the HUD's speed buttons make it slower or faster.
+    /// </summary>
+    public override void UpdateOrdered()
+    {
+        base.UpdateOrdered();
+        if (raceMode != null && raceMode.IsReplay && mobileHud != null && mobileHud.ReplaySpeed != null)
+        {
+            mobileHud.ReplaySpeed.Update();
+            if (mobileHud.ReplaySpeed.FasterPressed || mobileHud.ReplaySpeed.SlowerPressed)
+            {
+                ChangeReplaySpeed(mobileHud.ReplaySpeed.FasterPressed);
+            }
+        }
+    }
+
+    /// <summary>
     /// Removes the control hint before the race starts.
     /// </summary>
     public override void StartRace()

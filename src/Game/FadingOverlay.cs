@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Game
@@ -25,6 +26,17 @@ namespace Game
 		public virtual bool Update()
 		{
 			this.MD = Time.deltaTime;
+			foreach (GUIElement element in new List<GUIElement>(this.fadeTargets.Keys))
+			{
+				float alpha = Alpha(element);
+				float target = this.fadeTargets[element];
+				alpha = alpha < target ? Mathf.Min(alpha + this.fadeOutStep, target) : Mathf.Max(alpha - this.fadeOutStep, target);
+				SetAlpha(element, alpha);
+				if (alpha == target)
+				{
+					this.fadeTargets.Remove(element);
+				}
+			}
 			return true;
 		}
 
@@ -37,6 +49,69 @@ namespace Game
 			{
 				element.SetActive(false);
 			}
+		}
+	
+		/// <summary>
+		/// The GUI elements that fade, with the alpha each fades in to.
+		/// </summary>
+		protected readonly Dictionary<GUIElement, float> FadeRegistry = new Dictionary<GUIElement, float>();
+
+		/// <summary>
+		/// The alpha each fading element is on its way to, a fade step a frame.
+		/// </summary>
+		private readonly Dictionary<GUIElement, float> fadeTargets = new Dictionary<GUIElement, float>();
+
+		/// <summary>
+		/// Fades every element from one share of its alpha to another.
+		/// </summary>
+		public virtual void A(float from, float to)
+		{
+			foreach (GUIElement element in new List<GUIElement>(this.FadeRegistry.Keys))
+			{
+				this.a(element, from, to);
+			}
+		}
+
+		protected void a(GUIElement element, float from, float to)
+		{
+			SetAlpha(element, from * this.FadeRegistry[element]);
+			this.fadeTargets[element] = to * this.FadeRegistry[element];
+		}
+
+		/// <summary>
+		/// Fades the element in.
+		/// </summary>
+		protected void a(GUIElement element)
+		{
+			this.fadeTargets[element] = this.FadeRegistry[element];
+		}
+
+		/// <summary>
+		/// Fades the element out.
+		/// </summary>
+		protected void A(GUIElement element)
+		{
+			this.fadeTargets[element] = 0f;
+		}
+
+		private static float Alpha(GUIElement element)
+		{
+			GUITexture texture = element as GUITexture;
+			return texture != null ? texture.color.a : ((GUIText)element).material.color.a;
+		}
+
+		private static void SetAlpha(GUIElement element, float alpha)
+		{
+			GUITexture texture = element as GUITexture;
+			if (texture != null)
+			{
+				texture.color.a = alpha;
+				return;
+			}
+			Material material = ((GUIText)element).material;
+			Color color = material.color;
+			color.a = alpha;
+			material.color = color;
 		}
 	}
 }

@@ -33,6 +33,7 @@ namespace Game
 
         public virtual void Update()
         {
+            this.OnTick();
             this.DispatchTouches();
         }
 
