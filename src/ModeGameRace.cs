@@ -243,17 +243,18 @@ public class ModeGameRace : ModeRace
 		header.awO = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location;
 		RaceGhostData run = new RaceGhostData(Racing.RaceData.DataType.DATATYPE_TRAINING, 0, header, null, this.skiDef, this.CurrentGameMode);
 		run.raceData.Add(new RaceLapData());
-		// A replay plays a copy of the recorded run (the recording itself is read from its start).
+		// A replay plays a copy of the recorded run, as a ghost skis a copy of its run: the skier
+		// records its own times, RaceInfo keeps the run's for the HUD and the results.
 		if (this.IsReplay && this.replayData != null)
 		{
-			RaceGhostData.TryLoad(this.replayData.CreateSerializedString(), out run);
+			run = CopyOf(this.replayData);
 		}
 		this.RaceWorld.CreateSkier(run, false);
 		if (this.showGhosts || this.showGhostLine)
 		{
 			foreach (Appearance.RaceInfo.SkierData ghost in this.RaceInfo.skierDataList)
 			{
-				int index = this.RaceWorld.CreateSkier(ghost.data, true);
+				int index = this.RaceWorld.CreateSkier(CopyOf(ghost.data), true);
 				if (index > 0)
 				{
 					this.RaceWorld.GetSkiers()[index].isOnlyLine = !this.showGhosts;
@@ -314,6 +315,13 @@ public class ModeGameRace : ModeRace
 	private Replay.RaceRankInfo replayRankInfo;
 
 	private bool singleGhostReplay;
+
+	private static RaceGhostData CopyOf(RaceGhostData data)
+	{
+		RaceGhostData copy;
+		RaceGhostData.TryLoad(data.CreateSerializedString(), out copy);
+		return copy;
+	}
 
 	public void SetReplayData(RaceGhostData data, Replay.RaceRankInfo rankInfo)
 	{

@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Appearance;
+using Magic.Game.Common.User;
+using UnityEngine;
+using Xunit;
+
+public class GhostTests
+{
+    private static EngineHost.DrawItem Drawn(string text)
+    {
+        return EngineHost.Screen.LastOrDefault(item => item.Text == text);
+    }
+
+    /// <summary>
+    /// From the main menu to the start menu of Lauberhorn (Track01), its buttons drawn.
+    /// </summary>
+    private static void ToStartMenu(GameHost host)
+    {
+        host.Reach<StateGameMenuMain>();
+        Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Play") != null), EngineHost.ScreenText());
+        EngineHost.Press("Play");
+        host.Reach<StateGameMenuModeSelection>(3);
+        EngineHost.RunFrame();
+        Assert.True(EngineHost.Press("Lauberhorn"));
+        Assert.True(host.RunUntil(() => Drawn("Start") != null), EngineHost.ScreenText());
+    }
+
+    /// <summary>
+    /// Starts the race with the button of that text, goes off on a touch and skis to the finish screen.
+    /// </summary>
+    private static StateGameRaceFinished Race(GameHost host, string start = "Start")
+    {
+        Assert.True(EngineHost.Press(start));
+        host.Reach<StateGameRaceRacing>(30);
+        EngineHost.RunFrames(30);
+        EngineHost.Click(600, 300);
+        return host.Reach<StateGameRaceFinished>(2000);
+    }
+
+    private static XmlGameOfflineProfile.GhostDataPair TrainingGhost()
+    {
+        State.FetchOrCreate<OfflineProfileManager>().Load();
+        return ((XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().CurrentProfile).GetTrainingGhost("Track01", Weather.SUN, GameMode.DEFAULT);
+    }
+
+    /// <summary>
+    /// The server stand-in on a free port with the player's account, and the game's ServerURL (and the
+    /// sponsored start's CreditURL) pointing there.
+    /// </summary>
+    private static GameServer StartServer(string folder, out int port)
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        GameServer server = new GameServer(port, folder);
+        server.Start();
+        server.Register("Racer_1", "secret");
+        return server;
+    }
+
+    /// <summary>
+    /// The save of a player logged in as Racer_1 (as the profile's login leaves it), with the server's
+    /// addresses.
+    /// </summary>
+    private static void LogIn(GameServer server, int port)
+    {
+        string url = "http://localhost:" + port;
+        ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).ServerURL = url;
+        State.FetchOrCreate<ProfileManager>().Config.CreditURL = url + "/oc21m/get3TC.php";
+        State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname = "Racer_1";
+        State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Nickname = "Racer_1";
+        State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Token = server.Login("Racer_1", "secret").Split('=')[2];
+        State.FetchOrCreate<OfflineProfileManager>().save();
+        PlayerPrefs.SetString("password", "secret");
+    }
+
+    // Job 1: a finished run is kept as its ghost, Base64 protobuf of version 5, which reads back with
+    // its time; a broken string and a ghost without a version (below 1) are refused.
+    [Fact]
+    public void FinishedRunIsKeptAsGhostDataOfVersionFive()
+    {
+        using (GameHost host = new GameHost())
+        {
+            ToStartMenu(host);
+            Race(host);
+            XmlGameOfflineProfile.GhostDataPair pair = TrainingGhost();
+            RaceGhostData ghost;
+            Assert.True(RaceGhostData.TryLoad(pair.Data, out ghost));
+            Assert.Equal(5, ghost.Version);
+            Assert.Equal(pair.Time, ghost.TotalFinalTime());
+            Assert.Equal(State.FetchOrCreate<ModeGameRace>().RaceWorld.getLiveSkier().Race.TotalFinalTime(), pair.Time);
+            Assert.Equal("Track01", ghost.Settings.track);
+            Assert.True(ghost.FirstLap.raceData.eventCount() > 0);
+
+            Assert.False(RaceGhostData.TryLoad("not a ghost", out ghost));
+            using (MemoryStream unversioned = new MemoryStream())
+            {
+                ProtoBuf.Serializer.Serialize(unversioned, new RaceGhostData());
+                Assert.False(RaceGhostData.TryLoad(Convert.ToBase64String(unversioned.ToArray()), out ghost));
+            }
+            Assert.Contains(EngineHost.Log, l => l.Contains("CreateFromString wrong version: 0"));
+        }
+    }
+
+    // Job 2: the own best run is kept per profile, mode, track and weather; the next start races it
+    // (ghost skier on the slope, its times on the HUD at the checkpoints); the ghost options delete it.
+    [Fact]
+    public void OwnBestRunIsRacedOnTheNextStartAndCanBeDeleted()
+    {
+        using (GameHost host = new GameHost())
+        {
+            ToStartMenu(host);
+            Race(host);
+            XmlGameOfflineProfile.GhostDataPair pair = TrainingGhost();
+            Assert.Equal("Track01", pair.Track);
+            Assert.Equal(Weather.SUN, pair.Weather);
+            Assert.Equal(GameMode.DEFAULT, pair.GameMode);
+
+            Assert.True(host.RunUntil(() => Drawn("Back") != null, 400));
+            EngineHost.Press("Back");
+            Assert.True(host.RunUntil(() => Drawn("Start") != null));
+            Assert.True(EngineHost.Press("Start"));
+            host.Reach<StateGameRaceRacing>(30);
+            EngineHost.RunFrame();
+            ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
+            Assert.Equal(2, race.RaceWorld.GetSkiers().Count);
+            Assert.NotNull(GameObject.Find("SkierGhost_1"));
+            EngineHost.RunFrames(30);
+            EngineHost.Click(600, 300);
+            MobileHud hud = (MobileHud)State.FetchOrCreate<Hud>();
+            Assert.True(host.RunUntil(() => hud.LabelGhost.IsVisible, 600));
+            Assert.StartsWith("DefaultUser ", hud.LabelGhost.Text);
+            host.Reach<StateGameRaceFinished>(2000);
+
+            Assert.True(host.RunUntil(() => Drawn("Back") != null, 400));
+            EngineHost.Press("Back");
+            Assert.True(host.RunUntil(() => Drawn("Ghost") != null));
+            EngineHost.Press("Ghost");
+            StateGameMobileRaceGhostTraining options = host.Reach<StateGameMobileRaceGhostTraining>(3);
+            Assert.True(options.ButtonDelete.Enabled);
+            EngineHost.RunFrame();
+            Assert.True(EngineHost.Press("Delete my ghost"));
+            Assert.Null(TrainingGhost());
+            Assert.False(options.ButtonReplayOwnGhost.Enabled);
+        }
+    }
+}
