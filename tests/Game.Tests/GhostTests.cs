@@ -149,4 +149,64 @@ public class GhostTests
             Assert.False(options.ButtonReplayOwnGhost.Enabled);
         }
     }
+
+    /// <summary>
+    /// Replaces the text of the field with text, typed as a player does (select it, go to the end, erase).
+    /// </summary>
+    private static void TypeInto(Magic.Gui.Unity.Controls.TextInput field, string text)
+    {
+        EngineHost.Click(field.Bounds.x + field.Bounds.width / 2, field.Bounds.y + field.Bounds.height / 2);
+        EngineHost.Key(KeyCode.End);
+        EngineHost.Type(new string('\b', field.Text.Length) + text);
+    }
+
+    // Job 3: the ghost options (from the start menu) switch ghost and line, cycle the auto-ghost mode with
+    // its nick or M:SS.mmm field and take the ghost offset; leaving saves them in the user config. A time
+    // that is not M:SS with up to three decimals keeps the one before.
+    [Fact]
+    public void GhostOptionsAreSavedInTheUserConfig()
+    {
+        using (GameHost host = new GameHost())
+        {
+            ToStartMenu(host);
+            EngineHost.Press("Ghost");
+            StateGameMobileRaceGhostTraining options = host.Reach<StateGameMobileRaceGhostTraining>(3);
+            EngineHost.RunFrame();
+            Assert.True(EngineHost.Press("Ghost: skier"));
+            foreach (string mode in new[] { "off", "the leader", "the next better", "my best" })
+            {
+                Assert.True(EngineHost.Press("Auto ghost: " + mode));
+            }
+            TypeInto(options.TextInputGhostDetail, "Rival_2");
+            Assert.True(EngineHost.Press("Auto ghost: nickname"));
+            Assert.Equal("0:00.000", options.TextInputGhostDetail.Text);
+            TypeInto(options.TextInputGhostDetail, "1:23.456");
+            TypeInto(options.TextInputGhostOffset, "250");
+            Assert.True(EngineHost.Press("Back"));
+            Assert.True(host.RunUntil(() => !options.IsAttached(), 5));
+
+            XmlGameUserConfig config = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
+            Assert.False(config.ShowGhost);
+            Assert.True(config.ShowGhostLine);
+            Assert.Equal("TIME", config.GhostAutoChange);
+            Assert.Equal("Rival_2", config.GhostAutoNick);
+            Assert.Equal(83456, config.GhostAutoTime);
+            Assert.Equal(250, config.GhostOffset);
+            Assert.Contains("GhostAutoTime=\"83456\"", File.ReadAllText(Path.Combine(host.Save, "UserConfig.xml")));
+
+            foreach (string malformed in new[] { "1:23.4567", "1:2x.456" })
+            {
+                EngineHost.RunFrame();
+                EngineHost.Press("Ghost");
+                host.Reach<StateGameMobileRaceGhostTraining>(3);
+                EngineHost.RunFrame();
+                Assert.NotNull(Drawn("Ghost: line"));
+                Assert.Equal("1:23.456", options.TextInputGhostDetail.Text);
+                TypeInto(options.TextInputGhostDetail, malformed);
+                EngineHost.Press("Back");
+                Assert.True(host.RunUntil(() => !options.IsAttached(), 5));
+                Assert.Equal(83456, config.GhostAutoTime);
+            }
+        }
+    }
 }
