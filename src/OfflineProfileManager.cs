@@ -53,7 +53,16 @@ public class OfflineProfileManager : State
 	{
 		get
 		{
-			return this.Config.ProfilList.Find(profile => profile.IsDefaultProfile);
+			XmlOfflineProfile defaultProfile = this.Config.ProfilList.Find(profile => profile.IsDefaultProfile);
+			// Once the player has a nickname of his own, the default user's profile is made again
+			// for the runs that are kept there.
+			if (defaultProfile == null)
+			{
+				defaultProfile = (XmlOfflineProfile)Activator.CreateInstance(AppGlobals.GetLeafType(typeof(XmlOfflineProfile)));
+				defaultProfile.Nickname = "DefaultUser";
+				this.Config.ProfilList.Add(defaultProfile);
+			}
+			return defaultProfile;
 		}
 	}
 

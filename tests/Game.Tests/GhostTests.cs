@@ -4,6 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Appearance;
+using Game;
+using Racing;
 using Magic.Game.Common.User;
 using UnityEngine;
 using Xunit;
@@ -207,6 +209,76 @@ public class GhostTests
                 Assert.True(host.RunUntil(() => !options.IsAttached(), 5));
                 Assert.Equal(83456, config.GhostAutoTime);
             }
+        }
+    }
+
+    /// <summary>
+    /// A run of Track01 as another player's game uploads it: the record and the ghost (at that location).
+    /// </summary>
+    private static void Upload(GameServer server, string nick, string password, int time, int location)
+    {
+        server.Register(nick, password);
+        RaceGhostData ghost = new RaceGhostData(RaceData.DataType.DATATYPE_TRAINING, 0, new ReplayHeader { nick = nick, awO = location }, null, new RaceKey(GameMode.DEFAULT, "Track01", Weather.SUN), GameMode.DEFAULT);
+        ghost.raceData.Add(new RaceLapData());
+        string key = ghost.Settings.ToMessage();
+        Assert.Equal("1", server.Upload(password + "|19|" + nick + "|" + key + "|261214|1000|1|2|3|4|5|" + time + "|0", ghost.CreateSerializedString()));
+    }
+
+    private static Magic.Gui.Unity.Controls.Canvas Row(StateGameRaceRanking ranking, string name)
+    {
+        return ranking.CanvasRanking.GetSubviews().OfType<Magic.Gui.Unity.Controls.Canvas>()
+            .First(row => row.GetControlById<Magic.Gui.Unity.Controls.Label>("LabelName").Text == name);
+    }
+
+    // Job 5: offline the Ranking tab shows the player against the training ghost; logged in, the finished
+    // run is uploaded and the tab shows the server's top ten ("user=top=type") with the player's row
+    // highlighted and each skier's flag; the web ranking button opens the server's page in the web view.
+    [Fact]
+    public void FinishedRunIsUploadedAndRankedWithTheServersTopTen()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
+        int port;
+        GameServer server = StartServer(folder, out port);
+        try
+        {
+            Upload(server, "Rival_A", "a", 30000, 2);
+            Upload(server, "Rival_B", "b", 40000, 3);
+            using (GameHost host = new GameHost())
+            {
+                ToStartMenu(host);
+                Race(host);
+                Assert.True(host.RunUntil(() => Drawn("Ranking") != null, 400));
+                EngineHost.Press("Ranking");
+                StateGameRaceRanking ranking = host.Reach<StateGameRaceRanking>(3);
+                EngineHost.RunFrame();
+                Assert.NotNull(Drawn("Training Lauberhorn"));
+                Assert.NotNull(Drawn("DefaultUser"));
+                Assert.False(ranking.ButtonWebRanking.IsVisible);
+
+                LogIn(server, port);
+                EngineHost.Press("Back");
+                Assert.True(host.RunUntil(() => Drawn("Start") != null));
+                int time = Race(host).IsAttached() ? State.FetchOrCreate<ModeGameRace>().RaceWorld.getLiveSkier().Race.TotalFinalTime() : 0;
+                Assert.True(host.RunUntil(() => Drawn("Ranking") != null, 400), string.Join("\n", EngineHost.Log.Skip(EngineHost.Log.Count - 30)));
+                EngineHost.Press("Ranking");
+                Assert.True(host.RunUntil(() => Drawn("Ranking Lauberhorn") != null, 100), EngineHost.ScreenText());
+                Assert.StartsWith(time + "|Racer_1|", server.Ranking("0,Track01,0:Racer_1:1"));
+                Assert.Equal(new[] { "1", "2", "3" }, new[] { "Rival_A", "Racer_1", "Rival_B" }.Select(name => Row(ranking, name).GetControlById<Magic.Gui.Unity.Controls.Label>("LabelRank").Text));
+                Assert.True(Row(ranking, "Racer_1").GetControlById<Magic.Gui.Unity.Controls.Image>("ImageHighlight").IsVisible);
+                Assert.False(Row(ranking, "Rival_A").GetControlById<Magic.Gui.Unity.Controls.Image>("ImageHighlight").IsVisible);
+                Assert.Equal("0:30.000", Row(ranking, "Rival_A").GetControlById<Magic.Gui.Unity.Controls.Label>("LabelResult").Text);
+                Assert.Contains("<Gui/Textures/Avatar/Flag/at.png>", EngineHost.ScreenText());
+                Assert.Contains("<Gui/Textures/Avatar/Flag/de.png>", EngineHost.ScreenText());
+
+                Assert.True(EngineHost.Press("Web ranking"));
+                Assert.Contains("/oc/ranking.php?data=0,Track01,0,", WebView.OpenedUrls.Last());
+                Assert.EndsWith(":Racer_1:1", WebView.OpenedUrls.Last());
+            }
+        }
+        finally
+        {
+            server.Stop();
+            Directory.Delete(folder, true);
         }
     }
 }
