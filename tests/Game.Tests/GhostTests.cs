@@ -215,13 +215,13 @@ public class GhostTests
     /// <summary>
     /// A run of Track01 as another player's game uploads it: the record and the ghost (at that location).
     /// </summary>
-    private static void Upload(GameServer server, string nick, string password, int time, int location)
+    private static void Upload(GameServer server, string nick, string password, int time, int location, string ghostData = null)
     {
         server.Register(nick, password);
         RaceGhostData ghost = new RaceGhostData(RaceData.DataType.DATATYPE_TRAINING, 0, new ReplayHeader { nick = nick, awO = location }, null, new RaceKey(GameMode.DEFAULT, "Track01", Weather.SUN), GameMode.DEFAULT);
         ghost.raceData.Add(new RaceLapData());
         string key = ghost.Settings.ToMessage();
-        Assert.Equal("1", server.Upload(password + "|19|" + nick + "|" + key + "|261214|1000|1|2|3|4|5|" + time + "|0", ghost.CreateSerializedString()));
+        Assert.Equal("1", server.Upload(password + "|19|" + nick + "|" + key + "|261214|1000|1|2|3|4|5|" + time + "|0", ghostData ?? ghost.CreateSerializedString()));
     }
 
     private static Magic.Gui.Unity.Controls.Canvas Row(StateGameRaceRanking ranking, string name)
@@ -273,6 +273,56 @@ public class GhostTests
                 Assert.True(EngineHost.Press("Web ranking"));
                 Assert.Contains("/oc/ranking.php?data=0,Track01,0,", WebView.OpenedUrls.Last());
                 Assert.EndsWith(":Racer_1:1", WebView.OpenedUrls.Last());
+            }
+        }
+        finally
+        {
+            server.Stop();
+            Directory.Delete(folder, true);
+        }
+    }
+
+    // Job 4: with an auto-ghost mode set, a logged-in race start asks the server (autoghost.php) for a
+    // ghost, FIRST the leader's, keeps it as the training ghost and races it on the next start.
+    [Fact]
+    public void AutoGhostIsDownloadedAndRacedOnTheNextStart()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
+        int port;
+        GameServer server = StartServer(folder, out port);
+        try
+        {
+            using (GameHost host = new GameHost())
+            {
+                ToStartMenu(host);
+                Race(host);
+                string leaderGhost = TrainingGhost().Data;
+                Upload(server, "Rival_A", "a", 30000, 2, leaderGhost);
+                LogIn(server, port);
+                ((XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().CurrentProfile).RemoveTrainingGhost("Track01", Weather.SUN, GameMode.DEFAULT);
+                State.FetchOrCreate<OfflineProfileManager>().save();
+                ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).GhostAutoChange = "FIRST";
+
+                Assert.True(host.RunUntil(() => Drawn("Back") != null, 400));
+                EngineHost.Press("Back");
+                Assert.True(host.RunUntil(() => Drawn("Start") != null));
+                Assert.True(EngineHost.Press("Start"));
+                host.Reach<StateGameRaceRacing>(30);
+                EngineHost.RunFrames(3);
+                Assert.Equal(1, State.FetchOrCreate<ModeGameRace>().RaceWorld.GetSkiers().Count);
+                XmlGameOfflineProfile.GhostDataPair pair = TrainingGhost();
+                Assert.Equal(30000, pair.Time);
+                Assert.Equal(leaderGhost, pair.Data);
+
+                EngineHost.Click(600, 300);
+                host.Reach<StateGameRaceFinished>(2000);
+                Assert.True(host.RunUntil(() => Drawn("Back") != null, 400));
+                EngineHost.Press("Back");
+                Assert.True(host.RunUntil(() => Drawn("Start") != null));
+                Assert.True(EngineHost.Press("Start"));
+                host.Reach<StateGameRaceRacing>(30);
+                EngineHost.RunFrame();
+                Assert.Equal(2, State.FetchOrCreate<ModeGameRace>().RaceWorld.GetSkiers().Count);
             }
         }
         finally
