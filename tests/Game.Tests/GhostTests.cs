@@ -331,4 +331,70 @@ public class GhostTests
             Directory.Delete(folder, true);
         }
     }
+
+    // Job 6: from the finish (and from the pause) the run plays again from its recorded stream, with the
+    // replay HUD; its speed buttons and keys step the replay speed (0.125x to 8x) and the replayed run ends
+    // in the recorded time, without being kept or uploaded.
+    [Fact]
+    public void RunIsReplayedFromItsStreamAtTheChosenSpeed()
+    {
+        using (GameHost host = new GameHost())
+        {
+            ToStartMenu(host);
+            Race(host);
+            ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
+            int time = race.RaceWorld.getLiveSkier().Race.TotalFinalTime();
+            Assert.True(host.RunUntil(() => Drawn("Replay") != null, 400));
+            EngineHost.Press("Replay");
+            host.Reach<StateGameRaceRacing>(30);
+            EngineHost.RunFrames(3);
+            Assert.True(race.IsReplay);
+            Assert.IsType<Game.ReplayHud>(State.FetchOrCreate<Hud>().InputView);
+            Assert.NotNull(GameObject.Find("Replay"));
+            Assert.NotNull(Drawn("1x"));
+
+            EngineHost.Click(Screen.width - 20, 20);
+            EngineHost.RunFrame();
+            Assert.NotNull(Drawn("2x"));
+            Assert.Equal(2f, Time.timeScale);
+            for (int i = 0; i < 4; i++)
+            {
+                EngineHost.Click(Screen.width - 20, 20);
+            }
+            EngineHost.RunFrame();
+            Assert.NotNull(Drawn("8x"));
+            for (int i = 0; i < 7; i++)
+            {
+                EngineHost.Key(KeyCode.Minus);
+            }
+            EngineHost.RunFrame();
+            Assert.NotNull(Drawn("0.125x"));
+            EngineHost.Click(Screen.width - 20, 20);
+            EngineHost.Click(Screen.width - 20, 20);
+            EngineHost.Click(Screen.width - 20, 20);
+
+            host.Reach<StateGameRaceFinished>(2000);
+            Assert.Equal(time, race.RaceWorld.getLiveSkier().Race.TotalFinalTime());
+            Assert.Equal(time, TrainingGhost().Time);
+            Assert.DoesNotContain(EngineHost.Log, l => l.Contains("asynchron"));
+
+            Assert.True(host.RunUntil(() => Drawn("Back") != null, 400));
+            EngineHost.Press("Back");
+            Assert.True(host.RunUntil(() => Drawn("Start") != null));
+            Assert.True(EngineHost.Press("Start"));
+            host.Reach<StateGameRaceRacing>(30);
+            EngineHost.RunFrames(30);
+            EngineHost.Click(600, 300);
+            EngineHost.RunFrames(200);
+            Assert.False(race.IsReplay);
+            Assert.True(EngineHost.Press("II"));
+            EngineHost.RunFrames(2);
+            Assert.True(EngineHost.Press("Replay"));
+            Assert.True(host.RunUntil(() => race.IsReplay && Drawn("1x") != null, 60));
+            // The replay of a paused run stops where the pause was.
+            Assert.True(host.RunUntil(() => ((Cameras.SkierBase)race.RaceWorld.getLiveSkier()).GetStatus() == Cameras.SkierBase.SkierStatus.STOPPED, 600));
+            Assert.InRange(race.RaceWorld.getLiveSkier().currentFrame, 150, 210);
+            Assert.DoesNotContain(EngineHost.Log, l => l.Contains("asynchron"));
+        }
+    }
 }
