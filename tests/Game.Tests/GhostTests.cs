@@ -397,4 +397,55 @@ public class GhostTests
             Assert.DoesNotContain(EngineHost.Log, l => l.Contains("asynchron"));
         }
     }
+
+    // Job 7: the sponsored start asks the server for the player's credit: with tries left the toast
+    // tells them and the race starts sponsored (its upload uses a try and goes to ranking 2); with none
+    // left, without credit or with a wrong token only the toast shows.
+    [Fact]
+    public void SponsoredStartAsksTheServerForTheCredit()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
+        int port;
+        GameServer server = StartServer(folder, out port);
+        string credits = Path.Combine(folder, "credits", "Racer_1");
+        File.WriteAllText(credits, "500 1");
+        try
+        {
+            using (GameHost host = new GameHost())
+            {
+                ToStartMenu(host);
+                LogIn(server, port);
+                Race(host, "Sponsored start");
+                Assert.Equal(500, State.FetchOrCreate<ModeGameRace>().credit3TC);
+                Assert.True(host.RunUntil(() => State.FetchOrCreate<StateGameRaceFinished>().rankingType == "2", 50));
+                Assert.Equal("500 0", File.ReadAllText(credits));
+                Assert.StartsWith(State.FetchOrCreate<ModeGameRace>().RaceWorld.getLiveSkier().Race.TotalFinalTime() + "|Racer_1|", server.Ranking("0,Track01,0:Racer_1:2"));
+
+                Assert.True(host.RunUntil(() => Drawn("Back") != null, 400));
+                EngineHost.Press("Back");
+                Assert.True(host.RunUntil(() => Drawn("Start") != null));
+                foreach (string toast in new[] { "Sponsored start 0", "Sponsored start: no credit", "Sponsored start: please log in" })
+                {
+                    if (toast.EndsWith("credit"))
+                    {
+                        File.Delete(credits);
+                    }
+                    else if (toast.EndsWith("log in"))
+                    {
+                        State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Token = "stolen";
+                    }
+                    Assert.True(EngineHost.Press("Sponsored start"));
+                    EngineHost.RunFrames(2);
+                    Assert.NotNull(Drawn(toast));
+                    Assert.False(State.FetchOrCreate<StateGameRaceRacing>().IsAttached());
+                    Assert.Equal(0, State.FetchOrCreate<ModeGameRace>().credit3TC);
+                }
+            }
+        }
+        finally
+        {
+            server.Stop();
+            Directory.Delete(folder, true);
+        }
+    }
 }
