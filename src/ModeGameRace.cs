@@ -247,7 +247,14 @@ public class ModeGameRace : ModeRace
 		{
 			foreach (Appearance.RaceInfo.SkierData ghost in this.RaceInfo.skierDataList)
 			{
-				int index = this.RaceWorld.CreateSkier(ghost.data, true);
+				// The ghost skis a copy of its recording: RaceInfo keeps the recorded times, which the
+				// skier's run records anew.
+				RaceGhostData copy;
+				if (!RaceGhostData.TryLoad(ghost.data.CreateSerializedString(), out copy))
+				{
+					continue;
+				}
+				int index = this.RaceWorld.CreateSkier(copy, true);
 				if (index > 0)
 				{
 					this.RaceWorld.GetSkiers()[index].isOnlyLine = !this.showGhosts;
