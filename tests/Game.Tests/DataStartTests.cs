@@ -169,7 +169,7 @@ public class DataStartTests
         {
             host.Reach<StateGameMenuMain>();
             Assert.Equal("http://localhost:8080", ((XmlGameUserConfig)ConfigLoader.B<XmlUserConfig>()).ServerURL);
-            Assert.Null(ConfigLoader.B<XmlGameMiniModes>());
+            Assert.Equal("Track01", ConfigLoader.B<XmlGameMiniModes>().TimeAttack[0].TrackName);
             XmlGameEdition edition = (XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition;
             Assert.Same(edition, State.FetchOrCreate<ApplicationArguments>().Edition);
             Assert.False(edition.IsParallelTrack("Track01"));
