@@ -29,7 +29,9 @@ public static class RaceLevel
         GameObject world = new GameObject("World");
         world.SetActive(false);
         GameObject camera = Child(world, "Camera");
-        Child(camera, "Lens").AddComponent<Camera>();
+        GameObject lens = Child(camera, "Lens");
+        lens.AddComponent<Camera>();
+        lens.AddComponent<MobileTiltCam>();
         camera.AddComponent<SmoothFollowGame>();
         camera.AddComponent<FirstPersonCam>();
         camera.AddComponent<SmoothLookAtGame>();

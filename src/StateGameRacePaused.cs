@@ -121,7 +121,7 @@ public class StateGameRacePaused : StateGameMenuBar
     /// </summary>
     public override void ConsumeBackKey(ref bool handled)
     {
-        // The menu key is ignored unless azb is set, and is then left unhandled for others.
+        // The menu key is ignored while the menu bar is hidden, and is then left unhandled for others.
         if (!CanvasMenuBar.IsVisible)
         {
             return;

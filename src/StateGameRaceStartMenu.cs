@@ -114,7 +114,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	
 	public override void ConsumeBackKey(ref bool handled)
 	{
-		// Acts only when the menu bar canvas fires on release.
+		// Acts only while the menu bar is shown.
 		if ( !CanvasMenuBar.IsVisible )
 			return;
 		
