@@ -5,59 +5,23 @@ using Appearance;
 using Cameras;
 using Game;
 using Magic.Game.Common.User;
-using RaceControls;
 using UnityEngine;
 using Xunit;
 
 public class RaceTests
 {
-    /// <summary>Drives the race each frame as the race mode does: the live skier's controls are recorded for
-    /// its frame, then the world steps.</summary>
-    private sealed class RaceDriver : MonoBehaviour
-    {
-        public RaceWorld World;
-
-        public void Update()
-        {
-            SkierPhysic live = World.getLiveSkier();
-            State.FetchOrCreate<ModeGameRace>().LiveControls.Update(ref live.Race.FirstLap.raceData, live.currentFrame);
-            World.Update();
-        }
-    }
-
-    /// <summary>A new recording (one lap on lane 0) with the race's settings.</summary>
     private static RaceGhostData NewRun(GameMode mode)
     {
-        RaceGhostData data = new RaceGhostData();
-        data.raceData.Add(new RaceLapData());
-        data.SetSettings(new RaceKey(mode, "Track01", Weather.SUN));
-        return data;
+        return RaceLevel.NewRun("Track01", mode, Weather.SUN);
     }
 
-    /// <summary>The race as the race mode sets it up: the level, the world, the live skier and the ghosts, the
-    /// live controls, the skiers started and the camera free; frames then drive it.</summary>
+    /// <summary>The game at its menu, then the race set up on Track01 as the race mode does.</summary>
     private static RaceWorld StartRace(GameHost host, GameMode mode, params RaceGhostData[] ghosts)
     {
         host.Reach<StateGameMenuMain>();
-        ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
-        race.CurrentTrackName = "Track01";
-        race.CurrentWeather = Weather.SUN;
-        race.CurrentGameMode = mode;
-        Application.LoadLevel("Track01");
-        RaceWorld world = new RaceWorld("Track01", mode);
-        race.RaceWorld = world;
-        world.InitPhysicTrack();
-        world.InitWorld(GameObject.Find("World"));
-        Assert.Equal(0, world.CreateSkier(NewRun(mode), false));
-        foreach (RaceGhostData ghost in ghosts)
-        {
-            Assert.True(world.CreateSkier(ghost, true) > 0);
-        }
-        race.LiveControls = new ControlSchemeSelector();
-        world.StartSkiers();
-        new GameObject("Driver").AddComponent<RaceDriver>().World = world;
-        EngineHost.RunFrame();
-        world.SetCameraLocked(true);
+        RaceWorld world = RaceLevel.StartRace("Track01", mode, Weather.SUN, ghosts);
+        Assert.NotNull(world);
+        Assert.Equal(1 + ghosts.Length, world.GetSkiers().Count);
         return world;
     }
 
