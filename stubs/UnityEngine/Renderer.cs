@@ -17,19 +17,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SkinQuality
-	{
-		Auto = 0,
-		Bone1 = 1,
-		Bone2 = 2,
-		Bone4 = 4,
-	}
-
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public SkinQuality quality { get; set; }
-	}
-
 	public class MeshRenderer : Renderer
 	{
 	}
