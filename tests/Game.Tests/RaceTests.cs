@@ -314,7 +314,10 @@ public class RaceTests
 
             TargetCameraBase follow = world.CameraObject.GetComponent<SmoothFollowGame>();
             TargetCameraBase crashCam = world.CameraObject.GetComponent<SmoothLookAtGame>();
+            GhostAlphaBlender blender = ghostModel.GetComponent<GhostAlphaBlender>();
             EngineHost.Tilt(new Vector3(0.5f, 0f, 0f));
+            Assert.True(host.RunUntil(() => blender.Alpha > 0.2f && blender.Alpha < 0.8f, 100), "fading");
+            Assert.True(ghostModel.GetComponent<Renderer>().enabled);
             Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.CRASHING, 200));
             EngineHost.Tilt(Vector3.zero);
             host.RunUntil(() => false, 2);
