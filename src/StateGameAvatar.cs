@@ -1049,8 +1049,12 @@ public partial class StateGameAvatar : State
 
 	public override void OnExit()
 	{
-		// The appearance is saved with force on exit, whether or not it changed.
-		SaveAppearance(true);
+		// Once the preview has loaded, the appearance is saved with force on exit, whether or not it
+		// changed; before, the current appearance is still the empty default.
+		if (IsLoaded)
+		{
+			SaveAppearance(true);
+		}
 		if (loadRoutine != null)
 		{
 			StopCoroutine(loadRoutine);

@@ -94,6 +94,24 @@ public class AvatarTests
         }
     }
 
+    // Leaving before the preview has loaded keeps the saved appearance (nothing was loaded to save).
+    [Fact]
+    public void ClosingBeforeThePreviewLoadedKeepsTheSavedAppearance()
+    {
+        using (GameHost host = new GameHost())
+        {
+            StateGameMenuMain menu = host.Reach<StateGameMenuMain>();
+            Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Credits") != null));
+            string saved = State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings.ToString();
+            StateGameAvatar avatar = State.FetchOrCreate<StateGameAvatar>();
+            menu.Parent.AddChild(avatar);
+            EngineHost.RunFrames(2);
+            avatar.Close();
+            EngineHost.RunFrame();
+            Assert.Equal(saved, State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings.ToString());
+        }
+    }
+
     // Job 2: a chosen item shows on the model; OK keeps it (in the profile), Cancel puts the previous one back.
     [Fact]
     public void ChosenItemShowsOnTheModelOkKeepsItCancelRestores()
