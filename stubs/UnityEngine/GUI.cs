@@ -117,6 +117,13 @@ namespace UnityEngine
                 Record("Texture", position, null, image.name);
         }
 
+        /// <summary>The part texCoords (fractions of the image) of the image, drawn over position.</summary>
+        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)
+        {
+            if (image != null)
+                Record("Texture", position, null, image.name);
+        }
+
         public static bool Button(Rect position, string text)
         {
             return Button(position, new GUIContent(text), skin.button);

@@ -26,7 +26,7 @@ namespace Magic.Gui.Unity.Controls
 
     /// <summary>
     /// The part of the picture that is shown, as fractions of its width and height (all of it by
-    /// default); the shown part keeps its scale, so it covers the same part of the bounds.
+    /// default); it keeps its scale, so it covers the same part of the bounds.
     /// </summary>
     public Rect UnscaledBounds = new Rect(0f, 0f, 1f, 1f);
 
@@ -59,8 +59,8 @@ namespace Magic.Gui.Unity.Controls
       if (this.texture != null)
       {
         Rect shown = this.UnscaledBounds;
-        GUI.DrawTexture(new Rect(this.Bounds.x + (this.Bounds.width * shown.x), this.Bounds.y + (this.Bounds.height * shown.y),
-          this.Bounds.width * shown.width, this.Bounds.height * shown.height), this.texture);
+        GUI.DrawTextureWithTexCoords(new Rect(this.Bounds.x + (this.Bounds.width * shown.x), this.Bounds.y + (this.Bounds.height * shown.y),
+          this.Bounds.width * shown.width, this.Bounds.height * shown.height), this.texture, shown);
       }
     }
   }
