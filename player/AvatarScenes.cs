@@ -28,11 +28,17 @@ public static class AvatarScenes
 
     private static void BuildSkier()
     {
-        XmlGameFreeAvatarItems items = ((XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition).FreeAvatarItems ?? new XmlGameFreeAvatarItems();
         GameObject scene = new GameObject("SkierScene");
         Child(scene, "Camera").AddComponent<Camera>();
         Child(scene, "Light").AddComponent<Light>();
-        GameObject model = Child(scene, "SkierModel");
+        BuildSkierModel(scene);
+    }
+
+    /// <summary>The "SkierModel" below parent (a race level's skier can be the same).</summary>
+    public static GameObject BuildSkierModel(GameObject parent)
+    {
+        XmlGameFreeAvatarItems items = ((XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition).FreeAvatarItems ?? new XmlGameFreeAvatarItems();
+        GameObject model = Child(parent, "SkierModel");
         Material body = new Material(Shader.Find("Dynamic Dress Shader"));
         body.name = "SkierBody";
         body.SetColor("_Color", Color.white);
@@ -56,6 +62,7 @@ public static class AvatarScenes
         skier.AddComponent<Animation>().AddClip(new AnimationClip(), "finish_win");
         skier.AddComponent<SkierStartingNumber>();
         model.AddComponent<SkierSetup>().Models = new[] { Child(model, "Male").transform, Child(model, "Female").transform };
+        return model;
     }
 
     /// <summary>A feature whose variants are blank textures that its switcher puts into the body's "_(Id)Tex".</summary>
