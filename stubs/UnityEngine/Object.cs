@@ -170,7 +170,7 @@ namespace UnityEngine
             return clone;
         }
 
-        /// <summary>Fields (and arrays) of a copied component that pointed into the original hierarchy point into the copy.</summary>
+        /// <summary>Fields of a copied component that pointed into the original hierarchy point into the copy (in arrays too).</summary>
         private static void RemapReferences(Object clone, Dictionary<Object, Object> map)
         {
             if (!(clone is Component) || clone is Transform)
@@ -179,17 +179,20 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()) && f.GetValue(clone) != null)
+                    // Arrays are copied, as serialized fields are, and their objects remapped too.
+                    Array array = f.FieldType.IsArray ? f.GetValue(clone) as Array : null;
+                    if (array != null)
                     {
-                        Array items = (Array)((Array)f.GetValue(clone)).Clone();
-                        for (int i = 0; i < items.Length; i++)
+                        Array copy = (Array)array.Clone();
+                        Object element, mappedElement;
+                        for (int i = 0; i < copy.Length; i++)
                         {
-                            Object item = items.GetValue(i) as Object;
-                            Object mappedItem;
-                            if (!ReferenceEquals(item, null) && map.TryGetValue(item, out mappedItem))
-                                items.SetValue(mappedItem, i);
+                            element = copy.GetValue(i) as Object;
+                            if (!ReferenceEquals(element, null) && map.TryGetValue(element, out mappedElement))
+                                copy.SetValue(mappedElement, i);
                         }
-                        f.SetValue(clone, items);
+                        f.SetValue(clone, copy);
+                        continue;
                     }
                     if (!typeof(Object).IsAssignableFrom(f.FieldType))
                         continue;

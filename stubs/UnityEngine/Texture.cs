@@ -31,11 +31,15 @@ namespace UnityEngine
 
         private Color[] pixels;
 
-        /// <summary>The pixels, row by row from the bottom; a new texture is clear (0, 0, 0, 0).</summary>
+        /// <summary>The pixels, row by row from the bottom; white where nothing was set.</summary>
         public Color[] GetPixels()
         {
             if (this.pixels == null)
+            {
                 this.pixels = new Color[this.width * this.height];
+                for (int i = 0; i < this.pixels.Length; i++)
+                    this.pixels[i] = Color.white;
+            }
             return (Color[])this.pixels.Clone();
         }
 
@@ -65,7 +69,7 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>A new size; the pixels are undefined afterwards (here: clear).</summary>
+        /// <summary>A new size; the pixels are undefined afterwards (here: white).</summary>
         public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
         {
             this.width = width;
