@@ -3,11 +3,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	/// <summary>A material: a shader and the properties set on it (it has a property once one is set); nothing is
-	/// rendered.</summary>
+	/// <summary>A material: its shader (only a name) and, as nothing renders, the properties set on it.</summary>
 	public class Material : Object
 	{
 		private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+
+		public Material()
+		{
+		}
+
+		public Material(Material source)
+		{
+			name = source.name;
+			properties = new Dictionary<string, object>(source.properties);
+		}
 
 		public Material(Shader shader)
 		{
@@ -18,35 +27,40 @@ namespace UnityEngine
 
 		public Color color
 		{
-			get { return this.GetColor("_Color"); }
-			set { this.SetColor("_Color", value); }
+			get { return GetColor("_Color"); }
+			set { SetColor("_Color", value); }
 		}
 
 		public bool HasProperty(string propertyName)
 		{
-			return this.properties.ContainsKey(propertyName);
+			return properties.ContainsKey(propertyName);
 		}
 
-		public Texture GetTexture(string propertyName)
+		public void SetFloat(string propertyName, float value)
 		{
-			object value;
-			return this.properties.TryGetValue(propertyName, out value) ? value as Texture : null;
+			properties[propertyName] = value;
 		}
 
-		public void SetTexture(string propertyName, Texture texture)
+		public void SetColor(string propertyName, Color value)
 		{
-			this.properties[propertyName] = texture;
+			properties[propertyName] = value;
 		}
 
 		public Color GetColor(string propertyName)
 		{
 			object value;
-			return this.properties.TryGetValue(propertyName, out value) && value is Color ? (Color)value : new Color(0f, 0f, 0f, 0f);
+			return properties.TryGetValue(propertyName, out value) && value is Color ? (Color)value : new Color(0f, 0f, 0f, 0f);
 		}
 
-		public void SetColor(string propertyName, Color color)
+		public void SetTexture(string propertyName, Texture value)
 		{
-			this.properties[propertyName] = color;
+			properties[propertyName] = value;
+		}
+
+		public Texture GetTexture(string propertyName)
+		{
+			object value;
+			return properties.TryGetValue(propertyName, out value) ? value as Texture : null;
 		}
 	}
 }
