@@ -14,7 +14,18 @@ public class LevelOfDetail : MonoBehaviour
     public static Transform CameraTransform;
 
     /// <summary>
-    /// The roots of the detail levels, the most detailed first.
+    /// The levels: the object's children, finest first.
     /// </summary>
-    public System.Collections.Generic.List<Transform> LodRoot = new System.Collections.Generic.List<Transform>();
+    public System.Collections.Generic.List<Transform> LodRoot
+    {
+        get
+        {
+            System.Collections.Generic.List<Transform> levels = new System.Collections.Generic.List<Transform>();
+            for (int i = 0; i < this.transform.childCount; i++)
+            {
+                levels.Add(this.transform.GetChild(i));
+            }
+            return levels;
+        }
+    }
 }

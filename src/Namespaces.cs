@@ -10,7 +10,3 @@ namespace Magic.Game.XmlLib
 namespace Magic.Gui.Unity.Text
 {
 }
-
-namespace Game
-{
-}
