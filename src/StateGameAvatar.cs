@@ -996,9 +996,9 @@ public partial class StateGameAvatar : State
 			startingNumberRoutine = null;
 		}
 		// On cancel the saved number is restored, and it is forced only if it differs from the
-		// current one. On OK the current number is applied without force, and the pending delayed
-		// routine is cancelled first so it cannot fire later.
-		SetStartingNumberValue((!cancel) ? CurrentConfig.StartingNumber : SavedConfig.StartingNumber, cancel && SavedConfig.StartingNumber != CurrentConfig.StartingNumber);
+		// current one. On OK the current number is applied with force, since the pending delayed
+		// routine that would have applied it is cancelled first so it cannot fire later.
+		SetStartingNumberValue((!cancel) ? CurrentConfig.StartingNumber : SavedConfig.StartingNumber, !cancel || SavedConfig.StartingNumber != CurrentConfig.StartingNumber);
 	}
 
 	protected virtual void OnSetupComplete()
@@ -1049,8 +1049,12 @@ public partial class StateGameAvatar : State
 
 	public override void OnExit()
 	{
-		// The appearance is saved with force on exit, whether or not it changed.
-		SaveAppearance(true);
+		// Once the preview has loaded, the appearance is saved with force on exit, whether or not it
+		// changed; before, the current appearance is still the empty default.
+		if (IsLoaded)
+		{
+			SaveAppearance(true);
+		}
 		if (loadRoutine != null)
 		{
 			StopCoroutine(loadRoutine);

@@ -41,6 +41,14 @@ namespace UnityEngine
 	}
 
 	/// <summary>A renderer of an animated mesh; without animation its pose is the mesh as it is.</summary>
+	public enum SkinQuality
+	{
+		Auto = 0,
+		Bone1 = 1,
+		Bone2 = 2,
+		Bone4 = 4,
+	}
+
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
