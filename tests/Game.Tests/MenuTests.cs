@@ -69,7 +69,7 @@ public class MenuTests
             Assert.Contains("GameMode=\"MINIMODE_TIMEATTACK\"", saved);
             Assert.Contains("Weather=\"4\"", saved);
 
-            // Track02 has no level here: the race gives up and goes back to the menu.
+            // Track05 has no level: the race gives up and goes back to the menu.
             EngineHost.RunFrames(3);
             Assert.False(race.IsAttached());
             host.Reach<StateGameMenuModeSelection>(3);
