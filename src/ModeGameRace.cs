@@ -220,19 +220,26 @@ public class ModeGameRace : ModeRace
 		}
 	}
 
+	/// <summary>
+	/// The ghosts' racing lines show in the next run.
+	/// </summary>
 	public void a(bool ghostLine)
 	{
 		this.showGhostLine = ghostLine;
 	}
 
-	public void E(bool ghosts)
+	/// <summary>
+	/// The ghosts ski in the next run (this hides the state's input block of the same name).
+	/// </summary>
+	public new void E(bool ghosts)
 	{
 		this.showGhosts = ghosts;
 	}
 
 	/// <summary>
 	/// Builds the skiers of this run on the start: the live skier on a new recording with the race's
-	/// ski, then the ghosts of RaceInfo (only their line, or nothing, as the options say).
+	/// ski, then, when ghosts or their lines show, the ghosts of RaceInfo (the world shows a ghost as its line
+	/// alone as the options say).
 	/// </summary>
 	public void ak()
 	{
@@ -254,11 +261,7 @@ public class ModeGameRace : ModeRace
 				{
 					continue;
 				}
-				int index = this.RaceWorld.CreateSkier(copy, true);
-				if (index > 0)
-				{
-					this.RaceWorld.GetSkiers()[index].isOnlyLine = !this.showGhosts;
-				}
+				this.RaceWorld.CreateSkier(copy, true);
 			}
 		}
 		this.RaceWorld.SetCameraLocked(true);
