@@ -8,6 +8,8 @@ using Magic.Game.Common.Profile;
 using Magic.Gui.Unity.Controls;
 using UnityEngine;
 using Utilities;
+using a;
+using h;
 using Canvas = Magic.Gui.Unity.Controls.Canvas;
 
 /// <summary>Shows player profile, where you can edit nickname, access registration and login or logout.</summary>
@@ -29,16 +31,28 @@ public class StatePlayerProfile : StateGameMenuBar
   private string lastNick;
   private bool inWebView = false;
 
+  public override void OnEnter()
+  {
+    base.OnEnter();
+    SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StatePlayerProfile"));
+    currentProfile = State.FetchOrCreate<ProfileManager>().CurrentProfile;
+    currentOfflineProfile = State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
+    ButtonLogin.OnClick = button => toggleLogin();
+    ButtonRegister.OnClick = button => showRegistration();
+    InitializeMenu();
+    RefreshView();
+  }
+
   protected override void OnRootControlUpdated() {
     base.OnRootControlUpdated();
   }
 
-  public override void ClearState()
+  public override void OnExit()
   {
 
     if (checkNickname())
     {
-      string nick = TextInputEnterNick.I();
+      string nick = TextInputEnterNick.Text;
       if (XmlProfile.IsDefaultNickname(nick))
       {
         // A default nickname is replaced on leaving, e.g. "PLAY_" plus a random file name cut to
@@ -53,12 +67,12 @@ public class StatePlayerProfile : StateGameMenuBar
         PlayerPrefs.SetString("password", null);
       }
     }
-    base.ClearState();
+    base.OnExit();
   }
 
-  public override void HandleMessage(object message, ref bool handled)
+  public override void HandleEvent(object message, ref bool handled)
   {
-    base.HandleMessage(message, ref handled);
+    base.HandleEvent(message, ref handled);
 
     if (message is CultureResolver.languageChange)
     {
@@ -71,7 +85,7 @@ public class StatePlayerProfile : StateGameMenuBar
     base.UpdateOrdered();
     // Content and top bar profile and avatar buttons are hidden while the web view is visible, and
     // restored once when it closes; inWebView keeps this to one switch per change.
-    if (!State.FetchOrCreate<WebViewPluginManager>().au())
+    if (!State.FetchOrCreate<WebViewPluginManager>().IsAttached())
     {
       if (inWebView)
       {
@@ -79,10 +93,10 @@ public class StatePlayerProfile : StateGameMenuBar
 
         CanvasContent.IsVisible = true;
         StateTopBar topBa = State.FetchOrCreate<StateTopBar>();
-        topBa.ButtonProfile.A(true);
-        topBa.ButtonAvatar.A(true);
+        topBa.ButtonProfile.IsVisible = true;
+        topBa.ButtonAvatar.IsVisible = true;
 
-        State.FetchOrCreate<MenuBarManager>().B(this);
+        State.FetchOrCreate<MenuBarManager>().BarStates.Add(this);
       }
     }
     else
@@ -93,10 +107,10 @@ public class StatePlayerProfile : StateGameMenuBar
         CanvasContent.IsVisible = false;
 
         StateTopBar topBa = State.FetchOrCreate<StateTopBar>();
-        topBa.ButtonProfile.A(false);
-        topBa.ButtonAvatar.A(false);
+        topBa.ButtonProfile.IsVisible = false;
+        topBa.ButtonAvatar.IsVisible = false;
 
-        State.FetchOrCreate<MenuBarManager>().a(this);
+        State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
       }
     }
   }
@@ -110,23 +124,23 @@ public class StatePlayerProfile : StateGameMenuBar
 
   protected virtual void RefreshView() {
     string nickname = currentProfile.Player.Nickname;
-    TextInputEnterNick.A(nickname);
-    ImageFlag.A(getFlagTexture());
+    TextInputEnterNick.Text = nickname;
+    ImageFlag.SetImage(getFlagTexture());
 
-    LabelEnterNick.A("Nickname");
-    LabelEnterPass.A("Password");
+    LabelEnterNick.Text = "Nickname";
+    LabelEnterPass.Text = "Password";
     string password = PlayerPrefs.GetString("password", null);
     if (String.IsNullOrEmpty(password))
     {
-      LabelUsername.A(nickname);
-      ButtonLogin.A("Login");
+      LabelUsername.Text = nickname;
+      ButtonLogin.Text = "Login";
     }
     else
     {
-      LabelUsername.A(nickname + " (online)");
-      ButtonLogin.A("Logout");
+      LabelUsername.Text = nickname + " (online)";
+      ButtonLogin.Text = "Logout";
     }
-    ButtonRegister.A("Register");
+    ButtonRegister.Text = "Register";
 
     updateStats();
   }
@@ -154,7 +168,7 @@ public class StatePlayerProfile : StateGameMenuBar
 
   private void showRegistration()
   {
-    this.aK<WebViewPluginManager>().J((State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/oc/register.php");
+    this.PushState<WebViewPluginManager>().J((State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/oc/register.php");
   }
 
   private void toggleLogin()
@@ -180,12 +194,12 @@ public class StatePlayerProfile : StateGameMenuBar
   private void doLogin()
   {
     // The nickname is saved before the login attempt, whatever its result.
-    string nick = TextInputEnterNick.I();
+    string nick = TextInputEnterNick.Text;
     saveNickname(nick);
     
     State.FetchOrCreate<MyStateLogin>().url = (State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL;
     State.FetchOrCreate<MyStateLogin>().nick = nick;
-    State.FetchOrCreate<MyStateLogin>().password = TextInputEnterPass.I();
+    State.FetchOrCreate<MyStateLogin>().password = TextInputEnterPass.Text;
     List<State> bs = State.FetchOrCreate<MenuBarManager>().BarStates;
     if (bs.Count > 0)
     {
@@ -198,7 +212,7 @@ public class StatePlayerProfile : StateGameMenuBar
     }
     State.FetchOrCreate<MyStateLogin>().MyStateLoginCallback = loginResult;
 
-    this.aK<MyStateLogin>();
+    this.PushState<MyStateLogin>();
   }
 
   /// <summary>
@@ -221,13 +235,13 @@ public class StatePlayerProfile : StateGameMenuBar
   private void showToast(string text) {
     StateToast stateToast = State.FetchOrCreate<StateToast>();
     // A toast already showing is closed first so the new text replaces it.
-    if (stateToast.au()) {
-      stateToast.b();
+    if (stateToast.IsAttached()) {
+      stateToast.Close();
     }
     // The toast is shown for 2.5 seconds.
     stateToast.Visiblity = 2.5f;
-    ControlNode.Instance.d(stateToast);
-    stateToast.Text.A(text);
+    ControlNode.Instance.AddChild(stateToast);
+    stateToast.Text.Text = text;
   }
 
   private void saveNickname(string nick) {
@@ -250,7 +264,7 @@ public class StatePlayerProfile : StateGameMenuBar
       else
         flag = edition.Flag;
     }
-    return AssetBundleManager.A((MagicBehaviour) this, "Gui/Textures/Avatar/Flag/" + (flag.Length <= 0 ? "INT" : flag) + ".png", true) as Texture2D;
+    return AssetBundleManager.LoadAsset((MagicBehaviour) this, "Gui/Textures/Avatar/Flag/" + (flag.Length <= 0 ? "INT" : flag) + ".png", true) as Texture2D;
   }
 
   /// <summary>
@@ -261,8 +275,8 @@ public class StatePlayerProfile : StateGameMenuBar
     if (this.labels.Count >= 2) {
       Label label1 = this.labels[0];
       Label label2 = this.labels[1];
-      label1.A(caption);
-      label2.A(value);
+      label1.Text = caption;
+      label2.Text = value;
       label1.IsVisible = true;
       label2.IsVisible = true;
       this.labels.RemoveAt(0);
@@ -306,7 +320,7 @@ public class StatePlayerProfile : StateGameMenuBar
 
   private bool checkNickname()
   {
-    string nick = TextInputEnterNick.I();
+    string nick = TextInputEnterNick.Text;
     bool isMatch = false;
     // Allows 3 to 13 ASCII letters, digits or underscores, and the input must also pass its own
     // length check.

@@ -1,9 +1,5 @@
-// Placeholders for the two screens the top bar opens, until their own issues bring
-// StatePlayerProfile.cs and StateGameAvatar.cs into the build; then this file goes.
-public class StatePlayerProfile : StateGameMenuBar
-{
-}
-
+// Placeholder for the avatar editor the top bar opens, until its own issue brings StateGameAvatar.cs
+// into the build; then this file goes.
 public partial class StateGameAvatar : State
 {
 }

@@ -7,8 +7,8 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     /// <summary>
-    /// A real HTTP request, running in the background (GET, or POST with postData), to this machine
-    /// only: any other host ends at once with an error.
+    /// A real HTTP request (GET, or POST with postData), to this machine only: any other host ends at
+    /// once with an error.
     /// </summary>
     public class WWW : IDisposable
     {
@@ -57,9 +57,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The frame clock here is not real time (frames run as fast as they can), so the first poll
+        /// gives the request the real time it needs, up to 10 s, and the reply is in by the next frame.
+        /// </summary>
         public bool isDone
         {
-            get { return this.request.IsCompleted; }
+            get
+            {
+                ((IAsyncResult)this.request).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(10));
+                return this.request.IsCompleted;
+            }
         }
 
         /// <summary>Null on success, else what went wrong (only once done).</summary>
