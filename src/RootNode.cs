@@ -95,7 +95,8 @@ public class RootNode : ControlNode
             this.AddChild(State.FetchOrCreate<StateInitBackground>());
             this.AddChild(State.FetchOrCreate<StateInitLoad>());
         }
-        if (Input.GetKeyDown(KeyCode.Escape))
+        // While the web view is open, the native view takes the back key (WebViewPluginManager).
+        if (Input.GetKeyDown(KeyCode.Escape) && !State.FetchOrCreate<WebViewPluginManager>().IsAttached())
         {
             bool handled = false;
             this.ConsumeBackKey(ref handled);

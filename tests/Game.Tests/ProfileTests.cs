@@ -1,5 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Magic.Game.Common.Profile;
+using Magic.Gui.Unity.Controls;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +18,147 @@ public class ProfileTests
     private static void StartAtMainMenu(GameHost host)
     {
         host.Reach<StateGameMenuMain>();
-        Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Credits") != null), EngineHost.ScreenText());
+        Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Play") != null), EngineHost.ScreenText());
+    }
+
+    /// <summary>
+    /// The server stand-in on a free port with one account, and the game (its ServerURL pointing there)
+    /// at the player profile, opened with the top bar's Profile button.
+    /// </summary>
+    private static StatePlayerProfile OpenProfile(GameHost host)
+    {
+        StartAtMainMenu(host);
+        EngineHost.Press("Play");
+        host.Reach<StateGameMenuModeSelection>(3);
+        EngineHost.RunFrame();
+        Assert.True(EngineHost.Press("Profile"));
+        StatePlayerProfile profile = host.Reach<StatePlayerProfile>(3);
+        EngineHost.RunFrame();
+        return profile;
+    }
+
+    private static GameServer StartServer(string folder, out int port)
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        GameServer server = new GameServer(port, folder);
+        server.Start();
+        server.Register("Racer_1", "secret");
+        return server;
+    }
+
+    private static void PointAt(string data, int port)
+    {
+        string config = Path.Combine(data, "Bundles", "AppConfig", "UserConfig.xml");
+        File.WriteAllText(config, File.ReadAllText(config).Replace("http://localhost:8080", "http://localhost:" + port));
+    }
+
+    // Job 1: nickname, flag, statistics from the profile; leaving turns the default nickname into
+    // PLAY_xxxxxxxx in the profile and the offline profile.
+    [Fact]
+    public void ProfileShowsStatisticsAndLeavingReplacesTheDefaultNickname()
+    {
+        using (GameHost host = new GameHost())
+        {
+            StartAtMainMenu(host);
+            XmlDictServerSync stats = ((XmlGameProfile)State.FetchOrCreate<ProfileManager>().CurrentProfile).Stats;
+            stats.Set("playtime", 3725);
+            stats.Set("starts", 3);
+            stats.Set("topSpd", 10000);
+            StatePlayerProfile profile = OpenProfile(host);
+            Assert.Equal("DefaultUser", profile.LabelUsername.Text);
+            Assert.Contains(EngineHost.Screen, item => item.Texture == "Gui/Textures/Avatar/Flag/ch.png");
+            Assert.NotNull(Drawn("1h 02m 05s"));
+            Assert.Equal("3", EngineHost.Screen[EngineHost.Screen.IndexOf(Drawn("Starts")) + 1].Text);
+            Assert.NotNull(Drawn("36.00 km/h"));
+
+            EngineHost.Key(KeyCode.Escape);
+            Assert.False(profile.IsAttached());
+            string nick = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname;
+            Assert.Matches("^PLAY_[a-z0-9.]{8}$", nick);
+            Assert.Equal(nick, State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Nickname);
+            Assert.Equal(nick, State.FetchOrCreate<StateTopBar>().LabelNickname.Text);
+        }
+    }
+
+    // Job 2: a wrong password shows the server's refusal, the right one stores password and token and
+    // shows online; Logout clears the password; an empty nickname sends nothing; a changed nickname
+    // clears the password on leaving.
+    [Fact]
+    public void LoginAgainstTheServerAndLogout()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
+        int port;
+        GameServer server = StartServer(folder, out port);
+        try
+        {
+            using (GameHost host = new GameHost(data => PointAt(data, port)))
+            {
+                StatePlayerProfile profile = OpenProfile(host);
+                profile.TextInputEnterNick.Text = "";
+                EngineHost.Press("Login");
+                Assert.False(State.FetchOrCreate<MyStateLogin>().IsAttached());
+
+                profile.TextInputEnterNick.Text = "Racer_1";
+                profile.TextInputEnterPass.Text = "wrong";
+                EngineHost.Press("Login");
+                EngineHost.RunFrames(2);
+                Assert.NotNull(Drawn("Wrong password"));
+                Assert.True(EngineHost.Press("OK"));
+                Assert.Equal("", PlayerPrefs.GetString("password", ""));
+
+                profile.TextInputEnterPass.Text = "secret";
+                EngineHost.Press("Login");
+                EngineHost.RunFrames(2);
+                Assert.NotNull(Drawn("Racer_1 (online)"));
+                Assert.Equal("secret", PlayerPrefs.GetString("password"));
+                Assert.Equal(server.Login("Racer_1", "secret").Split('=')[2], State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Token);
+
+                Assert.True(EngineHost.Press("Logout"));
+                Assert.Equal("", PlayerPrefs.GetString("password"));
+                Assert.NotNull(Drawn("Login"));
+
+                profile.TextInputEnterPass.Text = "secret";
+                EngineHost.Press("Login");
+                EngineHost.RunFrames(2);
+                profile.TextInputEnterNick.Text = "Racer_2";
+                EngineHost.Key(KeyCode.Escape);
+                Assert.Equal("Racer_2", State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname);
+                Assert.Equal("", PlayerPrefs.GetString("password"));
+            }
+        }
+        finally
+        {
+            server.Stop();
+            Directory.Delete(folder, true);
+        }
+    }
+
+    // Job 3: Register opens the server's register page; while it is open the content and the top bar's
+    // buttons are hidden and the profile is out of the menu bar states; closing it brings them back.
+    [Fact]
+    public void RegisterOpensTheServersPageOverTheProfile()
+    {
+        using (GameHost host = new GameHost())
+        {
+            StatePlayerProfile profile = OpenProfile(host);
+            Assert.True(EngineHost.Press("Register"));
+            Assert.Equal("http://localhost:8080/oc/register.php", WebView.OpenedUrls.Last());
+            EngineHost.RunFrame();
+            Assert.False(profile.CanvasContent.IsVisible);
+            Assert.Null(Drawn("Profile"));
+            Assert.Null(Drawn("Avatar"));
+            Assert.DoesNotContain(profile, State.FetchOrCreate<MenuBarManager>().BarStates);
+
+            EngineHost.Key(KeyCode.Escape);
+            EngineHost.RunFrame();
+            Assert.True(profile.IsAttached());
+            Assert.True(profile.CanvasContent.IsVisible);
+            Assert.NotNull(Drawn("Profile"));
+            Assert.Contains(profile, State.FetchOrCreate<MenuBarManager>().BarStates);
+        }
     }
 
     // Job 5: a volume slider stores and applies the volume; another language is stored, the screen
