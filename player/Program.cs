@@ -45,6 +45,7 @@ internal static class Program
         EngineHost.Start(data, save, width, height);
         EngineHost.RegisterScene(InitScene, () => new GameObject("Init").AddComponent<RootNode>());
         AvatarScenes.Register();
+        RaceLevel.Register(data);
         Application.LoadLevel(InitScene);
 
         TextReader input = script != null ? File.OpenText(script) : Console.In;

@@ -69,7 +69,8 @@ public class ProfileTests
             stats.Set("topSpd", 10000);
             StatePlayerProfile profile = OpenProfile(host);
             Assert.Equal("DefaultUser", profile.LabelUsername.Text);
-            Assert.Contains(EngineHost.Screen, item => item.Texture == "Gui/Textures/Avatar/Flag/ch.png");
+            string flag = State.FetchOrCreate<GameArgumentsBase>().Edition.GetLocationFlag(State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location);
+            Assert.Contains(EngineHost.Screen, item => item.Texture == "Gui/Textures/Avatar/Flag/" + flag + ".png");
             Assert.NotNull(Drawn("1h 02m 05s"));
             Assert.Equal("3", EngineHost.Screen[EngineHost.Screen.IndexOf(Drawn("Starts")) + 1].Text);
             Assert.NotNull(Drawn("36.00 km/h"));
