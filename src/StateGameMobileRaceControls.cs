@@ -60,12 +60,12 @@ public class StateGameMobileRaceControls : State
 	/// </summary>
 	public override void OnExit()
 	{
-		if (mode.LiveControls != null)
+		if (controlSelector != null)
 		{
-			bool isOnline = controlSelector.isOnline();
+			bool isOnline = controlSelector.SaveSettings();
 			if (isOnline)
 			{
-				FetchOrCreate<Hud>().setControl(controlSelector.getControl());
+				FetchOrCreate<Hud>().setControl(controlSelector.ResetInitialSent());
 				ControlNode.PostMessage(new ControlsPopup(), true);
 			}
 			if (userWasOnline)
@@ -86,20 +86,22 @@ public class StateGameMobileRaceControls : State
 	{
 		base.OnEnter();
 		mode = FetchOrCreate<ModeGameRace>();
-		controlSelector = mode.LiveControls as RaceControls.ControlSchemeSelector;
+		// Without a race running there are no live controls: the schemes are then read from the
+		// profile, and the choice is saved there on exit all the same.
+		controlSelector = (mode.LiveControls as RaceControls.ControlSchemeSelector) ?? new RaceControls.ControlSchemeSelector();
 		cs = FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
 
 		userWasOnline = cs.OnlineSaved.HasValue() && cs.OnlineSaved.GetValue();
 
 		SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceControls"));
 
-		((Control)RootControl).enabledChanged = LayoutSwipeUnits;
+		((Control)RootControl).LayoutChanged = LayoutSwipeUnits;
 
 		// setup camera tilt button
 		mButtonCamTilt = new DragInput.ToggleButton(CanvasCamTilt, toggleCamTilt);
 
 		// loading complete, hide child controls...
-		CanvasSensitivity.visible = CanvasCamTilt.visible = false;
+		CanvasSensitivity.IsVisible = CanvasCamTilt.IsVisible = false;
 		sensitivity = 0;
 		// Must run before the swipe animator is built so its content canvas already holds every
 		// duplicated scheme page.
@@ -118,6 +120,8 @@ public class StateGameMobileRaceControls : State
 		mButtonCamTilt.SetOn(_camtilt);
 
 
+		RootControl.Initialize();
+
 		// events used after everthing has setup correctly, to ignore control-values caused by initial setup
 		SliderSensitivity.ValueChanged = onSliderSensitivityChanged;
 	}
@@ -127,7 +131,7 @@ public class StateGameMobileRaceControls : State
 		base.UpdateOrdered();
 
 		// Swiping is polled only while content is visible and no modal state blocks input.
-		if ((mControlSwipe != null) && (CanvasContent != null) && CanvasContent.visible && !IsDisabledByModalState)
+		if ((mControlSwipe != null) && (CanvasContent != null) && CanvasContent.IsVisible && !IsDisabledByModalState)
 		{
 			mControlSwipe.Update();
 		}
@@ -157,8 +161,8 @@ public class StateGameMobileRaceControls : State
 		int index = 0;
 		foreach (SwipeUnit unit in SwipeUnits)
 		{
-			// Page n sits at n times the page width, e.g. the third page of width 300 at x = 600.
-			unit.Canvas.moveX(index * unit.Canvas.get().width);
+			// Page n sits n page widths into the content, e.g. the third page of width 300 at 600.
+			unit.Canvas.SetX(CanvasSwipeContent.Bounds.x + index * unit.Canvas.Bounds.width);
 			if (index == controlSelector.GetCurrentIndex())
 			{
 				unitToUse = SwipeUnits[index];
@@ -166,15 +170,15 @@ public class StateGameMobileRaceControls : State
 			index++;
 		}
 
-		Rect swipeDotSize = ImageDots.get();
+		Rect swipeDotSize = ImageDots.Bounds;
 		// Centres the dot strip: with width 400 and normalized width 0.3 it shifts by 400 * 0.7 /
 		// 2 = 140.
-		float swipeDotWidth = swipeDotSize.width * (1 - ImageDots.getNormalized().width) / 2;
-		CanvasDots.moveX(CanvasDots.get().xMin + swipeDotWidth);
+		float swipeDotWidth = swipeDotSize.width * (1 - ImageDots.UnscaledBounds.width) / 2;
+		CanvasDots.SetX(CanvasDots.Bounds.xMin + swipeDotWidth);
 
 		mControlSwipe.Activate();
 		bool isTiltControl = unitToUse.scheme is Game.TiltSteeringControl;
-		CanvasSensitivity.visible = CanvasCamTilt.visible = isTiltControl;
+		CanvasSensitivity.IsVisible = CanvasCamTilt.IsVisible = isTiltControl;
 
 		// Snaps the panel straight to full or zero alpha, with no fade, on first layout.
 		sensitivity = (!isTiltControl) ? 0 : 1;
@@ -234,35 +238,35 @@ public class StateGameMobileRaceControls : State
 
 		Control rootnode = (Control)this.RootControl;
 		Canvas controlCanvas = rootnode.GetControlById<Canvas>("CanvasControl");
-		controlCanvas.visible = false;
+		controlCanvas.IsVisible = false;
 
 		// create a list of all supporded controls + their display
 		foreach (Game.ControlScheme control in controlSelector.GetControls())
 		{
-			Canvas	duplicatedElement = (Canvas)controlCanvas.duplicate();
-			CanvasSwipeContent.addChild(duplicatedElement);
-			duplicatedElement.visible = true;
-			duplicatedElement.setGroup("Content" + control.nameShort);
+			Canvas	duplicatedElement = (Canvas)controlCanvas.Clone(true);
+			CanvasSwipeContent.Add(duplicatedElement);
+			duplicatedElement.IsVisible = true;
+			duplicatedElement.Id = "Content" + control.ControlKey;
 
 			Image imageElement = duplicatedElement.GetControlById<Image>("ImageControls");
-			imageElement.setTexture(AssetBundleManager.LoadAsset(this, "Gui/Textures/Scheme_" + control.nameShort + ".png") as Texture2D);
+			imageElement.SetImage(AssetBundleManager.LoadAsset(this, "Gui/Textures/Scheme_" + control.ControlKey + ".png") as Texture2D);
 
 			SwipeUnit element = new SwipeUnit();
 			// Each unit edits a clone, so sensitivity changes reach the live control only through
 			// the selector, not through these copies.
 			element.scheme = (Game.ControlScheme)control.Clone();
-			element.schemeName = control.nameShort;
+			element.schemeName = control.ControlKey;
 			element.Canvas = duplicatedElement;
-			element.Canvas.visible = true;
+			element.Canvas.IsVisible = true;
 			element.Image = imageElement;
 			SwipeUnits.Add(element);
 		}
 
 		// setup swipe hints
-		Rect hintDimensions = ImageDots.getNormalized();
+		Rect hintDimensions = ImageDots.UnscaledBounds;
 		// One tenth of the width per scheme, capped at full width from ten schemes up.
 		hintDimensions.width = Mathf.Clamp01(_swipeUnits.Count * 0.1f);
-		ImageDots.xywh(hintDimensions);
+		ImageDots.UnscaledBounds = hintDimensions;
 	}
 
 	/// <summary>
@@ -271,9 +275,9 @@ public class StateGameMobileRaceControls : State
 	/// </summary>
 	void setVisible(Control Control, float Visible01)
 	{
-		Control.colorMask.a = Visible01;
-		Control.visible = (Visible01 > 0);
-		foreach (Control subControl in Control.getChild())
+		Control.Color.a = Visible01;
+		Control.IsVisible = (Visible01 > 0);
+		foreach (Control subControl in Control.GetSubviews())
 		{
 			setVisible(subControl, Visible01);
 		}
@@ -310,7 +314,7 @@ public class StateGameMobileRaceControls : State
 			float moveSpeed = DeltaTime / swipeHintDuration * ((!moveSwipeImageLeft) ? 1 : -1);
 			swipeAngle += moveSpeed;
 			swipeAngle = Mathf.Clamp(swipeAngle, -1.0f, 1.0f);
-			CurrentSwipeUnit.Image.setAngle(swipeAngle * swipeAngleRange);
+			CurrentSwipeUnit.Image.SetRotation(swipeAngle * swipeAngleRange, true);
 		}
 	}
 
@@ -328,7 +332,7 @@ public class StateGameMobileRaceControls : State
 			moveSwipeImage = true;
 		} else {
 			moveSwipeImage = false;
-			CurrentSwipeUnit.Image.setAngle(0.0f);  // set default angle
+			CurrentSwipeUnit.Image.SetRotation(0.0f, true);  // set default angle
 		}
 	}
 

@@ -6,7 +6,7 @@ using Magic.Gui.Unity.Reader;
 /// The options screen (layout "StateGameOptions"): a slider per sound volume ("Slider" + the volume's
 /// id), kept in the user config and applied at once; a radio button per language (group
 /// "Language", id "RadioButtonLanguage" + the language), which restarts the strings and tells the
-/// states; ButtonControls opens the steering controls chooser.
+/// states; ButtonControls has the menu bar open the steering controls chooser.
 /// </summary>
 public class StateGameOptions : State
 {
@@ -61,7 +61,13 @@ public class StateGameOptions : State
 		ControlNode.PostMessage(new CultureResolver.languageChange(), true);
 	}
 
+	/// <summary>
+	/// The menu bar that opened the options stacks the controls chooser over them.
+	/// </summary>
 	private void OnControlsClicked(Button button)
 	{
+		Racing.IStatePushRequest request = new Racing.IStatePushRequest();
+		request.SubState = FetchOrCreate<StateGameMobileRaceControls>();
+		ControlNode.PostMessage(request, false);
 	}
 }

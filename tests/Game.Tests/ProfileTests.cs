@@ -162,6 +162,60 @@ public class ProfileTests
         }
     }
 
+    /// <summary>
+    /// The options screen as the race menus open it: a sub-menu of the menu bar below (here the mode
+    /// selection, as no race menu is in the build yet).
+    /// </summary>
+    private static StateGameOptions OpenOptions(GameHost host)
+    {
+        StartAtMainMenu(host);
+        EngineHost.Press("Play");
+        host.Reach<StateGameMenuModeSelection>(3);
+        Racing.IStatePushRequest request = new Racing.IStatePushRequest();
+        request.SubState = State.FetchOrCreate<StateGameOptions>();
+        ControlNode.PostMessage(request, false);
+        EngineHost.RunFrame();
+        return State.FetchOrCreate<StateGameOptions>();
+    }
+
+    // Job 4: Controls opens one swipe page per scheme; the camera tilt and the sensitivity show for tilt
+    // schemes only; the choice is saved to the profile on leaving (ControlsPopup posted) and read back
+    // at the next start.
+    [Fact]
+    public void ControlsChooserSavesTheSchemeToTheProfile()
+    {
+        using (GameHost host = new GameHost())
+        {
+            OpenOptions(host);
+            Assert.True(EngineHost.Press("Controls"));
+            StateGameMobileRaceControls chooser = host.Reach<StateGameMobileRaceControls>(3);
+            EngineHost.RunFrames(10);
+            Assert.Equal(new[] { "TiltAuto", "TiltMan", "Digital", "PadAuto", "PadMan" }, chooser.SwipeUnits.Select(unit => unit.schemeName));
+            Assert.Contains(EngineHost.Screen, item => item.Texture == "Gui/Textures/Scheme_TiltAuto.png");
+            Assert.Equal("TiltAuto", chooser.CurrentSwipeUnit.schemeName);
+            Assert.NotNull(Drawn("Sensitivity"));
+            Assert.True(EngineHost.Press(">"));
+            Assert.True(EngineHost.Press(">"));
+            EngineHost.RunFrames(20);
+            Assert.Equal("Digital", chooser.CurrentSwipeUnit.schemeName);
+            Assert.Null(Drawn("Sensitivity"));
+
+            EngineHost.Key(KeyCode.Escape);
+            Assert.False(chooser.IsAttached());
+            Assert.True(State.FetchOrCreate<StateGameOptions>().IsAttached());
+            XmlDictionary<string> controls = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
+            Assert.Equal("Digital", controls["CurrentScheme"]);
+            Assert.Equal("False", controls["CameraTilt"]);
+
+            host.Start();
+            OpenOptions(host);
+            EngineHost.Press("Controls");
+            chooser = host.Reach<StateGameMobileRaceControls>(3);
+            EngineHost.RunFrames(10);
+            Assert.Equal("Digital", chooser.CurrentSwipeUnit.schemeName);
+        }
+    }
+
     // Job 5: a volume slider stores and applies the volume; another language is stored, the screen
     // redraws in it and the next start keeps it.
     [Fact]
@@ -169,9 +223,7 @@ public class ProfileTests
     {
         using (GameHost host = new GameHost())
         {
-            StartAtMainMenu(host);
-            State.FetchOrCreate<StateGameMenuMain>().PushState<StateGameOptions>();
-            EngineHost.RunFrame();
+            OpenOptions(host);
             Rect slider = EngineHost.Screen.First(item => item.Kind.Contains("Slider")).Rect;
             EngineHost.Click(slider.x + slider.width / 4f, slider.y + slider.height / 2f);
             Assert.InRange(AudioListener.volume, 0.2f, 0.3f);
@@ -182,10 +234,8 @@ public class ProfileTests
             Assert.Contains("Language=\"de\"", saved);
 
             host.Start();
-            StartAtMainMenu(host);
+            OpenOptions(host);
             Assert.InRange(AudioListener.volume, 0.2f, 0.3f);
-            State.FetchOrCreate<StateGameMenuMain>().PushState<StateGameOptions>();
-            EngineHost.RunFrame();
             Assert.NotNull(Drawn("Steuerung"));
         }
     }
