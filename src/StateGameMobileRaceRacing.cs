@@ -151,7 +151,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
         base.OnEventReceived(sender, ref handled);
 
         // Update the tilt camera when settings change.
-        if (sender is StateGameMobileOptions.aw && raceMode != null && raceMode.LiveControls != null)
+        if (sender is StateGameMobileRaceControls.ControlsPopup && raceMode != null && raceMode.LiveControls != null)
         {
             global::RaceControls.ControlSchemeSelector liveControls = raceMode.LiveControls as global::RaceControls.ControlSchemeSelector;
             MobileTiltCam tiltCam = raceMode.RaceWorld.tA.GetComponentInChildren<MobileTiltCam>();
