@@ -55,7 +55,9 @@ namespace UnityEngine
             AnimationState state = this[name];
             if (state == null)
                 return false;
-            state.enabled = true;
+            // The clip plays alone, as in Unity.
+            foreach (AnimationState other in states.Values)
+                other.enabled = other == state;
             state.time = 0f;
             return true;
         }
