@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Appearance;
 using Cameras;
@@ -240,6 +241,127 @@ public class RaceTests
             Assert.InRange(bonus.bonusTime, 2.5f, 3.0f);
             Assert.InRange(live.Race.FirstLap.finalTime, 12000, 13500);
             Assert.Single(live.Race.FirstLap.checkPointList);
+        }
+    }
+
+    // Job 5: the recorded run replayed as a ghost takes the same path and time, and a rewind to a
+    // snapshot puts every skier back to its state at that frame, after which the ghost goes on alike.
+    [Fact]
+    public void ReplayedRunTakesTheSamePathAndRewindRestoresEverySkier()
+    {
+        Dictionary<int, Geometry.Vector3D> path = new Dictionary<int, Geometry.Vector3D>();
+        RaceGhostData recorded;
+        int finalTime;
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT);
+            SkierPhysic live = world.getLiveSkier();
+            for (int frame = 0; frame < 1500 && !Finished(live); frame++)
+            {
+                EngineHost.Tilt(new Vector3(frame > 100 && frame < 115 ? 0.3f : frame >= 115 && frame < 128 ? -0.3f : 0f, 0f, 0f));
+                EngineHost.RunFrame();
+                path[live.currentFrame] = live.GetPosition();
+            }
+            host.RunUntil(() => false, 10);
+            world.RecordReplayEnd();
+            recorded = live.Race;
+            finalTime = recorded.FirstLap.finalTime;
+            Assert.True(finalTime > 0);
+        }
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT, recorded);
+            SkierPhysic ghost = world.GetSkiers()[1];
+            SkierPhysic live = world.getLiveSkier();
+            Dictionary<int, Geometry.Vector3D> livePath = new Dictionary<int, Geometry.Vector3D>();
+            int compared = 0;
+            Action follow = () =>
+            {
+                EngineHost.RunFrame();
+                Assert.Equal(path[ghost.currentFrame], ghost.GetPosition());
+                livePath[live.currentFrame] = live.GetPosition();
+                compared++;
+            };
+            while (ghost.currentFrame < 200)
+            {
+                follow();
+            }
+            Assert.True(world.gotoSnapShot(2));
+            Assert.Equal(120, ghost.currentFrame);
+            Assert.Equal(120, live.currentFrame);
+            Assert.Equal(120, world.GetRaceClock().BDA);
+            Assert.Equal(path[120], ghost.GetPosition());
+            Assert.Equal(livePath[120], live.GetPosition());
+            Assert.True(live.Race.FirstLap.raceData.isRewinded());
+            while (!Finished(ghost))
+            {
+                follow();
+            }
+            Assert.True(compared > 900);
+            Assert.Equal(finalTime, ghost.Race.FirstLap.finalTime);
+            Assert.DoesNotContain(EngineHost.Log, l => l.Contains("asynchron"));
+        }
+    }
+
+    // Job 6: the camera follows the live skier behind and above, holds still while locked, switches to the
+    // crash camera while it crashes and back after; first person sits at the head and hides the body; the
+    // shadow blob and the racing line follow the skier; a ghost close to it fades out, a far one is opaque.
+    [Fact]
+    public void CamerasShadowLineAndGhostFollowTheSkier()
+    {
+        using (GameHost host = new GameHost())
+        {
+            RaceWorld world = StartRace(host, GameMode.DEFAULT, NewRun(GameMode.DEFAULT));
+            world.ApplyGhostTargets();
+            SkierPhysic live = world.getLiveSkier();
+            Transform camera = world.CameraObject.transform;
+            host.RunUntil(() => false, 100);
+            Vector3 skier = live.GetPosition().ToVector3();
+            Assert.InRange(skier.z - camera.position.z, 3f, 8f);
+            Assert.InRange(camera.position.y - skier.y, 1f, 6f);
+            Assert.True(Vector3.Dot(camera.forward, Vector3.forward) > 0.5f);
+
+            Vector3[] blob = ((DecalMesh)GameObject.Find("ShadowBlobs (DecalMesh)").GetComponent(typeof(DecalMesh))).Decals[0].Vertices.ToArray();
+            Vector3 blobCentre = (blob[0] + blob[2]) * 0.5f;
+            Assert.InRange(Vector3.Distance(blobCentre, skier), 0f, 1f);
+            DecalBuilder line = ((DecalMesh)GameObject.Find("RacingLines (DecalMesh)").GetComponent(typeof(DecalMesh))).Decals.Last();
+            Assert.InRange(Vector3.Distance(line.Vertices[line.afT - 1], skier), 0f, 1.5f);
+            Assert.Contains(line.Vertices, v => v.z < skier.z - 10f);
+
+            GameObject ghostModel = GameObject.Find("SkierGhost_1").transform.Find("Ghost").gameObject;
+            Assert.Equal(0f, ghostModel.GetComponent<GhostAlphaBlender>().Alpha);
+            Assert.Equal(MaterialSwitcher.EMaterial.TRANSPARENT, ghostModel.GetComponent<MaterialSwitcher>().Current);
+            Assert.False(ghostModel.GetComponent<Renderer>().enabled);
+
+            world.SetCameraLocked(false);
+            Vector3 held = camera.position;
+            host.RunUntil(() => false, 10);
+            Assert.Equal(held, camera.position);
+            world.SetCameraLocked(true);
+
+            Renderer head = live.Setup.RenderersToDisableForFirstPersonMode[0];
+            Assert.True(world.TrySetCameraType(CameraRig.CameraType.CAM_FIRST_PERSON));
+            host.RunUntil(() => false, 2);
+            Assert.False(head.enabled);
+            Assert.False(live.Setup.MeshesRoot.GetComponent<LevelOfDetail>().enabled);
+            Assert.InRange(camera.position.y - live.GetPosition().ToVector3().y, 1f, 1.7f);
+            Assert.True(world.TrySetCameraType(CameraRig.CameraType.CAM_THIRD_PERSON));
+            Assert.True(head.enabled);
+
+            TargetCameraBase follow = world.CameraObject.GetComponent<SmoothFollowGame>();
+            TargetCameraBase crashCam = world.CameraObject.GetComponent<SmoothLookAtGame>();
+            EngineHost.Tilt(new Vector3(0.5f, 0f, 0f));
+            Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.CRASHING, 200));
+            EngineHost.Tilt(Vector3.zero);
+            host.RunUntil(() => false, 2);
+            Assert.False(crashCam.Pause);
+            Assert.True(follow.Pause);
+            Assert.Equal(1f, ghostModel.GetComponent<GhostAlphaBlender>().Alpha);
+            Assert.Equal(MaterialSwitcher.EMaterial.OPAQUE, ghostModel.GetComponent<MaterialSwitcher>().Current);
+            Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.RACING, 200));
+            host.RunUntil(() => false, 2);
+            Assert.True(crashCam.Pause);
+            Assert.False(follow.Pause);
         }
     }
 }
