@@ -37,12 +37,18 @@ public class ProfileTests
         return profile;
     }
 
-    private static GameServer StartServer(string folder, out int port)
+    private static int FreePort()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
-        port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
+        return port;
+    }
+
+    private static GameServer StartServer(string folder, out int port)
+    {
+        port = FreePort();
         GameServer server = new GameServer(port, folder);
         server.Start();
         server.Register("Racer_1", "secret");
@@ -134,6 +140,26 @@ public class ProfileTests
         {
             server.Stop();
             Directory.Delete(folder, true);
+        }
+    }
+
+    // A login the server does not answer (nothing listens) shows why and stores nothing.
+    [Fact]
+    public void LoginWithoutServerShowsTheFailure()
+    {
+        int port = FreePort();
+        using (GameHost host = new GameHost(data => PointAt(data, port)))
+        {
+            StatePlayerProfile profile = OpenProfile(host);
+            profile.TextInputEnterNick.Text = "Racer_1";
+            profile.TextInputEnterPass.Text = "secret";
+            EngineHost.Press("Login");
+            EngineHost.RunFrames(2);
+            Assert.False(State.FetchOrCreate<MyStateLogin>().IsAttached());
+            Assert.True(State.FetchOrCreate<MyStateMessage>().IsAttached());
+            Assert.Contains("refused", State.FetchOrCreate<MyStateMessage>().Text.Text);
+            Assert.Equal("", PlayerPrefs.GetString("password", ""));
+            Assert.NotNull(Drawn("Racer_1"));
         }
     }
 
