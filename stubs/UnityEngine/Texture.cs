@@ -44,20 +44,20 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color)
         {
             if (pixels == null)
-            {
-                pixels = new Color[width * height];
-                for (int i = 0; i < pixels.Length; i++)
-                    pixels[i] = Color.white;
-            }
+                GetPixels();
             if (x >= 0 && y >= 0 && x < width && y < height)
                 pixels[y * width + x] = color;
         }
 
-        /// <summary>The pixels, row by row from the bottom; a new texture is clear (0, 0, 0, 0).</summary>
+        /// <summary>The pixels, row by row from the bottom; white where nothing was set.</summary>
         public Color[] GetPixels()
         {
             if (this.pixels == null)
+            {
                 this.pixels = new Color[this.width * this.height];
+                for (int i = 0; i < this.pixels.Length; i++)
+                    this.pixels[i] = Color.white;
+            }
             return (Color[])this.pixels.Clone();
         }
 
@@ -87,7 +87,7 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>A new size; the pixels are undefined afterwards (here: clear).</summary>
+        /// <summary>A new size; the pixels are undefined afterwards (here: white).</summary>
         public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
         {
             this.width = width;
