@@ -116,9 +116,15 @@ public class MobileHud : Hud
 		}
 	}
 
+	/// <summary>
+	/// The input view for the scheme; a scheme chosen outside a race is taken when the HUD next shows.
+	/// </summary>
 	public override void setControl(Game.ControlScheme control)
 	{
-		this.liveControls = new Game.IntroOverlay(control);
+		if (this.IsAttached())
+		{
+			this.liveControls = new Game.IntroOverlay(control);
+		}
 	}
 
 	protected override void setToBeforeStarting()
