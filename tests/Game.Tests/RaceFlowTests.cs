@@ -22,14 +22,18 @@ public class RaceFlowTests
         return ((SkierBase)Race.RaceWorld.getLiveSkier()).GetStatus();
     }
 
-    /// <summary>From the main menu through the race selection (Lauberhorn) to the race's start menu.</summary>
-    private static void OpenStartMenu(GameHost host)
+    /// <summary>From the main menu through the race selection (the mode, Lauberhorn) to the race's start menu.</summary>
+    private static void OpenStartMenu(GameHost host, string mode = null)
     {
         host.Reach<StateGameMenuMain>();
         Assert.True(host.RunUntil(() => Drawn("Play") != null), EngineHost.ScreenText());
         EngineHost.Press("Play");
         host.Reach<StateGameMenuModeSelection>(3);
         EngineHost.RunFrame();
+        if (mode != null)
+        {
+            Assert.True(EngineHost.Press(mode));
+        }
         Assert.True(EngineHost.Press("Lauberhorn"));
         Assert.True(host.RunUntil(() => Drawn("Start") != null, 30), EngineHost.ScreenText());
     }
@@ -240,6 +244,21 @@ public class RaceFlowTests
             Label own = summary.RootControl.GetControlById<Label>("LabelSector1");
             Label ghost = summary.RootControl.GetControlById<Label>("LabelSectorGH1");
             Assert.NotEqual(own.GetTextColor(), ghost.GetTextColor());
+        }
+    }
+
+    // Job 6, time attack: the run ends when the time is up; the summary shows its total only.
+    [Fact]
+    public void TimeAttackSummaryShowsTheTotalOnly()
+    {
+        using (GameHost host = new GameHost())
+        {
+            OpenStartMenu(host, "Time attack");
+            StartRace(host);
+            RunToResults(host);
+            StateGameRaceSummary summary = host.Reach<StateGameRaceSummary>(2);
+            Assert.Equal(ModeGameRace.c(Race.RaceWorld.getLiveSkier().Race.TotalFinalTime()), summary.RootControl.GetControlById<Label>("LabelTime6").Text);
+            Assert.True(string.IsNullOrEmpty(summary.RootControl.GetControlById<Label>("LabelTime1").Text));
         }
     }
 
