@@ -56,7 +56,8 @@ public static class RaceLevel
         Child(world, "ShadowBlobs (DecalMesh)").AddComponent<DecalMesh>().gameObject.AddComponent<MeshRenderer>();
         Child(world, "RacingLines (DecalMesh)").AddComponent<DecalMesh>().gameObject.AddComponent<MeshRenderer>();
         CrashMap(Child(world, "posMap0"), track);
-        SkierModel(Child(world, "SkierModel"));
+        // The race's skier is the avatar's model (the avatar screen opened from the race clones it) with the race's parts.
+        SkierModel(AvatarScenes.BuildSkierModel(world));
         SkierBase(Child(world, "SkierModel_Base"));
         world.SetActive(true);
         return world;
@@ -110,7 +111,7 @@ public static class RaceLevel
 
     private static void SkierModel(GameObject model)
     {
-        SkierSetup setup = model.AddComponent<SkierSetup>();
+        SkierSetup setup = model.GetComponent<SkierSetup>();
         GameObject rig = Child(model, "Rig");
         rig.transform.localPosition = new Vector3(0f, 1f, 0f);
         setup.SkierRig = rig.transform;
