@@ -220,19 +220,26 @@ public class ModeGameRace : ModeRace
 		}
 	}
 
+	/// <summary>
+	/// The ghosts' racing lines show in the next run.
+	/// </summary>
 	public void a(bool ghostLine)
 	{
 		this.showGhostLine = ghostLine;
 	}
 
-	public void E(bool ghosts)
+	/// <summary>
+	/// The ghosts ski in the next run (this hides the state's input block of the same name).
+	/// </summary>
+	public new void E(bool ghosts)
 	{
 		this.showGhosts = ghosts;
 	}
 
 	/// <summary>
 	/// Builds the skiers of this run on the start: the live skier on a new recording with the race's
-	/// ski, then the ghosts of RaceInfo (only their line, or nothing, as the options say).
+	/// ski, then, when ghosts or their lines show, the ghosts of RaceInfo (the world shows a ghost as its line
+	/// alone as the options say).
 	/// </summary>
 	public void ak()
 	{
@@ -243,22 +250,24 @@ public class ModeGameRace : ModeRace
 		header.awO = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location;
 		RaceGhostData run = new RaceGhostData(Racing.RaceData.DataType.DATATYPE_TRAINING, 0, header, null, this.skiDef, this.CurrentGameMode);
 		run.raceData.Add(new RaceLapData());
-		// A replay plays a copy of the recorded run, as a ghost skis a copy of its run: the skier
-		// records its own times, RaceInfo keeps the run's for the HUD and the results.
+		// A replay plays a copy of the recorded run (the recording itself is read from its start).
 		if (this.IsReplay && this.replayData != null)
 		{
-			run = CopyOf(this.replayData);
+			RaceGhostData.TryLoad(this.replayData.CreateSerializedString(), out run);
 		}
 		this.RaceWorld.CreateSkier(run, false);
 		if (this.showGhosts || this.showGhostLine)
 		{
 			foreach (Appearance.RaceInfo.SkierData ghost in this.RaceInfo.skierDataList)
 			{
-				int index = this.RaceWorld.CreateSkier(CopyOf(ghost.data), true);
-				if (index > 0)
+				// The ghost skis a copy of its recording: RaceInfo keeps the recorded times, which the
+				// skier's run records anew.
+				RaceGhostData copy;
+				if (!RaceGhostData.TryLoad(ghost.data.CreateSerializedString(), out copy))
 				{
-					this.RaceWorld.GetSkiers()[index].isOnlyLine = !this.showGhosts;
+					continue;
 				}
+				this.RaceWorld.CreateSkier(copy, true);
 			}
 		}
 		this.RaceWorld.SetCameraLocked(true);
@@ -315,13 +324,6 @@ public class ModeGameRace : ModeRace
 	private Replay.RaceRankInfo replayRankInfo;
 
 	private bool singleGhostReplay;
-
-	private static RaceGhostData CopyOf(RaceGhostData data)
-	{
-		RaceGhostData copy;
-		RaceGhostData.TryLoad(data.CreateSerializedString(), out copy);
-		return copy;
-	}
 
 	public void SetReplayData(RaceGhostData data, Replay.RaceRankInfo rankInfo)
 	{

@@ -11,10 +11,6 @@ namespace Magic.Gui.Unity.Text
 {
 }
 
-namespace Game
-{
-}
-
 namespace Magic.Diagnostics
 {
 }

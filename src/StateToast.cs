@@ -3,34 +3,32 @@ using Magic.Gui.Unity.Reader;
 using Utilities;
 
 /// <summary>
-/// A short message (layout "StateToast", its Text) over the screen; it closes itself after
-/// Visiblity seconds.
+/// A short message (layout "StateToast") that closes itself after Visiblity seconds.
 /// </summary>
 public class StateToast : State
 {
 	public Text Text;
 
 	/// <summary>
-	/// How long the toast shows, in seconds.
+	/// How long the toast stays, in seconds.
 	/// </summary>
-	public float Visiblity = 2f;
+	public float Visiblity;
 
-	private float closeAt;
+	private float shownAt;
 
 	public override void OnEnter()
 	{
 		base.OnEnter();
-		this.SetGuiLayout(GuiReader.ReadRoot(this, "StateToast"));
-		this.SetZ(true);
-		this.closeAt = AppGlobals.RealtimeSinceStartup() + this.Visiblity;
+		SetGuiLayout(GuiReader.ReadRoot(this, "StateToast"));
+		shownAt = AppGlobals.AppTimeSeconds();
 	}
 
 	public override void UpdateOrdered()
 	{
 		base.UpdateOrdered();
-		if (AppGlobals.RealtimeSinceStartup() >= this.closeAt)
+		if (AppGlobals.AppTimeSeconds() - shownAt >= Visiblity)
 		{
-			this.Close();
+			Close();
 		}
 	}
 }
