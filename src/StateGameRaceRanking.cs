@@ -167,7 +167,6 @@ public class StateGameRaceRanking : State
 			float? x = y;
 			// If the template has no position, every following row also gets none.
 			y = (x.HasValue ? x + this.CanvasRank.Bounds.height : null);
-						k.SetY((float)y);
 						k.Enabled = i < n;
 
 						if (k.IsVisible)
@@ -176,6 +175,8 @@ public class StateGameRaceRanking : State
 								SetRowData((Magic.Gui.Unity.Controls.Control)k, data.Entries [i], i, data.HighlightIndex == i);
 							}
 						this.CanvasRank.Parent.Add((Gui.Controls.Control)k);
+						// Placed once in the ranking, whose origin and scale the screen position needs.
+						k.SetY((float)y);
 						this.rankingRows.Add (k);
 					}
 			}
