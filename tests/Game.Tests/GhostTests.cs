@@ -264,6 +264,7 @@ public class GhostTests
                 Assert.True(host.RunUntil(() => Drawn("Ranking Lauberhorn") != null, 100), EngineHost.ScreenText());
                 Assert.StartsWith(time + "|Racer_1|", server.Ranking("0,Track01,0:Racer_1:1"));
                 Assert.Equal(new[] { "1", "2", "3" }, new[] { "Rival_A", "Racer_1", "Rival_B" }.Select(name => Row(ranking, name).GetControlById<Magic.Gui.Unity.Controls.Label>("LabelRank").Text));
+                Assert.Equal(Row(ranking, "Rival_A").Bounds.yMax, Row(ranking, "Racer_1").Bounds.y, 3);
                 Assert.True(Row(ranking, "Racer_1").GetControlById<Magic.Gui.Unity.Controls.Image>("ImageHighlight").IsVisible);
                 Assert.False(Row(ranking, "Rival_A").GetControlById<Magic.Gui.Unity.Controls.Image>("ImageHighlight").IsVisible);
                 Assert.Equal("0:30.000", Row(ranking, "Rival_A").GetControlById<Magic.Gui.Unity.Controls.Label>("LabelResult").Text);
