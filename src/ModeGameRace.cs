@@ -350,10 +350,19 @@ public class ModeGameRace : ModeRace
 	}
 
 	/// <summary>
-	/// Replaces the race's screen (the start menu, from its ghost options) by state.
+	/// Replaces the race's screen (the start menu) by state; what is open over it (the ghost options)
+	/// closes.
 	/// </summary>
 	public void ChangeState(State state)
 	{
-		State.FetchOrCreate<StateGameRaceStartMenu>().a(state);
+		StateGameRaceStartMenu menu = State.FetchOrCreate<StateGameRaceStartMenu>();
+		foreach (ControlNode child in new List<ControlNode>(this.ChildList))
+		{
+			if (child is State && child != menu)
+			{
+				this.CloseState(child);
+			}
+		}
+		menu.a(state);
 	}
 }

@@ -139,13 +139,28 @@ public class GhostTests
             Assert.StartsWith("DefaultUser ", hud.LabelGhost.Text);
             host.Reach<StateGameRaceFinished>(2000);
 
-            Assert.True(host.RunUntil(() => Drawn("Back") != null, 400));
-            EngineHost.Press("Back");
-            Assert.True(host.RunUntil(() => Drawn("Ghost") != null));
-            EngineHost.Press("Ghost");
-            StateGameMobileRaceGhostTraining options = host.Reach<StateGameMobileRaceGhostTraining>(3);
+            // The ghost options replay the own ghost in place of the start menu.
+            for (int pass = 0; pass < 2; pass++)
+            {
+                Assert.True(host.RunUntil(() => Drawn("Back") != null, 400));
+                EngineHost.Press("Back");
+                Assert.True(host.RunUntil(() => Drawn("Ghost") != null));
+                EngineHost.Press("Ghost");
+                host.Reach<StateGameMobileRaceGhostTraining>(3);
+                EngineHost.RunFrame();
+                if (pass == 1)
+                {
+                    break;
+                }
+                Assert.True(EngineHost.Press("Replay my ghost"));
+                host.Reach<StateGameRaceRacing>(5);
+                Assert.True(race.IsReplay);
+                Assert.False(State.FetchOrCreate<StateGameRaceGhostTraining>().IsAttached());
+                host.Reach<StateGameRaceFinished>(2000);
+                Assert.Equal(TrainingGhost().Time, race.RaceWorld.getLiveSkier().Race.TotalFinalTime());
+            }
+            StateGameMobileRaceGhostTraining options = (StateGameMobileRaceGhostTraining)State.FetchOrCreate<StateGameRaceGhostTraining>();
             Assert.True(options.ButtonDelete.Enabled);
-            EngineHost.RunFrame();
             Assert.True(EngineHost.Press("Delete my ghost"));
             Assert.Null(TrainingGhost());
             Assert.False(options.ButtonReplayOwnGhost.Enabled);
