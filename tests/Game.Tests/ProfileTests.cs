@@ -188,6 +188,17 @@ public class ProfileTests
         }
     }
 
+    public class MessageProbe : State
+    {
+        public readonly System.Collections.Generic.List<object> Messages = new System.Collections.Generic.List<object>();
+
+        public override void HandleEvent(object eventData, ref bool handled)
+        {
+            this.Messages.Add(eventData);
+            base.HandleEvent(eventData, ref handled);
+        }
+    }
+
     /// <summary>
     /// The options screen as the race menus open it: a sub-menu of the menu bar below (here the mode
     /// selection, as no race menu is in the build yet).
@@ -226,8 +237,11 @@ public class ProfileTests
             Assert.Equal("Digital", chooser.CurrentSwipeUnit.schemeName);
             Assert.Null(Drawn("Sensitivity"));
 
+            MessageProbe probe = State.FetchOrCreate<MessageProbe>();
+            ControlNode.Instance.AddChild(probe);
             EngineHost.Key(KeyCode.Escape);
             Assert.False(chooser.IsAttached());
+            Assert.Contains(probe.Messages, message => message is StateGameMobileRaceControls.ControlsPopup);
             Assert.True(State.FetchOrCreate<StateGameOptions>().IsAttached());
             XmlDictionary<string> controls = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             Assert.Equal("Digital", controls["CurrentScheme"]);
