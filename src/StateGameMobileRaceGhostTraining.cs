@@ -43,7 +43,7 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 
 	public override void OnExit()
 	{
-		// Runs before base.Leave so the open text inputs are still read and the config is written
+		// Runs before base.OnExit so the open text inputs are still read and the config is written
 		// while this state is active.
 		saveData();
 		base.OnExit();
@@ -179,7 +179,7 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 
 	private void playGhost(Button b)
 	{
-		// Reloads the profile for the same reason as in Enter. Nothing happens if no entry exists
+		// Reloads the profile for the same reason as in OnEnter. Nothing happens if no entry exists
 		// for track, weather and mode.
 		State.FetchOrCreate<OfflineProfileManager>().Load();
 		OfflineProfile = (XmlGameOfflineProfile) State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;

@@ -11,7 +11,7 @@ public class StateGameRaceStartReplay : State
 
 	public override void OnExit()
 	{
-		// The fields are cleared after base.Leave, so each replay start must set ReplayData again.
+		// The fields are cleared after base.OnExit, so each replay start must set ReplayData again.
 		base.OnExit();
 		this.ReplayData = null;
 		this.RankInfo = null;
