@@ -112,27 +112,8 @@ internal static class Program
             case "screen":
                 Console.Write(EngineHost.ScreenText());
                 return true;
-            case "race":
-                return Race(words);
         }
         return false;
-    }
-
-    /// <summary>"race [TRACK [MODE [WEATHER]]]": sets up a race on the track's level as the race mode does
-    /// (defaults from the user config's race selection); later frames run it and log its progress.</summary>
-    private static bool Race(string[] words)
-    {
-        XmlGameUserConfig config = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
-        if (config == null)
-            return false;
-        string track = words.Length > 0 ? words[0] : config.TrackName;
-        Magic.Game.Common.User.GameMode mode = config.GameMode;
-        Magic.Game.Common.User.Weather weather = (Magic.Game.Common.User.Weather)config.Weather;
-        if ((words.Length > 1 && !Enum.TryParse(words[1], true, out mode)) || (words.Length > 2 && !Enum.TryParse(words[2], true, out weather)))
-            return false;
-        if (RaceLevel.StartRace(track, mode, weather) == null)
-            Console.WriteLine("race: no race on " + track);
-        return true;
     }
 
     private static bool TryParseSize(string text, out int width, out int height)

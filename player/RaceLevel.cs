@@ -1,17 +1,10 @@
 // The race levels: engine content, not written. Each track with physics data in
 // data/Resources/Tracks/ gets a blank placeholder level of that name: the named objects with the
 // components the race code looks up, empty meshes, and the track's crash map as the posMap0
-// bitmap. The player registers them; the tests do the same. Until the race mode drives a race,
-// StartRace sets one up on its level as the race mode will, for the player's "race" command and the
-// tests.
+// bitmap. The player registers them; the tests do the same.
 using System;
 using System.Globalization;
 using System.IO;
-using Appearance;
-using Cameras;
-using Game;
-using Magic.Game.Common.User;
-using RaceControls;
 using UnityEngine;
 
 public static class RaceLevel
@@ -175,76 +168,5 @@ public static class RaceLevel
         MaterialSwitcher materials = ghost.AddComponent<MaterialSwitcher>();
         materials.Materials = new[] { new Material { name = "Opaque" }, new Material { name = "Transparent", color = Color.white } };
         ghost.AddComponent<GhostAlphaBlender>();
-    }
-
-    /// <summary>A new recording (one lap on lane 0) with the race's settings.</summary>
-    public static RaceGhostData NewRun(string track, GameMode mode, Weather weather)
-    {
-        RaceGhostData data = new RaceGhostData();
-        data.raceData.Add(new RaceLapData());
-        data.SetSettings(new RaceKey(mode, track, weather));
-        data.SkiSetup = new Racing.ReplayHeader { nick = "Skier" };
-        return data;
-    }
-
-    /// <summary>The race as the race mode sets it up: the level, the world, the live skier and the ghosts, the
-    /// live controls, the skiers started, the HUD and (after one frame) the camera free; each frame then records the
-    /// controls and steps the world. Null when the world cannot be built.</summary>
-    public static RaceWorld StartRace(string track, GameMode mode, Weather weather, params RaceGhostData[] ghosts)
-    {
-        ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
-        race.CurrentTrackName = track;
-        race.CurrentWeather = weather;
-        race.CurrentGameMode = mode;
-        Application.LoadLevel(track);
-        RaceWorld world = new RaceWorld(track, mode);
-        race.RaceWorld = world;
-        world.InitPhysicTrack();
-        GameObject root = GameObject.Find("World");
-        if (world.GetLaneCount() == 0 || root == null)
-            return null;
-        world.InitWorld(root);
-        if (world.CreateSkier(NewRun(track, mode, weather), false) < 0)
-            return null;
-        foreach (RaceGhostData ghost in ghosts)
-            world.CreateSkier(ghost, true);
-        race.LiveControls = new ControlSchemeSelector();
-        world.StartSkiers();
-        // The race's HUD, as the race mode initialises it and the race state shows it.
-        State.FetchOrCreate<Hud>().initHud();
-        ControlNode.Instance.AddChild(State.FetchOrCreate<Hud>());
-        new GameObject("RaceDriver").AddComponent<RaceDriver>().World = world;
-        EngineHost.RunFrame();
-        world.SetCameraLocked(true);
-        return world;
-    }
-
-    /// <summary>Each frame: the live skier's controls recorded for its frame, then the world; the live skier's
-    /// status changes, checkpoints and result go to the log.</summary>
-    public sealed class RaceDriver : MonoBehaviour
-    {
-        public RaceWorld World;
-        private SkierBase.SkierStatus status;
-        private int checkpoints;
-        private bool finished;
-
-        public void Update()
-        {
-            SkierPhysic live = World.getLiveSkier();
-            State.FetchOrCreate<ModeGameRace>().LiveControls.Update(ref live.Race.FirstLap.raceData, live.currentFrame);
-            World.Update();
-            RaceLapData lap = live.Race.FirstLap;
-            SkierBase.SkierStatus now = ((SkierBase)live).GetStatus();
-            if (now != status)
-                Debug.Log(string.Format(CultureInfo.InvariantCulture, "race: {0} at {1:0.0} m, {2:0.00} s", status = now, live.TrackDistance(), live.CurrentTime()));
-            for (; checkpoints < lap.checkPointList.Count; checkpoints++)
-                Debug.Log(string.Format(CultureInfo.InvariantCulture, "race: checkpoint {0} at {1} ms", checkpoints + 1, lap.checkPointList[checkpoints]));
-            if (!finished && lap.finalTime > 0)
-            {
-                finished = true;
-                Debug.Log(string.Format(CultureInfo.InvariantCulture, "race: finished in {0} ms, {1} gates passed, {2} crashes, top speed {3:0.0} km/h, longest jump {4:0.0} m",
-                    lap.finalTime, live.GetData().GetFlagsPassed(), lap.crashCounter, lap.maxSpeed * 0.0036, lap.maxJumpDistance / 1000.0));
-            }
-        }
     }
 }

@@ -10,17 +10,55 @@ using Xunit;
 
 public class RaceTests
 {
-    internal static RaceGhostData NewRun(GameMode mode)
+    /// <summary>Each frame, as the race mode drives a race: the live skier's controls recorded for its frame, then
+    /// the world.</summary>
+    private sealed class RaceDriver : MonoBehaviour
     {
-        return RaceLevel.NewRun("Track01", mode, Weather.SUN);
+        public RaceWorld World;
+
+        public void Update()
+        {
+            SkierPhysic live = World.getLiveSkier();
+            State.FetchOrCreate<ModeGameRace>().LiveControls.Update(ref live.Race.FirstLap.raceData, live.currentFrame);
+            World.Update();
+        }
     }
 
-    /// <summary>The game at its menu, then the race set up on Track01 as the race mode does.</summary>
+    /// <summary>A new recording (one lap on lane 0) with the race's settings.</summary>
+    internal static RaceGhostData NewRun(GameMode mode)
+    {
+        RaceGhostData data = new RaceGhostData();
+        data.raceData.Add(new RaceLapData());
+        data.SetSettings(new RaceKey(mode, "Track01", Weather.SUN));
+        data.SkiSetup = new Racing.ReplayHeader { nick = "Skier" };
+        return data;
+    }
+
+    /// <summary>The game at its menu, then the race set up on Track01's level through RaceWorld as the race mode
+    /// does it: the world, the live skier and the ghosts, the live controls, the skiers started, the HUD and (after
+    /// one frame) the camera free; each frame then records the controls and steps the world.</summary>
     internal static RaceWorld StartRace(GameHost host, GameMode mode, params RaceGhostData[] ghosts)
     {
         host.Reach<StateGameMenuMain>();
-        RaceWorld world = RaceLevel.StartRace("Track01", mode, Weather.SUN, ghosts);
-        Assert.NotNull(world);
+        ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
+        race.CurrentTrackName = "Track01";
+        race.CurrentWeather = Weather.SUN;
+        race.CurrentGameMode = mode;
+        Application.LoadLevel("Track01");
+        RaceWorld world = new RaceWorld("Track01", mode);
+        race.RaceWorld = world;
+        world.InitPhysicTrack();
+        world.InitWorld(GameObject.Find("World"));
+        Assert.Equal(0, world.CreateSkier(NewRun(mode), false));
+        foreach (RaceGhostData ghost in ghosts)
+            world.CreateSkier(ghost, true);
+        race.LiveControls = new RaceControls.ControlSchemeSelector();
+        world.StartSkiers();
+        State.FetchOrCreate<Hud>().initHud();
+        ControlNode.Instance.AddChild(State.FetchOrCreate<Hud>());
+        new GameObject("RaceDriver").AddComponent<RaceDriver>().World = world;
+        EngineHost.RunFrame();
+        world.SetCameraLocked(true);
         Assert.Equal(1 + ghosts.Length, world.GetSkiers().Count);
         return world;
     }
