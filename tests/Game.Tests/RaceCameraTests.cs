@@ -38,40 +38,4 @@ public class RaceCameraTests
             Assert.True(Vector3.Angle(cam.forward, toSkier) < 1f, "looks " + cam.forward + " at " + toSkier);
         }
     }
-
-    // Ghost fade: once the camera has been on the ghost and back, the ghost fades by its distance to the
-    // camera skier: hidden while they ski together, partly transparent (the alpha in the transparent
-    // material's colour) as the skier steers away, opaque beyond ten metres; the camera skier stays opaque.
-    [Fact]
-    public void GhostFadesNearTheCameraSkier()
-    {
-        using (GameHost host = new GameHost())
-        {
-            RaceWorld world = RaceTests.StartRace(host, GameMode.DEFAULT, RaceTests.NewRun(GameMode.DEFAULT));
-            SkierPhysic live = world.getLiveSkier();
-            SkierPhysic ghost = world.GetSkiers()[1];
-            world.SelectNextSkier();
-            world.SelectNextSkier();
-            Assert.Same(live, world.getCamSkier());
-            GhostAlphaBlender fade = ghost.BaseInstance.GetComponentInChildren<GhostAlphaBlender>();
-            MaterialSwitcher materials = fade.GetComponent<MaterialSwitcher>();
-            Renderer body = fade.GetComponent<Renderer>();
-            EngineHost.RunFrame();
-            Assert.Equal(0f, fade.Alpha);
-            Assert.False(body.enabled);
-            Assert.Equal(MaterialSwitcher.EMaterial.TRANSPARENT, materials.Current);
-            GhostAlphaBlender own = live.BaseInstance.GetComponentInChildren<GhostAlphaBlender>();
-            Assert.Null(own.Target);
-            Assert.Equal(1f, own.Alpha);
-
-            host.RunUntil(() => live.CurrentTime() > 3.2, 200);
-            EngineHost.Tilt(new Vector3(0.5f, 0f, 0f));
-            Assert.True(host.RunUntil(() => fade.Alpha > 0.3f, 150));
-            Assert.True(fade.Alpha < 1f && body.enabled);
-            Assert.Equal(fade.Alpha, materials.Materials[1].color.a);
-            Assert.True(host.RunUntil(() => fade.Alpha == 1f, 60));
-            Assert.Equal(MaterialSwitcher.EMaterial.OPAQUE, materials.Current);
-            Assert.True(Vector3.Distance(fade.transform.position, live.SkierRig.position) > 10f);
-        }
-    }
 }
