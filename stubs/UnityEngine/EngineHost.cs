@@ -423,21 +423,22 @@ namespace UnityEngine
                     go.DestroyNow();
             }
             Application.loadedLevelName = name;
-            Action create;
-            if (scenes.TryGetValue(name, out create))
-                create();
-            else
-                Debug.Log("Application.LoadLevel: level '" + name + "' has no scene here; nothing is built");
+            BuildScene(name);
         }
 
         internal static void LoadLevelAdditive(string name)
         {
             LoadedLevels.Add(name);
+            BuildScene(name);
+        }
+
+        private static void BuildScene(string name)
+        {
             Action create;
             if (scenes.TryGetValue(name, out create))
                 create();
             else
-                Debug.Log("Application.LoadLevelAdditive: level '" + name + "' has no scene here; nothing is built");
+                Debug.Log("Application.LoadLevel: level '" + name + "' has no scene here; nothing is built");
         }
 
         internal static void AddLog(string line)

@@ -63,11 +63,7 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color)
         {
             if (pixels == null)
-            {
-                pixels = new Color[width * height];
-                for (int i = 0; i < pixels.Length; i++)
-                    pixels[i] = Color.white;
-            }
+                pixels = GetPixels();
             if (x >= 0 && y >= 0 && x < width && y < height)
                 pixels[y * width + x] = color;
         }
