@@ -104,8 +104,8 @@ namespace UnityEngine
                 Stop(name);
         }
 
-        /// <summary>Playing clips run on with the frame time.</summary>
-        public void Update()
+        /// <summary>Playing clips run on with the frame time (EngineHost, each frame before LateUpdate).</summary>
+        internal void Update()
         {
             foreach (AnimationState state in states.Values)
             {

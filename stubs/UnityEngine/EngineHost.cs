@@ -137,7 +137,7 @@ namespace UnityEngine
                 RunFrame();
         }
 
-        /// <summary>One frame: Start, Update, coroutines, LateUpdate, the cameras' rendering, OnGUI (Layout and each input event, then Layout
+        /// <summary>One frame: Start, Update, coroutines, the animations' clips, LateUpdate, the cameras' rendering, OnGUI (Layout and each input event, then Layout
         /// and Repaint), end-of-frame coroutines, a requested level load; time advances 1/30 s × timeScale.</summary>
         public static void RunFrame()
         {
@@ -148,6 +148,11 @@ namespace UnityEngine
             ProcessDestroys();
             StepCoroutines(false);
             ProcessDestroys();
+            foreach (Animation animation in Object.FindObjectsOfType<Animation>())
+            {
+                if (animation.enabled)
+                    animation.Update();
+            }
             ForEachBehaviour("LateUpdate");
             ProcessDestroys();
             drawing = new List<DrawItem>();
