@@ -107,11 +107,6 @@ namespace UnityEngine
 			subMeshes = mergeSubMeshes ? new List<int[]> { subs.SelectMany(i => i).ToArray() } : subs;
 			RecalculateBounds();
 		}
-
-		public int subMeshCount
-		{
-			get { return subMeshes.Count; }
-		}
 	}
 
 	/// <summary>One mesh to combine, with the matrix that places it.</summary>

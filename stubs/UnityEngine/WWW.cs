@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     /// <summary>
-    /// A real HTTP request (GET, or POST with postData), to this machine only: any other host ends at
+    /// A real HTTP request (a POST of postData), to this machine only: any other host ends at
     /// once with an error.
     /// </summary>
     public class WWW : IDisposable
@@ -15,10 +15,6 @@ namespace UnityEngine
         private static readonly HttpClient client = new HttpClient();
 
         private readonly Task<string> request;
-
-        public WWW(string url) : this(url, null, null)
-        {
-        }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -28,12 +24,9 @@ namespace UnityEngine
                 this.request = Task.FromException<string>(new InvalidOperationException("not a request to this machine: " + url));
                 return;
             }
-            HttpRequestMessage message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
-            if (postData != null)
-            {
-                message.Content = new ByteArrayContent(postData);
-                message.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-            }
+            HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, uri);
+            message.Content = new ByteArrayContent(postData);
+            message.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
             if (headers != null)
             {
                 foreach (KeyValuePair<string, string> header in headers)

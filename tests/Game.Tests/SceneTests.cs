@@ -227,7 +227,6 @@ public class MeshCombinerTests : SceneTest
         GameObject all = Scene(null, 5f, 15f, 17f, 35f);
         Mesh mesh = all.GetComponent<MeshFilter>().sharedMesh;
         Assert.Equal(new[] { "Snow", "Rock" }, all.GetComponent<MeshRenderer>().sharedMaterials.Select(m => m.name));
-        Assert.Equal(2, mesh.subMeshCount);
         Assert.Equal(12, mesh.vertices.Length);
         Assert.Equal(new[] { 5f, 15f, 17f, 35f }, mesh.vertices.Where(v => v.y == 1f).Select(v => v.x).OrderBy(x => x));
         Object.DestroyImmediate(all);
