@@ -27,7 +27,6 @@ namespace UnityEngine
         public float speed = 1f;
         public float length;
         public AnimationClip clip;
-        public string name;
     }
 
     /// <summary>The clips of a model by name (a placeholder model lists the names it has).</summary>
@@ -47,7 +46,7 @@ namespace UnityEngine
 
         public void AddClip(AnimationClip clip, string name)
         {
-            states[name] = new AnimationState { clip = clip, name = name, length = clip.length };
+            states[name] = new AnimationState { clip = clip, length = clip.length };
         }
 
         public bool Play(string name)
