@@ -23,7 +23,7 @@ public static class RaceLevel
     }
 
     /// <summary>Builds the level; its root is "World".</summary>
-    public static GameObject Build(string track)
+    private static GameObject Build(string track)
     {
         // Built inactive and then switched on, so that Awake sees the fields set, as in a loaded scene.
         GameObject world = new GameObject("World");
