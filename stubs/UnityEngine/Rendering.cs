@@ -40,7 +40,6 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A renderer of an animated mesh; without animation its pose is the mesh as it is.</summary>
 	public enum SkinQuality
 	{
 		Auto = 0,
@@ -49,6 +48,7 @@ namespace UnityEngine
 		Bone4 = 4,
 	}
 
+	/// <summary>A renderer of an animated mesh; without animation its pose is the mesh as it is.</summary>
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
