@@ -305,9 +305,10 @@ public class RaceTests
         }
     }
 
-    // Job 6: the camera follows the live skier behind and above, holds still while locked, switches to the
-    // crash camera while it crashes and back after; first person sits at the head and hides the body; the
-    // shadow blob and the racing line follow the skier; a ghost close to it fades out, a far one is opaque.
+    // Job 6: the camera follows the live skier behind and above, holds still while locked and catches up after,
+    // switches to the crash camera (looking at the skier from its distance range) while it crashes and back
+    // after; first person sits at the head and hides the body; the shadow blob and the racing line follow the
+    // skier; a ghost close to it fades out, a far one is opaque.
     [Fact]
     public void CamerasShadowLineAndGhostFollowTheSkier()
     {
@@ -340,6 +341,8 @@ public class RaceTests
             host.RunUntil(() => false, 10);
             Assert.Equal(held, camera.position);
             world.SetCameraLocked(true);
+            host.RunUntil(() => false, 10);
+            Assert.True(camera.position.z > held.z + 3f, "caught up to " + camera.position);
 
             Renderer head = live.Setup.RenderersToDisableForFirstPersonMode[0];
             Assert.True(world.TrySetCameraType(CameraRig.CameraType.CAM_FIRST_PERSON));
@@ -358,7 +361,10 @@ public class RaceTests
             Assert.True(ghostModel.GetComponent<Renderer>().enabled);
             Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.CRASHING, 200));
             EngineHost.Tilt(Vector3.zero);
-            host.RunUntil(() => false, 2);
+            host.RunUntil(() => false, 10);
+            Vector3 toSkier = live.CamTarget.position - camera.position;
+            Assert.InRange(toSkier.magnitude, 4f, 12f);
+            Assert.True(Vector3.Angle(camera.forward, toSkier) < 1f, "looks " + camera.forward + " at " + toSkier);
             Assert.False(crashCam.Pause);
             Assert.True(follow.Pause);
             Assert.Equal(1f, ghostModel.GetComponent<GhostAlphaBlender>().Alpha);
