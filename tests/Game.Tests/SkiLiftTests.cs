@@ -1,26 +1,9 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SkiLiftTests : IDisposable
+public class SkiLiftTests : SceneTest
 {
-    private readonly string temp = Path.Combine(Path.GetTempPath(), "skilift-" + Guid.NewGuid().ToString("N"));
-
-    public SkiLiftTests()
-    {
-        EngineHost.Start(this.temp, this.temp, 960, 640);
-    }
-
-    public void Dispose()
-    {
-        if (Directory.Exists(this.temp))
-        {
-            Directory.Delete(this.temp, true);
-        }
-    }
-
     /// <summary>
     /// A lift with towers placed along -z, each as a child carrying a SkiLiftTowerConfig.
     /// </summary>
