@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Appearance;
 using Game;
 using Racing;
@@ -15,20 +13,6 @@ public class GhostTests
     private static EngineHost.DrawItem Drawn(string text)
     {
         return EngineHost.Screen.LastOrDefault(item => item.Text == text);
-    }
-
-    /// <summary>
-    /// From the main menu to the start menu of Lauberhorn (Track01), its buttons drawn.
-    /// </summary>
-    private static void ToStartMenu(GameHost host)
-    {
-        host.Reach<StateGameMenuMain>();
-        Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Play") != null), EngineHost.ScreenText());
-        EngineHost.Press("Play");
-        host.Reach<StateGameMenuModeSelection>(3);
-        EngineHost.RunFrame();
-        Assert.True(EngineHost.Press("Lauberhorn"));
-        Assert.True(host.RunUntil(() => Drawn("Start") != null), EngineHost.ScreenText());
     }
 
     /// <summary>
@@ -47,22 +31,6 @@ public class GhostTests
     {
         State.FetchOrCreate<OfflineProfileManager>().Load();
         return ((XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().CurrentProfile).GetTrainingGhost("Track01", Weather.SUN, GameMode.DEFAULT);
-    }
-
-    /// <summary>
-    /// The server stand-in on a free port with the player's account, and the game's ServerURL (and the
-    /// sponsored start's CreditURL) pointing there.
-    /// </summary>
-    private static GameServer StartServer(string folder, out int port)
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        GameServer server = new GameServer(port, folder);
-        server.Start();
-        server.Register("Racer_1", "secret");
-        return server;
     }
 
     /// <summary>
@@ -88,7 +56,7 @@ public class GhostTests
     {
         using (GameHost host = new GameHost())
         {
-            ToStartMenu(host);
+            RaceFlowTests.OpenStartMenu(host);
             Race(host);
             XmlGameOfflineProfile.GhostDataPair pair = TrainingGhost();
             RaceGhostData ghost;
@@ -116,7 +84,7 @@ public class GhostTests
     {
         using (GameHost host = new GameHost())
         {
-            ToStartMenu(host);
+            RaceFlowTests.OpenStartMenu(host);
             Race(host);
             XmlGameOfflineProfile.GhostDataPair pair = TrainingGhost();
             Assert.Equal("Track01", pair.Track);
@@ -185,7 +153,7 @@ public class GhostTests
     {
         using (GameHost host = new GameHost())
         {
-            ToStartMenu(host);
+            RaceFlowTests.OpenStartMenu(host);
             EngineHost.Press("Ghost");
             StateGameMobileRaceGhostTraining options = host.Reach<StateGameMobileRaceGhostTraining>(3);
             EngineHost.RunFrame();
@@ -253,14 +221,14 @@ public class GhostTests
     {
         string folder = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
         int port;
-        GameServer server = StartServer(folder, out port);
+        GameServer server = ProfileTests.StartServer(folder, out port);
         try
         {
             Upload(server, "Rival_A", "a", 30000, 2);
             Upload(server, "Rival_B", "b", 40000, 3);
             using (GameHost host = new GameHost())
             {
-                ToStartMenu(host);
+                RaceFlowTests.OpenStartMenu(host);
                 Race(host);
                 Assert.True(host.RunUntil(() => Drawn("Ranking") != null, 400));
                 EngineHost.Press("Ranking");
@@ -305,12 +273,12 @@ public class GhostTests
     {
         string folder = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
         int port;
-        GameServer server = StartServer(folder, out port);
+        GameServer server = ProfileTests.StartServer(folder, out port);
         try
         {
             using (GameHost host = new GameHost())
             {
-                ToStartMenu(host);
+                RaceFlowTests.OpenStartMenu(host);
                 Race(host);
                 string leaderGhost = TrainingGhost().Data;
                 Upload(server, "Rival_A", "a", 30000, 2, leaderGhost);
@@ -356,7 +324,7 @@ public class GhostTests
     {
         using (GameHost host = new GameHost())
         {
-            ToStartMenu(host);
+            RaceFlowTests.OpenStartMenu(host);
             Race(host);
             ModeGameRace race = State.FetchOrCreate<ModeGameRace>();
             int time = race.RaceWorld.getLiveSkier().Race.TotalFinalTime();
@@ -422,14 +390,14 @@ public class GhostTests
     {
         string folder = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
         int port;
-        GameServer server = StartServer(folder, out port);
+        GameServer server = ProfileTests.StartServer(folder, out port);
         string credits = Path.Combine(folder, "credits", "Racer_1");
         File.WriteAllText(credits, "500 1");
         try
         {
             using (GameHost host = new GameHost())
             {
-                ToStartMenu(host);
+                RaceFlowTests.OpenStartMenu(host);
                 LogIn(server, port);
                 Race(host, "Sponsored start");
                 Assert.Equal(500, State.FetchOrCreate<ModeGameRace>().credit3TC);

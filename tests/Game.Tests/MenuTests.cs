@@ -18,7 +18,7 @@ public class MenuTests
     /// <summary>
     /// Starts (or restarts) the game and goes from the main menu to the mode selection.
     /// </summary>
-    private static StateGameMenuModeSelection OpenModeSelection(GameHost host)
+    internal static StateGameMenuModeSelection OpenModeSelection(GameHost host)
     {
         host.Reach<StateGameMenuMain>();
         Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Play") != null), EngineHost.ScreenText());

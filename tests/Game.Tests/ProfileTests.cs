@@ -15,22 +15,12 @@ public class ProfileTests
         return EngineHost.Screen.LastOrDefault(item => item.Text == text);
     }
 
-    private static void StartAtMainMenu(GameHost host)
-    {
-        host.Reach<StateGameMenuMain>();
-        Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Play") != null), EngineHost.ScreenText());
-    }
-
     /// <summary>
-    /// The server stand-in on a free port with one account, and the game (its ServerURL pointing there)
-    /// at the player profile, opened with the top bar's Profile button.
+    /// The game at the player profile, opened with the top bar's Profile button over the mode selection.
     /// </summary>
     private static StatePlayerProfile OpenProfile(GameHost host)
     {
-        StartAtMainMenu(host);
-        EngineHost.Press("Play");
-        host.Reach<StateGameMenuModeSelection>(3);
-        EngineHost.RunFrame();
+        MenuTests.OpenModeSelection(host);
         Assert.True(EngineHost.Press("Profile"));
         StatePlayerProfile profile = host.Reach<StatePlayerProfile>(3);
         EngineHost.RunFrame();
@@ -46,7 +36,10 @@ public class ProfileTests
         return port;
     }
 
-    private static GameServer StartServer(string folder, out int port)
+    /// <summary>
+    /// The server stand-in on a free port with one account.
+    /// </summary>
+    internal static GameServer StartServer(string folder, out int port)
     {
         port = FreePort();
         GameServer server = new GameServer(port, folder);
@@ -68,7 +61,8 @@ public class ProfileTests
     {
         using (GameHost host = new GameHost())
         {
-            StartAtMainMenu(host);
+            host.Reach<StateGameMenuMain>();
+            Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED));
             XmlDictServerSync stats = ((XmlGameProfile)State.FetchOrCreate<ProfileManager>().CurrentProfile).Stats;
             stats.Set("playtime", 3725);
             stats.Set("starts", 3);
@@ -201,13 +195,11 @@ public class ProfileTests
 
     /// <summary>
     /// The options screen as the race menus open it: a sub-menu of the menu bar below (here the mode
-    /// selection, as no race menu is in the build yet).
+    /// selection).
     /// </summary>
     private static StateGameOptions OpenOptions(GameHost host)
     {
-        StartAtMainMenu(host);
-        EngineHost.Press("Play");
-        host.Reach<StateGameMenuModeSelection>(3);
+        MenuTests.OpenModeSelection(host);
         Racing.IStatePushRequest request = new Racing.IStatePushRequest();
         request.SubState = State.FetchOrCreate<StateGameOptions>();
         ControlNode.PostMessage(request, false);

@@ -23,7 +23,7 @@ public class RaceFlowTests
     }
 
     /// <summary>From the main menu through the race selection (the mode, Lauberhorn) to the race's start menu.</summary>
-    private static void OpenStartMenu(GameHost host, string mode = null)
+    internal static void OpenStartMenu(GameHost host, string mode = null)
     {
         host.Reach<StateGameMenuMain>();
         Assert.True(host.RunUntil(() => Drawn("Play") != null), EngineHost.ScreenText());
