@@ -22,8 +22,7 @@ public class AvatarTests
     /// </summary>
     private static StateGameAvatar OpenEditor(GameHost host)
     {
-        StateGameMenuMain menu = host.Reach<StateGameMenuMain>();
-        Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Credits") != null));
+        StateGameMenuMain menu = GuiTests.StartAtMainMenu(host);
         menu.RootControl.IsVisible = false;
         StateGameAvatar avatar = State.FetchOrCreate<StateGameAvatar>();
         menu.Parent.AddChild(avatar);
@@ -59,8 +58,7 @@ public class AvatarTests
     {
         using (GameHost host = new GameHost())
         {
-            StateGameMenuMain menu = host.Reach<StateGameMenuMain>();
-            Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Credits") != null));
+            StateGameMenuMain menu = GuiTests.StartAtMainMenu(host);
             StateGameAvatar avatar = State.FetchOrCreate<StateGameAvatar>();
             menu.Parent.AddChild(avatar);
             Assert.True(host.RunUntil(() => Picture("Spinner") != null, 5));
@@ -100,8 +98,7 @@ public class AvatarTests
     {
         using (GameHost host = new GameHost())
         {
-            StateGameMenuMain menu = host.Reach<StateGameMenuMain>();
-            Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Credits") != null));
+            StateGameMenuMain menu = GuiTests.StartAtMainMenu(host);
             string saved = State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings.ToString();
             StateGameAvatar avatar = State.FetchOrCreate<StateGameAvatar>();
             menu.Parent.AddChild(avatar);

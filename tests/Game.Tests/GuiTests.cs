@@ -19,7 +19,7 @@ public class GuiTests
     /// <summary>
     /// Starts the game and runs until the main menu is drawn and the start has finished.
     /// </summary>
-    private static StateGameMenuMain StartAtMainMenu(GameHost host)
+    internal static StateGameMenuMain StartAtMainMenu(GameHost host)
     {
         StateGameMenuMain menu = host.Reach<StateGameMenuMain>();
         Assert.True(host.RunUntil(() => ControlNode.Instance.LoadingPhase == LoadingPhase.FINISHED && Drawn("Credits") != null), EngineHost.ScreenText());

@@ -25,11 +25,7 @@ public class RaceFlowTests
     /// <summary>From the main menu through the race selection (the mode, Lauberhorn) to the race's start menu.</summary>
     internal static void OpenStartMenu(GameHost host, string mode = null)
     {
-        host.Reach<StateGameMenuMain>();
-        Assert.True(host.RunUntil(() => Drawn("Play") != null), EngineHost.ScreenText());
-        EngineHost.Press("Play");
-        host.Reach<StateGameMenuModeSelection>(3);
-        EngineHost.RunFrame();
+        MenuTests.OpenModeSelection(host);
         if (mode != null)
         {
             Assert.True(EngineHost.Press(mode));
