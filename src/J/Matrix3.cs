@@ -99,16 +99,6 @@ namespace J
 			return r;
 		}
 
-		public static Matrix3 operator +(Matrix3 a, Matrix3 b)
-		{
-			return new Matrix3(a.A(0) + b.A(0), a.A(1) + b.A(1), a.A(2) + b.A(2), true);
-		}
-
-		public static Matrix3 operator *(Matrix3 a, double s)
-		{
-			return new Matrix3(a.A(0) * s, a.A(1) * s, a.A(2) * s, true);
-		}
-
 		public static Vector3D operator *(Matrix3 a, Vector3D v)
 		{
 			return new Vector3D(a.m00 * v.X + a.m01 * v.Y + a.m02 * v.Z, a.m10 * v.X + a.m11 * v.Y + a.m12 * v.Z, a.m20 * v.X + a.m21 * v.Y + a.m22 * v.Z);
