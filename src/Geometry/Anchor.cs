@@ -64,7 +64,7 @@ namespace Geometry
 
 		public Frame3D a(double t)
 		{
-			return interpolate ? Frame3D.Slerp(previousOrientation, orientation, t) : orientation;
+			return interpolate ? new Frame3D(UnityEngine.Quaternion.Slerp(previousOrientation.A(), orientation.A(), (float)t)) : orientation;
 		}
 
 		public Vector3D b()

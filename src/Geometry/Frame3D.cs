@@ -69,29 +69,5 @@ namespace Geometry
 				result = new Frame3D((m02 + m20) / s, (m12 + m21) / s, 0.25 * s, (m10 - m01) / s);
 			}
 		}
-
-		/// <summary>
-		/// Spherical interpolation from a to b (the shorter way round).
-		/// </summary>
-		public static Frame3D Slerp(Frame3D a, Frame3D b, double t)
-		{
-			double dot = a.X * b.X + a.Y * b.Y + a.Z * b.Z + a.W * b.W;
-			if (dot < 0.0)
-			{
-				b = new Frame3D(-b.X, -b.Y, -b.Z, -b.W);
-				dot = -dot;
-			}
-			double wa = 1.0 - t, wb = t;
-			if (dot < 0.9995)
-			{
-				double angle = Math.Acos(dot);
-				double sin = Math.Sin(angle);
-				wa = Math.Sin(wa * angle) / sin;
-				wb = Math.Sin(wb * angle) / sin;
-			}
-			Frame3D r = new Frame3D(a.X * wa + b.X * wb, a.Y * wa + b.Y * wb, a.Z * wa + b.Z * wb, a.W * wa + b.W * wb);
-			double len = Math.Sqrt(r.X * r.X + r.Y * r.Y + r.Z * r.Z + r.W * r.W);
-			return len > 0.0 ? new Frame3D(r.X / len, r.Y / len, r.Z / len, r.W / len) : Identity;
-		}
 	}
 }
