@@ -40,10 +40,6 @@ namespace Appearance
 
 			public bool isMain;
 
-			public SkierData()
-			{
-			}
-
 			/// <summary>
 			/// A recorded run given as its serialized string; data stays null when it does not load.
 			/// </summary>

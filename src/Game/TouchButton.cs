@@ -8,7 +8,6 @@ namespace Game
 	/// </summary>
 	public class TouchButton
 	{
-		public string Name;
 		public Rect lz;
 		public bool isOnThisCycle;
 
@@ -16,7 +15,6 @@ namespace Game
 
 		public TouchButton(string name, Rect area)
 		{
-			this.Name = name;
 			this.lz = area;
 		}
 

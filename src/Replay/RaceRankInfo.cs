@@ -13,10 +13,5 @@ namespace Replay
 		public string ars;
 		public int arU;
 		public float arV;
-
-		public override string ToString()
-		{
-			return "RaceRankInfo: " + this.Position + " " + this.aru + " " + this.Time + " location " + this.arU;
-		}
 	}
 }
