@@ -17,13 +17,11 @@ public class FinishSequence
 
 	private const double Braking = 6.0;
 	private const double ZoneRadius = 3.0;
-	private readonly RaceClock clock;
 	private readonly SkierPhysic skier;
 	private readonly BoardPhysics board;
 
 	public FinishSequence(RaceClock clock, SkierPhysic skier, BoardPhysics board)
 	{
-		this.clock = clock;
 		this.skier = skier;
 		this.board = board;
 	}
