@@ -5,8 +5,7 @@ using UnityEngine;
 /// <summary>
 /// A Hermite (Catmull-Rom) spline through nodes placed at parameters 0..1, with orientations
 /// blended between the nodes. A(…) with a callback starts it, A(t…) evaluates it; once started
-/// with WrapMode.Loop the parameter wraps, otherwise it clamps, and reaching the end calls the
-/// callback.
+/// with WrapMode.Loop the parameter wraps, otherwise it clamps. No caller passes a callback.
 /// </summary>
 public class DSplineInterpolator : MonoBehaviour
 {
@@ -21,16 +20,14 @@ public class DSplineInterpolator : MonoBehaviour
     }
 
     private readonly List<Node> nodes = new List<Node>();
-    private OnEndCallback onEnd;
     private bool rotations;
     private WrapMode wrapMode = WrapMode.Once;
 
     /// <summary>
-    /// Initialises: not started, no callback.
+    /// Initialises: not started.
     /// </summary>
     public void a()
     {
-        this.onEnd = null;
         this.rotations = false;
         this.wrapMode = WrapMode.Once;
     }
@@ -63,7 +60,6 @@ public class DSplineInterpolator : MonoBehaviour
     /// </summary>
     public void A(OnEndCallback callback, bool rotations, WrapMode mode)
     {
-        this.onEnd = callback;
         this.rotations = rotations;
         this.wrapMode = mode;
     }
@@ -95,12 +91,6 @@ public class DSplineInterpolator : MonoBehaviour
         {
             int next = System.Math.Min(i + 1, this.nodes.Count - 1);
             rotation = new Frame3D(Quaternion.Slerp(this.nodes[i].Rotation.A(), this.nodes[next].Rotation.A(), (float)u));
-        }
-        if (u >= 1.0 && i + 2 >= this.nodes.Count && this.wrapMode != WrapMode.Loop && this.onEnd != null)
-        {
-            OnEndCallback callback = this.onEnd;
-            this.onEnd = null;
-            callback();
         }
     }
 
