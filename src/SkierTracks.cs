@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The ski tracks left in the snow behind the skier: the two skis' alphas (by steering and
-/// slip), paused in the air; each resume starts a new stripe.
+/// slip), paused in the air; each resume starts a new stripe. There is no renderer: the stripes
+/// are not drawn.
 /// </summary>
 public class SkierTracks : MonoBehaviour
 {
@@ -10,20 +11,8 @@ public class SkierTracks : MonoBehaviour
 	public float AlphaRight;
 	public float AlphaLeft;
 
-	/// <summary>
-	/// Stripes laid so far.
-	/// </summary>
-	public int Stripes;
-
-	/// <summary>
-	/// Seconds the last stripe takes to fade out.
-	/// </summary>
-	public float FadeTime;
-
 	public void Reset(bool all)
 	{
-		Stripes = 0;
-		FadeTime = 0f;
 		Paused = true;
 	}
 
@@ -32,7 +21,6 @@ public class SkierTracks : MonoBehaviour
 	/// </summary>
 	public void A(float fadeTime)
 	{
-		FadeTime = fadeTime;
 	}
 
 	/// <summary>
@@ -40,7 +28,6 @@ public class SkierTracks : MonoBehaviour
 	/// </summary>
 	public void A(bool locked, bool continued)
 	{
-		Stripes++;
 	}
 
 	/// <summary>
