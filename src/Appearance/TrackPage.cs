@@ -34,10 +34,7 @@ namespace Appearance
 					slots[i].Destroy();
 				}
 			}
-			this.Index = index;
 		}
-
-		public int Index { get; private set; }
 
 		/// <summary>
 		/// The page's canvas.
@@ -61,7 +58,6 @@ namespace Appearance
 		/// </summary>
 		public void A(int index)
 		{
-			this.Index = index;
 			if (this.page.Parent != null)
 			{
 				this.page.SetX(this.page.Parent.Bounds.x + (index * this.page.Bounds.width));
