@@ -20,8 +20,6 @@ public class MaterialSwitcher : MonoBehaviour
 
 	public Material OriginalMaterial;
 
-	public EMaterial Current;
-
 	private Material current;
 
 	/// <summary>
@@ -29,7 +27,6 @@ public class MaterialSwitcher : MonoBehaviour
 	/// </summary>
 	public void SetMaterial(EMaterial material, bool visible)
 	{
-		this.Current = material;
 		Renderer renderer = base.GetComponent<Renderer>();
 		if (renderer == null)
 		{

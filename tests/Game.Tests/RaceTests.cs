@@ -332,7 +332,6 @@ public class RaceTests
 
             GameObject ghostModel = GameObject.Find("SkierGhost_1").transform.Find("Ghost").gameObject;
             Assert.Equal(0f, ghostModel.GetComponent<GhostAlphaBlender>().Alpha);
-            Assert.Equal(MaterialSwitcher.EMaterial.TRANSPARENT, ghostModel.GetComponent<MaterialSwitcher>().Current);
             Assert.False(ghostModel.GetComponent<Renderer>().enabled);
 
             world.SetCameraLocked(false);
@@ -362,7 +361,6 @@ public class RaceTests
             Assert.False(crashCam.Pause);
             Assert.True(follow.Pause);
             Assert.Equal(1f, ghostModel.GetComponent<GhostAlphaBlender>().Alpha);
-            Assert.Equal(MaterialSwitcher.EMaterial.OPAQUE, ghostModel.GetComponent<MaterialSwitcher>().Current);
             Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.RACING, 200));
             host.RunUntil(() => false, 2);
             Assert.True(crashCam.Pause);
