@@ -15,17 +15,7 @@ public class SkierRenderer : SkierState
 
 	public override void Update(bool triggerFlagSound)
 	{
-		bool spray = !this.context.GetIsRacing() && !this.context.IsStopped();
-		if (this.context.Setup != null && this.context.Setup.SkierSnowParticles != null)
-		{
-			foreach (ParticleEmitter emitter in this.context.Setup.SkierSnowParticles)
-			{
-				if (emitter != null)
-				{
-					emitter.emit = spray;
-				}
-			}
-		}
+		this.SetSpray(!this.context.GetIsRacing() && !this.context.IsStopped());
 		if (this.context.BaseSetup != null && this.context.BaseSetup.SoundFlagHit != null)
 		{
 			this.context.BaseSetup.SoundFlagHit.gameObject.SetActive(triggerFlagSound);
@@ -34,13 +24,18 @@ public class SkierRenderer : SkierState
 
 	public override void A()
 	{
+		this.SetSpray(false);
+	}
+
+	private void SetSpray(bool spray)
+	{
 		if (this.context.Setup != null && this.context.Setup.SkierSnowParticles != null)
 		{
 			foreach (ParticleEmitter emitter in this.context.Setup.SkierSnowParticles)
 			{
 				if (emitter != null)
 				{
-					emitter.emit = false;
+					emitter.emit = spray;
 				}
 			}
 		}
