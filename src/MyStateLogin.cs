@@ -41,8 +41,8 @@ public class MyStateLogin : State
 		string reply = myWWW.text;
 		myWWW.Dispose();
 		myWWW = null;
-		Debug.Log("MyStateLogin: " + (refusal ?? reply.Split('=')[0]));
 		string[] parts = reply.Split('=');
+		Debug.Log("MyStateLogin: " + (refusal ?? parts[0]));
 		if (refusal == null && parts.Length == 3 && parts[0] == "OK")
 		{
 			Close();
