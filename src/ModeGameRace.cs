@@ -316,19 +316,16 @@ public class ModeGameRace : ModeRace
 		return (ms / 60000) + ":" + (ms / 1000 % 60).ToString("00") + "." + (ms / 100 % 10);
 	}
 
-	private RaceGhostData replayData;
-
 	/// <summary>
-	/// The run the next replay plays, and its rank.
+	/// The run the next replay plays.
 	/// </summary>
-	private Replay.RaceRankInfo replayRankInfo;
+	private RaceGhostData replayData;
 
 	private bool singleGhostReplay;
 
 	public void SetReplayData(RaceGhostData data, Replay.RaceRankInfo rankInfo)
 	{
 		this.replayData = data;
-		this.replayRankInfo = rankInfo;
 	}
 
 	public void SetSingleGhostReplay(bool singleGhostReplay)
