@@ -96,7 +96,7 @@ public class StatePlayerProfile : StateGameMenuBar
         topBa.ButtonProfile.IsVisible = true;
         topBa.ButtonAvatar.IsVisible = true;
 
-        State.FetchOrCreate<MenuBarManager>().BarStates.Add(this);
+        State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
       }
     }
     else
@@ -110,7 +110,7 @@ public class StatePlayerProfile : StateGameMenuBar
         topBa.ButtonProfile.IsVisible = false;
         topBa.ButtonAvatar.IsVisible = false;
 
-        State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
+        State.FetchOrCreate<MenuBarManager>().BarStates.Add(this);
       }
     }
   }

@@ -164,7 +164,8 @@ public class ProfileTests
     }
 
     // Job 3: Register opens the server's register page; while it is open the content and the top bar's
-    // buttons are hidden and the profile is out of the menu bar states; closing it brings them back.
+    // buttons are hidden and the profile is one of the menu bar states; closing it brings them back
+    // and takes the profile out again.
     [Fact]
     public void RegisterOpensTheServersPageOverTheProfile()
     {
@@ -177,14 +178,14 @@ public class ProfileTests
             Assert.False(profile.CanvasContent.IsVisible);
             Assert.Null(Drawn("Profile"));
             Assert.Null(Drawn("Avatar"));
-            Assert.DoesNotContain(profile, State.FetchOrCreate<MenuBarManager>().BarStates);
+            Assert.Contains(profile, State.FetchOrCreate<MenuBarManager>().BarStates);
 
             EngineHost.Key(KeyCode.Escape);
             EngineHost.RunFrame();
             Assert.True(profile.IsAttached());
             Assert.True(profile.CanvasContent.IsVisible);
             Assert.NotNull(Drawn("Profile"));
-            Assert.Contains(profile, State.FetchOrCreate<MenuBarManager>().BarStates);
+            Assert.DoesNotContain(profile, State.FetchOrCreate<MenuBarManager>().BarStates);
         }
     }
 
