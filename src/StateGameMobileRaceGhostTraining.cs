@@ -289,7 +289,8 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 					millis = intResult * 10;
 				} else {
 					int intResult;
-					if (!int.TryParse(timeNew.Substring(5), out intResult)) {
+					// More than three fraction digits is another shape.
+					if (sizeNew > 8 || !int.TryParse(timeNew.Substring(5), out intResult)) {
 						return timeOld;
 					}
 					millis = intResult;

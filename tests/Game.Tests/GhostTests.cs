@@ -211,7 +211,7 @@ public class GhostTests
             Assert.Equal(250, config.GhostOffset);
             Assert.Contains("GhostAutoTime=\"83456\"", File.ReadAllText(Path.Combine(host.Save, "UserConfig.xml")));
 
-            foreach (string malformed in new[] { "1:2x.456" })
+            foreach (string malformed in new[] { "1:23.4567", "1:2x.456" })
             {
                 EngineHost.RunFrame();
                 EngineHost.Press("Ghost");
