@@ -25,13 +25,9 @@ public abstract class SceneTest : System.IDisposable
 
 public class ForestTests
 {
-    // One tree a line: position x y z, rotation (Euler degrees) x y z, scale x y z, shade r g b a, priority.
-    private const string ForestData = "0 0 10  0 90 0  1 1 1  1 1 1 1  0.9\n5 0 20  0 45 0  1 1.2 1  0.9 1 0.9 1  0.3\n"
-        + "-5 0 30  0 0 0  1 0.8 1  1 1 1 1  0.7\n0 0 60  0 180 0  1 1 1  0.8 0.8 0.8 1  0.2\n10 0 80  0 30 0  1 1.5 1  1 1 1 1  0.6\n";
-
     /// <summary>
     /// A forest as a scene holds it: the tree system with its repo of kinds (a pine with a 3D
-    /// model, a birch without), its tree data, and the camera.
+    /// model, a birch without), the tree data shipped in data/, and the camera.
     /// </summary>
     private static TreeSystem Forest(GameObject camera)
     {
@@ -46,7 +42,7 @@ public class ForestTests
         repo.TreesBillboard = new List<Material> { new Material { name = "Pine_bb" }, new Material { name = "Birch_bb" } };
         TreeSystem trees = forest.AddComponent<TreeSystem>();
         trees.Camera = camera;
-        trees.EditorCreateFromString(ForestData);
+        trees.EditorCreateFromString(((TextAsset)Resources.Load("TreeData/Forest")).text);
         return trees;
     }
 
