@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The ski tracks left in the snow behind the skier: the two skis' alphas (by steering and
-/// slip), paused in the air; each resume starts a new stripe. There is no renderer: the stripes
-/// are not drawn.
+/// slip), paused in the air; each resume starts a new stripe.
 /// </summary>
 public class SkierTracks : MonoBehaviour
 {
@@ -11,8 +10,20 @@ public class SkierTracks : MonoBehaviour
 	public float AlphaRight;
 	public float AlphaLeft;
 
+	/// <summary>
+	/// Stripes laid so far.
+	/// </summary>
+	public int Stripes;
+
+	/// <summary>
+	/// Seconds the last stripe takes to fade out.
+	/// </summary>
+	public float FadeTime;
+
 	public void Reset(bool all)
 	{
+		Stripes = 0;
+		FadeTime = 0f;
 		Paused = true;
 	}
 
@@ -21,6 +32,7 @@ public class SkierTracks : MonoBehaviour
 	/// </summary>
 	public void A(float fadeTime)
 	{
+		FadeTime = fadeTime;
 	}
 
 	/// <summary>
@@ -28,6 +40,7 @@ public class SkierTracks : MonoBehaviour
 	/// </summary>
 	public void A(bool locked, bool continued)
 	{
+		Stripes++;
 	}
 
 	/// <summary>
