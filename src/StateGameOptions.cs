@@ -58,7 +58,6 @@ public class StateGameOptions : State
 		config.Language = language;
 		FetchOrCreate<UserConfigManager>().save();
 		FetchOrCreate<MagicGame>().RestartGame();
-		ControlNode.PostMessage(new CultureResolver.languageChange(), true);
 	}
 
 	/// <summary>
@@ -67,7 +66,7 @@ public class StateGameOptions : State
 	private void OnControlsClicked(Button button)
 	{
 		Racing.IStatePushRequest request = new Racing.IStatePushRequest();
-		request.SubState = FetchOrCreate<StateGameMobileRaceControls>();
+		request.SecondaryState = FetchOrCreate<StateGameMobileRaceControls>();
 		ControlNode.PostMessage(request, false);
 	}
 }

@@ -105,18 +105,18 @@ public class StateMenuBar : State
         {
             var replaceRequest = sender as IStateReplaceRequest;
             // A request with a null state is ignored and left to propagate.
-            if (replaceRequest.NewState != null)
+            if (replaceRequest.PrimaryState != null)
             {
-                this.ReplaceState(replaceRequest.NewState);
+                this.ReplaceState(replaceRequest.PrimaryState);
                 stopPropagation = true;
             }
         }
         else if (sender is IStatePushRequest)
         {
             var pushRequest = sender as IStatePushRequest;
-            if (pushRequest.SubState != null)
+            if (pushRequest.SecondaryState != null)
             {
-                this.PushState(pushRequest.SubState);
+                this.PushState(pushRequest.SecondaryState);
                 stopPropagation = true;
             }
         }

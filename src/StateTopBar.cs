@@ -50,7 +50,7 @@ public class StateTopBar : State
     {
         AppGlobals.LogCategory(LogCat.MENU, "StateTopBar: open " + subMenu.GetType().Name);
         IStatePushRequest request = new IStatePushRequest();
-        request.SubState = subMenu;
+        request.SecondaryState = subMenu;
         ControlNode.PostMessage(request, false);
     }
 }

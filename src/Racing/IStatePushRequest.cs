@@ -1,10 +1,10 @@
 namespace Racing
 {
     /// <summary>
-    /// Request carrying one State in SubState.
+    /// Request carrying one State in SecondaryState.
     /// </summary>
     public class IStatePushRequest
     {
-        public State SubState;
+        public State SecondaryState;
     }
 }

@@ -1,10 +1,10 @@
 namespace Racing
 {
     /// <summary>
-    /// Request carrying one State in NewState.
+    /// Request carrying one State in PrimaryState.
     /// </summary>
     public class IStateReplaceRequest
     {
-        public State NewState;
+        public State PrimaryState;
     }
 }

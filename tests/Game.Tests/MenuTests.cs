@@ -100,8 +100,8 @@ public class MenuTests
             StateGameMenuModeSelection selection = OpenModeSelection(host);
             State profile = State.FetchOrCreate<StatePlayerProfile>();
             State avatar = State.FetchOrCreate<StateGameAvatar>();
-            ControlNode.PostMessage(new IStatePushRequest { SubState = profile }, false);
-            ControlNode.PostMessage(new IStatePushRequest { SubState = avatar }, false);
+            ControlNode.PostMessage(new IStatePushRequest { SecondaryState = profile }, false);
+            ControlNode.PostMessage(new IStatePushRequest { SecondaryState = avatar }, false);
             Assert.False(profile.IsAttached());
             Assert.True(avatar.IsAttached() && avatar.IsSubState);
             Assert.False(Find(selection, "CanvasContent").IsVisible);
@@ -109,10 +109,10 @@ public class MenuTests
             Assert.False(avatar.IsAttached());
             Assert.True(profile.IsAttached());
 
-            ControlNode.PostMessage(new IStateReplaceRequest { NewState = avatar }, false);
+            ControlNode.PostMessage(new IStateReplaceRequest { PrimaryState = avatar }, false);
             Assert.False(profile.IsAttached());
             Assert.True(avatar.IsAttached());
-            ControlNode.PostMessage(new IStatePushRequest { SubState = profile }, false);
+            ControlNode.PostMessage(new IStatePushRequest { SecondaryState = profile }, false);
             ControlNode.PostMessage(new StateMenuBar.SubMenu { subMenu = avatar }, false);
             Assert.False(profile.IsAttached());
             bool stopped = false;

@@ -202,7 +202,7 @@ public class ProfileTests
     {
         MenuTests.OpenModeSelection(host);
         Racing.IStatePushRequest request = new Racing.IStatePushRequest();
-        request.SubState = State.FetchOrCreate<StateGameOptions>();
+        request.SecondaryState = State.FetchOrCreate<StateGameOptions>();
         ControlNode.PostMessage(request, false);
         EngineHost.RunFrame();
         return State.FetchOrCreate<StateGameOptions>();
