@@ -256,6 +256,7 @@ public class ModeGameRace : ModeRace
 			RaceGhostData.TryLoad(this.replayData.CreateSerializedString(), out run);
 		}
 		this.RaceWorld.CreateSkier(run, false);
+		this.LiveControls.ResetInitialSent();
 		if (this.showGhosts || this.showGhostLine)
 		{
 			foreach (Appearance.RaceInfo.SkierData ghost in this.RaceInfo.skierDataList)

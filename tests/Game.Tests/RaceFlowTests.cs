@@ -22,15 +22,15 @@ public class RaceFlowTests
         return ((SkierBase)Race.RaceWorld.getLiveSkier()).GetStatus();
     }
 
-    /// <summary>From the main menu through the race selection (the mode, Lauberhorn) to the race's start menu.</summary>
-    internal static void OpenStartMenu(GameHost host, string mode = null)
+    /// <summary>From the main menu through the race selection (the mode, the track) to the race's start menu.</summary>
+    internal static void OpenStartMenu(GameHost host, string mode = null, string track = "Lauberhorn")
     {
         MenuTests.OpenModeSelection(host);
         if (mode != null)
         {
             Assert.True(EngineHost.Press(mode));
         }
-        Assert.True(EngineHost.Press("Lauberhorn"));
+        Assert.True(EngineHost.Press(track));
         Assert.True(host.RunUntil(() => Drawn("Start") != null, 30), EngineHost.ScreenText());
     }
 
@@ -209,8 +209,8 @@ public class RaceFlowTests
         }
     }
 
-    // Job 6: the summary's six rows, a first run a personal best (stored), the next run compared with the
-    // ghost and the best in colours, the pending notification shown once.
+    // Job 6: the summary's six rows, a first run a personal best (stored), the restarted run with the same input
+    // skiing the same times, compared with the ghost and the best in colours (a tie green), the pending notification shown once.
     [Fact]
     public void SummaryComparesWithGhostAndPersonalBest()
     {
@@ -233,13 +233,13 @@ public class RaceFlowTests
             EngineHost.Click(640, 300);
             Assert.True(host.RunUntil(() => Drawn("Welcome back") != null, 1500), EngineHost.ScreenText());
             Assert.True(string.IsNullOrEmpty(PlayerPrefs.GetString("notification")));
-            Label title = summary.RootControl.GetControlById<Label>("LabelTitle");
-            Assert.True(title.Text.StartsWith("New personal best!") || title.Text.Contains("(pb: " + ModeGameRace.c(first[5]) + ")"), title.Text);
+            Assert.Equal(first, Race.RaceWorld.getLiveSkier().Race.FirstLap.checkPointList.ToArray());
+            Assert.Equal("Finished (pb: " + ModeGameRace.c(first[5]) + ")", summary.RootControl.GetControlById<Label>("LabelTitle").Text);
             Assert.Equal(ModeGameRace.c(first[0]), summary.RootControl.GetControlById<Label>("LabelPB1").Text);
             Assert.Equal(ModeGameRace.c(first[0]), summary.RootControl.GetControlById<Label>("LabelGhost1").Text);
-            Label own = summary.RootControl.GetControlById<Label>("LabelSector1");
-            Label ghost = summary.RootControl.GetControlById<Label>("LabelSectorGH1");
-            Assert.NotEqual(own.GetTextColor(), ghost.GetTextColor());
+            // A tie is the fastest for both: green.
+            Assert.Equal(new Color(0.1f, 1f, 0.1f), summary.RootControl.GetControlById<Label>("LabelSector1").GetTextColor());
+            Assert.Equal(new Color(0.1f, 1f, 0.1f), summary.RootControl.GetControlById<Label>("LabelSectorGH1").GetTextColor());
         }
     }
 
@@ -259,6 +259,25 @@ public class RaceFlowTests
     }
 
     // The time formatters: times, signed differences, running times.
+    // Job 6, time attack on Streif: the countdown starts from the track's own start time, and the first checkpoint
+    // adds its bonus.
+    [Fact]
+    public void TimeAttackOnStreifCountsDownAndAddsABonus()
+    {
+        using (GameHost host = new GameHost())
+        {
+            OpenStartMenu(host, "Time attack", "Streif");
+            StartRace(host);
+            SkierPhysic live = Race.RaceWorld.getLiveSkier();
+            EngineHost.RunFrames(30);
+            Assert.InRange(live.GetData().LastTime, 8.5, 10.0);
+            Assert.True(host.RunUntil(() => live.Race.FirstLap.checkPointList.Count == 1, 400), live.GetData().LastTime.ToString());
+            // About 2 s were left at the checkpoint (8 s in); its bonus of 5 s, scaled by the segment, shows on the next frame.
+            EngineHost.RunFrame();
+            Assert.InRange(live.GetData().LastTime, 6.0, 7.5);
+        }
+    }
+
     [Fact]
     public void TimesAreFormattedAsMinutesSecondsAndHundredths()
     {
