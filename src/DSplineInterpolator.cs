@@ -80,10 +80,15 @@ public class DSplineInterpolator : MonoBehaviour
     }
 
     /// <summary>
-    /// The pose at t; the orientation is set only when started with rotations.
+    /// The pose at t; the orientation is set only when started with rotations. With no nodes the
+    /// pose is left as handed.
     /// </summary>
     public void A(double t, ref Vector3D position, ref Frame3D rotation)
     {
+        if (this.nodes.Count == 0)
+        {
+            return;
+        }
         int i;
         double u = this.Locate(t, out i);
         position = this.Hermite(i, u);

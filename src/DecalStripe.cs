@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A ribbon decal: each Update gives its two edge points at the head; a new pair of vertices is
-/// laid once the head has moved minSegmentLength from the last pair (before that the last pair
-/// follows the head), joined to the previous pair by two triangles (four when double sided).
+/// laid once the head has moved minSegmentLength from the last laid pair (before that the head's
+/// pair follows the head), joined to the previous pair by two triangles (four when double sided).
 /// It is full after stripeLength pairs.
 /// </summary>
 public class DecalStripe : DecalBuilder
@@ -34,10 +34,10 @@ public class DecalStripe : DecalBuilder
 
 	public void Update(Vector3 start, Vector3 end, Vector3? normal)
 	{
-		if (afT >= 2)
+		if (afT >= 4)
 		{
-			Vector3 last = (Vertices[afT - 2] + Vertices[afT - 1]) * 0.5f;
-			if (Vector3.Distance(last, (start + end) * 0.5f) < minSegmentLength && afT >= 4)
+			Vector3 last = (Vertices[afT - 4] + Vertices[afT - 3]) * 0.5f;
+			if (Vector3.Distance(last, (start + end) * 0.5f) < minSegmentLength)
 			{
 				A(afT - 2, start, null, null);
 				A(afT - 1, end, null, null);

@@ -403,3 +403,30 @@ public class PhysicsSceneObjectTests : SceneTest
         Assert.Equal(Quaternion.identity, gate.transform.rotation);
     }
 }
+
+public class RacingLineTests : SceneTest
+{
+    // Racing line: along a curve (radius 20, steps of 0.5 m) a pair is laid about every 2 m (the stripe's
+    // minSegmentLength), each on the curve, so the line between them keeps to it.
+    [Fact]
+    public void LineAlongACurveLaysAPairAboutEveryMinimumSegment()
+    {
+        DecalMesh mesh = new GameObject("RacingLines (DecalMesh)").AddComponent<DecalMesh>();
+        mesh.gameObject.AddComponent<MeshRenderer>();
+        RacingLine line = new GameObject("Line").AddComponent<RacingLine>();
+        EngineHost.RunFrame();
+        for (float s = 0f; s <= 10f * Mathf.PI; s += 0.5f)
+        {
+            Vector3 side = new Vector3(Mathf.Cos(s / 20f), 0f, Mathf.Sin(s / 20f));
+            line.ExtendLine(side * 19.95f, side * 20.05f);
+        }
+        List<Vector3> vertices = mesh.Decals.Single().Vertices;
+        Vector3[] centres = Enumerable.Range(0, vertices.Count / 2).Select(i => (vertices[2 * i] + vertices[2 * i + 1]) * 0.5f).ToArray();
+        Assert.InRange(centres.Length, 15, 18);
+        for (int i = 1; i < centres.Length; i++)
+        {
+            Assert.InRange(Vector3.Distance(centres[i - 1], centres[i]), i < centres.Length - 1 ? 1.5f : 0f, 2.5f);
+            Assert.InRange(((centres[i - 1] + centres[i]) * 0.5f).magnitude, 19.95f, 20.05f);
+        }
+    }
+}
