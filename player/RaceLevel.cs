@@ -41,7 +41,7 @@ public static class RaceLevel
         Child(world, "StartCam").AddComponent<Animation>().AddClip(new AnimationClip { length = 3f }, "StartCam");
         GameObject beep = Child(world, "StartBeep");
         beep.AddComponent<AudioSource>();
-        beep.AddComponent<ScriptSoundGroup>();
+        beep.AddComponent<ScriptSoundGroup>().SoundGroup = SoundGroupManager.SoundGroup.STARTBEEP;
         // The HUD's input view: the brake and throttle hints with their images.
         GameObject input = Child(Child(world, "Hud"), "Input");
         Child(Child(input, "InputBrake"), "Brake").AddComponent<GUITexture>();

@@ -1961,7 +1961,7 @@ public partial class StateGameAvatar : State
 			{
 				// The same interleaved index is used here as in SetSkinToneImage, so the
 				// main-screen button matches the chooser item.
-				text = (num * 2 + CurrentConfig.PlayerModel).ToString();
+				text = (num * 2 + AvatarPreferences.GetInstance().GetFeatureIndex(FeatureId.PlayerModel)).ToString();
 			}
 			else if (button == ButtonStartingNumber)
 			{

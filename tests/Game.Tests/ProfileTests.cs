@@ -249,27 +249,34 @@ public class ProfileTests
         }
     }
 
-    // Job 5: a volume slider stores and applies the volume; another language is stored, the screen
-    // redraws in it and the next start keeps it.
+    // Job 5: the race's settings under the top bar: a volume slider stores and applies the volume, the
+    // start-beep slider reaches the level's beep; another language is stored, the screen redraws in it
+    // (the top bar too) and the next start keeps it.
     [Fact]
     public void OptionsStoreVolumeAndLanguage()
     {
         using (GameHost host = new GameHost())
         {
-            OpenOptions(host);
+            RaceFlowTests.OpenStartMenu(host);
+            EngineHost.Press("Settings");
+            host.Reach<StateGameOptions>(3);
             Rect slider = EngineHost.Screen.First(item => item.Kind.Contains("Slider")).Rect;
             EngineHost.Click(slider.x + slider.width / 4f, slider.y + slider.height / 2f);
             Assert.InRange(AudioListener.volume, 0.2f, 0.3f);
+            Rect beep = EngineHost.Screen.First(item => item.Kind.Contains("Slider") && item.Rect.y == Drawn("Start beep").Rect.y).Rect;
+            EngineHost.Click(beep.x + beep.width / 4f, beep.y + beep.height / 2f);
+            Assert.InRange(State.FetchOrCreate<ModeGameRace>().SoundScriptBeep.GroupVolume, 0.2f, 0.3f);
             Assert.True(EngineHost.Press("Deutsch"));
             EngineHost.RunFrame();
             Assert.NotNull(Drawn("Lautstärke"));
+            Assert.NotNull(Drawn("Profil"));
             string saved = File.ReadAllText(Directory.GetFiles(host.Save, "UserConfig.xml", SearchOption.AllDirectories).Single());
             Assert.Contains("Language=\"de\"", saved);
 
             host.Start();
-            OpenOptions(host);
+            host.Reach<StateGameMenuMain>();
+            Assert.True(host.RunUntil(() => Drawn("Spielen") != null), EngineHost.ScreenText());
             Assert.InRange(AudioListener.volume, 0.2f, 0.3f);
-            Assert.NotNull(Drawn("Steuerung"));
         }
     }
 }
