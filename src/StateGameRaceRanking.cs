@@ -447,13 +447,15 @@ public class StateGameRaceRanking : State
 		if(!int.TryParse(user[3], out myrank)){
 			myrank = 9999;
 		}
-		// A player outside the top ten takes over the tenth triple, at index 27, so the list needs
-		// at least thirty entries for this write to stay in bounds.
-		if (myrank < 1 || myrank > 10)
+		// A player outside the top ten takes over the tenth triple, at index 27; with fewer than ten
+		// triples (or a rank past the list) the player's triple is added after the last one.
+		if (myrank < 1 || myrank > 10 || myrank * 3 > top.Length)
 			{
-				top [(10-1) * 3] = "";
-				top [(10-1) * 3 + 1] = user [1];
-				top [(10-1) * 3 + 2] = user [2];
+				int last = Math.Min (10, top.Length / 3 + 1);
+				Array.Resize (ref top, Math.Max (top.Length, last * 3));
+				top [(last-1) * 3] = "";
+				top [(last-1) * 3 + 1] = user [1];
+				top [(last-1) * 3 + 2] = user [2];
 			}
 		else
 			{

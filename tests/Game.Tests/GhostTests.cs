@@ -253,6 +253,10 @@ public class GhostTests
                 Assert.Equal("0:30.000", Row(ranking, "Rival_A").GetControlById<Magic.Gui.Unity.Controls.Label>("LabelResult").Text);
                 Assert.Contains("<Gui/Textures/Avatar/Flag/at.png>", EngineHost.ScreenText());
                 Assert.Contains("<Gui/Textures/Avatar/Flag/de.png>", EngineHost.ScreenText());
+                // A player outside the top ten of a list shorter than ten is added after its last row.
+                ranking.rankingResult("41000|Racer_1|0|12=30000|Rival_A|2|40000|Rival_B|3=1");
+                Assert.Equal("12", Row(ranking, "Racer_1").GetControlById<Magic.Gui.Unity.Controls.Label>("LabelRank").Text);
+                Assert.Equal(Row(ranking, "Rival_B").Bounds.yMax, Row(ranking, "Racer_1").Bounds.y, 3);
 
                 Assert.True(EngineHost.Press("Web ranking"));
                 Assert.Contains("/oc/ranking.php?data=0,Track01,0,", WebView.OpenedUrls.Last());
