@@ -27,7 +27,7 @@ public class XmlGameTrackSetting : XmlTrackSetting
 
 	/// <summary>
 	/// Parses the comma-separated GameType once and caches the result, so later changes to GameType
-	/// are not seen. Empty segments, as in "A,,B", are skipped.
+	/// are not seen. Empty segments, as in "A,,B", are skipped; a missing GameType gives no types.
 	/// </summary>
 	[XmlIgnore]
 	public List<StateGameMenuModeSelection.GameType> GameTypes
@@ -38,7 +38,7 @@ public class XmlGameTrackSetting : XmlTrackSetting
 			{
 				_gameTypes = new List<StateGameMenuModeSelection.GameType>();
 
-				string[] gameParts = GameType.Split(',');
+				string[] gameParts = (GameType ?? string.Empty).Split(',');
 				if (gameParts != null && gameParts.Length > 0)
 				{
 					foreach (string part in gameParts)

@@ -83,10 +83,11 @@ public class MenuTests
     {
         string path = Path.Combine(data, "Bundles", "AppConfig", "GameEdition.xml");
         string xml = File.ReadAllText(path);
-        for (int i = 4; i <= 7; i++)
+        // Track08 has no game type, so no mode lists it.
+        for (int i = 4; i <= 8; i++)
         {
             xml = xml.Replace("</Tracks>", "<Track Id=\"" + i + "\" Name=\"Track0" + i + "\" /></Tracks>")
-                .Replace("</TrackSettings>", "<TrackSetting xsi:type=\"GameTrackSetting\" Name=\"Track0" + i + "\" GameType=\"RACE\" /></TrackSettings>");
+                .Replace("</TrackSettings>", "<TrackSetting xsi:type=\"GameTrackSetting\" Name=\"Track0" + i + "\"" + (i < 8 ? " GameType=\"RACE\"" : "") + " /></TrackSettings>");
         }
         File.WriteAllText(path, xml);
     }
