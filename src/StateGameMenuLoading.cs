@@ -66,13 +66,13 @@ public class StateGameMenuLoading : StateLoading
 			description = GetModeName() + ", ";
 			XmlAppEdition edition = State.FetchOrCreate<GameArgumentsBase>().Edition as XmlAppEdition;
 			XmlAppTrack track = edition.GetTrack(UserConfig.TrackName);
+			// An unknown track has no flag, so the flag image is left as it is.
+			texture = null;
 			if (track != null)
 			{
 				string country = edition.GetTrack(UserConfig.TrackName).Country;
 				texture = AssetBundleManager.LoadAsset(this, "Gui/Textures/Avatar/Flag/" + country + ".png", true) as Texture2D;
 			}
-			// If the track is unknown, texture still holds the loading picture and that gets shown
-			// as the flag.
 			if (texture != null)
 			{
 				this.ImageFlag.SetImage(texture);

@@ -116,10 +116,7 @@ public class StateLoading : State
             ButtonCancelLoading != null &&
             ButtonCancelLoading.IsVisible)
         {
-            if (ButtonCancelLoading.IsClicked)
-            {
-                cancelLoading();
-            }
+            cancelLoading();
         }
     }
 

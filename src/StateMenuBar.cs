@@ -635,6 +635,7 @@ public class StateMenuBar : State
             // 150-wide anchor on a 1100-wide screen gives 1000 + 150 > 1100, so the right-to-left
             // anchor goes to x 750.
             anchorRTL.IsVisible = false;
+            anchor.IsVisible = true;
             float newPosX = target.Bounds.x + target.Bounds.width;
             bool hintIsOffscreen = newPosX + anchorUsed.Bounds.width > UnityEngine.Screen.width;
             if (hintIsOffscreen)
