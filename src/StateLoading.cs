@@ -214,7 +214,7 @@ public class StateLoading : State
 
     /// <summary>
     /// Reschedules itself on every pass, so it keeps closing states that are not late-enabled for
-    /// as long as the node lives.
+    /// as long as the node lives; a state it closes is left alone after that.
     /// </summary>
     private void conditionalDispose(ControlNode control)
     {
@@ -229,6 +229,7 @@ public class StateLoading : State
         if (state.IsLateEnabled == false)
         {
             state.Close();
+            return;
         }
 
         control.AddLateAction(conditionalDispose, RootNode.LatestTimestampToUpdate);
