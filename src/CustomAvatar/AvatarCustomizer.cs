@@ -119,8 +119,8 @@ namespace CustomAvatar
 		public void RemovePatch(TexturePatch patch)
 		{
 			int index = this.Patches.IndexOf(patch);
-			// This compares a variant index with a patch index.
-			if (this.variantIndex >= index)
+			// A removed patch changes the bake, whichever variant is selected.
+			if (index >= 0)
 			{
 				this.isDirty = true;
 			}
@@ -412,8 +412,6 @@ namespace CustomAvatar
 					else
 					{
 						this.TexturePairValues.Add(null);
-						// Skips the increment, so keyIndex is not advanced for null keys.
-						continue;
 					}
 
 					keyIndex++;
@@ -428,8 +426,9 @@ namespace CustomAvatar
 
 		public void ApplyAppearance(AvatarAppearance appearance)
 		{
-			// Nothing to do unless some feature changed since the last apply.
-			if (!this.AvatarFeatures.Any(feature => feature.IsDirty))
+			// Nothing to do unless some feature changed since the last apply; a reapply always
+			// rebakes.
+			if (this.applySwitcherTextures && !this.AvatarFeatures.Any(feature => feature.IsDirty))
 			{
 				return;
 			}
@@ -714,6 +713,9 @@ namespace CustomAvatar
 				if (key != null && value != null)
 				{
 					value.Resize(key.width, key.height, key.format, true);
+					// Resizing leaves the pixels undefined: the copy starts again from its key.
+					value.SetPixels32(key.GetPixels32());
+					value.Apply();
 				}
 			}
 		}

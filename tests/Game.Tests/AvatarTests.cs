@@ -1,4 +1,5 @@
 using System.Linq;
+using Appearance;
 using CustomAvatar;
 using RaceControls;
 using UnityEngine;
@@ -261,4 +262,55 @@ public class AvatarTests
             Assert.Equal("Gloves/" + gloves, Shown("_GlovesTex"));
         }
     }
+
+    private static AvatarCustomizer Customizer(params Texture2D[] keys)
+    {
+        GameObject avatar = new GameObject("Avatar");
+        AvatarCustomizer customizer = avatar.AddComponent<AvatarCustomizer>();
+        customizer.AvatarFeatures.Add(new AvatarFeature { Id = FeatureId.Helmet });
+        customizer.TexturePairKeys.AddRange(keys);
+        customizer.CollectSwitchers(avatar);
+        return customizer;
+    }
+
+    private static TexturePatch Patch(AvatarFeature feature, Texture2D target, int left, Color colour)
+    {
+        TexturePatch patch = feature.AddPatch();
+        patch.AffectedTexture = target;
+        patch.Left = left;
+        Texture2D decal = new Texture2D(1, 1);
+        decal.SetPixel(0, 0, colour);
+        feature.SetPatchVariation(patch, 0, decal);
+        return patch;
+    }
+
+    // Decals bake into the avatar's own copy of a key texture (past an empty key slot and a copy shared
+    // through the cache); a removed decal goes; resized copies are filled and baked again.
+    [Fact]
+    public void PatchesBakeIntoTheCopiesOfTheKeyTextures()
+    {
+        using (new GameHost())
+        {
+            Texture2D own = new Texture2D(4, 4) { name = "Own" }, shared = new Texture2D(4, 4) { name = "Shared" };
+            shared.SetPixel(0, 0, Color.green);
+            Customizer(shared).ApplyAppearance(new AvatarAppearance());
+            AvatarCustomizer customizer = Customizer(null, own, shared);
+            AvatarFeature feature = customizer.AvatarFeatures[0];
+            Patch(feature, own, 1, Color.blue);
+            TexturePatch removed = Patch(feature, own, 0, Color.red);
+            customizer.ApplyAppearance(new AvatarAppearance());
+            Texture2D copy = customizer.TexturePairValues[1];
+            Assert.Equal(Color.red, copy.GetPixel(0, 0));
+
+            feature.RemovePatch(removed);
+            customizer.ApplyAppearance(new AvatarAppearance());
+            Assert.Equal(Color.white, copy.GetPixel(0, 0));
+            Assert.Equal(Color.blue, copy.GetPixel(1, 0));
+
+            customizer.ReapplyAppearance();
+            Assert.Equal(Color.blue, copy.GetPixel(1, 0));
+            Assert.Equal(Color.green, customizer.TexturePairValues[2].GetPixel(0, 0));
+        }
+    }
+
 }
