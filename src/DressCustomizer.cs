@@ -253,6 +253,8 @@ public abstract class DressCustomizer : MonoBehaviour
 		// GetPixels.
 		t.Apply(true, true);
 		SetMainTexture(t);
+		// The customizer material keeps its greyscale mask, which the next merge reads.
+		customizerMaterial.SetTexture("_MainTex", colorTex0);
 		return t;
 	}
 

@@ -313,4 +313,27 @@ public class AvatarTests
         }
     }
 
+    // Merging the dress again gives the same texture: the customizer material keeps its colour mask.
+    [Fact]
+    public void MergingTheDressAgainReadsTheSameMask()
+    {
+        using (new GameHost())
+        {
+            GameObject dress = new GameObject("Dress");
+            Material[] materials = { new Material(), new Material(), new Material(), new Material() };
+            dress.AddComponent<MaterialSwitcher>().Materials = materials;
+            Texture2D mask = new Texture2D(1, 1), clear = new Texture2D(1, 1);
+            mask.SetPixel(0, 0, new Color(0.25f, 0.25f, 0.25f, 1f));
+            clear.SetPixel(0, 0, new Color(0f, 0f, 0f, 0f));
+            materials[3].SetTexture("_MainTex", mask);
+            materials[3].SetTexture("_ColorDetailTex", clear);
+            materials[3].SetTexture("_ShirtTex", clear);
+            SkierDressCustomizer customizer = dress.AddComponent<SkierDressCustomizer>();
+            customizer.Color0 = Color.red;
+            customizer.Color1 = Color.blue;
+            Color first = customizer.MergeTextures().GetPixel(0, 0);
+            Assert.Equal(new Color(0.25f, 0f, 0.75f, 1f), first);
+            Assert.Equal(first, customizer.MergeTextures().GetPixel(0, 0));
+        }
+    }
 }
