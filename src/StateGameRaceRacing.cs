@@ -284,8 +284,8 @@ public class StateGameRaceRacing : State
                             string ghostData = pair.Data;
                             global::Appearance.RaceInfo.SkierData finalSkierData = new global::Appearance.RaceInfo.SkierData(ghostData, -1, false);
                             // Version 2 or higher is accepted here, unlike the stricter check on
-                            // the training ghost.
-                            if (finalSkierData.data.Version >= 2)
+                            // the training ghost; a ghost that does not load is skipped.
+                            if (finalSkierData.data != null && finalSkierData.data.Version >= 2)
                             {
                                 this.raceMode.RaceInfo.addData(finalSkierData);
                             }
@@ -390,16 +390,20 @@ public class StateGameRaceRacing : State
         {
             XmlGameOfflineProfile profile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
             global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().ai();
-            // The answer is expected as "time|data"; without a '|' parts[1] throws, and a
-            // non-numeric time makes ToInt32 throw.
+            // The answer is expected as "time|data"; one without a '|' or with a time that is not
+            // a whole number is dropped.
             string[] parts = result.Split('|');
-            XmlGameOfflineProfile.GhostDataPair pair = new XmlGameOfflineProfile.GhostDataPair();
-            pair.Data = parts[1];
-            pair.Track = raceKey.track;
-            pair.Weather = raceKey.weather;
-            pair.GameMode = raceKey.gameMode;
-            pair.Time = System.Convert.ToInt32(parts[0]);
-            profile.SetTrainingGhost(pair);
+            int time;
+            if (parts.Length >= 2 && int.TryParse(parts[0], out time))
+            {
+                XmlGameOfflineProfile.GhostDataPair pair = new XmlGameOfflineProfile.GhostDataPair();
+                pair.Data = parts[1];
+                pair.Track = raceKey.track;
+                pair.Weather = raceKey.weather;
+                pair.GameMode = raceKey.gameMode;
+                pair.Time = time;
+                profile.SetTrainingGhost(pair);
+            }
         }
         // The profile is saved even for an empty answer.
         State.FetchOrCreate<OfflineProfileManager>().save();

@@ -316,6 +316,37 @@ public class GhostTests
         }
     }
 
+    // Job 4: a ghost that does not load is skipped: the analyst profile's (multi-ghost) ghosts are raced
+    // without it; a server answer whose time is not a number is dropped and the profile saved all the same.
+    [Fact]
+    public void GhostsThatDoNotLoadAreSkipped()
+    {
+        using (GameHost host = new GameHost())
+        {
+            RaceFlowTests.OpenStartMenu(host);
+            RaceGhostData analyst = new RaceGhostData(RaceData.DataType.DATATYPE_TRAINING, 5, new ReplayHeader { nick = "Analyst" }, null, new RaceKey(GameMode.DEFAULT, "Track01", Weather.SUN), GameMode.DEFAULT);
+            analyst.raceData.Add(new RaceLapData());
+            XmlGameOfflineProfile profile = new XmlGameOfflineProfile { Nickname = "CHIEFANALYSTPROFIL" };
+            foreach (string data in new[] { "not a ghost", analyst.CreateSerializedString() })
+            {
+                profile.TrainingGhosts.Add(new XmlGameOfflineProfile.GhostDataPair { Data = data, Track = "Track01", Weather = Weather.SUN, GameMode = GameMode.DEFAULT, Time = 30000 });
+            }
+            State.FetchOrCreate<OfflineProfileManager>().Config.MultiGhost = true;
+            State.FetchOrCreate<OfflineProfileManager>().Config.ProfilList.Add(profile);
+            State.FetchOrCreate<OfflineProfileManager>().save();
+
+            Assert.True(EngineHost.Press("Start"));
+            StateGameRaceRacing racing = host.Reach<StateGameRaceRacing>(30);
+            EngineHost.RunFrame();
+            Assert.Equal(2, State.FetchOrCreate<ModeGameRace>().RaceWorld.GetSkiers().Count);
+
+            File.Delete(Path.Combine(host.Save, "OfflineProfiles.xml"));
+            racing.loginResult("x|" + analyst.CreateSerializedString());
+            Assert.True(File.Exists(Path.Combine(host.Save, "OfflineProfiles.xml")));
+            Assert.Null(TrainingGhost());
+        }
+    }
+
     // Job 6: from the finish (and from the pause) the run plays again from its recorded stream, with the
     // replay HUD; its speed buttons and keys step the replay speed (0.125x to 8x) and the replayed run ends
     // in the recorded time, without being kept or uploaded.
