@@ -41,7 +41,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
             global::Appearance.RaceInfo.SkierData skierData = raceMode.RaceInfo.readData(index);
             // In a single-ghost replay every entry is shown, even one whose first lap has no final
             // time; otherwise only ghosts that finished a lap.
-            if (IsSingleGhostReplay != 0 || skierData.data.FirstLap.finalTime != 0)
+            if (IsSingleGhostReplay != 0 || (skierData.data != null && skierData.data.FirstLap.finalTime != 0))
             {
                 global::Appearance.RaceGhostData ghostData = skierData.data;
                 if (ghostData != null && ghostData.Settings != null)

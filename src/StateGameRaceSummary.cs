@@ -192,6 +192,11 @@ public class StateGameRaceSummary : StateGameMenuBar
 			}
 		}
 		LabelTitle.Text = title;
+		// Without own data the rows stay empty.
+		if (ownRaceData == null)
+		{
+			return;
+		}
 		// Survival mode fills only row six with totals; the earlier checkpoint rows stay empty.
 		if (isTimeBomb())
 		{
