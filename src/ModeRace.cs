@@ -72,6 +72,7 @@ public abstract class ModeRace : ModePlay
 	public void SetGameSpeed(float speed)
 	{
 		this.pausedTimeScale = speed;
-		Time.timeScale = speed;
+		// While paused the speed is only kept for the unpause.
+		Time.timeScale = (!this.IsPaused) ? speed : 0f;
 	}
 }

@@ -27,6 +27,7 @@ public class MyStateGhostDownload : State
 	override public void OnExit ()
 	{
 		if (myWWW != null) {
+			myWWW.Dispose ();
 			myWWW = null;
 		}
 

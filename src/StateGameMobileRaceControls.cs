@@ -171,10 +171,10 @@ public class StateGameMobileRaceControls : State
 		}
 
 		Rect swipeDotSize = ImageDots.Bounds;
-		// Centres the dot strip: with width 400 and normalized width 0.3 it shifts by 400 * 0.7 /
-		// 2 = 140.
+		// Centres the dot strip under the swipe area: with width 400 and normalized width 0.3 it
+		// shifts by 400 * 0.7 / 2 = 140.
 		float swipeDotWidth = swipeDotSize.width * (1 - ImageDots.UnscaledBounds.width) / 2;
-		CanvasDots.SetX(CanvasDots.Bounds.xMin + swipeDotWidth);
+		CanvasDots.SetX(CanvasSwipe.Bounds.xMin + swipeDotWidth);
 
 		mControlSwipe.Activate();
 		bool isTiltControl = unitToUse.scheme is Game.TiltSteeringControl;

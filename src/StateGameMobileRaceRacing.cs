@@ -133,8 +133,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
     /// <param name="boost">True if the replay has to be sped up, False to slow it down.</param>
     protected override void ChangeReplaySpeed(bool boost)
     {
-        // While time is frozen (pause), a speed change would also set the game speed and undo the
-        // pause, so it is ignored.
+        // While time is frozen (pause), a speed change is ignored.
         if (Time.timeScale == 0f)
             return;
         

@@ -531,8 +531,11 @@ public class StateGameRaceFinished : StateGameMenuBar
 	private Appearance.RaceGhostData getFastestGhost()
 	{
 		Appearance.RaceGhostData Ghost = null;
-		// Start value above any expected time, so the first non-live entry always wins.
-		int BestTime = 99999999;
+		// In a jump event (status kind 0) the largest total is the best.
+		bool isJump = mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == 0;
+		// Start value above any expected time (below any total in a jump event), so the first
+		// non-live entry always wins.
+		int BestTime = isJump ? -1 : 99999999;
 		Appearance.RaceGhostData RawGhost;
 		foreach (Cameras.SkierPhysic Entry in mode.RaceWorld.GetSkiers())
 		{
@@ -542,7 +545,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 			}
 			RawGhost = Entry.Race;
 			int Time = RawGhost.TotalFinalTime();
-			if (Time < BestTime)
+			if (isJump ? Time > BestTime : Time < BestTime)
 			{
 				BestTime = Time;
 				Ghost = RawGhost;
