@@ -41,7 +41,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
             global::Appearance.RaceInfo.SkierData skierData = raceMode.RaceInfo.readData(index);
             // In a single-ghost replay every entry is shown, even one whose first lap has no final
             // time; otherwise only ghosts that finished a lap.
-            if (IsSingleGhostReplay != 0 || skierData.data.FirstLap.finalTime != 0)
+            if (IsSingleGhostReplay != 0 || (skierData.data != null && skierData.data.FirstLap.finalTime != 0))
             {
                 global::Appearance.RaceGhostData ghostData = skierData.data;
                 if (ghostData != null && ghostData.Settings != null)
@@ -133,8 +133,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
     /// <param name="boost">True if the replay has to be sped up, False to slow it down.</param>
     protected override void ChangeReplaySpeed(bool boost)
     {
-        // While time is frozen (pause), a speed change would also set the game speed and undo the
-        // pause, so it is ignored.
+        // While time is frozen (pause), a speed change is ignored.
         if (Time.timeScale == 0f)
             return;
         
