@@ -130,7 +130,7 @@ namespace Cameras
     public virtual void Cleanup()
     {
       if (this.GetData() != null)
-        this.GetData().OnStart();
+        this.GetData().OnFinish();
       UnityEngine.Object.Destroy(this.BaseInstance);
     }
 
@@ -308,7 +308,7 @@ namespace Cameras
     public virtual void Simulate(double turn, double compression, bool immediate)
     {
       if (this.GetData() != null && this.Status < SkierStatus.STARTANIMATION)
-        this.GetData().OnFinish();
+        this.GetData().OnStart();
       // ModelJustCreated is consumed on the first Simulate after CreateModel. A skier hidden at
       // that moment is hidden again, because the fresh model came up with its renderers on.
       bool wasHidden = ModelJustCreated;
