@@ -687,7 +687,12 @@ namespace Cameras
 						if (num7 < GetRaceClock().BDA)
 						{
 							current.setGhostOff();
-							Time.timeScale = 0f;
+							// Only the end of the replayed run stops the game; a ghost whose
+							// recording ends sooner is just switched off.
+							if (current == getLiveSkier())
+							{
+								Time.timeScale = 0f;
+							}
 						}
 					}
 					// Line-only ghosts have their body turned off on every frame, not just once.
@@ -860,9 +865,9 @@ namespace Cameras
 			return true;
 		}
 		/// <summary>
-		/// The previous camera skier falls back to ghost quality and aims its ghost fade at the new
-		/// skier. The new skier gets full quality and crash handling. The race state is updated
-		/// too.
+		/// The previous camera skier, if any, falls back to ghost quality and aims its ghost fade at
+		/// the new skier. The new skier gets full quality and crash handling. The race state is
+		/// updated too.
 		/// </summary>
 		private void SwitchCamSkier(SkierPhysic A_1)
 		{
@@ -871,10 +876,13 @@ namespace Cameras
 				return;
 			}
 			SkierPhysic previous = getCamSkier();
-			ConfigureSkierQuality(previous, true);
-			((SkierBase)previous).ApplyQuality();
-			previous.SetGhostTarget(A_1);
-			previous.GetData().OnCrashStateChanged(false);
+			if (previous != null)
+			{
+				ConfigureSkierQuality(previous, true);
+				((SkierBase)previous).ApplyQuality();
+				previous.SetGhostTarget(A_1);
+				previous.GetData().OnCrashStateChanged(false);
+			}
 			ConfigureSkierQuality(A_1, false);
 			((SkierBase)A_1).ApplyQuality();
 			A_1.SetGhostTarget(null);

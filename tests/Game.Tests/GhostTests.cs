@@ -74,6 +74,14 @@ public class GhostTests
                 Assert.False(RaceGhostData.TryLoad(Convert.ToBase64String(unversioned.ToArray()), out ghost));
             }
             Assert.Contains(EngineHost.Log, l => l.Contains("CreateFromString wrong version: 0"));
+
+            // The ghost set up alone is followed as the next skier while none is followed yet.
+            Assert.True(RaceGhostData.TryLoad(pair.Data, out ghost));
+            Cameras.RaceWorld world = State.FetchOrCreate<ModeGameRace>().RaceWorld;
+            world.Reset();
+            Assert.Equal(0, world.CreateSkier(ghost, true));
+            world.SelectNextSkier();
+            Assert.Same(world.GetSkiers()[0], world.getCamSkier());
         }
     }
 
@@ -105,6 +113,11 @@ public class GhostTests
             MobileHud hud = (MobileHud)State.FetchOrCreate<Hud>();
             Assert.True(host.RunUntil(() => hud.LabelGhost.IsVisible, 600));
             Assert.StartsWith("DefaultUser ", hud.LabelGhost.Text);
+            // A ghost whose recording ends before the run is only switched off; the game runs on.
+            Cameras.SkierPhysic ghost = race.RaceWorld.GetSkiers()[1];
+            ghost.Race.FirstLap.maxFrameForReplay = ghost.currentFrame + 10;
+            EngineHost.RunFrames(30);
+            Assert.Equal(1f, Time.timeScale);
             host.Reach<StateGameRaceFinished>(2000);
 
             // The ghost options replay the own ghost in place of the start menu.
