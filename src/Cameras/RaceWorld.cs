@@ -150,6 +150,16 @@ namespace Cameras
 			}
 			XmlAppTrack track = State.FetchOrCreate<global::GameArgumentsBase>().Edition.GetTrack(CurrentTrackName);
 			XmlAppTrackAirfriction[] Airfrictions = track.Airfrictions;
+			if (trackCurve == null)
+			{
+				AppGlobals.LogError("mPhysicTrackCurve == null", null);
+				return -1;
+			}
+			if (physicFlags == null)
+			{
+				AppGlobals.LogError("mPhysicFlags == null", null);
+				return -1;
+			}
 			int laneIdx = A_1.FirstLap.laneIdx;
 			// The lane must exist both as a track curve and as a flag set.
 			if (laneIdx < 0 || laneIdx >= trackCurve.qq.Count || laneIdx >= physicFlags.qE.Count)
@@ -173,16 +183,6 @@ namespace Cameras
 			ConfigureSkierQuality(skier, isGhost);
 			skier.Load(isGhost);
 			skier.BaseInstance.transform.parent = worldRoot.transform;
-			if (trackCurve == null)
-			{
-				AppGlobals.LogError("mPhysicTrackCurve == null", null);
-				return -1;
-			}
-			if (physicFlags == null)
-			{
-				AppGlobals.LogError("mPhysicFlags == null", null);
-				return -1;
-			}
 			skier.splineTrack = curve;
 			skier.GetData().CrashMap = CrashMap;
 			skier.GetData().ScoreMap = GroundMap;
