@@ -368,6 +368,7 @@ namespace Cameras
             this.Lean = 0.5f;
             this.PrevLean = this.Lean;
             this.steer = 0f;
+            this.StartDone = false;
             this.StopSpecialAnimations();
         }
 
