@@ -38,6 +38,8 @@ namespace Game
 
 			private double savedLandingPushTimer;
 
+			private bool savedHardLanding;
+
 			private double savedSurfaceValue;
 
 			private Vector3D savedGroundNormal;
@@ -90,6 +92,7 @@ namespace Game
 				board.SetSteeringAngle(SavedSteeringAngle);
 				board.IsFrozen = SavedIsFrozen;
 				board.landingPushTimer = savedLandingPushTimer;
+				board.hardLanding = savedHardLanding;
 				board.groundNormal = savedGroundNormal;
 				board.groundPoint = savedGroundPoint;
 				board.contactTimer = savedContactTimer;
@@ -126,6 +129,7 @@ namespace Game
 				SavedSteeringAngle = board.GetSteeringAngle();
 				SavedIsFrozen = board.IsFrozen;
 				savedLandingPushTimer = board.landingPushTimer;
+				savedHardLanding = board.hardLanding;
 				savedGroundNormal = board.groundNormal;
 				savedGroundPoint = board.groundPoint;
 				savedContactTimer = board.contactTimer;
