@@ -40,6 +40,12 @@ public class GhostAlphaBlender : MonoBehaviour
 	/// </summary>
 	public void Reset()
 	{
+		// Reset can come before Start (the editor calls it when the component is added), so the
+		// switchers are fetched here too.
+		if (m_MaterialSwitchers == null)
+		{
+			m_MaterialSwitchers = gameObject.GetComponents<MaterialSwitcher>();
+		}
 		Alpha = 1f;
 		SetMaterial(MaterialSwitcher.EMaterial.OPAQUE);
 	}
@@ -98,9 +104,9 @@ public class GhostAlphaBlender : MonoBehaviour
 		foreach (MaterialSwitcher materialSwitcher in m_MaterialSwitchers)
 		{
 			MaterialSwitcher.EMaterial useMaterial = material;
-			// Shader levels below 20 use the legacy transparent slot, but only when the switcher
-			// has more than two materials.
-			if (SystemInfo.graphicsShaderLevel < 20 && materialSwitcher.Materials.Length > 2)
+			// Shader levels below 20 use the legacy transparent slot for a transparent request, but
+			// only when the switcher has more than two materials.
+			if (useMaterial != MaterialSwitcher.EMaterial.OPAQUE && SystemInfo.graphicsShaderLevel < 20 && materialSwitcher.Materials.Length > 2)
 			{
 				// use the legacy transparent material on shader model 1.x GPUs
 				useMaterial = MaterialSwitcher.EMaterial.TRANSPARENT_LEGACY;

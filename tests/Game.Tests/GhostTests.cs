@@ -85,6 +85,18 @@ public class GhostTests
         }
     }
 
+    // The ghost fade reset before its Start (as the editor resets a component it adds) shows the model opaque.
+    [Fact]
+    public void GhostFadeResetBeforeStartShowsTheModelOpaque()
+    {
+        using (new GameHost())
+        {
+            GhostAlphaBlender blender = new GameObject("Ghost").AddComponent<GhostAlphaBlender>();
+            blender.Reset();
+            Assert.Equal(1f, blender.Alpha);
+        }
+    }
+
     // Job 2: the own best run is kept per profile, mode, track and weather; the next start races it
     // (ghost skier on the slope, its times on the HUD at the checkpoints); the ghost options delete it.
     [Fact]
