@@ -593,7 +593,7 @@ namespace Cameras
 			DebugReplayCam debugCam = mCameras[mActiveIndex] as DebugReplayCam;
 			if (debugCam != null)
 			{
-				debugCam.A(mSkier.Input.b().ToVector3());
+				debugCam.A(skier.Input.b().ToVector3());
 			}
 		}
 

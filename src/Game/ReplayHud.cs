@@ -275,6 +275,16 @@ namespace Game
         public virtual void setCamSkierControl(SkiPlayer skiPlayer)
         {
             this.camSkierControl = skiPlayer;
+            if (skiPlayer == null)
+            {
+                // Update leaves the indicators alone without a skier, so one that is on is turned
+                // off here.
+                if (this.lastStateBrake)
+                    Utilities.AppGlobals.SetActiveRecursive(this.inputBrake, false);
+                if (this.lastStateThrottle)
+                    Utilities.AppGlobals.SetActiveRecursive(this.inputThrottle, false);
+                this.lastStateBrake = this.lastStateThrottle = false;
+            }
         }
     }
 }
