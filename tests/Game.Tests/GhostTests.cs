@@ -126,9 +126,8 @@ public class GhostTests
             Assert.True(host.RunUntil(() => hud.LabelGhost.IsVisible, 600));
             Assert.StartsWith("DefaultUser ", hud.LabelGhost.Text);
             // A ghost whose recording ends before the run is only switched off; the game runs on.
-            Cameras.SkierPhysic ghost = race.RaceWorld.GetSkiers()[1];
-            ghost.Race.FirstLap.maxFrameForReplay = ghost.currentFrame + 10;
-            EngineHost.RunFrames(30);
+            race.RaceWorld.GetSkiers()[1].Race.FirstLap.maxFrameForReplay = 10;
+            EngineHost.RunFrames(60);
             Assert.Equal(1f, Time.timeScale);
             host.Reach<StateGameRaceFinished>(2000);
 
