@@ -150,6 +150,16 @@ namespace Cameras
 			}
 			XmlAppTrack track = State.FetchOrCreate<global::GameArgumentsBase>().Edition.GetTrack(CurrentTrackName);
 			XmlAppTrackAirfriction[] Airfrictions = track.Airfrictions;
+			if (trackCurve == null)
+			{
+				AppGlobals.LogError("mPhysicTrackCurve == null", null);
+				return -1;
+			}
+			if (physicFlags == null)
+			{
+				AppGlobals.LogError("mPhysicFlags == null", null);
+				return -1;
+			}
 			int laneIdx = A_1.FirstLap.laneIdx;
 			// The lane must exist both as a track curve and as a flag set.
 			if (laneIdx < 0 || laneIdx >= trackCurve.qq.Count || laneIdx >= physicFlags.qE.Count)
@@ -173,16 +183,6 @@ namespace Cameras
 			ConfigureSkierQuality(skier, isGhost);
 			skier.Load(isGhost);
 			skier.BaseInstance.transform.parent = worldRoot.transform;
-			if (trackCurve == null)
-			{
-				AppGlobals.LogError("mPhysicTrackCurve == null", null);
-				return -1;
-			}
-			if (physicFlags == null)
-			{
-				AppGlobals.LogError("mPhysicFlags == null", null);
-				return -1;
-			}
 			skier.splineTrack = curve;
 			skier.GetData().CrashMap = CrashMap;
 			skier.GetData().ScoreMap = GroundMap;
@@ -687,7 +687,12 @@ namespace Cameras
 						if (num7 < GetRaceClock().BDA)
 						{
 							current.setGhostOff();
-							Time.timeScale = 0f;
+							// Only the end of the replayed run stops the game; a ghost whose
+							// recording ends sooner is just switched off.
+							if (current == getLiveSkier())
+							{
+								Time.timeScale = 0f;
+							}
 						}
 					}
 					// Line-only ghosts have their body turned off on every frame, not just once.
@@ -860,9 +865,9 @@ namespace Cameras
 			return true;
 		}
 		/// <summary>
-		/// The previous camera skier falls back to ghost quality and aims its ghost fade at the new
-		/// skier. The new skier gets full quality and crash handling. The race state is updated
-		/// too.
+		/// The previous camera skier, if any, falls back to ghost quality and aims its ghost fade at
+		/// the new skier. The new skier gets full quality and crash handling. The race state is
+		/// updated too.
 		/// </summary>
 		private void SwitchCamSkier(SkierPhysic A_1)
 		{
@@ -871,10 +876,13 @@ namespace Cameras
 				return;
 			}
 			SkierPhysic previous = getCamSkier();
-			ConfigureSkierQuality(previous, true);
-			((SkierBase)previous).ApplyQuality();
-			previous.SetGhostTarget(A_1);
-			previous.GetData().OnCrashStateChanged(false);
+			if (previous != null)
+			{
+				ConfigureSkierQuality(previous, true);
+				((SkierBase)previous).ApplyQuality();
+				previous.SetGhostTarget(A_1);
+				previous.GetData().OnCrashStateChanged(false);
+			}
 			ConfigureSkierQuality(A_1, false);
 			((SkierBase)A_1).ApplyQuality();
 			A_1.SetGhostTarget(null);

@@ -74,6 +74,26 @@ public class GhostTests
                 Assert.False(RaceGhostData.TryLoad(Convert.ToBase64String(unversioned.ToArray()), out ghost));
             }
             Assert.Contains(EngineHost.Log, l => l.Contains("CreateFromString wrong version: 0"));
+
+            // The ghost set up alone is followed as the next skier while none is followed yet.
+            Assert.True(RaceGhostData.TryLoad(pair.Data, out ghost));
+            Cameras.RaceWorld world = State.FetchOrCreate<ModeGameRace>().RaceWorld;
+            world.Reset();
+            Assert.Equal(0, world.CreateSkier(ghost, true));
+            world.SelectNextSkier();
+            Assert.Same(world.GetSkiers()[0], world.getCamSkier());
+        }
+    }
+
+    // The ghost fade reset before its Start (as the editor resets a component it adds) shows the model opaque.
+    [Fact]
+    public void GhostFadeResetBeforeStartShowsTheModelOpaque()
+    {
+        using (new GameHost())
+        {
+            GhostAlphaBlender blender = new GameObject("Ghost").AddComponent<GhostAlphaBlender>();
+            blender.Reset();
+            Assert.Equal(1f, blender.Alpha);
         }
     }
 
@@ -105,6 +125,10 @@ public class GhostTests
             MobileHud hud = (MobileHud)State.FetchOrCreate<Hud>();
             Assert.True(host.RunUntil(() => hud.LabelGhost.IsVisible, 600));
             Assert.StartsWith("DefaultUser ", hud.LabelGhost.Text);
+            // A ghost whose recording ends before the run is only switched off; the game runs on.
+            race.RaceWorld.GetSkiers()[1].Race.FirstLap.maxFrameForReplay = 10;
+            EngineHost.RunFrames(60);
+            Assert.Equal(1f, Time.timeScale);
             host.Reach<StateGameRaceFinished>(2000);
 
             // The ghost options replay the own ghost in place of the start menu.
