@@ -359,7 +359,6 @@ namespace Splines
                 if (time < 0d)
                 {
                     reversed = true;
-                    laps = -laps;
                     time++;
                 }
             }
@@ -385,20 +384,26 @@ namespace Splines
             {
                 index = high;
             }
+            double length;
             // Beyond the last sample the parameter is blended between that sample and 1.0
             // (endPoint).
             if (index == samples.Length - 1)
             {
                 double blend = (time - samples[index].Parameter) / (1d - samples[index].Parameter);
-                return (1d - blend) * (index - 1) * sampleSpacing + blend * curveLength;
+                length = (1d - blend) * index * sampleSpacing + blend * curveLength;
             }
-            // Linear in the parameter between two samples, e.g. parameters 0.10 and 0.12 with time
-            // 0.11 give fraction 0.5, i.e. (index + 0.5) * sampleSpacing.
-            double fraction = (time - samples[index].Parameter) / (samples[index + 1].Parameter - samples[index].Parameter);
-            double length = ((1d - fraction) * index + fraction * (index + 1)) * sampleSpacing;
+            else
+            {
+                // Linear in the parameter between two samples, e.g. parameters 0.10 and 0.12 with
+                // time 0.11 give fraction 0.5, i.e. (index + 0.5) * sampleSpacing.
+                double fraction = (time - samples[index].Parameter) / (samples[index + 1].Parameter - samples[index].Parameter);
+                length = ((1d - fraction) * index + fraction * (index + 1)) * sampleSpacing;
+            }
+            // The time was moved one lap forward above, so the length goes one lap back: -0.25
+            // gives the length at 0.75 less curveLength.
             if (reversed)
             {
-                length = curveLength - length;
+                length -= curveLength;
             }
             double result = laps * curveLength + length;
             if (result > curveLength)
@@ -424,11 +429,11 @@ namespace Splines
             int count = samples.Length;
             int nearestIndex = -1;
             double nearestDistance = double.MaxValue;
-            // The window bounds are used as sample indices directly, so this equals a length range
-            // only when sampleSpacing is 1.
-            for (int offsetIndex = 0; offsetIndex <= (int)range; offsetIndex++)
+            // The window bounds are turned into sample indices, sample i sitting at length
+            // i * sampleSpacing.
+            for (int offsetIndex = 0; offsetIndex <= (int)(range / sampleSpacing); offsetIndex++)
             {
-                int candidate = (int)startLength + offsetIndex;
+                int candidate = (int)(startLength / sampleSpacing) + offsetIndex;
                 int sampleIndex;
                 double distance;
                 // Index count stands for endPoint; any higher index wraps to the loop start.
@@ -565,7 +570,12 @@ namespace Splines
             }
             if (IsLooped)
             {
+                // A negative time is moved one lap forward, e.g. -0.25 to 0.75.
                 time -= (int)time;
+                if (time < 0d)
+                {
+                    time++;
+                }
             }
             else
             {
@@ -663,13 +673,16 @@ namespace Splines
                 return 1d;
             }
             double fraction = position - index;
-            // On the last sample the parameter is blended toward 1.0; this return skips the
-            // negative-lap handling.
+            double time;
+            // On the last sample the parameter is blended toward 1.0.
             if (index >= samples.Length - 1)
             {
-                return samples[index].Parameter * (1d - fraction) + fraction;
+                time = samples[index].Parameter * (1d - fraction) + fraction;
             }
-            double time = samples[index].Parameter * (1d - fraction) + samples[index + 1].Parameter * fraction;
+            else
+            {
+                time = samples[index].Parameter * (1d - fraction) + samples[index + 1].Parameter * fraction;
+            }
             if (negative)
             {
                 // E.g. length -0.3 lap with laps 0 and time 0.7 gives -0.3.

@@ -101,6 +101,39 @@ public class MathsTests
         Assert.Equal(10f / 360f, HsvColor.Lerp(new HsvColor(350f / 360f, 1, 1), new HsvColor(30f / 360f, 1, 1), 0.5f).Hue, 4);
     }
 
+    /// <summary>
+    /// A sampled curve 2 m apart along two legs of 40 m, x then z, 80 m in all; the parameter is
+    /// the share of the length.
+    /// </summary>
+    private static Vector3D[] Bend = { Vector3D.Zero, new Vector3D(40, 0, 0), new Vector3D(40, 0, 40) };
+
+    private sealed class LoopCurve : Splines.SplineCurve
+    {
+        public LoopCurve() : base(Bend, 2.0)
+        {
+            IsLooped = true;
+        }
+    }
+
+    [Fact]
+    public void CurveLengthsBetweenSamplesPastTheLastAndBackwardsOnALoop()
+    {
+        Splines.SplineCurve open = new Splines.SplineCurve(Bend, 2.0);
+        Assert.Equal(80.0, open.GetLength(), 9);
+        Assert.Equal(79.0, open.GetArcLength(0.9875), 9);
+        // The window 45..55 m holds the samples on the second leg, near (40, 0, 10).
+        Assert.Equal(50.0, open.GetLengthInRange(new Vector3D(40, 0, 10), 45.0, 55.0), 9);
+
+        Splines.SplineCurve loop = new LoopCurve();
+        Assert.Equal(80.0 + 79.0, loop.GetArcLength(1.9875), 9);
+        Assert.Equal(-20.0, loop.GetArcLength(-0.25), 9);
+        Assert.Equal(-100.0, loop.GetArcLength(-1.25), 9);
+        Assert.Equal(-1.0 / 80.0, loop.GetTimeAtLength(-1.0), 9);
+        Vector3D tangent;
+        Assert.True(loop.TryGetTangent(out tangent, -0.25));
+        Near(Vector3D.UnitZ, tangent);
+    }
+
     private sealed class Tolerance : System.Collections.Generic.IEqualityComparer<float>
     {
         public bool Equals(float a, float b)
