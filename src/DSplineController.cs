@@ -50,9 +50,13 @@ public class DSplineController : SplineControllerBase
         {
             return;
         }
-        // Rebuilding nodes here also resets aKc to 0.0, since SetupSplineNodes does that.
-        SetupSplineNodes(dSplineInterpolator, aKD);
-        dSplineInterpolator.A(null, false, WrapMode);
+        // Rebuilding nodes here also resets aKc to 0.0, since SetupSplineNodes does that, so in
+        // play mode the gizmo draws the spline that InitSpline set up.
+        if (!Application.isPlaying || SplineInterp == null)
+        {
+            SetupSplineNodes(dSplineInterpolator, aKD);
+            dSplineInterpolator.A(null, false, WrapMode);
+        }
         Vector3 p0 = aKD[0].position;
         for (int i = 1; (float)i <= DrawSteps; i++)
         {

@@ -334,6 +334,8 @@ public class SplineControllerTests : SceneTest
         controller.MoveAlongSpline(3f);
         Assert.Equal(0f, (sled.transform.position - new Vector3(3f, 0f, 0f)).magnitude, 3);
         Assert.Equal(1f, (sled.transform.rotation * Vector3.forward).y, 3);
+        // Drawing the gizmo in play mode leaves the object where it is on the spline.
+        controller.OnDrawGizmos();
         controller.MoveAlongSpline(1.5f);
         Assert.InRange(sled.transform.position.y, 1f, 3f);
         controller.MoveAlongSpline(10f);
