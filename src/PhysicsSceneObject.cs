@@ -47,9 +47,13 @@ public class PhysicsSceneObject : MonoBehaviour
 		PhysicsSceneObject[] physicsSceneObjectArray = UnityEngine.Object.FindObjectsOfType<PhysicsSceneObject>();
 		if (this.Id == -1)
 		{
-			// Unassigned Ids take the count of objects found so far minus one; with three objects
-			// in the scene this gives 2. Clashes are only logged below, not resolved.
-			this.Id = (int)physicsSceneObjectArray.Length - 1;
+			// Unassigned Ids take the lowest Id that no other object holds, so three unassigned
+			// objects get 0, 1 and 2 as they wake. Clashes between set Ids are only logged below.
+			this.Id = 0;
+			while (Array.Exists<PhysicsSceneObject>(physicsSceneObjectArray, (PhysicsSceneObject other) => other.Id == this.Id && other != this))
+			{
+				this.Id++;
+			}
 		}
 		PhysicsSceneObject[] physicsSceneObjectArray1 = physicsSceneObjectArray;
 		for (int i = 0; i < (int)physicsSceneObjectArray1.Length; i++)

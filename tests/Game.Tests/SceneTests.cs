@@ -404,6 +404,23 @@ public class PhysicsSceneObjectTests : SceneTest
         Assert.Equal(0f, (gate.transform.position - new Vector3(5f, 4f, 0f)).magnitude, 4);
         Assert.Equal(Quaternion.identity, gate.transform.rotation);
     }
+
+    [Fact]
+    public void PropsWakingTogetherGetDistinctIds()
+    {
+        GameObject group = new GameObject("Gates");
+        group.SetActive(false);
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject gate = new GameObject("Gate" + i);
+            gate.transform.parent = group.transform;
+            gate.AddComponent<Rigidbody>();
+            gate.AddComponent<Collider>();
+            gate.AddComponent<PhysicsSceneObject>();
+        }
+        group.SetActive(true);
+        Assert.Equal(new[] { 0, 1, 2 }, group.GetComponentsInChildren<PhysicsSceneObject>().Select(p => p.Id).OrderBy(id => id));
+    }
 }
 
 public class RacingLineTests : SceneTest
