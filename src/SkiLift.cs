@@ -725,8 +725,7 @@ using Runtime.Splines;
 			_ropeTower[cnt -1].LeftRopeLength = MeasureCurveLength(leftStart, leftEnd, LeftRopeLooseness);
 			_ropeTower[cnt -1].RightRopeLength = MeasureCurveLength(rightStart, rightEnd, RightRopeLooseness);
  
-			// Section lengths are computed in local handle space, so a scaled tower transform
-			// makes them differ from the world distance.
+			// Section lengths are the world distances between each tower's own handles.
 			lowestRopeDistance += _ropeTower[cnt -1].TowerConfig.GetLeftRopeLength();
 			highestRopeDistance += _ropeTower[cnt -1].TowerConfig.GetRightRopeLength();
 

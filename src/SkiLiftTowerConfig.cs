@@ -127,17 +127,16 @@ using UnityEngine;
 
 
 	/// <summary>
-	/// The length is measured in local space, unscaled, while the points along the rope are placed
-	/// in world space.
+	/// The length is measured in world space, as the points along the rope are placed.
 	/// </summary>
 	public float GetLeftRopeLength()
 	{
-		return (LeftStartRopeHandle - LeftEndRopeHandle).magnitude;
+		return (LeftStartRopeHandleWorld - LeftEndRopeHandleWorld).magnitude;
 	}
 
 	public float GetRightRopeLength()
 	{
-		return (RightStartRopeHandle - RightEndRopeHandle).magnitude;
+		return (RightStartRopeHandleWorld - RightEndRopeHandleWorld).magnitude;
 	}
 
 

@@ -68,6 +68,19 @@ public class SkiLiftTests : SceneTest
     }
 
     [Fact]
+    public void AScaledLiftHasRopesTwiceAsLong()
+    {
+        SkiLift lift = Lift(0f, -30.7f);
+        SkiLift scaled = Lift(0f, -30.7f);
+        scaled.transform.localScale = new Vector3(2f, 2f, 2f);
+        float left = 0f, right = 0f, scaledLeft = 0f, scaledRight = 0f;
+        lift.ComputeRopeLengths(ref left, ref right);
+        scaled.ComputeRopeLengths(ref scaledLeft, ref scaledRight);
+        Assert.Equal(2f * left, scaledLeft, 3);
+        Assert.Equal(2f * right, scaledRight, 3);
+    }
+
+    [Fact]
     public void SpansFollowTheTowerChildrenOnly()
     {
         SkiLift lift = Lift(0f, -20f, -40f);
