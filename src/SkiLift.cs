@@ -446,12 +446,24 @@ using Runtime.Splines;
 		var ropeTransform = transform.Find("RopeMeshes");
 		if (ropeTransform != null)
 		{
+			// The rope meshes were made by BuildMesh for these objects alone, so they go with them.
+			foreach (MeshFilter filter in ropeTransform.GetComponentsInChildren<MeshFilter>())
+				DestroyInAnyMode(filter.sharedMesh);
 			DestroyChildObjects(ropeTransform);
-			// Destroy is deferred to the end of the frame, and in edit mode Unity reports an error
-			// for it.
-			Destroy(ropeTransform.gameObject);
+			// In play mode Destroy is deferred to the end of the frame.
+			DestroyInAnyMode(ropeTransform.gameObject);
 		}
 
+	}
+
+	/// <summary>	Destroys the object: at once in edit mode, where Unity refuses Destroy.	</summary>
+	/// <param name="target">	The object to destroy.	</param>
+	void DestroyInAnyMode(Object target)
+	{
+		if (Application.isPlaying)
+			Destroy(target);
+		else
+			DestroyImmediate(target);
 	}
 
 	/// <summary>	Removes the gondolas.	</summary>
@@ -464,7 +476,7 @@ using Runtime.Splines;
         if ( leftGondolas != null && leftGondolas.GetComponentInChildren<SkiLiftGondolaConfig>() != null )
 		{
 			DestroyChildObjects ( leftGondolas);
-			Destroy ( leftGondolas.gameObject );
+			DestroyInAnyMode ( leftGondolas.gameObject );
 		}
 
 		var rightGodolas = transform.Find( "RightGondolas" );
@@ -472,7 +484,7 @@ using Runtime.Splines;
         if ( rightGodolas != null && rightGodolas.GetComponentInChildren<SkiLiftGondolaConfig>() != null )
 		{
 			DestroyChildObjects( rightGodolas);
-			Destroy ( rightGodolas.gameObject );
+			DestroyInAnyMode ( rightGodolas.gameObject );
 		}
 
 	}
@@ -495,7 +507,7 @@ using Runtime.Splines;
 		for ( int cnt = ropeTransform.childCount - 1; cnt >= 0; cnt-- )
 		{
 			Transform child = ropeTransform.GetChild( cnt );
-			Destroy ( child.gameObject );
+			DestroyInAnyMode ( child.gameObject );
 		}
 
 

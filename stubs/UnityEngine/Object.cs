@@ -75,10 +75,13 @@ namespace UnityEngine
             return !IsNull(o);
         }
 
-        /// <summary>Destroys at the end of the current frame's phase (or after t seconds), as Unity does.</summary>
+        /// <summary>Destroys at the end of the current frame's phase (or after t seconds), as Unity does; in edit mode
+        /// it only logs Unity's error and destroys nothing.</summary>
         public static void Destroy(Object obj, float t)
         {
-            if (!IsNull(obj))
+            if (EngineHost.EditMode)
+                Debug.LogError("Destroy may not be called from edit mode! Use DestroyImmediate instead.");
+            else if (!IsNull(obj))
                 EngineHost.ScheduleDestroy(obj, t);
         }
 

@@ -81,6 +81,21 @@ public class SkiLiftTests : SceneTest
     }
 
     [Fact]
+    public void RebuildingInTheEditorReplacesTheRopesAndGondolas()
+    {
+        EngineHost.EditMode = true;
+        SkiLift lift = Lift(0f, -30.7f);
+        lift.GondolaRef = new GameObject("Gondola");
+        for (int i = 0; i < 2; i++)
+        {
+            lift.BuildRopeMeshes();
+            lift.SpawnGondolas();
+        }
+        Assert.Equal(new[] { "Tower0", "Tower1", "RopeMeshes", "LeftGondolas", "RightGondolas" }, Enumerable.Range(0, lift.transform.childCount).Select(i => lift.transform.GetChild(i).name));
+        Assert.DoesNotContain(EngineHost.Log, l => l.Contains("Destroy may not be called"));
+    }
+
+    [Fact]
     public void SpansFollowTheTowerChildrenOnly()
     {
         SkiLift lift = Lift(0f, -20f, -40f);
