@@ -15,7 +15,8 @@ using UnityEngine;
 	/// <value>	The mounting elements rotation.	</value>
 	public float MountingElementsRotation;
 
-	/// <summary>	The last roation angle.	</summary>
+	/// <summary>	The last roation angle, saved with the rotated elements.	</summary>
+	[SerializeField, HideInInspector]
 	float _lastRotAngle;
 
 
@@ -24,7 +25,7 @@ using UnityEngine;
         
 
 		// Only the change since the last call is applied, so the rotation adds up; _lastRotAngle
-		// is not serialized and starts at 0 after a reload, so the full value gets applied again.
+		// is serialized with the elements' rotation, so a reload applies nothing again.
 		float diff = MountingElementsRotation - _lastRotAngle;
 
     
