@@ -118,7 +118,7 @@ public class FeatureMap : MonoBehaviour
             }
             else
             {
-                values[1, 1] = values[1, 0];
+                values[1, 1] = j < GridHeight - 1 ? Bitmap.GetPixel(i, j + 1) : values[1, 0];
             }
 
             if (j < GridHeight - 1)
