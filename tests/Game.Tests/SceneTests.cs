@@ -334,6 +334,8 @@ public class SplineControllerTests : SceneTest
         controller.MoveAlongSpline(3f);
         Assert.Equal(0f, (sled.transform.position - new Vector3(3f, 0f, 0f)).magnitude, 3);
         Assert.Equal(1f, (sled.transform.rotation * Vector3.forward).y, 3);
+        // Drawing the gizmo in play mode leaves the object where it is on the spline.
+        controller.OnDrawGizmos();
         controller.MoveAlongSpline(1.5f);
         Assert.InRange(sled.transform.position.y, 1f, 3f);
         controller.MoveAlongSpline(10f);
@@ -401,6 +403,23 @@ public class PhysicsSceneObjectTests : SceneTest
         EngineHost.RunFrame();
         Assert.Equal(0f, (gate.transform.position - new Vector3(5f, 4f, 0f)).magnitude, 4);
         Assert.Equal(Quaternion.identity, gate.transform.rotation);
+    }
+
+    [Fact]
+    public void PropsWakingTogetherGetDistinctIds()
+    {
+        GameObject group = new GameObject("Gates");
+        group.SetActive(false);
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject gate = new GameObject("Gate" + i);
+            gate.transform.parent = group.transform;
+            gate.AddComponent<Rigidbody>();
+            gate.AddComponent<Collider>();
+            gate.AddComponent<PhysicsSceneObject>();
+        }
+        group.SetActive(true);
+        Assert.Equal(new[] { 0, 1, 2 }, group.GetComponentsInChildren<PhysicsSceneObject>().Select(p => p.Id).OrderBy(id => id));
     }
 }
 

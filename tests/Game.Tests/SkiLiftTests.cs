@@ -68,6 +68,34 @@ public class SkiLiftTests : SceneTest
     }
 
     [Fact]
+    public void AScaledLiftHasRopesTwiceAsLong()
+    {
+        SkiLift lift = Lift(0f, -30.7f);
+        SkiLift scaled = Lift(0f, -30.7f);
+        scaled.transform.localScale = new Vector3(2f, 2f, 2f);
+        float left = 0f, right = 0f, scaledLeft = 0f, scaledRight = 0f;
+        lift.ComputeRopeLengths(ref left, ref right);
+        scaled.ComputeRopeLengths(ref scaledLeft, ref scaledRight);
+        Assert.Equal(2f * left, scaledLeft, 3);
+        Assert.Equal(2f * right, scaledRight, 3);
+    }
+
+    [Fact]
+    public void RebuildingInTheEditorReplacesTheRopesAndGondolas()
+    {
+        EngineHost.EditMode = true;
+        SkiLift lift = Lift(0f, -30.7f);
+        lift.GondolaRef = new GameObject("Gondola");
+        for (int i = 0; i < 2; i++)
+        {
+            lift.BuildRopeMeshes();
+            lift.SpawnGondolas();
+        }
+        Assert.Equal(new[] { "Tower0", "Tower1", "RopeMeshes", "LeftGondolas", "RightGondolas" }, Enumerable.Range(0, lift.transform.childCount).Select(i => lift.transform.GetChild(i).name));
+        Assert.DoesNotContain(EngineHost.Log, l => l.Contains("Destroy may not be called"));
+    }
+
+    [Fact]
     public void SpansFollowTheTowerChildrenOnly()
     {
         SkiLift lift = Lift(0f, -20f, -40f);
