@@ -324,12 +324,18 @@ public class XmlDictServerSync : IXmlSerializable
 	}
 
 	/// <summary>
-	/// For a summed key the negative local delta cancels the synced value. A key that is only local
+	/// For a summed key the negative local delta cancels the synced value. A MAX or MIN key cannot be
+	/// cancelled by a delta, so its synced value goes and 0 is left pending. A key that is only local
 	/// is dropped.
 	/// </summary>
 	public void SetZero(string key)
 	{
-		if (this.EntriesSynced.Dictionary.ContainsKey(key))
+		if (this.EntriesSynced.Dictionary.ContainsKey(key) && this._dictPolicies.ContainsKey(key) && this._dictPolicies[key] != MergePolicy.NONE)
+		{
+			this.EntriesSynced.Dictionary.Remove(key);
+			this.EntriesLocal[key] = 0;
+		}
+		else if (this.EntriesSynced.Dictionary.ContainsKey(key))
 		{			
 			this.EntriesLocal[key] = -this.EntriesSynced[key];
 		} 

@@ -84,6 +84,20 @@ public class ProfileTests
         }
     }
 
+    // A MAX statistic that the server has synced is zeroed, then overwritten, like a summed one.
+    [Fact]
+    public void SyncedMaxStatisticIsZeroedAndOverwritten()
+    {
+        XmlDictServerSync stats = new XmlDictServerSync("stats", "Racer", new System.Collections.Generic.Dictionary<string, XmlDictServerSync.MergePolicy> { { "topSpd", XmlDictServerSync.MergePolicy.MAX } });
+        stats.Set("topSpd", 10);
+        stats.OnSendSuccess();
+        stats.SetZero("topSpd");
+        Assert.Equal(0, stats.Get("topSpd"));
+        stats.OnSendSuccess();
+        stats.Overwrite("topSpd", 7);
+        Assert.Equal(7, stats.Get("topSpd"));
+    }
+
     // Job 2: a wrong password shows the server's refusal, the right one stores password and token and
     // shows online; Logout clears the password; an empty nickname sends nothing; a changed nickname
     // clears the password on leaving.
