@@ -56,10 +56,15 @@ namespace DragInput
 			aCanvases.RemoveFirst();
 			activeCanvas = aCanvases.FirstOrDefault();
 
-			aCanvases = activeCanvas.GetAllControlsByType<Canvas>();
-			aCanvases.RemoveFirst();
-			mContent = aCanvases.FirstOrDefault();
+			if (activeCanvas != null)
+			{
+				aCanvases = activeCanvas.GetAllControlsByType<Canvas>();
+				aCanvases.RemoveFirst();
+				mContent = aCanvases.FirstOrDefault();
+			}
 
+			// Missing canvases are only logged; the code goes on and fails on the missing content
+			// further down.
 			if (activeCanvas == null)
 			{
 				AppGlobals.LogError("SwipeAnimator: CanvasViewport not found.", null);
@@ -402,7 +407,7 @@ namespace DragInput
 				else
 				{
 					// No movement means a tap. The tapped item becomes the target; if nothing was
-					// hit, the current item is kept.
+					// hit, the current item is kept, and with none yet the content stays where it is.
 					var aPosition = currentState.startPosition;
 					var aControl = FindClosestControl(ref aPosition);
 					var aIndex2 = 0;
@@ -424,6 +429,11 @@ namespace DragInput
 						aControl = mCurrentItem;
 						aIndex2 = mCurrentIndex;
 						aJumpToNextElement = true;
+					}
+					if (aControl == null)
+					{
+						currentState.phase = DragPhase.None;
+						return;
 					}
 					MoveTo(aControl, aIndex2, aJumpToNextElement);
 				}
@@ -598,7 +608,7 @@ namespace DragInput
 					var aIsRight = aPos - aCenter > 0;
 					if (aIsRight)
 					{
-						var aLeft = aScrollEndPos + (mainControl.Bounds.width * 0.5f);
+						var aLeft = aScrollEndPos + (base.GetControlSize(mainControl) * 0.5f);
 						var aRange = aLeft - aCenter;
 						// Alpha falls linearly from 1 at the centre to 0 half an item beyond the
 						// viewport edge. Example: centre 200, edge 400, width 100 gives a range of
@@ -608,7 +618,7 @@ namespace DragInput
 					}
 					else
 					{
-						var aRight = aScrollPos - (mainControl.Bounds.width * 0.5f);
+						var aRight = aScrollPos - (base.GetControlSize(mainControl) * 0.5f);
 						var aRange = aCenter - aRight;
 						var aAlpha = (aCenter - aPos) / aRange;
 						mainControl.Color.a = 1 - aAlpha;

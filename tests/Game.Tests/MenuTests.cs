@@ -79,6 +79,25 @@ public class MenuTests
         }
     }
 
+    // A tap beside the pages before any page is current keeps the carousel as it is.
+    [Fact]
+    public void TapBesideThePagesBeforeAnyPageIsCurrent()
+    {
+        using (GameHost host = new GameHost())
+        {
+            StateGameMenuModeSelection selection = OpenModeSelection(host);
+            DragInput.SwipeAnimator swipe = new DragInput.SwipeAnimator(Find(selection, "CanvasContent"), DragInput.DragController.DragAxis.Horizontal, DragInput.SwipeAnimator.Alignment.Middle);
+            swipe.Activate();
+            typeof(StateGameMenuModeSelection).GetField("swipe", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(selection, swipe);
+            Canvas viewport = Find(selection, "CanvasViewport");
+            EngineHost.RunFrame();
+            EngineHost.Click(viewport.Bounds.x + 5f, viewport.Bounds.y + 5f);
+            EngineHost.RunFrames(2);
+            Assert.Null(swipe.GetCurrentItem());
+            Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("Exception"));
+        }
+    }
+
     private static void AddTracks(string data)
     {
         string path = Path.Combine(data, "Bundles", "AppConfig", "GameEdition.xml");
