@@ -225,6 +225,7 @@ public class GuiTests
             "<mx:Label id='ButtonOk' x='0' y='0' width='10' height='10'/>" +
             "<mx:HSlider id='Slider' x='300' y='20' minimum='1' maximum='5'/>" +
             "<mx:TextInput id='TextInputNumber' x='300' y='100' width='100' height='20' constrain='digits' maxChars='3'/>" +
+            "<mx:TextInput id='TextInputPass' x='300' y='180' width='100' height='20' displayAsPassword='true'/>" +
             "<mx:RadioButton id='RadioA' x='300' y='140' width='60' height='20' groupName='g' selected='true' label='A'/>" +
             "<mx:RadioButton id='RadioB' x='370' y='140' width='60' height='20' groupName='g' label='B'/></mx:Application>");
     }
@@ -309,7 +310,8 @@ public class GuiTests
     }
 
     // The existing controls take their input: typed text filtered by the constraint and cut at maxChars,
-    // one radio button of a group selected, the slider's value under the pointer.
+    // one radio button of a group selected, the slider's value under the pointer; a disabled password
+    // field with no text yet draws as empty.
     [Fact]
     public void TextInputRadioButtonsAndSliderTakeInput()
     {
@@ -319,7 +321,11 @@ public class GuiTests
             LayoutState state = State.FetchOrCreate<LayoutState>();
             ControlNode.Instance.AddChild(state);
             state.SetGuiLayout(GuiReader.ReadRoot(state, "TestLayout"));
+            TextInput pass = state.RootControl.GetControlById<TextInput>("TextInputPass");
+            pass.Text = null;
+            pass.Enabled = false;
             EngineHost.RunFrame();
+            Assert.Contains(EngineHost.Screen, item => item.Kind == "Label" && item.Rect.Equals(pass.Bounds) && item.Text == "");
             TextInput input = state.RootControl.GetControlById<TextInput>("TextInputNumber");
             EngineHost.Click(input.Bounds.x + 10f, input.Bounds.y + 10f);
             EngineHost.Type("a12345");

@@ -217,10 +217,9 @@ namespace Magic.Gui.Unity.Controls
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "selectionColor", out selectionColor, string.Empty);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "disabledColor", out disabledColor, string.Empty);
 
-      // Any top anchor is moved to the vertical middle; every alignment other than upper left or
-      // upper center becomes middle right.
-      this.HeightGui.alignment = this.HeightGui.alignment == TextAnchor.UpperLeft ? TextAnchor.MiddleLeft :
-        this.HeightGui.alignment == TextAnchor.UpperCenter ? TextAnchor.MiddleCenter : TextAnchor.MiddleRight;
+      // Any anchor is moved to the vertical middle and keeps its side: left, center or right.
+      this.HeightGui.alignment = (int)this.HeightGui.alignment % 3 == 0 ? TextAnchor.MiddleLeft :
+        (int)this.HeightGui.alignment % 3 == 1 ? TextAnchor.MiddleCenter : TextAnchor.MiddleRight;
 
       //// Padding
       float? padding;
@@ -593,8 +592,8 @@ namespace Magic.Gui.Unity.Controls
     private string ToDrawTextAccToAttrSiblings(bool hideString, string textToHandle)
     {
       // The mask has a fixed length, so a password longer than it shows at most that many
-      // asterisks; a 5-character password shows five.
-      return !hideString ? textToHandle : PasswordMask.Substring(0, Math.Min(textToHandle.Length, PasswordMask.Length));
+      // asterisks; a 5-character password shows five, an unset one none.
+      return !hideString ? textToHandle : PasswordMask.Substring(0, Math.Min(textToHandle == null ? 0 : textToHandle.Length, PasswordMask.Length));
     }
   }
 }
