@@ -72,12 +72,13 @@ public class ScriptSoundGroup : MagicBehaviour
 			if (this.mIsInit && this.mompManagerReference != null)
 			{
 				// A zero effective volume stops the source; raising it again from zero restarts a
-				// looping sound that is still flagged as playing, provided the priority allows.
+				// looping sound that is still flagged as playing, or a sound fading in, provided the
+				// priority allows.
 				if (tempVol == 0f)
 				{
 					this.AudioSource.Stop();
 				}
-				else if (this.Priority <= this.mompManagerReference.GlobalPriority && this.AudioSource.volume == 0f && this.mIsPlaying)
+				else if (this.Priority <= this.mompManagerReference.GlobalPriority && this.AudioSource.volume == 0f && (this.mIsPlaying || (this.mFadeIsRunning && this.mFadingIn)))
 				{
 					this.AudioSource.Play();
 				}
@@ -246,7 +247,7 @@ public class ScriptSoundGroup : MagicBehaviour
 		{
 			percentage = 1f - percentage;
 		}
-		this.Volume = Mathf.Max(0f, percentage) * this.mFadeVolFrom;
+		this.Volume = Mathf.Clamp01(percentage) * this.mFadeVolFrom;
 		if (percentage <= 0f || percentage >= 1f)
 		{
 			this.mFadeIsRunning = false;

@@ -90,6 +90,12 @@ public class DataStartTests
             Assert.Equal(0.8f, ambience.AudioSource.volume);
             Assert.Equal(1f, beep.AudioSource.volume);
             Assert.Equal("Racer", State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname);
+
+            // A one-shot sound fading in plays.
+            beep.AudioSource.clip = new AudioClip { length = 5f };
+            beep.FadeIn(0.5f);
+            EngineHost.RunFrames(20);
+            Assert.True(beep.AudioSource.isPlaying);
         }
     }
 
