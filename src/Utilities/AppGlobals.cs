@@ -818,8 +818,8 @@ namespace Utilities
             string[] tuples = query.Split('&');
 
             // A tuple without '=' only raises an assert failure and is skipped. The value keeps
-            // everything after the first '=', so "a=b=c" maps "a" to "b=c". A repeated key makes
-            // Dictionary.Add throw, ending the parse at that point.
+            // everything after the first '=', so "a=b=c" maps "a" to "b=c". A repeated key keeps
+            // its last value.
             foreach (string tuple in tuples)
             {
                 index = tuple.IndexOf('=');
@@ -832,7 +832,7 @@ namespace Utilities
                 {
                     string key = tuple.Substring(0, index);
                     string value = tuple.Substring(index + 1);
-                    AppGlobals.urlParameters.Add(key, value);
+                    AppGlobals.urlParameters[key] = value;
                 }
             }
         }
@@ -1347,9 +1347,9 @@ namespace Utilities
 
             try
             {
-                // OpenWrite does not truncate: writing fewer bytes than the file already holds
-                // leaves its old tail in place. WriteFile2 uses FileMode.Create, which truncates.
-                stream = File.OpenWrite(file.FullName);
+                // FileMode.Create truncates, so no old tail is left behind a shorter write, as in
+                // WriteFile2.
+                stream = File.Open(file.FullName, FileMode.Create, FileAccess.Write);
 
                 stream.Write(data, 0, data.Length);
             }

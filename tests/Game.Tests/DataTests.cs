@@ -48,6 +48,15 @@ public class DataTests : IDisposable
     }
 
     [Fact]
+    public void WriteAllBytesReplacesALongerFile()
+    {
+        FileInfo file = new FileInfo(Path.Combine(this.temp, "data.bin"));
+        Utilities.AppGlobals.WriteAllBytes(file, new byte[] { 1, 2, 3, 4 });
+        Utilities.AppGlobals.WriteAllBytes(file, new byte[] { 5 });
+        Assert.Equal(new byte[] { 5 }, File.ReadAllBytes(file.FullName));
+    }
+
+    [Fact]
     public void VersionDefaultsAndBundleUpdates()
     {
         XmlVersion version = (XmlVersion)XmlTools.ReadXml("<Version Id=\"1\"/>", null);
