@@ -4,6 +4,7 @@ namespace Magic.Game.Common.Profile
   using ProtoBuf;
   using System;
   using System.Collections.Generic;
+  using System.Globalization;
   using System.Xml.Serialization;
   using System.Xml;
   using UnityEngine;
@@ -146,7 +147,7 @@ namespace Magic.Game.Common.Profile
         if (split.Length > i)
         {
           float value;
-          success = float.TryParse(split[i], out value);
+          success = float.TryParse(split[i].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
           if (success)
           {
             values.Add(value);
@@ -170,8 +171,9 @@ namespace Magic.Game.Common.Profile
     /// <returns>String of format "0.2-0.2-0.2".</returns>
     public static string ColorToString(Color c)
     {
-      // Uses the current culture's number format, which ColorFromString must parse the same way.
-      return c.r + "-" + c.g + "-" + c.b;
+      // Written with a decimal point on every device; ColorFromString also reads the decimal comma
+      // of older saves.
+      return c.r.ToString(CultureInfo.InvariantCulture) + "-" + c.g.ToString(CultureInfo.InvariantCulture) + "-" + c.b.ToString(CultureInfo.InvariantCulture);
     }
 
     /// <summary>

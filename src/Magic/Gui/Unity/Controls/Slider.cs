@@ -170,9 +170,9 @@ namespace Magic.Gui.Unity.Controls
 				// in 0..10 gives x + 90.
 				aThumbRect.x += (aThumbRect.width - mStyleThumb.fixedWidth) * (Value - MinValue) / (MaxValue - MinValue);
 				GUI.Label(aThumbRect, string.Empty, mStyleThumb);
-				// Forgets the press, so re-enabling the slider does not see a touch that is
-				// already held.
-				mMouseClicked = false;
+				// Keeps whether a touch is held, so re-enabling the slider does not take a touch
+				// that is already held for a new press.
+				mMouseClicked = HasTouchInput();
 				return;
 			}
 			GUI.SetNextControlName(Id);
