@@ -79,10 +79,11 @@ public class ShadowBlobCaster : MonoBehaviour
 		{
 			return;
 		}
-		// The quad is removed from the shared mesh. OnEnable then creates a new builder, which
-		// PlaceBlob adds again only while decalMesh is null.
+		// The quad is removed from the shared mesh and the mesh is forgotten. OnEnable then creates
+		// a new builder, which PlaceBlob adds once it has found the mesh again.
 		this.decalMesh.a(this.builder);
 		this.builder = null;
+		this.decalMesh = null;
 	}
 
 	public void OnEnable()

@@ -324,12 +324,20 @@ public class RaceTests
             Assert.InRange(camera.position.y - skier.y, 1f, 6f);
             Assert.True(Vector3.Dot(camera.forward, Vector3.forward) > 0.5f);
 
-            Vector3[] blob = ((DecalMesh)GameObject.Find("ShadowBlobs (DecalMesh)").GetComponent(typeof(DecalMesh))).Decals[0].Vertices.ToArray();
+            DecalMesh blobs = (DecalMesh)GameObject.Find("ShadowBlobs (DecalMesh)").GetComponent(typeof(DecalMesh));
+            Vector3[] blob = blobs.Decals[0].Vertices.ToArray();
             Vector3 blobCentre = (blob[0] + blob[2]) * 0.5f;
             Assert.InRange(Vector3.Distance(blobCentre, skier), 0f, 1f);
             DecalBuilder line = ((DecalMesh)GameObject.Find("RacingLines (DecalMesh)").GetComponent(typeof(DecalMesh))).Decals.Last();
             Assert.InRange(Vector3.Distance(line.Vertices[line.afT - 1], skier), 0f, 1.5f);
             Assert.Contains(line.Vertices, v => v.z < skier.z - 10f);
+            // A caster switched off and on again (a skier hidden and shown) lays its blob again.
+            int blobCount = blobs.Decals.Count;
+            ShadowBlobCaster caster = live.ModelInstance.GetComponentInChildren<ShadowBlobCaster>();
+            caster.enabled = false;
+            caster.enabled = true;
+            host.RunUntil(() => false, 2);
+            Assert.Equal(blobCount, blobs.Decals.Count);
 
             GameObject ghostModel = GameObject.Find("SkierGhost_1").transform.Find("Ghost").gameObject;
             Assert.Equal(0f, ghostModel.GetComponent<GhostAlphaBlender>().Alpha);
