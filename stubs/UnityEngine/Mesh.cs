@@ -40,6 +40,11 @@ namespace UnityEngine
 			set { subMeshes = new List<int[]> { (int[])value.Clone() }; }
 		}
 
+		public int subMeshCount
+		{
+			get { return subMeshes.Count; }
+		}
+
 		public Bounds bounds { get; set; }
 
 		/// <summary>Bounds of the vertices.</summary>
@@ -77,6 +82,18 @@ namespace UnityEngine
 		{
 			get { return (Color[])colorArray.Clone(); }
 			set { colorArray = (Color[])value.Clone(); }
+		}
+
+		/// <summary>Takes the geometry and submeshes of other (a skinned mesh's pose).</summary>
+		internal void CopyFrom(Mesh other)
+		{
+			vertexArray = other.vertexArray;
+			normalArray = other.normalArray;
+			uvArray = other.uvArray;
+			uv2Array = other.uv2Array;
+			colorArray = other.colorArray;
+			subMeshes = new List<int[]>(other.subMeshes);
+			bounds = other.bounds;
 		}
 
 		/// <summary>Appends each instance's mesh (its submesh subMeshIndex), moved by its matrix when useMatrices is

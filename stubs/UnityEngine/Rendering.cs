@@ -58,7 +58,7 @@ namespace UnityEngine
 		/// <summary>Writes the current pose into mesh.</summary>
 		public void BakeMesh(Mesh mesh)
 		{
-			mesh.CombineMeshes(new[] { new CombineInstance { mesh = sharedMesh } }, true, false);
+			mesh.CopyFrom(sharedMesh);
 		}
 	}
 

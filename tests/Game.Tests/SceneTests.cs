@@ -241,6 +241,35 @@ public class MeshCombinerTests : SceneTest
         Assert.Equal(new[] { 3, 6, 3 }, subs.Select(s => s.GetComponent<MeshFilter>().sharedMesh.vertices.Length));
         Assert.Equal(2, subs[1].GetComponent<MeshRenderer>().sharedMaterials.Length);
     }
+
+    // Props of two submeshes take each one under its own slot's material; an empty slot is left out.
+    [Fact]
+    public void SubmeshesMergeUnderTheirOwnMaterials()
+    {
+        Mesh triangle = new Mesh();
+        triangle.vertices = new[] { new Vector3(-1f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(0f, 1f, 0f) };
+        triangle.triangles = new[] { 0, 1, 2 };
+        Mesh two = new Mesh();
+        two.CombineMeshes(new[] { new CombineInstance { mesh = triangle }, new CombineInstance { mesh = triangle } }, false, false);
+        Material snow = new Material { name = "Snow" }, rock = new Material { name = "Rock" };
+        GameObject root = new GameObject("Props");
+        foreach (Material[] slots in new[] { new[] { snow, rock }, new[] { null, rock } })
+        {
+            GameObject prop = new GameObject("Prop");
+            prop.transform.parent = root.transform;
+            prop.AddComponent<MeshFilter>().sharedMesh = two;
+            prop.AddComponent<MeshRenderer>().sharedMaterials = slots;
+        }
+        SkinnedMeshRenderer skin = new GameObject("Skinned").AddComponent<SkinnedMeshRenderer>();
+        skin.transform.parent = root.transform;
+        skin.sharedMesh = two;
+        skin.sharedMaterials = new[] { snow, rock };
+
+        GameObject all = root.AddComponent<Runtime.MeshProcessing.MeshCombiner>().CombineAllMeshes();
+        Assert.Equal(new[] { "Snow", "Rock" }, all.GetComponent<MeshRenderer>().sharedMaterials.Select(m => m.name));
+        // Snow: two triangles (first prop, skinned), Rock: three (one from each).
+        Assert.Equal(15, all.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
+    }
 }
 
 public class ImageEffectTests : SceneTest

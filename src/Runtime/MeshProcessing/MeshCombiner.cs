@@ -144,7 +144,15 @@ namespace Runtime.MeshProcessing
 				// Vertices are baked into world space. The new object stays at the origin with no
 				// rotation or scale, so the result renders where the sources were.
 				ci.transform = mf.transform.localToWorldMatrix;
-				meshGroups[mf.renderer.sharedMaterial.name].Add(ci);
+				// Each submesh joins the group of its own material slot; empty slots are left out.
+				var mats = mf.renderer.sharedMaterials;
+				for (int i = 0; i < ci.mesh.subMeshCount && i < mats.Length; i++)
+				{
+					if (mats[i] == null)
+						continue;
+					ci.subMeshIndex = i;
+					meshGroups[mats[i].name].Add(ci);
+				}
 			}
 
 			var bakedMeshes = new List<Mesh>();
@@ -165,7 +173,14 @@ namespace Runtime.MeshProcessing
 				bakedMeshes.Add(ci.mesh);
 				skin.BakeMesh(ci.mesh);
 				ci.transform = skin.transform.localToWorldMatrix;
-				meshGroups[skin.sharedMaterial.name].Add(ci);
+				var mats = skin.sharedMaterials;
+				for (int i = 0; i < ci.mesh.subMeshCount && i < mats.Length; i++)
+				{
+					if (mats[i] == null)
+						continue;
+					ci.subMeshIndex = i;
+					meshGroups[mats[i].name].Add(ci);
+				}
 			}
 
 			var materials = new List<Material>();
