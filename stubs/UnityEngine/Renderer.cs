@@ -68,11 +68,21 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh { get; set; }
 
-		/// <summary>The mesh this filter owns (the shared one; the stand-in makes no per-object copies).</summary>
+		private Mesh ownMesh;
+
+		/// <summary>The mesh this filter owns: on first read, a copy of the shared one that replaces it.</summary>
 		public Mesh mesh
 		{
-			get { return sharedMesh; }
-			set { sharedMesh = value; }
+			get
+			{
+				if (sharedMesh == null || sharedMesh != ownMesh)
+				{
+					ownMesh = sharedMesh == null ? new Mesh() : Instantiate(sharedMesh);
+					sharedMesh = ownMesh;
+				}
+				return sharedMesh;
+			}
+			set { sharedMesh = ownMesh = value; }
 		}
 	}
 

@@ -75,11 +75,18 @@ public class ForestTests
             Assert.Equal(7.2f, birches.uv2[3].x, 4);
             Assert.Equal(30f, birches.uv2[3].y, 4);
             Assert.Equal(-0.5f, pines.vertices[0].y);
+            // The bounds hold each quad on its sunk base: pines of 6 x 20 by scales 1, 0.8, 1.5.
+            Vector3 min = pines.bounds.center - pines.bounds.extents, max = pines.bounds.center + pines.bounds.extents;
+            Assert.Equal(new[] { -7.4f, -0.5f, 0f, 14.5f, 29.5f, 84.5f },
+                new[] { min.x, min.y, min.z, max.x, max.y, max.z }.Select(v => (float)System.Math.Round(v, 3)));
 
             // Pines within 50 m (+ the tree radius) of the camera have their model, yawed as stored.
             Transform[] models = Children(parts[1]);
             Assert.Equal(new[] { 10f, 30f }, models.Select(m => m.position.z));
             Assert.Equal(90f, models[0].rotation.eulerAngles.y, 2);
+            // Each model takes its shade on its own mesh; the prefab's mesh stays as it is.
+            Assert.Equal(Color.white, models[0].GetComponent<MeshFilter>().sharedMesh.colors[0]);
+            Assert.Empty(trees.GetComponent<TreeRepo>().Trees3D[0].GetComponent<MeshFilter>().sharedMesh.colors);
             camera.transform.position = new Vector3(10f, 0f, 80f);
             EngineHost.RunFrame();
             Assert.Equal(new[] { 80f }, Children(parts[1]).Select(m => m.position.z));
@@ -112,6 +119,12 @@ public class ForestTests
             EngineHost.RunFrame();
             Assert.Same(camera, trees.Camera);
             Assert.Equal(3, trees.transform.childCount);
+            // Lightmap mode shows every pine's model (at z 10, 30 and 80) and no billboards.
+            trees.LightmapMode = true;
+            EngineHost.RunFrames(2);
+            Transform pines = trees.transform.GetChild(1);
+            Assert.Equal(3, pines.childCount);
+            Assert.False(pines.GetComponent<MeshRenderer>().enabled);
             trees.ShowInEditor = false;
             EngineHost.RunFrame();
             Assert.Equal(0, trees.transform.childCount);

@@ -76,7 +76,8 @@ namespace Runtime.Vegetation
         bool showOnlyHq = false;
         if (mTreeSystem != null)
         {
-          if (UseGlobalBlendDistances)
+          // In lightmap mode the distances stay at the values the switch below set.
+          if (UseGlobalBlendDistances && !mLightmapMode)
           {
             BlendDistanceCrossover = mTreeSystem.BlendCrossover;
             BlendDistanceNear = mTreeSystem.BlendNear;
@@ -172,15 +173,15 @@ namespace Runtime.Vegetation
               MeshFilter componentInChildren = mTreeInstance.Mesh.GetComponentInChildren<MeshFilter>();
               if (componentInChildren != null)
               {
-                // This writes to sharedMesh, so the last instance's Shade ends up on every object
-                // that shares that mesh.
+                // This writes to the model's own copy of the mesh, so each tree keeps its Shade and
+                // the prefab's mesh stays as it is.
                 Color[] colors = new Color[componentInChildren.sharedMesh.vertices.Length];
                 for (int index = 0; index < colors.Length; ++index)
                 {
                   Color local = mTreeInstance.Shade;
                   colors[index] = local;
                 }
-                componentInChildren.sharedMesh.colors = colors;
+                componentInChildren.mesh.colors = colors;
               }
               mTreeInstance.Visible = true;
             }
@@ -315,18 +316,6 @@ namespace Runtime.Vegetation
           {
             if (index1 == num2)
               break;
-            if ((double) current.Position.x < (double) vector3_1.x)
-              vector3_1.x = current.Position.x;
-            if ((double) current.Position.y < (double) vector3_1.y)
-              vector3_1.y = current.Position.y;
-            if ((double) current.Position.z < (double) vector3_1.z)
-              vector3_1.z = current.Position.z;
-            if ((double) current.Position.x > (double) vector3_2.x)
-              vector3_2.x = current.Position.x;
-            if ((double) current.Position.y > (double) vector3_2.y)
-              vector3_2.y = current.Position.y;
-            if ((double) current.Position.z > (double) vector3_2.z)
-              vector3_2.z = current.Position.z;
             int index2 = index1 * 4;
             int index3 = index1 * 6;
             Matrix4x4 trs = Matrix4x4.TRS(Vector3.zero, current.Rotation, new Vector3(1f, 1f, 1f));
@@ -371,6 +360,22 @@ namespace Runtime.Vegetation
             vector2Array1[index2 + 2] = new Vector2(1f, 1f);
             vector2Array1[index2 + 3] = new Vector2(0.0f, 1f);
             Vector2 vector2 = new Vector2(preScale.x * current.Scale.y, preScale.y * current.Scale.y);
+            // The bounds take the quad on the tree's final base: half its width to each side and its
+            // full height above.
+            Vector3 vector3_4 = current.Position - new Vector3(vector2.x * 0.5f, 0.0f, vector2.x * 0.5f);
+            Vector3 vector3_5 = current.Position + new Vector3(vector2.x * 0.5f, vector2.y, vector2.x * 0.5f);
+            if ((double) vector3_4.x < (double) vector3_1.x)
+              vector3_1.x = vector3_4.x;
+            if ((double) vector3_4.y < (double) vector3_1.y)
+              vector3_1.y = vector3_4.y;
+            if ((double) vector3_4.z < (double) vector3_1.z)
+              vector3_1.z = vector3_4.z;
+            if ((double) vector3_5.x > (double) vector3_2.x)
+              vector3_2.x = vector3_5.x;
+            if ((double) vector3_5.y > (double) vector3_2.y)
+              vector3_2.y = vector3_5.y;
+            if ((double) vector3_5.z > (double) vector3_2.z)
+              vector3_2.z = vector3_5.z;
             // Corner offsets are ±half width at the base and full height at the top, scaled by
             // Scale.y for both axes so the aspect ratio stays the same.
             vector2Array2[index2] = new Vector2((float) (-(double) vector2.x * 0.5), 0.0f);
@@ -390,7 +395,7 @@ namespace Runtime.Vegetation
       Bounds bounds1 = new Bounds();
       bounds1.SetMinMax(vector3_1, vector3_2);
       // The bounds are set by hand because every vertex sits at a tree's base. Unity would
-      // otherwise leave out the quads' height.
+      // otherwise leave out the quads' size.
       mesh.bounds = bounds1;
     }
   }
