@@ -134,18 +134,6 @@ namespace Runtime.Vegetation
           {
             if (index1 == num2)
               break;
-            if ((double) current.Position.x < (double) vector3_1.x)
-              vector3_1.x = current.Position.x;
-            if ((double) current.Position.y < (double) vector3_1.y)
-              vector3_1.y = current.Position.y;
-            if ((double) current.Position.z < (double) vector3_1.z)
-              vector3_1.z = current.Position.z;
-            if ((double) current.Position.x > (double) vector3_2.x)
-              vector3_2.x = current.Position.x;
-            if ((double) current.Position.y > (double) vector3_2.y)
-              vector3_2.y = current.Position.y;
-            if ((double) current.Position.z > (double) vector3_2.z)
-              vector3_2.z = current.Position.z;
             int index2 = index1 * 4;
             int index3 = index1 * 6;
             Matrix4x4 trs = Matrix4x4.TRS(Vector3.zero, current.Rotation, new Vector3(1f, 1f, 1f));
@@ -182,6 +170,23 @@ namespace Runtime.Vegetation
             vector2Array1[index2 + 2] = new Vector2(1f, 1f);
             vector2Array1[index2 + 3] = new Vector2(0.0f, 1f);
             Vector2 vector2_2 = new Vector2(vector2_1.x * current.Scale.x, vector2_1.y * current.Scale.y);
+            // The bounds take the quad around the tree's snapped base, as far as it reaches in any
+            // direction.
+            float num3 = Mathf.Max(vector2_2.x * 0.5f, vector2_2.y);
+            Vector3 vector3_4 = current.Position - new Vector3(num3, num3, num3);
+            Vector3 vector3_5 = current.Position + new Vector3(num3, num3, num3);
+            if ((double) vector3_4.x < (double) vector3_1.x)
+              vector3_1.x = vector3_4.x;
+            if ((double) vector3_4.y < (double) vector3_1.y)
+              vector3_1.y = vector3_4.y;
+            if ((double) vector3_4.z < (double) vector3_1.z)
+              vector3_1.z = vector3_4.z;
+            if ((double) vector3_5.x > (double) vector3_2.x)
+              vector3_2.x = vector3_5.x;
+            if ((double) vector3_5.y > (double) vector3_2.y)
+              vector3_2.y = vector3_5.y;
+            if ((double) vector3_5.z > (double) vector3_2.z)
+              vector3_2.z = vector3_5.z;
             vector2Array2[index2] = new Vector2((float) (-(double) vector2_2.x * 0.5), 0.0f);
             vector2Array2[index2 + 1] = new Vector2(vector2_2.x * 0.5f, 0.0f);
             vector2Array2[index2 + 2] = new Vector2((float) (-(double) vector2_2.x * 0.5), vector2_2.y);
@@ -196,8 +201,7 @@ namespace Runtime.Vegetation
       mesh.uv = vector2Array1;
       mesh.uv2 = vector2Array2;
       mesh.colors = colorArray;
-      // The bounds start at zero, so the origin is always included, and they cover only the base
-      // points.
+      // The bounds start at zero, so the origin is always included.
       Bounds bounds = new Bounds();
       bounds.SetMinMax(vector3_1, vector3_2);
       mesh.bounds = bounds;
