@@ -205,6 +205,14 @@ namespace Runtime.Vegetation
             var treeTypes = repo.GetTreePairsFromBillboards();
             var treeCount = treeTypes.Count;
 
+            // Without tree types there is nothing to build; as at OFF quality the system is marked
+            // initialized with no children.
+            if (treeCount == 0)
+            {
+                this.mIsInitialized = true;
+                return;
+            }
+
             if (this.MaxTreeTypes > 0)
             {
                 // MaxTreeTypes of zero or less means no limit. For example, a limit of 3 with 5
@@ -274,8 +282,7 @@ namespace Runtime.Vegetation
                     tss.AddTreeData(new TreeSystem.TreeInstance(ti));
                 }
                 cnt++;
-                // Instances are dealt round robin. With 3 meshes, instance 4 goes to mesh 0. With
-                // no tree types, treeMeshes is empty and the modulo divides by zero.
+                // Instances are dealt round robin. With 3 meshes, instance 4 goes to mesh 0.
                 cnt = cnt % treeMeshes.Count;
             }
 
