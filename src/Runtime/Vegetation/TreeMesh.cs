@@ -209,10 +209,13 @@ namespace Runtime.Vegetation
                 component.receiveShadows = !mLightmapMode && mTreeSystem.ShowInEditor;
               }
             }
-            // Without precache or HQ-only, a model that leaves range is destroyed right away and
-            // rebuilt when the tree comes back into range.
+            // Without precache or HQ-only, a model that leaves range is destroyed right away, with
+            // its own mesh copy, and rebuilt when the tree comes back into range.
             if (mTreeInstance.Mesh != null && !flag5 && (!showOnlyHq && !flag3))
             {
+              MeshFilter meshFilter = mTreeInstance.Mesh.GetComponentInChildren<MeshFilter>();
+              if (meshFilter != null)
+                UnityEngine.Object.DestroyImmediate(meshFilter.sharedMesh);
               UnityEngine.Object.DestroyImmediate(mTreeInstance.Mesh);
               mTreeInstance.Mesh = null;
             }
