@@ -488,9 +488,9 @@ namespace Game
 
         protected virtual void TryArmCheckpoint()
         {
-            // Stops arming once every start index is used, or while the start index has passed the
-            // current checkpoint, so only the current checkpoint is armed.
-            if (nextStartIndex >= CheckpointTimes.Count || nextStartIndex > checkpointIndex)
+            // Stops arming once every start index is used; the second condition keeps arming while
+            // the start index has not passed the current checkpoint.
+            if (nextStartIndex >= CheckpointTimes.Count && nextStartIndex > checkpointIndex)
             {
                 return;
             }

@@ -125,6 +125,10 @@ public class GhostTests
             MobileHud hud = (MobileHud)State.FetchOrCreate<Hud>();
             Assert.True(host.RunUntil(() => hud.LabelGhost.IsVisible, 600));
             Assert.StartsWith("DefaultUser ", hud.LabelGhost.Text);
+            // At a checkpoint the split against the ghost stays on the HUD after the frame of the pass.
+            Assert.True(host.RunUntil(() => hud.CurrentState == Hud.HudState.CHECKPOINT, 900));
+            EngineHost.RunFrame();
+            Assert.Equal(Hud.HudState.CHECKPOINT, hud.CurrentState);
             // A ghost whose recording ends before the run is only switched off; the game runs on.
             race.RaceWorld.GetSkiers()[1].Race.FirstLap.maxFrameForReplay = 10;
             EngineHost.RunFrames(60);
