@@ -572,12 +572,12 @@ public abstract class Hud : State
 		}
 		if (this.CurrentState == HudState.STARTING || this.CurrentState == HudState.PRE_CHECKPOINT)
 		{
-			string text = ModeGameRace.D(time);
+			string text = ModeGameRace.FormatRunningTime(time);
 			((MobileHud)this).showGhostTime(text, false, false);
 		}
 		else
 		{
-			string empty = ModeGameRace.c(time);
+			string empty = ModeGameRace.FormatTime(time);
 			((MobileHud)this).showGhostTime(empty, true, false);
 		}
 	}
@@ -586,11 +586,11 @@ public abstract class Hud : State
 	{
 		if (CurrentState == HudState.CHECKPOINT || CurrentState == HudState.FINISHED || CurrentState == HudState.BEFORE_STARTING)
 		{
-			((MobileHud)this).showPlayerTime(ModeGameRace.c(time), true);
+			((MobileHud)this).showPlayerTime(ModeGameRace.FormatTime(time), true);
 		}
 		else
 		{
-			((MobileHud)this).showPlayerTime(ModeGameRace.D(time), false);
+			((MobileHud)this).showPlayerTime(ModeGameRace.FormatRunningTime(time), false);
 		}
 	}
 	
@@ -632,7 +632,7 @@ public abstract class Hud : State
 			// 12345.
 			float num = (float)camSkier.GetData().LastTime;
 			num = Mathf.Max(num, 0f);
-			((MobileHud)this).showPlayerTime(ModeGameRace.D((int)(num * 1000f)), false);
+			((MobileHud)this).showPlayerTime(ModeGameRace.FormatRunningTime((int)(num * 1000f)), false);
 		}
 	}
 	

@@ -87,7 +87,7 @@ public class ModeGameRace : ModeRace
 		this.worldRoot = GameObject.Find("World");
 		if (this.worldRoot == null)
 		{
-			this.ah();
+			this.AbortRace();
 			return true;
 		}
 		this.RaceWorld = new Cameras.RaceWorld(this.CurrentTrackName, this.CurrentGameMode);
@@ -97,7 +97,7 @@ public class ModeGameRace : ModeRace
 		GameObject beep = GameObject.Find("StartBeep");
 		this.SoundScriptBeep = beep != null ? beep.GetComponent<ScriptSoundGroup>() : null;
 		State.FetchOrCreate<Hud>().initHud();
-		this.ak();
+		this.CreateSkiers();
 		Debug.Log("ModeGameRace: scene " + this.CurrentTrackName + " initialised");
 		Action onInit;
 		if (this.sceneEvents.TryGetValue("InitScene", out onInit))
@@ -160,7 +160,7 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// Calls callback once when the event (the scene's "InitScene") is reported.
 	/// </summary>
-	public void A(string eventName, Action callback)
+	public void AddSceneEventCallback(string eventName, Action callback)
 	{
 		Action before;
 		this.sceneEvents.TryGetValue(eventName, out before);
@@ -170,7 +170,7 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// The live skier's ski, for the ski editor.
 	/// </summary>
-	public RaceKey ai()
+	public RaceKey GetSki()
 	{
 		return new RaceKey(this.skiDef);
 	}
@@ -178,7 +178,7 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// The edited ski becomes the live skier's from the next start.
 	/// </summary>
-	public void A(RaceKey ski)
+	public void SetSki(RaceKey ski)
 	{
 		this.skiDef = new RaceKey(ski);
 		Debug.Log("ModeGameRace: ski " + ski.carve + "-" + ski.grip + "-" + ski.speed);
@@ -187,24 +187,24 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// The avatar was edited: the skiers, and with them the avatar, are built anew.
 	/// </summary>
-	public void al()
+	public void OnAvatarChanged()
 	{
-		this.ak();
+		this.CreateSkiers();
 	}
 
 	/// <summary>
 	/// Resets the race: the skiers stand on the start again, the clock at zero.
 	/// </summary>
-	public void aE()
+	public void ResetRace()
 	{
 		this.SetPaused(false);
-		this.ak();
+		this.CreateSkiers();
 	}
 
 	/// <summary>
 	/// A restart is a live race again.
 	/// </summary>
-	public void C(bool replay)
+	public void SetRestartReplay(bool replay)
 	{
 		this.SetReplay(replay);
 	}
@@ -212,7 +212,7 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// A restart races the ghosts again, not a single recorded one.
 	/// </summary>
-	public void ag(bool singleGhostReplay)
+	public void SetRestartSingleGhostReplay(bool singleGhostReplay)
 	{
 		if (!singleGhostReplay)
 		{
@@ -223,15 +223,15 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// The ghosts' racing lines show in the next run.
 	/// </summary>
-	public void a(bool ghostLine)
+	public void SetShowGhostLine(bool ghostLine)
 	{
 		this.showGhostLine = ghostLine;
 	}
 
 	/// <summary>
-	/// The ghosts ski in the next run (this hides the state's input block of the same name).
+	/// The ghosts ski in the next run.
 	/// </summary>
-	public new void E(bool ghosts)
+	public void SetShowGhosts(bool ghosts)
 	{
 		this.showGhosts = ghosts;
 	}
@@ -241,13 +241,13 @@ public class ModeGameRace : ModeRace
 	/// ski, then, when ghosts or their lines show, the ghosts of RaceInfo (the world shows a ghost as its line
 	/// alone as the options say).
 	/// </summary>
-	public void ak()
+	public void CreateSkiers()
 	{
 		this.RaceWorld.Reset();
 		Racing.ReplayHeader header = new Racing.ReplayHeader();
 		header.nick = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Nickname;
 		header.YYMMDD = DateTime.Now.ToString("yyMMdd");
-		header.awO = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location;
+		header.location = State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location;
 		RaceGhostData run = new RaceGhostData(Racing.RaceData.DataType.DATATYPE_TRAINING, 0, header, null, this.skiDef, this.CurrentGameMode);
 		run.raceData.Add(new RaceLapData());
 		// A replay plays a copy of the recorded run (the recording itself is read from its start).
@@ -279,7 +279,7 @@ public class ModeGameRace : ModeRace
 	/// The race could not be set up (its track data failed to load): the race is given up and
 	/// the game goes back to the menu.
 	/// </summary>
-	public void ah()
+	public void AbortRace()
 	{
 		AppGlobals.LogError("Race on track " + this.CurrentTrackName + " could not be started.", null);
 		if (this.GotoModeMenuAction != null)
@@ -291,7 +291,7 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// A time, e.g. 83456 ms as "1:23.45".
 	/// </summary>
-	public static string c(int ms)
+	public static string FormatTime(int ms)
 	{
 		ms = Math.Max(ms, 0);
 		return (ms / 60000) + ":" + (ms / 1000 % 60).ToString("00") + "." + (ms / 10 % 100).ToString("00");
@@ -300,7 +300,7 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// A difference, e.g. -1234 ms as "-1.23", 61000 as "+1:01.00".
 	/// </summary>
-	public static string C(int ms)
+	public static string FormatTimeDifference(int ms)
 	{
 		string sign = ms < 0 ? "-" : "+";
 		ms = Math.Abs(ms);
@@ -311,7 +311,7 @@ public class ModeGameRace : ModeRace
 	/// <summary>
 	/// A running time, e.g. 83456 ms as "1:23.4".
 	/// </summary>
-	public static string D(int ms)
+	public static string FormatRunningTime(int ms)
 	{
 		ms = Math.Max(ms, 0);
 		return (ms / 60000) + ":" + (ms / 1000 % 60).ToString("00") + "." + (ms / 100 % 10);

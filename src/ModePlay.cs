@@ -17,7 +17,7 @@ public class ModePlay : State
     /// <summary>
     /// Leaves the play mode for the menu.
     /// </summary>
-    public void ae()
+    public void GotoModeMenu()
     {
         this.GotoModeMenuAction();
     }

@@ -127,7 +127,7 @@ public class StateGameMenuModeSelection : StateGameMenuBar
 	private void OnTrackSelected(TrackCard card)
 	{
 		XmlGameUserConfig config = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
-		config.TrackName = card.D();
+		config.TrackName = card.TrackName();
 		config.GameMode = this.gameMode;
 		config.Weather = (int)this.weather;
 		this.DismissHintFor(this.RootControl.GetControlById<Control>("CanvasSwipeContent"));

@@ -12,7 +12,7 @@ public class StateGameRaceOverlay : State
 		this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceOverlay"));
 	}
 
-	public void D(bool show)
+	public void SetVisible(bool show)
 	{
 		if (this.RootControl != null)
 		{

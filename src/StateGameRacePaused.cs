@@ -47,7 +47,7 @@ public class StateGameRacePaused : StateGameMenuBar
     protected override void SwitchToState(State state)
     {
         // The overlay is hidden before switching, so the other state does not show over it.
-        State.FetchOrCreate<StateGameRaceOverlay>().D(false);
+        State.FetchOrCreate<StateGameRaceOverlay>().SetVisible(false);
         base.SwitchToState(state);
         // Cleared after the switch, since the base switch may still consult the menu state.
         this.isOpen = false;
@@ -62,7 +62,7 @@ public class StateGameRacePaused : StateGameMenuBar
         // save and the start menu.
         if (this.TryCloseState())
         {
-            State.FetchOrCreate<StateGameRaceOverlay>().D(true);
+            State.FetchOrCreate<StateGameRaceOverlay>().SetVisible(true);
         }
         else
         {
@@ -129,7 +129,7 @@ public class StateGameRacePaused : StateGameMenuBar
         handled = true;
         if (this.TryCloseState())
         {
-            State.FetchOrCreate<StateGameRaceOverlay>().D(true);
+            State.FetchOrCreate<StateGameRaceOverlay>().SetVisible(true);
         }
         else
         {
@@ -257,7 +257,7 @@ public class StateGameRacePaused : StateGameMenuBar
         this.TryCloseState();
         // Deferred by one timer step so the menu finishes closing before the save and replay
         // start.
-        Timer.A(new Action(this.SaveThenStartReplay), 1);
+        Timer.RunAfter(new Action(this.SaveThenStartReplay), 1);
     }
 
     private void OnSettingsClicked(Magic.Gui.Unity.Controls.Button button)

@@ -295,11 +295,11 @@ public class StateGameRaceRacing : State
             }
         }
         raceMode.RaceWorld.SetCameraLocked(true);
-        this.raceMode.a(this.userConfig.ShowGhostLine);
+        this.raceMode.SetShowGhostLine(this.userConfig.ShowGhostLine);
         // Ghosts always show in a replay; in a live race only when the ghost or ghost line option
         // is set.
-        this.raceMode.E(!this.raceMode.IsReplay && !this.userConfig.ShowGhost && !this.userConfig.ShowGhostLine ? false : true);
-        this.raceMode.ak();
+        this.raceMode.SetShowGhosts(!this.raceMode.IsReplay && !this.userConfig.ShowGhost && !this.userConfig.ShowGhostLine ? false : true);
+        this.raceMode.CreateSkiers();
         this.playerGo = this.raceMode.RaceWorld.CameraObject;
         if (this.raceMode.IsReplay)
         {
@@ -347,7 +347,7 @@ public class StateGameRaceRacing : State
                 if (!string.IsNullOrEmpty(data) && State.FetchOrCreate<ModeGameRace>().credit3TC == 0L)
                 {
                     State.FetchOrCreate<ModeGameRace>().nextGhostLoad = global::Utilities.AppGlobals.RealtimeSinceStartup() + 60f;
-                    global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().ai();
+                    global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().GetSki();
                     bool skipTrainingGhost;
                     XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(raceKey.track, raceKey.weather, raceKey.gameMode, out skipTrainingGhost);
                     int ghostTime = trainingGhost != null ? trainingGhost.Time : 0;
@@ -389,7 +389,7 @@ public class StateGameRaceRacing : State
         if (!string.IsNullOrEmpty(result))
         {
             XmlGameOfflineProfile profile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
-            global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().ai();
+            global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().GetSki();
             // The answer is expected as "time|data"; one without a '|' or with a time that is not
             // a whole number is dropped.
             string[] parts = result.Split('|');

@@ -220,7 +220,7 @@ public class StateGameRaceRanking : State
 				Color color = label.GetTextColor();
 				color.a = 1f;
 				label.TextColor (color);
-				label.Text = Localizer.a (info.aru, info.aru);
+				label.Text = Localizer.a (info.Name, info.Name);
 			}
 		label = row.GetControlById<Gui.Controls.Label> ("LabelResult");
 		if (label != null)
@@ -239,7 +239,7 @@ public class StateGameRaceRanking : State
 	/// 所属地域の旗画像を取得する
 	Texture2D GetFlagTexture(RaceRankInfo info)
 	{
-		int location = info.arU;
+		int location = info.Location;
 		return this.GetFlagTexture (this.edition, location);
 
 	}
@@ -291,12 +291,12 @@ public class StateGameRaceRanking : State
 					}
 			}
 		RaceRankInfo userData = new RaceRankInfo {
-			aru = live.SkiSetup.nick,
-			ars = live.SkiSetup.awo,
-			arU = live.SkiSetup.awO,
+			Name = live.SkiSetup.nick,
+			LocationText = live.SkiSetup.locationText,
+			Location = live.SkiSetup.location,
 			Time = live.TotalFinalTime (),
 			Position = this.currentRank,
-			arV = -1f
+			Score = -1f
 		};
 		List<RaceRankInfo> list = new List<RaceRankInfo> ();
 		list.Add (userData);
@@ -306,14 +306,14 @@ public class StateGameRaceRanking : State
 
 		if (GhostDataTraining != null)
 			{
-				ghostData.aru = GhostDataTraining.SkiSetup.nick;
-				ghostData.ars = GhostDataTraining.SkiSetup.awo;
-				ghostData.arU = GhostDataTraining.SkiSetup.awO;
+				ghostData.Name = GhostDataTraining.SkiSetup.nick;
+				ghostData.LocationText = GhostDataTraining.SkiSetup.locationText;
+				ghostData.Location = GhostDataTraining.SkiSetup.location;
 				ghostData.Time = GhostDataTraining.TotalFinalTime ();
 				// The ghost rank is the opposite of the player's, so the two entries always hold
 				// ranks 1 and 2.
 				ghostData.Position = ((this.currentRank == 1) ? 2 : 1);
-				ghostData.arV = -1f;
+				ghostData.Score = -1f;
 
 				// When the player is second, the ghost is placed first and the highlight moves to
 				// index 1 so it stays on the player.
@@ -390,8 +390,8 @@ public class StateGameRaceRanking : State
 						// The parsed score goes into the time field, which SetRowData divides by
 						// 1000, so the server value is treated as milliseconds.
 						data.Time = rank;
-						data.aru = top [i + 1];
-						data.arU = locate;
+						data.Name = top [i + 1];
+						data.Location = locate;
 
 						if (string.IsNullOrEmpty (top [i]))
 							{
@@ -412,8 +412,8 @@ public class StateGameRaceRanking : State
 								data.Position = i / 3 + 1;
 							}
 
-						data.arV = -1f;
-						data.ars = null;
+						data.Score = -1f;
+						data.LocationText = null;
 						list.Add (data);
 					}
 				this.removeControls();

@@ -11,9 +11,9 @@ public class StateGameRaceRestart : State
 	{
 		base.OnEnter();
 		ModeGameRace modeGameRace = State.FetchOrCreate<ModeGameRace>();
-		modeGameRace.aE();
-		modeGameRace.C(false);
-		modeGameRace.ag(false);
+		modeGameRace.ResetRace();
+		modeGameRace.SetRestartReplay(false);
+		modeGameRace.SetRestartSingleGhostReplay(false);
 		StartRacing();
 	}
 
@@ -21,7 +21,7 @@ public class StateGameRaceRestart : State
 	{
 		if (!State.FetchOrCreate<StateLoading>().IsAttached())
 		{
-			State.FetchOrCreate<ModePlay>().ae();
+			State.FetchOrCreate<ModePlay>().GotoModeMenu();
 		}
 	}
 

@@ -53,7 +53,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		if (state is StateGameSki) {
 			// Before entering the ski editor it is handed a value from the race mode.
 			StateGameSki stateskifirst = State.FetchOrCreate<StateGameSki>();
-			stateskifirst.A(State.FetchOrCreate<ModeGameRace>().ai());
+			stateskifirst.SetSki(State.FetchOrCreate<ModeGameRace>().GetSki());
 		}
 		base.SwitchToState(state);
 	}
@@ -106,7 +106,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		// If loading is still running, buttons are set up once the race mode reports InitScene.
 		if (stateLoading.IsAttached())
 		{
-			State.FetchOrCreate<ModeGameRace>().A("InitScene", () => SetupButtons());
+			State.FetchOrCreate<ModeGameRace>().AddSceneEventCallback("InitScene", () => SetupButtons());
 		}
 		else
 		{	
@@ -133,7 +133,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		{
 			if (state is StateGameAvatar)
 			{
-				State.FetchOrCreate<ModeGameRace>().al();
+				State.FetchOrCreate<ModeGameRace>().OnAvatarChanged();
 			}
 			else if (state is StateGameSki)
 			{
@@ -158,7 +158,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 						settings.OnlineSaved = !stateSki.HasSkiChanged;
 					}
 					if (modeGameRace != null) {
-						modeGameRace.A(skiDef);
+						modeGameRace.SetSki(skiDef);
 					}
 					skiDef.B();
 				}
@@ -277,7 +277,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		// Play mode is only re-entered when no loading is running.
 		if (!State.FetchOrCreate<StateLoading>().IsAttached())
 		{
-			State.FetchOrCreate<ModePlay>().ae();
+			State.FetchOrCreate<ModePlay>().GotoModeMenu();
 		}
 	}
 	#region Button events

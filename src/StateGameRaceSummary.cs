@@ -188,7 +188,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 			}
 			else if (pbData[5] > 0)
 			{
-				title = title + " (pb: " + ModeGameRace.c(pbData[5]) + ")";
+				title = title + " (pb: " + ModeGameRace.FormatTime(pbData[5]) + ")";
 			}
 		}
 		LabelTitle.Text = title;
@@ -200,14 +200,14 @@ public class StateGameRaceSummary : StateGameMenuBar
 		// Survival mode fills only row six with totals; the earlier checkpoint rows stay empty.
 		if (isTimeBomb())
 		{
-			LabelTime6.Text = ModeGameRace.c(ownRaceData.TotalFinalTime());
+			LabelTime6.Text = ModeGameRace.FormatTime(ownRaceData.TotalFinalTime());
 			if (ghostRaceData != null)
 			{
-				LabelGhost6.Text = ModeGameRace.c(ghostRaceData.TotalFinalTime());
+				LabelGhost6.Text = ModeGameRace.FormatTime(ghostRaceData.TotalFinalTime());
 			}
 			if (pbData[5] > 0)
 			{
-				LabelPB6.Text = ModeGameRace.c(pbData[5]);
+				LabelPB6.Text = ModeGameRace.FormatTime(pbData[5]);
 			}
 		}
 		else
@@ -326,7 +326,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 	private void fillRows(int[] ownTimes, int[] ghostTimes, int[] pbTimes)
 	{
 		int ownTime = ownTimes[0];
-		LabelTime1.Text = ModeGameRace.c(ownTime);
+		LabelTime1.Text = ModeGameRace.FormatTime(ownTime);
 		LabelSector1.Text = convertSectorTime(ownTime);
 		// Ghost and PB values carry over from the last filled row when an entry is zero, so sector
 		// colours then use the earlier value.
@@ -337,23 +337,23 @@ public class StateGameRaceSummary : StateGameMenuBar
 		if (pbTimes[0] != 0)
 		{
 			pbTime = pbTimes[0];
-			LabelPB1.Text = ModeGameRace.c(pbTime);
+			LabelPB1.Text = ModeGameRace.FormatTime(pbTime);
 			LabelSectorPB1.Text = convertSectorTime(pbTime);
-			LabelDiffPB1.Text = ModeGameRace.C(ownTime - pbTime);
+			LabelDiffPB1.Text = ModeGameRace.FormatTimeDifference(ownTime - pbTime);
 			setColor(LabelDiffPB1, ownTime, pbTime);
 		}
 		if (ghostTimes[0] != 0)
 		{
 			ghostTime = ghostTimes[0];
-			LabelGhost1.Text = ModeGameRace.c(ghostTime);
+			LabelGhost1.Text = ModeGameRace.FormatTime(ghostTime);
 			LabelSectorGH1.Text = convertSectorTime(ghostTime);
-			LabelDiff1.Text = ModeGameRace.C(ownTime - ghostTime);
+			LabelDiff1.Text = ModeGameRace.FormatTimeDifference(ownTime - ghostTime);
 			setColor(LabelDiff1, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector1, LabelSectorGH1, LabelSectorPB1, ownTime, ghostTime, pbTime);
 		ownTime = ownTimes[1];
 		ownPrev = ownTimes[0];
-		LabelTime2.Text = ModeGameRace.c(ownTime);
+		LabelTime2.Text = ModeGameRace.FormatTime(ownTime);
 		// Sector time is the difference of cumulative times, e.g. 45200 - 21500 = 23700 ms shown
 		// as "23.700".
 		LabelSector2.Text = convertSectorTime(ownTime - ownPrev);
@@ -362,110 +362,110 @@ public class StateGameRaceSummary : StateGameMenuBar
 		{
 			pbTime = pbTimes[1];
 			pbPrev = pbTimes[0];
-			LabelPB2.Text = ModeGameRace.c(pbTime);
+			LabelPB2.Text = ModeGameRace.FormatTime(pbTime);
 			LabelSectorPB2.Text = convertSectorTime(pbTime - pbPrev);
-			LabelDiffPB2.Text = ModeGameRace.C(ownTime - pbTime);
+			LabelDiffPB2.Text = ModeGameRace.FormatTimeDifference(ownTime - pbTime);
 			setColor(LabelDiffPB2, ownTime, pbTime);
 		}
 		if (ghostTimes[1] != 0)
 		{
 			ghostTime = ghostTimes[1];
 			ghostPrev = ghostTimes[0];
-			LabelGhost2.Text = ModeGameRace.c(ghostTime);
+			LabelGhost2.Text = ModeGameRace.FormatTime(ghostTime);
 			LabelSectorGH2.Text = convertSectorTime(ghostTime - ghostPrev);
-			LabelDiff2.Text = ModeGameRace.C(ownTime - ghostTime);
+			LabelDiff2.Text = ModeGameRace.FormatTimeDifference(ownTime - ghostTime);
 			setColor(LabelDiff2, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector2, LabelSectorGH2, LabelSectorPB2, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
 		ownTime = ownTimes[2];
 		ownPrev = ownTimes[1];
-		LabelTime3.Text = ModeGameRace.c(ownTime);
+		LabelTime3.Text = ModeGameRace.FormatTime(ownTime);
 		LabelSector3.Text = convertSectorTime(ownTime - ownPrev);
 		if (pbTimes[2] != 0)
 		{
 			pbTime = pbTimes[2];
 			pbPrev = pbTimes[1];
-			LabelPB3.Text = ModeGameRace.c(pbTime);
+			LabelPB3.Text = ModeGameRace.FormatTime(pbTime);
 			LabelSectorPB3.Text = convertSectorTime(pbTime - pbPrev);
-			LabelDiffPB3.Text = ModeGameRace.C(ownTime - pbTime);
+			LabelDiffPB3.Text = ModeGameRace.FormatTimeDifference(ownTime - pbTime);
 			setColor(LabelDiffPB3, ownTime, pbTime);
 		}
 		if (ghostTimes[2] != 0)
 		{
 			ghostTime = ghostTimes[2];
 			ghostPrev = ghostTimes[1];
-			LabelGhost3.Text = ModeGameRace.c(ghostTime);
+			LabelGhost3.Text = ModeGameRace.FormatTime(ghostTime);
 			LabelSectorGH3.Text = convertSectorTime(ghostTime - ghostPrev);
-			LabelDiff3.Text = ModeGameRace.C(ownTime - ghostTime);
+			LabelDiff3.Text = ModeGameRace.FormatTimeDifference(ownTime - ghostTime);
 			setColor(LabelDiff3, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector3, LabelSectorGH3, LabelSectorPB3, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
 		ownTime = ownTimes[3];
 		ownPrev = ownTimes[2];
-		LabelTime4.Text = ModeGameRace.c(ownTime);
+		LabelTime4.Text = ModeGameRace.FormatTime(ownTime);
 		LabelSector4.Text = convertSectorTime(ownTime - ownPrev);
 		if (pbTimes[3] != 0)
 		{
 			pbTime = pbTimes[3];
 			pbPrev = pbTimes[2];
-			LabelPB4.Text = ModeGameRace.c(pbTime);
+			LabelPB4.Text = ModeGameRace.FormatTime(pbTime);
 			LabelSectorPB4.Text = convertSectorTime(pbTime - pbPrev);
-			LabelDiffPB4.Text = ModeGameRace.C(ownTime - pbTime);
+			LabelDiffPB4.Text = ModeGameRace.FormatTimeDifference(ownTime - pbTime);
 			setColor(LabelDiffPB4, ownTime, pbTime);
 		}
 		if (ghostTimes[3] != 0)
 		{
 			ghostTime = ghostTimes[3];
 			ghostPrev = ghostTimes[2];
-			LabelGhost4.Text = ModeGameRace.c(ghostTime);
+			LabelGhost4.Text = ModeGameRace.FormatTime(ghostTime);
 			LabelSectorGH4.Text = convertSectorTime(ghostTime - ghostPrev);
-			LabelDiff4.Text = ModeGameRace.C(ownTime - ghostTime);
+			LabelDiff4.Text = ModeGameRace.FormatTimeDifference(ownTime - ghostTime);
 			setColor(LabelDiff4, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector4, LabelSectorGH4, LabelSectorPB4, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
 		ownTime = ownTimes[4];
 		ownPrev = ownTimes[3];
-		LabelTime5.Text = ModeGameRace.c(ownTime);
+		LabelTime5.Text = ModeGameRace.FormatTime(ownTime);
 		LabelSector5.Text = convertSectorTime(ownTime - ownPrev);
 		if (pbTimes[4] != 0)
 		{
 			pbTime = pbTimes[4];
 			pbPrev = pbTimes[3];
-			LabelPB5.Text = ModeGameRace.c(pbTime);
+			LabelPB5.Text = ModeGameRace.FormatTime(pbTime);
 			LabelSectorPB5.Text = convertSectorTime(pbTime - pbPrev);
-			LabelDiffPB5.Text = ModeGameRace.C(ownTime - pbTime);
+			LabelDiffPB5.Text = ModeGameRace.FormatTimeDifference(ownTime - pbTime);
 			setColor(LabelDiffPB5, ownTime, pbTime);
 		}
 		if (ghostTimes[4] != 0)
 		{
 			ghostTime = ghostTimes[4];
 			ghostPrev = ghostTimes[3];
-			LabelGhost5.Text = ModeGameRace.c(ghostTime);
+			LabelGhost5.Text = ModeGameRace.FormatTime(ghostTime);
 			LabelSectorGH5.Text = convertSectorTime(ghostTime - ghostPrev);
-			LabelDiff5.Text = ModeGameRace.C(ownTime - ghostTime);
+			LabelDiff5.Text = ModeGameRace.FormatTimeDifference(ownTime - ghostTime);
 			setColor(LabelDiff5, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector5, LabelSectorGH5, LabelSectorPB5, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);
 		ownTime = ownTimes[5];
 		ownPrev = ownTimes[4];
-		LabelTime6.Text = ModeGameRace.c(ownTime);
+		LabelTime6.Text = ModeGameRace.FormatTime(ownTime);
 		LabelSector6.Text = convertSectorTime(ownTime - ownPrev);
 		if (pbTimes[5] != 0)
 		{
 			pbTime = pbTimes[5];
 			pbPrev = pbTimes[4];
-			LabelPB6.Text = ModeGameRace.c(pbTime);
+			LabelPB6.Text = ModeGameRace.FormatTime(pbTime);
 			LabelSectorPB6.Text = convertSectorTime(pbTime - pbPrev);
-			LabelDiffPB6.Text = ModeGameRace.C(ownTime - pbTime);
+			LabelDiffPB6.Text = ModeGameRace.FormatTimeDifference(ownTime - pbTime);
 			setColor(LabelDiffPB6, ownTime, pbTime);
 		}
 		if (ghostTimes[5] != 0)
 		{
 			ghostTime = ghostTimes[5];
 			ghostPrev = ghostTimes[4];
-			LabelGhost6.Text = ModeGameRace.c(ghostTime);
+			LabelGhost6.Text = ModeGameRace.FormatTime(ghostTime);
 			LabelSectorGH6.Text = convertSectorTime(ghostTime - ghostPrev);
-			LabelDiff6.Text = ModeGameRace.C(ownTime - ghostTime);
+			LabelDiff6.Text = ModeGameRace.FormatTimeDifference(ownTime - ghostTime);
 			setColor(LabelDiff6, ownTime, ghostTime);
 		}
 		setColorSector(LabelSector6, LabelSectorGH6, LabelSectorPB6, ownTime - ownPrev, ghostTime - ghostPrev, pbTime - pbPrev);

@@ -27,7 +27,7 @@ public class StateGameSki : State
 	/// <summary>
 	/// The ski to edit.
 	/// </summary>
-	public void A(RaceKey ski)
+	public void SetSki(RaceKey ski)
 	{
 		this.handedSki = new RaceKey(ski);
 		this.EditedSki = new RaceKey(ski);

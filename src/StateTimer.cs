@@ -15,7 +15,7 @@ public class StateTimer
     /// <summary>
     /// Runs action once, seconds from now.
     /// </summary>
-    public void A(Action action, double seconds)
+    public void RunAfter(Action action, double seconds)
     {
         State state = this.owner;
         state.AddLateAction(delegate (ControlNode node)

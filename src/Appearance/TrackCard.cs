@@ -31,13 +31,13 @@ namespace Appearance
 			{
 				selectedCallback(this);
 			};
-			this.k();
+			this.Refresh();
 		}
 
 		/// <summary>
 		/// The track's name.
 		/// </summary>
-		public string D()
+		public string TrackName()
 		{
 			return this.track.Name;
 		}
@@ -45,7 +45,7 @@ namespace Appearance
 		/// <summary>
 		/// Shows the track's translated name and its loading picture.
 		/// </summary>
-		public void k()
+		public void Refresh()
 		{
 			this.button.Text = Localizer.Translate(this.track.Name);
 			string picture = string.IsNullOrEmpty(this.track.UnityTrack) ? this.track.Name : this.track.UnityTrack;

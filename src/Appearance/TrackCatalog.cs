@@ -78,14 +78,14 @@ namespace Appearance
 				TrackPage trackSelectionItem = this.CreatePage(i, pageTracks);
 				// Removed after the page is built so the next iteration reads from index 0 again.
 				tracks.RemoveRange(0, tracksOnPage);
-				this.SwipeContent.Add(trackSelectionItem.A());
+				this.SwipeContent.Add(trackSelectionItem.PageControl());
 				this.Pages.Add(trackSelectionItem);
 			}
 		}
 
 		public TrackPage PageOf(TrackCard card)
 		{
-			return this.FindPageByTrack(card.D());
+			return this.FindPageByTrack(card.TrackName());
 		}
 
 		public TrackPage GetPage(int index)
@@ -100,7 +100,7 @@ namespace Appearance
 		public TrackPage FindPageByTrack(string trackName)
 		{
 			// Returns null when no card on any page carries the track name.
-			return this.Pages.Find((TrackPage page) => page.a().Find((TrackCard card) => card.D().Equals(trackName)) != null);
+			return this.Pages.Find((TrackPage page) => page.Cards().Find((TrackCard card) => card.TrackName().Equals(trackName)) != null);
 		}
 
 		public TrackPage FirstPage()
@@ -113,7 +113,7 @@ namespace Appearance
 		{
 			if (this.Pages.Count > 0)
 			{
-				return this.Pages[0].a()[0];
+				return this.Pages[0].Cards()[0];
 			}
 			return null;
 		}
@@ -123,7 +123,7 @@ namespace Appearance
 			System.Collections.Generic.List<TrackCard> list = new System.Collections.Generic.List<TrackCard>();
 			foreach (TrackPage trackSelectionItem in this.Pages)
 			{
-				list.AddRange(trackSelectionItem.a());
+				list.AddRange(trackSelectionItem.Cards());
 			}
 			return list;
 		}
@@ -136,7 +136,7 @@ namespace Appearance
 			}
 			for (int i = 0; i < this.Pages.Count; i++)
 			{
-				this.Pages[i].A(i);
+				this.Pages[i].SetIndex(i);
 			}
 		}
 
@@ -149,15 +149,15 @@ namespace Appearance
 			}
 			for (int i = 0; i < this.Pages.Count; i++)
 			{
-				this.Pages[i].C();
+				this.Pages[i].Refresh();
 			}
 		}
 
 		public void RefreshCards()
 		{
-			foreach (TrackCard trackPreviewAndInfo in this.Pages.SelectMany((TrackPage page) => page.a()))
+			foreach (TrackCard trackPreviewAndInfo in this.Pages.SelectMany((TrackPage page) => page.Cards()))
 			{
-				trackPreviewAndInfo.k();
+				trackPreviewAndInfo.Refresh();
 			}
 		}
 	}

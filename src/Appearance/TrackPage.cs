@@ -39,7 +39,7 @@ namespace Appearance
 		/// <summary>
 		/// The page's canvas.
 		/// </summary>
-		public Control A()
+		public Control PageControl()
 		{
 			return this.page;
 		}
@@ -47,7 +47,7 @@ namespace Appearance
 		/// <summary>
 		/// The cards of the page, in slot order.
 		/// </summary>
-		public List<TrackCard> a()
+		public List<TrackCard> Cards()
 		{
 			return this.cards;
 		}
@@ -56,7 +56,7 @@ namespace Appearance
 		/// Makes the page the index-th one: it is placed that many page widths to the right of the
 		/// first.
 		/// </summary>
-		public void A(int index)
+		public void SetIndex(int index)
 		{
 			if (this.page.Parent != null)
 			{
@@ -67,11 +67,11 @@ namespace Appearance
 		/// <summary>
 		/// Refreshes the cards.
 		/// </summary>
-		public void C()
+		public void Refresh()
 		{
 			foreach (TrackCard card in this.cards)
 			{
-				card.k();
+				card.Refresh();
 			}
 		}
 	}

@@ -381,7 +381,7 @@ namespace Cameras
 			if (!flag)
 			{
 				Utilities.AppGlobals.LogError("Init track curve failed.", null);
-				modeGameRace.ah();
+				modeGameRace.AbortRace();
 				return;
 			}
 			physicFlags = new PhysicFlags(GetRaceClock(), trackName, trackCurve.qq, false);
@@ -389,7 +389,7 @@ namespace Cameras
 			if (!flag)
 			{
 				Utilities.AppGlobals.LogError("Init flags failed.", null);
-				modeGameRace.ah();
+				modeGameRace.AbortRace();
 				return;
 			}
 			FinishCurves = new FinishCurveSet();
@@ -436,7 +436,7 @@ namespace Cameras
 				Utilities.AppGlobals.LogError("Init crash map failed.", null);
 				if (!Utilities.AppGlobals.IsRuntimeFlagEnabled(CrashFlags.aiF))
 				{
-					modeGameRace.ah();
+					modeGameRace.AbortRace();
 					return;
 				}
 			}

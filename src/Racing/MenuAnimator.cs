@@ -48,7 +48,7 @@ namespace Racing
         {
             state.E(true);
             this.ToggleTarget();
-            state.Timer.A(new Action(() =>
+            state.Timer.RunAfter(new Action(() =>
             {
                 state.E(false);
                 state.PushState<T>();
@@ -62,7 +62,7 @@ namespace Racing
             // once, without the delay.
             if (this.TryBeginClose())
             {
-                state.Timer.A(new Action(() =>
+                state.Timer.RunAfter(new Action(() =>
                 {
                     state.E(false);
                     onDone();
@@ -82,7 +82,7 @@ namespace Racing
         {
             state.E(true);
             this.ToggleTarget();
-            state.Timer.A(new Action(() =>
+            state.Timer.RunAfter(new Action(() =>
             {
                 state.E(false);
                 state.a(State.FetchOrCreate<T>());

@@ -24,10 +24,10 @@ namespace Racing
 		/// The skier's location (its flag), and its text.
 		/// </summary>
 		[ProtoMember(3)]
-		public int awO;
+		public int location;
 
 		[ProtoMember(4)]
-		public string awo;
+		public string locationText;
 
 		/// <summary>
 		/// The run's place, and the checkpoints it passed.

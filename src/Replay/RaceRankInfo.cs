@@ -9,9 +9,9 @@ namespace Replay
 		public int Position;
 		public int Time;
 		public int NumCheckpoints;
-		public string aru;
-		public string ars;
-		public int arU;
-		public float arV;
+		public string Name;
+		public string LocationText;
+		public int Location;
+		public float Score;
 	}
 }

@@ -229,7 +229,7 @@ public class GhostTests
     private static void Upload(GameServer server, string nick, string password, int time, int location, string ghostData = null)
     {
         server.Register(nick, password);
-        RaceGhostData ghost = new RaceGhostData(RaceData.DataType.DATATYPE_TRAINING, 0, new ReplayHeader { nick = nick, awO = location }, null, new RaceKey(GameMode.DEFAULT, "Track01", Weather.SUN), GameMode.DEFAULT);
+        RaceGhostData ghost = new RaceGhostData(RaceData.DataType.DATATYPE_TRAINING, 0, new ReplayHeader { nick = nick, location = location }, null, new RaceKey(GameMode.DEFAULT, "Track01", Weather.SUN), GameMode.DEFAULT);
         ghost.raceData.Add(new RaceLapData());
         string key = ghost.Settings.ToMessage();
         Assert.Equal("1", server.Upload(password + "|19|" + nick + "|" + key + "|261214|1000|1|2|3|4|5|" + time + "|0", ghostData ?? ghost.CreateSerializedString()));

@@ -66,7 +66,7 @@ public class RaceFlowTests
             ski.SliderGrip.ValueChanged(new Slider(ski.SliderGrip) { Value = 0.9f });
             EngineHost.Key(KeyCode.Escape);
             Assert.False(ski.IsAttached());
-            Assert.Equal(0.9, Race.ai().grip, 3);
+            Assert.Equal(0.9, Race.GetSki().grip, 3);
             Assert.True(State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings.Dictionary.ContainsKey("SkiDEFAULTTrack01SUN"));
 
             EngineHost.RunFrame();
@@ -109,7 +109,7 @@ public class RaceFlowTests
             EngineHost.Tilt(Vector3.zero);
             Assert.True(live.GetPosition().X > 0.3, "steered to " + live.GetPosition().X);
             Assert.Contains(EngineHost.Screen, item => item.Text != null && item.Text.EndsWith(" km/h"));
-            Assert.Contains(EngineHost.Screen, item => item.Text == ModeGameRace.D((int)(live.GetData().LastTime * 1000)));
+            Assert.Contains(EngineHost.Screen, item => item.Text == ModeGameRace.FormatRunningTime((int)(live.GetData().LastTime * 1000)));
 
             host.Reach<StateGameRaceFinished>(1200);
             Assert.Equal(6, live.Race.FirstLap.checkPointList.Count);
@@ -190,7 +190,7 @@ public class RaceFlowTests
             host.Reach<StateGameRaceFinished>(1500);
             EngineHost.RunFrames(30);
             Assert.Equal("EndCamera", Race.RaceWorld.CameraObject.transform.parent.name);
-            Assert.NotNull(Drawn(ModeGameRace.c(Race.RaceWorld.getLiveSkier().Race.TotalFinalTime())));
+            Assert.NotNull(Drawn(ModeGameRace.FormatTime(Race.RaceWorld.getLiveSkier().Race.TotalFinalTime())));
             Assert.Null(Drawn("Restart"));
             EngineHost.Click(640, 300);
             EngineHost.RunFrame();
@@ -222,7 +222,7 @@ public class RaceFlowTests
             StateGameRaceSummary summary = host.Reach<StateGameRaceSummary>(2);
             int[] first = Race.RaceWorld.getLiveSkier().Race.FirstLap.checkPointList.ToArray();
             Assert.Equal("New personal best!", summary.RootControl.GetControlById<Label>("LabelTitle").Text);
-            Assert.Equal(ModeGameRace.c(first[5]), summary.RootControl.GetControlById<Label>("LabelTime6").Text);
+            Assert.Equal(ModeGameRace.FormatTime(first[5]), summary.RootControl.GetControlById<Label>("LabelTime6").Text);
             Assert.Contains("PersonalBest", File.ReadAllText(Path.Combine(host.Save, "UserConfig.xml")));
 
             PlayerPrefs.SetString("notification", "Welcome back");
@@ -234,9 +234,9 @@ public class RaceFlowTests
             Assert.True(host.RunUntil(() => Drawn("Welcome back") != null, 1500), EngineHost.ScreenText());
             Assert.True(string.IsNullOrEmpty(PlayerPrefs.GetString("notification")));
             Assert.Equal(first, Race.RaceWorld.getLiveSkier().Race.FirstLap.checkPointList.ToArray());
-            Assert.Equal("Finished (pb: " + ModeGameRace.c(first[5]) + ")", summary.RootControl.GetControlById<Label>("LabelTitle").Text);
-            Assert.Equal(ModeGameRace.c(first[0]), summary.RootControl.GetControlById<Label>("LabelPB1").Text);
-            Assert.Equal(ModeGameRace.c(first[0]), summary.RootControl.GetControlById<Label>("LabelGhost1").Text);
+            Assert.Equal("Finished (pb: " + ModeGameRace.FormatTime(first[5]) + ")", summary.RootControl.GetControlById<Label>("LabelTitle").Text);
+            Assert.Equal(ModeGameRace.FormatTime(first[0]), summary.RootControl.GetControlById<Label>("LabelPB1").Text);
+            Assert.Equal(ModeGameRace.FormatTime(first[0]), summary.RootControl.GetControlById<Label>("LabelGhost1").Text);
             // A tie is the fastest for both: green.
             Assert.Equal(new Color(0.1f, 1f, 0.1f), summary.RootControl.GetControlById<Label>("LabelSector1").GetTextColor());
             Assert.Equal(new Color(0.1f, 1f, 0.1f), summary.RootControl.GetControlById<Label>("LabelSectorGH1").GetTextColor());
@@ -253,7 +253,7 @@ public class RaceFlowTests
             StartRace(host);
             RunToResults(host);
             StateGameRaceSummary summary = host.Reach<StateGameRaceSummary>(2);
-            Assert.Equal(ModeGameRace.c(Race.RaceWorld.getLiveSkier().Race.TotalFinalTime()), summary.RootControl.GetControlById<Label>("LabelTime6").Text);
+            Assert.Equal(ModeGameRace.FormatTime(Race.RaceWorld.getLiveSkier().Race.TotalFinalTime()), summary.RootControl.GetControlById<Label>("LabelTime6").Text);
             Assert.True(string.IsNullOrEmpty(summary.RootControl.GetControlById<Label>("LabelTime1").Text));
         }
     }
@@ -281,10 +281,10 @@ public class RaceFlowTests
     [Fact]
     public void TimesAreFormattedAsMinutesSecondsAndHundredths()
     {
-        Assert.Equal("1:23.45", ModeGameRace.c(83456));
-        Assert.Equal("0:00.00", ModeGameRace.c(-5));
-        Assert.Equal("-1.23", ModeGameRace.C(-1234));
-        Assert.Equal("+1:01.00", ModeGameRace.C(61000));
-        Assert.Equal("1:23.4", ModeGameRace.D(83456));
+        Assert.Equal("1:23.45", ModeGameRace.FormatTime(83456));
+        Assert.Equal("0:00.00", ModeGameRace.FormatTime(-5));
+        Assert.Equal("-1.23", ModeGameRace.FormatTimeDifference(-1234));
+        Assert.Equal("+1:01.00", ModeGameRace.FormatTimeDifference(61000));
+        Assert.Equal("1:23.4", ModeGameRace.FormatRunningTime(83456));
     }
 }
