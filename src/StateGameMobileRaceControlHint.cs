@@ -47,7 +47,7 @@ public class StateGameMobileRaceControlHint : State
 		if (cfg.ShowControlHint && (mode.LiveControls != null))
 		{
 			// Assumes LiveControls is a ControlSchemeSelector; any other type gives null here and
-			// throws on getControl.
+			// throws on ResetInitialSent.
 			Game.ControlScheme control = (mode.LiveControls as RaceControls.ControlSchemeSelector).ResetInitialSent();
 
 			Texture2D schemeTexture = AssetBundleManager.LoadAsset(this, "Gui/Textures/Scheme_" + control.Ma + ".png") as Texture2D;

@@ -46,7 +46,7 @@ public class StateGameMobileRaceControls : State
 	private bool _camtilt;
 	private ModeGameRace mode;
 	private float swipeAngle;
-	private XmlDictionary<string> cs;
+	private XmlDictionary<string> controlSettings;
 	private bool userWasOnline;
 	private DragInput.SwipeAnimator mControlSwipe;
 	private List<SwipeUnit> _swipeUnits;
@@ -55,22 +55,22 @@ public class StateGameMobileRaceControls : State
 	#endregion
 
 	/// <summary>
-	/// Applies the chosen scheme only when the selector reports it online, and stores the opposite
+	/// Applies the chosen scheme only when the selector reports a change, and stores the opposite
 	/// online flag only if one was saved as true on entry.
 	/// </summary>
 	public override void OnExit()
 	{
 		if (controlSelector != null)
 		{
-			bool isOnline = controlSelector.SaveSettings();
-			if (isOnline)
+			bool changed = controlSelector.SaveSettings();
+			if (changed)
 			{
 				FetchOrCreate<Hud>().setControl(controlSelector.ResetInitialSent());
 				ControlNode.PostMessage(new ControlsPopup(), true);
 			}
 			if (userWasOnline)
 			{
-				cs.OnlineSaved = !isOnline;
+				controlSettings.OnlineSaved = !changed;
 			}
 		}
 
@@ -89,9 +89,9 @@ public class StateGameMobileRaceControls : State
 		// Without a race running there are no live controls: the schemes are then read from the
 		// profile, and the choice is saved there on exit all the same.
 		controlSelector = (mode.LiveControls as RaceControls.ControlSchemeSelector) ?? new RaceControls.ControlSchemeSelector();
-		cs = FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
+		controlSettings = FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
 
-		userWasOnline = cs.OnlineSaved.HasValue() && cs.OnlineSaved.GetValue();
+		userWasOnline = controlSettings.OnlineSaved.HasValue() && controlSettings.OnlineSaved.GetValue();
 
 		SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceControls"));
 
@@ -203,8 +203,7 @@ public class StateGameMobileRaceControls : State
 	{
 		if (Sender != null)
 		{
-			Racing.ControlInfoPopup e = new Racing.ControlInfoPopup();
-			ControlNode.PostMessage(e, true);
+			ControlNode.PostMessage(new Racing.ControlInfoPopup(), true);
 		}
 	}
 

@@ -30,12 +30,12 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 	/// Ghost visibility as one value: 0 = nothing, 1 = ghost only, 2 = racing line only, 3 = ghost
 	/// and line. It is also the suffix of the label localization key.
 	/// </summary>
-	protected int isShowGhost;
+	protected int showGhostMode;
 	/// <summary>
 	/// Auto-ghost mode cycles "" → FIRST → NEXT → OWN → NICK → TIME → "". Only NICK and TIME use
 	/// the detail text input.
 	/// </summary>
-	protected string isAutoGhost;
+	protected string autoGhostMode;
 	protected string autoGhostNick;
 	protected int autoGhostTime;
 
@@ -65,22 +65,22 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		ButtonDelete.OnClick = new Action<Button>(deleteGhost);
 
 		// Folds the two config booleans into the 0..3 code. Both set gives 3, line only gives 2.
-		isShowGhost = 0;
+		showGhostMode = 0;
 		if (UserConfig.ShowGhost) {
 			if (UserConfig.ShowGhostLine) {
-				isShowGhost = 3;
+				showGhostMode = 3;
 			} else {
-				isShowGhost = 1;
+				showGhostMode = 1;
 			}
 		} else if (UserConfig.ShowGhostLine) {
-			isShowGhost = 2;
+			showGhostMode = 2;
 		}
-		ElementShowGhostLine.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.ShowGhostLine." + isShowGhost));
+		ElementShowGhostLine.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.ShowGhostLine." + showGhostMode));
 
-		isAutoGhost = UserConfig.GhostAutoChange;
+		autoGhostMode = UserConfig.GhostAutoChange;
 		autoGhostNick = UserConfig.GhostAutoNick;
 		autoGhostTime = UserConfig.GhostAutoTime;
-		ElementAutoGhost.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.AutoGhost." + isAutoGhost));
+		ElementAutoGhost.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.AutoGhost." + autoGhostMode));
 
 		// Resets the mode's ghost load timer each time the screen is entered.
 		RaceMode.nextGhostLoad = 0f;
@@ -99,11 +99,11 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		// older in-memory copy.
 		State.FetchOrCreate<OfflineProfileManager>().Load();
 		OfflineProfile = (XmlGameOfflineProfile) State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
-		XmlGameOfflineProfile.GhostDataPair gd = OfflineProfile.GetTrainingGhost(track, weather, gameMode);
+		XmlGameOfflineProfile.GhostDataPair ghost = OfflineProfile.GetTrainingGhost(track, weather, gameMode);
 		// An entry whose Data is null or empty counts as no ghost, so replay and delete stay
 		// disabled.
-		if (gd != null) {
-			trainingGhostExists = !string.IsNullOrEmpty(gd.Data);
+		if (ghost != null) {
+			trainingGhostExists = !string.IsNullOrEmpty(ghost.Data);
 		}
 		ButtonReplayOwnGhost.SetEnabled(trainingGhostExists);
 		ButtonDelete.SetEnabled(trainingGhostExists);
@@ -113,10 +113,10 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 	{
 		// The detail input may hold an unsaved edit for the current mode. Read it first, or
 		// leaving while on NICK or TIME would lose it.
-		string oldString = isAutoGhost;
-		if (oldString.Equals("NICK")) {
+		string mode = autoGhostMode;
+		if (mode.Equals("NICK")) {
 			autoGhostNick = TextInputGhostDetail.Text;
-		} else if (oldString.Equals("TIME")) {
+		} else if (mode.Equals("TIME")) {
 			// Text that cannot be parsed keeps the previous time.
 			autoGhostTime = timeToInt(TextInputGhostDetail.Text, autoGhostTime);
 		}
@@ -125,15 +125,15 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		if (uc != null) {
 			uc.ShowGhost = false;
 			uc.ShowGhostLine = false;
-			if (isShowGhost == 3) {
+			if (showGhostMode == 3) {
 				uc.ShowGhost = true;
 				uc.ShowGhostLine = true;
-			} else if (isShowGhost == 2) {
+			} else if (showGhostMode == 2) {
 				uc.ShowGhostLine = true;
-			} else if (isShowGhost == 1) {
+			} else if (showGhostMode == 1) {
 				uc.ShowGhost = true;
 			}
-			uc.GhostAutoChange = oldString;
+			uc.GhostAutoChange = mode;
 			uc.GhostAutoNick = autoGhostNick;
 			uc.GhostAutoTime = autoGhostTime;
 
@@ -151,21 +151,21 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 
 	private void startReplay(string ghostData)
 	{
-		var startReplayMode = State.FetchOrCreate<StateGameRaceStartReplay>();
+		var replayState = State.FetchOrCreate<StateGameRaceStartReplay>();
 		// TryLoad writes straight into the replay state's ReplayData. On failure only an error
 		// state is pushed and the race mode is left untouched.
-		if (RaceGhostData.TryLoad(ghostData, out startReplayMode.ReplayData)) {
-			startReplayMode.IsSingleGhostReplay = 1;
+		if (RaceGhostData.TryLoad(ghostData, out replayState.ReplayData)) {
+			replayState.IsSingleGhostReplay = 1;
 			// The current run is disqualified before switching, so starting a replay never counts
 			// as a result.
 			RaceMode.disqualify();
-			RaceMode.ChangeState(startReplayMode);
+			RaceMode.ChangeState(replayState);
 		} else {
 			this.PushState<StateError>().Text.Text = Localizer.Translate("StateGameRaceGhost.InvalidGhost");
 		}
 	}
 
-	private void deleteGhost(Button b)
+	private void deleteGhost(Button button)
 	{
 		string track = RaceMode.CurrentTrackName;
 		Weather weather = RaceMode.CurrentWeather;
@@ -177,7 +177,7 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		ButtonDelete.SetEnabled(false);
 	}
 
-	private void playGhost(Button b)
+	private void playGhost(Button button)
 	{
 		// Reloads the profile for the same reason as in OnEnter. Nothing happens if no entry exists
 		// for track, weather and mode.
@@ -187,56 +187,54 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 		Weather weather = RaceMode.CurrentWeather;
 		GameMode gameMode = RaceMode.CurrentGameMode;
 
-		string gameData = string.Empty;
-		XmlGameOfflineProfile.GhostDataPair gd = OfflineProfile.GetTrainingGhost(track, weather, gameMode);
-		if (gd != null) {
-			gameData = gd.Data;
-			startReplay(gameData);
+		XmlGameOfflineProfile.GhostDataPair ghost = OfflineProfile.GetTrainingGhost(track, weather, gameMode);
+		if (ghost != null) {
+			startReplay(ghost.Data);
 		}
 	}
 
 	private void setShowGhost()
 	{
-		int newValue = isShowGhost + 1;
+		int newValue = showGhostMode + 1;
 		// Wraps 3 back to 0, so the button cycles through all four visibility codes.
 		if (newValue < 0 || newValue > 3) {
-			isShowGhost = 0;
+			showGhostMode = 0;
 		} else {
-			isShowGhost = newValue;
+			showGhostMode = newValue;
 		}
-		ElementShowGhostLine.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.ShowGhostLine." + isShowGhost));
+		ElementShowGhostLine.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.ShowGhostLine." + showGhostMode));
 	}
 
 	private void setAutoGhost()
 	{
-		string oldString = isAutoGhost;
-		if (oldString.Equals("")) {
-			isAutoGhost = "FIRST";
-		} else if (oldString.Equals("FIRST")) {
-			isAutoGhost = "NEXT";
-		} else if (oldString.Equals("NEXT")) {
-			isAutoGhost = "OWN";
-		} else if (oldString.Equals("OWN")) {
-			isAutoGhost = "NICK";
-		} else if (oldString.Equals("NICK")) {
+		string oldMode = autoGhostMode;
+		if (oldMode.Equals("")) {
+			autoGhostMode = "FIRST";
+		} else if (oldMode.Equals("FIRST")) {
+			autoGhostMode = "NEXT";
+		} else if (oldMode.Equals("NEXT")) {
+			autoGhostMode = "OWN";
+		} else if (oldMode.Equals("OWN")) {
+			autoGhostMode = "NICK";
+		} else if (oldMode.Equals("NICK")) {
 			autoGhostNick = TextInputGhostDetail.Text;
-			isAutoGhost = "TIME";
+			autoGhostMode = "TIME";
 		} else {
 			autoGhostTime = timeToInt(TextInputGhostDetail.Text, autoGhostTime);
-			isAutoGhost = "";
+			autoGhostMode = "";
 		}
-		ElementAutoGhost.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.AutoGhost." + isAutoGhost));
+		ElementAutoGhost.SetLabelText(Localizer.Translate("StateGameRaceGhostTraining.AutoGhost." + autoGhostMode));
 
 		showDetail();
 	}
 
 	private void showDetail()
 	{
-		string newString = isAutoGhost;
-		if (newString.Equals("NICK")) {
+		string mode = autoGhostMode;
+		if (mode.Equals("NICK")) {
 			TextInputGhostDetail.Text = autoGhostNick;
 			TextInputGhostDetail.Enabled = true;
-		} else if (newString.Equals("TIME")) {
+		} else if (mode.Equals("TIME")) {
 			TextInputGhostDetail.Text = timeToString(autoGhostTime);
 			TextInputGhostDetail.Enabled = true;
 		} else {
@@ -263,25 +261,25 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 	/// </summary>
 	private static int timeToInt(string timeNew, int timeOld)
 	{
-		int sizeNew = timeNew.Length;
+		int length = timeNew.Length;
 
 		int minutes;
 		int seconds;
 		int millis;
-		if (sizeNew >= 4 && timeNew.Substring(1, 1).Equals(":")
+		if (length >= 4 && timeNew.Substring(1, 1).Equals(":")
 			&& int.TryParse(timeNew.Substring(0, 1), out minutes)
 			&& int.TryParse(timeNew.Substring(2, 2), out seconds)) {
 
 			// The fraction is scaled by its digit count: "1:23.4" → 83400, "1:23.45" → 83450,
 			// "1:23.456" → 83456.
-			if (sizeNew >= 6 && timeNew.Substring(4, 1).Equals(".")) {
-				if (sizeNew <= 6) {
+			if (length >= 6 && timeNew.Substring(4, 1).Equals(".")) {
+				if (length <= 6) {
 					int intResult;
 					if (!int.TryParse(timeNew.Substring(5), out intResult)) {
 						return timeOld;
 					}
 					millis = intResult * 100;
-				} else if (sizeNew <= 7) {
+				} else if (length <= 7) {
 					int intResult;
 					if (!int.TryParse(timeNew.Substring(5), out intResult)) {
 						return timeOld;
@@ -290,7 +288,7 @@ public class StateGameMobileRaceGhostTraining : StateGameRaceGhostTraining
 				} else {
 					int intResult;
 					// More than three fraction digits is another shape.
-					if (sizeNew > 8 || !int.TryParse(timeNew.Substring(5), out intResult)) {
+					if (length > 8 || !int.TryParse(timeNew.Substring(5), out intResult)) {
 						return timeOld;
 					}
 					millis = intResult;

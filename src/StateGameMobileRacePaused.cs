@@ -16,7 +16,7 @@ public class StateGameMobileRacePaused : StateGameRacePaused
 		ButtonSellenia.Enabled = true;
 	}
 
-	private void openDrift21(Magic.Gui.Unity.Controls.Button b)
+	private void openDrift21(Magic.Gui.Unity.Controls.Button button)
 	{
 		Application.OpenURL("togc21:");
 	}

@@ -31,10 +31,10 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
     /// <summary>
     /// Shows the ski setups of the loaded ghosts.
     /// </summary>
-    private void UpdateDescripredTraining()
+    private void ShowGhostSkiSetups()
     {
         string text = string.Empty;
-        bool skipEnter = false;
+        bool addLineBreak = false;
 
         for (int index = 0; index < raceMode.RaceInfo.getSkierCount(); ++index)
         {
@@ -47,14 +47,14 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
                 if (ghostData != null && ghostData.Settings != null)
                 {
                     string ski = ghostData.Settings.carve + "-" + ghostData.Settings.grip + "-" + ghostData.Settings.speed;
-                    string start = ghostData.Settings.control;
-                    if (!String.IsNullOrEmpty(start)) ski = ski + "-" + start;
+                    string control = ghostData.Settings.control;
+                    if (!String.IsNullOrEmpty(control)) ski = ski + "-" + control;
                     string name = ghostData.SkiSetup.nick;
                     // A line break goes before every entry except the first, so the text never
                     // starts or ends with an empty line.
-                    if (skipEnter) text = text + "\n";
+                    if (addLineBreak) text = text + "\n";
                     text = text + global::Utilities.Localizer.Translate("StateNotificationPopup.TextDesc.Decryptor").Replace("%name%", global::Utilities.Localizer.Translate(name)).Replace("%ski%", ski);
-                    skipEnter = true;
+                    addLineBreak = true;
                 }
             }
         }
@@ -95,7 +95,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
 
         // Runs after the base has loaded the ghosts into RaceInfo, so the popup lists this race's
         // ghosts.
-        UpdateDescripredTraining();
+        ShowGhostSkiSetups();
 
         mobileHud = State.FetchOrCreate<Hud>() as MobileHud;
 

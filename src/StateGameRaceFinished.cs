@@ -122,7 +122,6 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 	public override void OnEnter()
 	{
-		StateGameRaceFinished me = this;
 		base.OnEnter();
 		mode = FetchOrCreate<ModeGameRace>();
 		topbar = FetchOrCreate<StateTopBar>();
@@ -161,7 +160,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		// "1".
 		if (!uploadDialog)
 		{
-			me.uploadResult("1");
+			uploadResult("1");
 		}
 	}
 
@@ -291,10 +290,10 @@ public class StateGameRaceFinished : StateGameMenuBar
 		TryCloseState();
 		if (Replay)
 		{
-			ModeGameRace mge = FetchOrCreate<ModeGameRace>();
-			StateGameRaceStartReplay sgrsr = FetchOrCreate<StateGameRaceStartReplay>();
-			sgrsr.ReplayData = mge.RaceWorld.getLiveSkier().Race;
-			sgrsr.IsSingleGhostReplay = IsSingleGhostReplay;
+			ModeGameRace raceMode = FetchOrCreate<ModeGameRace>();
+			StateGameRaceStartReplay startReplay = FetchOrCreate<StateGameRaceStartReplay>();
+			startReplay.ReplayData = raceMode.RaceWorld.getLiveSkier().Race;
+			startReplay.IsSingleGhostReplay = IsSingleGhostReplay;
 			a(State.FetchOrCreate<StateGameRaceStartReplay>());
 		} else {
 			a(State.FetchOrCreate<StateGameRaceStartMenu>());
@@ -324,7 +323,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		{
 			// Terrain type 0 is a jump, where a larger total counts as better; otherwise a smaller
 			// time does.
-			if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == 0) // jump
+			if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown) // jump
 			{
 				uploadTrainingGhost = LiveSkier.TotalFinalTime() > ghostPair.Time;
 			}
@@ -379,7 +378,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 			{
 				FetchOrCreate<MyStateUpload>().url = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).ServerURL;
 				FetchOrCreate<MyStateUpload>().nick = LiveSkier.SkiSetup.nick;
-				if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == 0) // jump
+				if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown) // jump
 				{
 					// Jump runs carry only their total in the last slot; the other five stay zero.
 					checkpoints = new int[6];
@@ -421,7 +420,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		rankingType = result;
 		AlwaysReceiveKeyEscEvent = true;
 		// Waits GetCallbackDelay seconds, five by default, before showing results.
-		commands.Add(new DelayedCallback(true, actionBackToRankingDone, GetCallbackDelay()));
+		commands.Add(new DelayedCallback(true, actionShowResults, GetCallbackDelay()));
 	}
 
 	void initRankingDone()
@@ -461,7 +460,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		actionRestart(false);
 	}
 
-	private void actionBackToRankingDone()
+	private void actionShowResults()
 	{
 		// Does nothing while the top bar is in front.
 		if (topbar.IsInForeground())
@@ -495,7 +494,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 	private void on_ButtonReplay_Clicked(Button Sender)
 	{
-		this.PopThenInvoke(actionBackToSettings, true);
+		this.PopThenInvoke(actionReplay, true);
 	}
 
 	private void on_ButtonBack_Clicked(Button Sender)
@@ -523,7 +522,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		RestartRace();
 	}
 
-	private void actionBackToSettings()
+	private void actionReplay()
 	{
 		actionRestart(true);
 	}
@@ -532,7 +531,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 	{
 		Appearance.RaceGhostData Ghost = null;
 		// In a jump event (status kind 0) the largest total is the best.
-		bool isJump = mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == 0;
+		bool isJump = mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown;
 		// Start value above any expected time (below any total in a jump event), so the first
 		// non-live entry always wins.
 		int BestTime = isJump ? -1 : 99999999;
@@ -554,15 +553,15 @@ public class StateGameRaceFinished : StateGameMenuBar
 		if (Ghost == null)
 		{
 			XmlGameOfflineProfile.GhostDataPair GhostDataPair;
-			bool IsPeakTime;
-			GhostDataPair = XmlGameOfflineProfile.GetTrainingGhostForRacing(mode.CurrentTrackName, mode.CurrentWeather, mode.CurrentGameMode, out IsPeakTime);
-			Appearance.RaceGhostData g;
+			bool noGhostFound;
+			GhostDataPair = XmlGameOfflineProfile.GetTrainingGhostForRacing(mode.CurrentTrackName, mode.CurrentWeather, mode.CurrentGameMode, out noGhostFound);
+			Appearance.RaceGhostData loadedGhost;
 			if (
 				GhostDataPair != null &&
-				Appearance.RaceGhostData.TryLoad(GhostDataPair.Data, out g) &&
-				g.Version == 5)
+				Appearance.RaceGhostData.TryLoad(GhostDataPair.Data, out loadedGhost) &&
+				loadedGhost.Version == 5)
 			{
-				Ghost = g;
+				Ghost = loadedGhost;
 			}
 		}
 		return Ghost;

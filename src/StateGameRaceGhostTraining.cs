@@ -64,12 +64,12 @@ public class XmlGameOfflineProfile : XmlOfflineProfile
 	}
 	/// <summary>
 	/// Prefers the profile whose nickname matches the current one. A default profile is used only
-	/// while the current profile is also default; otherwise the current profile is used. isTrainer
+	/// while the current profile is also default; otherwise the current profile is used. noGhostFound
 	/// is true only when no ghost is found in either profile.
 	/// </summary>
-	public static GhostDataPair GetTrainingGhostForRacing(string track, Weather weather, GameMode gameMode, out bool isTrainer)
+	public static GhostDataPair GetTrainingGhostForRacing(string track, Weather weather, GameMode gameMode, out bool noGhostFound)
 	{
-		isTrainer = false;
+		noGhostFound = false;
 		var uc = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
 		XmlOfflineProfile currentProfile = State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
 		var nickname = currentProfile.Nickname;
@@ -91,7 +91,7 @@ public class XmlGameOfflineProfile : XmlOfflineProfile
 			AppGlobals.LogCategory(LogCat.GAMEPLAY, "returning a training ghost");
 			return returnDataPair;
 		} else {
-			isTrainer = true;
+			noGhostFound = true;
 		}
 		return null;
 	}
@@ -103,10 +103,10 @@ public class XmlGameOfflineProfile : XmlOfflineProfile
 			XmlGameOfflineProfile profile = matchingProfile as XmlGameOfflineProfile;
 			if (profile != null) {
 				AppGlobals.LogCategory(LogCat.GAMEPLAY, "ghost profile " + profile.Nickname + " is valid");
-				GhostDataPair gdp = profile.GetTrainingGhost(track, weather, gameMode);
-				if (gdp != null) {
+				GhostDataPair ghost = profile.GetTrainingGhost(track, weather, gameMode);
+				if (ghost != null) {
 					AppGlobals.LogCategory(LogCat.GAMEPLAY, "returning a training ghost");
-					return gdp;
+					return ghost;
 				}
 			}
 		}
@@ -115,10 +115,10 @@ public class XmlGameOfflineProfile : XmlOfflineProfile
 
 	public void RemoveTrainingGhost(string track, Weather weather, GameMode gameMode)
 	{
-		GhostDataPair GDP = TrainingGhosts.FirstOrDefault(it => it.Track == track && it.Weather == weather
+		GhostDataPair existing = TrainingGhosts.FirstOrDefault(it => it.Track == track && it.Weather == weather
 			&& it.GameMode == gameMode);
-		if (GDP != null) {
-			TrainingGhosts.Remove(GDP);
+		if (existing != null) {
+			TrainingGhosts.Remove(existing);
 		}
 	}
 
@@ -128,11 +128,11 @@ public class XmlGameOfflineProfile : XmlOfflineProfile
 	/// </summary>
 	public void SetTrainingGhost(GhostDataPair pair)
 	{
-		GhostDataPair GDP = TrainingGhosts.FirstOrDefault(it => it.Track == pair.Track && it.Weather == pair.Weather
+		GhostDataPair existing = TrainingGhosts.FirstOrDefault(it => it.Track == pair.Track && it.Weather == pair.Weather
 			&& it.GameMode == pair.GameMode);
-		if (GDP != null) {
-			GDP.Data = pair.Data;
-			GDP.Time = pair.Time;
+		if (existing != null) {
+			existing.Data = pair.Data;
+			existing.Time = pair.Time;
 		} else {
 			TrainingGhosts.Add(pair);
 		}

@@ -245,8 +245,8 @@ public class StateGameRaceRacing : State
 
         if (!raceMode.IsReplay)
         {
-            bool skipTrainingGhost;
-            XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(trackArenaName, weather, gameMode, out skipTrainingGhost);
+            bool noGhostFound;
+            XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(trackArenaName, weather, gameMode, out noGhostFound);
             if (trainingGhost != null)
             {
                 global::Appearance.RaceInfo.SkierData finalSkierData = new global::Appearance.RaceInfo.SkierData(trainingGhost.Data, -1, false);
@@ -348,8 +348,8 @@ public class StateGameRaceRacing : State
                 {
                     State.FetchOrCreate<ModeGameRace>().nextGhostLoad = global::Utilities.AppGlobals.RealtimeSinceStartup() + 60f;
                     global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().GetSki();
-                    bool skipTrainingGhost;
-                    XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(raceKey.track, raceKey.weather, raceKey.gameMode, out skipTrainingGhost);
+                    bool noGhostFound;
+                    XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(raceKey.track, raceKey.weather, raceKey.gameMode, out noGhostFound);
                     int ghostTime = trainingGhost != null ? trainingGhost.Time : 0;
                     // Without a stored password no request is sent and countCheck becomes 9999, so
                     // no profile polling follows.
@@ -369,7 +369,7 @@ public class StateGameRaceRacing : State
                         data = data + userConfig.GhostAutoNick + ":";
                         data = data + userConfig.GhostAutoTime;
                         ghostDownload.data = data;
-                        ghostDownload.MyStateGhostDownloadCallback = loginResult;
+                        ghostDownload.MyStateGhostDownloadCallback = ghostDownloadResult;
                         this.PushState<MyStateGhostDownload>();
                         countCheck = 0;
                         return;
@@ -384,7 +384,7 @@ public class StateGameRaceRacing : State
     /// Stores the downloaded training ghost in the current profile.
     /// </summary>
     /// <param name="result">The server answer: time and ghost data separated by '|'.</param>
-    public void loginResult(string result)
+    public void ghostDownloadResult(string result)
     {
         if (!string.IsNullOrEmpty(result))
         {
@@ -506,12 +506,12 @@ public class StateGameRaceRacing : State
         global::Cameras.SkierBase.SkierStatus result = ((global::Cameras.SkierBase)this.camSkier).GetStatus();
         // True only on the update where the status changed, so camera switches run once per
         // status.
-        bool flag = this.skierStatus != result;
+        bool statusChanged = this.skierStatus != result;
 
         switch (result)
         {
             case global::Cameras.SkierBase.SkierStatus.STARTING:
-                if (!flag)
+                if (!statusChanged)
                 {
                     break;
                 }
@@ -539,7 +539,7 @@ public class StateGameRaceRacing : State
                 // general.
                 if (isFinishCameraAllowed || (int)result >= 8)
                 {
-                    if (flag)
+                    if (statusChanged)
                     {
                         // Falls back to third person when the replay camera cannot be selected.
                         if (!this.raceMode.RaceWorld.TrySetCameraType(global::Cameras.CameraRig.CameraType.CAM_REPLAY))

@@ -63,8 +63,7 @@ public class StateGameRaceRanking : State
 		base.SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceRanking"));
 
 		this.inWebView = false;
-		StateGameRaceRanking state = this;
-		string one, urlcheck, url;
+		string serverUrl, requestData, url;
 		webRanking web = new webRanking ();
 		web.raceRanking = this;
 		if (!FetchOrCreate<ModeGameRace>().IsReplay)
@@ -73,24 +72,24 @@ public class StateGameRaceRanking : State
 				// button is hidden and the run is compared with the training ghost.
 				if (!string.IsNullOrEmpty (PlayerPrefs.GetString ("password", null)))
 				{
-					one = (FetchOrCreate<UserConfigManager> ().Config as XmlGameUserConfig).ServerURL;
-						FetchOrCreate<MyStateRanking> ().url = one;
+					serverUrl = (FetchOrCreate<UserConfigManager> ().Config as XmlGameUserConfig).ServerURL;
+						FetchOrCreate<MyStateRanking> ().url = serverUrl;
 						FetchOrCreate<MyStateRanking> ().nick = FetchOrCreate<ProfileManager> ().CurrentProfile.Player.Nickname;
-						urlcheck = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().Race.Settings.ToMessage() + ":";
-						urlcheck += FetchOrCreate<ProfileManager> ().CurrentProfile.Player.Nickname + ":";
-						urlcheck += FetchOrCreate<StateGameRaceFinished> ().rankingType;
-						url = one + "/oc/ranking.php?data="+urlcheck;
+						requestData = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().Race.Settings.ToMessage() + ":";
+						requestData += FetchOrCreate<ProfileManager> ().CurrentProfile.Player.Nickname + ":";
+						requestData += FetchOrCreate<StateGameRaceFinished> ().rankingType;
+						url = serverUrl + "/oc/ranking.php?data="+requestData;
 					web.url = url;
 						ButtonWebRanking.OnClick = web.showWebView;
 						// A cached reply is reused when the screen is entered again, so the server
 						// is asked only once per result.
 						if (string.IsNullOrEmpty (cachedResult)) {
-							FetchOrCreate<MyStateRanking> ().data = urlcheck;
+							FetchOrCreate<MyStateRanking> ().data = requestData;
 							FetchOrCreate<MyStateRanking> ().parentState = FetchOrCreate<StateGameMobileRaceFinished> ();
 							FetchOrCreate<MyStateRanking> ().MyStateRankingCallback = rankingResult;
 							PushState<MyStateRanking> ();
 						} else {
-							state.rankingResult (cachedResult);
+							this.rankingResult (cachedResult);
 						}
 				}
 				else
@@ -160,31 +159,31 @@ public class StateGameRaceRanking : State
 		// moved down by one template height below the previous row.
 		for (int i = 1; i < n; i++)
 			{
-				Gui.Controls.Canvas k = this.CanvasRank.Clone(true) as Gui.Controls.Canvas;
+				Gui.Controls.Canvas row = this.CanvasRank.Clone(true) as Gui.Controls.Canvas;
 
-				if (k != null)
+				if (row != null)
 					{
-			float? x = y;
+			float? previousY = y;
 			// If the template has no position, every following row also gets none.
-			y = (x.HasValue ? x + this.CanvasRank.Bounds.height : null);
-						k.Enabled = i < n;
+			y = (previousY.HasValue ? previousY + this.CanvasRank.Bounds.height : null);
+						row.Enabled = i < n;
 
-						if (k.IsVisible)
+						if (row.IsVisible)
 							{
 								AppGlobals.trace(LogCat.DEFAULT, data.Entries[i].ToString());
-								SetRowData((Magic.Gui.Unity.Controls.Control)k, data.Entries [i], i, data.HighlightIndex == i);
+								SetRowData(row, data.Entries [i], i, data.HighlightIndex == i);
 							}
-						this.CanvasRank.Parent.Add((Gui.Controls.Control)k);
+						this.CanvasRank.Parent.Add((Gui.Controls.Control)row);
 						// Placed once in the ranking, whose origin and scale the screen position needs.
-						k.SetY((float)y);
-						this.rankingRows.Add (k);
+						row.SetY((float)y);
+						this.rankingRows.Add (row);
 					}
 			}
 
 		// The template is filled last, after being cloned, so the clones do not copy its data.
 		if (n > 0)
 			{
-				this.SetRowData((Magic.Gui.Unity.Controls.Control)this.CanvasRank, data.Entries [0], 0, data.HighlightIndex == 0);
+				this.SetRowData(this.CanvasRank, data.Entries [0], 0, data.HighlightIndex == 0);
 			}
 
 	}
@@ -209,10 +208,10 @@ public class StateGameRaceRanking : State
 					label.Text = "--";
 				}
 			}
-		Gui.Controls.Image image2 = row.GetControlById<Gui.Controls.Image> ("ImageFlag");
-		if (image2 != null)
+		Gui.Controls.Image flagImage = row.GetControlById<Gui.Controls.Image> ("ImageFlag");
+		if (flagImage != null)
 			{
-				image2.SetImage(GetFlagTexture (info));
+				flagImage.SetImage(GetFlagTexture (info));
 			}
 		label = row.GetControlById<Gui.Controls.Label> ("LabelName");
 		if (label != null)
@@ -227,7 +226,7 @@ public class StateGameRaceRanking : State
 			{
 				if (info.Time > 0)
 				{
-					label.Text = this.FormatTime ((float)info.Time / 1000f);
+					label.Text = this.FormatTime (info.Time / 1000f);
 				}
 				else
 				{
@@ -300,9 +299,8 @@ public class StateGameRaceRanking : State
 		};
 		List<RaceRankInfo> list = new List<RaceRankInfo> ();
 		list.Add (userData);
-		List<RaceRankInfo> list2 = list;
 		RaceRankInfo ghostData = new RaceRankInfo ();
-		int num = 0;
+		int highlight = 0;
 
 		if (GhostDataTraining != null)
 			{
@@ -319,15 +317,15 @@ public class StateGameRaceRanking : State
 				// index 1 so it stays on the player.
 				if (this.currentRank != 2)
 					{
-						list2.Add (ghostData);
+						list.Add (ghostData);
 					}
 				else
 					{
-						list2.Insert (0, ghostData);
-						num++;
+						list.Insert (0, ghostData);
+						highlight++;
 					}
 			}
-		this.ShowRanking (new RankingData (list2, num));
+		this.ShowRanking (new RankingData (list, highlight));
 		name = Localizer.Translate("Training") + " " + Localizer.Translate(FetchOrCreate<ModeGameRace>().CurrentTrackName);
 		this.LabelRankTitle.Text = name;
 	}
@@ -335,16 +333,15 @@ public class StateGameRaceRanking : State
 	string FormatTime(float seconds)
 	{
 		// Splits seconds into minutes and the rest, e.g. 75.5 gives "1:15.500".
-		int num = (int)(seconds / 60f);
-		seconds -= (float)(num * 60);
+		int minutes = (int)(seconds / 60f);
+		seconds -= (float)(minutes * 60);
 
-		return num + ":" + seconds.ToString ("00.000");
+		return minutes + ":" + seconds.ToString ("00.000");
 	}
 
 	//----------------------------------------
 	public void rankingResult(string result)
 	{
-		StateGameRaceRanking state = this;
 		this.cachedResult = result;
 		string[] optionData = result.Split(new char[]{'='});
 		if (optionData.Length == 3)
@@ -356,7 +353,7 @@ public class StateGameRaceRanking : State
 				string[] top = optionData [1].Split(new char[]{'|'});
 
 				//	checkUser
-				top = state.makeList (user, top);
+				top = this.makeList (user, top);
 				List<RaceRankInfo> list = new List<RaceRankInfo> ();
 				int highlight = 0;
 

@@ -52,8 +52,8 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	protected override void SwitchToState(State state) {
 		if (state is StateGameSki) {
 			// Before entering the ski editor it is handed a value from the race mode.
-			StateGameSki stateskifirst = State.FetchOrCreate<StateGameSki>();
-			stateskifirst.SetSki(State.FetchOrCreate<ModeGameRace>().GetSki());
+			StateGameSki skiEditor = State.FetchOrCreate<StateGameSki>();
+			skiEditor.SetSki(State.FetchOrCreate<ModeGameRace>().GetSki());
 		}
 		base.SwitchToState(state);
 	}
@@ -205,7 +205,6 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	}
 	
 	protected virtual long getCredit3TC() {
-		StateGameRaceStartMenu stateRSM= this;
 		ModeGameRace modeRace = State.FetchOrCreate<ModeGameRace>();
 		long credit=0;
 		
@@ -240,12 +239,12 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 			
 			int play= AppGlobals.ParseInt(results[1], 0, 10);
 			
-			stateRSM.showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
+			showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
 		} else if( results.Length==2 && results[0].Equals("error")) {
 			// The error key picks the localized message.
-			stateRSM.showToast(  Localizer.Translate("getCredit3TC."+results[1]) );
+			showToast(  Localizer.Translate("getCredit3TC."+results[1]) );
 		} else {
-			stateRSM.showToast(  Localizer.Translate("getCredit3TC.invalid") );
+			showToast(  Localizer.Translate("getCredit3TC.invalid") );
 		}
 		
 		// Stored even when zero, so a failed check clears earlier credit.

@@ -227,9 +227,8 @@ public class StateGameRaceSummary : StateGameMenuBar
 
 	private bool checkPersonalBest()
 	{
-		List<int> list = pbData;
 		// No stored total (zero or less) makes any finished run a personal best.
-		if (list[5] <= 0 || isBetter(ownRaceData.TotalFinalTime(), list[5]))
+		if (pbData[5] <= 0 || isBetter(ownRaceData.TotalFinalTime(), pbData[5]))
 		{
 			return true;
 		}
@@ -238,11 +237,10 @@ public class StateGameRaceSummary : StateGameMenuBar
 
 	private void setPersonalBest()
 	{
-		StateGameRaceSummary stateGameRaceSummary = this;
 		RaceKey raceKey = ownRaceData.Settings;
 		string key = string.Concat(raceKey.gameMode, raceKey.track, raceKey.weather);
 		List<int> value;
-		if (!stateGameRaceSummary.isTimeBomb())
+		if (!isTimeBomb())
 		{
 			// Stores the first lap's checkpoint list itself, so later changes to that list show up
 			// in the config until it is saved.
@@ -270,7 +268,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 	/// </summary>
 	private bool isTimeBomb()
 	{
-		if (SkiPlayer.Create(State.FetchOrCreate<ModeGameRace>().CurrentGameMode, string.Empty, null).GetStatusKind() == 0)
+		if (SkiPlayer.Create(State.FetchOrCreate<ModeGameRace>().CurrentGameMode, string.Empty, null).GetStatusKind() == SkiPlayer.StatusKind.Unknown)
 		{
 			return true;
 		}
@@ -280,7 +278,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 	private bool isBetter(int time, int reference)
 	{
 		// Same mode test as isTimeBomb: in survival a higher time wins, otherwise a lower one.
-		if (SkiPlayer.Create(State.FetchOrCreate<ModeGameRace>().CurrentGameMode, string.Empty, null).GetStatusKind() == 0)
+		if (SkiPlayer.Create(State.FetchOrCreate<ModeGameRace>().CurrentGameMode, string.Empty, null).GetStatusKind() == SkiPlayer.StatusKind.Unknown)
 		{
 			return time > reference;
 		}
@@ -307,11 +305,11 @@ public class StateGameRaceSummary : StateGameMenuBar
 		}
 		if (raceGhostData == null)
 		{
-			bool usingDefaultData;
-			XmlGameOfflineProfile.GhostDataPair trainingGhostForRacing = XmlGameOfflineProfile.GetTrainingGhostForRacing(modeGameRace.CurrentTrackName, modeGameRace.CurrentWeather, modeGameRace.CurrentGameMode, out usingDefaultData);
+			bool noGhostFound;
+			XmlGameOfflineProfile.GhostDataPair trainingGhostForRacing = XmlGameOfflineProfile.GetTrainingGhostForRacing(modeGameRace.CurrentTrackName, modeGameRace.CurrentWeather, modeGameRace.CurrentGameMode, out noGhostFound);
 			// Falls back to a training ghost only if it loads, has data version 5 and is not this
 			// same run (different timestamp).
-			if (trainingGhostForRacing != null && RaceGhostData.TryLoad(trainingGhostForRacing.Data, out var loadedGhost) && ((RaceData)loadedGhost).Version == 5 && ownRaceData.timestamp != loadedGhost.timestamp)
+			if (trainingGhostForRacing != null && RaceGhostData.TryLoad(trainingGhostForRacing.Data, out var loadedGhost) && loadedGhost.Version == 5 && ownRaceData.timestamp != loadedGhost.timestamp)
 			{
 				raceGhostData = loadedGhost;
 			}
@@ -531,16 +529,15 @@ public class StateGameRaceSummary : StateGameMenuBar
 	public static string convertSectorTime(int milliseconds)
 	{
 		// Milliseconds to seconds with three decimals, e.g. 7250 gives "07.250".
-		return ((float)milliseconds / 1000f).ToString("00.000");
+		return (milliseconds / 1000f).ToString("00.000");
 	}
 
 	private void makeSummary()
 	{
-		StateGameRaceSummary stateGameRaceSummary = this;
 		int[] ownTimes = ownRaceData.raceData[0].checkPointList.ToArray();
 		// Without a ghost a six-zero array makes every ghost column stay blank.
 		int[] ghostTimes = ((ghostRaceData != null) ? ghostRaceData.raceData[0].checkPointList.ToArray() : new int[6]);
 		int[] pbTimes = pbData.ToArray();
-		stateGameRaceSummary.fillRows(ownTimes, ghostTimes, pbTimes);
+		fillRows(ownTimes, ghostTimes, pbTimes);
 	}
 }

@@ -31,7 +31,7 @@ namespace Appearance
 		public RaceGhostData()
 		{
 		}
-		public RaceGhostData(RaceData.DataType type, int version, ReplayHeader header, AvatarAppearance appearance, RaceKey gameSettings, GameMode gameMode) : base(type, version, header, appearance)
+		public RaceGhostData(RaceData.DataType type, int credit, ReplayHeader header, AvatarAppearance appearance, RaceKey gameSettings, GameMode gameMode) : base(type, credit, header, appearance)
 		{
 			this.SetSettings(gameSettings);
 			this.gameModeAsInt = (int)gameMode;
@@ -81,7 +81,7 @@ namespace Appearance
 		public override string CreateSerializedString()
 		{
 			string compressedString = base.CreateSerializedString();
-			AppGlobals.TraceCategory(LogCat.PHYSICS, "RaceGameData size=" + (float)compressedString.Length / 1024f + "kB", null);
+			AppGlobals.TraceCategory(LogCat.PHYSICS, "RaceGameData size=" + compressedString.Length / 1024f + "kB", null);
 			return compressedString;
 		}
 		public override string ToString()
@@ -169,56 +169,56 @@ namespace Appearance
 		}
 		public int TotalCrashes()
 		{
-			int num = 0;
+			int total = 0;
 			foreach (RaceLapData current in this.raceData)
 			{
-				num += current.crashCounter;
+				total += current.crashCounter;
 			}
-			return num;
+			return total;
 		}
 		public int TotalFinalTime()
 		{
-			int num = 0;
+			int total = 0;
 			foreach (RaceLapData current in this.raceData)
 			{
-				num += current.finalTime;
+				total += current.finalTime;
 			}
-			return num;
+			return total;
 		}
 		public int MaxJumpDistance()
 		{
-			int num = 0;
+			int max = 0;
 			foreach (RaceLapData current in this.raceData)
 			{
 				// Laps at or above the cap are ignored. The result is 0 when there are no laps.
-				if (current.maxJumpDistance < 300000 && num < current.maxJumpDistance)
+				if (current.maxJumpDistance < 300000 && max < current.maxJumpDistance)
 				{
-					num = current.maxJumpDistance;
+					max = current.maxJumpDistance;
 				}
 			}
-			return num;
+			return max;
 		}
 		public int MaxSpeed()
 		{
-			int num = 0;
+			int max = 0;
 			foreach (RaceLapData current in this.raceData)
 			{
 				// Same rule as MaxJumpDistance, with the cap at 84000.
-				if (current.maxSpeed < 84000 && num < current.maxSpeed)
+				if (current.maxSpeed < 84000 && max < current.maxSpeed)
 				{
-					num = current.maxSpeed;
+					max = current.maxSpeed;
 				}
 			}
-			return num;
+			return max;
 		}
 		public int TotalDistance()
 		{
-			int num = 0;
+			int total = 0;
 			foreach (RaceLapData current in this.raceData)
 			{
-				num += current.distance;
+				total += current.distance;
 			}
-			return num;
+			return total;
 		}
 		/// <summary>
 		/// Returns true when there are no laps.

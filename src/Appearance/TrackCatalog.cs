@@ -69,17 +69,17 @@ namespace Appearance
 			System.Collections.Generic.List<XmlAppTrack> tracks = edition.GetTracksByGameType(config.GameType).ToList<XmlAppTrack>();
 			System.Collections.Generic.List<Canvas> trackSlots = this.PageCanvas.FindControls<Canvas>("CanvasTrack").ToList<Canvas>();
 			int slotsPerPage = trackSlots.Count;
-			int pageCount = Mathf.CeilToInt((float)tracks.Count / (float)slotsPerPage);
+			int pageCount = Mathf.CeilToInt((float)tracks.Count / slotsPerPage);
 			for (int i = 0; i < pageCount; i++)
 			{
 				// The last page takes whatever tracks remain, so it may be partly filled.
-				int tracksOnPage = global::System.Math.Min(slotsPerPage, tracks.Count);
+				int tracksOnPage = Math.Min(slotsPerPage, tracks.Count);
 				System.Collections.Generic.List<XmlAppTrack> pageTracks = tracks.GetRange(0, tracksOnPage);
-				TrackPage trackSelectionItem = this.CreatePage(i, pageTracks);
+				TrackPage page = this.CreatePage(i, pageTracks);
 				// Removed after the page is built so the next iteration reads from index 0 again.
 				tracks.RemoveRange(0, tracksOnPage);
-				this.SwipeContent.Add(trackSelectionItem.PageControl());
-				this.Pages.Add(trackSelectionItem);
+				this.SwipeContent.Add(page.PageControl());
+				this.Pages.Add(page);
 			}
 		}
 
@@ -121,9 +121,9 @@ namespace Appearance
 		public System.Collections.Generic.List<TrackCard> GetAllCards()
 		{
 			System.Collections.Generic.List<TrackCard> list = new System.Collections.Generic.List<TrackCard>();
-			foreach (TrackPage trackSelectionItem in this.Pages)
+			foreach (TrackPage page in this.Pages)
 			{
-				list.AddRange(trackSelectionItem.Cards());
+				list.AddRange(page.Cards());
 			}
 			return list;
 		}
@@ -155,9 +155,9 @@ namespace Appearance
 
 		public void RefreshCards()
 		{
-			foreach (TrackCard trackPreviewAndInfo in this.Pages.SelectMany((TrackPage page) => page.Cards()))
+			foreach (TrackCard card in this.Pages.SelectMany((TrackPage page) => page.Cards()))
 			{
-				trackPreviewAndInfo.Refresh();
+				card.Refresh();
 			}
 		}
 	}

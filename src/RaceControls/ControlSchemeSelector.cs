@@ -104,44 +104,44 @@ namespace RaceControls
         /// </summary>
         public bool SaveSettings()
         {
-            StateGameMobileRaceControls stateGameMobileOptions = State.FetchOrCreate<StateGameMobileRaceControls>();
+            StateGameMobileRaceControls controlsState = State.FetchOrCreate<StateGameMobileRaceControls>();
             XmlDictionary<string> controls = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
-            bool flag = false;
+            bool changed = false;
             string value = string.Empty;
             if (controls.TryGetValue("CameraTilt", out value))
             {
                 // A missing key counts as a change, so the first save always reports true.
-                flag |= !value.Equals(stateGameMobileOptions.CamTilt.ToString());
+                changed |= !value.Equals(controlsState.CamTilt.ToString());
             }
             else
             {
-                flag = true;
+                changed = true;
             }
-            controls["CameraTilt"] = stateGameMobileOptions.CamTilt.ToString();
-            string value2 = string.Empty;
-            if (controls.TryGetValue("CurrentScheme", out value2))
+            controls["CameraTilt"] = controlsState.CamTilt.ToString();
+            string schemeName = string.Empty;
+            if (controls.TryGetValue("CurrentScheme", out schemeName))
             {
-                flag |= !value2.Equals(stateGameMobileOptions.CurrentSwipeUnit.schemeName);
+                changed |= !schemeName.Equals(controlsState.CurrentSwipeUnit.schemeName);
             }
             else
             {
-                flag = true;
+                changed = true;
             }
-            controls["CurrentScheme"] = stateGameMobileOptions.CurrentSwipeUnit.schemeName;
-            foreach (StateGameMobileRaceControls.SwipeUnit current in stateGameMobileOptions.SwipeUnits)
+            controls["CurrentScheme"] = controlsState.CurrentSwipeUnit.schemeName;
+            foreach (StateGameMobileRaceControls.SwipeUnit unit in controlsState.SwipeUnits)
             {
-                ControlScheme scheme = current.scheme;
+                ControlScheme scheme = unit.scheme;
                 // Each scheme's own b() result can mark the settings as changed even when tilt and
                 // scheme name are the same.
-                flag |= scheme.b();
+                changed |= scheme.b();
             }
-            if (flag)
+            if (changed)
             {
                 // Reloads so the selector reflects the values it just wrote.
                 LoadSettings();
             }
             State.FetchOrCreate<ProfileManager>().save();
-            return flag;
+            return changed;
         }
         
         protected void readControlValues()

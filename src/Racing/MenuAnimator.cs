@@ -41,8 +41,7 @@ namespace Racing
             (this.progress == 0f);
 
         /// <summary>
-        /// The 0.25 s delay equals TransitionDuration, so the state change runs only after the
-        /// slide ends. Keep the two values in step.
+        /// The delay is TransitionDuration, so the state change runs only after the slide ends.
         /// </summary>
         public void SwitchToState<T>(State state) where T: State
         {
@@ -52,7 +51,7 @@ namespace Racing
             {
                 state.E(false);
                 state.PushState<T>();
-            }), 0.25);
+            }), TransitionDuration);
         }
 
         public void TransitionThen(State state, Action onDone)
@@ -66,7 +65,7 @@ namespace Racing
                 {
                     state.E(false);
                     onDone();
-                }), 0.25);
+                }), TransitionDuration);
             }
             else
             {
@@ -86,7 +85,7 @@ namespace Racing
             {
                 state.E(false);
                 state.a(State.FetchOrCreate<T>());
-            }), 0.25);
+            }), TransitionDuration);
         }
 
         public bool IsShown() => 
@@ -127,7 +126,7 @@ namespace Racing
                 this.lastTime = Utilities.AppGlobals.AppTimeSeconds();
             }
             // Seconds since the previous Update; zero on the first call.
-            float num = Utilities.AppGlobals.AppTimeSeconds() - this.lastTime;
+            float elapsed = Utilities.AppGlobals.AppTimeSeconds() - this.lastTime;
             this.lastTime = Utilities.AppGlobals.AppTimeSeconds();
             if ((this.canvas == null) || (this.toggleButton == null))
             {
@@ -148,7 +147,7 @@ namespace Racing
             {
                 // At 60 fps num is about 0.0167, so progress moves about 0.067 per frame and a
                 // full slide takes 0.25 s.
-                this.progress = Mathf.Clamp01(this.progress + ((num / TransitionDuration) * (!this.targetOpen.Value ? -1 : 1)));
+                this.progress = Mathf.Clamp01(this.progress + ((elapsed / TransitionDuration) * (!this.targetOpen.Value ? -1 : 1)));
             }
             else
             {
@@ -163,7 +162,7 @@ namespace Racing
             }
             // Needing num > 0 keeps a target that was just set from being cleared on a frame where
             // no time passed and progress is still at its end value.
-            if ((num > 0f) && this.targetOpen.HasValue && ((this.progress == 0f) || (this.progress == 1f)))
+            if ((elapsed > 0f) && this.targetOpen.HasValue && ((this.progress == 0f) || (this.progress == 1f)))
             {
                 this.targetOpen = null;
             }

@@ -201,37 +201,37 @@ namespace Replay
             {
                 return false;
             }
-            Event event2 = eventList[idxEvent];
+            Event current = eventList[idxEvent];
             // Events lie ahead in time; returning false leaves the index so the next frame can
             // read it.
-            if (event2.eFrame > eFrame)
+            if (current.eFrame > eFrame)
             {
                 return false;
             }
-            if (event2.eFrame == eFrame)
+            if (current.eFrame == eFrame)
             {
                 // Before version 3 types 0 and 1 were stored swapped and the value kept plainly;
                 // newer data uses the ZigZag field and the types as stored.
                 if (version < 3)
                 {
-                    eValue = event2.eValue;
-                    if (event2.eType == 0)
+                    eValue = current.eValue;
+                    if (current.eType == 0)
                     {
                         eType = 1;
                     }
-                    else if (event2.eType == 1)
+                    else if (current.eType == 1)
                     {
                         eType = 0;
                     }
                     else
                     {
-                        eType = event2.eType;
+                        eType = current.eType;
                     }
                 }
                 else
                 {
-                    eValue = event2.eValueZigZag;
-                    eType = event2.eType;
+                    eValue = current.eValueZigZag;
+                    eType = current.eType;
                 }
                 idxEvent++;
                 return true;
@@ -240,7 +240,7 @@ namespace Replay
             // reading stalls until it is moved.
             if (AppGlobals.isTrace())
             {
-                AppGlobals.traceError("KeyEventStream::ReadEvent: missed events, frame=" + eFrame + ", event=" + event2.eFrame, null);
+                AppGlobals.traceError("KeyEventStream::ReadEvent: missed events, frame=" + eFrame + ", event=" + current.eFrame, null);
             }
             return false;
         }
@@ -252,20 +252,20 @@ namespace Replay
             {
                 return false;
             }
-            Position position2 = positionList[idxPosition];
-            if (position2.pFrame > pFrame)
+            Position position = positionList[idxPosition];
+            if (position.pFrame > pFrame)
             {
                 return false;
             }
-            if (position2.pFrame == pFrame)
+            if (position.pFrame == pFrame)
             {
-                pVector = position2.pVector;
+                pVector = position.pVector;
                 idxPosition++;
                 return true;
             }
             if (AppGlobals.isTrace())
             {
-                AppGlobals.traceError("KeyEventStream::ReadState: missed events, frame=" + pFrame + ", event=" + position2.pFrame, null);
+                AppGlobals.traceError("KeyEventStream::ReadState: missed events, frame=" + pFrame + ", event=" + position.pFrame, null);
             }
             return false;
         }
@@ -299,8 +299,8 @@ namespace Replay
                     searching = false;
                     continue;
                 }
-                Position position2 = positionList[idxPosition];
-                int pFrame = position2.pFrame;
+                Position position = positionList[idxPosition];
+                int pFrame = position.pFrame;
                 // Stops on the first entry whose frame is before the target, then steps one
                 // forward so the index points at the first entry at or after it.
                 if (pFrame < targetFrame)

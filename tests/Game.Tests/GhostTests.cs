@@ -373,7 +373,7 @@ public class GhostTests
             Assert.Equal(2, State.FetchOrCreate<ModeGameRace>().RaceWorld.GetSkiers().Count);
 
             File.Delete(Path.Combine(host.Save, "OfflineProfiles.xml"));
-            racing.loginResult("x|" + analyst.CreateSerializedString());
+            racing.ghostDownloadResult("x|" + analyst.CreateSerializedString());
             Assert.True(File.Exists(Path.Combine(host.Save, "OfflineProfiles.xml")));
             Assert.Null(TrainingGhost());
         }
