@@ -76,12 +76,12 @@ public class FeatureMap : MonoBehaviour
 
         if (FlipHorizontal)
         {
-            x = f.MathUtil.e(x - (Bitmap.width - 1));
+            x = f.MathUtil.Abs(x - (Bitmap.width - 1));
         }
 
         if (FlipVertical)
         {
-            y = f.MathUtil.e(y - (Bitmap.height - 1));
+            y = f.MathUtil.Abs(y - (Bitmap.height - 1));
         }
         int i = (int)x;
         int j = (int)y;

@@ -177,7 +177,7 @@ namespace Cameras
 			}
 			Game.SkiPlayer player = global::Game.SkiPlayer.CreateWithData(gameMode, GetRaceClock(), modeGameRace.RaceInfo, false, CurrentTrackName, curve);
 			// Start speed is rounded to two decimals before use.
-			double num = f.MathUtil.j(track.StartSpeed * 100.0) / 100.0;
+			double num = f.MathUtil.Floor(track.StartSpeed * 100.0) / 100.0;
 			AppGlobals.TraceCategory(LogCat.PHYSICS, "startspeed = " + num, null);
 			SkierPhysic skier = new SkierPhysic("SkierModel", text, GetRaceClock(), A_1, CurrentWeather, player, this, isGhost, isOnlyLine, Airfrictions, false, num);
 			ConfigureSkierQuality(skier, isGhost);
@@ -422,7 +422,7 @@ namespace Cameras
 			XmlAppTrack track = State.FetchOrCreate<GameArgumentsBase>().Edition.GetTrack(trackName);
 			if (track != null)
 			{
-				SplineStartPos = f.MathUtil.j(track.SplineStartPos * 100.0) / 100.0;
+				SplineStartPos = f.MathUtil.Floor(track.SplineStartPos * 100.0) / 100.0;
 				AppGlobals.TraceCategory(LogCat.PHYSICS, "SplineStartPos = " + SplineStartPos, null);
 				for (int i = 0; i <= track.Checkpoints.Length - 1; i++)
 				{

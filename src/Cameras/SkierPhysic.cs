@@ -571,8 +571,8 @@ namespace Cameras {
 					// The look-ahead grows linearly with speed, clamped between 1 and 5 units; at
 					// speed 10 the ratio is 0.5, giving a look-ahead of 3.
 					double speedRatio = speed / 20.0;
-					speedRatio = MathUtil.F(1.0, speedRatio);
-					speedRatio = MathUtil.e(0.0, speedRatio);
+					speedRatio = MathUtil.Min(1.0, speedRatio);
+					speedRatio = MathUtil.Max(0.0, speedRatio);
 					double lookAhead = 1.0 + 4.0 * speedRatio;
 					Vector3D rayEnd = this.physics.GetPosition() + direction * lookAhead;
 					rayEnd += lift;
@@ -888,7 +888,7 @@ namespace Cameras {
 		    }
 		    // The friction is rounded through thousandths, so the physics always gets the same
 		    // value at three decimal places.
-		    this.physics.GlobalAirFriction = MathUtil.j((double)(Friction * 1000.0)) / 1000.0;
+		    this.physics.GlobalAirFriction = MathUtil.Floor((double)(Friction * 1000.0)) / 1000.0;
 		    if (base.currentFrame <= 2)
 		    {
 		        AppGlobals.TraceCategory(LogCat.PHYSICS, string.Concat(new object[] { "sL = ", this.airFrictionIndex, " this.k() = ", this.TrackDistance(), " num = ", Friction, " Os = ", this.physics.GlobalAirFriction }), null);
@@ -952,7 +952,7 @@ namespace Cameras {
 			Vector3D direction;
 			// At lateral speed above 10 with noticeable velocity, the head trail faces the
 			// direction of travel instead of the board's axis.
-			if (MathUtil.e(this.physics.GetLateralSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
+			if (MathUtil.Abs(this.physics.GetLateralSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
 				direction = this.physics.GetVelocity();
 			} else {
 				direction = this.physics.GetForwardAxis();

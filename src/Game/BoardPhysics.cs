@@ -687,7 +687,7 @@ namespace Game
 			double normalSpeed = Vector3D.Dot(pointVelocity, up);
 			double approachSpeed = normalSpeed * -1.0;
 			// Depths up to 0.02 produce no spring push, leaving a small resting overlap.
-			depth = MathUtil.e(0.0, depth - 0.02);
+			depth = MathUtil.Max(0.0, depth - 0.02);
 			// The damping impulse applies only while the point moves into the ground, so the
 			// contact never pulls the board down. The 50x spring term is added regardless.
 			Vector3D impulse = ((!(approachSpeed > 0.0)) ? Vector3D.Zero : (inverseMass * approachSpeed * up * 0.075));
@@ -744,7 +744,7 @@ namespace Game
 			}
 			double doubleState = grip * 2.0;
 			double tolerance = 0.4;
-			double baseState = MathUtil.j(doubleState);
+			double baseState = MathUtil.Floor(doubleState);
 			if (baseState == 2.0)
 			{
 				baseState = 1.0;
@@ -797,8 +797,8 @@ namespace Game
 			double dt = clock.c();
 			// A throttle of 1 aims grip at 0, and -1 aims at 1. Near the middle (within 0.1 of
 			// 0.5), grip drifts back to 0.5 at 1.35/s.
-			double target = MathUtil.A((ThrottleInput * -1.0 + 1.0) * 0.5, 0.0, 1.0);
-			if (MathUtil.e(target - 0.5) > 0.1)
+			double target = MathUtil.Clamp((ThrottleInput * -1.0 + 1.0) * 0.5, 0.0, 1.0);
+			if (MathUtil.Abs(target - 0.5) > 0.1)
 			{
 				if (target < grip)
 				{
@@ -856,8 +856,8 @@ namespace Game
 					}
 				}
 			}
-			grip = MathUtil.F(1.0, grip);
-			grip = MathUtil.e(0.0, grip);
+			grip = MathUtil.Min(1.0, grip);
+			grip = MathUtil.Max(0.0, grip);
 			GripLevel = grip;
 		}
 
@@ -954,7 +954,7 @@ namespace Game
 				double turnRate = (agility + random.NextDouble()) * 3.1415926535 / 180.0 * dt;
 				Vector3D turnTorque = body.Qz * body.QW * body.Qx * normal * turnRate;
 				double steerInput = ((OverrideFriction == 0.0) ? SidewaysFriction : OverrideFriction);
-				double steer = MathUtil.A(steerInput, -1.0, 1.0);
+				double steer = MathUtil.Clamp(steerInput, -1.0, 1.0);
 				Vector3D steerTorque = turnTorque * steer;
 				body.qA += steerTorque * invDt;
 				Vector3D targetSpin = body.QW * Vector3D.UnitY * turnRate * steer * invDt;
@@ -966,8 +966,8 @@ namespace Game
 					// target spin this step. It is clamped to [-2, 2], and only the difference
 					// from the raw steer is applied as extra torque.
 					double correctedSteer = (((halfSpin - currentSpin) * invDt + currentSpin * 2.0) / (invDt * turnRate)).Y;
-					correctedSteer = MathUtil.F(2.0, correctedSteer);
-					correctedSteer = MathUtil.e(-2.0, correctedSteer);
+					correctedSteer = MathUtil.Min(2.0, correctedSteer);
+					correctedSteer = MathUtil.Max(-2.0, correctedSteer);
 					double steerCorrection = correctedSteer - steer;
 					if (steerCorrection != 0.0)
 					{
@@ -978,9 +978,9 @@ namespace Game
 				double friction = slideFriction;
 				double maxGripForce = 9.81 * maxNoSlip;
 				double frictionForce = -lateralVelocity * friction;
-				double frictionMagnitude = MathUtil.e(frictionForce);
+				double frictionMagnitude = MathUtil.Abs(frictionForce);
 				double stopForce = -lateralVelocity * invDt;
-				double stopMagnitude = MathUtil.e(stopForce);
+				double stopMagnitude = MathUtil.Abs(stopForce);
 				// The stopping force is capped at 9.81*maxNoSlip. Whichever of it and the friction
 				// force is larger in magnitude is then used.
 				if (stopMagnitude > maxGripForce)
@@ -992,7 +992,7 @@ namespace Game
 				NetForce += sideForce * groundRight;
 				double driftAmount = Vector3D.Dot(projectedForward, bodyVelocity);
 				NetForce += projectedForward * -1.0 * driftAmount * lateralDrag;
-				SlideSpeed = MathUtil.e(sideForce);
+				SlideSpeed = MathUtil.Abs(sideForce);
 				SetSidewaysSpeed(GetSidewaysSpeed() * 0.9 + sideForce * 0.1);
 				SetForwardSpeed(GetForwardSpeed() * 0.9 + stopForce * 0.1);
 				NetForce += -speed * speed * airFriction * direction;
@@ -1017,8 +1017,8 @@ namespace Game
 				// Blends the forward axis toward the ground-projected forward. The blend is 0.2 up
 				// to speed 13, rising to 0.75 at speed 18.5.
 				double blend = (velocity.Magnitude() - 11.0) / 10.0;
-				blend = MathUtil.e(0.2, blend);
-				blend = MathUtil.F(0.75, blend);
+				blend = MathUtil.Max(0.2, blend);
+				blend = MathUtil.Min(0.75, blend);
 				forward = Vector3D.Lerp(forward, projectedForward, blend);
 			}
 			Vector3D zAxis = forward;

@@ -82,8 +82,8 @@ namespace Game
 
             Cameras.LineEquation line = new Cameras.LineEquation(normal, Geometry.Vector2D.Dot(normal, new Geometry.Vector2D(Start.X, Start.Z)));
             // If both positions lie on the same side, no crossing took place this frame. The
-            // result of f.MathUtil.g is compared between the two points.
-            if (f.MathUtil.g(line.SignedDistance(new Geometry.Vector2D(previousPosition.X, previousPosition.Z))) == f.MathUtil.g(line.SignedDistance(new Geometry.Vector2D(position.X, position.Z))))
+            // result of f.MathUtil.Sign is compared between the two points.
+            if (f.MathUtil.Sign(line.SignedDistance(new Geometry.Vector2D(previousPosition.X, previousPosition.Z))) == f.MathUtil.Sign(line.SignedDistance(new Geometry.Vector2D(position.X, position.Z))))
             {
                 result = FlagPassed.FLAG_NOT_PASSED;
                 return false;

@@ -11,7 +11,7 @@ namespace Game
 		}
 
 		/// <summary>
-		/// A positive base score is passed with 0.25 taken off to f.MathUtil.e alongside 0; zero or
+		/// A positive base score is passed with 0.25 taken off to f.MathUtil.Max alongside 0; zero or
 		/// negative scores are returned unchanged.
 		/// </summary>
 		public override double GetScoreValue()
@@ -19,7 +19,7 @@ namespace Game
 			double score = base.GetScoreValue();
 			if (score > 0.0)
 			{
-				score = f.MathUtil.e(0.0, score - 0.25);
+				score = f.MathUtil.Max(0.0, score - 0.25);
 			}
 			return score;
 		}

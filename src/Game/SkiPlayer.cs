@@ -588,10 +588,10 @@ namespace Game
             double range = 2.0 * step;
             double start = skierPhysics.TrackDistance() - range - 1.0;
             double end = skierPhysics.TrackDistance() + range + 1.0;
-            start = global::f.MathUtil.e(start, 0.0);
-            start = global::f.MathUtil.F(start, skierPhysics.splineTrack.GetLength());
-            end = global::f.MathUtil.e(end, 0.0);
-            end = global::f.MathUtil.F(end, skierPhysics.splineTrack.GetLength());
+            start = global::f.MathUtil.Max(start, 0.0);
+            start = global::f.MathUtil.Min(start, skierPhysics.splineTrack.GetLength());
+            end = global::f.MathUtil.Max(end, 0.0);
+            end = global::f.MathUtil.Min(end, skierPhysics.splineTrack.GetLength());
             double result = skierPhysics.splineTrack.GetLengthInRange(skierPhysics.GetPosition(), start, end, false);
             return result;
         }

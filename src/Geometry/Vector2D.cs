@@ -134,7 +134,7 @@ namespace Geometry
         public double NormalizeInPlace()
         {
             double squared = X * X + Y * Y;
-            double length = f.MathUtil.H(squared);
+            double length = f.MathUtil.Sqrt(squared);
             // Lengths at or below 1.192092896E-12 collapse to a zero vector and return 0, so the
             // result never holds NaN.
             if (length > 1.192092896E-12)
@@ -158,7 +158,7 @@ namespace Geometry
         public static void NormalizeTo(ref Vector2D value, out Vector2D result)
         {
             double squared = value.X * value.X + value.Y * value.Y;
-            double inverse = 1.0 / f.MathUtil.H(squared);
+            double inverse = 1.0 / f.MathUtil.Sqrt(squared);
             result.X = value.X * inverse;
             result.Y = value.Y * inverse;
         }
@@ -172,7 +172,7 @@ namespace Geometry
         public double Length()
         {
             double squared = X * X + Y * Y;
-            double result = f.MathUtil.H(squared);
+            double result = f.MathUtil.Sqrt(squared);
             return result;
         }
 

@@ -151,7 +151,7 @@ namespace Geometry
             Vector3D parallel = axis * Dot(axis, this);
             Vector3D perpendicular = this - parallel;
             Vector3D side = Cross(axis, this);
-            Vector3D rotated = parallel + perpendicular * f.MathUtil.J(angle) + side * f.MathUtil.L(angle);
+            Vector3D rotated = parallel + perpendicular * f.MathUtil.Cos(angle) + side * f.MathUtil.Sin(angle);
             return rotated;
         }
 
@@ -214,7 +214,7 @@ namespace Geometry
         public double Normalize()
         {
             var lengthSquared = ((X * X) + (Y * Y)) + (Z * Z);
-            var length = f.MathUtil.H(lengthSquared);
+            var length = f.MathUtil.Sqrt(lengthSquared);
             if (length > 1.192092896e-12)
             {
                 var inverse = 1.0 / length;
@@ -239,7 +239,7 @@ namespace Geometry
         public static void NormalizeTo(ref Vector3D vector, out Vector3D result)
         {
             var lengthSquared = ((vector.X * vector.X) + (vector.Y * vector.Y)) + (vector.Z * vector.Z);
-            var inverse = 1.0 / f.MathUtil.H(lengthSquared);
+            var inverse = 1.0 / f.MathUtil.Sqrt(lengthSquared);
             result.X = vector.X * inverse;
             result.Y = vector.Y * inverse;
             result.Z = vector.Z * inverse;
@@ -254,7 +254,7 @@ namespace Geometry
         public double Magnitude()
         {
             var lengthSquared = ((X * X) + (Y * Y)) + (Z * Z);
-            var length = f.MathUtil.H(lengthSquared);
+            var length = f.MathUtil.Sqrt(lengthSquared);
             return length;
         }
 
@@ -276,7 +276,7 @@ namespace Geometry
         /// </summary>
         public static Vector3D Lerp(Vector3D from, Vector3D to, double amount)
         {
-            amount = f.MathUtil.A(amount, 0.0, 1.0);
+            amount = f.MathUtil.Clamp(amount, 0.0, 1.0);
             var result = from + ((to - from) * amount);
             return result;
         }

@@ -170,7 +170,7 @@ namespace Splines
             {
                 delta.Y = 0d;
             }
-            return f.MathUtil.H(delta.X * delta.X + delta.Y * delta.Y + delta.Z * delta.Z);
+            return f.MathUtil.Sqrt(delta.X * delta.X + delta.Y * delta.Y + delta.Z * delta.Z);
         }
 
         public double GetLength()
@@ -293,8 +293,8 @@ namespace Splines
             double alongPrevious, alongNext;
             if (flat)
             {
-                alongPrevious = (toPrevious.X * offset.X + toPrevious.Z * offset.Z) / f.MathUtil.H(toPrevious.X * toPrevious.X + toPrevious.Z * toPrevious.Z);
-                alongNext = (toNext.X * offset.X + toNext.Z * offset.Z) / f.MathUtil.H(toNext.X * toNext.X + toNext.Z * toNext.Z);
+                alongPrevious = (toPrevious.X * offset.X + toPrevious.Z * offset.Z) / f.MathUtil.Sqrt(toPrevious.X * toPrevious.X + toPrevious.Z * toPrevious.Z);
+                alongNext = (toNext.X * offset.X + toNext.Z * offset.Z) / f.MathUtil.Sqrt(toNext.X * toNext.X + toNext.Z * toNext.Z);
             }
             else
             {
@@ -486,8 +486,8 @@ namespace Splines
             double alongPrevious, alongNext;
             if (flat)
             {
-                alongPrevious = (toPrevious.X * offset.X + toPrevious.Z * offset.Z) / f.MathUtil.H(toPrevious.X * toPrevious.X + toPrevious.Z * toPrevious.Z);
-                alongNext = (toNext.X * offset.X + toNext.Z * offset.Z) / f.MathUtil.H(toNext.X * toNext.X + toNext.Z * toNext.Z);
+                alongPrevious = (toPrevious.X * offset.X + toPrevious.Z * offset.Z) / f.MathUtil.Sqrt(toPrevious.X * toPrevious.X + toPrevious.Z * toPrevious.Z);
+                alongNext = (toNext.X * offset.X + toNext.Z * offset.Z) / f.MathUtil.Sqrt(toNext.X * toNext.X + toNext.Z * toNext.Z);
             }
             else
             {
@@ -579,7 +579,7 @@ namespace Splines
             }
             else
             {
-                time = f.MathUtil.A(time, 0d, 1d);
+                time = f.MathUtil.Clamp(time, 0d, 1d);
             }
             // Picks the index from the parameter as if samples were evenly spread in parameter,
             // which they are not in general, so blend below may leave 0..1 and is clamped by Lerp.
@@ -613,9 +613,9 @@ namespace Splines
             }
             else
             {
-                before = f.MathUtil.A(before, 0);
-                after = f.MathUtil.a(after, samples.Length - 1);
-                afterNext = f.MathUtil.a(afterNext, samples.Length - 1);
+                before = f.MathUtil.Max(before, 0);
+                after = f.MathUtil.Min(after, samples.Length - 1);
+                afterNext = f.MathUtil.Min(afterNext, samples.Length - 1);
             }
             Geometry.Vector3D startDirection = samples[after].Point.ToVector3D() - samples[before].Point.ToVector3D();
             Geometry.Vector3D endDirection = samples[afterNext].Point.ToVector3D() - samples[current].Point.ToVector3D();

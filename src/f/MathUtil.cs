@@ -10,7 +10,7 @@ namespace f
 		/// <summary>
 		/// Square root.
 		/// </summary>
-		public static double H(double value)
+		public static double Sqrt(double value)
 		{
 			return Math.Sqrt(value);
 		}
@@ -18,7 +18,7 @@ namespace f
 		/// <summary>
 		/// Cosine of an angle in radians.
 		/// </summary>
-		public static double J(double angle)
+		public static double Cos(double angle)
 		{
 			return Math.Cos(angle);
 		}
@@ -26,7 +26,7 @@ namespace f
 		/// <summary>
 		/// Sine of an angle in radians.
 		/// </summary>
-		public static double L(double angle)
+		public static double Sin(double angle)
 		{
 			return Math.Sin(angle);
 		}
@@ -34,7 +34,7 @@ namespace f
 		/// <summary>
 		/// value clamped to min..max.
 		/// </summary>
-		public static double A(double value, double min, double max)
+		public static double Clamp(double value, double min, double max)
 		{
 			if (value < min)
 			{
@@ -50,7 +50,7 @@ namespace f
 		/// <summary>
 		/// Rounded down.
 		/// </summary>
-		public static double j(double value)
+		public static double Floor(double value)
 		{
 			return Math.Floor(value);
 		}
@@ -58,7 +58,7 @@ namespace f
 		/// <summary>
 		/// The smaller of two values.
 		/// </summary>
-		public static double F(double a, double b)
+		public static double Min(double a, double b)
 		{
 			return Math.Min(a, b);
 		}
@@ -66,7 +66,7 @@ namespace f
 		/// <summary>
 		/// The larger of two values.
 		/// </summary>
-		public static double e(double a, double b)
+		public static double Max(double a, double b)
 		{
 			return Math.Max(a, b);
 		}
@@ -74,7 +74,7 @@ namespace f
 		/// <summary>
 		/// Absolute value.
 		/// </summary>
-		public static double e(double value)
+		public static double Abs(double value)
 		{
 			return Math.Abs(value);
 		}
@@ -82,7 +82,7 @@ namespace f
 		/// <summary>
 		/// The sign: -1, 0 or 1.
 		/// </summary>
-		public static int g(double value)
+		public static int Sign(double value)
 		{
 			return Math.Sign(value);
 		}
@@ -90,7 +90,7 @@ namespace f
 		/// <summary>
 		/// The larger of two integers.
 		/// </summary>
-		public static int A(int a, int b)
+		public static int Max(int a, int b)
 		{
 			return Math.Max(a, b);
 		}
@@ -98,7 +98,7 @@ namespace f
 		/// <summary>
 		/// The smaller of two integers.
 		/// </summary>
-		public static int a(int a, int b)
+		public static int Min(int a, int b)
 		{
 			return Math.Min(a, b);
 		}
