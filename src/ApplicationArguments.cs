@@ -30,9 +30,9 @@ public class ApplicationArguments : State
 	/// <summary>
 	/// Takes the edition from the loaded config.
 	/// </summary>
-	public void aG()
+	public void LoadEdition()
 	{
-		this.Edition = ConfigLoader.B<XmlAppEdition>();
+		this.Edition = ConfigLoader.GetDocument<XmlAppEdition>();
 		Debug.Log("ApplicationArguments: edition " + this.Edition.Id + ", build " + this.BuildInfo.BuildId);
 	}
 }

@@ -179,7 +179,7 @@ public class AssetBundleManager : State
     /// Releases the assets LoadAsset gave to states that are closed by now and to no one else
     /// (loaded again when asked for again).
     /// </summary>
-    public static void aG()
+    public static void ReleaseUnusedAssets()
     {
         AssetBundleManager manager = State.FetchOrCreate<AssetBundleManager>();
         foreach (KeyValuePair<MagicBehaviour, Object> given in manager.handedOut.ToArray())

@@ -8,7 +8,7 @@ public static class CultureResolver
     /// <summary>
     /// The culture of the user's language, else the edition's culture, else the invariant one.
     /// </summary>
-    public static CultureInfo A(string editionCulture, string language)
+    public static CultureInfo GetCulture(string editionCulture, string language)
     {
         foreach (string name in new[] { language, editionCulture })
         {

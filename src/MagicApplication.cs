@@ -21,7 +21,7 @@ public class MagicApplication : State
     /// Switches to the mode T (its most-derived class) after the given number of updates, at
     /// once for 0.
     /// </summary>
-    public void b<T>(int frames) where T : State
+    public void ChangeMode<T>(int frames) where T : State
     {
         this.pendingMode = State.FetchOrCreate<T>();
         this.pendingModeFrames = frames;
@@ -34,27 +34,27 @@ public class MagicApplication : State
     /// <summary>
     /// Run when the application is detached.
     /// </summary>
-    public virtual void A()
+    public virtual void StopApplication()
     {
     }
 
     /// <summary>
     /// The start hook, run when the application is attached, before the menu mode is entered.
     /// </summary>
-    public virtual void a()
+    public virtual void StartApplication()
     {
     }
 
     public override void OnEnter()
     {
         base.OnEnter();
-        this.a();
-        this.b<ModeMenu>(0);
+        this.StartApplication();
+        this.ChangeMode<ModeMenu>(0);
     }
 
     public override void OnExit()
     {
-        this.A();
+        this.StopApplication();
         base.OnExit();
     }
 

@@ -7,18 +7,18 @@ public class MagicGame : MagicApplication
     {
     }
 
-    public override void A()
+    public override void StopApplication()
     {
-        base.A();
+        base.StopApplication();
     }
 
     /// <summary>
     /// Strings are read and volumes applied before the menu bar and the mode switch actions are
     /// wired up.
     /// </summary>
-    public override void a()
+    public override void StartApplication()
     {
-        base.a();
+        base.StartApplication();
         this.readStrings();
         this.ApplySoundVolumes();
         ControlNode.Instance.AddChild(State.FetchOrCreate<MenuBarManager>());
@@ -38,22 +38,22 @@ public class MagicGame : MagicApplication
 
     public virtual void GotoModeMenu()
     {
-        this.b<ModeMenu>(0);
+        this.ChangeMode<ModeMenu>(0);
     }
 
     public virtual void GotoModePlay()
     {
-        this.b<ModePlay>(0);
+        this.ChangeMode<ModePlay>(0);
     }
 
     /// <summary>
-    /// Localizer settings are read again before Localizer.b() and the control refresh run, so that
+    /// Localizer settings are read again before Localizer.ReloadTables() and the control refresh run, so that
     /// a language change takes effect.
     /// </summary>
     public void RestartGame()
     {
         this.readStrings();
-        Utilities.Localizer.b();
+        Utilities.Localizer.ReloadTables();
         Magic.Gui.Unity.Controls.Control.A(ControlNode.Instance);
         ControlNode.PostMessage(new CultureResolver.languageChange(), false);
     }
@@ -63,10 +63,10 @@ public class MagicGame : MagicApplication
         UnityEngine.AudioListener.volume = this.GetSoundVolume("VOLUME");
         SoundGroupManager soundGroup = State.FetchOrCreate<SoundGroupManager>();
         float value = this.GetSoundVolume(SoundGroupManager.SoundGroup.AMBIENCE.ToString());
-        soundGroup.a(SoundGroupManager.SoundGroup.AMBIENCE, value);
-        soundGroup.a(SoundGroupManager.SoundGroup.MUSIC, this.GetSoundVolume(SoundGroupManager.SoundGroup.MUSIC.ToString()));
-        soundGroup.a(SoundGroupManager.SoundGroup.PLAYER, this.GetSoundVolume(SoundGroupManager.SoundGroup.PLAYER.ToString()));
-        soundGroup.a(SoundGroupManager.SoundGroup.STARTBEEP, this.GetSoundVolume(SoundGroupManager.SoundGroup.STARTBEEP.ToString()));
+        soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.AMBIENCE, value);
+        soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.MUSIC, this.GetSoundVolume(SoundGroupManager.SoundGroup.MUSIC.ToString()));
+        soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.PLAYER, this.GetSoundVolume(SoundGroupManager.SoundGroup.PLAYER.ToString()));
+        soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.STARTBEEP, this.GetSoundVolume(SoundGroupManager.SoundGroup.STARTBEEP.ToString()));
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public class MagicGame : MagicApplication
     /// </summary>
     private float GetSoundVolume(string id)
     {
-        SoundGroupPair pair = State.FetchOrCreate<UserConfigManager>().Config.SoundVolumes.Find(p => p.Id == id) ?? Nullables.ConfigLoader.B<XmlUserConfig>().SoundVolumes.Find(p => p.Id == id);
+        SoundGroupPair pair = State.FetchOrCreate<UserConfigManager>().Config.SoundVolumes.Find(p => p.Id == id) ?? Nullables.ConfigLoader.GetDocument<XmlUserConfig>().SoundVolumes.Find(p => p.Id == id);
         return (pair != null) ? pair.Value : 1f;
     }
 
@@ -84,11 +84,11 @@ public class MagicGame : MagicApplication
         XmlUserConfig config = State.FetchOrCreate<UserConfigManager>().Config;
         GameArgumentsBase game = State.FetchOrCreate<GameArgumentsBase>();
         XmlAppEdition edition = game.Edition;
-        Utilities.Localizer.C();
-        Utilities.Localizer.A("language", config.Language);
-        Utilities.Localizer.A("edition", edition.Id);
+        Utilities.Localizer.ClearVariables();
+        Utilities.Localizer.SetVariable("language", config.Language);
+        Utilities.Localizer.SetVariable("edition", edition.Id);
         // The platform value is always Android here, whatever the runtime platform is.
-        Utilities.Localizer.A("platform", "Android");
-        Utilities.Localizer.A("package", game.PackageTemplateId);
+        Utilities.Localizer.SetVariable("platform", "Android");
+        Utilities.Localizer.SetVariable("package", game.PackageTemplateId);
     }
 }

@@ -361,6 +361,6 @@ public class ModeGameRace : ModeRace
 				this.CloseState(child);
 			}
 		}
-		menu.a(state);
+		menu.SwitchState(state);
 	}
 }

@@ -10,7 +10,7 @@ public static class SettingsLoader
     /// <summary>
     /// The settings of type T, or null when there is no such document.
     /// </summary>
-    public static T A<T>() where T : class
+    public static T Load<T>() where T : class
     {
         TextAsset asset = Resources.Load(typeof(T).Name) as TextAsset;
         if (asset == null)

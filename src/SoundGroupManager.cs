@@ -28,7 +28,7 @@ public class SoundGroupManager : State
 	/// <summary>
 	/// Sets the volume of a group.
 	/// </summary>
-	public void a(SoundGroup group, float volume)
+	public void SetGroupVolume(SoundGroup group, float volume)
 	{
 		this.volumes[group] = volume;
 		if (!this.IsAttached())

@@ -73,7 +73,7 @@ public class State : ControlNode
     /// one as PreviousState. Switching to itself re-enters it (ResetState, OnEnter) and keeps its
     /// children.
     /// </summary>
-    public void a(State next)
+    public void SwitchState(State next)
     {
         this.pendingSwitch = next;
     }
@@ -197,7 +197,7 @@ public class State : ControlNode
     /// Requests the bundle id for this state. When all its requests are answered, OnReady runs; a
     /// failed one goes to OnAssetLoadFailed.
     /// </summary>
-    public void j(string id)
+    public void RequestBundle(string id)
     {
         if (!this.pendingLoads.Contains(id))
         {
@@ -209,7 +209,7 @@ public class State : ControlNode
     /// <summary>
     /// Goes on without the failed bundle, as if it had loaded.
     /// </summary>
-    public void M(string bundleName)
+    public void IgnoreFailedBundle(string bundleName)
     {
         this.OnBundleLoaded(bundleName);
     }
@@ -358,7 +358,7 @@ public class State : ControlNode
     /// <summary>
     /// Blocks (true) or unblocks this state's input, e.g. during a transition.
     /// </summary>
-    public void E(bool blocked)
+    public void SetInputBlocked(bool blocked)
     {
         this.inputBlocked = blocked;
     }
@@ -379,7 +379,7 @@ public class State : ControlNode
     /// <summary>
     /// The back key is down.
     /// </summary>
-    public bool isGuiActionKeyBlocked()
+    public bool IsBackKeyHeld()
     {
         return Input.GetKey(KeyCode.Escape);
     }

@@ -22,7 +22,7 @@ public class StateGameInitLoadBase : StateInitLoad
     if (bundleName.StartsWith("Ads_"))
     {
       AppGlobals.TraceWarningMessage("could not load adbundle " + bundleName, null);
-      M(bundleName);
+      IgnoreFailedBundle(bundleName);
     }
     else
     {

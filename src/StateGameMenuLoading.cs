@@ -40,7 +40,7 @@ public class StateGameMenuLoading : StateLoading
 	{
 		base.OnExit();
 		// Called before hintsActive is cleared so the closing screen stops rotating hints.
-		AssetBundleManager.aG();
+		AssetBundleManager.ReleaseUnusedAssets();
 		this.hintsActive = false;
 	}
 
@@ -127,7 +127,7 @@ public class StateGameMenuLoading : StateLoading
 	{
 		string language = State.FetchOrCreate<UserConfigManager>().Config.Language;
 		string culture = State.FetchOrCreate<GameArgumentsBase>().Edition.Culture;
-		System.Globalization.CultureInfo cultureInfo = CultureResolver.A(culture, language);
+		System.Globalization.CultureInfo cultureInfo = CultureResolver.GetCulture(culture, language);
 		return date.ToString("g", cultureInfo);
 	}
 

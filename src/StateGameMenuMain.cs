@@ -47,11 +47,11 @@ public class StateGameMenuMain : State
 
     private void OnButtonPlayClicked(Button button)
     {
-        this.a(State.FetchOrCreate<StateGameMenuModeSelection>());
+        this.SwitchState(State.FetchOrCreate<StateGameMenuModeSelection>());
     }
 
     private void OnButtonCreditsClicked(Button button)
     {
-        this.a(State.FetchOrCreate<StateMenuCredits>());
+        this.SwitchState(State.FetchOrCreate<StateMenuCredits>());
     }
 }

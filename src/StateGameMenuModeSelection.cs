@@ -138,6 +138,6 @@ public class StateGameMenuModeSelection : StateGameMenuBar
 
 	private void GoBack()
 	{
-		this.a(State.FetchOrCreate<StateGameMenuMain>());
+		this.SwitchState(State.FetchOrCreate<StateGameMenuMain>());
 	}
 }

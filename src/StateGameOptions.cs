@@ -20,7 +20,7 @@ public class StateGameOptions : State
 		foreach (Slider slider in RootControl.GetAllControlsByType<Slider>())
 		{
 			string id = slider.Id.Substring("Slider".Length);
-			SoundGroupPair pair = config.SoundVolumes.Find(p => p.Id == id) ?? Nullables.ConfigLoader.B<XmlUserConfig>().SoundVolumes.Find(p => p.Id == id);
+			SoundGroupPair pair = config.SoundVolumes.Find(p => p.Id == id) ?? Nullables.ConfigLoader.GetDocument<XmlUserConfig>().SoundVolumes.Find(p => p.Id == id);
 			slider.Value = (pair != null) ? pair.Value : 1f;
 			slider.ValueChanged = OnVolumeChanged;
 		}

@@ -234,7 +234,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		{
 			if (this.replayDataReady && Command != null)
 			{
-				this.IsGuiActionKeyBlocked = this.isGuiActionKeyBlocked();
+				this.IsGuiActionKeyBlocked = this.IsBackKeyHeld();
 				Command.Finish();
 				this.commands.Clear();
 				Command = null;
@@ -261,7 +261,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 	protected void RestartRace()
 	{
 		TryCloseState();
-		a(State.FetchOrCreate<StateGameRaceRestart>());
+		SwitchState(State.FetchOrCreate<StateGameRaceRestart>());
 	}
 
 	protected virtual void SetupButtons()
@@ -295,9 +295,9 @@ public class StateGameRaceFinished : StateGameMenuBar
 			StateGameRaceStartReplay sgrsr = FetchOrCreate<StateGameRaceStartReplay>();
 			sgrsr.ReplayData = mge.RaceWorld.getLiveSkier().Race;
 			sgrsr.IsSingleGhostReplay = IsSingleGhostReplay;
-			a(State.FetchOrCreate<StateGameRaceStartReplay>());
+			SwitchState(State.FetchOrCreate<StateGameRaceStartReplay>());
 		} else {
-			a(State.FetchOrCreate<StateGameRaceStartMenu>());
+			SwitchState(State.FetchOrCreate<StateGameRaceStartMenu>());
 		}
 	}
 

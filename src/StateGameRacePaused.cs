@@ -169,7 +169,7 @@ public class StateGameRacePaused : StateGameMenuBar
         // Set before entering the resume state so ClearState keeps the mode paused until the
         // resume finishes.
         this.isResuming = true;
-        this.a(State.FetchOrCreate<StateGameRaceResume>());
+        this.SwitchState(State.FetchOrCreate<StateGameRaceResume>());
     }
 
     /// <summary>
@@ -204,7 +204,7 @@ public class StateGameRacePaused : StateGameMenuBar
             // loading all profile ghosts.
             startReplay.IsSingleGhostReplay = State.FetchOrCreate<StateGameRaceRacing>().IsSingleGhostReplay;
             State parentState = this.Parent as State;
-            parentState.a(State.FetchOrCreate<StateGameRaceStartReplay>());
+            parentState.SwitchState(State.FetchOrCreate<StateGameRaceStartReplay>());
         }
     }
 
@@ -217,7 +217,7 @@ public class StateGameRacePaused : StateGameMenuBar
         {
             this.DismissHintFor(this.ButtonRestart);
             State parentState = this.Parent as State;
-            parentState.a(State.FetchOrCreate<StateGameRaceRestart>());
+            parentState.SwitchState(State.FetchOrCreate<StateGameRaceRestart>());
         }
     }
 
@@ -229,7 +229,7 @@ public class StateGameRacePaused : StateGameMenuBar
         if (this.Parent is State)
         {
             State parentState = this.Parent as State;
-            parentState.a(State.FetchOrCreate<StateGameRaceStartMenu>());
+            parentState.SwitchState(State.FetchOrCreate<StateGameRaceStartMenu>());
         }
     }
 
@@ -238,7 +238,7 @@ public class StateGameRacePaused : StateGameMenuBar
     /// </summary>
     public override void OnHidden()
     {
-        this.E(false);
+        this.SetInputBlocked(false);
         base.OnHidden();
     }
 

@@ -125,7 +125,7 @@ public class StateGameRaceRacing : State
     public override void OnChildAttached(ControlNode node)
     {
         base.OnChildAttached(node);
-        this.E(false);
+        this.SetInputBlocked(false);
     }
 
     /// <summary>
@@ -214,7 +214,7 @@ public class StateGameRaceRacing : State
 
         isFinishCameraAllowed = !(raceMode.RaceWorld.FinishCurves.A(0) == null);
 
-        this.E(false);
+        this.SetInputBlocked(false);
 
         // Set up game state
         this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceRacing"));
@@ -661,7 +661,7 @@ public class StateGameRaceRacing : State
         // Marked before leaving so OnExit skips saving the game.
         isShowedRanking = true;
         State.FetchOrCreate<StateGameRaceFinished>().IsSingleGhostReplay = this.IsSingleGhostReplay;
-        this.a(State.FetchOrCreate<StateGameRaceFinished>());
+        this.SwitchState(State.FetchOrCreate<StateGameRaceFinished>());
     }
 
     /// <summary>
@@ -674,7 +674,7 @@ public class StateGameRaceRacing : State
             return;
 
         // Turned off before the pause state opens; OnControlAdded turns it on again.
-        this.E(true);
+        this.SetInputBlocked(true);
         this.PushState<StateGameRacePaused>();
     }
 
@@ -683,7 +683,7 @@ public class StateGameRaceRacing : State
     /// </summary>
     protected void OpenRestart()
     {
-        this.a(State.FetchOrCreate<StateGameRaceRestart>());
+        this.SwitchState(State.FetchOrCreate<StateGameRaceRestart>());
     }
 
     /// <summary>

@@ -220,7 +220,7 @@ public class StateGameRaceRanking : State
 				Color color = label.GetTextColor();
 				color.a = 1f;
 				label.TextColor (color);
-				label.Text = Localizer.a (info.aru, info.aru);
+				label.Text = Localizer.Translate (info.aru, info.aru);
 			}
 		label = row.GetControlById<Gui.Controls.Label> ("LabelResult");
 		if (label != null)
@@ -485,7 +485,7 @@ public class StateGameRaceRanking : State
 		}
 		internal void showWebView(Magic.Gui.Unity.Controls.Button button)
 		{
-			this.raceRanking.PushState<WebViewPluginManager>().J(url);
+			this.raceRanking.PushState<WebViewPluginManager>().OpenUrl(url);
 		}
 	}
 }

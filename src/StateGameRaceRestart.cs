@@ -27,6 +27,6 @@ public class StateGameRaceRestart : State
 
 	private void StartRacing()
 	{
-		a(State.FetchOrCreate<StateGameRaceRacing>());
+		SwitchState(State.FetchOrCreate<StateGameRaceRacing>());
 	}
 }

@@ -283,9 +283,9 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	#region Button events
 	
 	private void startRace() {
-		a(State.FetchOrCreate<StateGameRaceRacing>());
+		SwitchState(State.FetchOrCreate<StateGameRaceRacing>());
 		
-		AssetBundleManager.aG();
+		AssetBundleManager.ReleaseUnusedAssets();
 	}
 	
 	private void OnBackClicked(Magic.Gui.Unity.Controls.Button button) {

@@ -36,6 +36,6 @@ public class StateGameRaceStartReplay : State
 		modeGameRace.SetSingleGhostReplay(this.IsSingleGhostReplay != 0);
 		StateGameRaceRacing stateGameRaceRacing = State.FetchOrCreate<StateGameRaceRacing>();
 		stateGameRaceRacing.IsSingleGhostReplay = this.IsSingleGhostReplay;
-		this.a(State.FetchOrCreate<StateGameRaceRacing>());
+		this.SwitchState(State.FetchOrCreate<StateGameRaceRacing>());
 	}
 }

@@ -44,7 +44,7 @@ public class StateInitApplication : State
 		base.OnChildAttached(inBehaviour);
 		if (inBehaviour is StateInitRetry)
 		{
-			this.a(this);
+			this.SwitchState(this);
 		}
 	}
 

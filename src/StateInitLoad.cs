@@ -44,9 +44,9 @@ public class StateInitLoad : State
 	protected override void OnReady()
 	{
 		base.OnReady();
-		global::Nullables.ConfigLoader.a(true);
-		State.FetchOrCreate<ApplicationArguments>().aG();
-		global::Utilities.Localizer.A();
+		global::Nullables.ConfigLoader.Load(true);
+		State.FetchOrCreate<ApplicationArguments>().LoadEdition();
+		global::Utilities.Localizer.LoadTables();
 		this.m_doInit = true;
 	}
 
@@ -66,17 +66,17 @@ public class StateInitLoad : State
 		}
 		if (this.m_doInit)
 		{
-			this.a(State.FetchOrCreate<StateInitApplication>());
+			this.SwitchState(State.FetchOrCreate<StateInitApplication>());
 		}
 	}
 
 	protected virtual void StartLoading()
 	{
 		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "StateInitLoad.StartLoading()", null);
-		this.j("AppConfig");
-		this.j("Strings");
-		this.j("Gui");
-		this.j("Fonts");
+		this.RequestBundle("AppConfig");
+		this.RequestBundle("Strings");
+		this.RequestBundle("Gui");
+		this.RequestBundle("Fonts");
 	}
 
 	private void checkOcVersion()

@@ -30,11 +30,11 @@ public class StateMenuCredits : State
 		base.SetGuiLayout(GuiReader.ReadRoot(this, "StateMenuCredits"));
 		this.ButtonBack.OnClick = delegate(Button button)
 		{
-			this.a(this.PreviousState);
+			this.SwitchState(this.PreviousState);
 		};
 		this.ButtonWeb.OnClick = delegate(Button button)
 		{
-			this.PushState<WebViewPluginManager>().J(webSiteUrl);
+			this.PushState<WebViewPluginManager>().OpenUrl(webSiteUrl);
 		};
 		this.ButtonMail.OnClick = delegate(Button button)
 		{
@@ -62,7 +62,7 @@ public class StateMenuCredits : State
 		if (!State.FetchOrCreate<WebViewPluginManager>().IsAttached())
 		{
 			handled = true;
-			this.a(this.PreviousState);
+			this.SwitchState(this.PreviousState);
 		}
 		else
 		{
@@ -86,7 +86,7 @@ public class StateMenuCredits : State
 		// A tap in the click area leaves the credits, but not while the web view is open.
 		if (Input.GetMouseButtonDown(0) && this.CanvasClickArea.IsClicked && !State.FetchOrCreate<WebViewPluginManager>().IsAttached())
 		{
-			this.a(this.PreviousState);
+			this.SwitchState(this.PreviousState);
 		}
 	}
 
@@ -107,7 +107,7 @@ public class StateMenuCredits : State
 		// state.
 		if (!isInView)
 		{
-			this.a(this.PreviousState);
+			this.SwitchState(this.PreviousState);
 		}
 	}
 
@@ -115,7 +115,7 @@ public class StateMenuCredits : State
 	{
 		string platform = "Android";
 		// Uses a platform-specific body when localised, falling back to the generic body.
-		string body = Localizer.a("FeedbackBody." + platform, Localizer.Translate("FeedbackBody"));
+		string body = Localizer.Translate("FeedbackBody." + platform, Localizer.Translate("FeedbackBody"));
 		string subject = Localizer.Translate("FeedbackSubject");
 		string email = "service@support.example";
 		body = body.Replace("%product%", "ValmeBex OC:21");

@@ -168,7 +168,7 @@ public class StatePlayerProfile : StateGameMenuBar
 
   private void showRegistration()
   {
-    this.PushState<WebViewPluginManager>().J((State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/oc/register.php");
+    this.PushState<WebViewPluginManager>().OpenUrl((State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/oc/register.php");
   }
 
   private void toggleLogin()

@@ -42,7 +42,7 @@ public class UserConfigManager : State
 		this.config = XmlTools.LoadXml(UserConfigManager.FilePath, null, false) as XmlUserConfig;
 		if (this.config == null)
 		{
-			XmlTools.SaveXml(UserConfigManager.FilePath, ConfigLoader.B<XmlUserConfig>());
+			XmlTools.SaveXml(UserConfigManager.FilePath, ConfigLoader.GetDocument<XmlUserConfig>());
 			this.config = (XmlUserConfig)XmlTools.LoadXml(UserConfigManager.FilePath, null, true);
 		}
 		UnityEngine.Debug.Log("UserConfigManager: language " + this.config.Language);

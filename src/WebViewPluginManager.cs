@@ -11,7 +11,7 @@ public class WebViewPluginManager : State
     /// <summary>
     /// Opens url in the web view.
     /// </summary>
-    public void J(string url)
+    public void OpenUrl(string url)
     {
         Debug.Log("WebViewPluginManager: open " + url);
         if (this.view == null)

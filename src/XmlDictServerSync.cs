@@ -151,7 +151,7 @@ public class XmlDictServerSync : IXmlSerializable
 		// The codec is keyed by Nickname, so ReadXml reads the nickname before loading.
 		h.EntryCodec enc = new h.EntryCodec(Nickname, true);
 
-		string s = enc.A(serializedEntries);
+		string s = enc.Decode(serializedEntries);
 		
 		string[] parts = s.Split(';');
 		if (parts.Length == 2)
@@ -188,7 +188,7 @@ public class XmlDictServerSync : IXmlSerializable
 		builder.Append(";");
 		builder.Append(EntriesSynced.ToString());
 		h.EntryCodec enc = new h.EntryCodec(Nickname, true);
-		string s = enc.a(builder.ToString());
+		string s = enc.Encode(builder.ToString());
 		return s;
 	}
 	

@@ -232,7 +232,7 @@ public class XmlDictionary<TValue> : IXmlSerializable
 			return s;
 		}
 		EntryCodec scrambler = new EntryCodec(Nickname, true);
-		return scrambler.A(s);
+		return scrambler.Decode(s);
 	}
 	
 	private string Scramble(string s)
@@ -242,7 +242,7 @@ public class XmlDictionary<TValue> : IXmlSerializable
 			return s;
 		}
 		EntryCodec scrambler = new EntryCodec(Nickname, true);
-		return scrambler.a(s);
+		return scrambler.Encode(s);
 	}
 
 	private bool containsDelimiters(string key)

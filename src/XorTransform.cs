@@ -13,7 +13,7 @@ public class XorTransform
     /// <summary>
     /// Decrypts data from offset on.
     /// </summary>
-    public byte[] a(byte[] data, int offset)
+    public byte[] Decrypt(byte[] data, int offset)
     {
         return this.Apply(data, offset);
     }
@@ -21,7 +21,7 @@ public class XorTransform
     /// <summary>
     /// Encrypts data from offset on.
     /// </summary>
-    public byte[] A(byte[] data, int offset)
+    public byte[] Encrypt(byte[] data, int offset)
     {
         return this.Apply(data, offset);
     }

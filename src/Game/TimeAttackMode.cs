@@ -55,7 +55,7 @@ namespace Game
 		protected override void OnInitialized()
 		{
 			base.OnInitialized();
-			XmlGameMiniModes xmlGameMiniModes = ConfigLoader.B<XmlGameMiniModes>();
+			XmlGameMiniModes xmlGameMiniModes = ConfigLoader.GetDocument<XmlGameMiniModes>();
 			if (xmlGameMiniModes == null)
 			{
 				AppGlobals.LogError("GamePlayTimeAttack: could not load XmlGameMiniModes", null);

@@ -14,7 +14,7 @@ namespace Nullables
 		/// Reads the documents of the loaded "AppConfig" bundle; with reload false, documents read
 		/// before are kept.
 		/// </summary>
-		public static void a(bool reload)
+		public static void Load(bool reload)
 		{
 			if (!reload && ConfigLoader.documents.Count > 0)
 			{
@@ -31,7 +31,7 @@ namespace Nullables
 		/// <summary>
 		/// The document of type T (or a subclass of it); null when the config has none.
 		/// </summary>
-		public static T B<T>() where T : class
+		public static T GetDocument<T>() where T : class
 		{
 			foreach (object document in ConfigLoader.documents)
 			{

@@ -46,31 +46,31 @@ namespace Racing
         /// </summary>
         public void SwitchToState<T>(State state) where T: State
         {
-            state.E(true);
+            state.SetInputBlocked(true);
             this.ToggleTarget();
             state.Timer.A(new Action(() =>
             {
-                state.E(false);
+                state.SetInputBlocked(false);
                 state.PushState<T>();
             }), 0.25);
         }
 
         public void TransitionThen(State state, Action onDone)
         {
-            state.E(true);
+            state.SetInputBlocked(true);
             // Only a fully shown menu is slid out first. In any other position onDone runs at
             // once, without the delay.
             if (this.TryBeginClose())
             {
                 state.Timer.A(new Action(() =>
                 {
-                    state.E(false);
+                    state.SetInputBlocked(false);
                     onDone();
                 }), 0.25);
             }
             else
             {
-                state.E(false);
+                state.SetInputBlocked(false);
                 onDone.Invoke();
             }
         }
@@ -80,12 +80,12 @@ namespace Racing
 
         public void ReturnToState<T>(State state) where T: State
         {
-            state.E(true);
+            state.SetInputBlocked(true);
             this.ToggleTarget();
             state.Timer.A(new Action(() =>
             {
-                state.E(false);
-                state.a(State.FetchOrCreate<T>());
+                state.SetInputBlocked(false);
+                state.SwitchState(State.FetchOrCreate<T>());
             }), 0.25);
         }
 

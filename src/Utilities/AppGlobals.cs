@@ -442,7 +442,7 @@ namespace Utilities
                 // lose those characters, which were replaced during encoding.
                 var transform = new XorTransform(Encoding.ASCII.GetBytes("REPLACE_WITH_24_BYTE_KEY"));
 
-                byte[] decoded = transform.a(data, 0);
+                byte[] decoded = transform.Decrypt(data, 0);
 
                 return Encoding.UTF8.GetString(decoded);
             }
@@ -473,7 +473,7 @@ namespace Utilities
 
                 // ASCIIEncoding replaces characters outside 7-bit ASCII with '?', so those
                 // characters do not survive a round trip; EncodeUtf8Value keeps them.
-                return Convert.ToBase64String(transform.A(new ASCIIEncoding().GetBytes(text), 0));
+                return Convert.ToBase64String(transform.Encrypt(new ASCIIEncoding().GetBytes(text), 0));
             }
         }
 
@@ -494,7 +494,7 @@ namespace Utilities
             {
                 var transform = new XorTransform(Encoding.ASCII.GetBytes("REPLACE_WITH_24_BYTE_KEY"));
 
-                return Convert.ToBase64String(transform.A(System.Text.Encoding.UTF8.GetBytes(text), 0));
+                return Convert.ToBase64String(transform.Encrypt(System.Text.Encoding.UTF8.GetBytes(text), 0));
             }
         }
 
@@ -759,7 +759,7 @@ namespace Utilities
             // Must run before IsRuntimeFlagEnabled, SetRuntimeFlag or Settings are used; until
             // then they report an assert failure and return false or do nothing. On a failed load
             // it returns early, leaving SimulatedInvalidBundles and the flags untouched.
-            AppGlobals.dialogSettings = SettingsLoader.A<XmlLocalSettingsDialogApp>();
+            AppGlobals.dialogSettings = SettingsLoader.Load<XmlLocalSettingsDialogApp>();
 
             if (AppGlobals.dialogSettings == null)
             {

@@ -28,7 +28,7 @@ namespace Utilities
 		/// <summary>
 		/// Loads the string tables from the "Strings" bundle (added to those already loaded).
 		/// </summary>
-		public static void A()
+		public static void LoadTables()
 		{
 			foreach (string text in AssetBundleManager.GetTextAssets("Strings"))
 			{
@@ -40,16 +40,16 @@ namespace Utilities
 		/// <summary>
 		/// Reads the string tables again.
 		/// </summary>
-		public static void b()
+		public static void ReloadTables()
 		{
 			Localizer.tables.Clear();
-			Localizer.A();
+			Localizer.LoadTables();
 		}
 
 		/// <summary>
 		/// Clears the variables.
 		/// </summary>
-		public static void C()
+		public static void ClearVariables()
 		{
 			Localizer.variables.Clear();
 		}
@@ -57,7 +57,7 @@ namespace Utilities
 		/// <summary>
 		/// Sets a variable; tables that name it apply while their condition matches its value.
 		/// </summary>
-		public static void A(string name, string value)
+		public static void SetVariable(string name, string value)
 		{
 			Localizer.variables[name] = value;
 		}
@@ -80,7 +80,7 @@ namespace Utilities
 		/// <summary>
 		/// The translation, or fallback when no applying table holds the key.
 		/// </summary>
-		public static string a(string key, string fallback)
+		public static string Translate(string key, string fallback)
 		{
 			string value;
 			return Localizer.TryTranslate(key, out value) ? value : fallback;

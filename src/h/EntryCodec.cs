@@ -23,9 +23,9 @@ namespace h
 		}
 
 		/// <summary>
-		/// Decodes text made by a() with the same key.
+		/// Decodes text made by Encode() with the same key.
 		/// </summary>
-		public string A(string encoded)
+		public string Decode(string encoded)
 		{
 			byte[] data = this.asBase64 ? Convert.FromBase64String(encoded) : Encoding.Latin1.GetBytes(encoded);
 			return Encoding.UTF8.GetString(this.Xor(data));
@@ -34,7 +34,7 @@ namespace h
 		/// <summary>
 		/// Encodes plain text.
 		/// </summary>
-		public string a(string plain)
+		public string Encode(string plain)
 		{
 			byte[] data = this.Xor(Encoding.UTF8.GetBytes(plain));
 			return this.asBase64 ? Convert.ToBase64String(data) : Encoding.Latin1.GetString(data);

@@ -155,14 +155,14 @@ public class DataStartTests
         using (GameHost host = new GameHost())
         {
             host.Reach<StateGameMenuMain>();
-            Localizer.A("language", "de");
+            Localizer.SetVariable("language", "de");
             Assert.Equal("Sonne", Localizer.Translate("SUN"));
             Assert.Equal("NoSuchKey", Localizer.Translate("NoSuchKey"));
-            Assert.Equal("fallback", Localizer.a("NoSuchKey", "fallback"));
+            Assert.Equal("fallback", Localizer.Translate("NoSuchKey", "fallback"));
             Assert.Equal(new[] { "Sonne", "Schnee" }, Localizer.Search("^S(UN|NOW)$").ConvertAll(pair => pair.Value));
-            Localizer.A("language", "fr");
+            Localizer.SetVariable("language", "fr");
             Assert.Equal("Sun", Localizer.Translate("SUN"));
-            Localizer.C();
+            Localizer.ClearVariables();
             Assert.Equal("Sun", Localizer.Translate("SUN"));
         }
     }
@@ -174,8 +174,8 @@ public class DataStartTests
         using (GameHost host = new GameHost())
         {
             host.Reach<StateGameMenuMain>();
-            Assert.Equal("http://localhost:8080", ((XmlGameUserConfig)ConfigLoader.B<XmlUserConfig>()).ServerURL);
-            Assert.Equal("Track01", ConfigLoader.B<XmlGameMiniModes>().TimeAttack[0].TrackName);
+            Assert.Equal("http://localhost:8080", ((XmlGameUserConfig)ConfigLoader.GetDocument<XmlUserConfig>()).ServerURL);
+            Assert.Equal("Track01", ConfigLoader.GetDocument<XmlGameMiniModes>().TimeAttack[0].TrackName);
             XmlGameEdition edition = (XmlGameEdition)State.FetchOrCreate<GameArgumentsBase>().Edition;
             Assert.Same(edition, State.FetchOrCreate<ApplicationArguments>().Edition);
             Assert.False(edition.IsParallelTrack("Track01"));

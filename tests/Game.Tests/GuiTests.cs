@@ -179,8 +179,8 @@ public class GuiTests
         {
             StateGameMenuMain menu = StartAtMainMenu(host);
             ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).TrackName = "Track01";
-            menu.j("Extra1");
-            menu.j("Extra2");
+            menu.RequestBundle("Extra1");
+            menu.RequestBundle("Extra2");
             StateLoading loading = menu.PushState<StateLoading>();
             loading.RemoveParent = false;
             EngineHost.RunFrame();
@@ -194,7 +194,7 @@ public class GuiTests
 
             for (int i = 3; i < 9; i++)
             {
-                menu.j("Extra" + i);
+                menu.RequestBundle("Extra" + i);
             }
             menu.PushState<StateLoading>();
             EngineHost.RunFrame();

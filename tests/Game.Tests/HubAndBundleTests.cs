@@ -38,7 +38,7 @@ public class HubAndBundleTests
         using (GameHost host = new GameHost())
         {
             host.Reach<StateInitApplication>();
-            XmlAppSectionBundles section = ConfigLoader.B<XmlAppSectionBundles>();
+            XmlAppSectionBundles section = ConfigLoader.GetDocument<XmlAppSectionBundles>();
             Assert.IsType<XmlAppAssetBundle>(section.GetBundle(MagicBuildTarget.Android, "Gui"));
             Assert.Null(section.GetBundle(MagicBuildTarget.Android, "Track01"));
             XmlAppBundle copy = AppGlobals.ProtoCopy(section).GetBundle(MagicBuildTarget.Android, "Fonts");

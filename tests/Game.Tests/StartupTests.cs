@@ -23,7 +23,7 @@ public class StartupTests
             Assert.True(host.RunUntil(() => EngineHost.Screen.Any(i => i.Texture == "SplashLoading")
                 && EngineHost.Screen.Any(i => i.Kind == "Label" && i.Text != null && i.Text.Contains("B/"))), EngineHost.ScreenText());
             host.Reach<StateInitApplication>();
-            Assert.NotNull(ConfigLoader.B<XmlUserConfig>());
+            Assert.NotNull(ConfigLoader.GetDocument<XmlUserConfig>());
             Assert.NotNull(State.FetchOrCreate<ApplicationArguments>().Edition);
             Assert.Equal("Feedback", Localizer.Translate("FeedbackSubject"));
             host.Reach<StateGameMenuMain>();
@@ -137,7 +137,7 @@ public class StartupTests
             ControlNode.Instance.AddChild(parent);
             ChildState child = parent.PushState<ChildState>();
             Assert.Equal(new[] { "enter" }, child.Calls);
-            child.a(State.FetchOrCreate<OtherState>());
+            child.SwitchState(State.FetchOrCreate<OtherState>());
             Assert.Same(parent, child.Parent);
             EngineHost.RunFrame();
             OtherState other = State.FetchOrCreate<OtherState>();
@@ -179,15 +179,15 @@ public class StartupTests
             ParentState parent = State.FetchOrCreate<ParentState>();
             ControlNode.Instance.AddChild(parent);
             ChildState child = parent.PushState<ChildState>();
-            child.j("Strings");
-            child.j("NoSuchBundle");
+            child.RequestBundle("Strings");
+            child.RequestBundle("NoSuchBundle");
             EngineHost.RunFrames(3);
             Assert.Contains("error NoSuchBundle", child.Calls);
             Assert.DoesNotContain("ready", child.Calls);
             Assert.Contains(parent.Calls, call => call.StartsWith("event LoadError: bundle 'NoSuchBundle'"));
             AdsLoad ads = State.FetchOrCreate<AdsLoad>();
-            ads.j("Ads_None");
-            ads.j("Strings");
+            ads.RequestBundle("Ads_None");
+            ads.RequestBundle("Strings");
             EngineHost.RunFrames(3);
             Assert.True(ads.Ready);
         }
