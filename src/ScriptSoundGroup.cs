@@ -20,7 +20,7 @@ public class ScriptSoundGroup : MagicBehaviour
 	private float mFadeVolFrom;
 	private float mFadeDurationSecsLeft;
 	private bool mIsPlaying;
-	private SoundGroupManager mompManagerReference;
+	private SoundGroupManager mManagerReference;
 	private float mStopAfter;
 	private bool mIsInit;
 	private bool mFadeRunning;
@@ -69,7 +69,7 @@ public class ScriptSoundGroup : MagicBehaviour
 			this.mVolume = value;
 			// For example Volume 0.5 with GroupVolume 0.4 sets the source to 0.2.
 			float tempVol = this.mVolume * this.mGroupVolume;
-			if (this.mIsInit && this.mompManagerReference != null)
+			if (this.mIsInit && this.mManagerReference != null)
 			{
 				// A zero effective volume stops the source; raising it again from zero restarts a
 				// looping sound that is still flagged as playing, or a sound fading in, provided the
@@ -78,7 +78,7 @@ public class ScriptSoundGroup : MagicBehaviour
 				{
 					this.AudioSource.Stop();
 				}
-				else if (this.Priority <= this.mompManagerReference.GlobalPriority && this.AudioSource.volume == 0f && (this.mIsPlaying || (this.mFadeIsRunning && this.mFadingIn)))
+				else if (this.Priority <= this.mManagerReference.GlobalPriority && this.AudioSource.volume == 0f && (this.mIsPlaying || (this.mFadeIsRunning && this.mFadingIn)))
 				{
 					this.AudioSource.Play();
 				}
@@ -125,9 +125,9 @@ public class ScriptSoundGroup : MagicBehaviour
 	public void Play()
 	{
 		int globalPriority = 1;
-		if (this.mompManagerReference != null)
+		if (this.mManagerReference != null)
 		{
-			globalPriority = this.mompManagerReference.GlobalPriority;
+			globalPriority = this.mManagerReference.GlobalPriority;
 			this.mStopAfter = 0f;
 			// A new Play cancels a running fade and restores the pre-fade volume before deciding
 			// whether to start.
@@ -157,9 +157,9 @@ public class ScriptSoundGroup : MagicBehaviour
 	public void PlayAtPosition(Vector3 position)
 	{
 		int globalPriority = 1;
-		if (this.mompManagerReference != null)
+		if (this.mManagerReference != null)
 		{
-			globalPriority = this.mompManagerReference.GlobalPriority;
+			globalPriority = this.mManagerReference.GlobalPriority;
 			if (this.Priority <= globalPriority)
 			{
 				if (!this.mIsInit || this.AudioSource.volume > 0f)
@@ -193,7 +193,7 @@ public class ScriptSoundGroup : MagicBehaviour
 
 	public void SetManager(SoundGroupManager manager)
 	{
-		this.mompManagerReference = manager;
+		this.mManagerReference = manager;
 	}
 
 	public void Stop()

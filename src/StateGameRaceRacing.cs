@@ -138,8 +138,8 @@ public class StateGameRaceRacing : State
         global::Geometry.Gw.RaceResult result = BuildRaceResult();
         if (!raceMode.IsReplay)
         {
-            global::a.PlayStatistics statistics = global::h.StatisticsHolder.B() as global::a.PlayStatistics;
-            statistics.B().setStats(result);
+            global::a.PlayStatistics statistics = global::h.StatisticsHolder.GetStatistics() as global::a.PlayStatistics;
+            statistics.GetTotals().setStats(result);
             // When the ranking was shown, saving is left to the finished state; otherwise the
             // result is saved here.
             if (!isShowedRanking)

@@ -295,26 +295,26 @@ public class StatePlayerProfile : StateGameMenuBar
       control.IsVisible = false;
     }
 
-    PlayStatistics playStatistics = StatisticsHolder.B() as PlayStatistics;
+    PlayStatistics playStatistics = StatisticsHolder.GetStatistics() as PlayStatistics;
 
-    SessionStatistics model = playStatistics.B();
+    SessionStatistics model = playStatistics.GetTotals();
 
     string playtimeCaption = Localizer.Translate("StatePlayerProfile.StatsPlaytime");
-    string playtime = formatDuration(model.e());
+    string playtime = formatDuration(model.GetPlayTime());
     addStatLine(playtimeCaption, playtime);
     // Distance is divided by 1000 for km, e.g. 12345 becomes "12.35 km".
-    string distance = string.Empty + (model.a() * 0.001f).ToString("0.00") + " km";
+    string distance = string.Empty + (model.GetDistance() * 0.001f).ToString("0.00") + " km";
     addStatLine(Localizer.Translate("StatePlayerProfile.StatsDistance"), distance);
     // An empty pair leaves a blank row between the groups.
     addStatLine(string.Empty, string.Empty);
-    addStatLine(Localizer.Translate("StatePlayerProfile.StatsStart"), string.Empty + model.F());
-    addStatLine(Localizer.Translate("StatePlayerProfile.StatsFinished"), string.Empty + model.C());
-    addStatLine(Localizer.Translate("StatePlayerProfile.StatsCrashes"), string.Empty + model.A());
-    string jump = string.Empty + (model.E() * 0.001f).ToString("0.00") + " m";
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsStart"), string.Empty + model.GetStarts());
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsFinished"), string.Empty + model.GetFinishes());
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsCrashes"), string.Empty + model.GetCrashes());
+    string jump = string.Empty + (model.GetMaxJump() * 0.001f).ToString("0.00") + " m";
     addStatLine(Localizer.Translate("StatePlayerProfile.StatsJump"), string.Empty + jump);
     // Speed is multiplied by 3.6 and divided by 1000 and shown without sign, e.g. 10000 becomes
     // "36.00 km/h".
-    string speed = string.Empty + (Mathf.Abs(model.f() * 3.6f * 0.001f)).ToString("0.00") + " km/h";
+    string speed = string.Empty + (Mathf.Abs(model.GetTopSpeed() * 3.6f * 0.001f)).ToString("0.00") + " km/h";
     addStatLine(Localizer.Translate("StatePlayerProfile.StatsSpeed"), string.Empty + speed);
   }
 

@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class UpdateManager : State
 {
-	private XmlCachedVersionInfo real_cachedVersionInfo;
+	private XmlCachedVersionInfo cachedVersionInfo;
 
 	private bool isInit;
 
@@ -52,7 +52,7 @@ public class UpdateManager : State
 		// versionNumber is first the client version, then replaced by the version the history
 		// lookup returns.
 		versionNumber = this.CachedVersionInfo(true).Id;
-		XmlBundle xmlBundle = this._versionHistory.A(bundleName, versionNumber, out versionNumber);
+		XmlBundle xmlBundle = this._versionHistory.FindBundle(bundleName, versionNumber, out versionNumber);
 		if (xmlBundle == null)
 		{
 			return false;
@@ -63,13 +63,13 @@ public class UpdateManager : State
 		return true;
 	}
 
-	public XmlAppServer[] GetServers2()
+	public XmlAppServer[] GetServers()
 	{
 		if (this._versionHistory == null)
 		{
 			return null;
 		}
-		XmlVersion version = this._versionHistory.A();
+		XmlVersion version = this._versionHistory.GetLatestVersion();
 		if (version == null)
 		{
 			global::Utilities.AppGlobals.AssertFail("GetServers() failed, history without versions");
@@ -94,15 +94,15 @@ public class UpdateManager : State
 	/// </summary>
 	private XmlCachedVersionInfo CachedVersionInfo(bool doReload)
 	{
-		if (this.real_cachedVersionInfo == null)
+		if (this.cachedVersionInfo == null)
 		{
-			this.real_cachedVersionInfo = this.LoadCachedVersionInfo();
+			this.cachedVersionInfo = this.LoadCachedVersionInfo();
 		}
-		if (this.real_cachedVersionInfo == null && doReload)
+		if (this.cachedVersionInfo == null && doReload)
 		{
 			this.SetCachedVersion(State.FetchOrCreate<ApplicationArguments>().BuildInfo.MainBundleVersion, false);
 		}
-		return this.real_cachedVersionInfo;
+		return this.cachedVersionInfo;
 	}
 
 	/// <summary>
@@ -111,15 +111,15 @@ public class UpdateManager : State
 	/// </summary>
 	private int GetMaxReachableVersion()
 	{
-		int num = this.ClientVersion;
-		int id = this._versionHistory.A().Id;
-		int id2 = id;
-		int id3 = this._versionHistory.a();
-		if (id3 > num && id2 > id3 - 1)
+		int clientVersion = this.ClientVersion;
+		int latestVersion = this._versionHistory.GetLatestVersion().Id;
+		int reachableVersion = latestVersion;
+		int mainBundleVersion = this._versionHistory.GetLatestMainBundleVersion();
+		if (mainBundleVersion > clientVersion && reachableVersion > mainBundleVersion - 1)
 		{
-			id2 = id3 - 1;
+			reachableVersion = mainBundleVersion - 1;
 		}
-		return id2;
+		return reachableVersion;
 	}
 
 	/// <summary>
@@ -128,29 +128,29 @@ public class UpdateManager : State
 	/// </summary>
 	public int MarkBundlesAsUsed()
 	{
-		int id = this._versionHistory.A().Id;
-		int id2 = this.GetMaxReachableVersion();
+		int latestVersion = this._versionHistory.GetLatestVersion().Id;
+		int reachableVersion = this.GetMaxReachableVersion();
 		AssetBundleManager assetBundleManager = State.FetchOrCreate<AssetBundleManager>();
-		foreach (string name in this._versionHistory.A(id))
+		foreach (string name in this._versionHistory.GetBundleNames(latestVersion))
 		{
-			int time;
-			XmlBundle xmlBundle = this._versionHistory.A(name, id2, out time);
+			int bundleVersion;
+			XmlBundle xmlBundle = this._versionHistory.FindBundle(name, reachableVersion, out bundleVersion);
 			if (xmlBundle != null)
 			{
-				UnityEngine.Caching.MarkAsUsed(xmlBundle.UrlLive, time);
+				UnityEngine.Caching.MarkAsUsed(xmlBundle.UrlLive, bundleVersion);
 			}
 		}
-		return id2;
+		return reachableVersion;
 	}
 
 	private void LoadHistory()
 	{
-		string text = this.StoragePath + "/CachedVersionHistory.xml";
+		string path = this.StoragePath + "/CachedVersionHistory.xml";
 		// The downloaded history on disk wins; the packaged resource is only a fallback.
-		if (File.Exists(text))
+		if (File.Exists(path))
 		{
-			global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateOrdered() - Version History loading from cache, path='" + text + "'", null);
-			this.LoadHistoryFomFile(new f.VersionHistory(text));
+			global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateOrdered() - Version History loading from cache, path='" + path + "'", null);
+			this.UpdateHistory(new f.VersionHistory(path));
 		}
 		if (this._versionHistory == null)
 		{
@@ -159,15 +159,15 @@ public class UpdateManager : State
 			{
 				byte[] bytes = textAsset.bytes;
 				global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateOrdered() - Loading precached version history", null);
-				this.LoadHistoryFomFile(new f.VersionHistory(bytes));
+				this.UpdateHistory(new f.VersionHistory(bytes));
 			}
 			else
 			{
 				global::Utilities.AppGlobals.LogError("UpdateManager.UpdateOrdered() - failed to load precached version history __VERSIONHISTORY__/clientversionhistory", null);
 				f.VersionHistory versionHistory = new f.VersionHistory();
 				// Last resort builds a default history so the manager still has one.
-				versionHistory.A(true, true, null);
-				this.LoadHistoryFomFile(versionHistory);
+				versionHistory.AddVersion(true, true, null);
+				this.UpdateHistory(versionHistory);
 			}
 		}
 		if (this._versionHistory == null)
@@ -185,18 +185,18 @@ public class UpdateManager : State
 		{
 			return null;
 		}
-		string text = this.StoragePath + "/cachedversion.xml";
-		FileInfo fileInfo = new FileInfo(text);
+		string path = this.StoragePath + "/cachedversion.xml";
+		FileInfo fileInfo = new FileInfo(path);
 		if (fileInfo.Exists)
 		{
 			try
 			{
-				global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.LoadCachedVersionInfo() - loading cached version info: " + text, null);
-				result = (XmlTools.LoadXml(text, null, true) as XmlCachedVersionInfo);
+				global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.LoadCachedVersionInfo() - loading cached version info: " + path, null);
+				result = (XmlTools.LoadXml(path, null, true) as XmlCachedVersionInfo);
 			}
 			catch (Exception)
 			{
-				global::Utilities.AppGlobals.LogErrorCategory(LogCat.STREAMING, "UpdateManager.LoadCachedVersionInfo() - unable to read cached version file: " + text, null);
+				global::Utilities.AppGlobals.LogErrorCategory(LogCat.STREAMING, "UpdateManager.LoadCachedVersionInfo() - unable to read cached version file: " + path, null);
 			}
 		}
 		return result;
@@ -204,40 +204,40 @@ public class UpdateManager : State
 
 	private void SetCachedVersion(int versionNumber, bool safeMode)
 	{
-		if (this.real_cachedVersionInfo == null)
+		if (this.cachedVersionInfo == null)
 		{
-			this.real_cachedVersionInfo = new XmlCachedVersionInfo();
+			this.cachedVersionInfo = new XmlCachedVersionInfo();
 		}
-		this.real_cachedVersionInfo.Id = versionNumber;
-		this.real_cachedVersionInfo.SafeMode = safeMode;
-		this.real_cachedVersionInfo.BuildId = State.FetchOrCreate<ApplicationArguments>().BuildInfo.BuildId;
+		this.cachedVersionInfo.Id = versionNumber;
+		this.cachedVersionInfo.SafeMode = safeMode;
+		this.cachedVersionInfo.BuildId = State.FetchOrCreate<ApplicationArguments>().BuildInfo.BuildId;
 		// The directory is created before saving, so the first save on a fresh install succeeds.
 		DirectoryInfo directoryInfo = new DirectoryInfo(this.StoragePath);
 		if (!directoryInfo.Exists)
 		{
 			global::Utilities.AppGlobals.CreateDirectory(this.StoragePath);
 		}
-		string text = this.StoragePath + "/cachedversion.xml";
+		string path = this.StoragePath + "/cachedversion.xml";
 		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, string.Concat(new object[]
 		{
 			"UpdateManager.SetCachedVersion() - saving new cached version info, id: ",
-			this.real_cachedVersionInfo.Id,
+			this.cachedVersionInfo.Id,
 			" to: ",
-			text
+			path
 		}), null);
-		XmlTools.SaveXml(text, this.real_cachedVersionInfo);
+		XmlTools.SaveXml(path, this.cachedVersionInfo);
 	}
 
-	private void LoadHistoryFomFile(f.VersionHistory dataFile)
+	private void UpdateHistory(f.VersionHistory history)
 	{
-		this._versionHistory = dataFile;
-		int num = this.MarkBundlesAsUsed();
+		this._versionHistory = history;
+		int reachableVersion = this.MarkBundlesAsUsed();
 		// The cached version only moves forward here; a lower reachable version never downgrades
 		// it.
-		if (num > this.ClientVersion)
+		if (reachableVersion > this.ClientVersion)
 		{
-			this.SetCachedVersion(num, false);
+			this.SetCachedVersion(reachableVersion, false);
 		}
-		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateHistory() - maxReachableVersion: " + num, null);
+		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.UpdateHistory() - maxReachableVersion: " + reachableVersion, null);
 	}
 }

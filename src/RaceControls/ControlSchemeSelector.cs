@@ -63,8 +63,8 @@ namespace RaceControls
             controls.Add(new TiltSteeringControl("TiltAuto", true));
             controls.Add(new TiltSteeringControl("TiltMan", false));
             controls.Add(new DigitalSteeringControl("Digital"));
-            controls.Add(new CG("PadAuto", true));
-            controls.Add(new CG("PadMan", false));
+            controls.Add(new PadSteeringControl("PadAuto", true));
+            controls.Add(new PadSteeringControl("PadMan", false));
         }
         
         public void LoadSettings()

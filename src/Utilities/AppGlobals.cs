@@ -66,7 +66,7 @@ namespace Utilities
         private static bool forceEnabled = false;
 
         [CanBeNull]
-        private static DeviceInfo config;
+        private static DeviceInfo deviceInfo;
 
         [CanBeNull]
         private static XmlLocalSettingsDialogApp dialogSettings;
@@ -113,13 +113,9 @@ namespace Utilities
         /// <returns></returns>
         public static string DataDirectory()
         {
-            string path = null;
-            {
-                // The fallback is used only when persistentDataPath is null; an empty string is
-                // returned as it is.
-                path = Application.persistentDataPath ?? Application.temporaryCachePath;
-            }
-            return path;
+            // The fallback is used only when persistentDataPath is null; an empty string is
+            // returned as it is.
+            return Application.persistentDataPath ?? Application.temporaryCachePath;
         }
 
         /// <summary>
@@ -145,10 +141,10 @@ namespace Utilities
             return DialogSettings().GsGuiHide;
         }
 
-        public static DeviceInfo Config()
+        public static DeviceInfo GetDeviceInfo()
         {
             // Created lazily on first call and kept for the life of the process.
-            return config ?? (config = new DeviceInfo());
+            return deviceInfo ?? (deviceInfo = new DeviceInfo());
         }
 
         /// <summary>
@@ -987,8 +983,8 @@ namespace Utilities
 
         public static void traceError(LogCat logcat, string text, Exception exception, UnityEngine.Object unityObject = null)
         {
-            string y = prepareTraceMessage(logcat, text, exception);
-            Debug.LogError(y, unityObject);
+            string message = prepareTraceMessage(logcat, text, exception);
+            Debug.LogError(message, unityObject);
         }
 
         public static void TraceMessage(string text, UnityEngine.Object unityObject = null)
@@ -1000,8 +996,8 @@ namespace Utilities
         {
             if (isTrace())
             {
-                string s = prepareTraceMessage(logCat, text, null);
-                Debug.Log(s, unityObject);
+                string message = prepareTraceMessage(logCat, text, null);
+                Debug.Log(message, unityObject);
             }
         }
 
@@ -1126,7 +1122,7 @@ namespace Utilities
             }
         }
 
-        public static string ReadTextFile2(string path)
+        public static string ReadTextFile(string path)
         {
             return AppGlobals.ReadTextFileLogged(path, true);
         }
@@ -1348,7 +1344,7 @@ namespace Utilities
             try
             {
                 // FileMode.Create truncates, so no old tail is left behind a shorter write, as in
-                // WriteFile2.
+                // WriteFile.
                 stream = File.Open(file.FullName, FileMode.Create, FileAccess.Write);
 
                 stream.Write(data, 0, data.Length);
@@ -1366,7 +1362,7 @@ namespace Utilities
         /// Failures, including a null path or null data, are logged and swallowed, so the caller
         /// never sees an exception.
         /// </summary>
-        public static void WriteFile2(string path, byte[] data)
+        public static void WriteFile(string path, byte[] data)
         {
             try
             {
@@ -1439,21 +1435,21 @@ namespace Utilities
         /// </summary>
         private static string prepareTraceMessage(LogCat logCat, string text, Exception exception)
         {
-            var ex = new StringBuilder();
-            ex.Append(AppGlobals.RealtimeSinceStartup().ToString("000.000"));
-            ex.Append("|");
-            ex.Append(logCat.ToString());
-            ex.Append("|");
-            ex.Append(text);
-            ex.AppendLine();
+            var builder = new StringBuilder();
+            builder.Append(AppGlobals.RealtimeSinceStartup().ToString("000.000"));
+            builder.Append("|");
+            builder.Append(logCat.ToString());
+            builder.Append("|");
+            builder.Append(text);
+            builder.AppendLine();
 
             if (exception != null)
             {
-                ex.AppendLine(exception.Message);
-                ex.AppendLine(exception.StackTrace);
+                builder.AppendLine(exception.Message);
+                builder.AppendLine(exception.StackTrace);
             }
 
-            return ex.ToString();
+            return builder.ToString();
         }
 
         private static IEnumerable<string> CollectFiles(string directory, bool topDirectoryOnly)

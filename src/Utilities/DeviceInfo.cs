@@ -43,44 +43,44 @@ namespace Utilities
             if (Application.platform == RuntimePlatform.Android)
             {
                 string path = "/proc/cpuinfo";
-                string input = AppGlobals.ReadTextFile2(path);
+                string input = AppGlobals.ReadTextFile(path);
                 if (input == null)
                 {
                     AppGlobals.LogError("could not read cpu info.", null);
                 }
                 else
                 {
-                    string str3 = string.Empty;
-                    string str4 = string.Empty;
-                    string str5 = string.Empty;
-                    string str6 = string.Empty;
-                    string str7 = string.Empty;
-                    string[] strArray = input.Split(new char[] { '\n' });
+                    string implementer = string.Empty;
+                    string architecture = string.Empty;
+                    string variant = string.Empty;
+                    string part = string.Empty;
+                    string revision = string.Empty;
+                    string[] lines = input.Split(new char[] { '\n' });
                     // A field listed once per core keeps its last occurrence.
-                    foreach (string str8 in strArray)
+                    foreach (string line in lines)
                     {
-                        if (str8.StartsWith("CPU implementer"))
+                        if (line.StartsWith("CPU implementer"))
                         {
-                            str3 = ExtractValue(str8);
+                            implementer = ExtractValue(line);
                         }
-                        else if (str8.StartsWith("CPU architecture"))
+                        else if (line.StartsWith("CPU architecture"))
                         {
-                            str4 = ExtractValue(str8);
+                            architecture = ExtractValue(line);
                         }
-                        else if (str8.StartsWith("CPU variant"))
+                        else if (line.StartsWith("CPU variant"))
                         {
-                            str5 = ExtractValue(str8);
+                            variant = ExtractValue(line);
                         }
-                        else if (str8.StartsWith("CPU part"))
+                        else if (line.StartsWith("CPU part"))
                         {
-                            str6 = ExtractValue(str8);
+                            part = ExtractValue(line);
                         }
-                        else if (str8.StartsWith("CPU revision"))
+                        else if (line.StartsWith("CPU revision"))
                         {
-                            str7 = ExtractValue(str8);
+                            revision = ExtractValue(line);
                         }
                     }
-                    processorType = string.Concat(new object[] { str3, ";", str4, ";", str5, ";", str6, ";", str7 });
+                    processorType = string.Concat(new object[] { implementer, ";", architecture, ";", variant, ";", part, ";", revision });
                 }
             }
             return processorType;
@@ -91,21 +91,21 @@ namespace Utilities
         /// </summary>
         public static string GetCpuMaxFrequency()
         {
-            string str = string.Empty;
+            string frequency = string.Empty;
             if (Application.platform == RuntimePlatform.Android)
             {
                 string path = "/sys/devices/system/cpu/cpu0/cpufreq/cpuinfo_max_freq";
-                string input = AppGlobals.ReadTextFile2(path);
+                string input = AppGlobals.ReadTextFile(path);
                 if (input == null)
                 {
                     AppGlobals.LogError("could not read cpu frequency.", null);
                 }
                 else
                 {
-                    str = input;
+                    frequency = input;
                 }
             }
-            return str;
+            return frequency;
         }
 
         /// <summary>
@@ -113,21 +113,21 @@ namespace Utilities
         /// </summary>
         public static string GetCpuCurrentFrequency()
         {
-            string str = string.Empty;
+            string frequency = string.Empty;
             if (Application.platform == RuntimePlatform.Android)
             {
                 string path = "/sys/devices/system/cpu/cpu0/cpufreq/scaling_cur_freq";
-                string input = AppGlobals.ReadTextFile2(path);
+                string input = AppGlobals.ReadTextFile(path);
                 if (input == null)
                 {
                     AppGlobals.LogError("could not read current cpu frequency.", null);
                 }
                 else
                 {
-                    str = input;
+                    frequency = input;
                 }
             }
-            return str;
+            return frequency;
         }
 
         /// <summary>
@@ -138,8 +138,8 @@ namespace Utilities
             float result = -1f;
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                string str = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-                float.TryParse(str.Split('.')[0], out result);
+                string version = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
+                float.TryParse(version.Split('.')[0], out result);
             }
             return result;
         }
@@ -150,10 +150,10 @@ namespace Utilities
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
                 // A non-empty "platform" preference overrides SystemInfo.deviceModel.
-                string str2 = PlayerPrefs.GetString("platform");
-                if (!string.IsNullOrEmpty(str2))
+                string platform = PlayerPrefs.GetString("platform");
+                if (!string.IsNullOrEmpty(platform))
                 {
-                    deviceModel = str2;
+                    deviceModel = platform;
                 }
             }
             return deviceModel;
@@ -161,26 +161,26 @@ namespace Utilities
 
         private string BuildFingerprint()
         {
-            int num;
-            string str = string.Empty;
+            int index;
+            string macAddress = string.Empty;
             // Entries are joined with '/' into the MAC field. A null array leaves that field
             // empty.
-            string[] strArray = VibrationService.b();
-            if (strArray != null)
+            string[] macAddresses = VibrationService.b();
+            if (macAddresses != null)
             {
-                for (num = 0; num < strArray.Length; num++)
+                for (index = 0; index < macAddresses.Length; index++)
                 {
-                    str = str + strArray[num];
-                    if (num < (strArray.Length - 1))
+                    macAddress = macAddress + macAddresses[index];
+                    if (index < (macAddresses.Length - 1))
                     {
-                        str = str + "/";
+                        macAddress = macAddress + "/";
                     }
                 }
             }
             // The "U1" prefix and the field order are part of the output. Changing either gives a
             // new fingerprint, and on desktop a new device key.
-            string s = string.Concat(new object[] { "U1&MODEL=", GetDeviceModel(), "&OS=", SystemInfo.operatingSystem, "&CPU=", GetCpuInfo(), "&CPU_COUNT=", SystemInfo.processorCount, "&CPU_FREQ=", GetCpuMaxFrequency(), "&SYS_MEM=", SystemInfo.systemMemorySize, "&VIDEO_MEMSIZE=", SystemInfo.graphicsMemorySize, "&VIDEO=", SystemInfo.graphicsDeviceName, "&GFX_VENDOR=", SystemInfo.graphicsDeviceVendor, "&GFX_DEVICEID=", SystemInfo.graphicsDeviceID, "&GFX_VENDORID=", SystemInfo.graphicsDeviceVendorID, "&GFX_APIVERSION=", SystemInfo.graphicsDeviceVersion, "&GFX_SHADERVERSION=", SystemInfo.graphicsShaderLevel, "&GFX_CAP_SHADOWS=", SystemInfo.supportsShadows, "&GFX_CAP_RENDERTEX=", SystemInfo.supportsRenderTextures, "&GFX_CAP_IMAGEFX=", SystemInfo.supportsImageEffects, "&MAC=", str, "&DEVICE=", SystemInfo.deviceUniqueIdentifier });
-            return Convert.ToBase64String(Encoding.UTF8.GetBytes(s));
+            string description = string.Concat(new object[] { "U1&MODEL=", GetDeviceModel(), "&OS=", SystemInfo.operatingSystem, "&CPU=", GetCpuInfo(), "&CPU_COUNT=", SystemInfo.processorCount, "&CPU_FREQ=", GetCpuMaxFrequency(), "&SYS_MEM=", SystemInfo.systemMemorySize, "&VIDEO_MEMSIZE=", SystemInfo.graphicsMemorySize, "&VIDEO=", SystemInfo.graphicsDeviceName, "&GFX_VENDOR=", SystemInfo.graphicsDeviceVendor, "&GFX_DEVICEID=", SystemInfo.graphicsDeviceID, "&GFX_VENDORID=", SystemInfo.graphicsDeviceVendorID, "&GFX_APIVERSION=", SystemInfo.graphicsDeviceVersion, "&GFX_SHADERVERSION=", SystemInfo.graphicsShaderLevel, "&GFX_CAP_SHADOWS=", SystemInfo.supportsShadows, "&GFX_CAP_RENDERTEX=", SystemInfo.supportsRenderTextures, "&GFX_CAP_IMAGEFX=", SystemInfo.supportsImageEffects, "&MAC=", macAddress, "&DEVICE=", SystemInfo.deviceUniqueIdentifier });
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(description));
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace a
 		/// <summary>
 		/// The totals over all sessions, kept in the profile's "stats" dictionary.
 		/// </summary>
-		public SessionStatistics B()
+		public SessionStatistics GetTotals()
 		{
 			return new SessionStatistics(((XmlGameProfile)State.FetchOrCreate<ProfileManager>().CurrentProfile).Stats);
 		}

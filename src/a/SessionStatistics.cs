@@ -13,37 +13,37 @@ namespace a
 			this.stats = stats;
 		}
 
-		public int e()
+		public int GetPlayTime()
 		{
 			return this.stats.Get("playtime");
 		}
 
-		public int a()
+		public int GetDistance()
 		{
 			return this.stats.Get("distance");
 		}
 
-		public int F()
+		public int GetStarts()
 		{
 			return this.stats.Get("starts");
 		}
 
-		public int C()
+		public int GetFinishes()
 		{
 			return this.stats.Get("finished");
 		}
 
-		public int A()
+		public int GetCrashes()
 		{
 			return this.stats.Get("crashes");
 		}
 
-		public int E()
+		public int GetMaxJump()
 		{
 			return this.stats.Get("maxjump");
 		}
 
-		public int f()
+		public int GetTopSpeed()
 		{
 			return this.stats.Get("topSpd");
 		}

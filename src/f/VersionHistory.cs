@@ -40,16 +40,16 @@ namespace f
 		/// <summary>
 		/// Adds a version after the newest one (the first one: 1), without bundles.
 		/// </summary>
-		public void A(bool mainBundleChanged, bool mandatory, XmlAppServer[] servers)
+		public void AddVersion(bool mainBundleChanged, bool mandatory, XmlAppServer[] servers)
 		{
-			XmlVersion latest = this.A();
+			XmlVersion latest = this.GetLatestVersion();
 			this.versions.Add(new XmlVersion((latest != null) ? latest.Id + 1 : 1, mainBundleChanged, mandatory, servers));
 		}
 
 		/// <summary>
 		/// The newest version, or null.
 		/// </summary>
-		public XmlVersion A()
+		public XmlVersion GetLatestVersion()
 		{
 			return this.versions.OrderByDescending(version => version.Id).FirstOrDefault();
 		}
@@ -57,7 +57,7 @@ namespace f
 		/// <summary>
 		/// The newest version that changed the main bundle (from it on a newer client is needed), or 0.
 		/// </summary>
-		public int a()
+		public int GetLatestMainBundleVersion()
 		{
 			XmlVersion version = this.versions.Where(candidate => candidate.MainBundleChanged).OrderByDescending(candidate => candidate.Id).FirstOrDefault();
 			return (version != null) ? version.Id : 0;
@@ -66,7 +66,7 @@ namespace f
 		/// <summary>
 		/// The names of the bundles that version lists.
 		/// </summary>
-		public IEnumerable<string> A(int versionId)
+		public IEnumerable<string> GetBundleNames(int versionId)
 		{
 			XmlVersion version = this.versions.Find(candidate => candidate.Id == versionId);
 			if (version == null || version.BundleList == null)
@@ -80,7 +80,7 @@ namespace f
 		/// The bundle as the newest version up to maxVersion lists it, or null; foundVersion is that
 		/// version (0 when none).
 		/// </summary>
-		public XmlBundle A(string bundleName, int maxVersion, out int foundVersion)
+		public XmlBundle FindBundle(string bundleName, int maxVersion, out int foundVersion)
 		{
 			foreach (XmlVersion version in this.versions.Where(candidate => candidate.Id <= maxVersion).OrderByDescending(candidate => candidate.Id))
 			{

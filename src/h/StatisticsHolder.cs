@@ -7,7 +7,7 @@ namespace h
 	{
 		private static readonly a.PlayStatistics statistics = new a.PlayStatistics();
 
-		public static object B()
+		public static object GetStatistics()
 		{
 			return statistics;
 		}

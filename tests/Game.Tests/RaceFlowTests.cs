@@ -201,10 +201,10 @@ public class RaceFlowTests
 
             EngineHost.Press("Back");
             host.Reach<StateGameRaceStartMenu>(5);
-            a.SessionStatistics stats = new a.PlayStatistics().B();
-            Assert.Equal(1, stats.F());
-            Assert.Equal(1, stats.C());
-            Assert.True(stats.a() >= 470 && stats.f() > 15000, stats.a() + " m, " + stats.f());
+            a.SessionStatistics stats = new a.PlayStatistics().GetTotals();
+            Assert.Equal(1, stats.GetStarts());
+            Assert.Equal(1, stats.GetFinishes());
+            Assert.True(stats.GetDistance() >= 470 && stats.GetTopSpeed() > 15000, stats.GetDistance() + " m, " + stats.GetTopSpeed());
             Assert.Contains("stats", File.ReadAllText(Path.Combine(host.Save, "Profiles.xml")));
         }
     }

@@ -8,11 +8,11 @@ namespace h
 	/// centre (full lock at a quarter screen width); the right half is the throttle, one button
 	/// (brake) with auto or brake/tuck halves without.
 	/// </summary>
-	public class CG : ControlScheme
+	public class PadSteeringControl : ControlScheme
 	{
 		private readonly Rect pad;
 
-		public CG(string controlKey, bool auto) : base(controlKey, auto ? "PA" : "PM", auto)
+		public PadSteeringControl(string controlKey, bool auto) : base(controlKey, auto ? "PA" : "PM", auto)
 		{
 			float half = Screen.width * 0.5f;
 			this.pad = new Rect(0f, 0f, half, this.touchRange);
