@@ -26,9 +26,9 @@ public class MagicGame : MagicApplication
         State.FetchOrCreate<ModePlay>().GotoModeMenuAction = new Action(this.GotoModeMenu);
     }
 
-    public override void HandleEvent(object obj, ref bool flag)
+    public override void HandleEvent(object eventData, ref bool handled)
     {
-        base.HandleEvent(obj, ref flag);
+        base.HandleEvent(eventData, ref handled);
     }
 
     public override void UpdateOrdered()
@@ -62,8 +62,7 @@ public class MagicGame : MagicApplication
     {
         UnityEngine.AudioListener.volume = this.GetSoundVolume("VOLUME");
         SoundGroupManager soundGroup = State.FetchOrCreate<SoundGroupManager>();
-        float value = this.GetSoundVolume(SoundGroupManager.SoundGroup.AMBIENCE.ToString());
-        soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.AMBIENCE, value);
+        soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.AMBIENCE, this.GetSoundVolume(SoundGroupManager.SoundGroup.AMBIENCE.ToString()));
         soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.MUSIC, this.GetSoundVolume(SoundGroupManager.SoundGroup.MUSIC.ToString()));
         soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.PLAYER, this.GetSoundVolume(SoundGroupManager.SoundGroup.PLAYER.ToString()));
         soundGroup.SetGroupVolume(SoundGroupManager.SoundGroup.STARTBEEP, this.GetSoundVolume(SoundGroupManager.SoundGroup.STARTBEEP.ToString()));

@@ -21,12 +21,12 @@ public class XmlAppSceneImport
     {
         string resourcePath = GetResourcePath();
 
-        int num = resourcePath.LastIndexOf('/');
-        if (num < 0)
+        int slashIndex = resourcePath.LastIndexOf('/');
+        if (slashIndex < 0)
         {
             return resourcePath;
         }
-        return resourcePath.Substring(num + 1);
+        return resourcePath.Substring(slashIndex + 1);
     }
 
     /// <summary>

@@ -58,21 +58,21 @@ public class XmlBundle
     {
         // The element is created by the given document but not appended; the caller places it.
         var xmlElement = document.CreateElement("Bundle");
-        var xmlAttribute = document.CreateAttribute("Id");
-        xmlAttribute.Value = Id;
-        xmlElement.Attributes.Append(xmlAttribute);
-        var xmlAttribute2 = document.CreateAttribute("UrlLive");
-        xmlAttribute2.Value = UrlLive;
-        xmlElement.Attributes.Append(xmlAttribute2);
-        var xmlAttribute3 = document.CreateAttribute("UrlTest");
-        xmlAttribute3.Value = UrlTest;
-        xmlElement.Attributes.Append(xmlAttribute3);
-        var xmlAttribute4 = document.CreateAttribute("MD5");
-        xmlAttribute4.Value = Md5;
-        xmlElement.Attributes.Append(xmlAttribute4);
-        var xmlAttribute5 = document.CreateAttribute("Size");
-        xmlAttribute5.Value = Size.ToString();
-        xmlElement.Attributes.Append(xmlAttribute5);
+        var idAttribute = document.CreateAttribute("Id");
+        idAttribute.Value = Id;
+        xmlElement.Attributes.Append(idAttribute);
+        var urlLiveAttribute = document.CreateAttribute("UrlLive");
+        urlLiveAttribute.Value = UrlLive;
+        xmlElement.Attributes.Append(urlLiveAttribute);
+        var urlTestAttribute = document.CreateAttribute("UrlTest");
+        urlTestAttribute.Value = UrlTest;
+        xmlElement.Attributes.Append(urlTestAttribute);
+        var md5Attribute = document.CreateAttribute("MD5");
+        md5Attribute.Value = Md5;
+        xmlElement.Attributes.Append(md5Attribute);
+        var sizeAttribute = document.CreateAttribute("Size");
+        sizeAttribute.Value = Size.ToString();
+        xmlElement.Attributes.Append(sizeAttribute);
         return xmlElement;
     }
 }

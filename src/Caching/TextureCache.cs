@@ -36,7 +36,7 @@ namespace Caching
 			return entry;
 		}
 
-		public void Update(float keepUntil, float dropAfter = 1f)
+		public void Update(float keepUntil, float dropAfter = DefaultDropAfter)
 		{
 			// Runs at most once per distinct keepUntil value that exceeds the last one, and never
 			// runs on an empty cache.
@@ -45,27 +45,27 @@ namespace Caching
 				return;
 			}
 			this.lastUpdate = keepUntil;
-			IEnumerable<KeyValuePair<string, CacheEntry>> source = from x in this.entries
+			IEnumerable<KeyValuePair<string, CacheEntry>> expired = from x in this.entries
 			where !x.Value.Update(dropAfter, x.Key)
 			select x;
 			// Keys are copied into a list first because removing from the dictionary while
 			// enumerating it would throw.
-			List<string> list = source.Select((KeyValuePair<string, CacheEntry> x) => x.Key).ToList<string>();
-			foreach (string text in list)
+			List<string> expiredKeys = expired.Select((KeyValuePair<string, CacheEntry> x) => x.Key).ToList<string>();
+			foreach (string key in expiredKeys)
 			{
-				CacheEntry entry = this.entries[text];
+				CacheEntry entry = this.entries[key];
 				// Textures are destroyed here; callers must not keep using an expired entry's
 				// texture.
 				UnityEngine.Object.Destroy(entry.Texture);
-				this.entries.Remove(text);
+				this.entries.Remove(key);
 			}
 		}
 
 		public void DestroyAll()
 		{
-			foreach (KeyValuePair<string, CacheEntry> keyValuePair in this.entries)
+			foreach (KeyValuePair<string, CacheEntry> entry in this.entries)
 			{
-				UnityEngine.Object.Destroy(keyValuePair.Value.Texture);
+				UnityEngine.Object.Destroy(entry.Value.Texture);
 			}
 			this.entries.Clear();
 		}

@@ -70,12 +70,11 @@ namespace Nullables
 		public T? GetNullable()
 		{
 			T? result = null;
-			T? result2 = result;
 			if (boxedValue != null)
 			{
-				result2 = new T?((T)((object)boxedValue));
+				result = new T?((T)boxedValue);
 			}
-			return result2;
+			return result;
 		}
 		
 		public void SetNullable(T? value)
@@ -89,7 +88,7 @@ namespace Nullables
 		/// </summary>
 		public T GetValue()
 		{
-			return (T)((object)boxedValue);
+			return (T)boxedValue;
 		}
 		
 		public void SetValue(T value)
@@ -160,7 +159,7 @@ namespace Nullables
 		{
 			if (HasValue())
 			{
-				return (T)((object)this.boxedValue);
+				return (T)this.boxedValue;
 			}
 			return default(T);
 		}
