@@ -9,7 +9,7 @@ public class DecalBuilder
 	/// <summary>
 	/// The number of vertices.
 	/// </summary>
-	public int afT;
+	public int VertexCount;
 
 	public readonly List<Vector3> Vertices = new List<Vector3>();
 	public readonly List<Color32> Colors = new List<Color32>();
@@ -25,7 +25,7 @@ public class DecalBuilder
 	/// <summary>
 	/// Adds a triangle.
 	/// </summary>
-	public void A(int a, int b, int c)
+	public void AddTriangle(int a, int b, int c)
 	{
 		Triangles.Add(a);
 		Triangles.Add(b);
@@ -35,18 +35,18 @@ public class DecalBuilder
 	/// <summary>
 	/// Adds a vertex.
 	/// </summary>
-	public void A(Vector3 position, Vector3? normal, Color32? color, Vector2? uv, Vector4? tangent)
+	public void AddVertex(Vector3 position, Vector3? normal, Color32? color, Vector2? uv, Vector4? tangent)
 	{
 		Vertices.Add(position);
 		Colors.Add(color ?? new Color32(255, 255, 255, 255));
 		Uvs.Add(uv ?? Vector2.zero);
-		afT = Vertices.Count;
+		VertexCount = Vertices.Count;
 	}
 
 	/// <summary>
 	/// Moves a vertex (and recolours it, when a colour is given).
 	/// </summary>
-	public void A(int index, Vector3 position, Color32? color, Vector2? uv)
+	public void SetVertex(int index, Vector3 position, Color32? color, Vector2? uv)
 	{
 		Vertices[index] = position;
 		if (color.HasValue)
@@ -62,15 +62,15 @@ public class DecalBuilder
 	/// <summary>
 	/// Adds a copy of another decal's vertex.
 	/// </summary>
-	public void A(DecalBuilder other, int index)
+	public void AddVertexOf(DecalBuilder other, int index)
 	{
-		A(other.Vertices[index], null, other.Colors[index], other.Uvs[index], null);
+		AddVertex(other.Vertices[index], null, other.Colors[index], other.Uvs[index], null);
 	}
 
 	/// <summary>
 	/// Recolours a vertex.
 	/// </summary>
-	public void A(int index, Color32 color)
+	public void SetVertexColor(int index, Color32 color)
 	{
 		Colors[index] = color;
 	}

@@ -8,7 +8,7 @@ public class DecalMesh : MonoBehaviour
 {
 	public readonly List<DecalBuilder> Decals = new List<DecalBuilder>();
 
-	public void A(DecalBuilder decal)
+	public void AddDecal(DecalBuilder decal)
 	{
 		if (!Decals.Contains(decal))
 		{
@@ -16,7 +16,7 @@ public class DecalMesh : MonoBehaviour
 		}
 	}
 
-	public void a(DecalBuilder decal)
+	public void RemoveDecal(DecalBuilder decal)
 	{
 		Decals.Remove(decal);
 	}

@@ -11,7 +11,7 @@ public class DecalStripe : DecalBuilder
 	/// <summary>
 	/// Locked: kept when the line is reset.
 	/// </summary>
-	public bool afu;
+	public bool Locked;
 
 	private readonly int stripeLength;
 	private readonly float minSegmentLength;
@@ -27,38 +27,38 @@ public class DecalStripe : DecalBuilder
 	/// <summary>
 	/// Full: no more pairs fit.
 	/// </summary>
-	public bool A()
+	public bool IsFull()
 	{
-		return afT >= stripeLength * 2;
+		return VertexCount >= stripeLength * 2;
 	}
 
 	public void Update(Vector3 start, Vector3 end, Vector3? normal)
 	{
-		if (afT >= 4)
+		if (VertexCount >= 4)
 		{
-			Vector3 last = (Vertices[afT - 4] + Vertices[afT - 3]) * 0.5f;
+			Vector3 last = (Vertices[VertexCount - 4] + Vertices[VertexCount - 3]) * 0.5f;
 			if (Vector3.Distance(last, (start + end) * 0.5f) < minSegmentLength)
 			{
-				A(afT - 2, start, null, null);
-				A(afT - 1, end, null, null);
+				SetVertex(VertexCount - 2, start, null, null);
+				SetVertex(VertexCount - 1, end, null, null);
 				return;
 			}
 		}
-		if (A())
+		if (IsFull())
 		{
 			return;
 		}
-		A(start, null, null, new Vector2(0f, afT / 2), null);
-		A(end, null, null, new Vector2(1f, afT / 2), null);
-		if (afT >= 4)
+		AddVertex(start, null, null, new Vector2(0f, VertexCount / 2), null);
+		AddVertex(end, null, null, new Vector2(1f, VertexCount / 2), null);
+		if (VertexCount >= 4)
 		{
-			int a = afT - 4, b = afT - 3, c = afT - 2, d = afT - 1;
-			A(a, c, b);
-			A(b, c, d);
+			int a = VertexCount - 4, b = VertexCount - 3, c = VertexCount - 2, d = VertexCount - 1;
+			AddTriangle(a, c, b);
+			AddTriangle(b, c, d);
 			if (doubleSided)
 			{
-				A(a, b, c);
-				A(b, d, c);
+				AddTriangle(a, b, c);
+				AddTriangle(b, d, c);
 			}
 		}
 	}

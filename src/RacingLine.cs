@@ -25,10 +25,10 @@ public class RacingLine : MonoBehaviour
 		bool doubleSided = true;
 		bool incremental = false;
 		DecalStripe decalStripe = new DecalStripe(stripeLength, size, this.LineWidth, lineWidth, maxSegmentLength, minSegmentLength, uvScale, continued, terrain, doubleSided, incremental, false, false);
-		decalStripe.afu = locked;
+		decalStripe.Locked = locked;
 		DecalStripe stripe = decalStripe;
 		this.stripes.Add(stripe);
-		this.decalMesh.A(stripe);
+		this.decalMesh.AddDecal(stripe);
 	}
 
 	public void OnDestroy()
@@ -57,9 +57,9 @@ public class RacingLine : MonoBehaviour
 			{
 				// The list is cleared either way, so locked stripes stay in the mesh but are no
 				// longer tracked here.
-				if (!stripe.afu || resetLocked)
+				if (!stripe.Locked || resetLocked)
 				{
-					this.decalMesh.a(stripe);
+					this.decalMesh.RemoveDecal(stripe);
 				}
 			}
 		}
@@ -117,21 +117,21 @@ public class RacingLine : MonoBehaviour
 		{
 			this.AddStripe(false, false);
 		}
-		else if (this.stripes[this.stripes.Count - 1].A())
+		else if (this.stripes[this.stripes.Count - 1].IsFull())
 		{
-			this.AddStripe(this.stripes[this.stripes.Count - 1].afu, true);
+			this.AddStripe(this.stripes[this.stripes.Count - 1].Locked, true);
 			DecalBuilder previous = this.stripes[this.stripes.Count - 2];
 			DecalBuilder current = this.stripes[this.stripes.Count - 1];
-			current.A(previous, previous.afT - 2);
-			current.A(previous, previous.afT - 1);
+			current.AddVertexOf(previous, previous.VertexCount - 2);
+			current.AddVertexOf(previous, previous.VertexCount - 1);
 		}
 		DecalStripe last = this.stripes[this.stripes.Count - 1];
 		last.Update(start, end, default(Vector3?));
 		Color32 color = this.LineColor;
 		// Only the two newest vertices are coloured, so a colour change affects only new parts of
 		// the line.
-		last.A(last.afT - 2, color);
-		last.A(last.afT - 1, color);
+		last.SetVertexColor(last.VertexCount - 2, color);
+		last.SetVertexColor(last.VertexCount - 1, color);
 	}
 
 	public Color LineColor = new Color(1f, 0f, 0f, 0.5f);

@@ -57,17 +57,17 @@ public class ShadowBlobCaster : MonoBehaviour
 		}
 		Ray ray = new Ray(this.Source.position, new Vector3(0f, -1f, 0f));
 		RaycastHit hitInfo = default(RaycastHit);
-		bool flag = false;
+		bool hit = false;
 		for (int i = 0; i < this.colliders.Count; i++)
 		{
 			// Only the first collider hit is used, in list order, not the nearest one. Rays longer
 			// than 100 units miss.
-			if (!flag)
+			if (!hit)
 			{
-				flag |= this.colliders[i].Raycast(ray, out hitInfo, 100f);
+				hit |= this.colliders[i].Raycast(ray, out hitInfo, 100f);
 			}
 		}
-		if (flag)
+		if (hit)
 		{
 			this.PlaceBlob(hitInfo.point, hitInfo.normal, hitInfo.distance);
 		}
@@ -81,7 +81,7 @@ public class ShadowBlobCaster : MonoBehaviour
 		}
 		// The quad is removed from the shared mesh and the mesh is forgotten. OnEnable then creates
 		// a new builder, which PlaceBlob adds once it has found the mesh again.
-		this.decalMesh.a(this.builder);
+		this.decalMesh.RemoveDecal(this.builder);
 		this.builder = null;
 		this.decalMesh = null;
 	}
@@ -97,11 +97,8 @@ public class ShadowBlobCaster : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 point;
-		Vector3 normal;
-		Vector3D samplePoint = this.pointAnchor.A((double)alpha);
-		point = samplePoint.ToVector3();
-		normal = this.normalAnchor.A((double)alpha).ToVector3();
+		Vector3 point = this.pointAnchor.A(alpha).ToVector3();
+		Vector3 normal = this.normalAnchor.A(alpha).ToVector3();
 		float distance = Mathf.Lerp(this.previousDistance, this.distance, alpha);
 		this.PlaceBlob(point, normal, distance);
 	}
@@ -131,12 +128,12 @@ public class ShadowBlobCaster : MonoBehaviour
 		}
 		this.builder = new DecalBuilder(4, 2, false, true, true, false);
 		// These two triangles make a unit quad spanning -1..1 in x and z, with UVs over 0..1.
-		this.builder.A(1, 0, 2);
-		this.builder.A(2, 3, 0);
-		this.builder.A(new Vector3(-1f, 0f, -1f), default(Vector3?), new Color32?(new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue)), new Vector2?(new Vector2(0f, 0f)), default(Vector4?));
-		this.builder.A(new Vector3(1f, 0f, -1f), default(Vector3?), new Color32?(new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue)), new Vector2?(new Vector2(1f, 0f)), default(Vector4?));
-		this.builder.A(new Vector3(1f, 0f, 1f), default(Vector3?), new Color32?(new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue)), new Vector2?(new Vector2(1f, 1f)), default(Vector4?));
-		this.builder.A(new Vector3(-1f, 0f, 1f), default(Vector3?), new Color32?(new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue)), new Vector2?(new Vector2(0f, 1f)), default(Vector4?));
+		this.builder.AddTriangle(1, 0, 2);
+		this.builder.AddTriangle(2, 3, 0);
+		this.builder.AddVertex(new Vector3(-1f, 0f, -1f), null, new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue), new Vector2(0f, 0f), null);
+		this.builder.AddVertex(new Vector3(1f, 0f, -1f), null, new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue), new Vector2(1f, 0f), null);
+		this.builder.AddVertex(new Vector3(1f, 0f, 1f), null, new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue), new Vector2(1f, 1f), null);
+		this.builder.AddVertex(new Vector3(-1f, 0f, 1f), null, new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue), new Vector2(0f, 1f), null);
 	}
 
 	private void PlaceBlob(Vector3 point, Vector3 normal, float distance)
@@ -151,7 +148,7 @@ public class ShadowBlobCaster : MonoBehaviour
 		// yaw.
 		Quaternion rotation = Quaternion.AngleAxis(this.Source.rotation.eulerAngles.y, normal) * Quaternion.FromToRotation(new Vector3(0f, 1f, 0f), normal);
 		// The blob is raised by 0.1 above the hit point so it sits above the ground surface.
-		Vector3 vector = point + new Vector3(0f, 0.1f, 0f);
+		Vector3 center = point + new Vector3(0f, 0.1f, 0f);
 		// Size shrinks with height. With the defaults, a distance of 0.5 gives a scale of 1, and
 		// 5.5 gives 0.5. Beyond 10.5 the Lerp clamps the scale to 0.
 		float scale = Mathf.Lerp(1f, 0f, (distance - this.DistanceMin) / this.DistanceMax);
@@ -175,7 +172,7 @@ public class ShadowBlobCaster : MonoBehaviour
 			}
 			if (this.decalMesh != null)
 			{
-				this.decalMesh.A(this.builder);
+				this.decalMesh.AddDecal(this.builder);
 				// The material is copied so that setting its colour to white leaves the source
 				// material unchanged. The tint comes from vertex colours instead.
 				this.decalMesh.GetComponent<Renderer>().material = new Material(this.blobRenderer.sharedMaterial);
@@ -186,11 +183,11 @@ public class ShadowBlobCaster : MonoBehaviour
 				AppGlobals.TraceWarningMessage("Could not find 'ShadowBlobs (DecalMesh)'", null);
 			}
 		}
-		Color32 color = (Color32)this.blobRenderer.sharedMaterial.GetColor("_Color");
-		this.builder.A(0, vector + rotation * (new Vector3(-1f, 0f, -1f) * scale), color, default(Vector2?));
-		this.builder.A(1, vector + rotation * (new Vector3(1f, 0f, -1f) * scale), color, default(Vector2?));
-		this.builder.A(2, vector + rotation * (new Vector3(1f, 0f, 1f) * scale), color, default(Vector2?));
-		this.builder.A(3, vector + rotation * (new Vector3(-1f, 0f, 1f) * scale), color, default(Vector2?));
+		Color32 color = this.blobRenderer.sharedMaterial.GetColor("_Color");
+		this.builder.SetVertex(0, center + rotation * (new Vector3(-1f, 0f, -1f) * scale), color, null);
+		this.builder.SetVertex(1, center + rotation * (new Vector3(1f, 0f, -1f) * scale), color, null);
+		this.builder.SetVertex(2, center + rotation * (new Vector3(1f, 0f, 1f) * scale), color, null);
+		this.builder.SetVertex(3, center + rotation * (new Vector3(-1f, 0f, 1f) * scale), color, null);
 	}
 
 	public float DistanceMax = 10f;

@@ -329,7 +329,7 @@ public class RaceTests
             Vector3 blobCentre = (blob[0] + blob[2]) * 0.5f;
             Assert.InRange(Vector3.Distance(blobCentre, skier), 0f, 1f);
             DecalBuilder line = ((DecalMesh)GameObject.Find("RacingLines (DecalMesh)").GetComponent(typeof(DecalMesh))).Decals.Last();
-            Assert.InRange(Vector3.Distance(line.Vertices[line.afT - 1], skier), 0f, 1.5f);
+            Assert.InRange(Vector3.Distance(line.Vertices[line.VertexCount - 1], skier), 0f, 1.5f);
             Assert.Contains(line.Vertices, v => v.z < skier.z - 10f);
             // A caster switched off and on again (a skier hidden and shown) lays its blob again.
             int blobCount = blobs.Decals.Count;
