@@ -57,7 +57,7 @@ public class LevelOfDetail : MonoBehaviour
         int index = 0;
         foreach (Transform root in this.LodRoot)
         {
-            foreach (Renderer renderer in B(root))
+            foreach (Renderer renderer in GetLevelRenderers(root))
             {
                 renderer.enabled = index == level;
             }
@@ -68,7 +68,7 @@ public class LevelOfDetail : MonoBehaviour
     /// <summary>
     /// Applies the level now.
     /// </summary>
-    public void a()
+    public void ApplyLevel()
     {
         this.Refresh();
     }
@@ -76,7 +76,7 @@ public class LevelOfDetail : MonoBehaviour
     /// <summary>
     /// The renderers of one level.
     /// </summary>
-    public static IEnumerable<Renderer> B(Transform root)
+    public static IEnumerable<Renderer> GetLevelRenderers(Transform root)
     {
         return root.GetComponentsInChildren<Renderer>();
     }

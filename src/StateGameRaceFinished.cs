@@ -226,7 +226,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 		// Replay data counts as ready once the win flag is clear; after that a set flag ends the
 		// pending command at once.
-		if (!Splines.GameStateFlags.B())
+		if (!Splines.GameStateFlags.PointerHeld())
 		{
 			this.replayDataReady = true;
 		}

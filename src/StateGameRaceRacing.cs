@@ -463,7 +463,7 @@ public class StateGameRaceRacing : State
 
         // The race can only start after input has once been released, so a held button from the
         // menu does not start it.
-        if (!wasInputReleased && !global::Splines.GameStateFlags.B())
+        if (!wasInputReleased && !global::Splines.GameStateFlags.PointerHeld())
         {
             wasInputReleased = true;
         }
@@ -733,7 +733,7 @@ public class StateGameRaceRacing : State
     protected void Vibrate()
     {
         if (userConfig.Vibration)
-            global::Splines.VibrationService.c();
+            global::Splines.VibrationService.Vibrate();
     }
 
     /// <summary>
@@ -790,7 +790,7 @@ public class StateGameRaceRacing : State
     /// <returns></returns>
     protected virtual bool IsRaceReady()
     {
-        return wasInputReleased && global::Splines.GameStateFlags.B() && !Input.GetKey(KeyCode.Escape);
+        return wasInputReleased && global::Splines.GameStateFlags.PointerHeld() && !Input.GetKey(KeyCode.Escape);
     }
 
     /// <summary>

@@ -615,7 +615,7 @@ namespace Cameras
 			GameObject meshesRoot = skier.Setup.MeshesRoot.gameObject;
 			LevelOfDetail lod = meshesRoot.GetComponent<LevelOfDetail>();
 			lod.enabled = !firstPerson;
-			lod.a();
+			lod.ApplyLevel();
 
 			foreach (Renderer hiddenRenderer in skier.Setup.RenderersToDisableForFirstPersonMode)
 			{
@@ -624,11 +624,11 @@ namespace Cameras
 
 			if (firstPerson)
 			{
-				// LOD renderers are forced off after lod.a(), so the LOD pass cannot turn them
+				// LOD renderers are forced off after lod.ApplyLevel(), so the LOD pass cannot turn them
 				// back on.
 				foreach (Transform lodRoot in lod.LodRoot)
 				{
-					foreach (Renderer lodRenderer in LevelOfDetail.B(lodRoot))
+					foreach (Renderer lodRenderer in LevelOfDetail.GetLevelRenderers(lodRoot))
 					{
 						lodRenderer.enabled = false;
 					}

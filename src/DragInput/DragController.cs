@@ -127,9 +127,9 @@ namespace DragInput
             {
                 return;
             }
-            // Updates stay off until GameStateFlags.B() first reads false. After that the flag is
+            // Updates stay off until GameStateFlags.PointerHeld() first reads false. After that the flag is
             // not checked again.
-            if (!this.isStarted && !Splines.GameStateFlags.B())
+            if (!this.isStarted && !Splines.GameStateFlags.PointerHeld())
             {
                 this.isStarted = true;
             }

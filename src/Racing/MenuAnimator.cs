@@ -135,7 +135,7 @@ namespace Racing
             }
             if ((this.targetOpen == true) || (this.progress == 1f))
             {
-                if (Splines.GameStateFlags.E() && !this.canvas.IsClicked && !this.toggleButton.IsClicked)
+                if (Splines.GameStateFlags.PointerPressed() && !this.canvas.IsClicked && !this.toggleButton.IsClicked)
                 {
                     this.ToggleTarget();
                 }

@@ -10,7 +10,7 @@ namespace Splines
 		/// <summary>
 		/// True in the frame the pointer or a touch went down.
 		/// </summary>
-		public static bool E()
+		public static bool PointerPressed()
 		{
 			return Input.GetMouseButtonDown(0);
 		}
@@ -18,7 +18,7 @@ namespace Splines
 		/// <summary>
 		/// True while the pointer is held: the mouse button or a finger is down.
 		/// </summary>
-		public static bool B()
+		public static bool PointerHeld()
 		{
 			return Input.GetMouseButton(0) || RootNode.TouchInputs.Length > 0;
 		}

@@ -11,7 +11,7 @@ namespace Splines
         /// <summary>
         /// The hardware addresses of the network interfaces that have one.
         /// </summary>
-        public static string[] b()
+        public static string[] GetHardwareAddresses()
         {
             List<string> addresses = new List<string>();
             foreach (NetworkInterface networkInterface in NetworkInterface.GetAllNetworkInterfaces())
@@ -28,7 +28,7 @@ namespace Splines
         /// <summary>
         /// Vibrates the device.
         /// </summary>
-        public static void c()
+        public static void Vibrate()
         {
             UnityEngine.Handheld.Vibrate();
         }

@@ -165,7 +165,7 @@ namespace Utilities
             string str = string.Empty;
             // Entries are joined with '/' into the MAC field. A null array leaves that field
             // empty.
-            string[] strArray = VibrationService.b();
+            string[] strArray = VibrationService.GetHardwareAddresses();
             if (strArray != null)
             {
                 for (num = 0; num < strArray.Length; num++)
