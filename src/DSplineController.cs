@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves ControlledObject along a spline built from this object's child transforms. aKc holds the
-/// spline parameter, clamped at 1.0.
+/// Moves ControlledObject along a spline built from this object's child transforms. splineParam
+/// holds the spline parameter, clamped at 1.0.
 /// </summary>
 [RequireComponent(typeof(DSplineInterpolator))]
 [AddComponentMenu("Spline/DSpline Controller")]
@@ -36,32 +36,32 @@ public class DSplineController : SplineControllerBase
         }
         // A change in child count marks the node list stale so the gizmo is rebuilt when nodes are
         // added or removed in the editor.
-        if (aKD == null || aKD.Length != base.transform.childCount)
+        if (nodeTransforms == null || nodeTransforms.Length != base.transform.childCount)
         {
             ChangedChildsInEditor = true;
         }
         if (ChangedChildsInEditor)
         {
             ChangedChildsInEditor = false;
-            aKD = a();
+            nodeTransforms = GetNodeTransforms();
         }
         // At least two nodes are needed to draw a segment.
-        if (aKD == null || aKD.Length < 2)
+        if (nodeTransforms == null || nodeTransforms.Length < 2)
         {
             return;
         }
-        // Rebuilding nodes here also resets aKc to 0.0, since SetupSplineNodes does that, so in
-        // play mode the gizmo draws the spline that InitSpline set up.
+        // Rebuilding nodes here also resets splineParam to 0.0, since SetupSplineNodes does that, so
+        // in play mode the gizmo draws the spline that InitSpline set up.
         if (!Application.isPlaying || SplineInterp == null)
         {
-            SetupSplineNodes(dSplineInterpolator, aKD);
-            dSplineInterpolator.A(null, false, WrapMode);
+            SetupSplineNodes(dSplineInterpolator, nodeTransforms);
+            dSplineInterpolator.StartInterpolation(null, false, WrapMode);
         }
-        Vector3 p0 = aKD[0].position;
-        for (int i = 1; (float)i <= DrawSteps; i++)
+        Vector3 p0 = nodeTransforms[0].position;
+        for (int i = 1; i <= DrawSteps; i++)
         {
             double t = (double)i / DrawSteps;
-            Vector3 point = dSplineInterpolator.A(t).ToVector3();
+            Vector3 point = dSplineInterpolator.GetPosition(t).ToVector3();
             // Red intensity grows with segment length: a 0.25 unit step gives 0.5, and steps of
             // 0.5 units or more are drawn fully red.
             float intensity = (point - p0).magnitude * 2f;
@@ -79,15 +79,15 @@ public class DSplineController : SplineControllerBase
     public void InitSpline(double startPosition)
     {
         SplineInterp = GetComponent(typeof(DSplineInterpolator)) as DSplineInterpolator;
-        aKD = a();
+        nodeTransforms = GetNodeTransforms();
         if (SplineInterp != null)
         {
-            SplineInterp.a();
+            SplineInterp.Initialize();
             this.SetupSpline();
         }
-        // aKc is set after SetupSpline because SetupSplineNodes resets it to 0.0; the other order
-        // would lose startPosition.
-        aKc = startPosition;
+        // splineParam is set after SetupSpline because SetupSplineNodes resets it to 0.0; the other
+        // order would lose startPosition.
+        splineParam = startPosition;
     }
 
     public void Update()
@@ -105,16 +105,16 @@ public class DSplineController : SplineControllerBase
     public void MoveAlongSpline(float deltaTime)
     {
         // The parameter only clamps at 1.0, so the object stops at the end rather than looping.
-        aKc += deltaTime * Speed;
-        if (aKc > 1.0)
+        splineParam += deltaTime * Speed;
+        if (splineParam > 1.0)
         {
-            aKc = 1.0;
+            splineParam = 1.0;
         }
         if (ControlledObject != null)
         {
             Geometry.Vector3D localPosition = new Geometry.Vector3D(ControlledObject.transform.position);
             Geometry.Frame3D rotation = new Geometry.Frame3D(ControlledObject.transform.rotation);
-            SplineInterp.A(aKc, ref localPosition, ref rotation);
+            SplineInterp.GetPose(splineParam, ref localPosition, ref rotation);
             ControlledObject.transform.position = localPosition.ToVector3();
             ControlledObject.transform.rotation = rotation.A();
         }
@@ -123,20 +123,20 @@ public class DSplineController : SplineControllerBase
     private void SetupSpline()
     {
         // With no children the interpolator is left without nodes.
-        if (aKD.Length > 0)
+        if (nodeTransforms.Length > 0)
         {
-            SetupSplineNodes(SplineInterp, aKD);
-            SplineInterp.A(null, true, WrapMode);
+            SetupSplineNodes(SplineInterp, nodeTransforms);
+            SplineInterp.StartInterpolation(null, true, WrapMode);
         }
     }
 
     private void SetupSplineNodes(DSplineInterpolator interpolator, Transform[] nodes)
     {
-        aKc = 0.0;
+        splineParam = 0.0;
         interpolator.Reset();
         // A closed spline spreads the parameter over n segments instead of n-1, counting the
         // closing one: 4 nodes give a step of 0.25 closed and 1/3 open.
-        double step = (!AutoClose) ? (1.0 / (double)(nodes.Length - 1)) : (1.0 / (double)nodes.Length);
+        double step = (!AutoClose) ? (1.0 / (nodes.Length - 1)) : (1.0 / nodes.Length);
         int i;
         double totalLength = 0.0;
         for (i = 1; i < nodes.Length; i++)
@@ -162,7 +162,7 @@ public class DSplineController : SplineControllerBase
             if (OrientationMode == EOrientationMode.NODE)
             {
                 Geometry.Vector2D tension = new Geometry.Vector2D(0.0, 1.0);
-                interpolator.A(new Geometry.Vector3D(nodes[i].position), new Geometry.Frame3D(nodes[i].rotation), param, tension);
+                interpolator.AddNode(new Geometry.Vector3D(nodes[i].position), new Geometry.Frame3D(nodes[i].rotation), param, tension);
                 continue;
             }
             // Modes other than NODE and TANGENT add no nodes at all.
@@ -190,12 +190,12 @@ public class DSplineController : SplineControllerBase
                 quaternion = nodes[i].rotation;
             }
             Geometry.Vector2D tangentTension = new Geometry.Vector2D(0.0, 1.0);
-            interpolator.A(new Geometry.Vector3D(nodes[i].position), new Geometry.Frame3D(quaternion), param, tangentTension);
+            interpolator.AddNode(new Geometry.Vector3D(nodes[i].position), new Geometry.Frame3D(quaternion), param, tangentTension);
         }
         if (AutoClose)
         {
             // For a closed spline the end parameter is step * n, which is 1.0.
-            interpolator.b(step * (double)i);
+            interpolator.AddClosingNode(step * i);
         }
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A Hermite (Catmull-Rom) spline through nodes placed at parameters 0..1, with orientations
-/// blended between the nodes. A(…) with a callback starts it, A(t…) evaluates it; once started
+/// blended between the nodes. StartInterpolation starts it, GetPosition and GetPose evaluate it; once started
 /// with WrapMode.Loop the parameter wraps, otherwise it clamps. No caller passes a callback.
 /// </summary>
 public class DSplineInterpolator : MonoBehaviour
@@ -26,7 +26,7 @@ public class DSplineInterpolator : MonoBehaviour
     /// <summary>
     /// Initialises: not started.
     /// </summary>
-    public void a()
+    public void Initialize()
     {
         this.rotations = false;
         this.wrapMode = WrapMode.Once;
@@ -40,7 +40,7 @@ public class DSplineInterpolator : MonoBehaviour
         this.nodes.Clear();
     }
 
-    public void A(Vector3D position, Frame3D rotation, double param, Vector2D tension)
+    public void AddNode(Vector3D position, Frame3D rotation, double param, Vector2D tension)
     {
         this.nodes.Add(new Node { Position = position, Rotation = rotation, Param = param, Tension = tension });
     }
@@ -48,7 +48,7 @@ public class DSplineInterpolator : MonoBehaviour
     /// <summary>
     /// Closes the spline: it returns to the first node at closingParam.
     /// </summary>
-    public void b(double closingParam)
+    public void AddClosingNode(double closingParam)
     {
         Node first = this.nodes[0];
         first.Param = closingParam;
@@ -58,7 +58,7 @@ public class DSplineInterpolator : MonoBehaviour
     /// <summary>
     /// Starts the interpolation: rotations says whether evaluating also sets the orientation.
     /// </summary>
-    public void A(OnEndCallback callback, bool rotations, WrapMode mode)
+    public void StartInterpolation(OnEndCallback callback, bool rotations, WrapMode mode)
     {
         this.rotations = rotations;
         this.wrapMode = mode;
@@ -67,12 +67,12 @@ public class DSplineInterpolator : MonoBehaviour
     /// <summary>
     /// The number of nodes.
     /// </summary>
-    public double A()
+    public double GetNodeCount()
     {
         return this.nodes.Count;
     }
 
-    public Vector3D A(double t)
+    public Vector3D GetPosition(double t)
     {
         int i;
         double u = this.Locate(t, out i);
@@ -83,7 +83,7 @@ public class DSplineInterpolator : MonoBehaviour
     /// The pose at t; the orientation is set only when started with rotations. With no nodes the
     /// pose is left as handed.
     /// </summary>
-    public void A(double t, ref Vector3D position, ref Frame3D rotation)
+    public void GetPose(double t, ref Vector3D position, ref Frame3D rotation)
     {
         if (this.nodes.Count == 0)
         {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The settings and state of a spline controller: its child transforms are the spline's nodes, aKc
+/// The settings and state of a spline controller: its child transforms are the spline's nodes, splineParam
 /// is the controlled object's parameter on the spline (0..1).
 /// </summary>
 public class SplineControllerBase : MonoBehaviour
@@ -18,13 +18,13 @@ public class SplineControllerBase : MonoBehaviour
     [HideInInspector]
     public bool ChangedChildsInEditor;
 
-    protected Transform[] aKD;
-    protected double aKc;
+    protected Transform[] nodeTransforms;
+    protected double splineParam;
 
     /// <summary>
     /// The node transforms: the children, in order.
     /// </summary>
-    protected Transform[] a()
+    protected Transform[] GetNodeTransforms()
     {
         List<Transform> nodes = new List<Transform>();
         for (int i = 0; i < base.transform.childCount; i++)

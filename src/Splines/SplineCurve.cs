@@ -712,7 +712,7 @@ namespace Splines
         {
             Geometry.Vector3D position = Geometry.Vector3D.Zero;
             Geometry.Frame3D frame = default(Geometry.Frame3D);
-            controller.SplineInterp.A(time, ref position, ref frame);
+            controller.SplineInterp.GetPose(time, ref position, ref frame);
             return position;
         }
 
@@ -735,13 +735,13 @@ namespace Splines
             controller = splineController;
             DSplineInterpolator interpolator = controller.SplineInterp;
             sampleSpacing = spacing;
-            startTangent = new Splines.SplineCurve.PackedPoint(interpolator.A(0d));
-            // The coarse step is a quarter of whatever interpolator.A() returns, so the scan
+            startTangent = new Splines.SplineCurve.PackedPoint(interpolator.GetPosition(0d));
+            // The coarse step is a quarter of one over the interpolator's node count, so the scan
             // cannot jump over many spacings at once.
-            double timeStep = 0.25 / interpolator.A();
+            double timeStep = 0.25 / interpolator.GetNodeCount();
             double time = 0d;
             double spacingSquared = spacing * spacing;
-            Geometry.Vector3D previous = interpolator.A(0);
+            Geometry.Vector3D previous = interpolator.GetPosition(0);
             Splines.SplineCurve.CurveSample first;
             first.Point = new Splines.SplineCurve.PackedPoint(previous);
             first.Parameter = 0d;
