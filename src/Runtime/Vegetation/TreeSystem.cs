@@ -116,7 +116,7 @@ namespace Runtime.Vegetation
         public void ReprojectToGround()
         {
             var createdMeshCollider = new List<Collider>();
-            var collider = new List<Collider>();
+            var colliders = new List<Collider>();
             if (this.GroundCollision != null)
             {
                 foreach (var obj in this.GroundCollision)
@@ -134,7 +134,7 @@ namespace Runtime.Vegetation
                                 c = r.gameObject.AddComponent<MeshCollider>();
                                 createdMeshCollider.Add(c);
                             }
-                            collider.Add(c);
+                            colliders.Add(c);
                         }
                     }
                 }
@@ -143,7 +143,7 @@ namespace Runtime.Vegetation
             this.RemoveTrees();
             foreach (var ti in this.TreeData.TreeInstances)
             {
-                foreach (var c in collider)
+                foreach (var c in colliders)
                 {
                     // The ray starts 100 units above the tree and reaches 200 units, so it finds
                     // ground up to 100 units above or below the stored position. The first
@@ -220,7 +220,7 @@ namespace Runtime.Vegetation
                 treeCount = System.Math.Min(this.MaxTreeTypes, treeCount);
             }
             var treeMeshes = new List<TreeMesh>();
-            TreeShadows tss = null;
+            TreeShadows treeShadows = null;
 
             if (this.CreateShadows)
             {
@@ -232,10 +232,10 @@ namespace Runtime.Vegetation
                     go.name = "Shadows";
                     var mr = go.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
                     mr.receiveShadows = false;
-                    var mf = go.AddComponent(typeof(MeshFilter));
-                    tss = go.AddComponent(typeof(TreeShadows)) as TreeShadows;
-                    tss.Camera = this.Camera;
-                    tss.UseGlobalBlendDistances = true;
+                    go.AddComponent(typeof(MeshFilter));
+                    treeShadows = go.AddComponent(typeof(TreeShadows)) as TreeShadows;
+                    treeShadows.Camera = this.Camera;
+                    treeShadows.UseGlobalBlendDistances = true;
                 }
             }
 
@@ -248,7 +248,7 @@ namespace Runtime.Vegetation
                 go.name = "TreeMesh_" + treeData.Billboard.name;
                 var mr = go.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
                 mr.receiveShadows = false;
-                var mf = go.AddComponent(typeof(MeshFilter));
+                go.AddComponent(typeof(MeshFilter));
                 var tm = go.AddComponent(typeof(TreeMesh)) as TreeMesh;
                 treeMeshes.Add(tm);
                 if (tm != null)
@@ -268,7 +268,7 @@ namespace Runtime.Vegetation
                 }
             }
 
-            var cnt = 0;
+            var meshIndex = 0;
             foreach (var ti in this.TreeData.TreeInstances)
             {
                 // Tilt is dropped and only the yaw (in degrees) is kept. The stored instance is
@@ -276,14 +276,14 @@ namespace Runtime.Vegetation
                 var euler = ti.Rotation.eulerAngles;
                 ti.Rotation = Quaternion.AngleAxis(euler.y, Vector3.up);
 
-                treeMeshes[cnt].AddTreeData(new TreeSystem.TreeInstance(ti));
-                if (tss)
+                treeMeshes[meshIndex].AddTreeData(new TreeSystem.TreeInstance(ti));
+                if (treeShadows)
                 {
-                    tss.AddTreeData(new TreeSystem.TreeInstance(ti));
+                    treeShadows.AddTreeData(new TreeSystem.TreeInstance(ti));
                 }
-                cnt++;
+                meshIndex++;
                 // Instances are dealt round robin. With 3 meshes, instance 4 goes to mesh 0.
-                cnt = cnt % treeMeshes.Count;
+                meshIndex = meshIndex % treeMeshes.Count;
             }
 
             foreach (var tm in treeMeshes)
@@ -309,11 +309,11 @@ namespace Runtime.Vegetation
                 tm.gameObject.transform.hasChanged = true;
             }
 
-            if (tss != null && this.CreateShadows)
+            if (treeShadows != null && this.CreateShadows)
             {
-                tss.Density = this.Density;
-                tss.GroundCollision = this.GroundCollision;
-                tss.CreateShadows();
+                treeShadows.Density = this.Density;
+                treeShadows.GroundCollision = this.GroundCollision;
+                treeShadows.CreateShadows();
             }
 
             this.mIsInitialized = true;

@@ -1,0 +1,7 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Class)]
+public class ObfuscatorSkipNamespaceAttribute : ObfuscatorAttribute
+{
+  public bool Recursively;
+}
