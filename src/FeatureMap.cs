@@ -94,8 +94,8 @@ public class FeatureMap : MonoBehaviour
         }
 
         // Fractional parts inside the cell, used as bilinear weights.
-        double dxh = x - i;
-        double dzh = y - j;
+        double fractionX = x - i;
+        double fractionY = y - j;
 
         if (interpolate)
         {
@@ -134,9 +134,9 @@ public class FeatureMap : MonoBehaviour
             // y.
             for (int k = 0; k < 4; ++k)
             {
-                double _a = (1.0 - dxh) * values[0, 0][k] + dxh * values[1, 0][k];
-                double _x = (1.0 - dxh) * values[0, 1][k] + dxh * values[1, 1][k];
-                feature[k] = (float)((1.0 - dzh) * _a + dzh * _x);
+                double row0 = (1.0 - fractionX) * values[0, 0][k] + fractionX * values[1, 0][k];
+                double row1 = (1.0 - fractionX) * values[0, 1][k] + fractionX * values[1, 1][k];
+                feature[k] = (float)((1.0 - fractionY) * row0 + fractionY * row1);
             }
         }
         else

@@ -61,8 +61,8 @@ public class ObjectTracker : State
 				list.RemoveAt(i--);
 			}
 		}
-		List<string> list2 = new List<string>(list.Count);
-		list2.AddRange(from t in list
+		List<string> lines = new List<string>(list.Count);
+		lines.AddRange(from t in list
 		select string.Concat(new object[]
 		{
 			t.name,
@@ -71,8 +71,8 @@ public class ObjectTracker : State
 			") ID: ",
 			t.GetInstanceID()
 		}));
-		list2.Sort((string a, string b) => a.CompareTo(b));
-		foreach (string text in list2)
+		lines.Sort((string a, string b) => a.CompareTo(b));
+		foreach (string text in lines)
 		{
 			global::Utilities.AppGlobals.LogError(text, null);
 		}
@@ -89,28 +89,28 @@ public class ObjectTracker : State
 		{
 			return;
 		}
-		List<UnityEngine.Object> currentTrackedObjects = this.FindTrackedObjects();
-		List<string> list = new List<string>(currentTrackedObjects.Count);
-		List<string> list2 = new List<string>(this.m_names);
-		list.AddRange(from t in currentTrackedObjects
+		List<UnityEngine.Object> liveObjects = this.FindTrackedObjects();
+		List<string> liveNames = new List<string>(liveObjects.Count);
+		List<string> snapshotNames = new List<string>(this.m_names);
+		liveNames.AddRange(from t in liveObjects
 		select this.GetObjectName(t));
-		list.Sort((string a, string b) => a.CompareTo(b));
-		for (int i = 0; i < list.Count; i++)
+		liveNames.Sort((string a, string b) => a.CompareTo(b));
+		for (int i = 0; i < liveNames.Count; i++)
 		{
-			for (int j = 0; j < list2.Count; j++)
+			for (int j = 0; j < snapshotNames.Count; j++)
 			{
 				// Each snapshot name is consumed once, so three live objects named "A" against two
 				// in the snapshot leave one "A" logged.
-				int num = list2.FindIndex((string e) => e.Equals(list[i]));
-				if (num >= 0)
+				int match = snapshotNames.FindIndex((string e) => e.Equals(liveNames[i]));
+				if (match >= 0)
 				{
-					list.RemoveAt(i--);
-					list2.RemoveAt(num);
+					liveNames.RemoveAt(i--);
+					snapshotNames.RemoveAt(match);
 					break;
 				}
 			}
 		}
-		foreach (string text in list)
+		foreach (string text in liveNames)
 		{
 			global::Utilities.AppGlobals.LogError(text, null);
 		}

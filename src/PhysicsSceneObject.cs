@@ -55,17 +55,16 @@ public class PhysicsSceneObject : MonoBehaviour
 				this.Id++;
 			}
 		}
-		PhysicsSceneObject[] physicsSceneObjectArray1 = physicsSceneObjectArray;
-		for (int i = 0; i < (int)physicsSceneObjectArray1.Length; i++)
+		for (int i = 0; i < physicsSceneObjectArray.Length; i++)
 		{
-			PhysicsSceneObject physicsSceneObject = physicsSceneObjectArray1[i];
+			PhysicsSceneObject physicsSceneObject = physicsSceneObjectArray[i];
 			if (physicsSceneObject.Id == this.Id && physicsSceneObject != this)
 			{
 				AppGlobals.LogErrorCategory(LogCat.PHYSICS, string.Concat("PhysicsSceneObject on ", physicsSceneObject.gameObject.name, " has to same Id as ", base.gameObject.name), physicsSceneObject.gameObject);
 			}
 		}
-		Rigidbody component = base.GetComponent<Rigidbody>();
-		if (component == null)
+		Rigidbody rigidbody = base.GetComponent<Rigidbody>();
+		if (rigidbody == null)
 		{
 			AppGlobals.LogErrorCategory(LogCat.PHYSICS, string.Concat("PhysicsSceneObject on ", base.gameObject.name, " needs a Rigidbody component."), base.gameObject);
 			// This removes only this component; the game object and its other components stay.
@@ -86,46 +85,45 @@ public class PhysicsSceneObject : MonoBehaviour
 			return;
 		}
 		Anchor rigidBodyTransform = this.GetPhysicsBody().BcM;
-		Quaternion quaternion = rigidBodyTransform.a(PhysicsSceneObject.GetSampleTime()).A();
-		Vector3 vector3 = Vector3.zero;
+		Quaternion rotation = rigidBodyTransform.a(PhysicsSceneObject.GetSampleTime()).A();
+		Vector3 offset = Vector3.zero;
 		if (this.PhysicsObjectInfo != null)
 		{
 			// The stored offset is rotated into world space so that the offset point, not the
 			// pivot, sits on the simulated position. With no rotation, offset (0,1,0) and body at
 			// (5,5,0), the transform lands at (5,4,0).
-			vector3 = quaternion * this.PhysicsObjectInfo.BcR.ToVector3();
+			offset = rotation * this.PhysicsObjectInfo.BcR.ToVector3();
 		}
-		this.cachedTransform.rotation = quaternion;
-		this.cachedTransform.position = rigidBodyTransform.A(PhysicsSceneObject.GetSampleTime()).ToVector3() - vector3;
+		this.cachedTransform.rotation = rotation;
+		this.cachedTransform.position = rigidBodyTransform.A(PhysicsSceneObject.GetSampleTime()).ToVector3() - offset;
 	}
 
 	public void Start()
 	{
-		Rigidbody component = base.GetComponent<Rigidbody>();
+		Rigidbody rigidbody = base.GetComponent<Rigidbody>();
 		// The simulation drives the pose, so Unity's own physics must not move the body.
-		if (component != null && !component.isKinematic)
+		if (rigidbody != null && !rigidbody.isKinematic)
 		{
 			AppGlobals.TraceWarningCategory(LogCat.PHYSICS, string.Concat("Rigidbody on ", base.gameObject.name, " is not Kinematic, forcing kinematic"), base.gameObject);
-			component.isKinematic = true;
+			rigidbody.isKinematic = true;
 		}
 	}
 
 	public static void SyncAllPhysicsObjects()
 	{
 		PhysicsSceneObject[] physicsSceneObjectArray = UnityEngine.Object.FindObjectsOfType<PhysicsSceneObject>();
-		if (physicsSceneObjectArray == null || (int)physicsSceneObjectArray.Length == 0)
+		if (physicsSceneObjectArray == null || physicsSceneObjectArray.Length == 0)
 		{
 			return;
 		}
-		PhysicsSceneObject[] physicsSceneObjectArray1 = physicsSceneObjectArray;
-		int num = 0;
-		while (num < (int)physicsSceneObjectArray1.Length)
+		int index = 0;
+		while (index < physicsSceneObjectArray.Length)
 		{
-			PhysicsSceneObject physicsSceneObject = physicsSceneObjectArray1[num];
+			PhysicsSceneObject physicsSceneObject = physicsSceneObjectArray[index];
 			Jm rigidBodyDynamic = physicsSceneObject.GetPhysicsBody();
 			if (rigidBodyDynamic == null)
 			{
-				num++;
+				index++;
 				continue;
 			}
 			Anchor rigidBodyTransform = rigidBodyDynamic.BcM;
@@ -137,7 +135,7 @@ public class PhysicsSceneObject : MonoBehaviour
 			rigidBodyDynamic.B(Vector3D.Zero);
 			rigidBodyDynamic.a();
 			rigidBodyDynamic.A();
-			num++;
+			index++;
 		}
 	}
 }

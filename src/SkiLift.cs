@@ -234,7 +234,7 @@ using Runtime.Splines;
 	/// <param name="combinedTris">	   	The combined tris.	</param>
 	public void BuildMesh( string meshName, GameObject ropeElement, List<Vector3> combinedVertices, List<Vector3> combinedNormals, List<Vector2> combinedUV, List<int> combinedTris)
 	{
-		Mesh _mesh = new Mesh{ name = meshName }; 
+		Mesh mesh = new Mesh{ name = meshName }; 
 
 		var mf = ropeElement.GetComponent<MeshFilter>();
 
@@ -252,17 +252,17 @@ using Runtime.Splines;
 			Mesh.Destroy(mf.sharedMesh);
 		}
 
-		mf.sharedMesh = _mesh;
+		mf.sharedMesh = mesh;
 
 		// Vertices go in first, because Unity checks uv, normals and triangle indices against the
 		// current vertex count.
-		_mesh.vertices = combinedVertices.ToArray();
-		_mesh.uv = combinedUV.ToArray();
-		_mesh.normals = combinedNormals.ToArray();
-		_mesh.triangles = combinedTris.ToArray();
+		mesh.vertices = combinedVertices.ToArray();
+		mesh.uv = combinedUV.ToArray();
+		mesh.normals = combinedNormals.ToArray();
+		mesh.triangles = combinedTris.ToArray();
 
-		_mesh.RecalculateBounds();
-		_mesh.Optimize();
+		mesh.RecalculateBounds();
+		mesh.Optimize();
  
 		var mr = ropeElement.GetComponent<MeshRenderer> ();
 
@@ -358,13 +358,13 @@ using Runtime.Splines;
 		this.GetExecStartEndPoints(fromLeftStartWorld, toLeftStartWorld, out execFromStartWorld, out execToStartWorld, looseness);
 			 
 		// steps of the spline
-		float step = 1.0f /(float)StepsPerCurve;
+		float step = 1.0f /StepsPerCurve;
 
 		// Runs StepsPerCurve + 1 times so the ring at t = 1 is included; with 10 steps that is 11
 		// rings and 33 vertices.
 		for( int i = 0; i < StepsPerCurve + 1; i ++)
 		{
-			float t = (float)i *step; 
+			float t = i *step; 
 			
 			// Clamp01 guards against float rounding letting i * step go slightly past 1.
 			Vector3 splinePos = Bezier.CubicInterpolation ( fromLeftStartWorld, execFromStartWorld, execToStartWorld, toLeftStartWorld, Mathf.Clamp01 (t ));
@@ -479,12 +479,12 @@ using Runtime.Splines;
 			DestroyInAnyMode ( leftGondolas.gameObject );
 		}
 
-		var rightGodolas = transform.Find( "RightGondolas" );
+		var rightGondolas = transform.Find( "RightGondolas" );
 
-        if ( rightGodolas != null && rightGodolas.GetComponentInChildren<SkiLiftGondolaConfig>() != null )
+        if ( rightGondolas != null && rightGondolas.GetComponentInChildren<SkiLiftGondolaConfig>() != null )
 		{
-			DestroyChildObjects( rightGodolas);
-			DestroyInAnyMode ( rightGodolas.gameObject );
+			DestroyChildObjects( rightGondolas);
+			DestroyInAnyMode ( rightGondolas.gameObject );
 		}
 
 	}
@@ -580,12 +580,12 @@ using Runtime.Splines;
 
 		// These are filled as the total left and right rope length; only the left total limits how
 		// many gondolas are placed.
-		float lowestRopeDistance = 0;
+		float totalLeftLength = 0;
  
-		float highestRopeDistance = 0;
+		float totalRightLength = 0;
 
 		// The per-tower curve lengths must be computed before the distance lookups below use them.
-		ComputeRopeLengths(ref lowestRopeDistance, ref highestRopeDistance);
+		ComputeRopeLengths(ref totalLeftLength, ref totalRightLength);
  
 		ClearGondolas();
 				
@@ -603,16 +603,16 @@ using Runtime.Splines;
 
 		int i = 0; 
 		// With a GondolaDistance of zero or less this loop never ends.
-		while ( currentDistance < lowestRopeDistance )
+		while ( currentDistance < totalLeftLength )
 		{
-			Vector3  pos =  Vector3.zero;
-			Vector3 posLeft =  GetLeftPointAtDistance( currentDistance, ref pos);
+			Vector3  forward =  Vector3.zero;
+			Vector3 posLeft =  GetLeftPointAtDistance( currentDistance, ref forward);
 			// The two lines run in opposite directions, so the left gondolas face along the
 			// negated tangent.
-			PlaceGondola("LeftGondola", posLeft, -pos, leftGondolas.transform);
+			PlaceGondola("LeftGondola", posLeft, -forward, leftGondolas.transform);
 
-            Vector3 posRight = GetRightPointAtDistance ( currentDistance, ref pos);
-			PlaceGondola("RightGondola", posRight, pos, rightGondolas.transform);
+            Vector3 posRight = GetRightPointAtDistance ( currentDistance, ref forward);
+			PlaceGondola("RightGondola", posRight, forward, rightGondolas.transform);
 			i++;
 
 			currentDistance += GondolaDistance;
@@ -652,25 +652,25 @@ using Runtime.Splines;
 			Vector3 fromLeftStartWorld = _ropeTower[cnt].TowerConfig.LeftEndRopeHandleWorld; 
 			Vector3 toLeftStartWorld = _ropeTower[cnt + 1].TowerConfig.LeftStartRopeHandleWorld;
 
-			float RopeSectionLength = _ropeTower[cnt].TowerConfig.GetLeftRopeLength();
-			float RopeCurveLength = _ropeTower[cnt].LeftRopeLength;
+			float ropeSectionLength = _ropeTower[cnt].TowerConfig.GetLeftRopeLength();
+			float ropeCurveLength = _ropeTower[cnt].LeftRopeLength;
 
-			if( distanceCheck + RopeSectionLength >= currentDistance )
+			if( distanceCheck + ropeSectionLength >= currentDistance )
 			{
 				return _ropeTower[cnt].TowerConfig.GetPointAlongLeftRope(  currentDistance - distanceCheck, ref forward );	
 			} 
 
-			distanceCheck += RopeSectionLength;
+			distanceCheck += ropeSectionLength;
 
 
-			if( distanceCheck + RopeCurveLength >= currentDistance )
+			if( distanceCheck + ropeCurveLength >= currentDistance )
 			{
 				// Curve length is measured along the polyline, but t is spaced evenly in curve
 				// parameter, so the spacing along sagging curves is only approximate.
-				return SampleBezierPoint( fromLeftStartWorld, toLeftStartWorld, LeftRopeLooseness, (currentDistance - distanceCheck) / RopeCurveLength, ref forward);
+				return SampleBezierPoint( fromLeftStartWorld, toLeftStartWorld, LeftRopeLooseness, (currentDistance - distanceCheck) / ropeCurveLength, ref forward);
 			}
 
-			distanceCheck += RopeCurveLength;
+			distanceCheck += ropeCurveLength;
 		}
 
 		// Past the total length the result is the start handle of the last tower, and forward is
@@ -687,22 +687,22 @@ using Runtime.Splines;
 			Vector3 toRightStartWorld = _ropeTower[cnt + 1].TowerConfig.RightStartRopeHandleWorld;
 
 
-			float RopeSectionLength = _ropeTower[cnt].TowerConfig.GetRightRopeLength();
-			float RopeCurveLength = _ropeTower[cnt].RightRopeLength;
+			float ropeSectionLength = _ropeTower[cnt].TowerConfig.GetRightRopeLength();
+			float ropeCurveLength = _ropeTower[cnt].RightRopeLength;
 
-			if( distanceCheck + RopeSectionLength >= currentDistance )
+			if( distanceCheck + ropeSectionLength >= currentDistance )
 			{
 				return _ropeTower[cnt].TowerConfig.GetPointAlongRightRope(  currentDistance - distanceCheck, ref forward );	
 			} 
 
-			distanceCheck += RopeSectionLength;
+			distanceCheck += ropeSectionLength;
 
-			if( distanceCheck + RopeCurveLength >= currentDistance )
+			if( distanceCheck + ropeCurveLength >= currentDistance )
 			{
-				return SampleBezierPoint( fromRightStartWorld, toRightStartWorld, RightRopeLooseness, (currentDistance - distanceCheck) / RopeCurveLength, ref forward);
+				return SampleBezierPoint( fromRightStartWorld, toRightStartWorld, RightRopeLooseness, (currentDistance - distanceCheck) / ropeCurveLength, ref forward);
 			}
 
-			distanceCheck += RopeCurveLength;	
+			distanceCheck += ropeCurveLength;	
  
 		}
 
@@ -722,9 +722,9 @@ using Runtime.Splines;
 	}
 
 	/// <summary>	Determines the rope distances.	</summary>
-	/// <param name="lowestRopeDistance"> 	Total length of the left rope.	</param>
-	/// <param name="highestRopeDistance">	Total length of the right rope.	</param>
-	public void ComputeRopeLengths( ref float lowestRopeDistance, ref float highestRopeDistance )
+	/// <param name="totalLeftLength"> 	Total length of the left rope.	</param>
+	/// <param name="totalRightLength">	Total length of the right rope.	</param>
+	public void ComputeRopeLengths( ref float totalLeftLength, ref float totalRightLength )
 	{
 		// Only towers 0 to Length-2 get lengths; the last entry keeps zero.
 		for ( int cnt = 1; cnt < _ropeTower.Length; cnt++ ) // from 1, because we need the start and end point to calculate the length
@@ -738,11 +738,11 @@ using Runtime.Splines;
 			_ropeTower[cnt -1].RightRopeLength = MeasureCurveLength(rightStart, rightEnd, RightRopeLooseness);
  
 			// Section lengths are the world distances between each tower's own handles.
-			lowestRopeDistance += _ropeTower[cnt -1].TowerConfig.GetLeftRopeLength();
-			highestRopeDistance += _ropeTower[cnt -1].TowerConfig.GetRightRopeLength();
+			totalLeftLength += _ropeTower[cnt -1].TowerConfig.GetLeftRopeLength();
+			totalRightLength += _ropeTower[cnt -1].TowerConfig.GetRightRopeLength();
 
-			lowestRopeDistance += _ropeTower[cnt -1].LeftRopeLength;
-			highestRopeDistance += _ropeTower[cnt -1].RightRopeLength;
+			totalLeftLength += _ropeTower[cnt -1].LeftRopeLength;
+			totalRightLength += _ropeTower[cnt -1].RightRopeLength;
 
  
 		} 
@@ -762,7 +762,7 @@ using Runtime.Splines;
 
 		float distance = 0;
 
-		float step = 1.0f / (float)StepsPerCurve;
+		float step = 1.0f / StepsPerCurve;
            
 		Vector3 nextPoint = Bezier.CubicInterpolation ( fromStartWorld, execFromStartWorld, execToStartWorld, toStartWorld, Mathf.Clamp01 (0.0f));
      
@@ -770,7 +770,7 @@ using Runtime.Splines;
 		// higher StepsPerCurve brings it closer.
 		for( int cnt = 1; cnt < StepsPerCurve + 1; cnt ++)
 		{
-			float t = (float)cnt *step; 
+			float t = cnt *step; 
 			Vector3 lastPoint = nextPoint;
 			 
 			nextPoint = Bezier.CubicInterpolation ( fromStartWorld, execFromStartWorld, execToStartWorld, toStartWorld, Mathf.Clamp01 (t ));

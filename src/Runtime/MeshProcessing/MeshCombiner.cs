@@ -64,8 +64,8 @@ namespace Runtime.MeshProcessing
 		/// </summary>
 		public GameObject CombineSlicedHierarchy(Transform root = null)
 		{
-			GameObject root1 = new GameObject();
-			root1.name = this.GeneratedName;
+			GameObject generatedRoot = new GameObject();
+			generatedRoot.name = this.GeneratedName;
 
 			Dictionary<int, List<Renderer>> groupedMeshes = new Dictionary<int, List<Renderer>>();
 			Renderer[] renderers = (root ?? this.transform).GetComponentsInChildren<Renderer>();
@@ -91,10 +91,10 @@ namespace Runtime.MeshProcessing
 			{
 				var subObj = this.CombineRenderers(subList);
 				subObj.name = "Sub";
-				subObj.transform.parent = root1.transform;
+				subObj.transform.parent = generatedRoot.transform;
 			}
 
-			return root1;
+			return generatedRoot;
 		}
 
 		public GameObject CombineAllMeshes(Transform root = null)
@@ -108,8 +108,8 @@ namespace Runtime.MeshProcessing
 
 		public GameObject CombineRenderers(List<Renderer> renderers)
 		{
-			GameObject original = new GameObject();
-			original.name = this.GeneratedName;
+			GameObject combinedObject = new GameObject();
+			combinedObject.name = this.GeneratedName;
 
 			// Groups are keyed by material name, so two materials sharing a name share one group
 			// and only the first Material instance seen is kept.
@@ -204,13 +204,13 @@ namespace Runtime.MeshProcessing
 			}
 			else
 			{
-				finalMesh = this.MergeMeshes(meshes, original.transform);
+				finalMesh = this.MergeMeshes(meshes, combinedObject.transform);
 			}
 
-			var renderer1 = original.AddComponent<MeshRenderer>();
-			renderer1.sharedMaterials = materials.ToArray();
+			var meshRenderer = combinedObject.AddComponent<MeshRenderer>();
+			meshRenderer.sharedMaterials = materials.ToArray();
 
-			var filter = original.AddComponent<MeshFilter>();
+			var filter = combinedObject.AddComponent<MeshFilter>();
 			filter.sharedMesh = finalMesh;
 
 			// CombineMeshes copies vertex data, so the baked inputs are no longer needed after
@@ -229,7 +229,7 @@ namespace Runtime.MeshProcessing
 				}
 			}
 
-			return original;
+			return combinedObject;
 		}
 
 		/// <summary>
@@ -249,9 +249,9 @@ namespace Runtime.MeshProcessing
 				combines.Add(ci);
 			}
 
-			Mesh compbinedMeshes = new Mesh();
-			compbinedMeshes.CombineMeshes(combines.ToArray(), mergeSubMeshes: false, useMatrices: false);
-			return compbinedMeshes;
+			Mesh combinedMesh = new Mesh();
+			combinedMesh.CombineMeshes(combines.ToArray(), mergeSubMeshes: false, useMatrices: false);
+			return combinedMesh;
 		}
 
 		public void OnDrawGizmos()
