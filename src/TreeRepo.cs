@@ -12,9 +12,9 @@ public class TreeRepo : MonoBehaviour
   /// its last '_'. A prefab with no '_' in its name throws, because LastIndexOf returns -1. Prefabs
   /// without a match are left out.
   /// </summary>
-  public List<TreeRepo.TreeVariant> GetTreePairsFrom3D()
+  public List<TreeVariant> GetTreePairsFrom3D()
   {
-    List<TreeRepo.TreeVariant> variants = new List<TreeRepo.TreeVariant>();
+    List<TreeVariant> variants = new List<TreeVariant>();
     foreach (GameObject prefab in Trees3D)
     {
       string prefix = prefab.name.Substring(0, prefab.name.LastIndexOf('_'));
@@ -22,7 +22,7 @@ public class TreeRepo : MonoBehaviour
       {
         if (billboard.name.StartsWith(prefix))
         {
-          variants.Add(new TreeRepo.TreeVariant()
+          variants.Add(new TreeVariant()
           {
             Prefab = prefab,
             Billboard = billboard
@@ -38,9 +38,9 @@ public class TreeRepo : MonoBehaviour
   /// Pairs each billboard with the first prefab sharing its name prefix. Every billboard appears in
   /// the result, and an unmatched one gets a null Prefab.
   /// </summary>
-  public List<TreeRepo.TreeVariant> GetTreePairsFromBillboards()
+  public List<TreeVariant> GetTreePairsFromBillboards()
   {
-    List<TreeRepo.TreeVariant> variants = new List<TreeRepo.TreeVariant>();
+    List<TreeVariant> variants = new List<TreeVariant>();
     foreach (Material billboard in TreesBillboard)
     {
       string prefix = billboard.name.Substring(0, billboard.name.LastIndexOf('_'));
@@ -49,7 +49,7 @@ public class TreeRepo : MonoBehaviour
       {
         if (prefab.name.StartsWith(prefix))
         {
-          variants.Add(new TreeRepo.TreeVariant()
+          variants.Add(new TreeVariant()
           {
             Prefab = prefab,
             Billboard = billboard
@@ -59,7 +59,7 @@ public class TreeRepo : MonoBehaviour
         }
       }
       if (!matched)
-        variants.Add(new TreeRepo.TreeVariant() { Billboard = billboard });
+        variants.Add(new TreeVariant() { Billboard = billboard });
     }
     return variants;
   }

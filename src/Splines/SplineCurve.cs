@@ -18,7 +18,7 @@ namespace Splines
         public struct CurveSample
         {
             [ProtoBuf.ProtoMember(1)]
-            public Splines.SplineCurve.PackedPoint Point;
+            public PackedPoint Point;
             [ProtoBuf.ProtoMember(2)]
             public double Parameter;
         }
@@ -62,19 +62,19 @@ namespace Splines
         [ProtoBuf.ProtoMember(2)]
         private double curveLength;
         [ProtoBuf.ProtoMember(3)]
-        private Splines.SplineCurve.CurveSample[] samples;
+        private CurveSample[] samples;
         /// <summary>
         /// Holds the interpolator's value at parameter 0 and stands in for the direction before
         /// sample 0 when projecting a position.
         /// </summary>
         [ProtoBuf.ProtoMember(4)]
-        private Splines.SplineCurve.PackedPoint startTangent;
+        private PackedPoint startTangent;
         /// <summary>
         /// Spline position at parameter 1; kept apart from samples because it is usually closer
         /// than one spacing to the last sample.
         /// </summary>
         [ProtoBuf.ProtoMember(5)]
-        private Splines.SplineCurve.PackedPoint endPoint;
+        private PackedPoint endPoint;
         /// <summary>
         /// Not serialized, so a deserialized curve has no controller and EvaluateSpline can only
         /// run on a curve built with the full constructor.
@@ -104,22 +104,22 @@ namespace Splines
         public SplineCurve(Geometry.Vector3D[] points, double spacing)
         {
             sampleSpacing = spacing;
-            startTangent = new Splines.SplineCurve.PackedPoint(points[0]);
-            endPoint = new Splines.SplineCurve.PackedPoint(points[points.Length - 1]);
+            startTangent = new PackedPoint(points[0]);
+            endPoint = new PackedPoint(points[points.Length - 1]);
             double total = 0d;
             for (int i = 1; i < points.Length; i++)
             {
                 total += (points[i] - points[i - 1]).Magnitude();
             }
-            List<Splines.SplineCurve.CurveSample> list = new List<Splines.SplineCurve.CurveSample>();
+            List<CurveSample> list = new List<CurveSample>();
             double start = 0d;
             for (int i = 1; i < points.Length; i++)
             {
                 double segment = (points[i] - points[i - 1]).Magnitude();
                 for (double at = list.Count * spacing; at < start + segment; at = list.Count * spacing)
                 {
-                    Splines.SplineCurve.CurveSample sample;
-                    sample.Point = new Splines.SplineCurve.PackedPoint(Geometry.Vector3D.Lerp(points[i - 1], points[i], (at - start) / segment));
+                    CurveSample sample;
+                    sample.Point = new PackedPoint(Geometry.Vector3D.Lerp(points[i - 1], points[i], (at - start) / segment));
                     sample.Parameter = at / total;
                     list.Add(sample);
                 }
@@ -147,7 +147,7 @@ namespace Splines
             return controller;
         }
 
-        public Splines.SplineCurve.CurveSample GetSample(int index)
+        public CurveSample GetSample(int index)
         {
             return samples[index];
         }
@@ -192,7 +192,7 @@ namespace Splines
             int index = 0;
             while (index < count)
             {
-                Splines.SplineCurve.PackedPoint point = samples[index].Point;
+                PackedPoint point = samples[index].Point;
                 double distance = SquaredDistance(point.ToVector3D(), position, flat);
                 // If sample 0 is not strictly closer than double.MaxValue the distance is NaN or
                 // infinite, so the search gives up and returns 0.
@@ -735,17 +735,17 @@ namespace Splines
             controller = splineController;
             DSplineInterpolator interpolator = controller.SplineInterp;
             sampleSpacing = spacing;
-            startTangent = new Splines.SplineCurve.PackedPoint(interpolator.GetPosition(0d));
+            startTangent = new PackedPoint(interpolator.GetPosition(0d));
             // The coarse step is a quarter of one over the interpolator's node count, so the scan
             // cannot jump over many spacings at once.
             double timeStep = 0.25 / interpolator.GetNodeCount();
             double time = 0d;
             double spacingSquared = spacing * spacing;
             Geometry.Vector3D previous = interpolator.GetPosition(0);
-            Splines.SplineCurve.CurveSample first;
-            first.Point = new Splines.SplineCurve.PackedPoint(previous);
+            CurveSample first;
+            first.Point = new PackedPoint(previous);
             first.Parameter = 0d;
-            List<Splines.SplineCurve.CurveSample> list = new List<Splines.SplineCurve.CurveSample>();
+            List<CurveSample> list = new List<CurveSample>();
             list.Add(first);
             while (time < 1d)
             {
@@ -804,12 +804,12 @@ namespace Splines
                 }
                 time += middle;
                 previous = EvaluateSpline(time);
-                Splines.SplineCurve.CurveSample sample;
-                sample.Point = new Splines.SplineCurve.PackedPoint(previous);
+                CurveSample sample;
+                sample.Point = new PackedPoint(previous);
                 sample.Parameter = time;
                 list.Add(sample);
             }
-            endPoint = new Splines.SplineCurve.PackedPoint(EvaluateSpline(1d));
+            endPoint = new PackedPoint(EvaluateSpline(1d));
             samples = list.ToArray();
             // E.g. 11 samples at spacing 2 with 1.5 left to the end gives 10 * 2 + 1.5 = 21.5.
             curveLength = (samples.Length - 1) * spacing + (endPoint.ToVector3D() - previous).Magnitude();
