@@ -10,7 +10,7 @@ public class TextureSwitchAndLoad : MonoBehaviour
 	public Texture2D[] Textures = new Texture2D[0];
 	public Texture2D Texture;
 
-	public void e(string state)
+	public void SwitchState(string state)
 	{
 		int index = System.Array.IndexOf(States, state);
 		if (index >= 0 && index < Textures.Length)

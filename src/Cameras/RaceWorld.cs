@@ -859,7 +859,7 @@ namespace Cameras
 				{
 					state = "SNOW";
 				}
-				this.GroundMap.TextureSwitchAndLoad.e(state);
+				this.GroundMap.TextureSwitchAndLoad.SwitchState(state);
 				this.GroundMap.InitializeBounds();
 			}
 			return true;

@@ -190,13 +190,13 @@ namespace CustomAvatar
 			{
 				foreach (var textureSwitcher in this.TextureSwitchers)
 				{
-					textureSwitcher.A(this.variantIndex);
+					textureSwitcher.ApplyVariant(this.variantIndex);
 				}
 			}
 
 			foreach (var colorSwitcher in this.ColorSwitchers)
 			{
-				colorSwitcher.A(this.variantIndex);
+				colorSwitcher.ApplyVariant(this.variantIndex);
 			}
 
 			// Cleared only after every switcher has run.
@@ -509,7 +509,7 @@ namespace CustomAvatar
 											started[pairIndex] = true;
 										}
 
-										baker.A(variation, patch.Left, patch.Top, patch.BlendType);
+										baker.ApplyPatch(variation, patch.Left, patch.Top, patch.BlendType);
 									}
 								}
 							}
@@ -524,7 +524,7 @@ namespace CustomAvatar
 				while (bakerEnumerator.MoveNext())
 				{
 					var baker = bakerEnumerator.Current;
-					baker.A(true);
+					baker.Finish(true);
 					// Reuse only skips the first bake; later passes bake this avatar's copy again.
 					this.reusedTextures[bakerIndex++] = false;
 				}
@@ -648,7 +648,7 @@ namespace CustomAvatar
 						while (patchEnumerator.MoveNext())
 						{
 							var patch = patchEnumerator.Current;
-							if (patch.A(texture))
+							if (patch.UsesTexture(texture))
 							{
 								return true;
 							}

@@ -8,7 +8,7 @@ namespace CustomAvatar
 	{
 		public FeatureId Id;
 
-		public void A(int variant)
+		public void ApplyVariant(int variant)
 		{
 			ApplyTexture(variant);
 		}

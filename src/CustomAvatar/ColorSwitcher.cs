@@ -17,7 +17,7 @@ namespace CustomAvatar
 
 		public List<Color> Colors = new List<Color>();
 
-		public void A(int variant)
+		public void ApplyVariant(int variant)
 		{
 			foreach (MaterialSwitcher materialSwitcher in gameObject.GetComponents<MaterialSwitcher>())
 			{

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace CustomAvatar
 {
 	/// <summary>
-	/// Bakes decals into a texture: Start takes the clean pixels, A(patch, ...) lays each decal on,
-	/// A(true) writes the result into the texture.
+	/// Bakes decals into a texture: Start takes the clean pixels, ApplyPatch lays each decal on,
+	/// Finish(true) writes the result into the texture.
 	/// </summary>
 	[Serializable]
 	public class TextureBaker
@@ -33,7 +33,7 @@ namespace CustomAvatar
 			pixels = (cleanSource ?? target).GetPixels();
 		}
 
-		public void A(Texture2D patch, int left, int top, BlendMode blend)
+		public void ApplyPatch(Texture2D patch, int left, int top, BlendMode blend)
 		{
 			Color[] patchPixels = patch.GetPixels();
 			for (int y = 0; y < patch.height; y++)
@@ -56,7 +56,7 @@ namespace CustomAvatar
 		/// <summary>
 		/// Writes the bake into the target; nothing if no bake was started.
 		/// </summary>
-		public void A(bool apply)
+		public void Finish(bool apply)
 		{
 			if (pixels == null)
 			{

@@ -26,7 +26,7 @@ namespace CustomAvatar
 		/// <summary>
 		/// True if the patch uses the texture (as its target or as a picture).
 		/// </summary>
-		public bool A(Texture2D texture)
+		public bool UsesTexture(Texture2D texture)
 		{
 			return AffectedTexture == texture || Variations.Contains(texture);
 		}
