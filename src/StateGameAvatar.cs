@@ -1185,7 +1185,7 @@ public partial class StateGameAvatar : State
 			{
 				ScrollController.canStartDrag = false;
 			}
-			else if (((DragController)ScrollController).CurrentPhase() == DragController.DragPhase.Moved || ((DragController)ScrollController).CurrentPhase() == DragController.DragPhase.Began || ((DragController)ScrollController).CurrentPhase() == DragController.DragPhase.None)
+			else if (ScrollController.CurrentPhase() == DragController.DragPhase.Moved || ScrollController.CurrentPhase() == DragController.DragPhase.Began || ScrollController.CurrentPhase() == DragController.DragPhase.None)
 			{
 				ColorWheel.IsInputEnabled = false;
 			}
@@ -1325,7 +1325,7 @@ public partial class StateGameAvatar : State
 		SelectedItem = AvatarItems.Find((AvatarItem item) => item.Selected);
 		if (SelectedItem != null)
 		{
-			ScrollController.GetControlSize(SelectedItem.Canvas.Parent);
+			ScrollController.MoveTo(SelectedItem.Canvas.Parent);
 			SetMenuVisible();
 		}
 	}
@@ -1472,7 +1472,7 @@ public partial class StateGameAvatar : State
 			if (SelectedItem != null)
 			{
 				SelectedItem.Selected = true;
-				ScrollController.GetControlSize(SelectedItem.Canvas.Parent);
+				ScrollController.MoveTo(SelectedItem.Canvas.Parent);
 				SetMenuVisible();
 			}
 		}

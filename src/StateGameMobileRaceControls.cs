@@ -182,7 +182,7 @@ public class StateGameMobileRaceControls : State
 
 		// Snaps the panel straight to full or zero alpha, with no fade, on first layout.
 		sensitivity = (!isTiltControl) ? 0 : 1;
-		mControlSwipe.GetControlSize(unitToUse.Canvas);
+		mControlSwipe.MoveTo(unitToUse.Canvas);
 		onCamTiltChange();
 	}
 

@@ -279,7 +279,7 @@ namespace DragInput
             public Vector2 position;
             public int touchId = -1;
             public bool isPressed = false;
-            public float travel;
+            public float speed;
             public bool wasHandled = false;
             public DragDirection lastDirection;
             public Vector2 delta;
@@ -295,7 +295,7 @@ namespace DragInput
                 this.direction = other.direction;
                 this.touchId = other.touchId;
                 this.isPressed = other.isPressed;
-                this.travel = other.travel;
+                this.speed = other.speed;
                 this.delta = other.delta;
                 this.startPosition = other.startPosition;
                 this.phase = other.phase;

@@ -44,9 +44,9 @@ namespace DragInput
 		private int mCurrentIndex = -1;
 		private float mMoveSpeed = 4f;
 
-		public SwipeAnimator(Canvas mainControl, DragAxis aDir = DragAxis.Horizontal, Alignment aContentMoving = Alignment.Middle) : base(mainControl, aDir)
+		public SwipeAnimator(Canvas mainControl, DragAxis aDir = DragAxis.Horizontal, Alignment aAlignment = Alignment.Middle) : base(mainControl, aDir)
 		{
-			ItemAlignment = aContentMoving;
+			ItemAlignment = aAlignment;
 			ContentSize = 0;
 			SnapEnabled = true;
 
@@ -79,7 +79,7 @@ namespace DragInput
 			if (mDotSelected != null) mDotSelected.IsVisible = false;
 
 			// Items must be collected before any MoveTo, since MoveTo indexes mItems.
-			SwipeActions();
+			CollectItems();
 
 			mDots = mainControl.GetControlById<Image>("ImageDots");
 			mButtonMore = mainControl.GetControlById<Button>("ButtonSwipeMore");
@@ -89,12 +89,12 @@ namespace DragInput
 			if (mButtonLess != null) mButtonLess.OnClick = HandleLessSwipeAction;
 		}
 
-		private void HandleMoreSwipeAction(Button arg2)
+		private void HandleMoreSwipeAction(Button button)
 		{
-			CurrentPhase();
+			MoveNext();
 		}
 
-		private void HandleLessSwipeAction(Button arg2)
+		private void HandleLessSwipeAction(Button button)
 		{
 			MovePrevious();
 		}
@@ -133,7 +133,7 @@ namespace DragInput
 			{
 				currentState.direction = aDistance > 0 ? DragDirection.Positive : DragDirection.Negative;
 			}
-			currentState.travel = aDistance / aDelta;
+			currentState.speed = aDistance / aDelta;
 			currentState.accumulated = 0;
 			currentState.lastPosition = currentState.position;
 			// Content stays put until the offset passes the threshold. From then on, the direction
@@ -153,9 +153,9 @@ namespace DragInput
 				if (mItems.Count > 0)
 				{
 					var aCenter = GetControlStart(activeCanvas);
-					var aContent = mItems[mItems.Count - 1];
+					var aLastItem = mItems[mItems.Count - 1];
 					var aFirst = base.GetControlStart(mItems[0]);
-					var aLast = base.GetControlStart(aContent) + base.GetControlSize(aContent);
+					var aLast = base.GetControlStart(aLastItem) + base.GetControlSize(aLastItem);
 					// Horizontal moves apply only while the viewport anchor lies between the first
 					// item's start and the last item's end.
 					if (aFirst <= aCenter && aLast >= aCenter)
@@ -174,7 +174,7 @@ namespace DragInput
 			{
 				currentState.direction = aDistance > 0 ? DragDirection.Positive : DragDirection.Negative;
 			}
-			currentState.travel = aDistance / aDelta;
+			currentState.speed = aDistance / aDelta;
 			currentState.accumulated = 0;
 			currentState.lastPosition = currentState.position;
 			if (currentState.wasHandled || Math.Abs(currentState.delta.y) > SwipeThreshold)
@@ -271,33 +271,33 @@ namespace DragInput
 		protected virtual int ComputeItemOffset()
 		{
 			var aPosDiff = currentState.position - currentState.lastPosition;
-			// OnEnded adds the frame delta to PressedTime before this call, and moves reset it to
+			// OnEnded adds the frame delta to accumulated before this call, and moves reset it to
 			// 0. The divisor is therefore the time since the last move.
 			var aPosSpeed = GetAxisComponent(aPosDiff) / currentState.accumulated;
-			AppGlobals.LogCategory(LogCat.GUI, "posdiff: " + aPosDiff + " time: " + currentState.accumulated + " speed: " + aPosSpeed + " movedSpeed: " + currentState.travel);
+			AppGlobals.LogCategory(LogCat.GUI, "posdiff: " + aPosDiff + " time: " + currentState.accumulated + " speed: " + aPosSpeed + " movedSpeed: " + currentState.speed);
 			// The faster of the two speeds wins.
-			if (Mathf.Abs(aPosSpeed) < Mathf.Abs(currentState.travel)) aPosSpeed = currentState.travel;
+			if (Mathf.Abs(aPosSpeed) < Mathf.Abs(currentState.speed)) aPosSpeed = currentState.speed;
 			var aIsPositiveAnimation = aPosSpeed > 0;
 			aPosSpeed *= aPosSpeed > 0 ? -1 : 1;
 			var aDistance = aPosSpeed / mMoveSpeed;
 
-			var aHalfControlSize = ContentSize / mItems.Count;
-			var aHalf = aHalfControlSize * 0.5f;
+			var aItemSize = ContentSize / mItems.Count;
+			var aHalf = aItemSize * 0.5f;
 			if (ItemAlignment == Alignment.Start)
 			{
 				aHalf = 0;
 			}
 			else if (ItemAlignment == Alignment.End)
 			{
-				aHalf = aHalfControlSize;
+				aHalf = aItemSize;
 			}
 			// Example: speed 1200, items 200 wide, Middle alignment. Distance is -300, so
 			// (-300+100)/200 = -1. The sign flips for positive speed to give 1, then flips again
 			// below for mouse or horizontal input.
-			var aStep = (aDistance + aHalf) / aHalfControlSize;
+			var aStep = (aDistance + aHalf) / aItemSize;
 			var aMoveSteps = Mathf.RoundToInt(aStep);
 			aMoveSteps *= aIsPositiveAnimation ? -1 : 1;
-			AppGlobals.LogCategory(LogCat.GUI, "distance: " + aDistance + " single content size: " + aHalfControlSize + " addition: " + aHalf + " objectDiff: " + aMoveSteps);
+			AppGlobals.LogCategory(LogCat.GUI, "distance: " + aDistance + " single content size: " + aItemSize + " addition: " + aHalf + " objectDiff: " + aMoveSteps);
 
 			// Only touch input on a vertical axis keeps the sign computed above.
 			if (!useTouchInput || axis != DragAxis.Vertical)
@@ -443,7 +443,7 @@ namespace DragInput
 		/// <summary>
 		/// Moves to the given item by reference, or logs if it is not among the items.
 		/// </summary>
-		public new void GetControlSize(Control mainControl)
+		public void MoveTo(Control mainControl)
 		{
 			if (mainControl == null) return;
 			for (var i = 0; i < mItems.Count; i++)
@@ -467,7 +467,7 @@ namespace DragInput
 			return true;
 		}
 
-		public new void CurrentPhase()
+		public void MoveNext()
 		{
 			if (MoveToIndex(mCurrentIndex + 1))
 			{
@@ -502,10 +502,10 @@ namespace DragInput
 
 		public void Refresh()
 		{
-			SwipeActions();
+			CollectItems();
 		}
 
-		private void SwipeActions()
+		private void CollectItems()
 		{
 			// Rebuilt from scratch; earlier lists are dropped.
 			mItems = new List<Control>();
@@ -531,10 +531,10 @@ namespace DragInput
 
 		public void RemoveItem(Control aControl)
 		{
-			var actionIndex = mItems.FindIndex(aContent => aContent.Equals(aControl));
-			if (actionIndex >= 0)
+			var aIndex = mItems.FindIndex(aContent => aContent.Equals(aControl));
+			if (aIndex >= 0)
 			{
-				for (int i = actionIndex + 1; i < mItems.Count; i++)
+				for (int i = aIndex + 1; i < mItems.Count; i++)
 				{
 					var aElement = mItems[i];
 					// Following items are shifted up by the removed height only on the vertical
@@ -567,8 +567,7 @@ namespace DragInput
 				aPosition.y = Screen.height - aPosition.y;
 			}
 
-			var aP = aPosition;
-			return FindClosestControl(aP);
+			return FindClosestControl(aPosition);
 		}
 
 		private Control FindClosestControl(Vector2 aPosition)
@@ -576,10 +575,10 @@ namespace DragInput
 			if (mItems == null) return null;
 			for (var i = 0; i < mItems.Count; i++)
 			{
-				var aText = mItems[i];
-				if (aText.Bounds.Contains(aPosition))
+				var aItem = mItems[i];
+				if (aItem.Bounds.Contains(aPosition))
 				{
-					return aText;
+					return aItem;
 				}
 			}
 
@@ -608,8 +607,8 @@ namespace DragInput
 					var aIsRight = aPos - aCenter > 0;
 					if (aIsRight)
 					{
-						var aLeft = aScrollEndPos + (base.GetControlSize(mainControl) * 0.5f);
-						var aRange = aLeft - aCenter;
+						var aRightLimit = aScrollEndPos + (base.GetControlSize(mainControl) * 0.5f);
+						var aRange = aRightLimit - aCenter;
 						// Alpha falls linearly from 1 at the centre to 0 half an item beyond the
 						// viewport edge. Example: centre 200, edge 400, width 100 gives a range of
 						// 250, so an item at 325 gets 0.5.
@@ -618,8 +617,8 @@ namespace DragInput
 					}
 					else
 					{
-						var aRight = aScrollPos - (base.GetControlSize(mainControl) * 0.5f);
-						var aRange = aCenter - aRight;
+						var aLeftLimit = aScrollPos - (base.GetControlSize(mainControl) * 0.5f);
+						var aRange = aCenter - aLeftLimit;
 						var aAlpha = (aCenter - aPos) / aRange;
 						mainControl.Color.a = 1 - aAlpha;
 					}
@@ -646,8 +645,7 @@ namespace DragInput
 			get
 			{
 				// Still means within 5 px on both axes.
-				var aBool = Mathf.Abs(currentState.delta.x) < 5f && Mathf.Abs(currentState.delta.y) < 5f;
-				return aBool;
+				return Mathf.Abs(currentState.delta.x) < 5f && Mathf.Abs(currentState.delta.y) < 5f;
 			}
 		}
 
@@ -686,7 +684,7 @@ namespace DragInput
 				// the release is reported.
 				if (aControl2 != null && SnapEnabled && aControl2 != mItems[mCurrentIndex])
 				{
-					GetControlSize(aControl2);
+					MoveTo(aControl2);
 					return;
 				}
 
