@@ -73,10 +73,10 @@ namespace DragInput
 			return (val - minVal) / (maxVal - minVal);
 		}
 
-		private Color lerp(float minVal, float maxVal, Color a)
+		private Color map(float minVal, float maxVal, Color color)
 		{
 			// Rescales all four channels, alpha included: with range 0.5..1, 0.75 becomes 0.5.
-			return (a - Color.white * minVal) / (maxVal - minVal);
+			return (color - Color.white * minVal) / (maxVal - minVal);
 		}
 
 		public bool IsDragging()
@@ -151,7 +151,7 @@ namespace DragInput
 			m_WheelMarker.SetY(m_WheelCenter.y + m_WheelOffset.y + pos.y);
 
 			Color pickedColor = m_HSBcolor.ToColor();
-			m_WheelMarker.Color = lerp(ValueRange.x, ValueRange.y, pickedColor);
+			m_WheelMarker.Color = map(ValueRange.x, ValueRange.y, pickedColor);
 
 			HsvColor masterColor = new HsvColor(m_HSBcolor.Hue, m_HSBcolor.Saturation, 1.0f);
 			m_MasterSlider.Color = masterColor.ToColor();
@@ -163,10 +163,10 @@ namespace DragInput
 
 		public Color ToNormalizedColor(Color color)
 		{
-			return lerp(ValueRange.x, ValueRange.y, color);
+			return map(ValueRange.x, ValueRange.y, color);
 		}
 
-		private void OnSliderValueChanged(Slider obj)
+		private void OnSliderValueChanged(Slider slider)
 		{
 			m_Callback();
 		}

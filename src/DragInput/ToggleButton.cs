@@ -43,15 +43,15 @@ namespace DragInput
 			return mCanvas.Enabled;
 		}
 
-		public void SetActive(bool aD)
+		public void SetActive(bool aActive)
 		{
 			if (mSecondImage != null)
 			{
 				// Inactive means half alpha on both images.
-				mSecondImage.Color.a = !aD ? 0.5f : 1f;
+				mSecondImage.Color.a = !aActive ? 0.5f : 1f;
 			}
-			mFirstImage.Color.a = !aD ? 0.5f : 1f;
-			mCanvas.Enabled = aD;
+			mFirstImage.Color.a = !aActive ? 0.5f : 1f;
+			mCanvas.Enabled = aActive;
 		}
 
 		public bool IsOn()
@@ -64,33 +64,33 @@ namespace DragInput
 			return mCanvas.IsVisible;
 		}
 
-		public void SetAlpha(float aF)
+		public void SetAlpha(float aAlpha)
 		{
-			UpdateAlpha(mCanvas, aF);
+			UpdateAlpha(mCanvas, aAlpha);
 		}
 
-		public void SetOn(bool aH)
+		public void SetOn(bool aOn)
 		{
-			mIsOn = aH;
+			mIsOn = aOn;
 			// The two images are always shown opposite.
 			mFirstImage.IsVisible = mIsOn;
 			if (mSecondImage != null)
 				mSecondImage.IsVisible = !mIsOn;
 		}
 
-		public void SetButtonText(string aK)
+		public void SetButtonText(string aText)
 		{
-			mButton.Text = aK;
+			mButton.Text = aText;
 		}
 
-		public void SetLabelText(string aL)
+		public void SetLabelText(string aText)
 		{
-			mLabel.Text = aL;
+			mLabel.Text = aText;
 		}
 
-		public void SetEnabled(bool aM)
+		public void SetEnabled(bool aVisible)
 		{
-			mCanvas.IsVisible = aM;
+			mCanvas.IsVisible = aVisible;
 		}
 
 		private void UpdateAlpha(Control aControl, float aAlpha)
