@@ -134,7 +134,7 @@ public partial class StateGameAvatar : State
 					mImagePath = value;
 					if (ImageIcon != null)
 					{
-						ImageIcon.SetImage(AssetBundleManager.LoadAsset(mState, "Gui/Textures/" + mImagePath + ".png", true) as Texture2D);
+						ImageIcon.SetImage(AssetBundleManager.LoadAsset(mState, GUI_IMAGE_PATH + mImagePath + ".png", true) as Texture2D);
 					}
 					if (ImageOver != null)
 					{
@@ -176,20 +176,20 @@ public partial class StateGameAvatar : State
 			}
 			set
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool selectedShown = false;
+				bool overShown = false;
 				mSelected = value;
 				if (ImageSelected != null)
 				{
-					ImageSelected.IsVisible = (flag = mSelected);
+					ImageSelected.IsVisible = (selectedShown = mSelected);
 				}
 				if (ImageOver != null)
 				{
-					ImageOver.IsVisible = (flag2 = !flag && !mSelected && mOver);
+					ImageOver.IsVisible = (overShown = !selectedShown && !mSelected && mOver);
 				}
 				if (Image != null)
 				{
-					Image.IsVisible = !flag2 && !flag && (!mSelected || !mOver || ImageOver == null);
+					Image.IsVisible = !overShown && !selectedShown && (!mSelected || !mOver || ImageOver == null);
 				}
 			}
 		}
@@ -227,9 +227,9 @@ public partial class StateGameAvatar : State
 		{
 			// The item's canvas coordinates are scaled by the ratio of its laid-out width to its
 			// design width, then offset by its cell.
-			float num = Canvas.Bounds.width / Canvas.CanvasWidth.Value;
-			Canvas.SetX(Canvas.CanvasX.Value * num + Canvas.Parent.Bounds.xMin + Canvas.Bounds.width * (float)mCol);
-			Canvas.SetY(Canvas.CanvasY.Value * num + Canvas.Parent.Bounds.yMin + Canvas.Bounds.height * (float)mRow);
+			float scale = Canvas.Bounds.width / Canvas.CanvasWidth.Value;
+			Canvas.SetX(Canvas.CanvasX.Value * scale + Canvas.Parent.Bounds.xMin + Canvas.Bounds.width * mCol);
+			Canvas.SetY(Canvas.CanvasY.Value * scale + Canvas.Parent.Bounds.yMin + Canvas.Bounds.height * mRow);
 		}
 
 		public void RefreshBoughtState()
@@ -241,18 +241,18 @@ public partial class StateGameAvatar : State
 			}
 		}
 
-		public void SetupBehavior(AvatarFeatureDescriptor descriptor, int i, int col, int row, bool selected)
+		public void SetupBehavior(AvatarFeatureDescriptor descriptor, int variation, int col, int row, bool selected)
 		{
 			if (!(Canvas != null))
 			{
 				return;
 			}
 			AppGlobals.AssertWithMessage(!(Canvas == null), "No Canvas, no AvatarItem, sorry!");
-			Variation = i;
+			Variation = variation;
 			AvatarFeatureDescriptor = descriptor;
 			mCol = col;
 			mRow = row;
-			Canvas.Id = "CanvasContent" + descriptor.Prefix + i;
+			Canvas.Id = "CanvasContent" + descriptor.Prefix + variation;
 			if (descriptor.AfterSetup != null)
 			{
 				descriptor.AfterSetup(descriptor, this);
@@ -266,7 +266,7 @@ public partial class StateGameAvatar : State
 
 		public static void UsualAfterSetup(AvatarFeatureDescriptor descriptor, AvatarItem item)
 		{
-			item.ImagePath = "Avatar/" + descriptor.Prefix + "/" + item.Variation;
+			item.ImagePath = DEFAULT_IMAGE_PATH + descriptor.Prefix + "/" + item.Variation;
 			item.RefreshBoughtState();
 		}
 	}
@@ -487,24 +487,24 @@ public partial class StateGameAvatar : State
 		SetFeatureValue(descriptor, value);
 		// The flag index is read back after the set, so the location saved in the preferences
 		// follows the clamped value rather than the raw one.
-		int num = (int)CurrentConfig[FeatureId.Flag];
-		AvatarPreferences.GetInstance().SetLocation(GetLocationId(FlagNames[num]));
+		int flagIndex = (int)CurrentConfig[FeatureId.Flag];
+		AvatarPreferences.GetInstance().SetLocation(GetLocationId(FlagNames[flagIndex]));
 	}
 
 	protected void SetJerseyNumber(AvatarFeatureDescriptor descriptor, object value)
 	{
 		// The old jersey image is hidden before the index changes, because the control id is built
 		// from the current index. Changing the order would leave two jersey images showing.
-		Image controlById = CanvasStartingNumber.GetControlById<Image>("ImageJersey" + descriptor.Feature.VariantIndex);
-		if (controlById != null)
+		Image oldJersey = CanvasStartingNumber.GetControlById<Image>("ImageJersey" + descriptor.Feature.VariantIndex);
+		if (oldJersey != null)
 		{
-			controlById.IsVisible = false;
+			oldJersey.IsVisible = false;
 		}
 		descriptor.Feature.VariantIndex = (int)value;
-		Image controlById2 = CanvasStartingNumber.GetControlById<Image>("ImageJersey" + descriptor.Feature.VariantIndex);
-		if (controlById2 != null)
+		Image newJersey = CanvasStartingNumber.GetControlById<Image>("ImageJersey" + descriptor.Feature.VariantIndex);
+		if (newJersey != null)
 		{
-			controlById2.IsVisible = true;
+			newJersey.IsVisible = true;
 		}
 	}
 
@@ -519,7 +519,7 @@ public partial class StateGameAvatar : State
 		// A change arms the countdown at 1, so CommitChanges applies the appearance on the second
 		// call after it rather than the first; setting it to 0 instead applies it on the next
 		// call.
-		RefreshCountdown = 1;
+		RefreshCountdown = ChangedRefreshLevel;
 		if (value is int)
 		{
 			// The value is clamped into 0..NumVariations-1, so an out-of-range index from a
@@ -536,14 +536,14 @@ public partial class StateGameAvatar : State
 
 	protected void SetDressVariation(AvatarFeatureDescriptor descriptor, object value)
 	{
-		int num = (int)value;
-		if (CurrentConfig.Dress != num)
+		int variation = (int)value;
+		if (CurrentConfig.Dress != variation)
 		{
 			if (descriptor.MainCanvas.IsVisible)
 			{
 				// Variations 9 and 10 hide the colour panel and every other variation shows it.
 				// SetupDressColors applies the same range test, and the two must be kept in step.
-				if (num > 10 || num <= 8)
+				if (variation > 10 || variation <= 8)
 				{
 					descriptor.SecondaryCanvas.IsVisible = true;
 				}
@@ -561,11 +561,10 @@ public partial class StateGameAvatar : State
 		// so reopening or reloading the dress re-applies the texture.
 		if (DressCustomizers != null)
 		{
-			CurrentConfig.Dress = num;
-			DressCustomizer[] array = DressCustomizers;
-			foreach (DressCustomizer dressCustomizer in array)
+			CurrentConfig.Dress = variation;
+			foreach (DressCustomizer dressCustomizer in DressCustomizers)
 			{
-				dressCustomizer.ColorblendTexture = num;
+				dressCustomizer.ColorblendTexture = variation;
 			}
 		}
 	}
@@ -687,9 +686,9 @@ public partial class StateGameAvatar : State
 		FeatureDescriptors[FeatureId.Jersey] = new AvatarFeatureDescriptor(avatarCustomizer, FeatureId.Jersey)
 		{
 			SwitchTo = SetJerseyNumber,
-			NumVariations = 6
+			NumVariations = JerseyVariationCount
 		};
-		// The loop covers the ids from Dress up to, but not including, DummyEnd. The default
+		// The loop covers the ids from Dress up to, but not including, NumberOfFeatures. The default
 		// stored for each id is its variation count, which is one past the last valid index; ids
 		// that have no descriptor get 0.
 		for (FeatureId featureId = FeatureId.Dress; featureId < FeatureId.NumberOfFeatures; featureId++)
@@ -709,39 +708,39 @@ public partial class StateGameAvatar : State
 		SavedConfig.CopyFrom(CurrentConfig);
 		ItemsPerRow = (int)Mathf.Floor(CanvasVariationChooser.Bounds.width / CanvasOneVariation.Bounds.width);
 		ScrollController = new SwipeAnimator(CanvasVariationChooser, DragController.DragAxis.Horizontal, SwipeAnimator.Alignment.Middle);
-		AvatarCustomizer component = SkierClone.GetComponentInChildren<AvatarCustomizer>();
-		component.CollectSwitchers(component.gameObject);
-		CreateFeatureDescriptors(component);
+		AvatarCustomizer avatarCustomizer = SkierClone.GetComponentInChildren<AvatarCustomizer>();
+		avatarCustomizer.CollectSwitchers(avatarCustomizer.gameObject);
+		CreateFeatureDescriptors(avatarCustomizer);
 		foreach (KeyValuePair<FeatureId, AvatarFeatureDescriptor> item in FeatureDescriptors)
 		{
-			AvatarFeatureDescriptor value = item.Value;
-			if (value.OpenButton != null)
+			AvatarFeatureDescriptor descriptor = item.Value;
+			if (descriptor.OpenButton != null)
 			{
-				value.OpenButton.Tag = value;
-				value.OpenButton.OnClick = OnOpenButton;
+				descriptor.OpenButton.Tag = descriptor;
+				descriptor.OpenButton.OnClick = OnOpenButton;
 			}
-			if (value.MainCanvas != null)
+			if (descriptor.MainCanvas != null)
 			{
-				value.MainCanvas.IsVisible = false;
+				descriptor.MainCanvas.IsVisible = false;
 			}
-			if (value.SecondaryCanvas != null)
+			if (descriptor.SecondaryCanvas != null)
 			{
-				value.SecondaryCanvas.IsVisible = false;
+				descriptor.SecondaryCanvas.IsVisible = false;
 			}
-			if (value.Feature != null)
+			if (descriptor.Feature != null)
 			{
-				value.RefreshRandomlySelectables(this);
+				descriptor.RefreshRandomlySelectables(this);
 			}
 			// A feature whose open button is hidden gets no randomizer, and neither do the
 			// features living on its secondary canvas. RandomizeAll then leaves them alone.
-			if (value.OpenButton != null && !value.OpenButton.IsVisible)
+			if (descriptor.OpenButton != null && !descriptor.OpenButton.IsVisible)
 			{
-				value.Randomize = null;
-				foreach (KeyValuePair<FeatureId, AvatarFeatureDescriptor> item2 in FeatureDescriptors)
+				descriptor.Randomize = null;
+				foreach (KeyValuePair<FeatureId, AvatarFeatureDescriptor> other in FeatureDescriptors)
 				{
-					if (item2.Value.MainCanvas == value.SecondaryCanvas)
+					if (other.Value.MainCanvas == descriptor.SecondaryCanvas)
 					{
-						item2.Value.Randomize = null;
+						other.Value.Randomize = null;
 					}
 				}
 			}
@@ -752,12 +751,12 @@ public partial class StateGameAvatar : State
 
 	protected void RandomizeColor(AvatarFeatureDescriptor descriptor, bool canChooseAnything)
 	{
-		float value = (float)RandomSource.NextDouble();
-		float value2 = (float)RandomSource.NextDouble();
+		float hue = (float)RandomSource.NextDouble();
+		float saturation = (float)RandomSource.NextDouble();
 		// Brightness is kept inside the same 0.098..0.745 range that PrepareControls sets on the
 		// colour wheel, so random colours can also be reached by hand.
-		float value3 = Mathf.Lerp(0.098f, 0.745f, (float)RandomSource.NextDouble());
-		descriptor.SwitchTo(descriptor, new HsvColor(value, value2, value3).ToColor());
+		float brightness = Mathf.Lerp(AvatarCustomizer.BRIGHTNESS_MIN, AvatarCustomizer.BRIGHTNESS_MAX, (float)RandomSource.NextDouble());
+		descriptor.SwitchTo(descriptor, new HsvColor(hue, saturation, brightness).ToColor());
 	}
 
 	protected void RandomizeVariation(AvatarFeatureDescriptor descriptor, bool canChooseAnything)
@@ -779,31 +778,31 @@ public partial class StateGameAvatar : State
 
 	protected void SetItemImage(AvatarFeatureDescriptor descriptor, AvatarItem item)
 	{
-		item.ImagePath = "Avatar/" + descriptor.Prefix + "/" + FlagNames[item.Variation];
+		item.ImagePath = AvatarItem.DEFAULT_IMAGE_PATH + descriptor.Prefix + "/" + FlagNames[item.Variation];
 	}
 
-	protected void SetupDressColors(AvatarFeatureDescriptor Descriptor)
+	protected void SetupDressColors(AvatarFeatureDescriptor descriptor)
 	{
-		int value = (int)SavedConfig[Descriptor.FeatureId];
-		if (value > 10 || value <= 8)
+		int variation = (int)SavedConfig[descriptor.FeatureId];
+		if (variation > 10 || variation <= 8)
 		{
-			Descriptor.SecondaryCanvas.IsVisible = true;
+			descriptor.SecondaryCanvas.IsVisible = true;
 		}
 		else
 		{
-			Descriptor.SecondaryCanvas.IsVisible = false;
+			descriptor.SecondaryCanvas.IsVisible = false;
 		}
 		ButtonDressColor1.OnClick = (ButtonDressColor2.OnClick = OnDressColorButton);
-		ShowVariationPage(Descriptor, 1);
+		ShowVariationPage(descriptor, 1);
 		AppGlobals.AssertWithMessage(DressCustomizers != null && DressCustomizers.Length > 0, "No mCustomizerNodes[] for the skier!");
 		ActiveColorFeature = FeatureId.DressColor1;
-		Descriptor = FeatureDescriptors[ActiveColorFeature];
-		Color color = (Color)CurrentConfig[Descriptor.FeatureId];
+		descriptor = FeatureDescriptors[ActiveColorFeature];
+		Color color = (Color)CurrentConfig[descriptor.FeatureId];
 		ColorWheel.SetColor(color);
-		ApplyDressColor(Descriptor, color);
-		Descriptor = FeatureDescriptors[FeatureId.DressColor2];
-		color = (Color)CurrentConfig[Descriptor.FeatureId];
-		ApplyDressColor(Descriptor, color);
+		ApplyDressColor(descriptor, color);
+		descriptor = FeatureDescriptors[FeatureId.DressColor2];
+		color = (Color)CurrentConfig[descriptor.FeatureId];
+		ApplyDressColor(descriptor, color);
 	}
 
 	protected void ApplyDressColor(AvatarFeatureDescriptor descriptor, object value)
@@ -814,8 +813,8 @@ public partial class StateGameAvatar : State
 		{
 			ColorWheel.SetColor(color);
 		}
-		Image controlById = CanvasDressColors.GetControlById<Image>("Image" + descriptor.Prefix);
-		controlById.Color = ColorWheel.ToNormalizedColor(color);
+		Image colorImage = CanvasDressColors.GetControlById<Image>("Image" + descriptor.Prefix);
+		colorImage.Color = ColorWheel.ToNormalizedColor(color);
 	}
 
 	protected void RestoreDressColors(AvatarFeatureDescriptor descriptor, bool cancel)
@@ -836,8 +835,8 @@ public partial class StateGameAvatar : State
 		{
 			ActiveColorFeature = ((button == ButtonDressColor1) ? FeatureId.DressColor1 : FeatureId.DressColor2);
 			ColorWheel.SetColor((Color)CurrentConfig[ActiveColorFeature]);
-			Image controlById = CanvasDressColors.GetControlById<Image>("Image" + ActiveColorFeature);
-			controlById.Color = ColorWheel.GetDisplayColor();
+			Image colorImage = CanvasDressColors.GetControlById<Image>("Image" + ActiveColorFeature);
+			colorImage.Color = ColorWheel.GetDisplayColor();
 		}
 	}
 
@@ -852,14 +851,14 @@ public partial class StateGameAvatar : State
 
 	protected void SetSkinTone(AvatarFeatureDescriptor descriptor, object value)
 	{
-		int num = (int)value;
-		if (CurrentConfig.PlayerModel != num)
+		int playerModel = (int)value;
+		if (CurrentConfig.PlayerModel != playerModel)
 		{
-			RefreshCountdown = 1;
-			CurrentConfig.PlayerModel = num;
+			RefreshCountdown = ChangedRefreshLevel;
+			CurrentConfig.PlayerModel = playerModel;
 			if (descriptor.Feature != null)
 			{
-				descriptor.Feature.VariantIndex = num;
+				descriptor.Feature.VariantIndex = playerModel;
 				descriptor.Feature.IsDirty = true;
 			}
 			descriptor = FeatureDescriptors[FeatureId.SkinTone];
@@ -873,7 +872,7 @@ public partial class StateGameAvatar : State
 				descriptor.BeforeOpened(descriptor);
 			}
 		}
-		ShowSkierModel(num);
+		ShowSkierModel(playerModel);
 	}
 
 	protected void OnGenderPicked(Button button)
@@ -899,7 +898,7 @@ public partial class StateGameAvatar : State
 	{
 		// The image index interleaves the two player models: tone 2 gives 4 for model 0 and 5 for
 		// model 1.
-		item.ImagePath = "Avatar/" + descriptor.Prefix + "/" + (item.Variation * 2 + CurrentConfig.PlayerModel);
+		item.ImagePath = AvatarItem.DEFAULT_IMAGE_PATH + descriptor.Prefix + "/" + (item.Variation * 2 + CurrentConfig.PlayerModel);
 	}
 
 	protected void SetupStartingNumberSlider(AvatarFeatureDescriptor descriptor)
@@ -945,16 +944,15 @@ public partial class StateGameAvatar : State
 	{
 		if (!IsDisabledByModalState)
 		{
-			// The jersey cycles through 0..5 and wraps from 5 back to 0; 6 is
-			// JerseyVariationCount.
-			int num = (int)CurrentConfig[FeatureId.Jersey] + 1;
+			// The jersey cycles through 0..5 and wraps from 5 back to 0.
+			int jersey = (int)CurrentConfig[FeatureId.Jersey] + 1;
 			AvatarFeatureDescriptor descriptor = FeatureDescriptors[FeatureId.Jersey];
-			if (num >= 6)
+			if (jersey >= JerseyVariationCount)
 			{
-				num = 0;
+				jersey = 0;
 			}
-			SetJerseyNumber(descriptor, num);
-			SetFeatureValue(descriptor, num);
+			SetJerseyNumber(descriptor, jersey);
+			SetFeatureValue(descriptor, jersey);
 		}
 	}
 
@@ -970,15 +968,15 @@ public partial class StateGameAvatar : State
 		// A slider change only updates the config and the label right away. The dressing of the
 		// model is put off by 0.5 s through StartingNumberDelay, and each new change restarts that
 		// wait, so dragging the slider does not rebuild the number on every step.
-		int num = Mathf.Clamp((int)slider.Value, 1, 99);
-		if (num != CurrentConfig.StartingNumber)
+		int number = Mathf.Clamp((int)slider.Value, 1, 99);
+		if (number != CurrentConfig.StartingNumber)
 		{
 			if (startingNumberRoutine != null)
 			{
 				StopCoroutine(startingNumberRoutine);
 				startingNumberRoutine = null;
 			}
-			CurrentConfig.StartingNumber = num;
+			CurrentConfig.StartingNumber = number;
 			startingNumberRoutine = StartingNumberDelay();
 			if (startingNumberRoutine != null)
 			{
@@ -1010,7 +1008,7 @@ public partial class StateGameAvatar : State
 		get
 		{
 			// Progress is StepIndex / 6, clamped to 0..1; for example StepIndex 3 gives 0.5.
-			return Mathf.Clamp01((float)StepIndex / 6f);
+			return Mathf.Clamp01(StepIndex / 6f);
 		}
 	}
 
@@ -1021,16 +1019,15 @@ public partial class StateGameAvatar : State
 		{
 			SetLayerRecursive(SkierClone, OptionsRoot.layer);
 			SetLodVisibility(SkierClone);
-			GhostAlphaBlender componentInChildren = OptionsRoot.GetComponentInChildren<GhostAlphaBlender>();
-			if (componentInChildren != null)
+			GhostAlphaBlender ghostAlphaBlender = OptionsRoot.GetComponentInChildren<GhostAlphaBlender>();
+			if (ghostAlphaBlender != null)
 			{
-				componentInChildren.enabled = false;
+				ghostAlphaBlender.enabled = false;
 			}
-			FeatureMapModulator[] componentsInChildren = SkierClone.GetComponentsInChildren<FeatureMapModulator>();
-			if (componentsInChildren != null)
+			FeatureMapModulator[] modulators = SkierClone.GetComponentsInChildren<FeatureMapModulator>();
+			if (modulators != null)
 			{
-				FeatureMapModulator[] array = componentsInChildren;
-				foreach (FeatureMapModulator featureMapModulator in array)
+				foreach (FeatureMapModulator featureMapModulator in modulators)
 				{
 					featureMapModulator.SetFadeFactor(false);
 				}
@@ -1222,12 +1219,12 @@ public partial class StateGameAvatar : State
 			AvatarItem avatarItem = AvatarItems.Find((AvatarItem candidate) => candidate.Button != null && candidate.Button.Bounds.Contains(position));
 			if (avatarItem != null)
 			{
-				AvatarItem avatarItem2 = SelectedItem;
-				if (avatarItem != avatarItem2)
+				AvatarItem previousItem = SelectedItem;
+				if (avatarItem != previousItem)
 				{
-					if (avatarItem2 != null)
+					if (previousItem != null)
 					{
-						avatarItem2.Selected = false;
+						previousItem.Selected = false;
 					}
 					SelectedItem = avatarItem;
 					SelectedItem.Selected = true;
@@ -1257,28 +1254,28 @@ public partial class StateGameAvatar : State
 
 	protected string GetFlagCode()
 	{
-		string text = string.Empty;
+		string flag = string.Empty;
 		XmlAppEdition edition = State.FetchOrCreate<GameArgumentsBase>().Edition;
 		if (edition != null)
 		{
 			if (edition.Locations.Length > 0)
 			{
-				text = edition.GetLocationFlag(State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location);
+				flag = edition.GetLocationFlag(State.FetchOrCreate<ProfileManager>().CurrentProfile.Player.Location);
 			}
 			else
 			{
-				text = edition.Flag;
+				flag = edition.Flag;
 			}
 		}
 		// When no flag is found the code falls back to "INT".
-		return (text.Length <= 0) ? "INT" : text;
+		return (flag.Length <= 0) ? "INT" : flag;
 	}
 
 	protected void ShowVariationPage(AvatarFeatureDescriptor avatarFeatureDescriptor, int rows)
 	{
 		ItemsPerPage = ItemsPerRow * rows;
 		PageRows = rows;
-		int value = (int)CurrentConfig[avatarFeatureDescriptor.FeatureId];
+		int selectedVariation = (int)CurrentConfig[avatarFeatureDescriptor.FeatureId];
 		for (int i = 0; i < avatarFeatureDescriptor.NumVariations; i++)
 		{
 			AvatarItem avatarItem = new AvatarItem(this, CanvasOneVariation);
@@ -1286,7 +1283,7 @@ public partial class StateGameAvatar : State
 			// Items fill a page row by row. Item i goes in column i % ItemsPerRow and row (i /
 			// ItemsPerRow) % PageRows on page i / ItemsPerPage; with 4 per row and 3 rows, item 13
 			// is column 1, row 0, page 1.
-			avatarItem.SetupBehavior(avatarFeatureDescriptor, i, i % ItemsPerRow, i / ItemsPerRow % PageRows, value == i);
+			avatarItem.SetupBehavior(avatarFeatureDescriptor, i, i % ItemsPerRow, i / ItemsPerRow % PageRows, selectedVariation == i);
 			page.Add(avatarItem.Canvas);
 			AvatarItems.Add(avatarItem);
 		}
@@ -1300,8 +1297,8 @@ public partial class StateGameAvatar : State
 
 	protected bool PreserveSkierScene()
 	{
-		GameObject gameObject = GameObject.Find("SkierScene");
-		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+		GameObject skierScene = GameObject.Find("SkierScene");
+		UnityEngine.Object.DontDestroyOnLoad(skierScene);
 		lock (syncLock)
 		{
 			skierSceneLoaded = true;
@@ -1366,11 +1363,11 @@ public partial class StateGameAvatar : State
 
 	protected void ArrangeVariationPages()
 	{
-		float num = CanvasOneVariationPage.Bounds.xMin;
+		float pageX = CanvasOneVariationPage.Bounds.xMin;
 		foreach (Canvas page in PageCanvases)
 		{
-			page.SetX(num);
-			num += CanvasOneVariationPage.Bounds.width;
+			page.SetX(pageX);
+			pageX += CanvasOneVariationPage.Bounds.width;
 		}
 		foreach (AvatarItem item in AvatarItems)
 		{
@@ -1379,21 +1376,21 @@ public partial class StateGameAvatar : State
 		if (PageCanvases.Count > 0)
 		{
 			Rect bounds = ImageDots.Bounds;
-			float num2 = bounds.width * (1f - ImageDots.UnscaledBounds.width) * 0.5f;
-			CanvasDots.SetX(CanvasDots.Bounds.xMin + num2);
+			float shift = bounds.width * (1f - ImageDots.UnscaledBounds.width) * 0.5f;
+			CanvasDots.SetX(CanvasDots.Bounds.xMin + shift);
 			// With fewer than 3 rows the viewport, the pages and the dots shrink by one item
 			// height per missing row. Skin tone uses 2 rows, so they shrink by one item height.
-			num2 = (float)(3 - PageRows) * CanvasOneVariation.Bounds.height;
-			CanvasDots.SetY(CanvasDots.Bounds.yMin - num2);
-			CanvasViewport.SetHeight(CanvasVariationChooser.Bounds.height - num2, false);
-			foreach (Canvas page2 in PageCanvases)
+			shift = (3 - PageRows) * CanvasOneVariation.Bounds.height;
+			CanvasDots.SetY(CanvasDots.Bounds.yMin - shift);
+			CanvasViewport.SetHeight(CanvasVariationChooser.Bounds.height - shift, false);
+			foreach (Canvas page in PageCanvases)
 			{
-				page2.SetHeight(page2.Bounds.height - num2, false);
+				page.SetHeight(page.Bounds.height - shift, false);
 			}
-			Image controlById = CanvasDots.GetControlById<Image>("ImageBevel");
-			if (controlById != null)
+			Image bevel = CanvasDots.GetControlById<Image>("ImageBevel");
+			if (bevel != null)
 			{
-				controlById.SetWidth(controlById.Bounds.width * ImageDots.UnscaledBounds.width);
+				bevel.SetWidth(bevel.Bounds.width * ImageDots.UnscaledBounds.width);
 			}
 		}
 		if (ScrollController != null)
@@ -1408,19 +1405,18 @@ public partial class StateGameAvatar : State
 
 	protected void SetLodVisibility(GameObject target)
 	{
-		LevelOfDetail[] componentsInChildren = target.GetComponentsInChildren<LevelOfDetail>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		LevelOfDetail[] lods = target.GetComponentsInChildren<LevelOfDetail>(true);
+		for (int i = 0; i < lods.Length; i++)
 		{
-			componentsInChildren[i].enabled = false;
-			if (componentsInChildren[i].LodRoot.Count < 1)
+			lods[i].enabled = false;
+			if (lods[i].LodRoot.Count < 1)
 			{
 				continue;
 			}
-			for (int j = 0; j < componentsInChildren[i].LodRoot.Count; j++)
+			for (int j = 0; j < lods[i].LodRoot.Count; j++)
 			{
-				Renderer[] componentsInChildren2 = componentsInChildren[i].LodRoot[j].GetComponentsInChildren<Renderer>(true);
-				Renderer[] array = componentsInChildren2;
-				foreach (Renderer renderer in array)
+				Renderer[] renderers = lods[i].LodRoot[j].GetComponentsInChildren<Renderer>(true);
+				foreach (Renderer renderer in renderers)
 				{
 					// Only the first LOD root's renderers stay on, and the LOD switching itself is
 					// turned off, so the preview always shows the most detailed mesh.
@@ -1460,13 +1456,13 @@ public partial class StateGameAvatar : State
 				int targetVariation = ((AvatarItems.Count <= 0) ? (-1) : ((int)CurrentConfig[ActiveFeature.FeatureId]));
 				SelectedItem = AvatarItems.Find((AvatarItem candidate) => candidate.Variation == targetVariation);
 			}
-			foreach (KeyValuePair<FeatureId, AvatarFeatureDescriptor> item2 in FeatureDescriptors)
+			foreach (KeyValuePair<FeatureId, AvatarFeatureDescriptor> item in FeatureDescriptors)
 			{
 				// Features shown on the active feature's secondary canvas, such as the dress
 				// colours or the gender, are randomized together with it.
-				if (item2.Value.Randomize != null && item2.Value.MainCanvas == ActiveFeature.SecondaryCanvas)
+				if (item.Value.Randomize != null && item.Value.MainCanvas == ActiveFeature.SecondaryCanvas)
 				{
-					item2.Value.Randomize(item2.Value, true);
+					item.Value.Randomize(item.Value, true);
 				}
 			}
 			if (SelectedItem != null)
@@ -1542,12 +1538,12 @@ public partial class StateGameAvatar : State
 		}
 		for (int i = 0; i < SkierSetupRef.Models.Length; i++)
 		{
-			GameObject gameObject = SkierSetupRef.Models[i].gameObject;
+			GameObject model = SkierSetupRef.Models[i].gameObject;
 			if (i == modelIndex)
 			{
-				SetLodVisibility(gameObject);
+				SetLodVisibility(model);
 			}
-			gameObject.SetActive(i == modelIndex);
+			model.SetActive(i == modelIndex);
 		}
 	}
 
@@ -1558,16 +1554,16 @@ public partial class StateGameAvatar : State
 		number = Mathf.Clamp(number, 1, 99);
 		if (CurrentConfig.StartingNumber != number || force)
 		{
-			RefreshCountdown = 1;
+			RefreshCountdown = ChangedRefreshLevel;
 			CurrentConfig.StartingNumber = number;
 			AvatarFeature avatarFeature = FeatureDescriptors[FeatureId.StartingNumber].Feature;
 			if (avatarFeature != null)
 			{
 				avatarFeature.IsDirty = force;
-				Image controlById = CanvasStartingNumber.GetControlById<Image>("ImageStartingNumber");
-				if (controlById != null && avatarFeature.Patches.Count > 0)
+				Image numberImage = CanvasStartingNumber.GetControlById<Image>("ImageStartingNumber");
+				if (numberImage != null && avatarFeature.Patches.Count > 0)
 				{
-					controlById.SetImage(avatarFeature.Patches[0].Variations[avatarFeature.VariantIndex]);
+					numberImage.SetImage(avatarFeature.Patches[0].Variations[avatarFeature.VariantIndex]);
 				}
 			}
 			if (LabelStartingNumberFrontPage != null)
@@ -1583,11 +1579,11 @@ public partial class StateGameAvatar : State
 		{
 			item.RefreshBoughtState();
 		}
-		foreach (AvatarFeatureDescriptor value in FeatureDescriptors.Values)
+		foreach (AvatarFeatureDescriptor descriptor in FeatureDescriptors.Values)
 		{
-			if (value.Feature != null)
+			if (descriptor.Feature != null)
 			{
-				value.RefreshRandomlySelectables(this);
+				descriptor.RefreshRandomlySelectables(this);
 			}
 		}
 	}
@@ -1597,20 +1593,19 @@ public partial class StateGameAvatar : State
 		if ((Color)CurrentConfig[featureId] != color)
 		{
 			CurrentConfig[featureId] = color;
-			RefreshCountdown = 1;
+			RefreshCountdown = ChangedRefreshLevel;
 		}
 		if (DressCustomizers != null)
 		{
-			DressCustomizer[] array = DressCustomizers;
-			foreach (DressCustomizer obj in array)
+			foreach (DressCustomizer dressCustomizer in DressCustomizers)
 			{
 				if (featureId == FeatureId.DressColor1)
 				{
-					obj.Color0 = color;
+					dressCustomizer.Color0 = color;
 				}
 				else
 				{
-					obj.Color1 = color;
+					dressCustomizer.Color1 = color;
 				}
 			}
 		}
@@ -1622,8 +1617,8 @@ public partial class StateGameAvatar : State
 		AvatarAppearance appearance = new AvatarAppearance(CurrentConfig);
 		AvatarPreferences.GetInstance().LoadFeatures(ref appearance, DefaultConfig);
 		appearance.Flag = GetFlagIndexById(AvatarPreferences.GetInstance().GetLocation());
-		IEnumerable<AvatarFeatureDescriptor> enumerable = FeatureDescriptors.Select((KeyValuePair<FeatureId, AvatarFeatureDescriptor> pair) => pair.Value);
-		foreach (AvatarFeatureDescriptor item in enumerable.Where((AvatarFeatureDescriptor descriptor) => descriptor.SwitchTo != null))
+		IEnumerable<AvatarFeatureDescriptor> descriptors = FeatureDescriptors.Select((KeyValuePair<FeatureId, AvatarFeatureDescriptor> pair) => pair.Value);
+		foreach (AvatarFeatureDescriptor item in descriptors.Where((AvatarFeatureDescriptor descriptor) => descriptor.SwitchTo != null))
 		{
 			item.SwitchTo(item, appearance[item.FeatureId]);
 		}
@@ -1631,8 +1626,7 @@ public partial class StateGameAvatar : State
 		SetJerseyNumber(FeatureDescriptors[FeatureId.Jersey], CurrentConfig.Jersey);
 		if (DressCustomizers != null)
 		{
-			DressCustomizer[] array = DressCustomizers;
-			foreach (DressCustomizer dressCustomizer in array)
+			foreach (DressCustomizer dressCustomizer in DressCustomizers)
 			{
 				dressCustomizer.Color0 = CurrentConfig.DressColor1;
 				dressCustomizer.Color1 = CurrentConfig.DressColor2;
@@ -1650,20 +1644,20 @@ public partial class StateGameAvatar : State
 		{
 			return;
 		}
-		int value = (int)CurrentConfig[ActiveFeature.FeatureId];
+		int variation = (int)CurrentConfig[ActiveFeature.FeatureId];
 		// This indexer throws if the value is outside the built items, for example when no feature
 		// page is open with items. It does not return null.
-		AvatarItem avatarItem = AvatarItems[value];
+		AvatarItem avatarItem = AvatarItems[variation];
 		if (avatarItem == null)
 		{
 			return;
 		}
-		AvatarItem avatarItem2 = SelectedItem;
-		if (avatarItem != avatarItem2)
+		AvatarItem previousItem = SelectedItem;
+		if (avatarItem != previousItem)
 		{
-			if (avatarItem2 != null)
+			if (previousItem != null)
 			{
-				avatarItem2.Selected = false;
+				previousItem.Selected = false;
 			}
 			SelectedItem = avatarItem;
 			SelectedItem.Selected = true;
@@ -1702,7 +1696,7 @@ public partial class StateGameAvatar : State
 		yield return NextStep("CollectEconomyItemsForLaterUse");
 		bool ready;
 		// These loops wait frame by frame for flags set from PreserveSkierScene and SetupScene.
-		// The flags are read under syncLock, the same lock ExitState and OnLateEnable use to reset
+		// The flags are read under syncLock, the same lock OnExit and OnLateEnable use to reset
 		// them.
 		do
 		{
@@ -1744,10 +1738,10 @@ public partial class StateGameAvatar : State
 		SkierAnimation.GetComponent<Animation>()["finish_win"].weight = 1f;
 		SkierAnimation.GetComponent<Animation>()["finish_win"].enabled = true;
 		SkierAnimation.Play("finish_win");
-		Transform transform = OptionsRoot.transform.FindChild("SkierPlane");
-		if (transform != null)
+		Transform skierPlane = OptionsRoot.transform.FindChild("SkierPlane");
+		if (skierPlane != null)
 		{
-			transform.gameObject.SetActive(true);
+			skierPlane.gameObject.SetActive(true);
 		}
 		IsLoaded = true;
 	}
@@ -1872,7 +1866,7 @@ public partial class StateGameAvatar : State
 		{
 			Camera camera = candidate as Camera;
 			// Every camera and light not on the avatar camera's layer is switched off, and its
-			// earlier state is recorded. ExitState restores them by index, so the two lists of
+			// earlier state is recorded. OnExit restores them by index, so the two lists of
 			// each pair must stay the same length.
 			if (camera != null && camera.gameObject.layer != AvatarCamera.gameObject.layer)
 			{
@@ -1904,7 +1898,7 @@ public partial class StateGameAvatar : State
 	private YieldInstruction LoadGui()
 	{
 		base.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameAvatar"));
-		((Control)RootControl).LayoutChanged = ArrangeVariationPages;
+		RootControl.LayoutChanged = ArrangeVariationPages;
 		RootControl.Initialize();
 		spinnerRotator = new ImageRotator(ImageSpinner);
 		spinnerRotator.Start();
@@ -1914,8 +1908,8 @@ public partial class StateGameAvatar : State
 	private YieldInstruction LoadSkierScene()
 	{
 		LoadScene("OptionsAvatar", true);
-		GameObject gameObject = GameObject.Find("SkierScene");
-		if (!gameObject)
+		GameObject skierScene = GameObject.Find("SkierScene");
+		if (!skierScene)
 		{
 			LoadScene("Skier", true);
 		}
@@ -1926,7 +1920,7 @@ public partial class StateGameAvatar : State
 	private YieldInstruction PrepareControls()
 	{
 		ColorWheel = new ColorWheel(ImageColorWheel, ImageColorPicker, SliderBrightness, CanvasWheelActiveArea, null);
-		ColorWheel.ValueRange.Set(0.098f, 0.745f);
+		ColorWheel.ValueRange.Set(AvatarCustomizer.BRIGHTNESS_MIN, AvatarCustomizer.BRIGHTNESS_MAX);
 		ActiveFeature = null;
 		CanvasVariationChooser.IsVisible = false;
 		CanvasSwipeContent.IsVisible = false;
@@ -1943,32 +1937,32 @@ public partial class StateGameAvatar : State
 		{
 			return;
 		}
-		int num = AvatarPreferences.GetInstance().GetFeatureIndex(avatarFeatureDescriptor.FeatureId);
+		int variation = AvatarPreferences.GetInstance().GetFeatureIndex(avatarFeatureDescriptor.FeatureId);
 		// A negative stored index is treated as variation 0 for the button image.
-		num = (num < 0) ? 0 : num;
+		variation = (variation < 0) ? 0 : variation;
 		Image image = CanvasMain.FindControls<Image>("ImageButton" + avatarFeatureDescriptor.FeatureId).FirstOrDefault();
 		if (image != null)
 		{
 			image.IsVisible = true;
-			string text = num.ToString();
+			string imageName = variation.ToString();
 			if (button == ButtonFlag)
 			{
-				text = GetFlagCode();
-				Image controlById = CanvasMain.GetControlById<Image>("ImageFlagBackground");
-				controlById.IsVisible = true;
+				imageName = GetFlagCode();
+				Image flagBackground = CanvasMain.GetControlById<Image>("ImageFlagBackground");
+				flagBackground.IsVisible = true;
 			}
 			else if (button == ButtonSkinTone)
 			{
 				// The same interleaved index is used here as in SetSkinToneImage, so the
 				// main-screen button matches the chooser item.
-				text = (num * 2 + AvatarPreferences.GetInstance().GetFeatureIndex(FeatureId.PlayerModel)).ToString();
+				imageName = (variation * 2 + AvatarPreferences.GetInstance().GetFeatureIndex(FeatureId.PlayerModel)).ToString();
 			}
 			else if (button == ButtonStartingNumber)
 			{
 				return;
 			}
-			AppGlobals.LogCategory(LogCat.GUI, "featureId " + avatarFeatureDescriptor.FeatureId + " value " + text);
-			image.SetImage(GuiHelper.GetTextureImage(this, "Textures/Avatar/" + avatarFeatureDescriptor.FeatureId.ToString(string.Empty) + "/" + text + ".png", true));
+			AppGlobals.LogCategory(LogCat.GUI, "featureId " + avatarFeatureDescriptor.FeatureId + " value " + imageName);
+			image.SetImage(GuiHelper.GetTextureImage(this, "Textures/Avatar/" + avatarFeatureDescriptor.FeatureId.ToString(string.Empty) + "/" + imageName + ".png", true));
 		}
 		else
 		{
