@@ -95,11 +95,11 @@ namespace DragInput
 
 		private void UpdateAlpha(Control aControl, float aAlpha)
 		{
-			var aDiff = aAlpha > aControl.Color.a;
+			var aRising = aAlpha > aControl.Color.a;
 			// When alpha rises, the image belonging to the inactive state stays unclickable.
-			var aIsHighlighted = aDiff && ((aControl == mSecondImage && IsOn()) || (aControl == mFirstImage && !IsOn()));
+			var aStaysHidden = aRising && ((aControl == mSecondImage && IsOn()) || (aControl == mFirstImage && !IsOn()));
 			aControl.Color.a = aAlpha;
-			aControl.IsVisible = aAlpha > 0 && !aIsHighlighted;
+			aControl.IsVisible = aAlpha > 0 && !aStaysHidden;
 			foreach (var aSubview in aControl.GetSubviews())
 			{
 				UpdateAlpha(aSubview, aAlpha);
