@@ -11,7 +11,7 @@ public class AdManagerIga : State
 	/// <summary>
 	/// The service.
 	/// </summary>
-	public AdManagerIga aM()
+	public AdManagerIga GetInstance()
 	{
 		return this;
 	}
@@ -19,7 +19,7 @@ public class AdManagerIga : State
 	/// <summary>
 	/// Its race tracker.
 	/// </summary>
-	public AdManagerIga a()
+	public AdManagerIga GetRaceTracker()
 	{
 		return this;
 	}
@@ -27,7 +27,7 @@ public class AdManagerIga : State
 	/// <summary>
 	/// The result of a run.
 	/// </summary>
-	public Geometry.Gw.RaceResult A(int trackId, int lap, int weather, GameMode gameMode, RaceType raceType, int time, int rank, int isMainSkier, int isCollediTank, int isPenalty, int bonusTime, int itemCode, int boostTime, int replay)
+	public Geometry.Gw.RaceResult CreateRaceResult(int trackId, int lap, int weather, GameMode gameMode, RaceType raceType, int time, int rank, int isMainSkier, int isCollediTank, int isPenalty, int bonusTime, int itemCode, int boostTime, int replay)
 	{
 		Geometry.Gw.RaceResult result = new Geometry.Gw.RaceResult();
 		result.TrackId = trackId;

@@ -59,8 +59,8 @@ public class ModeGameMenu : ModeMenu
 		instance.InitializeColors();
 		// Re-enters the previously recorded state when there is one, otherwise starts at the main
 		// menu.
-		base.AddChild(this.aWV ?? State.FetchOrCreate<StateGameMenuMain>());
-		this.B("Menu", false);
+		base.AddChild(this.LastMenuState ?? State.FetchOrCreate<StateGameMenuMain>());
+		this.LoadLevel("Menu", false);
 	}
 
 	public override void ConsumeBackKey(ref bool handled)

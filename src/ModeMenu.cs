@@ -15,12 +15,12 @@ public class ModeMenu : State
     /// <summary>
     /// The menu state last attached, resumed when the mode is entered again.
     /// </summary>
-    public State aWV;
+    public State LastMenuState;
 
     /// <summary>
     /// Loads the scene sceneName, unless it is the one loaded and reload is false.
     /// </summary>
-    public void B(string sceneName, bool reload)
+    public void LoadLevel(string sceneName, bool reload)
     {
         if (reload || Application.loadedLevelName != sceneName)
         {
@@ -61,7 +61,7 @@ public class ModeMenu : State
         // A sub-menu is not resumed on its own; the menu bar that opened it is.
         if (state != null && !state.IsSubState)
         {
-            this.aWV = state;
+            this.LastMenuState = state;
             this.OnStateChanged(state.GetType().Name);
         }
     }

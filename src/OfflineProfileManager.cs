@@ -91,7 +91,7 @@ public class OfflineProfileManager : State
 	/// <summary>
 	/// The profile of that nickname, or null.
 	/// </summary>
-	public XmlOfflineProfile J(string nickname)
+	public XmlOfflineProfile FindProfile(string nickname)
 	{
 		return this.Config.ProfilList.Find(profile => profile.Nickname == nickname);
 	}

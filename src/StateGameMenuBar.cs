@@ -10,10 +10,10 @@ public class StateGameMenuBar : StateMenuBar
     this.pendingSaveAction = action;
     if (closeState)
       this.TryCloseState();
-    StateGameMenuBar.PushState((State) this);
+    StateGameMenuBar.PushSaveGame(this);
   }
 
-  public static void PushState(State state)
+  public static void PushSaveGame(State state)
   {
     if (state == null)
     {
@@ -22,6 +22,6 @@ public class StateGameMenuBar : StateMenuBar
 
     // The queued notifications are dropped before the save state is opened.
     State.FetchOrCreate<StateNotificationPopup>().ClearQueue();
-    state.PushState<StateGameSaveGame>().y();
+    state.PushState<StateGameSaveGame>().SaveNow();
   }
 }

@@ -97,7 +97,7 @@ public class StateGameRacePaused : StateGameMenuBar
         // Reset before loading so an earlier resume does not leak into this opening.
         this.isResuming = false;
         base.OnEnter();
-        this.PushState<StateTopBar>().z();
+        this.PushState<StateTopBar>().ShowNickname();
         State.FetchOrCreate<MenuBarManager>().BarStates.Add(this);
         this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRacePaused"));
         this.InitializeMenu();

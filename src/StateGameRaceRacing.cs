@@ -273,7 +273,7 @@ public class StateGameRaceRacing : State
                 // Turning 1 into 2 means a later entry with the same flag loads no profile ghosts
                 // again.
                 if (IsSingleGhostReplay == 1) { IsSingleGhostReplay = 2; }  //ignore loading all ghosts from current profile during ghost replay
-                XmlGameOfflineProfile ghostChiefAnalystProfile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().J("CHIEFANALYSTPROFIL");
+                XmlGameOfflineProfile ghostChiefAnalystProfile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().FindProfile("CHIEFANALYSTPROFIL");
                 if (ghostChiefAnalystProfile != null)
                 {
                     for (int index = 0; index < ghostChiefAnalystProfile.TrainingGhosts.Count; ++index)
@@ -598,7 +598,7 @@ public class StateGameRaceRacing : State
             replay = 1;
         }
 
-        global::Geometry.Gw.RaceResult rankInfo = State.FetchOrCreate<AdManagerIga>().aM().a().A(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
+        global::Geometry.Gw.RaceResult rankInfo = State.FetchOrCreate<AdManagerIga>().GetInstance().GetRaceTracker().CreateRaceResult(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
 
         return rankInfo;
     }

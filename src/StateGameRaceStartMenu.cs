@@ -72,7 +72,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
 		base.OnExit();
 		
-		State.FetchOrCreate<StateIga>().B(this);
+		State.FetchOrCreate<StateIga>().Unregister(this);
 		
 		// Stops the preview animation and puts the racer back under its saved parent.
 		if (SkiRacerInstanceOld!=null) {

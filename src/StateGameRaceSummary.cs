@@ -222,7 +222,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 		// Key is mode, track and weather joined with no separator; setPersonalBest must build it
 		// the same way.
 		string key = string.Concat(raceKey.gameMode, raceKey.track, raceKey.weather);
-		return State.FetchOrCreate<UserConfigManager>().Config.get_PB(key);
+		return State.FetchOrCreate<UserConfigManager>().Config.GetPersonalBest(key);
 	}
 
 	private bool checkPersonalBest()
@@ -261,7 +261,7 @@ public class StateGameRaceSummary : StateGameMenuBar
 			list.Add(ownRaceData.TotalFinalTime());
 			value = list;
 		}
-		State.FetchOrCreate<UserConfigManager>().Config.set_PB(key, value);
+		State.FetchOrCreate<UserConfigManager>().Config.SetPersonalBest(key, value);
 		State.FetchOrCreate<UserConfigManager>().save();
 	}
 

@@ -7,7 +7,7 @@ public class StateGameSaveGame : StateSaveGame
     /// <summary>
     /// Saves and closes.
     /// </summary>
-    public void y()
+    public void SaveNow()
     {
         this.SaveAndClose();
     }

@@ -9,7 +9,7 @@ public class StateIga : State
 	/// <summary>
 	/// The state no longer shows ads.
 	/// </summary>
-	public void B(State state)
+	public void Unregister(State state)
 	{
 	}
 }

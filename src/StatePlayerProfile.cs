@@ -186,7 +186,7 @@ public class StatePlayerProfile : StateGameMenuBar
     else
     {
       PlayerPrefs.SetString("password", null);
-      State.FetchOrCreate<StateTopBar>().z();
+      State.FetchOrCreate<StateTopBar>().ShowNickname();
       RefreshView();
     }
   }
@@ -228,7 +228,7 @@ public class StatePlayerProfile : StateGameMenuBar
     State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Token = splits[2];
     State.FetchOrCreate<OfflineProfileManager>().save();
 
-    State.FetchOrCreate<StateTopBar>().z();
+    State.FetchOrCreate<StateTopBar>().ShowNickname();
     RefreshView();
   }
 
@@ -249,7 +249,7 @@ public class StatePlayerProfile : StateGameMenuBar
     this.currentOfflineProfile.Nickname = nick;
     State.FetchOrCreate<ProfileManager>().save();
     State.FetchOrCreate<OfflineProfileManager>().save();
-    State.FetchOrCreate<StateTopBar>().z();
+    State.FetchOrCreate<StateTopBar>().ShowNickname();
   }
 
   private Texture2D getFlagTexture() {

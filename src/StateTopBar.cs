@@ -32,13 +32,13 @@ public class StateTopBar : State
         {
             this.OpenSubMenu(State.FetchOrCreate<StateGameAvatar>());
         };
-        this.z();
+        this.ShowNickname();
     }
 
     /// <summary>
     /// Shows the player's nickname.
     /// </summary>
-    public void z()
+    public void ShowNickname()
     {
         if (this.LabelNickname != null)
         {

@@ -28,7 +28,7 @@ public class XmlUserConfig : XmlSection
 	/// <summary>
 	/// The personal best's six checkpoint times (ms; the last is the total), zeros where none.
 	/// </summary>
-	public List<int> get_PB(string key)
+	public List<int> GetPersonalBest(string key)
 	{
 		PersonalBest best = this.PersonalBests.Find(pb => pb.Key == key);
 		List<int> times = best != null ? new List<int>(best.Times) : new List<int>();
@@ -39,7 +39,7 @@ public class XmlUserConfig : XmlSection
 		return times;
 	}
 
-	public void set_PB(string key, List<int> times)
+	public void SetPersonalBest(string key, List<int> times)
 	{
 		PersonalBest best = this.PersonalBests.Find(pb => pb.Key == key);
 		if (best == null)

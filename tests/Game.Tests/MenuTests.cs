@@ -255,7 +255,7 @@ public class MenuTests
             EngineHost.Key(KeyCode.Escape);
             EngineHost.Key(KeyCode.Escape);
             Assert.True(Find(selection, "CanvasContent").IsVisible);
-            Assert.Same(selection, State.FetchOrCreate<ModeMenu>().aWV);
+            Assert.Same(selection, State.FetchOrCreate<ModeMenu>().LastMenuState);
         }
     }
 }
