@@ -22,14 +22,14 @@ public class StateInitApplication : State
 		{
 			return;
 		}
-		bool flag = this.ChildList.Count != 0;
+		bool hasChildren = this.ChildList.Count != 0;
 		// The application is added only if not already active and either no children are running
 		// or the flag permits it.
-		if (!State.FetchOrCreate<MagicApplication>().IsAttached() && (!flag || this.CanAddApplicationWhileChildrenActive))
+		if (!State.FetchOrCreate<MagicApplication>().IsAttached() && (!hasChildren || this.CanAddApplicationWhileChildrenActive))
 		{
 			ControlNode.Instance.AddChild(State.FetchOrCreate<MagicApplication>());
 		}
-		if (flag)
+		if (hasChildren)
 		{
 			return;
 		}

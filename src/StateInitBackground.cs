@@ -93,14 +93,14 @@ public class StateInitBackground : State
 				return;
 			}
 			this.LoadingTextures = new List<Texture2D>();
-			int num = 0;
-			Texture2D texture2D;
+			int frameIndex = 0;
+			Texture2D frame;
 			// Frames are loaded as Loading0, Loading1 and so on until the first missing index, so
 			// numbering must have no gaps.
-			while ((texture2D = StateInitBackground.LoadTexture("Loading" + num + ".png")) != null)
+			while ((frame = StateInitBackground.LoadTexture("Loading" + frameIndex + ".png")) != null)
 			{
-				this.LoadingTextures.Add(texture2D);
-				num++;
+				this.LoadingTextures.Add(frame);
+				frameIndex++;
 			}
 			if (this.LoadingTextures.Count == 0)
 			{
@@ -138,22 +138,22 @@ public class StateInitBackground : State
 			};
 			// Label and button sizes scale with a 320 pixel reference height; at 640 pixels the
 			// cancel button is 320 by 50.
-			float num2 = (float)Screen.height / 320f;
-			this.m_rectLabelLoading = new Rect(0f, (float)this.m_cachedHeight - 50f * num2, (float)this.m_cachedWidth, 25f * num2);
-			this.m_rectButtonCancel = new Rect((float)this.m_cachedWidth / 2f - 80f * num2, (float)this.m_cachedHeight - 25f * num2, 160f * num2, 25f * num2);
+			float scale = (float)Screen.height / 320f;
+			this.m_rectLabelLoading = new Rect(0f, (float)this.m_cachedHeight - 50f * scale, (float)this.m_cachedWidth, 25f * scale);
+			this.m_rectButtonCancel = new Rect((float)this.m_cachedWidth / 2f - 80f * scale, (float)this.m_cachedHeight - 25f * scale, 160f * scale, 25f * scale);
 		}
 		if (this.m_loadingInfoStyle != null)
 		{
-			int num2;
-			int num3;
-			int numArchivesFailed;
-			int numArchivesTotal;
-			State.FetchOrCreate<AssetBundleManager>().GetManagerState(out num2, out num3, out numArchivesFailed, out numArchivesTotal);
+			int bytesLoaded;
+			int bytesTotal;
+			int assetsLoaded;
+			int assetsTotal;
+			State.FetchOrCreate<AssetBundleManager>().GetManagerState(out bytesLoaded, out bytesTotal, out assetsLoaded, out assetsTotal);
 			// Progress and cancel are shown only while a total is known and the download is not
 			// complete.
-			if (num3 > 0 && num3 != num2)
+			if (bytesTotal > 0 && bytesTotal != bytesLoaded)
 			{
-				GUI.Label(this.m_rectLabelLoading, StateInitBackground.FormatProgress(num2, num3), this.m_loadingInfoStyle);
+				GUI.Label(this.m_rectLabelLoading, StateInitBackground.FormatProgress(bytesLoaded, bytesTotal), this.m_loadingInfoStyle);
 				if (GUI.Button(this.m_rectButtonCancel, this.GetCancelString()))
 				{
 					// Cancelling stores the current version in safe mode before the application
@@ -191,45 +191,45 @@ public class StateInitBackground : State
 	/// </summary>
 	protected virtual void LayoutLoadingBar()
 	{
-		Texture2D texture2D = this.LoadingTextures[0];
-		float num = RootNode.ScreenWidthScaled / 6f / (float)texture2D.width;
-		float num2 = 20f * num;
-		num = Mathf.Min(1f, num);
-		this.LoadingFrameRect = new Rect(num2, (float)Screen.height - (float)texture2D.height * num - num2, (float)texture2D.width * num, (float)texture2D.height * num);
+		Texture2D frame = this.LoadingTextures[0];
+		float scale = RootNode.ScreenWidthScaled / 6f / (float)frame.width;
+		float margin = 20f * scale;
+		scale = Mathf.Min(1f, scale);
+		this.LoadingFrameRect = new Rect(margin, (float)Screen.height - (float)frame.height * scale - margin, (float)frame.width * scale, (float)frame.height * scale);
 	}
 
 	public static string StripExtension(string relativeFilePath)
 	{
-		int num = relativeFilePath.LastIndexOf('.');
+		int dotIndex = relativeFilePath.LastIndexOf('.');
 		// A dot at index 0 is kept, so ".png" is returned unchanged.
-		return (num > 0) ? relativeFilePath.Remove(num) : relativeFilePath;
+		return (dotIndex > 0) ? relativeFilePath.Remove(dotIndex) : relativeFilePath;
 	}
 
 	private void UpdateLayoutIfNeeded()
 	{
 		this.m_prepareLayout = false;
-		int num = 0;
-		int num2 = 0;
+		int width = 0;
+		int height = 0;
 		// Falls back to Screen dimensions when the feature is enabled or ScreenManager reports
 		// zero.
 		if (!global::Utilities.AppGlobals.IsFeatureEnabled())
 		{
-			num = ScreenManager.WidthScaled;
-			num2 = ScreenManager.Height;
+			width = ScreenManager.WidthScaled;
+			height = ScreenManager.Height;
 		}
-		if (num == 0)
+		if (width == 0)
 		{
-			num = Screen.width;
+			width = Screen.width;
 		}
-		if (num2 == 0)
+		if (height == 0)
 		{
-			num2 = Screen.height;
+			height = Screen.height;
 		}
-		if (num != this.m_cachedWidth || num2 != this.m_cachedHeight)
+		if (width != this.m_cachedWidth || height != this.m_cachedHeight)
 		{
 			this.m_prepareLayout = true;
-			this.m_cachedWidth = num;
-			this.m_cachedHeight = num2;
+			this.m_cachedWidth = width;
+			this.m_cachedHeight = height;
 		}
 	}
 

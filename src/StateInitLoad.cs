@@ -81,10 +81,10 @@ public class StateInitLoad : State
 
 	private void checkOcVersion()
 	{
-		string @string = PlayerPrefs.GetString("ocversion", null);
+		string storedVersion = PlayerPrefs.GetString("ocversion", null);
 		// A missing or different stored marker clears saved credentials and profile files, then
 		// records the current marker so this runs once.
-		if (string.IsNullOrEmpty(@string) || !"OC21PROD".Equals(@string))
+		if (string.IsNullOrEmpty(storedVersion) || !"OC21PROD".Equals(storedVersion))
 		{
 			PlayerPrefs.SetString("password", null);
 			PlayerPrefs.SetString("nickname", null);

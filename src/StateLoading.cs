@@ -253,11 +253,11 @@ public class StateLoading : State
         }
 
         // Cycles 0 to 3 once per second, giving the title zero to three trailing dots.
-        int wedding = Mathf.FloorToInt(Time.time) % 4;
+        int dots = Mathf.FloorToInt(Time.time) % 4;
         string labelText = ControlNode.Instance.LoadingPhase != LoadingPhase.POSTACTIONS
             ? labelLoading
             : labelPreparing;
-        labelText = labelText.PadRight(wedding + labelText.Length, '.');
+        labelText = labelText.PadRight(dots + labelText.Length, '.');
         LabelTitel.Text = labelText;
 
         if (PreLoadingInProgress)

@@ -40,12 +40,12 @@ public class StateMenuBar : State
         get { return this.states.Count <= 0 ? null : this.states.Peek(); }
     }
 
-    public override void OnEnter(ControlNode thisState)
+    public override void OnEnter(ControlNode closedChild)
     {
-        base.OnEnter(thisState);
+        base.OnEnter(closedChild);
         // The action stored by OpenSaveGameThen runs once the save state has saved and closed,
         // and is cleared so that it never runs twice.
-        if (thisState is StateSaveGame && this.pendingSaveAction != null)
+        if (closedChild is StateSaveGame && this.pendingSaveAction != null)
         {
             this.pendingSaveAction();
             this.pendingSaveAction = null;
@@ -65,16 +65,16 @@ public class StateMenuBar : State
         base.OnExit();
     }
 
-    public override void HandleEvent(object sender, ref bool stopPropagation)
+    public override void HandleEvent(object message, ref bool stopPropagation)
     {
-        base.HandleEvent(sender, ref stopPropagation);
+        base.HandleEvent(message, ref stopPropagation);
 
-        if (sender is SubMenu)
+        if (message is SubMenu)
         {
-            var subMenu = sender as SubMenu;
+            var subMenu = message as SubMenu;
             this.SwitchToState(subMenu.subMenu);
         }
-        else if (sender is CultureResolver.languageChange && this._uiHintDatastore != null)
+        else if (message is CultureResolver.languageChange && this._uiHintDatastore != null)
         {
             // After a language change every stored label is refreshed, and the layout is marked
             // dirty only when at least one label changed.
@@ -90,7 +90,7 @@ public class StateMenuBar : State
                 }
             }
         }
-        else if (sender is ControlInfoPopup)
+        else if (message is ControlInfoPopup)
         {
             this.OnRefreshRequested();
 
@@ -101,9 +101,9 @@ public class StateMenuBar : State
                 stopPropagation = true;
             }
         }
-        else if (sender is IStateReplaceRequest)
+        else if (message is IStateReplaceRequest)
         {
-            var replaceRequest = sender as IStateReplaceRequest;
+            var replaceRequest = message as IStateReplaceRequest;
             // A request with a null state is ignored and left to propagate.
             if (replaceRequest.PrimaryState != null)
             {
@@ -111,9 +111,9 @@ public class StateMenuBar : State
                 stopPropagation = true;
             }
         }
-        else if (sender is IStatePushRequest)
+        else if (message is IStatePushRequest)
         {
-            var pushRequest = sender as IStatePushRequest;
+            var pushRequest = message as IStatePushRequest;
             if (pushRequest.SecondaryState != null)
             {
                 this.PushState(pushRequest.SecondaryState);
@@ -359,7 +359,7 @@ public class StateMenuBar : State
         }
     }
 
-    public void SetHintsVisibility(bool hasPrimaryState)
+    public void SetHintsVisibility(bool visible)
     {
         if (this.uiHintsToDisplay == null)
         {
@@ -368,7 +368,7 @@ public class StateMenuBar : State
 
         // Showing hints is skipped while a sub-menu is on top of the stack; hiding them always
         // goes through.
-        if (hasPrimaryState && this.states.Count > 0 && this.states.Peek() != null)
+        if (visible && this.states.Count > 0 && this.states.Peek() != null)
         {
             return;
         }
@@ -377,7 +377,7 @@ public class StateMenuBar : State
         {
             if (uiHint.Canvas != null)
             {
-                this.SetHintVisible(uiHint, hasPrimaryState);
+                this.SetHintVisible(uiHint, visible);
             }
         }
     }

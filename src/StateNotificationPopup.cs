@@ -114,7 +114,7 @@ public class StateNotificationPopup : State
             if (openDuration <= 0f)
             {
                 openDuration = -1f;
-                animateBackToSleepover(sleepOverPosition);
+                animateTo(sleepOverPosition);
             }
         }
     }
@@ -137,11 +137,11 @@ public class StateNotificationPopup : State
             return false;
         }
 
-        var settings = new NotificationData();
-        settings.Message = text;
-        settings.IconPath = assetName;
+        var notification = new NotificationData();
+        notification.Message = text;
+        notification.IconPath = assetName;
 
-        EnqueueNotification(settings);
+        EnqueueNotification(notification);
 
         return true;
     }
@@ -165,7 +165,7 @@ public class StateNotificationPopup : State
         }
     }
 
-    private void animateBackToSleepover(Vector2 endPosition)
+    private void animateTo(Vector2 endPosition)
     {
         // Starts from the dialog's current position, so the same method serves both sliding in and
         // sliding out.
@@ -209,9 +209,9 @@ public class StateNotificationPopup : State
         // Matches OPEN_DURATION; the hold restarts for every notification.
         openDuration = 4f;
 
-        NotificationData settings = notifications.Dequeue();
+        NotificationData notification = notifications.Dequeue();
 
-        if (settings == null)
+        if (notification == null)
         {
             AppGlobals.TraceWarningCategory(LogCat.DEFAULT, "StateNotificationPopup: Notification is null", null);
             Close();
@@ -238,26 +238,25 @@ public class StateNotificationPopup : State
         openPosition = new Vector2(CanvasDialog.Bounds.x, targetY);
 
         // Load icon texture
-        if (!string.IsNullOrEmpty(settings.IconPath))
+        if (!string.IsNullOrEmpty(notification.IconPath))
         {
-            var sprite = AssetBundleManager.LoadAsset(this, settings.IconPath, true) as Texture2D;
+            var sprite = AssetBundleManager.LoadAsset(this, notification.IconPath, true) as Texture2D;
 
             ImageIcon.SetImage(sprite);
         }
 
         // Set text
-        TextDesc.Text = settings.Message;
+        TextDesc.Text = notification.Message;
 
-        LabelStage.Text = settings.StageName;
-        LabelStage.IsVisible = !string.IsNullOrEmpty(settings.StageName);
+        LabelStage.Text = notification.StageName;
+        LabelStage.IsVisible = !string.IsNullOrEmpty(notification.StageName);
 
         CanvasDialog.IsVisible = true;
         CanvasDialog.SetX(sleepOverPosition.x);
         CanvasDialog.SetY(sleepOverPosition.y);
 
-        // Despite its name, this slides the dialog from the resting position up to the open
-        // position.
-        animateBackToSleepover(openPosition);
+        // Slides the dialog from the resting position up to the open position.
+        animateTo(openPosition);
 
         return true;
     }

@@ -92,9 +92,9 @@ public class StatePlayerProfile : StateGameMenuBar
         inWebView = false; //Show again
 
         CanvasContent.IsVisible = true;
-        StateTopBar topBa = State.FetchOrCreate<StateTopBar>();
-        topBa.ButtonProfile.IsVisible = true;
-        topBa.ButtonAvatar.IsVisible = true;
+        StateTopBar topBar = State.FetchOrCreate<StateTopBar>();
+        topBar.ButtonProfile.IsVisible = true;
+        topBar.ButtonAvatar.IsVisible = true;
 
         State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
       }
@@ -106,9 +106,9 @@ public class StatePlayerProfile : StateGameMenuBar
         inWebView = true;
         CanvasContent.IsVisible = false;
 
-        StateTopBar topBa = State.FetchOrCreate<StateTopBar>();
-        topBa.ButtonProfile.IsVisible = false;
-        topBa.ButtonAvatar.IsVisible = false;
+        StateTopBar topBar = State.FetchOrCreate<StateTopBar>();
+        topBar.ButtonProfile.IsVisible = false;
+        topBar.ButtonAvatar.IsVisible = false;
 
         State.FetchOrCreate<MenuBarManager>().BarStates.Add(this);
       }
@@ -200,11 +200,11 @@ public class StatePlayerProfile : StateGameMenuBar
     State.FetchOrCreate<MyStateLogin>().url = (State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL;
     State.FetchOrCreate<MyStateLogin>().nick = nick;
     State.FetchOrCreate<MyStateLogin>().password = TextInputEnterPass.Text;
-    List<State> bs = State.FetchOrCreate<MenuBarManager>().BarStates;
-    if (bs.Count > 0)
+    List<State> barStates = State.FetchOrCreate<MenuBarManager>().BarStates;
+    if (barStates.Count > 0)
     {
       //Pass to last bar state so we return nicely into full menu.
-      State.FetchOrCreate<MyStateLogin>().parentState = bs[bs.Count - 1];
+      State.FetchOrCreate<MyStateLogin>().parentState = barStates[barStates.Count - 1];
     }
     else
     {
@@ -321,10 +321,9 @@ public class StatePlayerProfile : StateGameMenuBar
   private bool checkNickname()
   {
     string nick = TextInputEnterNick.Text;
-    bool isMatch = false;
     // Allows 3 to 13 ASCII letters, digits or underscores, and the input must also pass its own
     // length check.
-    isMatch = Regex.IsMatch(nick, "^[A-Za-z0-9_]{3,13}$");
+    bool isMatch = Regex.IsMatch(nick, "^[A-Za-z0-9_]{3,13}$");
     return isMatch && TextInputEnterNick.IsValidLength();
   }
 }

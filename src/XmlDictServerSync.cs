@@ -379,11 +379,11 @@ public class XmlDictServerSync : IXmlSerializable
 	{
 		foreach (string key in source.Dictionary.Keys)
 		{
-			int value2;
-			if (target.TryGetValue(key, out value2))
+			int targetValue;
+			if (target.TryGetValue(key, out targetValue))
 			{
-				int num2 = this.MergeValues(key, source.Dictionary[key], value2);
-				target[key] = num2;
+				int merged = this.MergeValues(key, source.Dictionary[key], targetValue);
+				target[key] = merged;
 			}
 			else
 			{

@@ -49,8 +49,7 @@ public class XmlDictionary<TValue> : IXmlSerializable
 		get
 		{
 			// Unlike TryGetValue, this throws KeyNotFoundException for a missing key.
-			TValue oValueWhenKeyIsMissing = entries[key];
-			return oValueWhenKeyIsMissing;
+			return entries[key];
 		}
 		set
 		{
@@ -151,26 +150,24 @@ public class XmlDictionary<TValue> : IXmlSerializable
 		{
 			return false;
 		}
-		string s2 = Descramble(s);
-		bool result = true;
-		string[] array = s2.Split(Delimiters);
-		int num = array.Length;
+		string plain = Descramble(s);
+		string[] pieces = plain.Split(Delimiters);
+		int count = pieces.Length;
 		// Every key needs a value, so "a:1,b" gives 3 pieces and is rejected.
-		if (num % 2 != 0)
+		if (count % 2 != 0)
 		{
-			AppGlobals.LogError(GetType().Name + ": inconsistent attribute count, string = " + s2, null);
-			result = false;
-			return result;
+			AppGlobals.LogError(GetType().Name + ": inconsistent attribute count, string = " + plain, null);
+			return false;
 		}
-		int num2 = 0;
-		while (num2 < num)
+		int index = 0;
+		while (index < count)
 		{
-			string key = array[num2++];
-			string s3 = array[num2++];
-			object value = Convert(s3);
+			string key = pieces[index++];
+			string valueText = pieces[index++];
+			object value = Convert(valueText);
             entries[key] = (TValue)value;
 		}
-		return result;
+		return true;
 	}
 
 	protected virtual string BuildEntryString()
@@ -207,13 +204,11 @@ public class XmlDictionary<TValue> : IXmlSerializable
 	/// </summary>
 	private object Convert(string s)
 	{
-		Type typeFromHandle = typeof(TValue);
-		Type typeFromHandle2 = typeof(string);
-		if (typeFromHandle == typeFromHandle2)
+		if (typeof(TValue) == typeof(string))
 		{
 			return s;
 		}
-		if (typeFromHandle == typeof(int))
+		if (typeof(TValue) == typeof(int))
 		{
 			return int.Parse(s);
 		}
