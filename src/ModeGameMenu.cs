@@ -55,8 +55,7 @@ public class ModeGameMenu : ModeMenu
 	public override void OnEnter()
 	{
 		base.OnEnter();
-		AvatarPreferences instance = AvatarPreferences.GetInstance();
-		instance.InitializeColors();
+		AvatarPreferences.GetInstance().InitializeColors();
 		// Re-enters the previously recorded state when there is one, otherwise starts at the main
 		// menu.
 		base.AddChild(this.LastMenuState ?? State.FetchOrCreate<StateGameMenuMain>());

@@ -64,7 +64,7 @@ public class StateGameMenuLoading : StateLoading
 			// The description becomes "mode, weather"; the weather part is appended after
 			// InitHints even when there is no loading image.
 			description = GetModeName() + ", ";
-			XmlAppEdition edition = State.FetchOrCreate<GameArgumentsBase>().Edition as XmlAppEdition;
+			XmlAppEdition edition = State.FetchOrCreate<GameArgumentsBase>().Edition;
 			XmlAppTrack track = edition.GetTrack(UserConfig.TrackName);
 			// An unknown track has no flag, so the flag image is left as it is.
 			texture = null;
@@ -89,8 +89,8 @@ public class StateGameMenuLoading : StateLoading
 		if (hintsActive)
 		{
 			hintTimer += Time.deltaTime;
-			// Hints rotate every ten seconds, the same value as HINT_DURATION.
-			if (hintTimer >= 10.0f)
+			// Hints rotate every HINT_DURATION seconds.
+			if (hintTimer >= HINT_DURATION)
 			{
 				hintTimer = 0.0f;
 				ShowHint(-1);
@@ -213,9 +213,9 @@ public class StateGameMenuLoading : StateLoading
 		// value to sun.
 		switch (this.UserConfig.Weather)
 		{
-		case 2:
+		case (int)Magic.Game.Common.User.Weather.ICE:
 			return Localizer.Translate(Magic.Game.Common.User.Weather.ICE.ToString());
-		case 4:
+		case (int)Magic.Game.Common.User.Weather.SNOW:
 			return Localizer.Translate(Magic.Game.Common.User.Weather.SNOW.ToString());
 		default:
 			return Localizer.Translate(Magic.Game.Common.User.Weather.SUN.ToString());

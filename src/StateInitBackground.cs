@@ -85,7 +85,7 @@ public class StateInitBackground : State
 		}
 		if (this.LoadingTextures == null)
 		{
-			this.m_backgroundTexture = StateInitBackground.LoadTexture("SplashLoading.png");
+			this.m_backgroundTexture = StateInitBackground.LoadTexture(StateInitBackground.BACKGROUND_TEX);
 			if (this.m_backgroundTexture == null)
 			{
 				this.m_abort = true;

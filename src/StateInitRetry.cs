@@ -27,7 +27,7 @@ public class StateInitRetry : State
 		// A missing background sets m_abort, so loading is not attempted again each frame.
 		if (!this.m_abort && this.m_backgroundTexture == null)
 		{
-			this.m_backgroundTexture = StateInitBackground.LoadTexture("SplashLoading.png");
+			this.m_backgroundTexture = StateInitBackground.LoadTexture(StateInitBackground.BACKGROUND_TEX);
 			this.m_abort = (this.m_backgroundTexture == null);
 		}
 		// Layout is computed once on the first frame with a GuiSkin and is not updated on later

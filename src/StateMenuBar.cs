@@ -269,7 +269,7 @@ public class StateMenuBar : State
     {
         // Compares targets by reference, so only the exact control instance matches; with no match
         // CloseHint receives null and does nothing.
-        HintEntry match = this.uiHintsToDisplay.Find(delegate (HintEntry hint) { return (object)hint.Target == (object)target; });
+        HintEntry match = this.uiHintsToDisplay.Find(delegate (HintEntry hint) { return hint.Target == target; });
         return match;
     }
 

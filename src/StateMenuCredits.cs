@@ -21,12 +21,7 @@ public class StateMenuCredits : State
 
 	public override void OnEnter()
 	{
-		string webSiteUrl = string.Concat(new object[]
-		{
-			(State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL,
-			"/web",
-			"/index.php?nav=home"
-		});
+		string webSiteUrl = (State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/web" + "/index.php?nav=home";
 		base.SetGuiLayout(GuiReader.ReadRoot(this, "StateMenuCredits"));
 		this.ButtonBack.OnClick = delegate(Button button)
 		{
@@ -41,7 +36,7 @@ public class StateMenuCredits : State
 			StateMenuCredits.SendFeedbackMail();
 		};
 		this.TextRevision.Text = "OC:21 Mobile  v3.2";
-		Control rc = this.RootControl as Control;
+		Control rc = this.RootControl;
 		if (rc != null)
 		{
 			this.mScrollingTexts = new LinkedList<Text>();
@@ -129,9 +124,7 @@ public class StateMenuCredits : State
 		body = body.Replace("+", "%20");
 		subject = subject.Replace("+", "%20");
 		string mailto = "mailto:" + email + "?subject=" + subject + "&body=" + body;
-		LogCat defaultCat = LogCat.DEFAULT;
-		string str = "triggering send mail ";
-		AppGlobals.TraceCategory(defaultCat, str + mailto, null);
+		AppGlobals.TraceCategory(LogCat.DEFAULT, "triggering send mail " + mailto, null);
 		Application.OpenURL(mailto);
 	}
 }

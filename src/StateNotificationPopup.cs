@@ -206,8 +206,8 @@ public class StateNotificationPopup : State
         }
 
         elapsedTime = -1;
-        // Matches OPEN_DURATION; the hold restarts for every notification.
-        openDuration = 4f;
+        // The hold restarts for every notification.
+        openDuration = OPEN_DURATION;
 
         NotificationData notification = notifications.Dequeue();
 

@@ -264,7 +264,7 @@ public class StatePlayerProfile : StateGameMenuBar
       else
         flag = edition.Flag;
     }
-    return AssetBundleManager.LoadAsset((MagicBehaviour) this, "Gui/Textures/Avatar/Flag/" + (flag.Length <= 0 ? "INT" : flag) + ".png", true) as Texture2D;
+    return AssetBundleManager.LoadAsset(this, "Gui/Textures/Avatar/Flag/" + (flag.Length <= 0 ? "INT" : flag) + ".png", true) as Texture2D;
   }
 
   /// <summary>
@@ -283,7 +283,7 @@ public class StatePlayerProfile : StateGameMenuBar
       this.labels.RemoveAt(0);
       return label2;
     }
-    return (Label) null;
+    return null;
   }
 
   private void updateStats()
@@ -311,11 +311,11 @@ public class StatePlayerProfile : StateGameMenuBar
     addStatLine(Localizer.Translate("StatePlayerProfile.StatsFinished"), string.Empty + model.C());
     addStatLine(Localizer.Translate("StatePlayerProfile.StatsCrashes"), string.Empty + model.A());
     string jump = string.Empty + (model.E() * 0.001f).ToString("0.00") + " m";
-    addStatLine(Localizer.Translate("StatePlayerProfile.StatsJump"), string.Empty + jump);
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsJump"), jump);
     // Speed is multiplied by 3.6 and divided by 1000 and shown without sign, e.g. 10000 becomes
     // "36.00 km/h".
     string speed = string.Empty + (Mathf.Abs(model.f() * 3.6f * 0.001f)).ToString("0.00") + " km/h";
-    addStatLine(Localizer.Translate("StatePlayerProfile.StatsSpeed"), string.Empty + speed);
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsSpeed"), speed);
   }
 
   private bool checkNickname()

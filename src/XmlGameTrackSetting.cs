@@ -16,7 +16,7 @@ public class XmlGameTrackSetting : XmlTrackSetting
 
 	[XmlAttribute]
 	[ProtoMember(2)]
-	public new TrackType Type;
+	public TrackType Type;
 
 	[XmlAttribute]
 	[ProtoMember(1)]
