@@ -407,11 +407,6 @@ public class XmlDictServerSync : IXmlSerializable
 		return result;
 	}
 
-	public class DictServerSyncUpdatedEvent
-	{
-		public string Id;
-	}
-
 	public enum MergePolicy
 	{
 		NONE,
