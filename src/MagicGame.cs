@@ -54,7 +54,7 @@ public class MagicGame : MagicApplication
     {
         this.readStrings();
         Utilities.Localizer.b();
-        Magic.Gui.Unity.Controls.Control.A(ControlNode.Instance);
+        Magic.Gui.Unity.Controls.Control.RefreshLayouts(ControlNode.Instance);
         ControlNode.PostMessage(new CultureResolver.languageChange(), false);
     }
 

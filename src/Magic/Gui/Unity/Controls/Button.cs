@@ -127,7 +127,7 @@ namespace Magic.Gui.Unity.Controls
     /// </returns>
     public override Vector2 GetPreferredSize()
     {
-      return this.HeightGui.CalcSize(new GUIContent(this.Text));
+      return this.Style.CalcSize(new GUIContent(this.Text));
     }
 
     /// <summary>
@@ -144,7 +144,7 @@ namespace Magic.Gui.Unity.Controls
 
       string textAlign;
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "textAlign", out textAlign, "center");
-      this.HeightGui.alignment = textAlign == "left" ? TextAnchor.MiddleLeft :
+      this.Style.alignment = textAlign == "left" ? TextAnchor.MiddleLeft :
         textAlign == "center" ? TextAnchor.MiddleCenter : TextAnchor.MiddleRight;
 
       //// Texture of skin
@@ -173,20 +173,20 @@ namespace Magic.Gui.Unity.Controls
       Texture2D onNormalTexture = GuiHelper.GetTextureImage(this.AdaptedState, onNormalTextureFileName, true);
       Texture2D activeTexture = GuiHelper.GetTextureImage(this.AdaptedState, activeTextureFileName, true);
       Texture2D disabledTexture = GuiHelper.GetTextureImage(this.AdaptedState, disabledTextureFileName, true);
-      this.HeightGui.normal.background = normalTexture        ?? this.HeightGui.normal.background;
+      this.Style.normal.background = normalTexture        ?? this.Style.normal.background;
       // Hover and pressed states fall back to the normal texture when their own is missing.
-      this.HeightGui.hover.background = onNormalTexture       ?? normalTexture ?? this.HeightGui.hover.background;
-      this.HeightGui.active.background = activeTexture        ?? normalTexture ?? this.HeightGui.active.background;
-      GuiHelper.GetBorder(borderOffsets, normalTexture, this.HeightGui.border);
+      this.Style.hover.background = onNormalTexture       ?? normalTexture ?? this.Style.hover.background;
+      this.Style.active.background = activeTexture        ?? normalTexture ?? this.Style.active.background;
+      GuiHelper.GetBorder(borderOffsets, normalTexture, this.Style.border);
 
       ////// Apply the colors
-      this.HeightGui.hover.textColor = 
+      this.Style.hover.textColor = 
         string.IsNullOrEmpty(rollOverColor) ? 
-        this.HeightGui.normal.textColor : 
+        this.Style.normal.textColor : 
         GuiHelper.ConvertHexTo(rollOverColor);
-      this.HeightGui.active.textColor =
+      this.Style.active.textColor =
         string.IsNullOrEmpty(selectedColor) ?
-        this.HeightGui.normal.textColor :
+        this.Style.normal.textColor :
         GuiHelper.ConvertHexTo(selectedColor);
 
       if (!string.IsNullOrEmpty(borderColor))
@@ -210,17 +210,17 @@ namespace Magic.Gui.Unity.Controls
       this.PaddingBottom = !padding4.HasValue ? this.PaddingBottom : padding4.Value;
       // Horizontal padding is fixed here; PaddingLeft and PaddingRight are stored but not written
       // into the style.
-      this.HeightGui.padding.left = -4;
-      this.HeightGui.padding.right = 0;
-      this.HeightGui.padding.top = (int)this.PaddingTop;
-      this.HeightGui.padding.bottom = (int)this.PaddingBottom;
+      this.Style.padding.left = -4;
+      this.Style.padding.right = 0;
+      this.Style.padding.top = (int)this.PaddingTop;
+      this.Style.padding.bottom = (int)this.PaddingBottom;
 
       ////// Disabled texture used by the button
       if (disabledTexture != null)
       {
         // The disabled style copies the current style, so it must be created after colors and
         // padding are set.
-        this.DisabledStyle = new GUIStyle(this.HeightGui);
+        this.DisabledStyle = new GUIStyle(this.Style);
         this.DisabledStyle.normal.background = disabledTexture;
         this.DisabledStyle.hover.background = disabledTexture;
         if (!string.IsNullOrEmpty(disabledColor))
@@ -256,7 +256,7 @@ namespace Magic.Gui.Unity.Controls
 
       if (this.DisabledStyle != null)
       {
-        this.DisabledStyle.font = this.HeightGui.font;
+        this.DisabledStyle.font = this.Style.font;
       }
     }
 
@@ -418,11 +418,11 @@ namespace Magic.Gui.Unity.Controls
         playOnClickAudio = false;
       }
             
-      if (this._hiddenValue)
+      if (this._mouseDisabled)
       {
         GUI.enabled = true;
-        GUI.Label(this.Bounds, this.Text, this.HeightGui);
-        this.DrawOutline(this.HeightGui);
+        GUI.Label(this.Bounds, this.Text, this.Style);
+        this.DrawOutline(this.Style);
         return;
       }
 
@@ -430,12 +430,12 @@ namespace Magic.Gui.Unity.Controls
       GUI.enabled = GUI.enabled && !State.ButtonsDisabled;
       GUI.SetNextControlName(this.Id);
       bool result = !this.AutoRepeat ?
-        GUI.Button(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.ContainsRef()), this.Adapt(this.HeightGui)) :
-        GUI.RepeatButton(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.ContainsRef()), this.Adapt(this.HeightGui));
+        GUI.Button(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.GetToolTip()), this.Adapt(this.Style)) :
+        GUI.RepeatButton(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.GetToolTip()), this.Adapt(this.Style));
       // ClickEnabled drops the click after the button was drawn, so the button still looks and
       // behaves pressable.
       result &= this.ClickEnabled;
-      this.DrawOutline(this.HeightGui);
+      this.DrawOutline(this.Style);
 
       // With ButtonsDeactivated the press is ignored and no sound plays.
       if (result && !State.ButtonsDeactivated)
@@ -465,9 +465,9 @@ namespace Magic.Gui.Unity.Controls
     /// <param name="texture">Texture to show.</param>
     public virtual void SetBackground(Texture2D texture)
     {
-      this.HeightGui.normal.background = texture;
-      this.HeightGui.hover.background = texture;
-      this.HeightGui.active.background = texture;
+      this.Style.normal.background = texture;
+      this.Style.hover.background = texture;
+      this.Style.active.background = texture;
     }
 
     /// <summary>
@@ -498,9 +498,9 @@ namespace Magic.Gui.Unity.Controls
       Texture2D onNormalTexture = GuiHelper.GetTextureImage(this.AdaptedState, onNormal, false);
       Texture2D activeTexture = GuiHelper.GetTextureImage(this.AdaptedState, active, true);                  
       Texture2D onDisabledTexture = GuiHelper.GetTextureImage(this.AdaptedState, onDisabled, false);
-      this.HeightGui.normal.background = normalTexture       ?? this.HeightGui.normal.background;
-      this.HeightGui.hover.background = onNormalTexture      ?? normalTexture ?? this.HeightGui.hover.background;
-      this.HeightGui.active.background = activeTexture       ?? normalTexture ?? this.HeightGui.active.background;
+      this.Style.normal.background = normalTexture       ?? this.Style.normal.background;
+      this.Style.hover.background = onNormalTexture      ?? normalTexture ?? this.Style.hover.background;
+      this.Style.active.background = activeTexture       ?? normalTexture ?? this.Style.active.background;
 
       if (onDisabledTexture != null)
       {
@@ -508,7 +508,7 @@ namespace Magic.Gui.Unity.Controls
         // keep drawing normally when disabled.
         if (this.DisabledStyle == null)
         {
-          this.DisabledStyle = new GUIStyle(this.HeightGui);
+          this.DisabledStyle = new GUIStyle(this.Style);
         }
 
         this.DisabledStyle.normal.background = onDisabledTexture;

@@ -43,7 +43,7 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// When true the control draws only as a label and takes no input (MXML mouseEnabled="false").
     /// </summary>
-    protected bool _hiddenValue;
+    protected bool _mouseDisabled;
 
     private readonly List<Control> children = new List<Control>();
 
@@ -85,7 +85,7 @@ namespace Magic.Gui.Unity.Controls
       this.Bounds = other.Bounds;
       this.Color = other.Color;
       this.Tag = other.Tag;
-      this._hiddenValue = other._hiddenValue;
+      this._mouseDisabled = other._mouseDisabled;
       this.designRect = other.designRect;
       this.layoutPosition = other.layoutPosition;
       this.hasWidth = other.hasWidth;
@@ -147,7 +147,7 @@ namespace Magic.Gui.Unity.Controls
     {
       get
       {
-        return this.Enabled && this.IsActive() && !this._hiddenValue && !this.AdaptedState.IsDisabledByModalState &&
+        return this.Enabled && this.IsActive() && !this._mouseDisabled && !this.AdaptedState.IsDisabledByModalState &&
           !State.ButtonsDeactivated && !State.ButtonsDisabled;
       }
     }
@@ -181,7 +181,7 @@ namespace Magic.Gui.Unity.Controls
     /// Refreshes every layout of the states under the root (texts and styles), after a language change.
     /// </summary>
     /// <param name="root">Root of the state tree.</param>
-    public static void A(ControlNode root)
+    public static void RefreshLayouts(ControlNode root)
     {
       State state = root as State;
       if (state != null && state.RootControl != null)
@@ -196,7 +196,7 @@ namespace Magic.Gui.Unity.Controls
 
       foreach (ControlNode child in root.ChildList.ToArray())
       {
-        A(child);
+        RefreshLayouts(child);
       }
     }
 
@@ -224,7 +224,7 @@ namespace Magic.Gui.Unity.Controls
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "toolTip", out this.toolTip, string.Empty);
       this.Id = id;
       this.IsVisible = visible;
-      this._hiddenValue = !mouseEnabled;
+      this._mouseDisabled = !mouseEnabled;
       this.designRect = new Rect(x ?? 0f, y ?? 0f, width ?? this.designRect.width, height ?? this.designRect.height);
       this.hasWidth |= width.HasValue;
       this.hasHeight |= height.HasValue;
@@ -270,7 +270,7 @@ namespace Magic.Gui.Unity.Controls
       return true;
     }
 
-    public string ContainsRef()
+    public string GetToolTip()
     {
       return this.toolTip;
     }
@@ -440,7 +440,7 @@ namespace Magic.Gui.Unity.Controls
     {
       this.ResetDragState();
       Event current = Event.current;
-      if (current != null && current.type == EventType.KeyDown && this.IsFocusable() && this.ControlKeyPress())
+      if (current != null && current.type == EventType.KeyDown && this.IsFocusable() && this.HasKeyboardFocus())
       {
         this.HandleKeyPress(current.keyCode);
       }
@@ -484,7 +484,7 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// True while this control has the keyboard focus.
     /// </summary>
-    public bool ControlKeyPress()
+    public bool HasKeyboardFocus()
     {
       return !string.IsNullOrEmpty(this.Id) && GUI.GetNameOfFocusedControl() == this.Id;
     }
@@ -582,7 +582,7 @@ namespace Magic.Gui.Unity.Controls
 
     protected virtual bool IsFocusable()
     {
-      return this.Enabled && this.IsActive() && !this._hiddenValue && !string.IsNullOrEmpty(this.Id);
+      return this.Enabled && this.IsActive() && !this._mouseDisabled && !string.IsNullOrEmpty(this.Id);
     }
 
     protected virtual void RequestFocus()
@@ -592,7 +592,7 @@ namespace Magic.Gui.Unity.Controls
 
     protected virtual void OnFocusLost()
     {
-      if (this.ControlKeyPress())
+      if (this.HasKeyboardFocus())
       {
         GUI.FocusControl(null);
       }

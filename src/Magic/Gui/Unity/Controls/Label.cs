@@ -26,7 +26,7 @@ namespace Magic.Gui.Unity.Controls
     public override void Render()
     {
       base.Render();
-      GUI.Label(this.Bounds, this.Text, this.Adapt(this.HeightGui));
+      GUI.Label(this.Bounds, this.Text, this.Adapt(this.Style));
     }
   }
 }

@@ -52,9 +52,9 @@ namespace Magic.Gui.Unity.Controls {
       RadioButton self = this;
       // The selected look copies the normal style but shows the pressed background; a selectedSkin
       // texture, when found, replaces that background and may recolour the text.
-      GUIStyle style = new GUIStyle(this.HeightGui);
-      style.normal.background = this.HeightGui.active.background;
-      style.hover.background = this.HeightGui.active.background;
+      GUIStyle style = new GUIStyle(this.Style);
+      style.normal.background = this.Style.active.background;
+      style.hover.background = this.Style.active.background;
       self.selectedStyle = style;
       if (selectedTexture != null) {
         this.selectedStyle.normal.background = selectedTexture;
@@ -72,7 +72,7 @@ namespace Magic.Gui.Unity.Controls {
       base.ReloadStyle();
       // The selected style is a separate copy, so its font size has to follow the base style after
       // every reload.
-      this.selectedStyle.fontSize = this.HeightGui.fontSize;
+      this.selectedStyle.fontSize = this.Style.fontSize;
     }
 
     protected override void DrawControl() {
@@ -85,16 +85,16 @@ namespace Magic.Gui.Unity.Controls {
         }
         enabled = false;
       }
-      if (this._hiddenValue) {
+      if (this._mouseDisabled) {
         UnityEngine.GUI.enabled = true;
-        UnityEngine.GUI.Label(this.Bounds, this.Text, this.HeightGui);
-        this.DrawOutline(this.HeightGui);
+        UnityEngine.GUI.Label(this.Bounds, this.Text, this.Style);
+        this.DrawOutline(this.Style);
         return;
       }
       UnityEngine.GUI.enabled = UnityEngine.GUI.enabled && !State.ButtonsDisabled;
       UnityEngine.GUI.SetNextControlName(this.Id);
-      bool clicked = UnityEngine.GUI.Button(this.Bounds, new UnityEngine.GUIContent(this.Text, !enabled ? string.Empty : this.ContainsRef()), !Selected ? this.Adapt(this.HeightGui) : this.selectedStyle);
-      this.DrawOutline(this.HeightGui);
+      bool clicked = UnityEngine.GUI.Button(this.Bounds, new UnityEngine.GUIContent(this.Text, !enabled ? string.Empty : this.GetToolTip()), !Selected ? this.Adapt(this.Style) : this.selectedStyle);
+      this.DrawOutline(this.Style);
       if (clicked && !State.ButtonsDeactivated) {
         // A click only toggles an unselected button or a sole one; clicking an already selected
         // group member does nothing unless the pointer is held on it while an action is pending.
@@ -125,14 +125,14 @@ namespace Magic.Gui.Unity.Controls {
 
     public override void SetTextures(string name, string extension) {
       base.SetTextures(name, extension);
-      this.selectedStyle = new GUIStyle(this.HeightGui);
+      this.selectedStyle = new GUIStyle(this.Style);
       string folder = "Textures/";
       string path = folder + name + "Selected." + extension;
       Texture2D selectedTexture = GuiHelper.GetTextureImage(this.AdaptedState, path, false);
       // Without a "<name>Selected" texture the selected style falls back to the pressed
       // background.
-      this.selectedStyle.normal.background = selectedTexture ?? this.HeightGui.active.background;
-      this.selectedStyle.hover.background = selectedTexture ?? this.HeightGui.active.background;
+      this.selectedStyle.normal.background = selectedTexture ?? this.Style.active.background;
+      this.selectedStyle.hover.background = selectedTexture ?? this.Style.active.background;
     }
 
     public override string ToString() {

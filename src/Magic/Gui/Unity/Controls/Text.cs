@@ -11,7 +11,7 @@ namespace Magic.Gui.Unity.Controls
     protected Text(State state, XmlNode node)
       : base(state, node, "label")
     {
-      this.HeightGui.wordWrap = true;
+      this.Style.wordWrap = true;
     }
 
     public Text(Text other)
@@ -27,7 +27,7 @@ namespace Magic.Gui.Unity.Controls
     public override void Render()
     {
       base.Render();
-      GUI.Label(this.Bounds, this.Text, this.Adapt(this.HeightGui));
+      GUI.Label(this.Bounds, this.Text, this.Adapt(this.Style));
     }
   }
 }

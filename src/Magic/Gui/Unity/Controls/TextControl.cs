@@ -15,7 +15,7 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// The control's style, a copy of the skin style named at construction.
     /// </summary>
-    public GUIStyle HeightGui;
+    public GUIStyle Style;
 
     public float PaddingLeft;
 
@@ -40,15 +40,15 @@ namespace Magic.Gui.Unity.Controls
       : base(state, node)
     {
       this.baseStyleName = baseStyleName;
-      this.HeightGui = GuiHelper.GetBuiltinStyle(baseStyleName) ?? new GUIStyle();
-      this.EnabledTextColor = this.HeightGui.normal.textColor;
+      this.Style = GuiHelper.GetBuiltinStyle(baseStyleName) ?? new GUIStyle();
+      this.EnabledTextColor = this.Style.normal.textColor;
     }
 
     public TextControl(TextControl other)
       : base(other)
     {
       this.baseStyleName = other.baseStyleName;
-      this.HeightGui = new GUIStyle(other.HeightGui);
+      this.Style = new GUIStyle(other.Style);
       this.PaddingLeft = other.PaddingLeft;
       this.PaddingRight = other.PaddingRight;
       this.PaddingTop = other.PaddingTop;
@@ -63,12 +63,12 @@ namespace Magic.Gui.Unity.Controls
 
     public void TextColor(Color color)
     {
-      this.HeightGui.normal.textColor = color;
+      this.Style.normal.textColor = color;
     }
 
     public Color GetTextColor()
     {
-      return this.HeightGui.normal.textColor;
+      return this.Style.normal.textColor;
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ namespace Magic.Gui.Unity.Controls
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "label", out label, string.Empty);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "text", out text, label);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "color", out color, string.Empty);
-      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "fontSize", out this.fontSize, this.HeightGui.fontSize);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "fontSize", out this.fontSize, this.Style.fontSize);
       this.textKey = GuiReader.GetResourceKey(text);
       this.Text = this.textKey == null ? text : Localizer.Translate(this.textKey);
       if (!string.IsNullOrEmpty(color))
@@ -95,7 +95,7 @@ namespace Magic.Gui.Unity.Controls
         this.EnabledTextColor = this.GetTextColor();
       }
 
-      this.HeightGui.fontSize = this.fontSize;
+      this.Style.fontSize = this.fontSize;
     }
 
     /// <summary>
@@ -103,7 +103,7 @@ namespace Magic.Gui.Unity.Controls
     /// </summary>
     public virtual void ReloadStyle()
     {
-      this.HeightGui.fontSize = this.fontSize;
+      this.Style.fontSize = this.fontSize;
       if (this.textKey != null)
       {
         this.Text = Localizer.Translate(this.textKey);
@@ -115,7 +115,7 @@ namespace Magic.Gui.Unity.Controls
     /// </summary>
     public override Vector2 GetPreferredSize()
     {
-      return this.HeightGui.CalcSize(new GUIContent(this.Text));
+      return this.Style.CalcSize(new GUIContent(this.Text));
     }
 
     /// <summary>
@@ -135,7 +135,7 @@ namespace Magic.Gui.Unity.Controls
       GUIStyle fontStyle = GuiHelper.GetBuiltinStyle(this.GetStyleName());
       if (fontStyle != null && fontStyle.font != null)
       {
-        this.HeightGui.font = fontStyle.font;
+        this.Style.font = fontStyle.font;
       }
     }
   }

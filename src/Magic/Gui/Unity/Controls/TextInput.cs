@@ -218,15 +218,15 @@ namespace Magic.Gui.Unity.Controls
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "disabledColor", out disabledColor, string.Empty);
 
       // Any anchor is moved to the vertical middle and keeps its side: left, center or right.
-      this.HeightGui.alignment = (int)this.HeightGui.alignment % 3 == 0 ? TextAnchor.MiddleLeft :
-        (int)this.HeightGui.alignment % 3 == 1 ? TextAnchor.MiddleCenter : TextAnchor.MiddleRight;
+      this.Style.alignment = (int)this.Style.alignment % 3 == 0 ? TextAnchor.MiddleLeft :
+        (int)this.Style.alignment % 3 == 1 ? TextAnchor.MiddleCenter : TextAnchor.MiddleRight;
 
       //// Padding
       float? padding;
       float? padding2;     
       if (!string.IsNullOrEmpty(selectedColor))
       {
-        this.HeightGui.onNormal.textColor = this.HeightGui.focused.textColor = this.HeightGui.hover.textColor = GuiHelper.ConvertHexTo(selectedColor);
+        this.Style.onNormal.textColor = this.Style.focused.textColor = this.Style.hover.textColor = GuiHelper.ConvertHexTo(selectedColor);
       }
 
       if (!string.IsNullOrEmpty(cursorColor))
@@ -249,8 +249,8 @@ namespace Magic.Gui.Unity.Controls
 
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingLeft", out padding);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingRight", out padding2);
-      this.HeightGui.padding.left = (int)(!padding.HasValue ? this.HeightGui.padding.left : padding.Value);
-      this.HeightGui.padding.right = (int)(!padding2.HasValue ? this.HeightGui.padding.right : padding2.Value);
+      this.Style.padding.left = (int)(!padding.HasValue ? this.Style.padding.left : padding.Value);
+      this.Style.padding.right = (int)(!padding2.HasValue ? this.Style.padding.right : padding2.Value);
 
       ////// Check textures, analyse the headers...
       Dictionary<string, string> borderOffsets = new Dictionary<string, string>();
@@ -260,13 +260,13 @@ namespace Magic.Gui.Unity.Controls
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "focusSkin", out focus, string.Empty);
       Texture2D borderTexture = GuiHelper.GetTextureImage(this.AdaptedState, border, borderOffsets, true);
       Texture2D focusSkin = GuiHelper.GetTextureImage(this.AdaptedState, focus, borderOffsets, true);
-      this.HeightGui.normal.background = borderTexture     ?? this.HeightGui.normal.background;
-      this.HeightGui.hover.background = focusSkin           ?? this.HeightGui.hover.background;
-      this.HeightGui.focused.background = focusSkin         ?? this.HeightGui.focused.background;
-      this.HeightGui.onNormal.background = focusSkin        ?? this.HeightGui.onNormal.background;
+      this.Style.normal.background = borderTexture     ?? this.Style.normal.background;
+      this.Style.hover.background = focusSkin           ?? this.Style.hover.background;
+      this.Style.focused.background = focusSkin         ?? this.Style.focused.background;
+      this.Style.onNormal.background = focusSkin        ?? this.Style.onNormal.background;
       if (borderTexture != null)
       {
-        GuiHelper.GetBorder(borderOffsets, borderTexture, this.HeightGui.border);
+        GuiHelper.GetBorder(borderOffsets, borderTexture, this.Style.border);
       }
       // Applies a default size of 160 by 22, presumably when the XML gives none.
       this.SetNewRect(160, 22);
@@ -441,11 +441,11 @@ namespace Magic.Gui.Unity.Controls
     {
       base.Render();
 
-      //// Hidden value?
-      if (this._hiddenValue || !this.Enabled || this.AdaptedState.IsDisabledByModalState)
+      //// Mouse disabled?
+      if (this._mouseDisabled || !this.Enabled || this.AdaptedState.IsDisabledByModalState)
       {
         GUI.enabled = true;
-        GUI.Label(this.Bounds, this.ToDrawTextAccToAttrSiblings(this.IsPassword, this.Text), this.HeightGui);
+        GUI.Label(this.Bounds, this.ToDrawTextAccToAttrSiblings(this.IsPassword, this.Text), this.Style);
         return;
       }
 
@@ -472,8 +472,8 @@ namespace Magic.Gui.Unity.Controls
       // The field returns the edited string every frame; comparing it with Text below is how a
       // change is detected, so Text must not be null here.
       this._toDisplayText = !this.IsPassword ? 
-        GUI.TextField(this.Bounds, this.Text, this.Adapt(this.HeightGui)) :
-        GUI.PasswordField(this.Bounds, this.Text, '*', this.Adapt(this.HeightGui));
+        GUI.TextField(this.Bounds, this.Text, this.Adapt(this.Style)) :
+        GUI.PasswordField(this.Bounds, this.Text, '*', this.Adapt(this.Style));
 
       // Focus is applied after the field was drawn because FocusControl needs the named control,
       // and the editor state object is only reliable once the field owns keyboard focus.
@@ -566,7 +566,7 @@ namespace Magic.Gui.Unity.Controls
         }
       }
 
-      if(this.ControlKeyPress())
+      if(this.HasKeyboardFocus())
       {
         Event e = Event.current;
         if (e != null)
