@@ -85,7 +85,7 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Placeholder for memoize the applicable button textures.
     /// </summary>
-    private string TextureNamesStacked = string.Empty;
+    private string loadedTextureNames = string.Empty;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="Button"/> class.
@@ -196,18 +196,18 @@ namespace Magic.Gui.Unity.Controls
       }
 
       //// Paddings
-      float? padding;
-      float? padding2;
-      float? padding3;
-      float? padding4;
-      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingLeft", out padding);
-      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingRight", out padding2);
-      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingTop", out padding3);
-      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingBottom", out padding4);
-      this.PaddingLeft = !padding.HasValue ? this.PaddingLeft : padding.Value;
-      this.PaddingRight = !padding2.HasValue ? this.PaddingRight : padding2.Value;
-      this.PaddingTop = !padding3.HasValue ? this.PaddingTop : padding3.Value;
-      this.PaddingBottom = !padding4.HasValue ? this.PaddingBottom : padding4.Value;
+      float? paddingLeft;
+      float? paddingRight;
+      float? paddingTop;
+      float? paddingBottom;
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingLeft", out paddingLeft);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingRight", out paddingRight);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingTop", out paddingTop);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingBottom", out paddingBottom);
+      this.PaddingLeft = !paddingLeft.HasValue ? this.PaddingLeft : paddingLeft.Value;
+      this.PaddingRight = !paddingRight.HasValue ? this.PaddingRight : paddingRight.Value;
+      this.PaddingTop = !paddingTop.HasValue ? this.PaddingTop : paddingTop.Value;
+      this.PaddingBottom = !paddingBottom.HasValue ? this.PaddingBottom : paddingBottom.Value;
       // Horizontal padding is fixed here; PaddingLeft and PaddingRight are stored but not written
       // into the style.
       this.Style.padding.left = -4;
@@ -247,12 +247,12 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Applies the style font, also to the disabled style.
     /// </summary>
-    /// <param name="textInput">First value passed to the base.</param>
-    /// <param name="fieldId">Second value passed to the base.</param>
-    /// <param name="fieldTargetId">Flag passed to the base.</param>
-    protected override void ApplyStyleFont(int textInput, int fieldId, bool fieldTargetId)
+    /// <param name="width">Screen width.</param>
+    /// <param name="height">Screen height.</param>
+    /// <param name="rescale">True if the layout is scaled.</param>
+    protected override void ApplyStyleFont(int width, int height, bool rescale)
     {
-      base.ApplyStyleFont(textInput, fieldId, fieldTargetId);
+      base.ApplyStyleFont(width, height, rescale);
 
       if (this.DisabledStyle != null)
       {
@@ -284,11 +284,11 @@ namespace Magic.Gui.Unity.Controls
       if (this._mouseUpTime > 0)
       {
         //// If the button was clicked shortly before then it's double click...
-        float floatTime = global::Utilities.AppGlobals.RealtimeSinceStartup() - this._mouseUpTime;
+        float sinceLastClick = global::Utilities.AppGlobals.RealtimeSinceStartup() - this._mouseUpTime;
 
-        if (floatTime < DoubleClickInterval && this.OnDoubleClick != null)
+        if (sinceLastClick < DoubleClickInterval && this.OnDoubleClick != null)
         {
-          this.Diagnostics();
+          this.HandleDoubleClick();
           // Resetting the time stops a third quick click from counting as another double click.
           this._mouseUpTime = 0;
           return;
@@ -305,14 +305,14 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Schedules the double click action.
     /// </summary>
-    public void Diagnostics()
+    public void HandleDoubleClick()
     {
       if (!this.IsClickable())
       {
         return;
       }
 
-      RootNode.GuiAction = this.TriggerDoubleClickInBackground;
+      RootNode.GuiAction = this.TriggerDoubleClickAction;
     }
 
     /// <summary>
@@ -334,8 +334,8 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Draws the text with an outline.
     /// </summary>
-    /// <param name="getButtonStateV">Style of the button text.</param>
-    protected void DrawOutline(GUIStyle getButtonStateV)
+    /// <param name="style">Style of the button text.</param>
+    protected void DrawOutline(GUIStyle style)
     {
       if (!this.HasOutline)
       {
@@ -344,7 +344,7 @@ namespace Magic.Gui.Unity.Controls
 
       // The style is rebuilt on every draw from the given style, with backgrounds removed so only
       // text is drawn.
-      this.OutlineStyle = new GUIStyle(getButtonStateV);
+      this.OutlineStyle = new GUIStyle(style);
       this.OutlineStyle.normal.textColor = this.OutlineColor;
       this.OutlineStyle.normal.background = null;
       this.OutlineStyle.hover.background = null;
@@ -379,7 +379,7 @@ namespace Magic.Gui.Unity.Controls
 
       r.x += 1;
       r.y -= 1;
-      this.OutlineStyle.normal.textColor = getButtonStateV.normal.textColor;
+      this.OutlineStyle.normal.textColor = style.normal.textColor;
       GUI.Label(r, this.Text, this.OutlineStyle);
     }
 
@@ -444,14 +444,14 @@ namespace Magic.Gui.Unity.Controls
         if (!string.IsNullOrEmpty(this.ClickSoundName))
         {
           // The sound plays only if a scene object with this name has an AudioSource with a clip.
-          GameObject resourcesAudio = GameObject.Find(this.ClickSoundName);
-          if (resourcesAudio != null)
+          GameObject soundObject = GameObject.Find(this.ClickSoundName);
+          if (soundObject != null)
           {
-            if (resourcesAudio.GetComponent<AudioSource>() != null)
+            if (soundObject.GetComponent<AudioSource>() != null)
             {
-              if (resourcesAudio.GetComponent<AudioSource>().clip != null)
+              if (soundObject.GetComponent<AudioSource>().clip != null)
               {
-                resourcesAudio.GetComponent<AudioSource>().PlayOneShot(resourcesAudio.GetComponent<AudioSource>().clip);
+                soundObject.GetComponent<AudioSource>().PlayOneShot(soundObject.GetComponent<AudioSource>().clip);
               }
             }
           }
@@ -473,27 +473,27 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Loads and applies the textures of all button states.
     /// </summary>
-    /// <param name="textureTypeNameToDraw">Prefix type of the texture to apply.</param>
-    /// <param name="textureExtName">Suffix type of the texture to apply.</param>
-    public virtual void SetTextures(string textureTypeNameToDraw, string textureExtName)
+    /// <param name="textureName">Prefix type of the texture to apply.</param>
+    /// <param name="extension">Suffix type of the texture to apply.</param>
+    public virtual void SetTextures(string textureName, string extension)
     {
-      string newTextureNamesToLoad = textureTypeNameToDraw + textureExtName;
+      string textureNames = textureName + extension;
       // The same name pair is not reloaded; the first call always loads because the stored name
       // starts empty.
-      if (this.TextureNamesStacked.Equals(newTextureNamesToLoad))
+      if (this.loadedTextureNames.Equals(textureNames))
       {
         return;
       }
       
-      this.TextureNamesStacked = newTextureNamesToLoad;
+      this.loadedTextureNames = textureNames;
       
       string texturePath = "Textures/";
       // Builds names like "Textures/name.ext", "Textures/nameOver.ext", "Textures/nameDown.ext"
       // and "Textures/nameDisabled.ext".
-      string normal = texturePath + textureTypeNameToDraw + "." + textureExtName;
-      string onNormal = texturePath + textureTypeNameToDraw + "Over." + textureExtName;
-      string active = texturePath + textureTypeNameToDraw + "Down." + textureExtName;
-      string onDisabled = texturePath + textureTypeNameToDraw + "Disabled." + textureExtName;
+      string normal = texturePath + textureName + "." + extension;
+      string onNormal = texturePath + textureName + "Over." + extension;
+      string active = texturePath + textureName + "Down." + extension;
+      string onDisabled = texturePath + textureName + "Disabled." + extension;
       Texture2D normalTexture = GuiHelper.GetTextureImage(this.AdaptedState, normal, true);
       Texture2D onNormalTexture = GuiHelper.GetTextureImage(this.AdaptedState, onNormal, false);
       Texture2D activeTexture = GuiHelper.GetTextureImage(this.AdaptedState, active, true);                  
@@ -519,7 +519,7 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Invokes the double click action.
     /// </summary>
-    private void TriggerDoubleClickInBackground()
+    private void TriggerDoubleClickAction()
     {
       this.OnDoubleClick(this);
     }
