@@ -51,17 +51,17 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Button triggered by the enter key.
     /// </summary>
-    private Button _enterState;
+    private Button _enterButton;
 
     /// <summary>
     /// Id of the button triggered by the enter key.
     /// </summary>
-    private string _enterStateId;
+    private string _enterButtonId;
 
     /// <summary>
     /// Cursor color used while drawing the field.
     /// </summary>
-    private Color? _focusTextColor;
+    private Color? _cursorColor;
 
     /// <summary>
     /// Keyboard control id that had focus while the text was changed.
@@ -71,7 +71,7 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Keyboard control id used for key events.
     /// </summary>
-    private int ReirectedControlID;
+    private int _keyboardControlId;
 
     /// <summary>
     /// Cursor position to restore when focus is requested.
@@ -91,12 +91,12 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Selection color used while drawing the field.
     /// </summary>
-    private Color? _selectionTextColor;
+    private Color? _selectionColor;
 
     /// <summary>
     /// Text color used while the input is disabled.
     /// </summary>
-    private Color _textColor;
+    private Color _disabledTextColor;
 
     /// <summary>
     /// True while the field has focus.
@@ -111,7 +111,7 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Text returned by the text field on last draw.
     /// </summary>
-    private string _toDisplayText;
+    private string _fieldText;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="TextInput"/> class.
@@ -140,9 +140,9 @@ namespace Magic.Gui.Unity.Controls
     /// Gets the text color used while the input is disabled.
     /// </summary>
     /// <returns>Color of the text.</returns>
-    public Color GetNormalColor()
+    public Color GetDisabledColor()
     {
-      return this._textColor;
+      return this._disabledTextColor;
     }
     
     /// <summary>
@@ -152,8 +152,8 @@ namespace Magic.Gui.Unity.Controls
     public override void SetEnabled(bool isEnabled)
     {
       base.SetEnabled(isEnabled);
-      // Disabled fields use the color from GetNormalColor, which is disabledColor when given.
-      this.TextColor(!isEnabled ? this.GetNormalColor() : this.EnabledTextColor);
+      // Disabled fields use the color from GetDisabledColor, which is disabledColor when given.
+      this.TextColor(!isEnabled ? this.GetDisabledColor() : this.EnabledTextColor);
     }
 
     /// <summary>
@@ -200,9 +200,9 @@ namespace Magic.Gui.Unity.Controls
       
       // The id is taken while attributes are read and later used to query key events for this
       // field.
-      this.ReirectedControlID = GUIUtility.GetControlID(FocusType.Keyboard);
+      this._keyboardControlId = GUIUtility.GetControlID(FocusType.Keyboard);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "displayAsPassword", out this.IsPassword, false);
-      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "enterState", out this._enterStateId, string.Empty);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "enterState", out this._enterButtonId, string.Empty);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "minChars", out this.MinChars, 0);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "maxChars", out this.MaxChars, int.MaxValue);
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "constrain", out this.ConstraintType, string.Empty);
@@ -222,8 +222,8 @@ namespace Magic.Gui.Unity.Controls
         (int)this.Style.alignment % 3 == 1 ? TextAnchor.MiddleCenter : TextAnchor.MiddleRight;
 
       //// Padding
-      float? padding;
-      float? padding2;     
+      float? paddingLeft;
+      float? paddingRight;     
       if (!string.IsNullOrEmpty(selectedColor))
       {
         this.Style.onNormal.textColor = this.Style.focused.textColor = this.Style.hover.textColor = GuiHelper.ConvertHexTo(selectedColor);
@@ -231,26 +231,26 @@ namespace Magic.Gui.Unity.Controls
 
       if (!string.IsNullOrEmpty(cursorColor))
       {
-        this._focusTextColor = GuiHelper.ConvertHexTo(cursorColor);
+        this._cursorColor = GuiHelper.ConvertHexTo(cursorColor);
       }
 
       if (!string.IsNullOrEmpty(selectionColor))
       {
-        this._selectionTextColor = GuiHelper.ConvertHexTo(selectionColor);
+        this._selectionColor = GuiHelper.ConvertHexTo(selectionColor);
       }
 
       // The disabled color defaults to the current text color and is replaced only if
       // disabledColor is given.
-      this._textColor = this.GetTextColor();
+      this._disabledTextColor = this.GetTextColor();
       if (!string.IsNullOrEmpty(disabledColor))
       {
-        this._textColor = GuiHelper.ConvertHexTo(disabledColor);
+        this._disabledTextColor = GuiHelper.ConvertHexTo(disabledColor);
       }
 
-      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingLeft", out padding);
-      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingRight", out padding2);
-      this.Style.padding.left = (int)(!padding.HasValue ? this.Style.padding.left : padding.Value);
-      this.Style.padding.right = (int)(!padding2.HasValue ? this.Style.padding.right : padding2.Value);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingLeft", out paddingLeft);
+      GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "paddingRight", out paddingRight);
+      this.Style.padding.left = (int)(!paddingLeft.HasValue ? this.Style.padding.left : paddingLeft.Value);
+      this.Style.padding.right = (int)(!paddingRight.HasValue ? this.Style.padding.right : paddingRight.Value);
 
       ////// Check textures, analyse the headers...
       Dictionary<string, string> borderOffsets = new Dictionary<string, string>();
@@ -342,31 +342,31 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Invokes the click action of the enter button.
     /// </summary>
-    private void TriggerDoubleClickInBackground()
+    private void TriggerEnterClick()
     {
-      this._enterState.OnClick(this._enterState);
+      this._enterButton.OnClick(this._enterButton);
     }
 
     /// <summary>
     /// Applies the style and resolves the enter button from its id.
     /// </summary>
-    /// <param name="hideAllElements">First value passed to the base.</param>
-    /// <param name="otherFId">Second value passed to the base.</param>
-    /// <param name="isPointerOver">Flag passed to the base.</param>
-    protected override void ApplyStyleFont(int hideAllElements, int otherFId, bool isPointerOver)
+    /// <param name="width">Screen width.</param>
+    /// <param name="height">Screen height.</param>
+    /// <param name="rescale">True if the layout is scaled.</param>
+    protected override void ApplyStyleFont(int width, int height, bool rescale)
     {
-      base.ApplyStyleFont(hideAllElements, otherFId, isPointerOver);
+      base.ApplyStyleFont(width, height, rescale);
 
       //// Assign the reference of another programmed element
-      if (this._enterState == null && !string.IsNullOrEmpty(this._enterStateId))
+      if (this._enterButton == null && !string.IsNullOrEmpty(this._enterButtonId))
       {
-        this._enterState = this.RootParent.GetControlById<Button>(this._enterStateId);
-        if (this._enterState == null)
+        this._enterButton = this.RootParent.GetControlById<Button>(this._enterButtonId);
+        if (this._enterButton == null)
         {
-          global::Utilities.AppGlobals.LogErrorCategory(LogCat.GUI, string.Format("Failed to set '{0}' as button enter for input '{1}'", this._enterStateId, this.Id), null);
+          global::Utilities.AppGlobals.LogErrorCategory(LogCat.GUI, string.Format("Failed to set '{0}' as button enter for input '{1}'", this._enterButtonId, this.Id), null);
         }
 
-        this._enterStateId = string.Empty;
+        this._enterButtonId = string.Empty;
       }
     }
 
@@ -376,20 +376,20 @@ namespace Magic.Gui.Unity.Controls
     /// <returns>Human readable class description.</returns>
     public override string ToString()
     {
-      // _enterStateId is emptied once the button is resolved, so the enter part appears only
+      // _enterButtonId is emptied once the button is resolved, so the enter part appears only
       // before that.
       return base.ToString() + " password " + 
         this.IsPassword.ToString().ToLower() + 
-        (this._enterStateId.Length == 0 ? string.Empty : " enter " + this._enterStateId);
+        (this._enterButtonId.Length == 0 ? string.Empty : " enter " + this._enterButtonId);
     }
 
     /// <summary>
     /// Set the text returned by the field.
     /// </summary>
-    /// <param name="textToSet">String result of typed text.</param>
-    public void SetText(string textToSet)
+    /// <param name="text">String result of typed text.</param>
+    public void SetText(string text)
     {
-      this._toDisplayText = textToSet;
+      this._fieldText = text;
     }
 
     /// <summary>
@@ -424,13 +424,13 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Sets the button object for on-enter action.
     /// </summary>
-    /// <param name="buttonForEnterRef">Button to set for on-enter action.</param>
-    public void SetEnterButton(Button buttonForEnterRef)
+    /// <param name="button">Button to set for on-enter action.</param>
+    public void SetEnterButton(Button button)
     {
       // A null argument leaves the current enter button in place.
-      if (buttonForEnterRef != null)
+      if (button != null)
       {
-        this._enterState = buttonForEnterRef;
+        this._enterButton = button;
       }
     }
 
@@ -445,20 +445,20 @@ namespace Magic.Gui.Unity.Controls
       if (this._mouseDisabled || !this.Enabled || this.AdaptedState.IsDisabledByModalState)
       {
         GUI.enabled = true;
-        GUI.Label(this.Bounds, this.ToDrawTextAccToAttrSiblings(this.IsPassword, this.Text), this.Style);
+        GUI.Label(this.Bounds, this.GetShownText(this.IsPassword, this.Text), this.Style);
         return;
       }
 
       Color? cachedCursorColor = null;
       Color? cachedSelectionColor = null;
-      if (this._focusTextColor.HasValue || this._selectionTextColor.HasValue)
+      if (this._cursorColor.HasValue || this._selectionColor.HasValue)
       {
         cachedCursorColor = State.FetchOrCreate<MagicApplication>().GuiSkin.settings.cursorColor;
         cachedSelectionColor = State.FetchOrCreate<MagicApplication>().GuiSkin.settings.selectionColor;
-        GUI.skin.settings.cursorColor = this._focusTextColor.HasValue ?
-          this._focusTextColor.Value : GUI.skin.settings.cursorColor;
-        GUI.skin.settings.selectionColor = this._selectionTextColor.HasValue ?
-          this._selectionTextColor.Value : GUI.skin.settings.selectionColor;
+        GUI.skin.settings.cursorColor = this._cursorColor.HasValue ?
+          this._cursorColor.Value : GUI.skin.settings.cursorColor;
+        GUI.skin.settings.selectionColor = this._selectionColor.HasValue ?
+          this._selectionColor.Value : GUI.skin.settings.selectionColor;
       }
 
       ////// Adjust the content      
@@ -471,7 +471,7 @@ namespace Magic.Gui.Unity.Controls
       GUI.SetNextControlName(this.Id);
       // The field returns the edited string every frame; comparing it with Text below is how a
       // change is detected, so Text must not be null here.
-      this._toDisplayText = !this.IsPassword ? 
+      this._fieldText = !this.IsPassword ? 
         GUI.TextField(this.Bounds, this.Text, this.Adapt(this.Style)) :
         GUI.PasswordField(this.Bounds, this.Text, '*', this.Adapt(this.Style));
 
@@ -504,13 +504,13 @@ namespace Magic.Gui.Unity.Controls
         }
       }
 
-      if (this._toDisplayText != this.Text)
+      if (this._fieldText != this.Text)
       {
         // Cursor and selection move to the end of the new text so that a later focus request
         // restores them there.
-        this._cursorIndex = this._toDisplayText.Length;
-        this._selectIndex = this._toDisplayText.Length;
-        this.Text = this._toDisplayText;
+        this._cursorIndex = this._fieldText.Length;
+        this._selectIndex = this._fieldText.Length;
+        this.Text = this._fieldText;
         // Remembers the keyboard control that was focused when editing began; it stays set until
         // focus moves away and OnEditEnded fires.
         if (this._guiFocusId == null)
@@ -551,8 +551,8 @@ namespace Magic.Gui.Unity.Controls
 
       // Enter fires the linked button only if it is enabled, has Status set and has a click
       // action.
-      if (this._enterState != null && this._enterState.Enabled && this._enterState.IsActive() &&
-        this._enterState.OnClick != null)
+      if (this._enterButton != null && this._enterButton.Enabled && this._enterButton.IsActive() &&
+        this._enterButton.OnClick != null)
       {
         // Requires KeyUp of Return while this field still holds the focus recorded at edit start,
         // so Enter pressed in another field does not trigger it.
@@ -562,7 +562,7 @@ namespace Magic.Gui.Unity.Controls
         {
           // The click is deferred through RootNode.GuiAction rather than invoked inside the draw
           // pass.
-          RootNode.GuiAction = this.TriggerDoubleClickInBackground;          
+          RootNode.GuiAction = this.TriggerEnterClick;          
         }
       }
 
@@ -571,7 +571,7 @@ namespace Magic.Gui.Unity.Controls
         Event e = Event.current;
         if (e != null)
         {
-          EventType typeForControl = e.GetTypeForControl(this.ReirectedControlID);
+          EventType typeForControl = e.GetTypeForControl(this._keyboardControlId);
           // Up and Down key releases are consumed here so the field does not also react to them.
           if (typeForControl == EventType.KeyUp && (e.keyCode == KeyCode.UpArrow ||
             e.keyCode == KeyCode.DownArrow))
@@ -586,14 +586,14 @@ namespace Magic.Gui.Unity.Controls
     /// <summary>
     /// Gets the replacement text based on the attribute set.
     /// </summary>
-    /// <param name="hideString">TRUE to hide given string.</param>
-    /// <param name="textToHandle">String to hide.</param>
+    /// <param name="isPassword">TRUE to hide given string.</param>
+    /// <param name="text">String to hide.</param>
     /// <returns>STRING after being converted.</returns>
-    private string ToDrawTextAccToAttrSiblings(bool hideString, string textToHandle)
+    private string GetShownText(bool isPassword, string text)
     {
       // The mask has a fixed length, so a password longer than it shows at most that many
       // asterisks; a 5-character password shows five, an unset one none.
-      return !hideString ? textToHandle : PasswordMask.Substring(0, Math.Min(textToHandle == null ? 0 : textToHandle.Length, PasswordMask.Length));
+      return !isPassword ? text : PasswordMask.Substring(0, Math.Min(text == null ? 0 : text.Length, PasswordMask.Length));
     }
   }
 }
