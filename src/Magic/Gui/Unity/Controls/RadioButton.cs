@@ -49,21 +49,19 @@ namespace Magic.Gui.Unity.Controls {
       string selectedColor;
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "selectedColor", out selectedColor, string.Empty);
       Texture2D selectedTexture = GuiHelper.GetTextureImage(this.AdaptedState, selectedSkin, true);
-      RadioButton self = this;
       // The selected look copies the normal style but shows the pressed background; a selectedSkin
       // texture, when found, replaces that background and may recolour the text.
       GUIStyle style = new GUIStyle(this.Style);
       style.normal.background = this.Style.active.background;
       style.hover.background = this.Style.active.background;
-      self.selectedStyle = style;
+      this.selectedStyle = style;
       if (selectedTexture != null) {
         this.selectedStyle.normal.background = selectedTexture;
         this.selectedStyle.hover.background = selectedTexture;
         if (!string.IsNullOrEmpty(selectedColor)) {
-          GUIStyleState normalState = this.selectedStyle.normal;
           Color color = GuiHelper.ConvertHexTo(selectedColor);
           this.selectedStyle.hover.textColor = color;
-          normalState.textColor = color;
+          this.selectedStyle.normal.textColor = color;
         }
       }
     }
@@ -147,7 +145,7 @@ namespace Magic.Gui.Unity.Controls {
       RadioButton radioButton;
       // Searches depth first for another radio button with the anchor's group name; the anchor
       // itself never counts.
-      return (radioButton = (object)control as RadioButton) != null && (radioButton != anchor && radioButton.GroupName == anchor.GroupName) || control.GetSubviews().Any(child => this.HasGroupMember(anchor, child));
+      return (radioButton = control as RadioButton) != null && (radioButton != anchor && radioButton.GroupName == anchor.GroupName) || control.GetSubviews().Any(child => this.HasGroupMember(anchor, child));
     }
 
     private void DeselectOthers(Control parent) {
@@ -156,10 +154,10 @@ namespace Magic.Gui.Unity.Controls {
         using (List<Control>.Enumerator enumerator = parent.GetSubviews().GetEnumerator()) {
           while (enumerator.MoveNext()) {
             child = enumerator.Current;
-            RadioButton radioButton = (object)child as RadioButton;
+            RadioButton radioButton = child as RadioButton;
             // Only buttons currently selected are changed, so deselecting never triggers further
             // group walks.
-            if (radioButton != null && (object)radioButton != (object)this && (radioButton.Selected && radioButton.GroupName == GroupName)) {
+            if (radioButton != null && radioButton != this && (radioButton.Selected && radioButton.GroupName == GroupName)) {
               radioButton.Selected = false;
             }
             this.DeselectOthers(child);
@@ -169,7 +167,7 @@ namespace Magic.Gui.Unity.Controls {
     }
 
     private void InvokeClick() {
-      this.OnClick.Invoke((Button)this);
+      this.OnClick.Invoke(this);
     }
   }
 
