@@ -28,7 +28,7 @@ namespace Magic.Gui.Unity.Controls
 		/// -1 means no track skin was loaded. ApplyLayout scales the track height only when this
 		/// has been set.
 		/// </summary>
-		private Vector2 mStyleThumbSize = new Vector2(-1, -1);
+		private Vector2 mTrackSize = new Vector2(-1, -1);
 		private bool mSliding;//< true if sliding in progress
 		private Vector2 mThumbSize;//< thumb dimensions
 		private bool mMouseClicked;
@@ -44,7 +44,7 @@ namespace Magic.Gui.Unity.Controls
 
 		protected Slider(State aState, XmlNode aXml): base(aState, aXml)
 		{
-			var aStyles = new Dictionary<string, string>();
+			var aBorderInfo = new Dictionary<string, string>();
 			// Only the exact tag mx:HSlider makes the slider horizontal; every other name is
 			// treated as vertical.
 			IsHorizontal = aXml.Name == "mx:HSlider";
@@ -73,9 +73,9 @@ namespace Magic.Gui.Unity.Controls
 				return;
 			}
 
-			var aTextureThumbUp = GuiHelper.GetTextureImage(AdaptedState, aThumbUpStyle, aStyles, true);
-			var aTextureThumbOver = GuiHelper.GetTextureImage(AdaptedState, aThumbOverStyle, aStyles, true);
-			var aTextureThumbDown = GuiHelper.GetTextureImage(AdaptedState, aThumbDownStyle, aStyles, true);
+			var aTextureThumbUp = GuiHelper.GetTextureImage(AdaptedState, aThumbUpStyle, aBorderInfo, true);
+			var aTextureThumbOver = GuiHelper.GetTextureImage(AdaptedState, aThumbOverStyle, aBorderInfo, true);
+			var aTextureThumbDown = GuiHelper.GetTextureImage(AdaptedState, aThumbDownStyle, aBorderInfo, true);
 
 			// Each skin replaces the builtin background only if its texture loaded; otherwise the
 			// builtin look stays.
@@ -85,20 +85,20 @@ namespace Magic.Gui.Unity.Controls
 
 			if (aTextureThumbUp != null)
 			{
-				GuiHelper.GetBorder(aStyles, aTextureThumbUp, mStyleThumb.border);
+				GuiHelper.GetBorder(aBorderInfo, aTextureThumbUp, mStyleThumb.border);
 				mThumbSize = new Vector2(aTextureThumbUp.width, aTextureThumbUp.height);
 			}
 
-			var aTexture = GuiHelper.GetTextureImage(AdaptedState, aTrackStyle, aStyles, true);
+			var aTexture = GuiHelper.GetTextureImage(AdaptedState, aTrackStyle, aBorderInfo, true);
 			mStyleTrack.normal.background = aTexture ?? mStyleTrack.normal.background;
 
 			if (aTexture != null)
 			{
-				GuiHelper.GetBorder(aStyles, aTexture, mStyleTrack.border);
+				GuiHelper.GetBorder(aBorderInfo, aTexture, mStyleTrack.border);
 				// Uses the larger of the track and thumb sizes. The thumb background may still be
 				// the builtin one if no thumbUpSkin was given.
-				mStyleThumbSize.x = Math.Max(aTexture.width, mStyleThumb.normal.background.width);
-				mStyleThumbSize.y = Math.Max(aTexture.height, mStyleThumb.normal.background.height);
+				mTrackSize.x = Math.Max(aTexture.width, mStyleThumb.normal.background.width);
+				mTrackSize.y = Math.Max(aTexture.height, mStyleThumb.normal.background.height);
 			}
 
 			// Default size is 160x12 for horizontal and 12x160 for vertical.
@@ -139,9 +139,9 @@ namespace Magic.Gui.Unity.Controls
 					mStyleThumb.fixedHeight = mThumbSize.y * aSizeRatio;
 				}
 
-				if (mStyleThumbSize.y != -1)
+				if (mTrackSize.y != -1)
 				{
-					mStyleTrack.fixedHeight = mStyleThumbSize.y * Bounds.height / RootParent.DesignDisplayRect.height;
+					mStyleTrack.fixedHeight = mTrackSize.y * Bounds.height / RootParent.DesignDisplayRect.height;
 				}
 			}
 		}
