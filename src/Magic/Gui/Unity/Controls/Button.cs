@@ -230,7 +230,7 @@ namespace Magic.Gui.Unity.Controls
         }
       }
 
-      // Applies a default size of 65 by 22, presumably when the XML gives none.
+      // Applies a default size of 65 by 22 where the XML gives none.
       this.SetNewRect(65, 22);
     }
 

@@ -268,7 +268,7 @@ namespace Magic.Gui.Unity.Controls
       {
         GuiHelper.GetBorder(borderOffsets, borderTexture, this.Style.border);
       }
-      // Applies a default size of 160 by 22, presumably when the XML gives none.
+      // Applies a default size of 160 by 22 where the XML gives none.
       this.SetNewRect(160, 22);
     }
 
