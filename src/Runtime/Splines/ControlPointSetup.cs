@@ -28,7 +28,7 @@ namespace Runtime.Splines
 		}
 
 		public const float HANDLE_SIZE = 0.2f;
-		public static readonly Vector3 HANDLE_SIZE_VEC3 = new Vector3(0.2f, 0.2f, 0.2f);
+		public static readonly Vector3 HANDLE_SIZE_VEC3 = new Vector3(HANDLE_SIZE, HANDLE_SIZE, HANDLE_SIZE);
 
 		public ControlPointMode Mode;
 

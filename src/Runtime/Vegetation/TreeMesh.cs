@@ -153,7 +153,7 @@ namespace Runtime.Vegetation
             // Distance is measured on the XZ plane only, so camera height does not affect the
             // swap.
             offset.Set(mTreeInstance.Position.x - cameraPosition.x, mTreeInstance.Position.z - cameraPosition.z);
-            bool inRange = (double)offset.sqrMagnitude <= (double)farSquared + (double)radiusSquared;
+            bool inRange = offset.sqrMagnitude <= (double)farSquared + radiusSquared;
             // A model is created when the tree is in range, or at any distance when ShowOnlyHQ or
             // Precache3dTrees is set.
             if (mTreeInstance.Mesh == null && (inRange | showOnlyHq || precache))
@@ -300,84 +300,80 @@ namespace Runtime.Vegetation
       Vector3 boundsMin = Vector3.zero;
       Vector3 boundsMax = Vector3.zero;
       int treeIndex = 0;
-      using (List<TreeSystem.TreeInstance>.Enumerator enumerator = mTreeInstances.GetEnumerator())
+      foreach (TreeSystem.TreeInstance current in mTreeInstances)
       {
-        while (enumerator.MoveNext())
+        if (current == null)
+          continue;
+        if (current.Priority >= 1.0 - Density)
         {
-          TreeSystem.TreeInstance current = enumerator.Current;
-          if (current == null)
-            continue;
-          if (current.Priority >= 1.0 - Density)
+          if (treeIndex == maxTrees)
+            break;
+          int vertexIndex = treeIndex * 4;
+          int triangleIndex = treeIndex * 6;
+          Matrix4x4 trs = Matrix4x4.TRS(Vector3.zero, current.Rotation, new Vector3(1f, 1f, 1f));
+          Vector3 upAxis = (Vector3) trs.GetColumn(1);
+          Vector3 rightAxis = (Vector3) trs.GetColumn(0);
+          // Stores the tree's roll as a fraction of a full turn (atan2 / 2π). The normal channel
+          // carries the up-axis x and z plus that fraction, not a real normal.
+          float roll = Mathf.Atan2(rightAxis.x, rightAxis.y) / 6.283185f;
+          Vector3 normal = new Vector3(upAxis.x, upAxis.z, roll);
+          foreach (Collider collider in colliderList)
           {
-            if (treeIndex == maxTrees)
+            // Casts a ray straight down from 20 above the tree with a length of 50, so ground
+            // from 20 above to 30 below the stored position is found. This replaces the
+            // instance's Position permanently.
+            Ray ray = new Ray(current.Position + Vector3.up * 20f, Vector3.down);
+            RaycastHit hitInfo;
+            if (collider.Raycast(ray, out hitInfo, 50f))
+            {
+              current.Position = hitInfo.point;
               break;
-            int vertexIndex = treeIndex * 4;
-            int triangleIndex = treeIndex * 6;
-            Matrix4x4 trs = Matrix4x4.TRS(Vector3.zero, current.Rotation, new Vector3(1f, 1f, 1f));
-            Vector3 upAxis = (Vector3) trs.GetColumn(1);
-            Vector3 rightAxis = (Vector3) trs.GetColumn(0);
-            // Stores the tree's roll as a fraction of a full turn (atan2 / 2π). The normal channel
-            // carries the up-axis x and z plus that fraction, not a real normal.
-            float roll = Mathf.Atan2(rightAxis.x, rightAxis.y) / 6.283185f;
-            Vector3 normal = new Vector3(upAxis.x, upAxis.z, roll);
-            foreach (Collider collider in colliderList)
-            {
-              // Casts a ray straight down from 20 above the tree with a length of 50, so ground
-              // from 20 above to 30 below the stored position is found. This replaces the
-              // instance's Position permanently.
-              Ray ray = new Ray(current.Position + Vector3.up * 20f, Vector3.down);
-              RaycastHit hitInfo;
-              if (collider.Raycast(ray, out hitInfo, 50f))
-              {
-                current.Position = hitInfo.point;
-                break;
-              }
             }
-            // Sinks each tree by 0.5 so its base does not float over uneven ground. Calling this
-            // method again lowers the trees further.
-            current.Position.y -= 0.5f;
-            for (int corner = 0; corner < 4; ++corner)
-            {
-              vertices[vertexIndex + corner] = current.Position;
-              normals[vertexIndex + corner] = normal;
-              colors[vertexIndex + corner] = current.Shade;
-            }
-            // Two triangles per quad, corners 0-2-1 and 3-2-1.
-            triangles[triangleIndex] = 0 + vertexIndex;
-            triangles[triangleIndex + 1] = 2 + vertexIndex;
-            triangles[triangleIndex + 2] = 1 + vertexIndex;
-            triangles[triangleIndex + 3] = 3 + vertexIndex;
-            triangles[triangleIndex + 4] = 2 + vertexIndex;
-            triangles[triangleIndex + 5] = 1 + vertexIndex;
-            uvs[vertexIndex] = new Vector2(1f, 0.0f);
-            uvs[vertexIndex + 1] = new Vector2(0.0f, 0.0f);
-            uvs[vertexIndex + 2] = new Vector2(1f, 1f);
-            uvs[vertexIndex + 3] = new Vector2(0.0f, 1f);
-            Vector2 quadSize = new Vector2(preScale.x * current.Scale.y, preScale.y * current.Scale.y);
-            // The bounds take the quad on the tree's final base: half its width to each side and its
-            // full height above.
-            Vector3 quadMin = current.Position - new Vector3(quadSize.x * 0.5f, 0.0f, quadSize.x * 0.5f);
-            Vector3 quadMax = current.Position + new Vector3(quadSize.x * 0.5f, quadSize.y, quadSize.x * 0.5f);
-            if (quadMin.x < boundsMin.x)
-              boundsMin.x = quadMin.x;
-            if (quadMin.y < boundsMin.y)
-              boundsMin.y = quadMin.y;
-            if (quadMin.z < boundsMin.z)
-              boundsMin.z = quadMin.z;
-            if (quadMax.x > boundsMax.x)
-              boundsMax.x = quadMax.x;
-            if (quadMax.y > boundsMax.y)
-              boundsMax.y = quadMax.y;
-            if (quadMax.z > boundsMax.z)
-              boundsMax.z = quadMax.z;
-            // Corner offsets are ±half width at the base and full height at the top, scaled by
-            // Scale.y for both axes so the aspect ratio stays the same.
-            cornerOffsets[vertexIndex] = new Vector2(-quadSize.x * 0.5f, 0.0f);
-            cornerOffsets[vertexIndex + 1] = new Vector2(quadSize.x * 0.5f, 0.0f);
-            cornerOffsets[vertexIndex + 2] = new Vector2(-quadSize.x * 0.5f, quadSize.y);
-            cornerOffsets[vertexIndex + 3] = new Vector2(quadSize.x * 0.5f, quadSize.y);
-            ++treeIndex;
           }
+          // Sinks each tree by 0.5 so its base does not float over uneven ground. Calling this
+          // method again lowers the trees further.
+          current.Position.y -= 0.5f;
+          for (int corner = 0; corner < 4; ++corner)
+          {
+            vertices[vertexIndex + corner] = current.Position;
+            normals[vertexIndex + corner] = normal;
+            colors[vertexIndex + corner] = current.Shade;
+          }
+          // Two triangles per quad, corners 0-2-1 and 3-2-1.
+          triangles[triangleIndex] = 0 + vertexIndex;
+          triangles[triangleIndex + 1] = 2 + vertexIndex;
+          triangles[triangleIndex + 2] = 1 + vertexIndex;
+          triangles[triangleIndex + 3] = 3 + vertexIndex;
+          triangles[triangleIndex + 4] = 2 + vertexIndex;
+          triangles[triangleIndex + 5] = 1 + vertexIndex;
+          uvs[vertexIndex] = new Vector2(1f, 0.0f);
+          uvs[vertexIndex + 1] = new Vector2(0.0f, 0.0f);
+          uvs[vertexIndex + 2] = new Vector2(1f, 1f);
+          uvs[vertexIndex + 3] = new Vector2(0.0f, 1f);
+          Vector2 quadSize = new Vector2(preScale.x * current.Scale.y, preScale.y * current.Scale.y);
+          // The bounds take the quad on the tree's final base: half its width to each side and its
+          // full height above.
+          Vector3 quadMin = current.Position - new Vector3(quadSize.x * 0.5f, 0.0f, quadSize.x * 0.5f);
+          Vector3 quadMax = current.Position + new Vector3(quadSize.x * 0.5f, quadSize.y, quadSize.x * 0.5f);
+          if (quadMin.x < boundsMin.x)
+            boundsMin.x = quadMin.x;
+          if (quadMin.y < boundsMin.y)
+            boundsMin.y = quadMin.y;
+          if (quadMin.z < boundsMin.z)
+            boundsMin.z = quadMin.z;
+          if (quadMax.x > boundsMax.x)
+            boundsMax.x = quadMax.x;
+          if (quadMax.y > boundsMax.y)
+            boundsMax.y = quadMax.y;
+          if (quadMax.z > boundsMax.z)
+            boundsMax.z = quadMax.z;
+          // Corner offsets are ±half width at the base and full height at the top, scaled by
+          // Scale.y for both axes so the aspect ratio stays the same.
+          cornerOffsets[vertexIndex] = new Vector2(-quadSize.x * 0.5f, 0.0f);
+          cornerOffsets[vertexIndex + 1] = new Vector2(quadSize.x * 0.5f, 0.0f);
+          cornerOffsets[vertexIndex + 2] = new Vector2(-quadSize.x * 0.5f, quadSize.y);
+          cornerOffsets[vertexIndex + 3] = new Vector2(quadSize.x * 0.5f, quadSize.y);
+          ++treeIndex;
         }
       }
       mesh.vertices = vertices;

@@ -119,74 +119,70 @@ namespace Runtime.Vegetation
       Vector3 boundsMin = Vector3.zero;
       Vector3 boundsMax = Vector3.zero;
       int treeIndex = 0;
-      using (List<TreeSystem.TreeInstance>.Enumerator enumerator = mTreeInstances.GetEnumerator())
+      foreach (TreeSystem.TreeInstance current in mTreeInstances)
       {
-        while (enumerator.MoveNext())
+        if (current == null)
+          continue;
+        if (current.Priority >= 1.0 - Density)
         {
-          TreeSystem.TreeInstance current = enumerator.Current;
-          if (current == null)
-            continue;
-          if (current.Priority >= 1.0 - Density)
+          if (treeIndex == maxTrees)
+            break;
+          int vertexIndex = treeIndex * 4;
+          int triangleIndex = treeIndex * 6;
+          Matrix4x4 trs = Matrix4x4.TRS(Vector3.zero, current.Rotation, new Vector3(1f, 1f, 1f));
+          Vector3 normal = (Vector3) trs.GetColumn(1);
+          foreach (Collider collider in colliderList)
           {
-            if (treeIndex == maxTrees)
+            Ray ray = new Ray(current.Position + Vector3.up * 20f, Vector3.down);
+            RaycastHit hitInfo;
+            if (collider.Raycast(ray, out hitInfo, 50f))
+            {
+              current.Position = hitInfo.point;
+              // The ground normal from the hit replaces the tree's up axis, so the shadow quad
+              // lies along the slope. When nothing is hit, the tree's rotated up axis is kept.
+              normal = hitInfo.normal;
               break;
-            int vertexIndex = treeIndex * 4;
-            int triangleIndex = treeIndex * 6;
-            Matrix4x4 trs = Matrix4x4.TRS(Vector3.zero, current.Rotation, new Vector3(1f, 1f, 1f));
-            Vector3 normal = (Vector3) trs.GetColumn(1);
-            foreach (Collider collider in colliderList)
-            {
-              Ray ray = new Ray(current.Position + Vector3.up * 20f, Vector3.down);
-              RaycastHit hitInfo;
-              if (collider.Raycast(ray, out hitInfo, 50f))
-              {
-                current.Position = hitInfo.point;
-                // The ground normal from the hit replaces the tree's up axis, so the shadow quad
-                // lies along the slope. When nothing is hit, the tree's rotated up axis is kept.
-                normal = hitInfo.normal;
-                break;
-              }
             }
-            for (int corner = 0; corner < 4; ++corner)
-            {
-              vertices[vertexIndex + corner] = current.Position;
-              normals[vertexIndex + corner] = normal;
-              colors[vertexIndex + corner] = current.Shade;
-            }
-            triangles[triangleIndex] = 0 + vertexIndex;
-            triangles[triangleIndex + 1] = 2 + vertexIndex;
-            triangles[triangleIndex + 2] = 1 + vertexIndex;
-            triangles[triangleIndex + 3] = 3 + vertexIndex;
-            triangles[triangleIndex + 4] = 2 + vertexIndex;
-            triangles[triangleIndex + 5] = 1 + vertexIndex;
-            uvs[vertexIndex] = new Vector2(1f, 0.0f);
-            uvs[vertexIndex + 1] = new Vector2(0.0f, 0.0f);
-            uvs[vertexIndex + 2] = new Vector2(1f, 1f);
-            uvs[vertexIndex + 3] = new Vector2(0.0f, 1f);
-            Vector2 quadSize = new Vector2(baseSize.x * current.Scale.x, baseSize.y * current.Scale.y);
-            // The bounds take the quad around the tree's snapped base, as far as it reaches in any
-            // direction.
-            float reach = Mathf.Max(quadSize.x * 0.5f, quadSize.y);
-            Vector3 quadMin = current.Position - new Vector3(reach, reach, reach);
-            Vector3 quadMax = current.Position + new Vector3(reach, reach, reach);
-            if (quadMin.x < boundsMin.x)
-              boundsMin.x = quadMin.x;
-            if (quadMin.y < boundsMin.y)
-              boundsMin.y = quadMin.y;
-            if (quadMin.z < boundsMin.z)
-              boundsMin.z = quadMin.z;
-            if (quadMax.x > boundsMax.x)
-              boundsMax.x = quadMax.x;
-            if (quadMax.y > boundsMax.y)
-              boundsMax.y = quadMax.y;
-            if (quadMax.z > boundsMax.z)
-              boundsMax.z = quadMax.z;
-            cornerOffsets[vertexIndex] = new Vector2(-quadSize.x * 0.5f, 0.0f);
-            cornerOffsets[vertexIndex + 1] = new Vector2(quadSize.x * 0.5f, 0.0f);
-            cornerOffsets[vertexIndex + 2] = new Vector2(-quadSize.x * 0.5f, quadSize.y);
-            cornerOffsets[vertexIndex + 3] = new Vector2(quadSize.x * 0.5f, quadSize.y);
-            ++treeIndex;
           }
+          for (int corner = 0; corner < 4; ++corner)
+          {
+            vertices[vertexIndex + corner] = current.Position;
+            normals[vertexIndex + corner] = normal;
+            colors[vertexIndex + corner] = current.Shade;
+          }
+          triangles[triangleIndex] = 0 + vertexIndex;
+          triangles[triangleIndex + 1] = 2 + vertexIndex;
+          triangles[triangleIndex + 2] = 1 + vertexIndex;
+          triangles[triangleIndex + 3] = 3 + vertexIndex;
+          triangles[triangleIndex + 4] = 2 + vertexIndex;
+          triangles[triangleIndex + 5] = 1 + vertexIndex;
+          uvs[vertexIndex] = new Vector2(1f, 0.0f);
+          uvs[vertexIndex + 1] = new Vector2(0.0f, 0.0f);
+          uvs[vertexIndex + 2] = new Vector2(1f, 1f);
+          uvs[vertexIndex + 3] = new Vector2(0.0f, 1f);
+          Vector2 quadSize = new Vector2(baseSize.x * current.Scale.x, baseSize.y * current.Scale.y);
+          // The bounds take the quad around the tree's snapped base, as far as it reaches in any
+          // direction.
+          float reach = Mathf.Max(quadSize.x * 0.5f, quadSize.y);
+          Vector3 quadMin = current.Position - new Vector3(reach, reach, reach);
+          Vector3 quadMax = current.Position + new Vector3(reach, reach, reach);
+          if (quadMin.x < boundsMin.x)
+            boundsMin.x = quadMin.x;
+          if (quadMin.y < boundsMin.y)
+            boundsMin.y = quadMin.y;
+          if (quadMin.z < boundsMin.z)
+            boundsMin.z = quadMin.z;
+          if (quadMax.x > boundsMax.x)
+            boundsMax.x = quadMax.x;
+          if (quadMax.y > boundsMax.y)
+            boundsMax.y = quadMax.y;
+          if (quadMax.z > boundsMax.z)
+            boundsMax.z = quadMax.z;
+          cornerOffsets[vertexIndex] = new Vector2(-quadSize.x * 0.5f, 0.0f);
+          cornerOffsets[vertexIndex + 1] = new Vector2(quadSize.x * 0.5f, 0.0f);
+          cornerOffsets[vertexIndex + 2] = new Vector2(-quadSize.x * 0.5f, quadSize.y);
+          cornerOffsets[vertexIndex + 3] = new Vector2(quadSize.x * 0.5f, quadSize.y);
+          ++treeIndex;
         }
       }
       mesh.vertices = vertices;
