@@ -15,10 +15,6 @@ public class ObjectTracker : State
 	private List<string> m_names;
 	private ObjectTracker.ObjectFilter m_currentFilter;
 
-	public ObjectTracker()
-	{
-	}
-
 	/// <summary>
 	/// Returns every loaded Unity object; objects for which the current filter returns true are
 	/// excluded, so the filter names what to ignore.

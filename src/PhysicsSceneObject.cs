@@ -17,10 +17,6 @@ public class PhysicsSceneObject : MonoBehaviour
 
 	private static double sampleTime;
 
-	public PhysicsSceneObject()
-	{
-	}
-
 	private Jm GetPhysicsBody()
 	{
 		return this.physicsBody;
