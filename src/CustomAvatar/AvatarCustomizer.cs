@@ -503,9 +503,7 @@ namespace CustomAvatar
 										if (!started[pairIndex])
 										{
 											var key = this.TexturePairKeys[pairIndex];
-											bool keyMissing = key == null;
-											bool targetMissing = target == null;
-											baker.Start((!keyMissing && !targetMissing) ? key : null);
+											baker.Start((key != null && target != null) ? key : null);
 											started[pairIndex] = true;
 										}
 
