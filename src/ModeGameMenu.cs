@@ -55,12 +55,11 @@ public class ModeGameMenu : ModeMenu
 	public override void OnEnter()
 	{
 		base.OnEnter();
-		AvatarPreferences instance = AvatarPreferences.GetInstance();
-		instance.InitializeColors();
+		AvatarPreferences.GetInstance().InitializeColors();
 		// Re-enters the previously recorded state when there is one, otherwise starts at the main
 		// menu.
-		base.AddChild(this.aWV ?? State.FetchOrCreate<StateGameMenuMain>());
-		this.B("Menu", false);
+		base.AddChild(this.LastMenuState ?? State.FetchOrCreate<StateGameMenuMain>());
+		this.LoadLevel("Menu", false);
 	}
 
 	public override void ConsumeBackKey(ref bool handled)

@@ -165,7 +165,7 @@ namespace Utilities
             string macAddress = string.Empty;
             // Entries are joined with '/' into the MAC field. A null array leaves that field
             // empty.
-            string[] macAddresses = VibrationService.b();
+            string[] macAddresses = VibrationService.GetHardwareAddresses();
             if (macAddresses != null)
             {
                 for (index = 0; index < macAddresses.Length; index++)
