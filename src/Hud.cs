@@ -427,7 +427,7 @@ public abstract class Hud : State
 	{
 		if (liveControls != null)
 		{
-			liveControls.A();
+			liveControls.Reset();
 		}
 	}
 		

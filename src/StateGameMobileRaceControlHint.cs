@@ -50,7 +50,7 @@ public class StateGameMobileRaceControlHint : State
 			// throws on getControl.
 			Game.ControlScheme control = (mode.LiveControls as RaceControls.ControlSchemeSelector).ResetInitialSent();
 
-			Texture2D schemeTexture = AssetBundleManager.LoadAsset(this, "Gui/Textures/Scheme_" + control.Ma + ".png") as Texture2D;
+			Texture2D schemeTexture = AssetBundleManager.LoadAsset(this, "Gui/Textures/Scheme_" + control.ControlKey + ".png") as Texture2D;
 			ImageControls.SetImage(schemeTexture);
 
 			if (control is Game.TiltSteeringControl)

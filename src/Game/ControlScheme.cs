@@ -3,30 +3,22 @@ using UnityEngine;
 namespace Game
 {
 	/// <summary>
-	/// A steering scheme: what the player does this frame as throttle (Mh, or the touch buttons Mf
-	/// and MG: brake on the left, tuck on the right; with MF one full-width brake button and tuck
-	/// otherwise), analog steering Mg and digital steering MH, each -1..1.
+	/// A steering scheme: what the player does this frame as throttle (Throttle, or the touch buttons
+	/// BrakeButton and TuckButton: brake on the left, tuck on the right; with SingleButton one full-width
+	/// brake button and tuck otherwise), analog steering and digital steering, each -1..1.
 	/// </summary>
 	public class ControlScheme : TouchControlBase
 	{
-		public bool MF;
-		public TouchButton Mf = new TouchButton("Brake", default(Rect));
-		public TouchButton MG = new TouchButton("Tuck", default(Rect));
-		public float Mg;
-		public float MH;
-		public float Mh;
+		public bool SingleButton;
+		public TouchButton BrakeButton = new TouchButton("Brake", default(Rect));
+		public TouchButton TuckButton = new TouchButton("Tuck", default(Rect));
+		public float AnalogSteering;
+		public float DigitalSteering;
+		public float Throttle;
 
 		public ControlScheme(string controlKey, string descShort, bool singleButton) : base(controlKey, descShort)
 		{
-			this.MF = singleButton;
-		}
-
-		/// <summary>
-		/// The scheme's key (stored as the profile's "CurrentScheme").
-		/// </summary>
-		public string Ma
-		{
-			get { return this.ControlKey; }
+			this.SingleButton = singleButton;
 		}
 
 		/// <summary>
@@ -34,23 +26,23 @@ namespace Game
 		/// </summary>
 		public override void Update()
 		{
-			this.Mg = 0f;
-			this.MH = 0f;
-			this.Mh = 0f;
+			this.AnalogSteering = 0f;
+			this.DigitalSteering = 0f;
+			this.Throttle = 0f;
 			base.Update();
 		}
 
 		/// <summary>
 		/// Loads the scheme's settings from the profile.
 		/// </summary>
-		public virtual void B()
+		public virtual void LoadSettings()
 		{
 		}
 
 		/// <summary>
 		/// Saves the scheme's settings to the profile; true when they changed.
 		/// </summary>
-		public virtual bool b()
+		public virtual bool SaveSettings()
 		{
 			return false;
 		}
@@ -58,33 +50,33 @@ namespace Game
 		/// <summary>
 		/// Throttle: -1 brake, 1 tuck.
 		/// </summary>
-		public float e()
+		public float GetThrottle()
 		{
-			if (this.Mh != 0f)
+			if (this.Throttle != 0f)
 			{
-				return this.Mh;
+				return this.Throttle;
 			}
-			if (this.MF)
+			if (this.SingleButton)
 			{
-				return this.Mf.A() ? -1f : 1f;
+				return this.BrakeButton.IsHeld() ? -1f : 1f;
 			}
-			return this.Mf.A() ? -1f : (this.MG.A() ? 1f : 0f);
+			return this.BrakeButton.IsHeld() ? -1f : (this.TuckButton.IsHeld() ? 1f : 0f);
 		}
 
 		/// <summary>
 		/// Analog steering.
 		/// </summary>
-		public float d()
+		public float GetAnalogSteering()
 		{
-			return this.Mg;
+			return this.AnalogSteering;
 		}
 
 		/// <summary>
 		/// Digital steering.
 		/// </summary>
-		public float E()
+		public float GetDigitalSteering()
 		{
-			return this.MH;
+			return this.DigitalSteering;
 		}
 
 		/// <summary>
@@ -92,7 +84,7 @@ namespace Game
 		/// </summary>
 		public float getJump()
 		{
-			return this.Mf.A() && this.MG.A() ? 1f : 0f;
+			return this.BrakeButton.IsHeld() && this.TuckButton.IsHeld() ? 1f : 0f;
 		}
 	}
 }

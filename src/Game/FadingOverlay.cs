@@ -5,7 +5,7 @@ namespace Game
 {
 	/// <summary>
 	/// An overlay of scene objects over the race (the HUD's input view): Update runs it each frame,
-	/// false while it has nothing to show; A resets it. Faded-out objects are switched off.
+	/// false while it has nothing to show; Reset resets it. Faded-out objects are switched off.
 	/// </summary>
 	public class FadingOverlay
 	{
@@ -17,15 +17,15 @@ namespace Game
 		/// <summary>
 		/// The frame's time, in seconds.
 		/// </summary>
-		protected float MD;
+		protected float frameTime;
 
-		public virtual void A()
+		public virtual void Reset()
 		{
 		}
 
 		public virtual bool Update()
 		{
-			this.MD = Time.deltaTime;
+			this.frameTime = Time.deltaTime;
 			foreach (GUIElement element in new List<GUIElement>(this.fadeTargets.Keys))
 			{
 				float alpha = Alpha(element);
@@ -43,7 +43,7 @@ namespace Game
 		/// <summary>
 		/// Fades the object out.
 		/// </summary>
-		protected void A(GameObject element)
+		protected void Hide(GameObject element)
 		{
 			if (element != null)
 			{
@@ -64,15 +64,15 @@ namespace Game
 		/// <summary>
 		/// Fades every element from one share of its alpha to another.
 		/// </summary>
-		public virtual void A(float from, float to)
+		public virtual void FadeAll(float from, float to)
 		{
 			foreach (GUIElement element in new List<GUIElement>(this.FadeRegistry.Keys))
 			{
-				this.a(element, from, to);
+				this.Fade(element, from, to);
 			}
 		}
 
-		protected void a(GUIElement element, float from, float to)
+		protected void Fade(GUIElement element, float from, float to)
 		{
 			SetAlpha(element, from * this.FadeRegistry[element]);
 			this.fadeTargets[element] = to * this.FadeRegistry[element];
@@ -81,7 +81,7 @@ namespace Game
 		/// <summary>
 		/// Fades the element in.
 		/// </summary>
-		protected void a(GUIElement element)
+		protected void FadeIn(GUIElement element)
 		{
 			this.fadeTargets[element] = this.FadeRegistry[element];
 		}
@@ -89,7 +89,7 @@ namespace Game
 		/// <summary>
 		/// Fades the element out.
 		/// </summary>
-		protected void A(GUIElement element)
+		protected void FadeOut(GUIElement element)
 		{
 			this.fadeTargets[element] = 0f;
 		}

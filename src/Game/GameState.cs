@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// The touch buttons of the live skier's steering scheme: brake (c) and throttle (D).
+	/// The touch buttons of the live skier's steering scheme: brake and tuck.
 	/// </summary>
 	public static class GameState
 	{
@@ -10,14 +10,14 @@ namespace Game
 			return ((RaceControls.ControlSchemeSelector)State.FetchOrCreate<ModeGameRace>().LiveControls).ResetInitialSent();
 		}
 
-		public static TouchButton c()
+		public static TouchButton BrakeButton()
 		{
-			return GameState.Scheme().Mf;
+			return GameState.Scheme().BrakeButton;
 		}
 
-		public static TouchButton D()
+		public static TouchButton TuckButton()
 		{
-			return GameState.Scheme().MG;
+			return GameState.Scheme().TuckButton;
 		}
 	}
 }

@@ -2,7 +2,7 @@ namespace Game
 {
     /// <summary>
     /// Overlay that shows the control hint graphics once and, after three seconds, hands some of
-    /// them to the base class. With a single-button scheme only MP is shown.
+    /// them to the base class. With a single-button scheme only inputBrake is shown.
     /// </summary>
     public class IntroOverlay : ScreenElement
     {
@@ -14,17 +14,17 @@ namespace Game
         public IntroOverlay(ControlScheme controlScheme)
             : base(controlScheme)
         {
-            this.singleButton = controlScheme.MF;
+            this.singleButton = controlScheme.SingleButton;
             if (this.singleButton)
             {
-                // Both branches place MP at the same spot; only the two-button layout also places
-                // Mr, mirrored at x 0.92.
-                MP.transform.position = new UnityEngine.Vector3(0.08f, 0.1f, 0f);
+                // Both branches place inputBrake at the same spot; only the two-button layout also
+                // places inputThrottle, mirrored at x 0.92.
+                inputBrake.transform.position = new UnityEngine.Vector3(0.08f, 0.1f, 0f);
             }
             else
             {
-                MP.transform.position = new UnityEngine.Vector3(0.08f, 0.1f, 0f);
-                Mr.transform.position = new UnityEngine.Vector3(0.92f, 0.1f, 0f);
+                inputBrake.transform.position = new UnityEngine.Vector3(0.08f, 0.1f, 0f);
+                inputThrottle.transform.position = new UnityEngine.Vector3(0.92f, 0.1f, 0f);
             }
         }
 
@@ -36,24 +36,24 @@ namespace Game
             }
             if (!(this.shown))
             {
-                Utilities.AppGlobals.SetActiveRecursive(MP, true);
-                // Mr stays hidden for single-button schemes, so its position set in the
+                Utilities.AppGlobals.SetActiveRecursive(inputBrake, true);
+                // inputThrottle stays hidden for single-button schemes, so its position set in the
                 // constructor has no visible effect there.
-                Utilities.AppGlobals.SetActiveRecursive(Mr, !(this.singleButton));
+                Utilities.AppGlobals.SetActiveRecursive(inputThrottle, !(this.singleButton));
                 this.shown = true;
             }
-            this.elapsedTime += MD;
+            this.elapsedTime += frameTime;
             // hintsHidden makes this a one-shot step; without it the calls below would repeat on
             // every frame after three seconds.
             if (!(this.hintsHidden) && this.elapsedTime >= 3f)
             {
-                if (!(GameState.c().A()))
+                if (!(GameState.BrakeButton().IsHeld()))
                 {
-                    base.A(Ms);
+                    base.Hide(imageBrake);
                 }
-                if (!(GameState.D().A()))
+                if (!(GameState.TuckButton().IsHeld()))
                 {
-                    base.A(MV);
+                    base.Hide(imageThrottle);
                 }
                 this.hintsHidden = true;
             }

@@ -100,21 +100,21 @@ namespace Game
         /// Hides everything under imageReplay and then reactivates its root, so only the root stays
         /// visible.
         /// </summary>
-        public override void A()
+        public override void Reset()
         {
             Utilities.AppGlobals.SetActiveRecursive(this.imageReplay, false);
             this.imageReplay.SetActive(true);
         }
 
-        public override void A(float from, float to)
+        public override void FadeAll(float from, float to)
         {
-            base.A(from, to);
-            this.a(this.imageFaster, from, to);
-            this.a(this.imageSlower, from, to);
-            this.a(this.imageSpeed, from, to);
+            base.FadeAll(from, to);
+            this.Fade(this.imageFaster, from, to);
+            this.Fade(this.imageSlower, from, to);
+            this.Fade(this.imageSpeed, from, to);
 
-            this.a(this.imageBrake, from, to);
-            this.a(this.imageThrottle, from, to);
+            this.Fade(this.imageBrake, from, to);
+            this.Fade(this.imageThrottle, from, to);
         }
 
         public override bool Update()
@@ -132,24 +132,24 @@ namespace Game
                 Utilities.AppGlobals.SetActiveRecursive(this.replaySpeed, true);
                 this.onAtBeginning = true;
             }
-            this.beginningShowTime += MD;
+            this.beginningShowTime += frameTime;
             // After 0.5 s of display the hints fade out, except those for a button that is being
             // held at that moment.
             if (!(this.offAfterBeginning) && this.beginningShowTime >= 0.5f)
             {
                 // The speed read-out stays visible while either button is held.
-                if (!(this.speedInput.SlowerButton.A()) && !(this.speedInput.FasterButton.A()))
+                if (!(this.speedInput.SlowerButton.IsHeld()) && !(this.speedInput.FasterButton.IsHeld()))
                 {
-                    this.A(this.imageSpeed);
-                    this.A(this.textSpeed);
+                    this.FadeOut(this.imageSpeed);
+                    this.FadeOut(this.textSpeed);
                 }
-                if (!(this.speedInput.SlowerButton.A()))
+                if (!(this.speedInput.SlowerButton.IsHeld()))
                 {
-                    this.A(this.imageSlower);
+                    this.FadeOut(this.imageSlower);
                 }
-                if (!(this.speedInput.FasterButton.A()))
+                if (!(this.speedInput.FasterButton.IsHeld()))
                 {
-                    this.A(this.imageFaster);
+                    this.FadeOut(this.imageFaster);
                 }
                 this.offAfterBeginning = true;
             }
@@ -195,7 +195,7 @@ namespace Game
                     this.lastStateBrake = left;
                     if (this.lastStateBrake)
                     {
-                        this.a(this.imageBrake);
+                        this.FadeIn(this.imageBrake);
                         Utilities.AppGlobals.SetActiveRecursive(this.inputBrake, true);
                     }
                     else
@@ -209,7 +209,7 @@ namespace Game
                     this.lastStateThrottle = right;
                     if (this.lastStateThrottle)
                     {
-                        this.a(this.imageThrottle);
+                        this.FadeIn(this.imageThrottle);
                         Utilities.AppGlobals.SetActiveRecursive(this.inputThrottle, true);
                     }
                     else
@@ -222,32 +222,32 @@ namespace Game
             // frame.
             left = false;
             right = false;
-            if (this.speedInput.SlowerButton.A() != this.lastStateSlower)
+            if (this.speedInput.SlowerButton.IsHeld() != this.lastStateSlower)
             {
                 left = true;
-                this.lastStateSlower = this.speedInput.SlowerButton.A();
+                this.lastStateSlower = this.speedInput.SlowerButton.IsHeld();
                 if (this.lastStateSlower)
                 {
-                    this.a(this.imageSlower);
+                    this.FadeIn(this.imageSlower);
                     Utilities.AppGlobals.SetActiveRecursive(this.buttonSlower, true);
                 }
                 else
                 {
-                    this.A(this.imageSlower);
+                    this.FadeOut(this.imageSlower);
                 }
             }
-            if (this.speedInput.FasterButton.A() != this.lastStateFaster)
+            if (this.speedInput.FasterButton.IsHeld() != this.lastStateFaster)
             {
                 right = true;
-                this.lastStateFaster = this.speedInput.FasterButton.A();
+                this.lastStateFaster = this.speedInput.FasterButton.IsHeld();
                 if (this.lastStateFaster)
                 {
-                    this.a(this.imageFaster);
+                    this.FadeIn(this.imageFaster);
                     Utilities.AppGlobals.SetActiveRecursive(this.buttonFaster, true);
                 }
                 else
                 {
-                    this.A(this.imageFaster);
+                    this.FadeOut(this.imageFaster);
                 }
             }
             // The speed read-out changes only on a transition and stays visible while either
@@ -256,14 +256,14 @@ namespace Game
             {
                 if ((this.lastStateSlower || this.lastStateFaster))
                 {
-                    this.a(this.textSpeed);
-                    this.a(this.imageSpeed);
+                    this.FadeIn(this.textSpeed);
+                    this.FadeIn(this.imageSpeed);
                     Utilities.AppGlobals.SetActiveRecursive(this.replaySpeed, true);
                 }
                 else
                 {
-                    this.A(this.textSpeed);
-                    this.A(this.imageSpeed);
+                    this.FadeOut(this.textSpeed);
+                    this.FadeOut(this.imageSpeed);
                 }
             }
             return true;

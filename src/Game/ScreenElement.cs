@@ -4,17 +4,17 @@ namespace Game
 {
 	/// <summary>
 	/// The input view of a live race, from the HUD's scene objects: the brake and throttle hints
-	/// (MP "InputBrake", Mr "InputThrottle") with their images (Ms "Brake", MV "Throttle").
+	/// ("InputBrake", "InputThrottle") with their images ("Brake", "Throttle").
 	/// </summary>
 	public class ScreenElement : FadingOverlay
 	{
-		protected GameObject MP;
+		protected GameObject inputBrake;
 
-		protected GameObject Mr;
+		protected GameObject inputThrottle;
 
-		protected GameObject Ms;
+		protected GameObject imageBrake;
 
-		protected GameObject MV;
+		protected GameObject imageThrottle;
 
 		public ScreenElement(ControlScheme controlScheme)
 		{
@@ -26,25 +26,25 @@ namespace Game
 			{
 				Utilities.AppGlobals.SetActiveRecursive(input.gameObject, true);
 			}
-			this.MP = GameObject.Find("InputBrake");
-			this.Mr = GameObject.Find("InputThrottle");
-			this.Ms = GameObject.Find("Brake");
-			this.MV = GameObject.Find("Throttle");
+			this.inputBrake = GameObject.Find("InputBrake");
+			this.inputThrottle = GameObject.Find("InputThrottle");
+			this.imageBrake = GameObject.Find("Brake");
+			this.imageThrottle = GameObject.Find("Throttle");
 		}
 
 		/// <summary>
 		/// Hides the hints.
 		/// </summary>
-		public override void A()
+		public override void Reset()
 		{
-			base.A(this.MP);
-			base.A(this.Mr);
+			base.Hide(this.inputBrake);
+			base.Hide(this.inputThrottle);
 		}
 
 		public override bool Update()
 		{
 			base.Update();
-			return this.MP != null;
+			return this.inputBrake != null;
 		}
 	}
 }

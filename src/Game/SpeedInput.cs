@@ -27,8 +27,8 @@ namespace Game
             base.OnFingerReleased(fingerId);
             // Both buttons receive every release, since the handler does not know which button the
             // finger was on.
-            this.SlowerButton.A(fingerId);
-            this.FasterButton.A(fingerId);
+            this.SlowerButton.Release(fingerId);
+            this.FasterButton.Release(fingerId);
         }
 
         protected override void OnTick()
@@ -51,8 +51,8 @@ namespace Game
         protected override void OnTouchChanged(UnityEngine.Touch touch)
         {
             base.OnTouchChanged(touch);
-            this.SlowerButton.A(touch);
-            this.FasterButton.A(touch);
+            this.SlowerButton.Hold(touch);
+            this.FasterButton.Hold(touch);
             // The flags are cleared before the mouse test so a press only lasts for the event that
             // produced it.
             this.SlowerPressed = (this.FasterPressed = false);
@@ -61,11 +61,11 @@ namespace Game
             // rectangles overlap Slower wins.
             if (UnityEngine.Input.GetMouseButtonDown(0))
             {
-                if (this.SlowerButton.lz.Contains(RootNode.MousePosition))
+                if (this.SlowerButton.Area.Contains(RootNode.MousePosition))
                 {
                     this.SlowerPressed = true;
                 }
-                else if (this.FasterButton.lz.Contains(RootNode.MousePosition))
+                else if (this.FasterButton.Area.Contains(RootNode.MousePosition))
                 {
                     this.FasterPressed = true;
                 }

@@ -4,24 +4,24 @@ using UnityEngine;
 namespace Game
 {
 	/// <summary>
-	/// A screen area (lz, in touch coordinates) held by the fingers that touch it.
+	/// A screen area (Area, in touch coordinates) held by the fingers that touch it.
 	/// </summary>
 	public class TouchButton
 	{
-		public Rect lz;
+		public Rect Area;
 		public bool isOnThisCycle;
 
 		private readonly List<int> fingers = new List<int>();
 
 		public TouchButton(string name, Rect area)
 		{
-			this.lz = area;
+			this.Area = area;
 		}
 
 		/// <summary>
 		/// Held by at least one finger.
 		/// </summary>
-		public bool A()
+		public bool IsHeld()
 		{
 			return this.fingers.Count > 0;
 		}
@@ -29,9 +29,9 @@ namespace Game
 		/// <summary>
 		/// A touch on the button holds it; true when the touch is on it.
 		/// </summary>
-		public bool A(Touch touch)
+		public bool Hold(Touch touch)
 		{
-			if (!this.lz.Contains(touch.position))
+			if (!this.Area.Contains(touch.position))
 			{
 				return false;
 			}
@@ -45,7 +45,7 @@ namespace Game
 		/// <summary>
 		/// The finger lets go.
 		/// </summary>
-		public void A(int fingerId)
+		public void Release(int fingerId)
 		{
 			this.fingers.Remove(fingerId);
 		}
@@ -55,19 +55,19 @@ namespace Game
 		/// </summary>
 		public void startForTilt(Touch touch)
 		{
-			if (this.A(touch))
+			if (this.Hold(touch))
 			{
 				this.isOnThisCycle = true;
 			}
 			else
 			{
-				this.A(touch.fingerId);
+				this.Release(touch.fingerId);
 			}
 		}
 
 		public void endForTilt(int fingerId)
 		{
-			this.A(fingerId);
+			this.Release(fingerId);
 		}
 	}
 }

@@ -92,16 +92,16 @@ namespace Game
                 adjustX = adjust;
             }
 
-            // With MF set, Mf covers the full width. Otherwise the screen is split into left and
-            // right halves for Mf and MG.
-            if (this.MF)
+            // With SingleButton set, BrakeButton covers the full width. Otherwise the screen is split into left and
+            // right halves for BrakeButton and TuckButton.
+            if (this.SingleButton)
             {
-                Mf.lz = new UnityEngine.Rect(0f, 0f, (float)UnityEngine.Screen.width, this.touchRange);
+                BrakeButton.Area = new UnityEngine.Rect(0f, 0f, (float)UnityEngine.Screen.width, this.touchRange);
             }
             else
             {
-                Mf.lz = new UnityEngine.Rect(0f, 0f, (float)UnityEngine.Screen.width * 0.5f, this.touchRange);
-                MG.lz = new UnityEngine.Rect((float)UnityEngine.Screen.width * 0.5f, 0f, (float)UnityEngine.Screen.width * 0.5f, this.touchRange);
+                BrakeButton.Area = new UnityEngine.Rect(0f, 0f, (float)UnityEngine.Screen.width * 0.5f, this.touchRange);
+                TuckButton.Area = new UnityEngine.Rect((float)UnityEngine.Screen.width * 0.5f, 0f, (float)UnityEngine.Screen.width * 0.5f, this.touchRange);
             }
         }
 
@@ -134,8 +134,8 @@ namespace Game
         {
             // Flags are cleared before the touch dispatch, so only touches seen this frame set
             // them.
-            this.Mf.isOnThisCycle = false;
-            this.MG.isOnThisCycle = false;
+            this.BrakeButton.isOnThisCycle = false;
+            this.TuckButton.isOnThisCycle = false;
 
             // tap START, tap END
             base.Update();
@@ -145,21 +145,21 @@ namespace Game
             // Tilt below 0.0125 after the offset counts as zero, a dead zone.
             if (Math.Abs(num) < 0.0125f)
             {
-                this.Mg = 0f;
+                this.AnalogSteering = 0f;
             }
             else
             {
                 // Doubled and scaled, then clamped to -1..1. For example, a tilt of 0.2 at scale 1
                 // gives 0.4, and at scale 4 it gives 1.
-                this.Mg = num * 2f * TiltSteeringControl.sensitivityScale;                
-                this.Mg = System.Math.Min(this.Mg, 1f);
-                this.Mg = System.Math.Max(this.Mg, -1f);
+                this.AnalogSteering = num * 2f * TiltSteeringControl.sensitivityScale;                
+                this.AnalogSteering = System.Math.Min(this.AnalogSteering, 1f);
+                this.AnalogSteering = System.Math.Max(this.AnalogSteering, -1f);
             }
         }
 
-        public override void B()
+        public override void LoadSettings()
         {
-            base.B();
+            base.LoadSettings();
             XmlDictionary<string> xmlDictionary = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             string value;
             if (xmlDictionary.TryGetValue(this.ControlKey + "Sensitivity", out value))
@@ -178,9 +178,9 @@ namespace Game
         /// Saves the sensitivity to the profile and returns true when the stored value was missing
         /// or differed.
         /// </summary>
-        public override bool b()
+        public override bool SaveSettings()
         {
-            base.b();
+            base.SaveSettings();
             XmlDictionary<string> xmlDictionary = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             string value;
             bool result;
@@ -198,14 +198,14 @@ namespace Game
 
         protected override void OnFingerReleased(int fingerId)
         {
-            this.Mf.endForTilt(fingerId);
-            this.MG.endForTilt(fingerId);
+            this.BrakeButton.endForTilt(fingerId);
+            this.TuckButton.endForTilt(fingerId);
         }
 
         protected override void OnTouchChanged(UnityEngine.Touch touch)
         {
-            this.Mf.startForTilt(touch);
-            this.MG.startForTilt(touch);
+            this.BrakeButton.startForTilt(touch);
+            this.TuckButton.startForTilt(touch);
         }
     }
 
@@ -237,24 +237,24 @@ namespace Game
         protected override void OnFingerReleased(int fingerId)
         {
             base.OnFingerReleased(fingerId);
-            this.rightButton.A(fingerId);
-            this.leftButton.A(fingerId);
+            this.rightButton.Release(fingerId);
+            this.leftButton.Release(fingerId);
         }
 
         protected override void OnTouchChanged(UnityEngine.Touch touch)
         {
             base.OnTouchChanged(touch);
-            // The left button wins when one touch hits both. A touch on neither leaves MH as it
+            // The left button wins when one touch hits both. A touch on neither leaves DigitalSteering as it
             // was.
-            if (this.leftButton.A(touch))
+            if (this.leftButton.Hold(touch))
             {
-                this.MH = -1f;
+                this.DigitalSteering = -1f;
             }
             else
             {
-                if (this.rightButton.A(touch))
+                if (this.rightButton.Hold(touch))
                 {
-                    this.MH = 1f;
+                    this.DigitalSteering = 1f;
                 }
             }
         }
@@ -262,9 +262,9 @@ namespace Game
         /// <summary>
         /// Saves the shared button size under a fixed key and reports whether it changed.
         /// </summary>
-        public override bool b()
+        public override bool SaveSettings()
         {
-            base.b();
+            base.SaveSettings();
             XmlDictionary<string> xmlDictionary = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             string value;
             bool result;
@@ -298,24 +298,24 @@ namespace Game
             // frame. When no key is held, the touch values are kept.
             if (Input.GetKey(KeyCode.DownArrow))
             {
-                this.Mh = -1f;
+                this.Throttle = -1f;
             }
             else
             {
                 if (Input.GetKey(KeyCode.UpArrow))
                 {
-                    this.Mh = 1f;
+                    this.Throttle = 1f;
                 }
             }
             if (Input.GetKey(KeyCode.RightArrow))
             {
-                this.MH = 1f;
+                this.DigitalSteering = 1f;
             }
             else
             {
                 if (Input.GetKey(KeyCode.LeftArrow))
                 {
-                    this.MH = -1f;
+                    this.DigitalSteering = -1f;
                 }
             }
         }

@@ -84,9 +84,9 @@ namespace RaceControls
             for (int i = 0; i < controls.Count; i++)
             {
                 ControlScheme scheme = controls[i];
-                // B() runs on every scheme, not just the matching one.
-                scheme.B();
-                if (scheme.Ma == value)
+                // LoadSettings() runs on every scheme, not just the matching one.
+                scheme.LoadSettings();
+                if (scheme.ControlKey == value)
                 {
                     lastFrame = i;
                 }
@@ -131,9 +131,9 @@ namespace RaceControls
             foreach (StateGameMobileRaceControls.SwipeUnit current in stateGameMobileOptions.SwipeUnits)
             {
                 ControlScheme scheme = current.scheme;
-                // Each scheme's own b() result can mark the settings as changed even when tilt and
+                // Each scheme's own SaveSettings() result can mark the settings as changed even when tilt and
                 // scheme name are the same.
-                flag |= scheme.b();
+                flag |= scheme.SaveSettings();
             }
             if (flag)
             {
@@ -149,10 +149,10 @@ namespace RaceControls
             ResetInitialSent().Update();
             // Axis values are stored as ints in thousandths, so 0.25 becomes 250. Slot 3 is not
             // written here.
-            curControlValues[0] = (int)(ResetInitialSent().e() * 1000f);
-            curControlValues[1] = (int)(ResetInitialSent().d() * 1000f);
+            curControlValues[0] = (int)(ResetInitialSent().GetThrottle() * 1000f);
+            curControlValues[1] = (int)(ResetInitialSent().GetAnalogSteering() * 1000f);
             curControlValues[2] = (int)(ResetInitialSent().getJump() * 1000f);
-            curControlValues[4] = (int)(ResetInitialSent().E() * 1000f);
+            curControlValues[4] = (int)(ResetInitialSent().GetDigitalSteering() * 1000f);
         }
     }
 }

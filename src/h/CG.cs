@@ -18,12 +18,12 @@ namespace h
 			this.pad = new Rect(0f, 0f, half, this.touchRange);
 			if (auto)
 			{
-				this.Mf.lz = new Rect(half, 0f, half, this.touchRange);
+				this.BrakeButton.Area = new Rect(half, 0f, half, this.touchRange);
 			}
 			else
 			{
-				this.Mf.lz = new Rect(half, 0f, half * 0.5f, this.touchRange);
-				this.MG.lz = new Rect(half * 1.5f, 0f, half * 0.5f, this.touchRange);
+				this.BrakeButton.Area = new Rect(half, 0f, half * 0.5f, this.touchRange);
+				this.TuckButton.Area = new Rect(half * 1.5f, 0f, half * 0.5f, this.touchRange);
 			}
 		}
 
@@ -31,17 +31,17 @@ namespace h
 		{
 			if (this.pad.Contains(touch.position))
 			{
-				this.Mg = Mathf.Clamp((touch.position.x - (this.pad.x + this.pad.width * 0.5f)) / (Screen.width * 0.25f), -1f, 1f);
+				this.AnalogSteering = Mathf.Clamp((touch.position.x - (this.pad.x + this.pad.width * 0.5f)) / (Screen.width * 0.25f), -1f, 1f);
 				return;
 			}
-			this.Mf.startForTilt(touch);
-			this.MG.startForTilt(touch);
+			this.BrakeButton.startForTilt(touch);
+			this.TuckButton.startForTilt(touch);
 		}
 
 		protected override void OnFingerReleased(int fingerId)
 		{
-			this.Mf.endForTilt(fingerId);
-			this.MG.endForTilt(fingerId);
+			this.BrakeButton.endForTilt(fingerId);
+			this.TuckButton.endForTilt(fingerId);
 		}
 	}
 }
