@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class DebugReplayCam : TargetCameraBase
 {
-	public void A(Vector3 position)
+	public void MoveTo(Vector3 position)
 	{
 		transform.position = position;
 	}

@@ -9,7 +9,7 @@ public class FinishCurveSet
 {
 	private Dictionary<int, List<SplineCurve>> curves = new Dictionary<int, List<SplineCurve>>();
 
-	public void A()
+	public void Load()
 	{
 		List<string[]> lines = TrackFile.Read(State.FetchOrCreate<ModeGameRace>().CurrentTrackName);
 		if (lines != null)
@@ -21,7 +21,7 @@ public class FinishCurveSet
 	/// <summary>
 	/// The lane's finish curve, or null.
 	/// </summary>
-	public SplineCurve A(int lane)
+	public SplineCurve GetCurve(int lane)
 	{
 		List<SplineCurve> list;
 		return curves.TryGetValue(lane, out list) ? list[0] : null;

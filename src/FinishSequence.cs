@@ -6,14 +6,14 @@ using J;
 using Splines;
 
 /// <summary>
-/// The run-out after the finish line: the skier brakes along the lane's finish curve (ST) and
-/// stops in an end zone (St) or when slow; then the finish animation plays, won (Su) or lost.
+/// The run-out after the finish line: the skier brakes along the lane's finish curve and stops in
+/// an end zone or when slow; then the finish animation plays, won or lost.
 /// </summary>
 public class FinishSequence
 {
-	public SplineCurve ST;
-	public List<SplineCurve> St;
-	public bool Su;
+	public SplineCurve FinishCurve;
+	public List<SplineCurve> EndZones;
+	public bool Won;
 
 	private const double Braking = 6.0;
 	private const double ZoneRadius = 3.0;
@@ -44,14 +44,14 @@ public class FinishSequence
 			skier.SetStatus(SkierBase.SkierStatus.FINISHANIMATION);
 			if (skier.Motion != null)
 			{
-				skier.Motion.FinishWon = Su;
+				skier.Motion.FinishWon = Won;
 			}
 			return;
 		}
-		if (ST != null)
+		if (FinishCurve != null)
 		{
 			// Heads for the point of the curve 10 ahead of the one nearest to the skier.
-			heading = ST.GetPositionAtLength(ST.GetLengthFromPosition(position, true) + 10.0) - position;
+			heading = FinishCurve.GetPositionAtLength(FinishCurve.GetLengthFromPosition(position, true) + 10.0) - position;
 			heading.Y = 0.0;
 		}
 		heading.Normalize();
@@ -62,11 +62,11 @@ public class FinishSequence
 
 	private bool InEndZone(Vector3D position)
 	{
-		if (St == null)
+		if (EndZones == null)
 		{
 			return false;
 		}
-		foreach (SplineCurve zone in St)
+		foreach (SplineCurve zone in EndZones)
 		{
 			if (zone.DistanceToPosition(position, true) < ZoneRadius)
 			{

@@ -7,12 +7,12 @@ public class FrameStepper
 	/// <summary>
 	/// The stepper's time is used instead of the frame's.
 	/// </summary>
-	public bool Vx;
+	public bool UseStepperTime;
 
 	/// <summary>
 	/// In ragdoll stepping.
 	/// </summary>
-	public bool VY;
+	public bool IsRagdollStepping;
 
 	private readonly float step;
 	private readonly float maxDelta;
@@ -27,25 +27,25 @@ public class FrameStepper
 	/// <summary>
 	/// Normal stepping.
 	/// </summary>
-	public void B()
+	public void StepNormally()
 	{
-		VY = false;
-		Vx = stopped;
+		IsRagdollStepping = false;
+		UseStepperTime = stopped;
 	}
 
 	/// <summary>
 	/// Ragdoll stepping: the fixed step each frame.
 	/// </summary>
-	public void a()
+	public void StepRagdoll()
 	{
-		VY = true;
-		Vx = true;
+		IsRagdollStepping = true;
+		UseStepperTime = true;
 	}
 
 	/// <summary>
 	/// The time of this frame.
 	/// </summary>
-	public double A()
+	public double GetDeltaTime()
 	{
 		return stopped ? 0.0 : System.Math.Min(step, maxDelta);
 	}
@@ -53,9 +53,9 @@ public class FrameStepper
 	/// <summary>
 	/// Stops the race time.
 	/// </summary>
-	public void b()
+	public void Stop()
 	{
 		stopped = true;
-		Vx = true;
+		UseStepperTime = true;
 	}
 }

@@ -11,7 +11,7 @@ using Utilities;
 /// </summary>
 public class PhysicFlags
 {
-	public List<LaneFlag> qE = new List<LaneFlag>();
+	public List<LaneFlag> Lanes = new List<LaneFlag>();
 
 	private readonly string trackName;
 	private readonly List<SplineCurve> lanes;
@@ -25,7 +25,7 @@ public class PhysicFlags
 	/// <summary>
 	/// Loads the gates; false when the track has no data.
 	/// </summary>
-	public bool a()
+	public bool Load()
 	{
 		List<string[]> lines = TrackFile.Read(trackName);
 		if (lines == null)
@@ -35,7 +35,7 @@ public class PhysicFlags
 		}
 		foreach (SplineCurve lane in lanes)
 		{
-			qE.Add(new LaneFlag());
+			Lanes.Add(new LaneFlag());
 		}
 		foreach (string[] words in lines)
 		{
@@ -45,9 +45,9 @@ public class PhysicFlags
 				continue;
 			}
 			Vector3D[] poles = TrackFile.Points(words, 2);
-			Game.Gate gate = new Game.Gate(qE[lane].qg.Count, poles[0], poles[1]);
+			Game.Gate gate = new Game.Gate(Lanes[lane].Gates.Count, poles[0], poles[1]);
 			gate.Spacing = lanes[lane].GetLengthFromPosition((poles[0] + poles[1]) * 0.5, false);
-			qE[lane].qg.Add(gate);
+			Lanes[lane].Gates.Add(gate);
 		}
 		return true;
 	}
@@ -58,5 +58,5 @@ public class PhysicFlags
 /// </summary>
 public class LaneFlag
 {
-	public List<Game.Gate> qg = new List<Game.Gate>();
+	public List<Game.Gate> Gates = new List<Game.Gate>();
 }

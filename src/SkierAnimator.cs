@@ -24,7 +24,7 @@ public class SkierAnimator
 		this.weather = weather;
 	}
 
-	public void A(int frame)
+	public void UpdateSpray(int frame)
 	{
 		bool landed = board.GetWasJumping() && !board.GetIsJumping();
 		if (landed || board.IsSkidding)

@@ -30,7 +30,7 @@ public class SkierTracks : MonoBehaviour
 	/// <summary>
 	/// Ends the current stripe, fading over the time given.
 	/// </summary>
-	public void A(float fadeTime)
+	public void EndStripe(float fadeTime)
 	{
 		FadeTime = fadeTime;
 	}
@@ -38,7 +38,7 @@ public class SkierTracks : MonoBehaviour
 	/// <summary>
 	/// Starts a new stripe.
 	/// </summary>
-	public void A(bool locked, bool continued)
+	public void StartStripe(bool locked, bool continued)
 	{
 		Stripes++;
 	}
@@ -48,6 +48,6 @@ public class SkierTracks : MonoBehaviour
 	/// </summary>
 	public void doGhostOffset()
 	{
-		A(false, false);
+		StartStripe(false, false);
 	}
 }

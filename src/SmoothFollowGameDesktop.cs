@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The desktop's follow camera: as SmoothFollowGame, but it waits at the fixed start camera's
-/// place until the race frees it (a()).
+/// place until the race frees it (ResetToStart).
 /// </summary>
 public class SmoothFollowGameDesktop : SmoothFollowGame
 {
@@ -12,7 +12,7 @@ public class SmoothFollowGameDesktop : SmoothFollowGame
 	/// <summary>
 	/// Back to the start camera's place (or a fresh follow position without one).
 	/// </summary>
-	public void a()
+	public void ResetToStart()
 	{
 		hasPosition = FixedStartCamTransform != null;
 		if (hasPosition)

@@ -212,7 +212,7 @@ public class StateGameRaceRacing : State
         // second.
         remainingTime = GetFinishDelay();
 
-        isFinishCameraAllowed = !(raceMode.RaceWorld.FinishCurves.A(0) == null);
+        isFinishCameraAllowed = !(raceMode.RaceWorld.FinishCurves.GetCurve(0) == null);
 
         this.E(false);
 

@@ -145,11 +145,11 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 					RaceKey skiDef = stateSki.EditedSki;
 					XmlDictionary<string> settings = State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings;
 					bool HasOnlineSaved = settings.OnlineSaved.HasValue() && settings.OnlineSaved.GetValue();
-					// A ski that does not fit the current mode, track and weather gets skiDef.a()
+					// A ski that does not fit the current mode, track and weather gets skiDef.ResetSki()
 					// before it is applied.
-					if (modeGameRace != null && !skiDef.A(modeGameRace.CurrentGameMode, modeGameRace.CurrentTrackName, modeGameRace.CurrentWeather))
+					if (modeGameRace != null && !skiDef.Matches(modeGameRace.CurrentGameMode, modeGameRace.CurrentTrackName, modeGameRace.CurrentWeather))
 					{
-						skiDef.a();
+						skiDef.ResetSki();
 					}
 					// The online-saved flag only ever turns from true to false here, when the ski
 					// changed.
@@ -160,7 +160,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 					if (modeGameRace != null) {
 						modeGameRace.A(skiDef);
 					}
-					skiDef.B();
+					skiDef.StoreInProfile();
 				}
 			}
 			return true;

@@ -7,7 +7,7 @@ using Utilities;
 /// </summary>
 public class TrackCurve
 {
-	public List<SplineCurve> qq = new List<SplineCurve>();
+	public List<SplineCurve> Lanes = new List<SplineCurve>();
 
 	private readonly string trackName;
 
@@ -19,7 +19,7 @@ public class TrackCurve
 	/// <summary>
 	/// Loads the lanes; false when the track has none.
 	/// </summary>
-	public bool A()
+	public bool Load()
 	{
 		List<string[]> lines = TrackFile.Read(trackName);
 		if (lines == null)
@@ -30,8 +30,8 @@ public class TrackCurve
 		Dictionary<int, List<SplineCurve>> lanes = TrackFile.Curves(lines, "lane");
 		for (int lane = 0; lanes.ContainsKey(lane); lane++)
 		{
-			qq.Add(lanes[lane][0]);
+			Lanes.Add(lanes[lane][0]);
 		}
-		return qq.Count > 0;
+		return Lanes.Count > 0;
 	}
 }

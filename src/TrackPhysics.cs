@@ -27,7 +27,7 @@ public class TrackPhysics
 	/// <summary>
 	/// Reads the collision meshes into the clock's world; false when the track has none.
 	/// </summary>
-	public bool A(bool isEditor)
+	public bool Load(bool isEditor)
 	{
 		List<string[]> lines = TrackFile.Read(trackName);
 		if (lines == null)
@@ -70,13 +70,13 @@ public class TrackPhysics
 	/// <summary>
 	/// The layers switched on only for a test go back off.
 	/// </summary>
-	public void A()
+	public void DisableTestLayers()
 	{
-		A("trackColl", false);
-		A("obstacleColl", false);
+		SetLayerEnabled("trackColl", false);
+		SetLayerEnabled("obstacleColl", false);
 	}
 
-	public void A(string layer, bool enabled)
+	public void SetLayerEnabled(string layer, bool enabled)
 	{
 		clock.SetLayerEnabled(layer, enabled);
 	}

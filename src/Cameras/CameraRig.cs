@@ -57,7 +57,7 @@ namespace Cameras
 					mFollowCam = cam;
 					if (cam is SmoothFollowGameDesktop)
 					{
-						(cam as SmoothFollowGameDesktop).a();
+						(cam as SmoothFollowGameDesktop).ResetToStart();
 					}
 					otherCams.RemoveAt(i);
 				}
@@ -200,7 +200,7 @@ namespace Cameras
 		{
 			if (mFollowCam is SmoothFollowGameDesktop)
 			{
-				(mFollowCam as SmoothFollowGameDesktop).a();
+				(mFollowCam as SmoothFollowGameDesktop).ResetToStart();
 			}
 		}
 
@@ -328,7 +328,7 @@ namespace Cameras
 				DebugReplayCam debugCam = mCameras[index] as DebugReplayCam;
 				if (debugCam != null)
 				{
-					debugCam.A(mSkier.Input.b().ToVector3());
+					debugCam.MoveTo(mSkier.Input.b().ToVector3());
 				}
 			}
 			SelectCamera(index);
@@ -593,7 +593,7 @@ namespace Cameras
 			DebugReplayCam debugCam = mCameras[mActiveIndex] as DebugReplayCam;
 			if (debugCam != null)
 			{
-				debugCam.A(skier.Input.b().ToVector3());
+				debugCam.MoveTo(skier.Input.b().ToVector3());
 			}
 		}
 

@@ -116,7 +116,7 @@ namespace Cameras
 			GetRaceClock().a();
 			double num = 0.02;
 			frameStepper = new FrameStepper((float)num, 0.1f);
-			frameStepper.B();
+			frameStepper.StepNormally();
 			userConfig = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
 		}
 		/// <summary>
@@ -134,7 +134,7 @@ namespace Cameras
 			string CurrentTrackName = modeGameRace.CurrentTrackName;
 			Magic.Game.Common.User.Weather CurrentWeather = modeGameRace.CurrentWeather;
 			global::Game.RaceKey settings = A_1.Settings;
-			if (isGhost && !settings.A(gameMode, CurrentTrackName, CurrentWeather))
+			if (isGhost && !settings.Matches(gameMode, CurrentTrackName, CurrentWeather))
 			{
 				AppGlobals.LogError("CreateSkier: ghost could not be created, invalid ski data", null);
 				return -1;
@@ -162,14 +162,14 @@ namespace Cameras
 			}
 			int laneIdx = A_1.FirstLap.laneIdx;
 			// The lane must exist both as a track curve and as a flag set.
-			if (laneIdx < 0 || laneIdx >= trackCurve.qq.Count || laneIdx >= physicFlags.qE.Count)
+			if (laneIdx < 0 || laneIdx >= trackCurve.Lanes.Count || laneIdx >= physicFlags.Lanes.Count)
 			{
 				AppGlobals.LogError("invalid lane idx " + laneIdx, null);
 				return -1;
 			}
 			AppGlobals.TraceCategory(LogCat.PHYSICS, "skier " + text + " on lane " + laneIdx, null);
-			Splines.SplineCurve curve = trackCurve.qq[laneIdx];
-			LaneFlag chSnapshot = physicFlags.qE[laneIdx];
+			Splines.SplineCurve curve = trackCurve.Lanes[laneIdx];
+			LaneFlag chSnapshot = physicFlags.Lanes[laneIdx];
 			if (curve == null || chSnapshot == null)
 			{
 				AppGlobals.NoOp();
@@ -187,8 +187,8 @@ namespace Cameras
 			skier.GetData().CrashMap = CrashMap;
 			skier.GetData().ScoreMap = GroundMap;
 			skier.GetData().CheckpointTimes = checkpoints;
-			skier.GetData().Flags = chSnapshot.qg;
-			skier.GetData().ZoneList = EndPositions.A(laneIdx);
+			skier.GetData().Flags = chSnapshot.Gates;
+			skier.GetData().ZoneList = EndPositions.GetZones(laneIdx);
 			skier.GetData().SetCurrentState(global::Game.SkiPlayer.RunState.Running);
 			// The skier is placed on the start and simulated once at zero time, so it has a pose
 			// before the race runs.
@@ -279,7 +279,7 @@ namespace Cameras
 			{
 				return 0;
 			}
-			return trackCurve.qq.Count;
+			return trackCurve.Lanes.Count;
 		}
 		public CameraRig GetCameraRig()
 		{
@@ -367,25 +367,25 @@ namespace Cameras
 		{
 			Utilities.AppGlobals.TraceCategory(LogCat.PHYSICS, "GameRaceWorld.InitPhysicTrack: Initialized PhysicManager.", null);
 			SetTrackPhysics(new TrackPhysics(GetRaceClock(), trackName, false));
-			bool flag = GetTrackPhysics().A(UnityEngine.Application.isEditor);
+			bool flag = GetTrackPhysics().Load(UnityEngine.Application.isEditor);
 			if (!flag)
 			{
 				SetTrackPhysics(null);
 			}
 			else
 			{
-				GetTrackPhysics().A();
+				GetTrackPhysics().DisableTestLayers();
 			}
 			trackCurve = new TrackCurve(trackName);
-			flag = trackCurve.A();
+			flag = trackCurve.Load();
 			if (!flag)
 			{
 				Utilities.AppGlobals.LogError("Init track curve failed.", null);
 				modeGameRace.ah();
 				return;
 			}
-			physicFlags = new PhysicFlags(GetRaceClock(), trackName, trackCurve.qq, false);
-			flag = physicFlags.a();
+			physicFlags = new PhysicFlags(GetRaceClock(), trackName, trackCurve.Lanes, false);
+			flag = physicFlags.Load();
 			if (!flag)
 			{
 				Utilities.AppGlobals.LogError("Init flags failed.", null);
@@ -393,14 +393,14 @@ namespace Cameras
 				return;
 			}
 			FinishCurves = new FinishCurveSet();
-			FinishCurves.A();
+			FinishCurves.Load();
 			EndPositions = new Game.EndPositionSet();
-			EndPositions.A();
+			EndPositions.Load();
 			// Each lane should have an end position or a finish curve. A lane with neither only
 			// logs a warning.
-			for (int i = 0; i < trackCurve.qq.Count; i++)
+			for (int i = 0; i < trackCurve.Lanes.Count; i++)
 			{
-				if (EndPositions.A(i) == null && FinishCurves.A(i) == null)
+				if (EndPositions.GetZones(i) == null && FinishCurves.GetCurve(i) == null)
 				{
 					Utilities.AppGlobals.TraceWarningMessage("neither EndPosition nor FinishCurves specified for lane " + i, null);
 				}
@@ -414,7 +414,7 @@ namespace Cameras
 			{
 				Utilities.AppGlobals.TraceWarningCategory(LogCat.PHYSICS, "trackphysics is null, creating new trackphysics", null);
 				SetTrackPhysics(new TrackPhysics(GetRaceClock(), trackName, false));
-				GetTrackPhysics().A(true);
+				GetTrackPhysics().Load(true);
 			}
 			CameraObject = A_1.transform.Find("Camera").gameObject;
 			CameraObject.GetComponentInChildren<UnityEngine.Camera>().enabled = true;
@@ -479,7 +479,7 @@ namespace Cameras
 			GetRaceClock().Reset();
 			if (GetTrackPhysics() != null)
 			{
-				GetTrackPhysics().A();
+				GetTrackPhysics().DisableTestLayers();
 			}
 			if (cameraRig != null)
 			{
@@ -632,9 +632,9 @@ namespace Cameras
 				return;
 			}
 			FrameDeltaTime = UnityEngine.Time.deltaTime;
-			if (frameStepper.Vx)
+			if (frameStepper.UseStepperTime)
 			{
-				FrameDeltaTime = frameStepper.A();
+				FrameDeltaTime = frameStepper.GetDeltaTime();
 			}
 			// The cap bounds how many AdvanceFrame calls one slow render frame can trigger: at 0.1
 			// s and a 0.02 s step, at most about 5.
@@ -717,7 +717,7 @@ namespace Cameras
 		}
 		public void StopTimer()
 		{
-			this.frameStepper.b();
+			this.frameStepper.Stop();
 		}
 		private void UpdateFrameStepping()
 		{
@@ -729,7 +729,7 @@ namespace Cameras
 					SkierPhysic current = enumerator.Current;
 					// Invisible skiers drop their pending ragdoll setup and do not trigger the
 					// stepper.
-					if (!frameStepper.VY && current.NeedsRagdollSetup)
+					if (!frameStepper.IsRagdollStepping && current.NeedsRagdollSetup)
 					{
 						bool flag = true;
 						if(current.isInVisible)
@@ -740,10 +740,10 @@ namespace Cameras
 						}
 						if (flag)
 						{
-							this.frameStepper.a();
+							this.frameStepper.StepRagdoll();
 						}
 					}
-					if (frameStepper.VY && current.NeedsRagdollSetup)
+					if (frameStepper.IsRagdollStepping && current.NeedsRagdollSetup)
 					{
 						current.EnableRagdoll(false);
 					}
@@ -754,9 +754,9 @@ namespace Cameras
 				}
 			}
 			// Once no skier is racing, the stepper is switched back.
-			if (frameStepper.VY && num <= 0)
+			if (frameStepper.IsRagdollStepping && num <= 0)
 			{
-				this.frameStepper.B();
+				this.frameStepper.StepNormally();
 			}
 		}
 		/// <summary>

@@ -102,8 +102,8 @@ namespace Cameras {
 			this.airFrictions = airFrictions;
 			this.airFrictionIndex = -1;
 			this.finishSequence = new FinishSequence(this.Clock, this, this.physics);
-			this.finishSequence.ST = this.RaceContext.FinishCurves.A(ghostData.FirstLap.laneIdx);
-			this.finishSequence.St = this.RaceContext.EndPositions.A(ghostData.FirstLap.laneIdx);
+			this.finishSequence.FinishCurve = this.RaceContext.FinishCurves.GetCurve(ghostData.FirstLap.laneIdx);
+			this.finishSequence.EndZones = this.RaceContext.EndPositions.GetZones(ghostData.FirstLap.laneIdx);
 		}
 		
 		public Vector3D GetStatus() {
@@ -238,7 +238,7 @@ namespace Cameras {
 				base.RacingLine.SetCentre(linePosition, this.physics.GetRightAxis());
 			}
 			if (base.IsEnabled) {
-				this.skierAnimator.A(base.currentFrame);
+				this.skierAnimator.UpdateSpray(base.currentFrame);
 			}
 			base.Tick();
 			if (this.snapShotList == null || base.GetStatus() >= SkierStatus.STOPPED) {
@@ -578,10 +578,10 @@ namespace Cameras {
 					rayEnd += lift;
 					// The trackColl layer is switched on only for this ray and switched off again
 					// right after, so it does not affect the physics step.
-					this.RaceContext.GetTrackPhysics().A("trackColl", true);
+					this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", true);
 					HitInfo hit;
 					bool hasHit = this.Clock.A(out hit, rayStart, rayEnd, true);
-					this.RaceContext.GetTrackPhysics().A("trackColl", false);
+					this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", false);
 					if (hasHit && hit.BcV.Bcj == 1) {
 						if (!this.IsStopped()) {
 							AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: obstacle", null);
@@ -656,7 +656,7 @@ namespace Cameras {
 		
 		private void FinishRace(bool isTimeBomb) {
 			this.HasCrashed = true;
-			this.finishSequence.Su = (this.GetData().FinishStatus == 1);
+			this.finishSequence.Won = (this.GetData().FinishStatus == 1);
 			this.crashOnFinish = isTimeBomb;
 			if (base.GetStatus() < SkierStatus.FINISHED) {
 				base.SetStatus(SkierStatus.FINISHED);
@@ -746,9 +746,9 @@ namespace Cameras {
                         this.physics.InitialGripOffset = this.GetData().GetScoreValue();
                         // The obstacle collision layer is enabled only for the duration of the
                         // physics step.
-                        this.RaceContext.GetTrackPhysics().A("obstacleColl", true);
+                        this.RaceContext.GetTrackPhysics().SetLayerEnabled("obstacleColl", true);
                         this.physics.Step();
-                        this.RaceContext.GetTrackPhysics().A("obstacleColl", false);
+                        this.RaceContext.GetTrackPhysics().SetLayerEnabled("obstacleColl", false);
                         if (base.currentFrame < 2)
                         {
                             AppGlobals.TraceCategory(LogCat.PHYSICS, "step = " + base.currentFrame + "pos = " + this.physics.GetPosition(), null);
@@ -757,9 +757,9 @@ namespace Cameras {
                         {
                             this.obstacleMap.BcM.a(this.physics.GetPosition(), this.physics.GetOrientation());
                             this.obstacleMap.g();
-                            this.RaceContext.GetTrackPhysics().A("trackColl", true);
+                            this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", true);
                             this.Clock.a(this.obstacleMap);
-                            this.RaceContext.GetTrackPhysics().A("trackColl", false);
+                            this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", false);
                         }
                         // Losing ground contact always counts as a crash.
                         if (!this.physics.HasGround)
@@ -1000,12 +1000,12 @@ namespace Cameras {
 				// the tracks a 4 value once.
 				if (this.physics.GetIsJumping() || this.Speed() < 10.0 || this.IsStopped()) {
 					if (this.physics.GetIsJumping() && !this.physics.GetWasJumping()) {
-						skierTracks.A(4f);
+						skierTracks.EndStripe(4f);
 					}
 					skierTracks.Paused = true;
 				} else {
 					if (paused) {
-						skierTracks.A(false, false);
+						skierTracks.StartStripe(false, false);
 					}
 					skierTracks.Paused = false;
 					float steer = (float)(this.physics.GetSteeringAngle() * 5.0);

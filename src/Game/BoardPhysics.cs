@@ -533,7 +533,7 @@ namespace Game
 		{
 			surfaceKey = new RaceKey(key);
 			surfaceValue = value;
-			frictionTable.A(surfaceKey, surfaceValue);
+			frictionTable.Rebuild(surfaceKey, surfaceValue);
 		}
 
 		/// <summary>
@@ -760,11 +760,11 @@ namespace Game
 			{
 				gripState = (int)baseState + 1;
 			}
-			FrictionCurve curve = frictionTable.A(weather);
-			slideFriction = curve.qc[gripState];
-			agility = curve.qB[gripState];
-			maxNoSlip = curve.qC[gripState];
-			lateralDrag = curve.qb;
+			FrictionCurve curve = frictionTable.GetCurve(weather);
+			slideFriction = curve.SlideFriction[gripState];
+			agility = curve.Agility[gripState];
+			maxNoSlip = curve.MaxNoSlip[gripState];
+			lateralDrag = curve.LateralDrag;
 			if (traceBit && clock.BDA < 2)
 			{
 				AppGlobals.TraceCategory(LogCat.PHYSICS, "sidewardfrict " + slideFriction + ", agility = " + agility + ", maxnoslip = " + maxNoSlip + ", state = " + gripState + ", doublestate = " + doubleState, null);

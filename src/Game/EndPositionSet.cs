@@ -11,7 +11,7 @@ namespace Game
 	{
 		private Dictionary<int, List<SplineCurve>> zones = new Dictionary<int, List<SplineCurve>>();
 
-		public void A()
+		public void Load()
 		{
 			List<string[]> lines = TrackFile.Read(State.FetchOrCreate<ModeGameRace>().CurrentTrackName);
 			if (lines != null)
@@ -23,7 +23,7 @@ namespace Game
 		/// <summary>
 		/// The lane's end zones, or null.
 		/// </summary>
-		public List<SplineCurve> A(int lane)
+		public List<SplineCurve> GetZones(int lane)
 		{
 			List<SplineCurve> list;
 			return zones.TryGetValue(lane, out list) ? list : null;

@@ -12,13 +12,13 @@ namespace Game
 
 		public FrictionTable()
 		{
-			A(new RaceKey(), 1.0);
+			Rebuild(new RaceKey(), 1.0);
 		}
 
 		/// <summary>
 		/// The friction in that weather (sun for any other).
 		/// </summary>
-		public FrictionCurve A(Weather weather)
+		public FrictionCurve GetCurve(Weather weather)
 		{
 			FrictionCurve curve;
 			return curves.TryGetValue(weather, out curve) ? curve : curves[Weather.SUN];
@@ -28,7 +28,7 @@ namespace Game
 		/// Rebuilds every weather's friction: carve raises the agility, grip the grip limit, speed
 		/// and the speed factor lower the drag along the skis.
 		/// </summary>
-		public void A(RaceKey key, double speedFactor)
+		public void Rebuild(RaceKey key, double speedFactor)
 		{
 			double agility = 0.8 + 0.4 * key.carve;
 			double noSlip = 0.8 + 0.4 * key.grip;
@@ -40,27 +40,27 @@ namespace Game
 	}
 
 	/// <summary>
-	/// Friction by grip state (0 gliding, 1 neutral, 2 carving): slide friction qc, agility qB
-	/// (degrees per second), grip limit qC (times 9.81); qb is the drag along the skis.
+	/// Friction by grip state (0 gliding, 1 neutral, 2 carving): slide friction, agility (degrees per
+	/// second), grip limit MaxNoSlip (times 9.81); LateralDrag is the drag along the skis.
 	/// </summary>
 	public class FrictionCurve
 	{
-		public double[] qc;
-		public double[] qB;
-		public double[] qC;
-		public double qb;
+		public double[] SlideFriction;
+		public double[] Agility;
+		public double[] MaxNoSlip;
+		public double LateralDrag;
 
 		public FrictionCurve(double[] slide, double[] agility, double[] noSlip, double drag, double agilityScale, double noSlipScale, double dragScale)
 		{
-			qc = slide;
-			qB = new double[3];
-			qC = new double[3];
+			SlideFriction = slide;
+			Agility = new double[3];
+			MaxNoSlip = new double[3];
 			for (int i = 0; i < 3; i++)
 			{
-				qB[i] = agility[i] * agilityScale;
-				qC[i] = noSlip[i] * noSlipScale;
+				Agility[i] = agility[i] * agilityScale;
+				MaxNoSlip[i] = noSlip[i] * noSlipScale;
 			}
-			qb = drag * dragScale;
+			LateralDrag = drag * dragScale;
 		}
 	}
 }

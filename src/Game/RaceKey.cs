@@ -48,7 +48,7 @@ namespace Game
 		/// <summary>
 		/// True when these settings belong to a race of that mode on that track in that weather.
 		/// </summary>
-		public bool A(GameMode mode, string trackName, Weather raceWeather)
+		public bool Matches(GameMode mode, string trackName, Weather raceWeather)
 		{
 			return gameMode == mode && weather == raceWeather && string.Equals(track, trackName, StringComparison.OrdinalIgnoreCase);
 		}
@@ -56,7 +56,7 @@ namespace Game
 		/// <summary>
 		/// A ski of another race: its settings go back to the defaults.
 		/// </summary>
-		public void a()
+		public void ResetSki()
 		{
 			this.control = string.Empty;
 			this.carve = 0.5;
@@ -76,7 +76,7 @@ namespace Game
 		/// Stores the ski in the current profile's settings, for the races of its mode, track and
 		/// weather.
 		/// </summary>
-		public void B()
+		public void StoreInProfile()
 		{
 			State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings[this.SettingsKey()] = RaceKey.encodeSettings(this);
 		}

@@ -15,9 +15,9 @@ public class RacePhysicsTests
         RaceKey back = RaceKey.decodeSettings(RaceKey.encodeSettings(key));
         Assert.Equal(RaceKey.encodeSettings(key), RaceKey.encodeSettings(back));
         Assert.Equal(0.1, back.speed);
-        Assert.True(back.A(GameMode.MINIMODE_ROWDY, "track01", Weather.ICE));
-        Assert.False(back.A(GameMode.MINIMODE_ROWDY, "Track01", Weather.SUN));
-        Assert.False(back.A(GameMode.DEFAULT, "Track01", Weather.ICE));
+        Assert.True(back.Matches(GameMode.MINIMODE_ROWDY, "track01", Weather.ICE));
+        Assert.False(back.Matches(GameMode.MINIMODE_ROWDY, "Track01", Weather.SUN));
+        Assert.False(back.Matches(GameMode.DEFAULT, "Track01", Weather.ICE));
         Assert.Equal(0.5, RaceKey.decodeSettings("garbage").carve);
         Assert.Equal(string.Empty, RaceKey.decodeSettings(null).track);
     }
