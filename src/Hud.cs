@@ -41,23 +41,23 @@ public abstract class Hud : State
 				AppGlobals.trace(LogCat.GAMEPLAY, data.SkiSetup.nick + " -> anzahl Checkpoints: " + data.FirstLap.checkPointList.Count, null);
 				if (data.FirstLap.checkPointList.Count > number)
 				{
-                    int num = data.FirstLap.checkPointList[number];
+                    int time = data.FirstLap.checkPointList[number];
 					// A time of 0 means the checkpoint was not reached, so the skier is left out.
-					if (num != 0)
+					if (time != 0)
 					{
 						string skierName = data.SkiSetup.nick;
 						// Insertion sort: step back past slower times, then insert after the last
 						// time that is not greater. For example, [10, 20] with 15 gives insertion
 						// index 1.
-						int num2 = skierIdxList.Count - 1;
-						while (num2 >= 0 && num < skierTimeList[num2])
+						int position = skierIdxList.Count - 1;
+						while (position >= 0 && time < skierTimeList[position])
 						{
-							num2--;
+							position--;
 						}
-						num2++;
-						skierNameList.Insert(num2, skierName);
-						skierTimeList.Insert(num2, num);
-						skierIdxList.Insert(num2, i);
+						position++;
+						skierNameList.Insert(position, skierName);
+						skierTimeList.Insert(position, time);
+						skierIdxList.Insert(position, i);
 						if (AppGlobals.isTrace())
 						{
 							AppGlobals.trace(LogCat.GAMEPLAY, string.Concat(new object[]
@@ -65,9 +65,9 @@ public abstract class Hud : State
 								"Hud-Idx-Liste checkpoint: ",
 								number,
 								"  Time: ",
-								num,
+								time,
 								"  Position: ",
-								num2
+								position
 							}), null);
 						}
 					}
@@ -88,15 +88,15 @@ public abstract class Hud : State
 				if (finalTime != 0)
 				{
 					string skierName = data.SkiSetup.nick;
-					int num = skierIdxList.Count - 1;
-					while (num >= 0 && finalTime < skierTimeList[num])
+					int position = skierIdxList.Count - 1;
+					while (position >= 0 && finalTime < skierTimeList[position])
 					{
-						num--;
+						position--;
 					}
-					num++;
-					skierNameList.Insert(num, skierName);
-					skierTimeList.Insert(num, finalTime);
-					skierIdxList.Insert(num, i);
+					position++;
+					skierNameList.Insert(position, skierName);
+					skierTimeList.Insert(position, finalTime);
+					skierIdxList.Insert(position, i);
 					if (AppGlobals.isTrace())
 					{
 						AppGlobals.trace(LogCat.GAMEPLAY, string.Concat(new object[]
@@ -104,7 +104,7 @@ public abstract class Hud : State
 							"Hud-Idx-Liste finaltime: Time: ",
 							finalTime,
 							"  Position: ",
-							num
+							position
 						}), null);
 					}
 				}
@@ -205,14 +205,14 @@ public abstract class Hud : State
 	
 	public override void OnExit()
 	{
-        AppGlobals.trace(LogCat.HUD, "Hud void A()", null);
+        AppGlobals.trace(LogCat.HUD, "Hud OnExit", null);
 		HideAllHudObjects();
 		base.OnExit();
 	}
 	
 	public override void OnEnter()
 	{
-        AppGlobals.trace(LogCat.HUD, "Hud void a()", null);
+        AppGlobals.trace(LogCat.HUD, "Hud OnEnter", null);
 		base.OnEnter();
 		ResetState();
 		if (!raceMode.IsReplay)
@@ -389,35 +389,35 @@ public abstract class Hud : State
 	public void HideHud()
 	{
 		AppGlobals.TraceCategory(LogCat.HUD, "Hiding Hud", null);
-		GameObject gameObject = getHudObject();
-		if (gameObject != null)
+		GameObject hud = getHudObject();
+		if (hud != null)
 		{
-			gameObject.SetActive(false);
+			hud.SetActive(false);
 		}
-		GameObject gameObject2 = getHudAdsObject();
-		if (gameObject2 != null)
+		GameObject hudAds = getHudAdsObject();
+		if (hudAds != null)
 		{
-			gameObject2.SetActive(false);
+			hudAds.SetActive(false);
 		}
 	}
 	
 	public virtual void HideAllHudObjects()
 	{
 		AppGlobals.TraceCategory(LogCat.HUD, "Hiding All Hud Objects", null);
-		GameObject gameObject = getHudObject();
-		if (gameObject != null)
+		GameObject hud = getHudObject();
+		if (hud != null)
 		{
-			for (int i = 0; i < gameObject.transform.childCount; i++)
+			for (int i = 0; i < hud.transform.childCount; i++)
 			{
-				gameObject.transform.GetChild(i).gameObject.SetActive(false);
+				hud.transform.GetChild(i).gameObject.SetActive(false);
 			}
 		}
-		GameObject gameObject2 = getHudAdsObject();
-		if (gameObject2 != null)
+		GameObject hudAds = getHudAdsObject();
+		if (hudAds != null)
 		{
-			for (int i = 0; i < gameObject2.transform.childCount; i++)
+			for (int i = 0; i < hudAds.transform.childCount; i++)
 			{
-				gameObject2.transform.GetChild(i).gameObject.SetActive(false);
+				hudAds.transform.GetChild(i).gameObject.SetActive(false);
 			}
 		}
 		isVisible = false;
@@ -482,31 +482,31 @@ public abstract class Hud : State
 		{
 			return;
 		}
-		int num = camSkier.GetData().GetCheckpointIndex() - 1;
-		int num2 = camSkier.GetData().GetNextStartIndex() - 1;
+		int checkpoint = camSkier.GetData().GetCheckpointIndex() - 1;
+		int nextStart = camSkier.GetData().GetNextStartIndex() - 1;
 		if (startingShowTime > 0f)
 		{
 			SetState(HudState.STARTING);
 		}
-		else if (num2 >= 0 && num2 == num + 1)
+		else if (nextStart >= 0 && nextStart == checkpoint + 1)
 		{
-			eventCheckPoint = new Game.EventCheckPoint(num2, 0, true);
+			eventCheckPoint = new Game.EventCheckPoint(nextStart, 0, true);
 			SetState(HudState.PRE_CHECKPOINT);
 		}
-		else if (num2 >= 0 && num2 == num)
+		else if (nextStart >= 0 && nextStart == checkpoint)
 		{
 			// Race time in seconds is clamped at 0, and checkpoint times are stored in
 			// milliseconds.
-			float b = (float)raceMode.RaceWorld.GetRaceClock().C();
-			b = Mathf.Max(b, 0f);
-            float num3 = camSkier.Race.FirstLap.checkPointList[num] * 0.001f;
+			float raceTime = (float)raceMode.RaceWorld.GetRaceClock().C();
+			raceTime = Mathf.Max(raceTime, 0f);
+            float checkpointTime = camSkier.Race.FirstLap.checkPointList[checkpoint] * 0.001f;
 			// Within 3 s of the checkpoint, only the remaining part is shown. For example, 1.2 s
 			// after passing gives a 1.8 s display.
-			if (b - num3 < 3f)
+			if (raceTime - checkpointTime < 3f)
 			{
-				eventCheckPoint = new Game.EventCheckPoint(num, camSkier.Race.FirstLap.checkPointList[num], false);
+				eventCheckPoint = new Game.EventCheckPoint(checkpoint, camSkier.Race.FirstLap.checkPointList[checkpoint], false);
 				SetState(HudState.CHECKPOINT);
-				checkPointShowTime = 3f - (b - num3);
+				checkPointShowTime = 3f - (raceTime - checkpointTime);
 			}
 			else
 			{
@@ -544,9 +544,7 @@ public abstract class Hud : State
 	
 	public virtual void OnBonusTime(Game.EventAddBonusTime thisEvent)
 	{
-		string empty = string.Empty;
-		empty = ((int)thisEvent.bonusTime).ToString();
-		((MobileHud)this).showTimeBombMessage("+" + empty + " sec");
+		((MobileHud)this).showTimeBombMessage("+" + ((int)thisEvent.bonusTime).ToString() + " sec");
 		// Stops the countdown from overwriting the bonus message until the message timer runs out.
 		messageIsRemainTime = false;
 	}
@@ -577,8 +575,8 @@ public abstract class Hud : State
 		}
 		else
 		{
-			string empty = ModeGameRace.c(time);
-			((MobileHud)this).showGhostTime(empty, true, false);
+			string text = ModeGameRace.c(time);
+			((MobileHud)this).showGhostTime(text, true, false);
 		}
 	}
 	
@@ -597,10 +595,10 @@ public abstract class Hud : State
 	public virtual void ShowHud()
 	{
 		AppGlobals.LogCategory(LogCat.HUD, "Show Hud");
-		GameObject gameObject = getHudObject();
-		if (gameObject != null)
+		GameObject hud = getHudObject();
+		if (hud != null)
 		{
-			gameObject.SetActive(true);
+			hud.SetActive(true);
 		}
 	}
 	
@@ -617,10 +615,10 @@ public abstract class Hud : State
 	{
 		if (HudSpeed.IsOn())
 		{
-			float num = (float)camSkier.Speed();
+			float speed = (float)camSkier.Speed();
 			// Converts m/s to km/h.
-			num *= 3.6f;
-			((MobileHud)this).showSpeed(num.ToString("0.0") + " km/h");
+			speed *= 3.6f;
+			((MobileHud)this).showSpeed(speed.ToString("0.0") + " km/h");
 		}
 	}
 	
@@ -630,9 +628,9 @@ public abstract class Hud : State
 		{
 			// LastTime is in seconds, and the formatter takes milliseconds, so 12.345 becomes
 			// 12345.
-			float num = (float)camSkier.GetData().LastTime;
-			num = Mathf.Max(num, 0f);
-			((MobileHud)this).showPlayerTime(ModeGameRace.D((int)(num * 1000f)), false);
+			float time = (float)camSkier.GetData().LastTime;
+			time = Mathf.Max(time, 0f);
+			((MobileHud)this).showPlayerTime(ModeGameRace.D((int)(time * 1000f)), false);
 		}
 	}
 	
@@ -672,12 +670,12 @@ public abstract class Hud : State
 		{
 			return;
 		}
-		float num = (float)camSkier.GetData().LastTime;
+		float remainingTime = (float)camSkier.GetData().LastTime;
 		// The countdown only shows during the last 5 seconds of the remaining time, outside the
 		// start sequence.
-		if (CurrentState != HudState.STARTING && raceMode.RaceWorld.IsRunning() && num >= 0f && num < 5f)
+		if (CurrentState != HudState.STARTING && raceMode.RaceWorld.IsRunning() && remainingTime >= 0f && remainingTime < 5f)
 		{
-			((MobileHud)this).showTimeBombMessage(num.ToString("0.0"));
+			((MobileHud)this).showTimeBombMessage(remainingTime.ToString("0.0"));
 		}
 	}
 	

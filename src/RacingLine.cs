@@ -24,9 +24,8 @@ public class RacingLine : MonoBehaviour
 		bool terrain = false;
 		bool doubleSided = true;
 		bool incremental = false;
-		DecalStripe decalStripe = new DecalStripe(stripeLength, size, this.LineWidth, lineWidth, maxSegmentLength, minSegmentLength, uvScale, continued, terrain, doubleSided, incremental, false, false);
-		decalStripe.afu = locked;
-		DecalStripe stripe = decalStripe;
+		DecalStripe stripe = new DecalStripe(stripeLength, size, this.LineWidth, lineWidth, maxSegmentLength, minSegmentLength, uvScale, continued, terrain, doubleSided, incremental, false, false);
+		stripe.afu = locked;
 		this.stripes.Add(stripe);
 		this.decalMesh.A(stripe);
 	}
@@ -43,9 +42,8 @@ public class RacingLine : MonoBehaviour
 		Vector3 end;
 		// This interpolates both anchors by alpha between the latest samples set through
 		// SetEndpoints.
-		Vector3D startPoint = this.startAnchor.A((double)alpha);
-		start = startPoint.ToVector3();
-		end = this.endAnchor.A((double)alpha).ToVector3();
+		start = this.startAnchor.A(alpha).ToVector3();
+		end = this.endAnchor.A(alpha).ToVector3();
 		this.ExtendLine(start, end);
 	}
 
@@ -70,10 +68,10 @@ public class RacingLine : MonoBehaviour
 	{
 		if (this.decalMesh == null)
 		{
-			DecalMesh[] array = UnityEngine.Object.FindObjectsOfType(typeof(DecalMesh)) as DecalMesh[];
-			if (array != null)
+			DecalMesh[] meshes = UnityEngine.Object.FindObjectsOfType(typeof(DecalMesh)) as DecalMesh[];
+			if (meshes != null)
 			{
-				foreach (DecalMesh mesh in array)
+				foreach (DecalMesh mesh in meshes)
 				{
 					// The shared mesh is found by its exact object name. If it is renamed, no line
 					// is drawn.

@@ -48,8 +48,8 @@ namespace Game
 
             // The "Input" tree is activated first because GameObject.Find returns only active
             // objects; the lookups below would otherwise come back null.
-            UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("Input");
-            Utilities.AppGlobals.SetActiveRecursive(gameObject, true);
+            UnityEngine.GameObject input = UnityEngine.GameObject.Find("Input");
+            Utilities.AppGlobals.SetActiveRecursive(input, true);
 
             this.imageReplay = UnityEngine.GameObject.Find("Replay");
             this.buttonSlower = UnityEngine.GameObject.Find("ButtonSlower");
@@ -90,9 +90,9 @@ namespace Game
 
             // After setup the whole tree is deactivated again, then the root and the Replay image
             // are reactivated, leaving only those two visible at start.
-            Utilities.AppGlobals.SetActiveRecursive(gameObject, false);
+            Utilities.AppGlobals.SetActiveRecursive(input, false);
 
-            gameObject.SetActive(true);
+            input.SetActive(true);
             this.imageReplay.SetActive(true);
         }
 

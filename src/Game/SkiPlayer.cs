@@ -463,8 +463,8 @@ namespace Game
                 double crossTime = currentTime + timeline.c() * fraction;
                 // Stored in whole milliseconds; the cast truncates, so 12.3456 s becomes 12345.
                 int timeMillis = (int)(crossTime * 1000.0);
-                EventCheckPoint item = new EventCheckPoint(checkpointIndex, timeMillis, false);
-                PassEvents.Add(item);
+                EventCheckPoint checkpointEvent = new EventCheckPoint(checkpointIndex, timeMillis, false);
+                PassEvents.Add(checkpointEvent);
                 skierPhysics.Race.FirstLap.checkPointList.Add(timeMillis);
                 checkpointIndex++;
                 if (checkpointIndex >= CheckpointTimes.Count)
@@ -496,13 +496,13 @@ namespace Game
             }
             // Arming fires 100 track units before the checkpoint, e.g. a checkpoint at 750 arms at
             // 650.
-            double armDistance = CheckpointTimes[nextStartIndex] - 100.0;
+            double armDistance = CheckpointTimes[nextStartIndex] - ArmDistance;
             if (skierPhysics.TrackDistance() >= armDistance)
             {
                 // The arm event carries the current checkpoint index and time 0, with the flag set
                 // to mark it as an arm rather than a pass.
-                EventCheckPoint item = new EventCheckPoint(checkpointIndex, 0, true);
-                PassEvents.Add(item);
+                EventCheckPoint armEvent = new EventCheckPoint(checkpointIndex, 0, true);
+                PassEvents.Add(armEvent);
                 nextStartIndex++;
             }
         }
@@ -614,15 +614,15 @@ namespace Game
                 // under 5 and quality has reached 5; the early return skips the other branch.
                 if (skierPhysics.GetClockValue() < 5.0 && skierPhysics.ApplyQuality() >= 5.0)
                 {
-                    EventJump item = new EventJump(skierPhysics.GetIsRacing(), (float)skierPhysics.ApplyQuality());
-                    PassEvents.Add(item);
+                    EventJump jumpEvent = new EventJump(skierPhysics.GetIsRacing(), (float)skierPhysics.ApplyQuality());
+                    PassEvents.Add(jumpEvent);
                     return;
                 }
             }
             else if (skierPhysics.GetCurrentFrame() && skierPhysics.GetClockValue() >= 5.0)
             {
-                EventJump item2 = new EventJump(skierPhysics.GetIsRacing(), (float)skierPhysics.ApplyQuality());
-                PassEvents.Add(item2);
+                EventJump jumpEvent = new EventJump(skierPhysics.GetIsRacing(), (float)skierPhysics.ApplyQuality());
+                PassEvents.Add(jumpEvent);
             }
         }
 

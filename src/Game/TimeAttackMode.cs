@@ -61,18 +61,18 @@ namespace Game
 				AppGlobals.LogError("GamePlayTimeAttack: could not load XmlGameMiniModes", null);
 				return;
 			}
-			using (List<XmlGameMiniModes.TimeAttackInfo>.Enumerator enumerator = xmlGameMiniModes.TimeAttack.GetEnumerator())
+			using (List<XmlGameMiniModes.TimeAttackInfo>.Enumerator infoEnumerator = xmlGameMiniModes.TimeAttack.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (infoEnumerator.MoveNext())
 				{
-					XmlGameMiniModes.TimeAttackInfo timeAttackInfo = enumerator.Current;
+					XmlGameMiniModes.TimeAttackInfo timeAttackInfo = infoEnumerator.Current;
 					if (timeAttackInfo.TrackName.Equals(this.TrackName, StringComparison.InvariantCultureIgnoreCase))
 					{
-						using (List<XmlGameMiniModes.TimeAttackItem>.Enumerator enumerator2 = timeAttackInfo.TimeAttackItems.GetEnumerator())
+						using (List<XmlGameMiniModes.TimeAttackItem>.Enumerator itemEnumerator = timeAttackInfo.TimeAttackItems.GetEnumerator())
 						{
-							while (enumerator2.MoveNext())
+							while (itemEnumerator.MoveNext())
 							{
-								XmlGameMiniModes.TimeAttackItem timeAttackItem = enumerator2.Current;
+								XmlGameMiniModes.TimeAttackItem timeAttackItem = itemEnumerator.Current;
 								// Index 0 is the starting countdown and each later entry is the
 								// bonus for the checkpoint of that number, so there must be one
 								// more bonus than checkpoints.
@@ -108,7 +108,7 @@ namespace Game
 				// Fraction of the last physics step that lay past the checkpoint, used to date the
 				// crossing inside the frame.
 				double fraction = (checkpointTime - this.skierPhysics.LastSpeed()) / (this.skierPhysics.TrackDistance() - this.skierPhysics.LastSpeed());
-				double overshoot = (double)this.timeline.c() * fraction;
+				double overshoot = this.timeline.c() * fraction;
 				double currentTime = this.skierPhysics.CurrentTime();
 				int checkpointMs = (int)((currentTime + overshoot) * 1000.0);
 				this.skierPhysics.Race.FirstLap.checkPointList.Add(checkpointMs);
@@ -130,7 +130,7 @@ namespace Game
 				}
 				// Each finished lap removes penaltyFactor of the bonus: with 0.1 and lap 2, 80
 				// percent of the table value.
-				double bonusTime = this.bonusTimes[this.checkpointIndex] * (1.0 - (double)this.lapCount * this.penaltyFactor) * segmentRatio;
+				double bonusTime = this.bonusTimes[this.checkpointIndex] * (1.0 - this.lapCount * this.penaltyFactor) * segmentRatio;
 				AppGlobals.TraceCategory(LogCat.GAMEPLAY, string.Concat(new object[]
 				{
 					"checkpoint: ",
@@ -169,7 +169,7 @@ namespace Game
 
 		protected override void SampleTime()
 		{
-			double deltaTime = (double)this.timeline.c();
+			double deltaTime = this.timeline.c();
 			this.segmentTime -= deltaTime;
 			this.elapsedTime += deltaTime;
 			if (this.messageTimer > 0.0)

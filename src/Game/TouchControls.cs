@@ -16,7 +16,7 @@ namespace Game
         public TouchControlBase(string controlKey, string descShort)
         {
             // The touch range is 80 percent of the screen height at construction time.
-            this.touchRange = (float)Screen.height * 0.8f;
+            this.touchRange = Screen.height * 0.8f;
             this.ControlKey = controlKey;
             this.descShort = descShort;
         }
@@ -96,12 +96,12 @@ namespace Game
             // right halves for BrakeButton and TuckButton.
             if (this.SingleButton)
             {
-                BrakeButton.Area = new UnityEngine.Rect(0f, 0f, (float)UnityEngine.Screen.width, this.touchRange);
+                BrakeButton.Area = new UnityEngine.Rect(0f, 0f, UnityEngine.Screen.width, this.touchRange);
             }
             else
             {
-                BrakeButton.Area = new UnityEngine.Rect(0f, 0f, (float)UnityEngine.Screen.width * 0.5f, this.touchRange);
-                TuckButton.Area = new UnityEngine.Rect((float)UnityEngine.Screen.width * 0.5f, 0f, (float)UnityEngine.Screen.width * 0.5f, this.touchRange);
+                BrakeButton.Area = new UnityEngine.Rect(0f, 0f, UnityEngine.Screen.width * 0.5f, this.touchRange);
+                TuckButton.Area = new UnityEngine.Rect(UnityEngine.Screen.width * 0.5f, 0f, UnityEngine.Screen.width * 0.5f, this.touchRange);
             }
         }
 
@@ -140,10 +140,10 @@ namespace Game
             // tap START, tap END
             base.Update();
 
-            float num = UnityEngine.Input.acceleration.x + TiltSteeringControl.adjustX;
+            float tilt = UnityEngine.Input.acceleration.x + TiltSteeringControl.adjustX;
 
             // Tilt below 0.0125 after the offset counts as zero, a dead zone.
-            if (Math.Abs(num) < 0.0125f)
+            if (Math.Abs(tilt) < 0.0125f)
             {
                 this.AnalogSteering = 0f;
             }
@@ -151,7 +151,7 @@ namespace Game
             {
                 // Doubled and scaled, then clamped to -1..1. For example, a tilt of 0.2 at scale 1
                 // gives 0.4, and at scale 4 it gives 1.
-                this.AnalogSteering = num * 2f * TiltSteeringControl.sensitivityScale;                
+                this.AnalogSteering = tilt * 2f * TiltSteeringControl.sensitivityScale;                
                 this.AnalogSteering = System.Math.Min(this.AnalogSteering, 1f);
                 this.AnalogSteering = System.Math.Max(this.AnalogSteering, -1f);
             }
@@ -220,8 +220,8 @@ namespace Game
         /// </summary>
         public DigitalSteeringControl(string controlKey) : base(controlKey, "D", false)
         {
-            this.leftButton = new TouchButton("Left", new Rect(0f, 0f, (float)Screen.width * 0.5f, this.touchRange));
-            this.rightButton = new TouchButton("Right", new Rect((float)Screen.width * 0.5f, 0f, (float)Screen.width * 0.5f, this.touchRange));
+            this.leftButton = new TouchButton("Left", new Rect(0f, 0f, Screen.width * 0.5f, this.touchRange));
+            this.rightButton = new TouchButton("Right", new Rect(Screen.width * 0.5f, 0f, Screen.width * 0.5f, this.touchRange));
         }
 
         public TouchButton GetLeftButton()
