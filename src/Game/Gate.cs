@@ -22,8 +22,8 @@ namespace Game
         }
 
         /// <summary>
-        /// CrashMargin and MissMargin repeat the literals 0.55 and 0.75 used in TestCrossing, so
-        /// changing a constant alone has no effect there.
+        /// A crossing within CrashMargin of a pole is a crash; one within MissMargin of a pole is a
+        /// close pass (TestCrossing).
         /// </summary>
         protected const double CrashMargin = 0.55;
 
@@ -104,13 +104,13 @@ namespace Game
             // passed or missed.
             if (checkCrash)
             {
-                if (crossingOffset > -0.55 && crossingOffset < 0.55)
+                if (crossingOffset > -CrashMargin && crossingOffset < CrashMargin)
                 {
                     result = FlagPassed.FLAG_CRASHED_LEFT;
                     nearFlag = true;
                     return true;
                 }
-                if (crossingOffset > gateWidth - 0.55 && crossingOffset < gateWidth + 0.55)
+                if (crossingOffset > gateWidth - CrashMargin && crossingOffset < gateWidth + CrashMargin)
                 {
                     result = FlagPassed.FLAG_CRASHED_RIGHT;
                     nearFlag = true;
@@ -122,7 +122,7 @@ namespace Game
             {
                 result = FlagPassed.FLAG_MISSED_LEFT;
                 // A miss within 0.75 outside the Start pole counts as near.
-                if (crossingOffset > -0.75)
+                if (crossingOffset > -MissMargin)
                 {
                     nearFlag = true;
                 }
@@ -133,14 +133,14 @@ namespace Game
             {
                 result = FlagPassed.FLAG_PASSED;
                 // A pass within 0.75 of either pole counts as near.
-                if (crossingOffset < 0.75 || crossingOffset > gateWidth - 0.75)
+                if (crossingOffset < MissMargin || crossingOffset > gateWidth - MissMargin)
                 {
                     nearFlag = true;
                 }
                 return true;
             }
             result = FlagPassed.FLAG_MISSED_RIGHT;
-            if (crossingOffset < gateWidth + 0.75)
+            if (crossingOffset < gateWidth + MissMargin)
             {
                 nearFlag = true;
             }
