@@ -92,9 +92,9 @@ public class StatePlayerProfile : StateGameMenuBar
         inWebView = false; //Show again
 
         CanvasContent.IsVisible = true;
-        StateTopBar topBa = State.FetchOrCreate<StateTopBar>();
-        topBa.ButtonProfile.IsVisible = true;
-        topBa.ButtonAvatar.IsVisible = true;
+        StateTopBar topBar = State.FetchOrCreate<StateTopBar>();
+        topBar.ButtonProfile.IsVisible = true;
+        topBar.ButtonAvatar.IsVisible = true;
 
         State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
       }
@@ -106,9 +106,9 @@ public class StatePlayerProfile : StateGameMenuBar
         inWebView = true;
         CanvasContent.IsVisible = false;
 
-        StateTopBar topBa = State.FetchOrCreate<StateTopBar>();
-        topBa.ButtonProfile.IsVisible = false;
-        topBa.ButtonAvatar.IsVisible = false;
+        StateTopBar topBar = State.FetchOrCreate<StateTopBar>();
+        topBar.ButtonProfile.IsVisible = false;
+        topBar.ButtonAvatar.IsVisible = false;
 
         State.FetchOrCreate<MenuBarManager>().BarStates.Add(this);
       }
@@ -186,7 +186,7 @@ public class StatePlayerProfile : StateGameMenuBar
     else
     {
       PlayerPrefs.SetString("password", null);
-      State.FetchOrCreate<StateTopBar>().z();
+      State.FetchOrCreate<StateTopBar>().ShowNickname();
       RefreshView();
     }
   }
@@ -200,11 +200,11 @@ public class StatePlayerProfile : StateGameMenuBar
     State.FetchOrCreate<MyStateLogin>().url = (State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL;
     State.FetchOrCreate<MyStateLogin>().nick = nick;
     State.FetchOrCreate<MyStateLogin>().password = TextInputEnterPass.Text;
-    List<State> bs = State.FetchOrCreate<MenuBarManager>().BarStates;
-    if (bs.Count > 0)
+    List<State> barStates = State.FetchOrCreate<MenuBarManager>().BarStates;
+    if (barStates.Count > 0)
     {
       //Pass to last bar state so we return nicely into full menu.
-      State.FetchOrCreate<MyStateLogin>().parentState = bs[bs.Count - 1];
+      State.FetchOrCreate<MyStateLogin>().parentState = barStates[barStates.Count - 1];
     }
     else
     {
@@ -228,7 +228,7 @@ public class StatePlayerProfile : StateGameMenuBar
     State.FetchOrCreate<OfflineProfileManager>().CurrentProfile.Token = splits[2];
     State.FetchOrCreate<OfflineProfileManager>().save();
 
-    State.FetchOrCreate<StateTopBar>().z();
+    State.FetchOrCreate<StateTopBar>().ShowNickname();
     RefreshView();
   }
 
@@ -249,7 +249,7 @@ public class StatePlayerProfile : StateGameMenuBar
     this.currentOfflineProfile.Nickname = nick;
     State.FetchOrCreate<ProfileManager>().save();
     State.FetchOrCreate<OfflineProfileManager>().save();
-    State.FetchOrCreate<StateTopBar>().z();
+    State.FetchOrCreate<StateTopBar>().ShowNickname();
   }
 
   private Texture2D getFlagTexture() {
@@ -264,7 +264,7 @@ public class StatePlayerProfile : StateGameMenuBar
       else
         flag = edition.Flag;
     }
-    return AssetBundleManager.LoadAsset((MagicBehaviour) this, "Gui/Textures/Avatar/Flag/" + (flag.Length <= 0 ? "INT" : flag) + ".png", true) as Texture2D;
+    return AssetBundleManager.LoadAsset(this, "Gui/Textures/Avatar/Flag/" + (flag.Length <= 0 ? "INT" : flag) + ".png", true) as Texture2D;
   }
 
   /// <summary>
@@ -283,7 +283,7 @@ public class StatePlayerProfile : StateGameMenuBar
       this.labels.RemoveAt(0);
       return label2;
     }
-    return (Label) null;
+    return null;
   }
 
   private void updateStats()
@@ -311,20 +311,19 @@ public class StatePlayerProfile : StateGameMenuBar
     addStatLine(Localizer.Translate("StatePlayerProfile.StatsFinished"), string.Empty + model.C());
     addStatLine(Localizer.Translate("StatePlayerProfile.StatsCrashes"), string.Empty + model.A());
     string jump = string.Empty + (model.E() * 0.001f).ToString("0.00") + " m";
-    addStatLine(Localizer.Translate("StatePlayerProfile.StatsJump"), string.Empty + jump);
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsJump"), jump);
     // Speed is multiplied by 3.6 and divided by 1000 and shown without sign, e.g. 10000 becomes
     // "36.00 km/h".
     string speed = string.Empty + (Mathf.Abs(model.f() * 3.6f * 0.001f)).ToString("0.00") + " km/h";
-    addStatLine(Localizer.Translate("StatePlayerProfile.StatsSpeed"), string.Empty + speed);
+    addStatLine(Localizer.Translate("StatePlayerProfile.StatsSpeed"), speed);
   }
 
   private bool checkNickname()
   {
     string nick = TextInputEnterNick.Text;
-    bool isMatch = false;
     // Allows 3 to 13 ASCII letters, digits or underscores, and the input must also pass its own
     // length check.
-    isMatch = Regex.IsMatch(nick, "^[A-Za-z0-9_]{3,13}$");
+    bool isMatch = Regex.IsMatch(nick, "^[A-Za-z0-9_]{3,13}$");
     return isMatch && TextInputEnterNick.IsValidLength();
   }
 }
