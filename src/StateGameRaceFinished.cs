@@ -225,7 +225,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 
 		// Replay data counts as ready once the win flag is clear; after that a set flag ends the
 		// pending command at once.
-		if (!Splines.GameStateFlags.B())
+		if (!Splines.GameStateFlags.PointerHeld())
 		{
 			this.replayDataReady = true;
 		}
@@ -233,7 +233,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		{
 			if (this.replayDataReady && Command != null)
 			{
-				this.IsGuiActionKeyBlocked = this.isGuiActionKeyBlocked();
+				this.IsGuiActionKeyBlocked = this.IsBackKeyHeld();
 				Command.Finish();
 				this.commands.Clear();
 				Command = null;
@@ -260,7 +260,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 	protected void RestartRace()
 	{
 		TryCloseState();
-		a(State.FetchOrCreate<StateGameRaceRestart>());
+		SwitchState(State.FetchOrCreate<StateGameRaceRestart>());
 	}
 
 	protected virtual void SetupButtons()
@@ -294,9 +294,9 @@ public class StateGameRaceFinished : StateGameMenuBar
 			StateGameRaceStartReplay startReplay = FetchOrCreate<StateGameRaceStartReplay>();
 			startReplay.ReplayData = raceMode.RaceWorld.getLiveSkier().Race;
 			startReplay.IsSingleGhostReplay = IsSingleGhostReplay;
-			a(State.FetchOrCreate<StateGameRaceStartReplay>());
+			SwitchState(State.FetchOrCreate<StateGameRaceStartReplay>());
 		} else {
-			a(State.FetchOrCreate<StateGameRaceStartMenu>());
+			SwitchState(State.FetchOrCreate<StateGameRaceStartMenu>());
 		}
 	}
 

@@ -125,7 +125,7 @@ public class StateGameRaceRacing : State
     public override void OnChildAttached(ControlNode node)
     {
         base.OnChildAttached(node);
-        this.E(false);
+        this.SetInputBlocked(false);
     }
 
     /// <summary>
@@ -138,8 +138,8 @@ public class StateGameRaceRacing : State
         global::Geometry.Gw.RaceResult result = BuildRaceResult();
         if (!raceMode.IsReplay)
         {
-            global::a.PlayStatistics statistics = global::h.StatisticsHolder.B() as global::a.PlayStatistics;
-            statistics.B().setStats(result);
+            global::a.PlayStatistics statistics = global::h.StatisticsHolder.GetStatistics() as global::a.PlayStatistics;
+            statistics.GetTotals().setStats(result);
             // When the ranking was shown, saving is left to the finished state; otherwise the
             // result is saved here.
             if (!isShowedRanking)
@@ -212,9 +212,9 @@ public class StateGameRaceRacing : State
         // second.
         remainingTime = GetFinishDelay();
 
-        isFinishCameraAllowed = !(raceMode.RaceWorld.FinishCurves.A(0) == null);
+        isFinishCameraAllowed = !(raceMode.RaceWorld.FinishCurves.GetCurve(0) == null);
 
-        this.E(false);
+        this.SetInputBlocked(false);
 
         // Set up game state
         this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceRacing"));
@@ -273,7 +273,7 @@ public class StateGameRaceRacing : State
                 // Turning 1 into 2 means a later entry with the same flag loads no profile ghosts
                 // again.
                 if (IsSingleGhostReplay == 1) { IsSingleGhostReplay = 2; }  //ignore loading all ghosts from current profile during ghost replay
-                XmlGameOfflineProfile ghostChiefAnalystProfile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().J("CHIEFANALYSTPROFIL");
+                XmlGameOfflineProfile ghostChiefAnalystProfile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().FindProfile("CHIEFANALYSTPROFIL");
                 if (ghostChiefAnalystProfile != null)
                 {
                     for (int index = 0; index < ghostChiefAnalystProfile.TrainingGhosts.Count; ++index)
@@ -463,7 +463,7 @@ public class StateGameRaceRacing : State
 
         // The race can only start after input has once been released, so a held button from the
         // menu does not start it.
-        if (!wasInputReleased && !global::Splines.GameStateFlags.B())
+        if (!wasInputReleased && !global::Splines.GameStateFlags.PointerHeld())
         {
             wasInputReleased = true;
         }
@@ -598,7 +598,7 @@ public class StateGameRaceRacing : State
             replay = 1;
         }
 
-        global::Geometry.Gw.RaceResult rankInfo = State.FetchOrCreate<AdManagerIga>().aM().a().A(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
+        global::Geometry.Gw.RaceResult rankInfo = State.FetchOrCreate<AdManagerIga>().GetInstance().GetRaceTracker().CreateRaceResult(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
 
         return rankInfo;
     }
@@ -661,7 +661,7 @@ public class StateGameRaceRacing : State
         // Marked before leaving so OnExit skips saving the game.
         isShowedRanking = true;
         State.FetchOrCreate<StateGameRaceFinished>().IsSingleGhostReplay = this.IsSingleGhostReplay;
-        this.a(State.FetchOrCreate<StateGameRaceFinished>());
+        this.SwitchState(State.FetchOrCreate<StateGameRaceFinished>());
     }
 
     /// <summary>
@@ -674,7 +674,7 @@ public class StateGameRaceRacing : State
             return;
 
         // Turned off before the pause state opens; OnControlAdded turns it on again.
-        this.E(true);
+        this.SetInputBlocked(true);
         this.PushState<StateGameRacePaused>();
     }
 
@@ -683,7 +683,7 @@ public class StateGameRaceRacing : State
     /// </summary>
     protected void OpenRestart()
     {
-        this.a(State.FetchOrCreate<StateGameRaceRestart>());
+        this.SwitchState(State.FetchOrCreate<StateGameRaceRestart>());
     }
 
     /// <summary>
@@ -733,7 +733,7 @@ public class StateGameRaceRacing : State
     protected void Vibrate()
     {
         if (userConfig.Vibration)
-            global::Splines.VibrationService.c();
+            global::Splines.VibrationService.Vibrate();
     }
 
     /// <summary>
@@ -790,7 +790,7 @@ public class StateGameRaceRacing : State
     /// <returns></returns>
     protected virtual bool IsRaceReady()
     {
-        return wasInputReleased && global::Splines.GameStateFlags.B() && !Input.GetKey(KeyCode.Escape);
+        return wasInputReleased && global::Splines.GameStateFlags.PointerHeld() && !Input.GetKey(KeyCode.Escape);
     }
 
     /// <summary>

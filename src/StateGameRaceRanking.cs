@@ -219,7 +219,7 @@ public class StateGameRaceRanking : State
 				Color color = label.GetTextColor();
 				color.a = 1f;
 				label.TextColor (color);
-				label.Text = Localizer.a (info.Name, info.Name);
+				label.Text = Localizer.Translate (info.Name, info.Name);
 			}
 		label = row.GetControlById<Gui.Controls.Label> ("LabelResult");
 		if (label != null)
@@ -482,7 +482,7 @@ public class StateGameRaceRanking : State
 		}
 		internal void showWebView(Magic.Gui.Unity.Controls.Button button)
 		{
-			this.raceRanking.PushState<WebViewPluginManager>().J(url);
+			this.raceRanking.PushState<WebViewPluginManager>().OpenUrl(url);
 		}
 	}
 }

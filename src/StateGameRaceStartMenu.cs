@@ -72,7 +72,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		State.FetchOrCreate<MenuBarManager>().BarStates.Remove(this);
 		base.OnExit();
 		
-		State.FetchOrCreate<StateIga>().B(this);
+		State.FetchOrCreate<StateIga>().Unregister(this);
 		
 		// Stops the preview animation and puts the racer back under its saved parent.
 		if (SkiRacerInstanceOld!=null) {
@@ -145,11 +145,11 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 					RaceKey skiDef = stateSki.EditedSki;
 					XmlDictionary<string> settings = State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings;
 					bool HasOnlineSaved = settings.OnlineSaved.HasValue() && settings.OnlineSaved.GetValue();
-					// A ski that does not fit the current mode, track and weather gets skiDef.a()
+					// A ski that does not fit the current mode, track and weather gets skiDef.ResetSki()
 					// before it is applied.
-					if (modeGameRace != null && !skiDef.A(modeGameRace.CurrentGameMode, modeGameRace.CurrentTrackName, modeGameRace.CurrentWeather))
+					if (modeGameRace != null && !skiDef.Matches(modeGameRace.CurrentGameMode, modeGameRace.CurrentTrackName, modeGameRace.CurrentWeather))
 					{
-						skiDef.a();
+						skiDef.ResetSki();
 					}
 					// The online-saved flag only ever turns from true to false here, when the ski
 					// changed.
@@ -160,7 +160,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 					if (modeGameRace != null) {
 						modeGameRace.SetSki(skiDef);
 					}
-					skiDef.B();
+					skiDef.StoreInProfile();
 				}
 			}
 			return true;
@@ -282,9 +282,9 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	#region Button events
 	
 	private void startRace() {
-		a(State.FetchOrCreate<StateGameRaceRacing>());
+		SwitchState(State.FetchOrCreate<StateGameRaceRacing>());
 		
-		AssetBundleManager.aG();
+		AssetBundleManager.ReleaseUnusedAssets();
 	}
 	
 	private void OnBackClicked(Magic.Gui.Unity.Controls.Button button) {

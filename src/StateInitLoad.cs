@@ -44,9 +44,9 @@ public class StateInitLoad : State
 	protected override void OnReady()
 	{
 		base.OnReady();
-		global::Nullables.ConfigLoader.a(true);
-		State.FetchOrCreate<ApplicationArguments>().aG();
-		global::Utilities.Localizer.A();
+		global::Nullables.ConfigLoader.Load(true);
+		State.FetchOrCreate<ApplicationArguments>().LoadEdition();
+		global::Utilities.Localizer.LoadTables();
 		this.m_doInit = true;
 	}
 
@@ -66,25 +66,25 @@ public class StateInitLoad : State
 		}
 		if (this.m_doInit)
 		{
-			this.a(State.FetchOrCreate<StateInitApplication>());
+			this.SwitchState(State.FetchOrCreate<StateInitApplication>());
 		}
 	}
 
 	protected virtual void StartLoading()
 	{
 		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "StateInitLoad.StartLoading()", null);
-		this.j("AppConfig");
-		this.j("Strings");
-		this.j("Gui");
-		this.j("Fonts");
+		this.RequestBundle("AppConfig");
+		this.RequestBundle("Strings");
+		this.RequestBundle("Gui");
+		this.RequestBundle("Fonts");
 	}
 
 	private void checkOcVersion()
 	{
-		string @string = PlayerPrefs.GetString("ocversion", null);
+		string storedVersion = PlayerPrefs.GetString("ocversion", null);
 		// A missing or different stored marker clears saved credentials and profile files, then
 		// records the current marker so this runs once.
-		if (string.IsNullOrEmpty(@string) || !"OC21PROD".Equals(@string))
+		if (string.IsNullOrEmpty(storedVersion) || !"OC21PROD".Equals(storedVersion))
 		{
 			PlayerPrefs.SetString("password", null);
 			PlayerPrefs.SetString("nickname", null);

@@ -21,27 +21,22 @@ public class StateMenuCredits : State
 
 	public override void OnEnter()
 	{
-		string webSiteUrl = string.Concat(new object[]
-		{
-			(State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL,
-			"/web",
-			"/index.php?nav=home"
-		});
+		string webSiteUrl = (State.FetchOrCreate<UserConfigManager>().Config as XmlGameUserConfig).ServerURL + "/web" + "/index.php?nav=home";
 		base.SetGuiLayout(GuiReader.ReadRoot(this, "StateMenuCredits"));
 		this.ButtonBack.OnClick = delegate(Button button)
 		{
-			this.a(this.PreviousState);
+			this.SwitchState(this.PreviousState);
 		};
 		this.ButtonWeb.OnClick = delegate(Button button)
 		{
-			this.PushState<WebViewPluginManager>().J(webSiteUrl);
+			this.PushState<WebViewPluginManager>().OpenUrl(webSiteUrl);
 		};
 		this.ButtonMail.OnClick = delegate(Button button)
 		{
 			StateMenuCredits.SendFeedbackMail();
 		};
 		this.TextRevision.Text = "OC:21 Mobile  v3.2";
-		Control rc = this.RootControl as Control;
+		Control rc = this.RootControl;
 		if (rc != null)
 		{
 			this.mScrollingTexts = new LinkedList<Text>();
@@ -62,7 +57,7 @@ public class StateMenuCredits : State
 		if (!State.FetchOrCreate<WebViewPluginManager>().IsAttached())
 		{
 			handled = true;
-			this.a(this.PreviousState);
+			this.SwitchState(this.PreviousState);
 		}
 		else
 		{
@@ -86,7 +81,7 @@ public class StateMenuCredits : State
 		// A tap in the click area leaves the credits, but not while the web view is open.
 		if (Input.GetMouseButtonDown(0) && this.CanvasClickArea.IsClicked && !State.FetchOrCreate<WebViewPluginManager>().IsAttached())
 		{
-			this.a(this.PreviousState);
+			this.SwitchState(this.PreviousState);
 		}
 	}
 
@@ -107,7 +102,7 @@ public class StateMenuCredits : State
 		// state.
 		if (!isInView)
 		{
-			this.a(this.PreviousState);
+			this.SwitchState(this.PreviousState);
 		}
 	}
 
@@ -115,7 +110,7 @@ public class StateMenuCredits : State
 	{
 		string platform = "Android";
 		// Uses a platform-specific body when localised, falling back to the generic body.
-		string body = Localizer.a("FeedbackBody." + platform, Localizer.Translate("FeedbackBody"));
+		string body = Localizer.Translate("FeedbackBody." + platform, Localizer.Translate("FeedbackBody"));
 		string subject = Localizer.Translate("FeedbackSubject");
 		string email = "service@support.example";
 		body = body.Replace("%product%", "ValmeBex OC:21");
@@ -129,9 +124,7 @@ public class StateMenuCredits : State
 		body = body.Replace("+", "%20");
 		subject = subject.Replace("+", "%20");
 		string mailto = "mailto:" + email + "?subject=" + subject + "&body=" + body;
-		LogCat defaultCat = LogCat.DEFAULT;
-		string str = "triggering send mail ";
-		AppGlobals.TraceCategory(defaultCat, str + mailto, null);
+		AppGlobals.TraceCategory(LogCat.DEFAULT, "triggering send mail " + mailto, null);
 		Application.OpenURL(mailto);
 	}
 }

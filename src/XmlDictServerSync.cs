@@ -151,7 +151,7 @@ public class XmlDictServerSync : IXmlSerializable
 		// The codec is keyed by Nickname, so ReadXml reads the nickname before loading.
 		h.EntryCodec enc = new h.EntryCodec(Nickname, true);
 
-		string s = enc.A(serializedEntries);
+		string s = enc.Decode(serializedEntries);
 		
 		string[] parts = s.Split(';');
 		if (parts.Length == 2)
@@ -188,7 +188,7 @@ public class XmlDictServerSync : IXmlSerializable
 		builder.Append(";");
 		builder.Append(EntriesSynced.ToString());
 		h.EntryCodec enc = new h.EntryCodec(Nickname, true);
-		string s = enc.a(builder.ToString());
+		string s = enc.Encode(builder.ToString());
 		return s;
 	}
 	
@@ -379,11 +379,11 @@ public class XmlDictServerSync : IXmlSerializable
 	{
 		foreach (string key in source.Dictionary.Keys)
 		{
-			int value2;
-			if (target.TryGetValue(key, out value2))
+			int targetValue;
+			if (target.TryGetValue(key, out targetValue))
 			{
-				int num2 = this.MergeValues(key, source.Dictionary[key], value2);
-				target[key] = num2;
+				int merged = this.MergeValues(key, source.Dictionary[key], targetValue);
+				target[key] = merged;
 			}
 			else
 			{
@@ -405,11 +405,6 @@ public class XmlDictServerSync : IXmlSerializable
 		result.AddRange(keysFromLocal);
 		
 		return result;
-	}
-
-	public class DictServerSyncUpdatedEvent
-	{
-		public string Id;
 	}
 
 	public enum MergePolicy

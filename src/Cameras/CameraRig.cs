@@ -57,7 +57,7 @@ namespace Cameras
 					mFollowCam = cam;
 					if (cam is SmoothFollowGameDesktop)
 					{
-						(cam as SmoothFollowGameDesktop).a();
+						(cam as SmoothFollowGameDesktop).ResetToStart();
 					}
 					otherCams.RemoveAt(i);
 				}
@@ -200,7 +200,7 @@ namespace Cameras
 		{
 			if (mFollowCam is SmoothFollowGameDesktop)
 			{
-				(mFollowCam as SmoothFollowGameDesktop).a();
+				(mFollowCam as SmoothFollowGameDesktop).ResetToStart();
 			}
 		}
 
@@ -328,7 +328,7 @@ namespace Cameras
 				DebugReplayCam debugCam = mCameras[index] as DebugReplayCam;
 				if (debugCam != null)
 				{
-					debugCam.A(mSkier.Input.b().ToVector3());
+					debugCam.MoveTo(mSkier.Input.b().ToVector3());
 				}
 			}
 			SelectCamera(index);
@@ -593,7 +593,7 @@ namespace Cameras
 			DebugReplayCam debugCam = mCameras[mActiveIndex] as DebugReplayCam;
 			if (debugCam != null)
 			{
-				debugCam.A(skier.Input.b().ToVector3());
+				debugCam.MoveTo(skier.Input.b().ToVector3());
 			}
 		}
 
@@ -615,7 +615,7 @@ namespace Cameras
 			GameObject meshesRoot = skier.Setup.MeshesRoot.gameObject;
 			LevelOfDetail lod = meshesRoot.GetComponent<LevelOfDetail>();
 			lod.enabled = !firstPerson;
-			lod.a();
+			lod.ApplyLevel();
 
 			foreach (Renderer hiddenRenderer in skier.Setup.RenderersToDisableForFirstPersonMode)
 			{
@@ -624,11 +624,11 @@ namespace Cameras
 
 			if (firstPerson)
 			{
-				// LOD renderers are forced off after lod.a(), so the LOD pass cannot turn them
+				// LOD renderers are forced off after lod.ApplyLevel(), so the LOD pass cannot turn them
 				// back on.
 				foreach (Transform lodRoot in lod.LodRoot)
 				{
-					foreach (Renderer lodRenderer in LevelOfDetail.B(lodRoot))
+					foreach (Renderer lodRenderer in LevelOfDetail.GetLevelRenderers(lodRoot))
 					{
 						lodRenderer.enabled = false;
 					}

@@ -45,31 +45,31 @@ namespace Racing
         /// </summary>
         public void SwitchToState<T>(State state) where T: State
         {
-            state.E(true);
+            state.SetInputBlocked(true);
             this.ToggleTarget();
             state.Timer.RunAfter(new Action(() =>
             {
-                state.E(false);
+                state.SetInputBlocked(false);
                 state.PushState<T>();
             }), TransitionDuration);
         }
 
         public void TransitionThen(State state, Action onDone)
         {
-            state.E(true);
+            state.SetInputBlocked(true);
             // Only a fully shown menu is slid out first. In any other position onDone runs at
             // once, without the delay.
             if (this.TryBeginClose())
             {
                 state.Timer.RunAfter(new Action(() =>
                 {
-                    state.E(false);
+                    state.SetInputBlocked(false);
                     onDone();
                 }), TransitionDuration);
             }
             else
             {
-                state.E(false);
+                state.SetInputBlocked(false);
                 onDone.Invoke();
             }
         }
@@ -79,12 +79,12 @@ namespace Racing
 
         public void ReturnToState<T>(State state) where T: State
         {
-            state.E(true);
+            state.SetInputBlocked(true);
             this.ToggleTarget();
             state.Timer.RunAfter(new Action(() =>
             {
-                state.E(false);
-                state.a(State.FetchOrCreate<T>());
+                state.SetInputBlocked(false);
+                state.SwitchState(State.FetchOrCreate<T>());
             }), TransitionDuration);
         }
 
@@ -134,7 +134,7 @@ namespace Racing
             }
             if ((this.targetOpen == true) || (this.progress == 1f))
             {
-                if (Splines.GameStateFlags.E() && !this.canvas.IsClicked && !this.toggleButton.IsClicked)
+                if (Splines.GameStateFlags.PointerPressed() && !this.canvas.IsClicked && !this.toggleButton.IsClicked)
                 {
                     this.ToggleTarget();
                 }

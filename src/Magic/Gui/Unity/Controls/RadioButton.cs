@@ -49,21 +49,19 @@ namespace Magic.Gui.Unity.Controls {
       string selectedColor;
       GuiReader.AssignIfHasAttribute(this.XmlNodeReferenced, "selectedColor", out selectedColor, string.Empty);
       Texture2D selectedTexture = GuiHelper.GetTextureImage(this.AdaptedState, selectedSkin, true);
-      RadioButton self = this;
       // The selected look copies the normal style but shows the pressed background; a selectedSkin
       // texture, when found, replaces that background and may recolour the text.
-      GUIStyle style = new GUIStyle(this.HeightGui);
-      style.normal.background = this.HeightGui.active.background;
-      style.hover.background = this.HeightGui.active.background;
-      self.selectedStyle = style;
+      GUIStyle style = new GUIStyle(this.Style);
+      style.normal.background = this.Style.active.background;
+      style.hover.background = this.Style.active.background;
+      this.selectedStyle = style;
       if (selectedTexture != null) {
         this.selectedStyle.normal.background = selectedTexture;
         this.selectedStyle.hover.background = selectedTexture;
         if (!string.IsNullOrEmpty(selectedColor)) {
-          GUIStyleState normalState = this.selectedStyle.normal;
           Color color = GuiHelper.ConvertHexTo(selectedColor);
           this.selectedStyle.hover.textColor = color;
-          normalState.textColor = color;
+          this.selectedStyle.normal.textColor = color;
         }
       }
     }
@@ -72,7 +70,7 @@ namespace Magic.Gui.Unity.Controls {
       base.ReloadStyle();
       // The selected style is a separate copy, so its font size has to follow the base style after
       // every reload.
-      this.selectedStyle.fontSize = this.HeightGui.fontSize;
+      this.selectedStyle.fontSize = this.Style.fontSize;
     }
 
     protected override void DrawControl() {
@@ -85,16 +83,16 @@ namespace Magic.Gui.Unity.Controls {
         }
         enabled = false;
       }
-      if (this._hiddenValue) {
+      if (this._mouseDisabled) {
         UnityEngine.GUI.enabled = true;
-        UnityEngine.GUI.Label(this.Bounds, this.Text, this.HeightGui);
-        this.DrawOutline(this.HeightGui);
+        UnityEngine.GUI.Label(this.Bounds, this.Text, this.Style);
+        this.DrawOutline(this.Style);
         return;
       }
       UnityEngine.GUI.enabled = UnityEngine.GUI.enabled && !State.ButtonsDisabled;
       UnityEngine.GUI.SetNextControlName(this.Id);
-      bool clicked = UnityEngine.GUI.Button(this.Bounds, new UnityEngine.GUIContent(this.Text, !enabled ? string.Empty : this.ContainsRef()), !Selected ? this.Adapt(this.HeightGui) : this.selectedStyle);
-      this.DrawOutline(this.HeightGui);
+      bool clicked = UnityEngine.GUI.Button(this.Bounds, new UnityEngine.GUIContent(this.Text, !enabled ? string.Empty : this.GetToolTip()), !Selected ? this.Adapt(this.Style) : this.selectedStyle);
+      this.DrawOutline(this.Style);
       if (clicked && !State.ButtonsDeactivated) {
         // A click only toggles an unselected button or a sole one; clicking an already selected
         // group member does nothing unless the pointer is held on it while an action is pending.
@@ -125,14 +123,14 @@ namespace Magic.Gui.Unity.Controls {
 
     public override void SetTextures(string name, string extension) {
       base.SetTextures(name, extension);
-      this.selectedStyle = new GUIStyle(this.HeightGui);
+      this.selectedStyle = new GUIStyle(this.Style);
       string folder = "Textures/";
       string path = folder + name + "Selected." + extension;
       Texture2D selectedTexture = GuiHelper.GetTextureImage(this.AdaptedState, path, false);
       // Without a "<name>Selected" texture the selected style falls back to the pressed
       // background.
-      this.selectedStyle.normal.background = selectedTexture ?? this.HeightGui.active.background;
-      this.selectedStyle.hover.background = selectedTexture ?? this.HeightGui.active.background;
+      this.selectedStyle.normal.background = selectedTexture ?? this.Style.active.background;
+      this.selectedStyle.hover.background = selectedTexture ?? this.Style.active.background;
     }
 
     public override string ToString() {
@@ -147,7 +145,7 @@ namespace Magic.Gui.Unity.Controls {
       RadioButton radioButton;
       // Searches depth first for another radio button with the anchor's group name; the anchor
       // itself never counts.
-      return (radioButton = (object)control as RadioButton) != null && (radioButton != anchor && radioButton.GroupName == anchor.GroupName) || control.GetSubviews().Any(child => this.HasGroupMember(anchor, child));
+      return (radioButton = control as RadioButton) != null && (radioButton != anchor && radioButton.GroupName == anchor.GroupName) || control.GetSubviews().Any(child => this.HasGroupMember(anchor, child));
     }
 
     private void DeselectOthers(Control parent) {
@@ -156,10 +154,10 @@ namespace Magic.Gui.Unity.Controls {
         using (List<Control>.Enumerator enumerator = parent.GetSubviews().GetEnumerator()) {
           while (enumerator.MoveNext()) {
             child = enumerator.Current;
-            RadioButton radioButton = (object)child as RadioButton;
+            RadioButton radioButton = child as RadioButton;
             // Only buttons currently selected are changed, so deselecting never triggers further
             // group walks.
-            if (radioButton != null && (object)radioButton != (object)this && (radioButton.Selected && radioButton.GroupName == GroupName)) {
+            if (radioButton != null && radioButton != this && (radioButton.Selected && radioButton.GroupName == GroupName)) {
               radioButton.Selected = false;
             }
             this.DeselectOthers(child);
@@ -169,7 +167,7 @@ namespace Magic.Gui.Unity.Controls {
     }
 
     private void InvokeClick() {
-      this.OnClick.Invoke((Button)this);
+      this.OnClick.Invoke(this);
     }
   }
 
