@@ -84,7 +84,7 @@ public class MobileHud : Hud
 		};
 		if (!this.isReplay)
 		{
-			this.setControl(((RaceControls.ControlSchemeSelector)this.raceMode.LiveControls).ResetInitialSent());
+			this.setControl(((RaceControls.ControlSchemeSelector)this.raceMode.LiveControls).GetCurrentScheme());
 		}
 		else
 		{

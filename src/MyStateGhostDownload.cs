@@ -42,7 +42,7 @@ public class MyStateGhostDownload : State
 			// Polled each update; the callback fires once, after which myWWW is null and polling
 			// stops.
 			if (myWWW.isDone) {
-				string resultret = string.Empty;
+				string reply = string.Empty;
 			
 				if (myWWW.error == null) {
 					// Show results as text
@@ -59,7 +59,7 @@ public class MyStateGhostDownload : State
 					if (resultArray.Length == 3) {
 						if (resultArray [0].Equals ("OK")) {
 							//success
-							resultret = resultArray [1] + "|" + resultArray [2];
+							reply = resultArray [1] + "|" + resultArray [2];
 
 						} 
 					}
@@ -73,7 +73,7 @@ public class MyStateGhostDownload : State
 			
 				myWWW.Dispose ();
 				myWWW = null;
-				endState (resultret);
+				endState (reply);
 			}
 		}
 	}
@@ -82,11 +82,9 @@ public class MyStateGhostDownload : State
 	{
 		result = string.Empty;
 
-		string dataString = data;  
-
 		Dictionary<string, string> headers = null;
 		// Data is sent as ASCII, so characters outside ASCII reach the server changed.
-		byte[] bytes = ASCIIEncoding.ASCII.GetBytes (dataString);
+		byte[] bytes = ASCIIEncoding.ASCII.GetBytes (data);
 
 		myWWW = new WWW (url + "/oc/autoghost.php?nick=" + nick, bytes, headers);		//Class WWW and method
 		

@@ -47,8 +47,8 @@ public class StateGameMobileRaceControlHint : State
 		if (cfg.ShowControlHint && (mode.LiveControls != null))
 		{
 			// Assumes LiveControls is a ControlSchemeSelector; any other type gives null here and
-			// throws on ResetInitialSent.
-			Game.ControlScheme control = (mode.LiveControls as RaceControls.ControlSchemeSelector).ResetInitialSent();
+			// throws on GetCurrentScheme.
+			Game.ControlScheme control = (mode.LiveControls as RaceControls.ControlSchemeSelector).GetCurrentScheme();
 
 			Texture2D schemeTexture = AssetBundleManager.LoadAsset(this, "Gui/Textures/Scheme_" + control.ControlKey + ".png") as Texture2D;
 			ImageControls.SetImage(schemeTexture);

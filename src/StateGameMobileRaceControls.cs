@@ -65,7 +65,7 @@ public class StateGameMobileRaceControls : State
 			bool changed = controlSelector.SaveSettings();
 			if (changed)
 			{
-				FetchOrCreate<Hud>().setControl(controlSelector.ResetInitialSent());
+				FetchOrCreate<Hud>().setControl(controlSelector.GetCurrentScheme());
 				ControlNode.PostMessage(new ControlsPopup(), true);
 			}
 			if (userWasOnline)
@@ -95,7 +95,7 @@ public class StateGameMobileRaceControls : State
 
 		SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceControls"));
 
-		((Control)RootControl).LayoutChanged = LayoutSwipeUnits;
+		RootControl.LayoutChanged = LayoutSwipeUnits;
 
 		// setup camera tilt button
 		mButtonCamTilt = new DragInput.ToggleButton(CanvasCamTilt, toggleCamTilt);
@@ -235,7 +235,7 @@ public class StateGameMobileRaceControls : State
 	{
 		_swipeUnits = new List<SwipeUnit>();
 
-		Control rootnode = (Control)this.RootControl;
+		Control rootnode = this.RootControl;
 		Canvas controlCanvas = rootnode.GetControlById<Canvas>("CanvasControl");
 		controlCanvas.IsVisible = false;
 

@@ -102,7 +102,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
         global::RaceControls.ControlSchemeSelector liveControls = raceMode.LiveControls as global::RaceControls.ControlSchemeSelector;
 
         // Enable tilt when necessary.
-        if (liveControls != null && liveControls.GetCameraTilt() && liveControls.ResetInitialSent() is global::Game.TiltSteeringControl)
+        if (liveControls != null && liveControls.GetCameraTilt() && liveControls.GetCurrentScheme() is global::Game.TiltSteeringControl)
         {
             // Tilt is enabled only for a live race; a replay keeps the camera fixed even when tilt
             // steering is configured.
@@ -158,7 +158,7 @@ public class StateGameMobileRaceRacing : StateGameRaceRacing
             // also disables the camera.
             if (tiltCam != null && !raceMode.IsReplay)
             {
-                bool isTiltCamEnabled = liveControls.ResetInitialSent() is global::Game.TiltSteeringControl && liveControls.GetCameraTilt();
+                bool isTiltCamEnabled = liveControls.GetCurrentScheme() is global::Game.TiltSteeringControl && liveControls.GetCameraTilt();
                 tiltCam.Enabled = isTiltCamEnabled;
             }
         }

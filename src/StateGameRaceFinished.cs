@@ -333,7 +333,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 			}
 		}
 
-		LiveSkier.Settings.control = (mode.LiveControls as RaceControls.ControlSchemeSelector).ResetInitialSent().descShort;
+		LiveSkier.Settings.control = (mode.LiveControls as RaceControls.ControlSchemeSelector).GetCurrentScheme().descShort;
 		LiveSkier.credit = (int)mode.credit3TC;
 		// Stores whole minutes since the Unix epoch, e.g. 120000 ms gives 2.
 		LiveSkier.timestamp = (int)(Utilities.DelayTimer.UnixTimeMillis() / 60000);

@@ -1,7 +1,7 @@
 using Magic.Gui.Unity.Reader;
 
 /// <summary>
-/// Shown over the paused race beside the pause menu (layout "StateGameRaceOverlay"); D hides it
+/// Shown over the paused race beside the pause menu (layout "StateGameRaceOverlay"); SetVisible hides it
 /// while another screen is up and shows it again.
 /// </summary>
 public class StateGameRaceOverlay : State

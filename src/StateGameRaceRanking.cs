@@ -173,7 +173,7 @@ public class StateGameRaceRanking : State
 								AppGlobals.trace(LogCat.DEFAULT, data.Entries[i].ToString());
 								SetRowData(row, data.Entries [i], i, data.HighlightIndex == i);
 							}
-						this.CanvasRank.Parent.Add((Gui.Controls.Control)row);
+						this.CanvasRank.Parent.Add(row);
 						// Placed once in the ranking, whose origin and scale the screen position needs.
 						row.SetY((float)y);
 						this.rankingRows.Add (row);

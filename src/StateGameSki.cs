@@ -4,7 +4,7 @@ using Magic.Gui.Unity.Reader;
 
 /// <summary>
 /// The ski editor (layout "StateGameSki"), a sub-menu of the race start menu: the race hands it
-/// the live skier's ski (A); its sliders set the ski's carve, grip and speed (0..1). When it
+/// the live skier's ski (SetSki); its sliders set the ski's carve, grip and speed (0..1). When it
 /// closes, the start menu reads EditedSki and whether it changed.
 /// </summary>
 public class StateGameSki : State

@@ -15,7 +15,7 @@ namespace Appearance
 		{
 			this.SelectedCallback = selectedCallback;
 			this.OwnerState = owner;
-			this.MenuRoot = owner.RootControl as Control;
+			this.MenuRoot = owner.RootControl;
 			this.BuildPages();
 		}
 

@@ -7,7 +7,7 @@ namespace Game
 	{
 		private static ControlScheme Scheme()
 		{
-			return ((RaceControls.ControlSchemeSelector)State.FetchOrCreate<ModeGameRace>().LiveControls).ResetInitialSent();
+			return ((RaceControls.ControlSchemeSelector)State.FetchOrCreate<ModeGameRace>().LiveControls).GetCurrentScheme();
 		}
 
 		public static TouchButton BrakeButton()

@@ -157,13 +157,13 @@ namespace RaceControls
 			int index = 0;
 			XmlDictionary<string> dictionary = State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings;
 
-			string aux;
-			if (dictionary.TryGetValue(subject, out aux))
+			string stored;
+			if (dictionary.TryGetValue(subject, out stored))
 			{
 				try
 				{
 					// An unparsable stored index gives 0 and stays as is in the profile.
-					index = Int32.Parse(aux);
+					index = Int32.Parse(stored);
 				}
 				catch (FormatException)
 				{

@@ -33,7 +33,7 @@ namespace RaceControls
             LoadSettings();
         }
         
-        public ControlScheme ResetInitialSent()
+        public ControlScheme GetCurrentScheme()
         {
             return controls[lastFrame];
         }
@@ -72,14 +72,14 @@ namespace RaceControls
             // The profile dictionary holds only strings, so the tilt flag is stored as text and
             // read back with bool.Parse. Any text other than "True" or "False" throws.
             XmlDictionary<string> settings = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
-            string value = string.Empty;
+            string value;
             cameraTilt = false;
             if (settings.TryGetValue("CameraTilt", out value))
             {
                 cameraTilt = bool.Parse(value);
             }
-            // When the key is missing, value stays as the empty string from above, no name
-            // matches, and the previous index is kept.
+            // When the key is missing, value is null, no name matches, and the previous index is
+            // kept.
             settings.TryGetValue("CurrentScheme", out value);
             for (int i = 0; i < controls.Count; i++)
             {
@@ -107,7 +107,7 @@ namespace RaceControls
             StateGameMobileRaceControls controlsState = State.FetchOrCreate<StateGameMobileRaceControls>();
             XmlDictionary<string> controls = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             bool changed = false;
-            string value = string.Empty;
+            string value;
             if (controls.TryGetValue("CameraTilt", out value))
             {
                 // A missing key counts as a change, so the first save always reports true.
@@ -118,7 +118,7 @@ namespace RaceControls
                 changed = true;
             }
             controls["CameraTilt"] = controlsState.CamTilt.ToString();
-            string schemeName = string.Empty;
+            string schemeName;
             if (controls.TryGetValue("CurrentScheme", out schemeName))
             {
                 changed |= !schemeName.Equals(controlsState.CurrentSwipeUnit.schemeName);
@@ -146,13 +146,13 @@ namespace RaceControls
         
         protected void readControlValues()
         {
-            ResetInitialSent().Update();
+            GetCurrentScheme().Update();
             // Axis values are stored as ints in thousandths, so 0.25 becomes 250. Slot 3 is not
             // written here.
-            curControlValues[0] = (int)(ResetInitialSent().GetThrottle() * 1000f);
-            curControlValues[1] = (int)(ResetInitialSent().GetAnalogSteering() * 1000f);
-            curControlValues[2] = (int)(ResetInitialSent().getJump() * 1000f);
-            curControlValues[4] = (int)(ResetInitialSent().GetDigitalSteering() * 1000f);
+            curControlValues[0] = (int)(GetCurrentScheme().GetThrottle() * 1000f);
+            curControlValues[1] = (int)(GetCurrentScheme().GetAnalogSteering() * 1000f);
+            curControlValues[2] = (int)(GetCurrentScheme().getJump() * 1000f);
+            curControlValues[4] = (int)(GetCurrentScheme().GetDigitalSteering() * 1000f);
         }
     }
 }

@@ -2,7 +2,7 @@ namespace Replay
 {
 	/// <summary>
 	/// One row of a ranking, and the rank of a replayed run: position (rank), time (ms), checkpoints,
-	/// the skier's name (aru), its text (ars), location (arU) and score (arV, -1 for none).
+	/// the skier's name, location text, location and score (-1 for none).
 	/// </summary>
 	public class RaceRankInfo
 	{
