@@ -535,9 +535,9 @@ public class StateGameRaceRacing : State
             case global::Cameras.SkierBase.SkierStatus.FINISHED:
             case global::Cameras.SkierBase.SkierStatus.FINISHANIMATION:
             case global::Cameras.SkierBase.SkierStatus.FINISHEDCRASH:
-                // Status values 8 and above get the finish camera even when it is not allowed in
-                // general.
-                if (isFinishCameraAllowed || (int)result >= 8)
+                // FINISHANIMATION and the statuses after it get the finish camera even when it is
+                // not allowed in general.
+                if (isFinishCameraAllowed || result >= global::Cameras.SkierBase.SkierStatus.FINISHANIMATION)
                 {
                     if (statusChanged)
                     {
@@ -669,8 +669,8 @@ public class StateGameRaceRacing : State
     /// </summary>
     protected virtual void PauseRace()
     {
-        // Status values 7 and above cannot be paused.
-        if (this.camSkier != null && (int)((global::Cameras.SkierBase)this.camSkier).GetStatus() >= 7)
+        // From FINISHED on the race cannot be paused.
+        if (this.camSkier != null && ((global::Cameras.SkierBase)this.camSkier).GetStatus() >= global::Cameras.SkierBase.SkierStatus.FINISHED)
             return;
 
         // Turned off before the pause state opens; OnControlAdded turns it on again.

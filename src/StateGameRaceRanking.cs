@@ -334,7 +334,7 @@ public class StateGameRaceRanking : State
 	{
 		// Splits seconds into minutes and the rest, e.g. 75.5 gives "1:15.500".
 		int minutes = (int)(seconds / 60f);
-		seconds -= (float)(minutes * 60);
+		seconds -= minutes * 60;
 
 		return minutes + ":" + seconds.ToString ("00.000");
 	}

@@ -147,12 +147,12 @@ namespace RaceControls
         protected void readControlValues()
         {
             GetCurrentScheme().Update();
-            // Axis values are stored as ints in thousandths, so 0.25 becomes 250. Slot 3 is not
+            // Axis values are stored as ints in thousandths, so 0.25 becomes 250. QUICKCP is not
             // written here.
-            curControlValues[0] = (int)(GetCurrentScheme().GetThrottle() * 1000f);
-            curControlValues[1] = (int)(GetCurrentScheme().GetAnalogSteering() * 1000f);
-            curControlValues[2] = (int)(GetCurrentScheme().getJump() * 1000f);
-            curControlValues[4] = (int)(GetCurrentScheme().GetDigitalSteering() * 1000f);
+            curControlValues[(int)Controls.THROTTLE] = (int)(GetCurrentScheme().GetThrottle() * 1000f);
+            curControlValues[(int)Controls.STEERING_ANALOG] = (int)(GetCurrentScheme().GetAnalogSteering() * 1000f);
+            curControlValues[(int)Controls.JUMP] = (int)(GetCurrentScheme().getJump() * 1000f);
+            curControlValues[(int)Controls.STEERING_DIGITAL] = (int)(GetCurrentScheme().GetDigitalSteering() * 1000f);
         }
     }
 }
