@@ -90,7 +90,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 				SwitchToState(NewState);
 			}
 		} else {
-			PopThenInvoke(actionBackOld, true);
+			PopThenInvoke(actionBackToStartMenu, true);
 		}
 	}
 
@@ -455,7 +455,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		actionRestart(false);
 	}
 
-	private void actionBackOld()
+	private void actionBackToStartMenu()
 	{
 		actionRestart(false);
 	}

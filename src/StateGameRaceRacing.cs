@@ -579,10 +579,10 @@ public class StateGameRaceRacing : State
         // gives 63200; a positive final lap total replaces both.
         int time = data.OverallTime <= 0 ? (int)(liveTimeSeconds * 1000f) : data.OverallTime;
 
-        int millisecond = data.TotalFinalTime();
+        int finalTime = data.TotalFinalTime();
 
-        if (millisecond > 0)
-            time = millisecond;
+        if (finalTime > 0)
+            time = finalTime;
 
         int rank = data.TotalDistance();
         int isMainSkier = 1;
@@ -598,9 +598,9 @@ public class StateGameRaceRacing : State
             replay = 1;
         }
 
-        global::Geometry.Gw.RaceResult rankInfo = State.FetchOrCreate<AdManagerIga>().GetInstance().GetRaceTracker().CreateRaceResult(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
+        global::Geometry.Gw.RaceResult raceResult = State.FetchOrCreate<AdManagerIga>().GetInstance().GetRaceTracker().CreateRaceResult(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
 
-        return rankInfo;
+        return raceResult;
     }
 
     /// <summary>
