@@ -127,11 +127,11 @@ namespace Cameras {
 		}
 		
 		public double GetClockValue() {
-			return this.physics.GetPreviousBeamDistance();
+			return this.physics.GetPreviousJumpDistance();
 		}
 		
 		public double ApplyQuality() {
-			return this.physics.GetBeamDistance();
+			return this.physics.GetJumpDistance();
 		}
 		
 		public double Hide() {
@@ -228,12 +228,12 @@ namespace Cameras {
 			base.Motion.TargetSteer = (float)this.physics.OverrideFriction;
 			base.Motion.TargetLean = (float)this.physics.GripLevel;
 			if (base.ShadowCaster != null) {
-				Vector3D shadowPosition = this.physics.GetBeamTarget();
+				Vector3D shadowPosition = this.physics.GetGroundPoint();
 				shadowPosition.Y += 0.15;
 				base.ShadowCaster.SetSamples(shadowPosition, this.physics.GetGroundNormal(), (float)this.physics.GetFrictionMultiplier());
 			}
 			if (base.RacingLine != null) {
-				Vector3D linePosition = this.physics.GetBeamTarget();
+				Vector3D linePosition = this.physics.GetGroundPoint();
 				linePosition.Y += 0.125;
 				base.RacingLine.SetCentre(linePosition, this.physics.GetRightAxis());
 			}
@@ -310,12 +310,12 @@ namespace Cameras {
 				if (base.ShadowCaster) {
 					// Each trail is set twice at the restored pose so it has no segment joining it
 					// to the pre-rewind position.
-					base.ShadowCaster.SetSamples(this.physics.GetBeamTarget(), this.physics.GetGroundNormal(), 0f);
-					base.ShadowCaster.SetSamples(this.physics.GetBeamTarget(), this.physics.GetGroundNormal(), 0f);
+					base.ShadowCaster.SetSamples(this.physics.GetGroundPoint(), this.physics.GetGroundNormal(), 0f);
+					base.ShadowCaster.SetSamples(this.physics.GetGroundPoint(), this.physics.GetGroundNormal(), 0f);
 				}
 				if (base.RacingLine) {
-					base.RacingLine.SetCentre(this.physics.GetBeamTarget(), this.physics.GetRightAxis());
-					base.RacingLine.SetCentre(this.physics.GetBeamTarget(), this.physics.GetRightAxis());
+					base.RacingLine.SetCentre(this.physics.GetGroundPoint(), this.physics.GetRightAxis());
+					base.RacingLine.SetCentre(this.physics.GetGroundPoint(), this.physics.GetRightAxis());
 					base.RacingLine.AddStripe(false, false);
 				}
 			}
@@ -800,7 +800,7 @@ namespace Cameras {
                                         // is.
                                         if (this.GetData().InitialDirection.SqrMagnitude() > this.physics.GetVelocity().SqrMagnitude())
                                         {
-                                            direction = this.physics.GetProjectedPoint();
+                                            direction = this.physics.GetProjectedForward();
                                             direction.Normalize();
                                             direction = direction * this.GetData().InitialDirection.Magnitude();
                                         }
@@ -830,7 +830,7 @@ namespace Cameras {
 			if (!this.physics.GetIsJumping() && this.physics.GetWasJumping()) {
 				// Jump distance and speed are stored as integers in thousandths; 12.3456 becomes
 				// 12345.
-				int jumpDistance = (int)(this.physics.GetBeamDistance() * 1000.0);
+				int jumpDistance = (int)(this.physics.GetJumpDistance() * 1000.0);
 				if (jumpDistance > this.Race.FirstLap.maxJumpDistance)
 					this.Race.FirstLap.maxJumpDistance = jumpDistance;
 			}

@@ -20,9 +20,9 @@ namespace Game
 
 			public bool SavedWasJumping;
 
-			public double SavedPreviousBeamDistance;
+			public double SavedPreviousJumpDistance;
 
-			public double SavedBeamDistance;
+			public double SavedJumpDistance;
 
 			public bool SavedIsSkidding;
 
@@ -83,8 +83,8 @@ namespace Game
 				board.HasGround = SavedHasGround;
 				board.SetIsJumping(SavedIsJumping);
 				board.SetWasJumping(SavedWasJumping);
-				board.SetPreviousBeamDistance(SavedPreviousBeamDistance);
-				board.SetBeamDistance(SavedBeamDistance);
+				board.SetPreviousJumpDistance(SavedPreviousJumpDistance);
+				board.SetJumpDistance(SavedJumpDistance);
 				board.IsSkidding = SavedIsSkidding;
 				board.SlideSpeed = SavedSlideSpeed;
 				board.SetForwardSpeed(SavedForwardSpeed);
@@ -120,8 +120,8 @@ namespace Game
 				SavedHasGround = board.HasGround;
 				SavedIsJumping = board.GetIsJumping();
 				SavedWasJumping = board.GetWasJumping();
-				SavedPreviousBeamDistance = board.GetPreviousBeamDistance();
-				SavedBeamDistance = board.GetBeamDistance();
+				SavedPreviousJumpDistance = board.GetPreviousJumpDistance();
+				SavedJumpDistance = board.GetJumpDistance();
 				SavedIsSkidding = board.IsSkidding;
 				SavedSlideSpeed = board.SlideSpeed;
 				SavedForwardSpeed = board.GetForwardSpeed();
@@ -282,9 +282,9 @@ namespace Game
 
 		private bool isJumping;
 
-		private double previousBeamDistance;
+		private double previousJumpDistance;
 
-		private double beamDistance;
+		private double jumpDistance;
 
 		private double forwardSpeed;
 
@@ -333,7 +333,7 @@ namespace Game
 			frictionMultiplier = value;
 		}
 
-		public Vector3D GetProjectedPoint()
+		public Vector3D GetProjectedForward()
 		{
 			return projectedForward;
 		}
@@ -348,7 +348,7 @@ namespace Game
 			return groundNormal;
 		}
 
-		public Vector3D GetBeamTarget()
+		public Vector3D GetGroundPoint()
 		{
 			return groundPoint;
 		}
@@ -373,24 +373,24 @@ namespace Game
 			wasJumping = value;
 		}
 
-		public double GetPreviousBeamDistance()
+		public double GetPreviousJumpDistance()
 		{
-			return previousBeamDistance;
+			return previousJumpDistance;
 		}
 
-		protected void SetPreviousBeamDistance(double value)
+		protected void SetPreviousJumpDistance(double value)
 		{
-			previousBeamDistance = value;
+			previousJumpDistance = value;
 		}
 
-		public double GetBeamDistance()
+		public double GetJumpDistance()
 		{
-			return beamDistance;
+			return jumpDistance;
 		}
 
-		protected void SetBeamDistance(double value)
+		protected void SetJumpDistance(double value)
 		{
-			beamDistance = value;
+			jumpDistance = value;
 		}
 
 		public double GetForwardSpeed()
@@ -866,7 +866,7 @@ namespace Game
 			// Previous-step values are copied first, so callers can detect takeoff and landing
 			// edges.
 			SetWasJumping(GetIsJumping());
-			SetPreviousBeamDistance(GetBeamDistance());
+			SetPreviousJumpDistance(GetJumpDistance());
 			if (!GetIsJumping())
 			{
 				// Takeoff is when the body rises more than jumpHeightThreshold (0.5) above the
@@ -875,20 +875,20 @@ namespace Game
 				{
 					SetIsJumping(true);
 					jumpStart = body.Qy;
-					SetBeamDistance(0.0);
+					SetJumpDistance(0.0);
 				}
 			}
 			else if (!hasContactPoints)
 			{
-				SetBeamDistance((jumpStart - body.Qy).Magnitude());
+				SetJumpDistance((jumpStart - body.Qy).Magnitude());
 			}
 			else
 			{
 				SetIsJumping(false);
-				SetBeamDistance((jumpStart - body.Qy).Magnitude());
+				SetJumpDistance((jumpStart - body.Qy).Magnitude());
 				// A flight longer than 30 units flags a hard landing. The next ApplyDriveForces
 				// turns that into 0.3 s of downward push.
-				if (GetBeamDistance() > 30.0)
+				if (GetJumpDistance() > 30.0)
 				{
 					hardLanding = true;
 				}

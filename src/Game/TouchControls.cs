@@ -120,8 +120,8 @@ namespace Game
             }
             else
             {
-                float t2 = (value - 0.5f) * 2f;
-                TiltSteeringControl.sensitivityScale = UnityEngine.Mathf.Lerp(1f, 4f, t2);
+                float t = (value - 0.5f) * 2f;
+                TiltSteeringControl.sensitivityScale = UnityEngine.Mathf.Lerp(1f, 4f, t);
             }
         }
 
