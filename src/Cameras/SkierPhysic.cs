@@ -224,13 +224,13 @@ namespace Cameras {
 			this.UpdateAnchors(false);
 			base.Motion.DesiredHeading = (float)this.physics.GetSteeringAngle();
 			base.Motion.IsPushing = this.physics.GetIsJumping();
-			base.Motion.TurnInput = (float)this.physics.SidewaysFriction;
-			base.Motion.TargetSteer = (float)this.physics.OverrideFriction;
+			base.Motion.TurnInput = (float)this.physics.SteerInput;
+			base.Motion.TargetSteer = (float)this.physics.SteerDigitalInput;
 			base.Motion.TargetLean = (float)this.physics.GripLevel;
 			if (base.ShadowCaster != null) {
 				Vector3D shadowPosition = this.physics.GetGroundPoint();
 				shadowPosition.Y += 0.15;
-				base.ShadowCaster.SetSamples(shadowPosition, this.physics.GetGroundNormal(), (float)this.physics.GetFrictionMultiplier());
+				base.ShadowCaster.SetSamples(shadowPosition, this.physics.GetGroundNormal(), (float)this.physics.GetGroundDistance());
 			}
 			if (base.RacingLine != null) {
 				Vector3D linePosition = this.physics.GetGroundPoint();
@@ -906,9 +906,9 @@ namespace Cameras {
         private void ApplyInput()
         {
             this.physics.ThrottleInput = base.BrakeInput;
-            this.physics.SidewaysFriction = base.SteerInput;
-            this.physics.OverrideFriction = base.SteerDigitalInput;
-            this.physics.ContactTime = base.JumpPressure;
+            this.physics.SteerInput = base.SteerInput;
+            this.physics.SteerDigitalInput = base.SteerDigitalInput;
+            this.physics.JumpPressure = base.JumpPressure;
             if (this.extraTrace)
             {
                 // Inputs are logged as raw double bits so replays can be compared bit for bit.
@@ -920,8 +920,8 @@ namespace Cameras {
             bool doAccel = (this.CurrentTime() > 1.0) && ((this.CurrentTime() <= 3.0) && !this.IsStopped());
             if (this.CurrentTime() <= 3.0)
             {
-                this.physics.SidewaysFriction = 0.0;
-                this.physics.OverrideFriction = 0.0;
+                this.physics.SteerInput = 0.0;
+                this.physics.SteerDigitalInput = 0.0;
             }
             if (noAccel)
             {
@@ -940,7 +940,7 @@ namespace Cameras {
                 AppGlobals.TraceMessage(string.Format("mPhysicsManager.Time={0,16:X}", BitConverter.DoubleToInt64Bits(this.CurrentTime())), null);
                 AppGlobals.TraceMessage(string.Concat(new object[] { "noAccel=", noAccel, " doAccel=", doAccel }), null);
                 AppGlobals.TraceMessage(string.Format("mTimeoutMissedFlag={0,16:X}", BitConverter.DoubleToInt64Bits(this.timeoutTimer)), null);
-                AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(this.physics.ThrottleInput), BitConverter.DoubleToInt64Bits(this.physics.SidewaysFriction)), null);
+                AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(this.physics.ThrottleInput), BitConverter.DoubleToInt64Bits(this.physics.SteerInput)), null);
             }
             if (base.UnusedInput == 1.0)
             {

@@ -46,7 +46,7 @@ namespace Game
 
 			private Vector3D savedGroundPoint;
 
-			private double savedContactTimer;
+			private double savedJumpPressTimer;
 
 			private Vector3D savedJumpStart;
 
@@ -95,7 +95,7 @@ namespace Game
 				board.hardLanding = savedHardLanding;
 				board.groundNormal = savedGroundNormal;
 				board.groundPoint = savedGroundPoint;
-				board.contactTimer = savedContactTimer;
+				board.jumpPressTimer = savedJumpPressTimer;
 				board.jumpStart = savedJumpStart;
 				board.missedGroundCount = savedMissedGroundCount;
 				board.position = savedPosition;
@@ -132,7 +132,7 @@ namespace Game
 				savedHardLanding = board.hardLanding;
 				savedGroundNormal = board.groundNormal;
 				savedGroundPoint = board.groundPoint;
-				savedContactTimer = board.contactTimer;
+				savedJumpPressTimer = board.jumpPressTimer;
 				savedJumpStart = board.jumpStart;
 				savedMissedGroundCount = board.missedGroundCount;
 				savedPosition = board.position;
@@ -182,11 +182,11 @@ namespace Game
 
 		public bool HasGround;
 
-		public double ContactTime;
+		public double JumpPressure;
 
-		public double SidewaysFriction;
+		public double SteerInput;
 
-		public double OverrideFriction;
+		public double SteerDigitalInput;
 
 		public double ThrottleInput;
 
@@ -214,7 +214,7 @@ namespace Game
 
 		private double jumpAirFriction;
 
-		private double contactTimer;
+		private double jumpPressTimer;
 
 		private bool hardLanding;
 
@@ -276,7 +276,7 @@ namespace Game
 
 		private double grip = 0.5;
 
-		private double frictionMultiplier;
+		private double groundDistance;
 
 		private bool wasJumping;
 
@@ -323,14 +323,14 @@ namespace Game
 			return body.Qz.A(0);
 		}
 
-		public double GetFrictionMultiplier()
+		public double GetGroundDistance()
 		{
-			return frictionMultiplier;
+			return groundDistance;
 		}
 
-		protected void SetFrictionMultiplier(double value)
+		protected void SetGroundDistance(double value)
 		{
-			frictionMultiplier = value;
+			groundDistance = value;
 		}
 
 		public Vector3D GetProjectedForward()
@@ -512,7 +512,7 @@ namespace Game
 				previousPosition = position;
 				groundPoint = hit.Bcw;
 				groundNormal = hit.Bcv;
-				SetFrictionMultiplier(0.0);
+				SetGroundDistance(0.0);
 				flatForward = body.Qz.A(2);
 				flatForward.Y = 0.0;
 				missedGroundCount = 0;
@@ -630,9 +630,9 @@ namespace Game
 				missedGroundCount = 0;
 				groundPoint = groundHit.Bcw;
 				groundNormal = groundHit.Bcv;
-				// Assuming Bcu lies in [0, 1], this maps it linearly onto [-100, 100]. For
-				// example, 0.5 gives 0.
-				SetFrictionMultiplier(groundHit.Bcu * 200.0 - 100.0);
+				// The hit's fraction along the 200 long probe gives the body's height above the
+				// ground, -100 to 100. For example, 0.5 gives 0.
+				SetGroundDistance(groundHit.Bcu * 200.0 - 100.0);
 			}
 			hasContactPoints = false;
 			groundOffset = (groundPoint - body.Qy).Y;
@@ -825,32 +825,32 @@ namespace Game
 					grip = 0.5;
 				}
 			}
-			// Timed grip boosts or drops after contact starts. Gaps in the ranges, such as above
+			// Timed grip boosts or drops after the jump press starts. Gaps in the ranges, such as above
 			// 3.5 s, leave grip untouched here.
-			if (contactTimer > 0.0)
+			if (jumpPressTimer > 0.0)
 			{
 				if (ThrottleInput < 0.9)
 				{
-					if (contactTimer <= 0.33)
+					if (jumpPressTimer <= 0.33)
 					{
 						grip += dt * 3.0;
 					}
-					else if (contactTimer <= 3.0)
+					else if (jumpPressTimer <= 3.0)
 					{
 						grip += dt * 1.75;
 					}
-					else if (contactTimer < 3.5)
+					else if (jumpPressTimer < 3.5)
 					{
 						grip -= dt;
 					}
 				}
-				else if (contactTimer > 0.07)
+				else if (jumpPressTimer > 0.07)
 				{
-					if (contactTimer <= 0.33)
+					if (jumpPressTimer <= 0.33)
 					{
 						grip += dt * 4.0;
 					}
-					else if (contactTimer < 1.0)
+					else if (jumpPressTimer < 1.0)
 					{
 						grip -= dt;
 					}
@@ -909,13 +909,13 @@ namespace Game
 			Vector3D direction = bodyVelocity;
 			double speed = direction.Normalize();
 			Vector3D angularVelocity = body.qa * body.QZ;
-			if (ContactTime > 0.0)
+			if (JumpPressure > 0.0)
 			{
-				contactTimer += dt;
+				jumpPressTimer += dt;
 			}
 			else
 			{
-				contactTimer = 0.0;
+				jumpPressTimer = 0.0;
 			}
 			if (hardLanding)
 			{
@@ -935,7 +935,7 @@ namespace Game
 			projectedForward = forward - Vector3D.Dot(forward, normal) * normal;
 			if (onGround)
 			{
-				if (contactTimer > 0.7 && contactTimer < 1.0)
+				if (jumpPressTimer > 0.7 && jumpPressTimer < 1.0)
 				{
 					body.A(normal * -1.0 * body.QY * 7.0);
 					IsSkidding = true;
@@ -953,13 +953,13 @@ namespace Game
 				// saved for replay.
 				double turnRate = (agility + random.NextDouble()) * 3.1415926535 / 180.0 * dt;
 				Vector3D turnTorque = body.Qz * body.QW * body.Qx * normal * turnRate;
-				double steerInput = ((OverrideFriction == 0.0) ? SidewaysFriction : OverrideFriction);
+				double steerInput = ((SteerDigitalInput == 0.0) ? SteerInput : SteerDigitalInput);
 				double steer = MathUtil.A(steerInput, -1.0, 1.0);
 				Vector3D steerTorque = turnTorque * steer;
 				body.qA += steerTorque * invDt;
 				Vector3D targetSpin = body.QW * Vector3D.UnitY * turnRate * steer * invDt;
 				Vector3D currentSpin = body.Qx * angularVelocity;
-				if (steer != 0.0 && OverrideFriction == 0.0)
+				if (steer != 0.0 && SteerDigitalInput == 0.0)
 				{
 					Vector3D halfSpin = body.Qw * targetSpin / 2.0;
 					// Computes the steer factor that would make the current spin reach half the
