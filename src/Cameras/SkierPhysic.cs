@@ -86,7 +86,7 @@ namespace Cameras {
 			}
 			this.GetData().SetSkierPhysics(this);
 			this.physics = new BoardPhysics(clock, weather, false);
-			this.physics.SetSurface(ghostData.Settings, this.GetData().SpeedFactor);
+			this.physics.SetSkiSettings(ghostData.Settings, this.GetData().SpeedFactor);
 			this.skierAnimator = new global::SkierAnimator(this, this.physics, base.WeatherType);
 			this.snapShotList = new List<snapShot>();
             // The configured interval is clamped to 1..1000 and divided by a 0.0333 frame step, so
@@ -508,7 +508,7 @@ namespace Cameras {
 		
 		public void ApplySettings(RaceKey settings) {
 			base.Race.SetSettings(settings);
-			this.physics.SetSurface(settings, this.GetData().SpeedFactor);
+			this.physics.SetSkiSettings(settings, this.GetData().SpeedFactor);
 		}
 		
 		public SkierStatus GetSnapShotStatus(int index) {
@@ -789,7 +789,7 @@ namespace Cameras {
                                     }
                                     if (this.GetData().IsAttemptReset())
                                     {
-                                        this.physics.SetSurface(this.GetData().Tuning, this.GetData().SpeedFactor);
+                                        this.physics.SetSkiSettings(this.GetData().Tuning, this.GetData().SpeedFactor);
                                     }
                                     if (this.GetData().IsStarted())
                                     {

@@ -40,7 +40,7 @@ namespace Game
 
 			private bool savedHardLanding;
 
-			private double savedSurfaceValue;
+			private double savedSpeedFactor;
 
 			private Vector3D savedGroundNormal;
 
@@ -64,7 +64,7 @@ namespace Game
 
 			private RigidBody savedBody;
 
-			private RaceKey savedSurfaceKey;
+			private RaceKey savedSkiSettings;
 
 			private Vector3D savedStoredVector;
 
@@ -75,7 +75,7 @@ namespace Game
 			/// <summary>
 			/// Restores every field that Step reads, so replaying from this snapshot gives the same
 			/// steps. The random state is copied into the board's existing generator rather than
-			/// shared. SetSurface is called last because it also rebuilds the friction table entry.
+			/// shared. SetSkiSettings is called last because it also rebuilds the friction table entry.
 			/// </summary>
 			public void readData(BoardPhysics board)
 			{
@@ -107,7 +107,7 @@ namespace Game
 				board.storedVector = savedStoredVector;
 				board.velocity = savedVelocity;
 				board.grip = savedGrip;
-				board.SetSurface(savedSurfaceKey, savedSurfaceValue);
+				board.SetSkiSettings(savedSkiSettings, savedSpeedFactor);
 			}
 
 			/// <summary>
@@ -145,8 +145,8 @@ namespace Game
 				savedStoredVector = board.storedVector;
 				savedVelocity = board.velocity;
 				savedGrip = board.grip;
-				savedSurfaceKey = new RaceKey(board.surfaceKey);
-				savedSurfaceValue = board.surfaceValue;
+				savedSkiSettings = new RaceKey(board.skiSettings);
+				savedSpeedFactor = board.speedFactor;
 			}
 		}
 
@@ -168,7 +168,7 @@ namespace Game
 		/// </summary>
 		private Vector3D gravity = new Vector3D(0.0, -5.41, 0.0);
 
-		private double surfaceValue;
+		private double speedFactor;
 
 		public double LastForwardSpeed;
 
@@ -262,7 +262,7 @@ namespace Game
 
 		private Matrix3 savedBodyRotation;
 
-		private RaceKey surfaceKey;
+		private RaceKey skiSettings;
 
 		private Vector3D storedVector;
 
@@ -529,11 +529,11 @@ namespace Game
 			random = new SeededRandom(seed);
 		}
 
-		public void SetSurface(RaceKey key, double value)
+		public void SetSkiSettings(RaceKey settings, double factor)
 		{
-			surfaceKey = new RaceKey(key);
-			surfaceValue = value;
-			frictionTable.Rebuild(surfaceKey, surfaceValue);
+			skiSettings = new RaceKey(settings);
+			speedFactor = factor;
+			frictionTable.Rebuild(skiSettings, speedFactor);
 		}
 
 		/// <summary>
