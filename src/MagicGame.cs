@@ -3,10 +3,6 @@ using System;
 
 public class MagicGame : MagicApplication
 {
-    public MagicGame()
-    {
-    }
-
     public override void StopApplication()
     {
         base.StopApplication();

@@ -142,7 +142,7 @@ namespace Nullables
 		public override bool Equals(object obj)
 		{
 			// Two empty values are equal, and an empty value never equals a wrapped default(T).
-			return !object.ReferenceEquals(null, obj) && !(obj.GetType() != typeof(NullableValue<T>)) && this.EqualsValue((NullableValue<T>)obj);
+			return !object.ReferenceEquals(null, obj) && obj.GetType() == typeof(NullableValue<T>) && this.EqualsValue((NullableValue<T>)obj);
 		}
 
 		public override int GetHashCode()

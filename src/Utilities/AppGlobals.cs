@@ -72,7 +72,7 @@ namespace Utilities
         private static XmlLocalSettingsDialogApp dialogSettings;
 
         /// <summary>
-        /// retrieve the seconds since the app was started (same as ControlNode.AppTime)
+        /// retrieve the seconds since the app was started (same as RootNode.AppTime)
         /// </summary>
         /// <returns></returns>
         public static float AppTimeSeconds()
@@ -81,7 +81,7 @@ namespace Utilities
         }
 
         /// <summary>
-        /// retrieve the seconds since the app was started and had focus (same as ControlNode.AppTimeFocused)
+        /// retrieve the seconds since the app was started and had focus (same as RootNode.AppTimeFocused)
         /// </summary>
         /// <returns></returns>
         public static float FocusedAppTimeSeconds()
