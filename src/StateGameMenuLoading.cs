@@ -19,13 +19,13 @@ public class StateGameMenuLoading : StateLoading
 
 	private struct LoadingHint {
 		public string HintKey;
-		public bool Seen;
+		public bool ModeSpecific;
 		public string Text;
-		public LoadingHint(KeyValuePair<string, string> entry, bool seen)
+		public LoadingHint(KeyValuePair<string, string> entry, bool modeSpecific)
 		{
 			this.HintKey = entry.Key;
 			this.Text = entry.Value;
-			this.Seen = seen;
+			this.ModeSpecific = modeSpecific;
 		}
 	}
 
@@ -195,9 +195,9 @@ public class StateGameMenuLoading : StateLoading
 			index = this.random.Next(0, this.hints.Count);
 		}
 		LoadingHint hint = this.hints[index];
-		// Only mode-specific hints (Seen flag true) are recorded as seen, so generic hints never
+		// Only mode-specific hints (ModeSpecific true) are recorded as seen, so generic hints never
 		// enter SeenLoadingHints.
-		if (hint.Seen && !this.UserConfig.SeenLoadingHints.Contains(hint.HintKey))
+		if (hint.ModeSpecific && !this.UserConfig.SeenLoadingHints.Contains(hint.HintKey))
 		{
 			this.UserConfig.SeenLoadingHints.Add(hint.HintKey);
 		}

@@ -315,7 +315,7 @@ public class StateMenuBar : State
         }
 
         // The hint store is built only once per state, on the first root update, and only while
-        // hints are enabled; ClearState sets it back to null so the next update rebuilds it.
+        // hints are enabled; OnExit sets it back to null so the next update rebuilds it.
         if (!this.hintsDisabled && this._uiHintDatastore == null)
         {
             this.UpdateUiHints();

@@ -303,10 +303,9 @@ public class XmlDictServerSync : IXmlSerializable
 			return;
 
 		this.EntriesSynced = serverDict;
-		string id = this.Id;
 
 		DictServerSyncUpdatedEvent arguments = new DictServerSyncUpdatedEvent();
-		arguments.Id = id;
+		arguments.Id = this.Id;
 		ControlNode.PostMessage(arguments, true);
 	}
 
@@ -316,10 +315,9 @@ public class XmlDictServerSync : IXmlSerializable
 			return;
 
 		this.EntriesSynced = serverSyncDict.GetMerged();
-		string id = this.Id;
 
 		DictServerSyncUpdatedEvent arguments = new DictServerSyncUpdatedEvent();
-		arguments.Id = id;
+		arguments.Id = this.Id;
 		ControlNode.PostMessage(arguments, true);
 	}
 
