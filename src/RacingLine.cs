@@ -24,11 +24,10 @@ public class RacingLine : MonoBehaviour
 		bool terrain = false;
 		bool doubleSided = true;
 		bool incremental = false;
-		DecalStripe decalStripe = new DecalStripe(stripeLength, size, this.LineWidth, lineWidth, maxSegmentLength, minSegmentLength, uvScale, continued, terrain, doubleSided, incremental, false, false);
-		decalStripe.afu = locked;
-		DecalStripe stripe = decalStripe;
+		DecalStripe stripe = new DecalStripe(stripeLength, size, this.LineWidth, lineWidth, maxSegmentLength, minSegmentLength, uvScale, continued, terrain, doubleSided, incremental, false, false);
+		stripe.Locked = locked;
 		this.stripes.Add(stripe);
-		this.decalMesh.A(stripe);
+		this.decalMesh.AddDecal(stripe);
 	}
 
 	public void OnDestroy()
@@ -43,9 +42,8 @@ public class RacingLine : MonoBehaviour
 		Vector3 end;
 		// This interpolates both anchors by alpha between the latest samples set through
 		// SetEndpoints.
-		Vector3D startPoint = this.startAnchor.A((double)alpha);
-		start = startPoint.ToVector3();
-		end = this.endAnchor.A((double)alpha).ToVector3();
+		start = this.startAnchor.A(alpha).ToVector3();
+		end = this.endAnchor.A(alpha).ToVector3();
 		this.ExtendLine(start, end);
 	}
 
@@ -57,9 +55,9 @@ public class RacingLine : MonoBehaviour
 			{
 				// The list is cleared either way, so locked stripes stay in the mesh but are no
 				// longer tracked here.
-				if (!stripe.afu || resetLocked)
+				if (!stripe.Locked || resetLocked)
 				{
-					this.decalMesh.a(stripe);
+					this.decalMesh.RemoveDecal(stripe);
 				}
 			}
 		}
@@ -70,10 +68,10 @@ public class RacingLine : MonoBehaviour
 	{
 		if (this.decalMesh == null)
 		{
-			DecalMesh[] array = UnityEngine.Object.FindObjectsOfType(typeof(DecalMesh)) as DecalMesh[];
-			if (array != null)
+			DecalMesh[] meshes = UnityEngine.Object.FindObjectsOfType(typeof(DecalMesh)) as DecalMesh[];
+			if (meshes != null)
 			{
-				foreach (DecalMesh mesh in array)
+				foreach (DecalMesh mesh in meshes)
 				{
 					// The shared mesh is found by its exact object name. If it is renamed, no line
 					// is drawn.
@@ -117,21 +115,21 @@ public class RacingLine : MonoBehaviour
 		{
 			this.AddStripe(false, false);
 		}
-		else if (this.stripes[this.stripes.Count - 1].A())
+		else if (this.stripes[this.stripes.Count - 1].IsFull())
 		{
-			this.AddStripe(this.stripes[this.stripes.Count - 1].afu, true);
+			this.AddStripe(this.stripes[this.stripes.Count - 1].Locked, true);
 			DecalBuilder previous = this.stripes[this.stripes.Count - 2];
 			DecalBuilder current = this.stripes[this.stripes.Count - 1];
-			current.A(previous, previous.afT - 2);
-			current.A(previous, previous.afT - 1);
+			current.AddVertexOf(previous, previous.VertexCount - 2);
+			current.AddVertexOf(previous, previous.VertexCount - 1);
 		}
 		DecalStripe last = this.stripes[this.stripes.Count - 1];
 		last.Update(start, end, default(Vector3?));
 		Color32 color = this.LineColor;
 		// Only the two newest vertices are coloured, so a colour change affects only new parts of
 		// the line.
-		last.A(last.afT - 2, color);
-		last.A(last.afT - 1, color);
+		last.SetVertexColor(last.VertexCount - 2, color);
+		last.SetVertexColor(last.VertexCount - 1, color);
 	}
 
 	public Color LineColor = new Color(1f, 0f, 0f, 0.5f);

@@ -52,8 +52,8 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	protected override void SwitchToState(State state) {
 		if (state is StateGameSki) {
 			// Before entering the ski editor it is handed a value from the race mode.
-			StateGameSki stateskifirst = State.FetchOrCreate<StateGameSki>();
-			stateskifirst.A(State.FetchOrCreate<ModeGameRace>().ai());
+			StateGameSki skiEditor = State.FetchOrCreate<StateGameSki>();
+			skiEditor.SetSki(State.FetchOrCreate<ModeGameRace>().GetSki());
 		}
 		base.SwitchToState(state);
 	}
@@ -106,7 +106,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		// If loading is still running, buttons are set up once the race mode reports InitScene.
 		if (stateLoading.IsAttached())
 		{
-			State.FetchOrCreate<ModeGameRace>().A("InitScene", () => SetupButtons());
+			State.FetchOrCreate<ModeGameRace>().AddSceneEventCallback("InitScene", () => SetupButtons());
 		}
 		else
 		{	
@@ -133,7 +133,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		{
 			if (state is StateGameAvatar)
 			{
-				State.FetchOrCreate<ModeGameRace>().al();
+				State.FetchOrCreate<ModeGameRace>().OnAvatarChanged();
 			}
 			else if (state is StateGameSki)
 			{
@@ -145,11 +145,11 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 					RaceKey skiDef = stateSki.EditedSki;
 					XmlDictionary<string> settings = State.FetchOrCreate<ProfileManager>().CurrentProfile.Settings;
 					bool HasOnlineSaved = settings.OnlineSaved.HasValue() && settings.OnlineSaved.GetValue();
-					// A ski that does not fit the current mode, track and weather gets skiDef.a()
+					// A ski that does not fit the current mode, track and weather gets skiDef.ResetSki()
 					// before it is applied.
-					if (modeGameRace != null && !skiDef.A(modeGameRace.CurrentGameMode, modeGameRace.CurrentTrackName, modeGameRace.CurrentWeather))
+					if (modeGameRace != null && !skiDef.Matches(modeGameRace.CurrentGameMode, modeGameRace.CurrentTrackName, modeGameRace.CurrentWeather))
 					{
-						skiDef.a();
+						skiDef.ResetSki();
 					}
 					// The online-saved flag only ever turns from true to false here, when the ski
 					// changed.
@@ -158,9 +158,9 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 						settings.OnlineSaved = !stateSki.HasSkiChanged;
 					}
 					if (modeGameRace != null) {
-						modeGameRace.A(skiDef);
+						modeGameRace.SetSki(skiDef);
 					}
-					skiDef.B();
+					skiDef.StoreInProfile();
 				}
 			}
 			return true;
@@ -205,7 +205,6 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	}
 	
 	protected virtual long getCredit3TC() {
-		StateGameRaceStartMenu stateRSM= this;
 		ModeGameRace modeRace = State.FetchOrCreate<ModeGameRace>();
 		long credit=0;
 		
@@ -240,12 +239,12 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 			
 			int play= AppGlobals.ParseInt(results[1], 0, 10);
 			
-			stateRSM.showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
+			showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
 		} else if( results.Length==2 && results[0].Equals("error")) {
 			// The error key picks the localized message.
-			stateRSM.showToast(  Localizer.Translate("getCredit3TC."+results[1]) );
+			showToast(  Localizer.Translate("getCredit3TC."+results[1]) );
 		} else {
-			stateRSM.showToast(  Localizer.Translate("getCredit3TC.invalid") );
+			showToast(  Localizer.Translate("getCredit3TC.invalid") );
 		}
 		
 		// Stored even when zero, so a failed check clears earlier credit.
@@ -277,15 +276,15 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		// Play mode is only re-entered when no loading is running.
 		if (!State.FetchOrCreate<StateLoading>().IsAttached())
 		{
-			State.FetchOrCreate<ModePlay>().ae();
+			State.FetchOrCreate<ModePlay>().GotoModeMenu();
 		}
 	}
 	#region Button events
 	
 	private void startRace() {
-		a(State.FetchOrCreate<StateGameRaceRacing>());
+		SwitchState(State.FetchOrCreate<StateGameRaceRacing>());
 		
-		AssetBundleManager.aG();
+		AssetBundleManager.ReleaseUnusedAssets();
 	}
 	
 	private void OnBackClicked(Magic.Gui.Unity.Controls.Button button) {

@@ -102,8 +102,8 @@ namespace Cameras {
 			this.airFrictions = airFrictions;
 			this.airFrictionIndex = -1;
 			this.finishSequence = new FinishSequence(this.Clock, this, this.physics);
-			this.finishSequence.ST = this.RaceContext.FinishCurves.A(ghostData.FirstLap.laneIdx);
-			this.finishSequence.St = this.RaceContext.EndPositions.A(ghostData.FirstLap.laneIdx);
+			this.finishSequence.FinishCurve = this.RaceContext.FinishCurves.GetCurve(ghostData.FirstLap.laneIdx);
+			this.finishSequence.EndZones = this.RaceContext.EndPositions.GetZones(ghostData.FirstLap.laneIdx);
 		}
 		
 		public Vector3D GetStatus() {
@@ -238,7 +238,7 @@ namespace Cameras {
 				base.RacingLine.SetCentre(linePosition, this.physics.GetRightAxis());
 			}
 			if (base.IsEnabled) {
-				this.skierAnimator.A(base.currentFrame);
+				this.skierAnimator.UpdateSpray(base.currentFrame);
 			}
 			base.Tick();
 			if (this.snapShotList == null || base.GetStatus() >= SkierStatus.STOPPED) {
@@ -571,17 +571,17 @@ namespace Cameras {
 					// The look-ahead grows linearly with speed, clamped between 1 and 5 units; at
 					// speed 10 the ratio is 0.5, giving a look-ahead of 3.
 					double speedRatio = speed / 20.0;
-					speedRatio = MathUtil.F(1.0, speedRatio);
-					speedRatio = MathUtil.e(0.0, speedRatio);
+					speedRatio = MathUtil.Min(1.0, speedRatio);
+					speedRatio = MathUtil.Max(0.0, speedRatio);
 					double lookAhead = 1.0 + 4.0 * speedRatio;
 					Vector3D rayEnd = this.physics.GetPosition() + direction * lookAhead;
 					rayEnd += lift;
 					// The trackColl layer is switched on only for this ray and switched off again
 					// right after, so it does not affect the physics step.
-					this.RaceContext.GetTrackPhysics().A("trackColl", true);
+					this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", true);
 					HitInfo hit;
 					bool hasHit = this.Clock.A(out hit, rayStart, rayEnd, true);
-					this.RaceContext.GetTrackPhysics().A("trackColl", false);
+					this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", false);
 					if (hasHit && hit.BcV.Bcj == 1) {
 						if (!this.IsStopped()) {
 							AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: obstacle", null);
@@ -656,7 +656,7 @@ namespace Cameras {
 		
 		private void FinishRace(bool isTimeBomb) {
 			this.HasCrashed = true;
-			this.finishSequence.Su = (this.GetData().FinishStatus == 1);
+			this.finishSequence.Won = (this.GetData().FinishStatus == 1);
 			this.crashOnFinish = isTimeBomb;
 			if (base.GetStatus() < SkierStatus.FINISHED) {
 				base.SetStatus(SkierStatus.FINISHED);
@@ -746,9 +746,9 @@ namespace Cameras {
                         this.physics.InitialGripOffset = this.GetData().GetScoreValue();
                         // The obstacle collision layer is enabled only for the duration of the
                         // physics step.
-                        this.RaceContext.GetTrackPhysics().A("obstacleColl", true);
+                        this.RaceContext.GetTrackPhysics().SetLayerEnabled("obstacleColl", true);
                         this.physics.Step();
-                        this.RaceContext.GetTrackPhysics().A("obstacleColl", false);
+                        this.RaceContext.GetTrackPhysics().SetLayerEnabled("obstacleColl", false);
                         if (base.currentFrame < 2)
                         {
                             AppGlobals.TraceCategory(LogCat.PHYSICS, "step = " + base.currentFrame + "pos = " + this.physics.GetPosition(), null);
@@ -757,9 +757,9 @@ namespace Cameras {
                         {
                             this.obstacleMap.BcM.a(this.physics.GetPosition(), this.physics.GetOrientation());
                             this.obstacleMap.g();
-                            this.RaceContext.GetTrackPhysics().A("trackColl", true);
+                            this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", true);
                             this.Clock.a(this.obstacleMap);
-                            this.RaceContext.GetTrackPhysics().A("trackColl", false);
+                            this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", false);
                         }
                         // Losing ground contact always counts as a crash.
                         if (!this.physics.HasGround)
@@ -888,7 +888,7 @@ namespace Cameras {
 		    }
 		    // The friction is rounded through thousandths, so the physics always gets the same
 		    // value at three decimal places.
-		    this.physics.GlobalAirFriction = MathUtil.j((double)(Friction * 1000.0)) / 1000.0;
+		    this.physics.GlobalAirFriction = MathUtil.Floor((double)(Friction * 1000.0)) / 1000.0;
 		    if (base.currentFrame <= 2)
 		    {
 		        AppGlobals.TraceCategory(LogCat.PHYSICS, string.Concat(new object[] { "sL = ", this.airFrictionIndex, " this.k() = ", this.TrackDistance(), " num = ", Friction, " Os = ", this.physics.GlobalAirFriction }), null);
@@ -952,7 +952,7 @@ namespace Cameras {
 			Vector3D direction;
 			// At lateral speed above 10 with noticeable velocity, the head trail faces the
 			// direction of travel instead of the board's axis.
-			if (MathUtil.e(this.physics.GetLateralSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
+			if (MathUtil.Abs(this.physics.GetLateralSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
 				direction = this.physics.GetVelocity();
 			} else {
 				direction = this.physics.GetForwardAxis();
@@ -1000,12 +1000,12 @@ namespace Cameras {
 				// the tracks a 4 value once.
 				if (this.physics.GetIsJumping() || this.Speed() < 10.0 || this.IsStopped()) {
 					if (this.physics.GetIsJumping() && !this.physics.GetWasJumping()) {
-						skierTracks.A(4f);
+						skierTracks.EndStripe(4f);
 					}
 					skierTracks.Paused = true;
 				} else {
 					if (paused) {
-						skierTracks.A(false, false);
+						skierTracks.StartStripe(false, false);
 					}
 					skierTracks.Paused = false;
 					float steer = (float)(this.physics.GetSteeringAngle() * 5.0);

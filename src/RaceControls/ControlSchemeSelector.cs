@@ -63,8 +63,8 @@ namespace RaceControls
             controls.Add(new TiltSteeringControl("TiltAuto", true));
             controls.Add(new TiltSteeringControl("TiltMan", false));
             controls.Add(new DigitalSteeringControl("Digital"));
-            controls.Add(new CG("PadAuto", true));
-            controls.Add(new CG("PadMan", false));
+            controls.Add(new PadSteeringControl("PadAuto", true));
+            controls.Add(new PadSteeringControl("PadMan", false));
         }
         
         public void LoadSettings()
@@ -84,9 +84,9 @@ namespace RaceControls
             for (int i = 0; i < controls.Count; i++)
             {
                 ControlScheme scheme = controls[i];
-                // B() runs on every scheme, not just the matching one.
-                scheme.B();
-                if (scheme.Ma == value)
+                // LoadSettings() runs on every scheme, not just the matching one.
+                scheme.LoadSettings();
+                if (scheme.ControlKey == value)
                 {
                     lastFrame = i;
                 }
@@ -104,44 +104,44 @@ namespace RaceControls
         /// </summary>
         public bool SaveSettings()
         {
-            StateGameMobileRaceControls stateGameMobileOptions = State.FetchOrCreate<StateGameMobileRaceControls>();
+            StateGameMobileRaceControls controlsState = State.FetchOrCreate<StateGameMobileRaceControls>();
             XmlDictionary<string> controls = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
-            bool flag = false;
+            bool changed = false;
             string value = string.Empty;
             if (controls.TryGetValue("CameraTilt", out value))
             {
                 // A missing key counts as a change, so the first save always reports true.
-                flag |= !value.Equals(stateGameMobileOptions.CamTilt.ToString());
+                changed |= !value.Equals(controlsState.CamTilt.ToString());
             }
             else
             {
-                flag = true;
+                changed = true;
             }
-            controls["CameraTilt"] = stateGameMobileOptions.CamTilt.ToString();
-            string value2 = string.Empty;
-            if (controls.TryGetValue("CurrentScheme", out value2))
+            controls["CameraTilt"] = controlsState.CamTilt.ToString();
+            string schemeName = string.Empty;
+            if (controls.TryGetValue("CurrentScheme", out schemeName))
             {
-                flag |= !value2.Equals(stateGameMobileOptions.CurrentSwipeUnit.schemeName);
+                changed |= !schemeName.Equals(controlsState.CurrentSwipeUnit.schemeName);
             }
             else
             {
-                flag = true;
+                changed = true;
             }
-            controls["CurrentScheme"] = stateGameMobileOptions.CurrentSwipeUnit.schemeName;
-            foreach (StateGameMobileRaceControls.SwipeUnit current in stateGameMobileOptions.SwipeUnits)
+            controls["CurrentScheme"] = controlsState.CurrentSwipeUnit.schemeName;
+            foreach (StateGameMobileRaceControls.SwipeUnit unit in controlsState.SwipeUnits)
             {
-                ControlScheme scheme = current.scheme;
-                // Each scheme's own b() result can mark the settings as changed even when tilt and
+                ControlScheme scheme = unit.scheme;
+                // Each scheme's own SaveSettings() result can mark the settings as changed even when tilt and
                 // scheme name are the same.
-                flag |= scheme.b();
+                changed |= scheme.SaveSettings();
             }
-            if (flag)
+            if (changed)
             {
                 // Reloads so the selector reflects the values it just wrote.
                 LoadSettings();
             }
             State.FetchOrCreate<ProfileManager>().save();
-            return flag;
+            return changed;
         }
         
         protected void readControlValues()
@@ -149,10 +149,10 @@ namespace RaceControls
             ResetInitialSent().Update();
             // Axis values are stored as ints in thousandths, so 0.25 becomes 250. Slot 3 is not
             // written here.
-            curControlValues[0] = (int)(ResetInitialSent().e() * 1000f);
-            curControlValues[1] = (int)(ResetInitialSent().d() * 1000f);
+            curControlValues[0] = (int)(ResetInitialSent().GetThrottle() * 1000f);
+            curControlValues[1] = (int)(ResetInitialSent().GetAnalogSteering() * 1000f);
             curControlValues[2] = (int)(ResetInitialSent().getJump() * 1000f);
-            curControlValues[4] = (int)(ResetInitialSent().E() * 1000f);
+            curControlValues[4] = (int)(ResetInitialSent().GetDigitalSteering() * 1000f);
         }
     }
 }
