@@ -570,12 +570,12 @@ public abstract class Hud : State
 		}
 		if (this.CurrentState == HudState.STARTING || this.CurrentState == HudState.PRE_CHECKPOINT)
 		{
-			string text = ModeGameRace.D(time);
+			string text = ModeGameRace.FormatRunningTime(time);
 			((MobileHud)this).showGhostTime(text, false, false);
 		}
 		else
 		{
-			string text = ModeGameRace.c(time);
+			string text = ModeGameRace.FormatTime(time);
 			((MobileHud)this).showGhostTime(text, true, false);
 		}
 	}
@@ -584,11 +584,11 @@ public abstract class Hud : State
 	{
 		if (CurrentState == HudState.CHECKPOINT || CurrentState == HudState.FINISHED || CurrentState == HudState.BEFORE_STARTING)
 		{
-			((MobileHud)this).showPlayerTime(ModeGameRace.c(time), true);
+			((MobileHud)this).showPlayerTime(ModeGameRace.FormatTime(time), true);
 		}
 		else
 		{
-			((MobileHud)this).showPlayerTime(ModeGameRace.D(time), false);
+			((MobileHud)this).showPlayerTime(ModeGameRace.FormatRunningTime(time), false);
 		}
 	}
 	
@@ -630,7 +630,7 @@ public abstract class Hud : State
 			// 12345.
 			float time = (float)camSkier.GetData().LastTime;
 			time = Mathf.Max(time, 0f);
-			((MobileHud)this).showPlayerTime(ModeGameRace.D((int)(time * 1000f)), false);
+			((MobileHud)this).showPlayerTime(ModeGameRace.FormatRunningTime((int)(time * 1000f)), false);
 		}
 	}
 	

@@ -125,7 +125,7 @@ public class StateGameRaceRacing : State
     public override void OnChildAttached(ControlNode node)
     {
         base.OnChildAttached(node);
-        this.E(false);
+        this.SetInputBlocked(false);
     }
 
     /// <summary>
@@ -138,8 +138,8 @@ public class StateGameRaceRacing : State
         global::Geometry.Gw.RaceResult result = BuildRaceResult();
         if (!raceMode.IsReplay)
         {
-            global::a.PlayStatistics statistics = global::h.StatisticsHolder.B() as global::a.PlayStatistics;
-            statistics.B().setStats(result);
+            global::a.PlayStatistics statistics = global::h.StatisticsHolder.GetStatistics() as global::a.PlayStatistics;
+            statistics.GetTotals().setStats(result);
             // When the ranking was shown, saving is left to the finished state; otherwise the
             // result is saved here.
             if (!isShowedRanking)
@@ -214,7 +214,7 @@ public class StateGameRaceRacing : State
 
         isFinishCameraAllowed = !(raceMode.RaceWorld.FinishCurves.GetCurve(0) == null);
 
-        this.E(false);
+        this.SetInputBlocked(false);
 
         // Set up game state
         this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRaceRacing"));
@@ -245,8 +245,8 @@ public class StateGameRaceRacing : State
 
         if (!raceMode.IsReplay)
         {
-            bool skipTrainingGhost;
-            XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(trackArenaName, weather, gameMode, out skipTrainingGhost);
+            bool noGhostFound;
+            XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(trackArenaName, weather, gameMode, out noGhostFound);
             if (trainingGhost != null)
             {
                 global::Appearance.RaceInfo.SkierData finalSkierData = new global::Appearance.RaceInfo.SkierData(trainingGhost.Data, -1, false);
@@ -295,11 +295,11 @@ public class StateGameRaceRacing : State
             }
         }
         raceMode.RaceWorld.SetCameraLocked(true);
-        this.raceMode.a(this.userConfig.ShowGhostLine);
+        this.raceMode.SetShowGhostLine(this.userConfig.ShowGhostLine);
         // Ghosts always show in a replay; in a live race only when the ghost or ghost line option
         // is set.
-        this.raceMode.E(!this.raceMode.IsReplay && !this.userConfig.ShowGhost && !this.userConfig.ShowGhostLine ? false : true);
-        this.raceMode.ak();
+        this.raceMode.SetShowGhosts(!this.raceMode.IsReplay && !this.userConfig.ShowGhost && !this.userConfig.ShowGhostLine ? false : true);
+        this.raceMode.CreateSkiers();
         this.playerGo = this.raceMode.RaceWorld.CameraObject;
         if (this.raceMode.IsReplay)
         {
@@ -347,9 +347,9 @@ public class StateGameRaceRacing : State
                 if (!string.IsNullOrEmpty(data) && State.FetchOrCreate<ModeGameRace>().credit3TC == 0L)
                 {
                     State.FetchOrCreate<ModeGameRace>().nextGhostLoad = global::Utilities.AppGlobals.RealtimeSinceStartup() + 60f;
-                    global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().ai();
-                    bool skipTrainingGhost;
-                    XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(raceKey.track, raceKey.weather, raceKey.gameMode, out skipTrainingGhost);
+                    global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().GetSki();
+                    bool noGhostFound;
+                    XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(raceKey.track, raceKey.weather, raceKey.gameMode, out noGhostFound);
                     int ghostTime = trainingGhost != null ? trainingGhost.Time : 0;
                     // Without a stored password no request is sent and countCheck becomes 9999, so
                     // no profile polling follows.
@@ -369,7 +369,7 @@ public class StateGameRaceRacing : State
                         data = data + userConfig.GhostAutoNick + ":";
                         data = data + userConfig.GhostAutoTime;
                         ghostDownload.data = data;
-                        ghostDownload.MyStateGhostDownloadCallback = loginResult;
+                        ghostDownload.MyStateGhostDownloadCallback = ghostDownloadResult;
                         this.PushState<MyStateGhostDownload>();
                         countCheck = 0;
                         return;
@@ -384,12 +384,12 @@ public class StateGameRaceRacing : State
     /// Stores the downloaded training ghost in the current profile.
     /// </summary>
     /// <param name="result">The server answer: time and ghost data separated by '|'.</param>
-    public void loginResult(string result)
+    public void ghostDownloadResult(string result)
     {
         if (!string.IsNullOrEmpty(result))
         {
             XmlGameOfflineProfile profile = (XmlGameOfflineProfile)State.FetchOrCreate<OfflineProfileManager>().CurrentProfile;
-            global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().ai();
+            global::Game.RaceKey raceKey = State.FetchOrCreate<ModeGameRace>().GetSki();
             // The answer is expected as "time|data"; one without a '|' or with a time that is not
             // a whole number is dropped.
             string[] parts = result.Split('|');
@@ -506,12 +506,12 @@ public class StateGameRaceRacing : State
         global::Cameras.SkierBase.SkierStatus result = ((global::Cameras.SkierBase)this.camSkier).GetStatus();
         // True only on the update where the status changed, so camera switches run once per
         // status.
-        bool flag = this.skierStatus != result;
+        bool statusChanged = this.skierStatus != result;
 
         switch (result)
         {
             case global::Cameras.SkierBase.SkierStatus.STARTING:
-                if (!flag)
+                if (!statusChanged)
                 {
                     break;
                 }
@@ -539,7 +539,7 @@ public class StateGameRaceRacing : State
                 // general.
                 if (isFinishCameraAllowed || (int)result >= 8)
                 {
-                    if (flag)
+                    if (statusChanged)
                     {
                         // Falls back to third person when the replay camera cannot be selected.
                         if (!this.raceMode.RaceWorld.TrySetCameraType(global::Cameras.CameraRig.CameraType.CAM_REPLAY))
@@ -661,7 +661,7 @@ public class StateGameRaceRacing : State
         // Marked before leaving so OnExit skips saving the game.
         isShowedRanking = true;
         State.FetchOrCreate<StateGameRaceFinished>().IsSingleGhostReplay = this.IsSingleGhostReplay;
-        this.a(State.FetchOrCreate<StateGameRaceFinished>());
+        this.SwitchState(State.FetchOrCreate<StateGameRaceFinished>());
     }
 
     /// <summary>
@@ -674,7 +674,7 @@ public class StateGameRaceRacing : State
             return;
 
         // Turned off before the pause state opens; OnControlAdded turns it on again.
-        this.E(true);
+        this.SetInputBlocked(true);
         this.PushState<StateGameRacePaused>();
     }
 
@@ -683,7 +683,7 @@ public class StateGameRaceRacing : State
     /// </summary>
     protected void OpenRestart()
     {
-        this.a(State.FetchOrCreate<StateGameRaceRestart>());
+        this.SwitchState(State.FetchOrCreate<StateGameRaceRestart>());
     }
 
     /// <summary>

@@ -52,8 +52,8 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	protected override void SwitchToState(State state) {
 		if (state is StateGameSki) {
 			// Before entering the ski editor it is handed a value from the race mode.
-			StateGameSki stateskifirst = State.FetchOrCreate<StateGameSki>();
-			stateskifirst.A(State.FetchOrCreate<ModeGameRace>().ai());
+			StateGameSki skiEditor = State.FetchOrCreate<StateGameSki>();
+			skiEditor.SetSki(State.FetchOrCreate<ModeGameRace>().GetSki());
 		}
 		base.SwitchToState(state);
 	}
@@ -106,7 +106,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		// If loading is still running, buttons are set up once the race mode reports InitScene.
 		if (stateLoading.IsAttached())
 		{
-			State.FetchOrCreate<ModeGameRace>().A("InitScene", () => SetupButtons());
+			State.FetchOrCreate<ModeGameRace>().AddSceneEventCallback("InitScene", () => SetupButtons());
 		}
 		else
 		{	
@@ -133,7 +133,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		{
 			if (state is StateGameAvatar)
 			{
-				State.FetchOrCreate<ModeGameRace>().al();
+				State.FetchOrCreate<ModeGameRace>().OnAvatarChanged();
 			}
 			else if (state is StateGameSki)
 			{
@@ -158,7 +158,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 						settings.OnlineSaved = !stateSki.HasSkiChanged;
 					}
 					if (modeGameRace != null) {
-						modeGameRace.A(skiDef);
+						modeGameRace.SetSki(skiDef);
 					}
 					skiDef.StoreInProfile();
 				}
@@ -205,7 +205,6 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	}
 	
 	protected virtual long getCredit3TC() {
-		StateGameRaceStartMenu stateRSM= this;
 		ModeGameRace modeRace = State.FetchOrCreate<ModeGameRace>();
 		long credit=0;
 		
@@ -240,12 +239,12 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 			
 			int play= AppGlobals.ParseInt(results[1], 0, 10);
 			
-			stateRSM.showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
+			showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
 		} else if( results.Length==2 && results[0].Equals("error")) {
 			// The error key picks the localized message.
-			stateRSM.showToast(  Localizer.Translate("getCredit3TC."+results[1]) );
+			showToast(  Localizer.Translate("getCredit3TC."+results[1]) );
 		} else {
-			stateRSM.showToast(  Localizer.Translate("getCredit3TC.invalid") );
+			showToast(  Localizer.Translate("getCredit3TC.invalid") );
 		}
 		
 		// Stored even when zero, so a failed check clears earlier credit.
@@ -277,15 +276,15 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		// Play mode is only re-entered when no loading is running.
 		if (!State.FetchOrCreate<StateLoading>().IsAttached())
 		{
-			State.FetchOrCreate<ModePlay>().ae();
+			State.FetchOrCreate<ModePlay>().GotoModeMenu();
 		}
 	}
 	#region Button events
 	
 	private void startRace() {
-		a(State.FetchOrCreate<StateGameRaceRacing>());
+		SwitchState(State.FetchOrCreate<StateGameRaceRacing>());
 		
-		AssetBundleManager.aG();
+		AssetBundleManager.ReleaseUnusedAssets();
 	}
 	
 	private void OnBackClicked(Magic.Gui.Unity.Controls.Button button) {

@@ -151,7 +151,7 @@ public class XmlDictServerSync : IXmlSerializable
 		// The codec is keyed by Nickname, so ReadXml reads the nickname before loading.
 		h.EntryCodec enc = new h.EntryCodec(Nickname, true);
 
-		string s = enc.A(serializedEntries);
+		string s = enc.Decode(serializedEntries);
 		
 		string[] parts = s.Split(';');
 		if (parts.Length == 2)
@@ -188,7 +188,7 @@ public class XmlDictServerSync : IXmlSerializable
 		builder.Append(";");
 		builder.Append(EntriesSynced.ToString());
 		h.EntryCodec enc = new h.EntryCodec(Nickname, true);
-		string s = enc.a(builder.ToString());
+		string s = enc.Encode(builder.ToString());
 		return s;
 	}
 	
@@ -303,10 +303,9 @@ public class XmlDictServerSync : IXmlSerializable
 			return;
 
 		this.EntriesSynced = serverDict;
-		string id = this.Id;
 
 		DictServerSyncUpdatedEvent arguments = new DictServerSyncUpdatedEvent();
-		arguments.Id = id;
+		arguments.Id = this.Id;
 		ControlNode.PostMessage(arguments, true);
 	}
 
@@ -316,10 +315,9 @@ public class XmlDictServerSync : IXmlSerializable
 			return;
 
 		this.EntriesSynced = serverSyncDict.GetMerged();
-		string id = this.Id;
 
 		DictServerSyncUpdatedEvent arguments = new DictServerSyncUpdatedEvent();
-		arguments.Id = id;
+		arguments.Id = this.Id;
 		ControlNode.PostMessage(arguments, true);
 	}
 

@@ -227,7 +227,7 @@ public class XmlDictionary<TValue> : IXmlSerializable
 			return s;
 		}
 		EntryCodec scrambler = new EntryCodec(Nickname, true);
-		return scrambler.A(s);
+		return scrambler.Decode(s);
 	}
 	
 	private string Scramble(string s)
@@ -237,7 +237,7 @@ public class XmlDictionary<TValue> : IXmlSerializable
 			return s;
 		}
 		EntryCodec scrambler = new EntryCodec(Nickname, true);
-		return scrambler.a(s);
+		return scrambler.Encode(s);
 	}
 
 	private bool containsDelimiters(string key)

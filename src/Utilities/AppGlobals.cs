@@ -66,13 +66,13 @@ namespace Utilities
         private static bool forceEnabled = false;
 
         [CanBeNull]
-        private static DeviceInfo config;
+        private static DeviceInfo deviceInfo;
 
         [CanBeNull]
         private static XmlLocalSettingsDialogApp dialogSettings;
 
         /// <summary>
-        /// retrieve the seconds since the app was started (same as ControlNode.AppTime)
+        /// retrieve the seconds since the app was started (same as RootNode.AppTime)
         /// </summary>
         /// <returns></returns>
         public static float AppTimeSeconds()
@@ -81,7 +81,7 @@ namespace Utilities
         }
 
         /// <summary>
-        /// retrieve the seconds since the app was started and had focus (same as ControlNode.AppTimeFocused)
+        /// retrieve the seconds since the app was started and had focus (same as RootNode.AppTimeFocused)
         /// </summary>
         /// <returns></returns>
         public static float FocusedAppTimeSeconds()
@@ -113,13 +113,9 @@ namespace Utilities
         /// <returns></returns>
         public static string DataDirectory()
         {
-            string path = null;
-            {
-                // The fallback is used only when persistentDataPath is null; an empty string is
-                // returned as it is.
-                path = Application.persistentDataPath ?? Application.temporaryCachePath;
-            }
-            return path;
+            // The fallback is used only when persistentDataPath is null; an empty string is
+            // returned as it is.
+            return Application.persistentDataPath ?? Application.temporaryCachePath;
         }
 
         /// <summary>
@@ -145,10 +141,10 @@ namespace Utilities
             return DialogSettings().GsGuiHide;
         }
 
-        public static DeviceInfo Config()
+        public static DeviceInfo GetDeviceInfo()
         {
             // Created lazily on first call and kept for the life of the process.
-            return config ?? (config = new DeviceInfo());
+            return deviceInfo ?? (deviceInfo = new DeviceInfo());
         }
 
         /// <summary>
@@ -442,7 +438,7 @@ namespace Utilities
                 // lose those characters, which were replaced during encoding.
                 var transform = new XorTransform(Encoding.ASCII.GetBytes("REPLACE_WITH_24_BYTE_KEY"));
 
-                byte[] decoded = transform.a(data, 0);
+                byte[] decoded = transform.Decrypt(data, 0);
 
                 return Encoding.UTF8.GetString(decoded);
             }
@@ -473,7 +469,7 @@ namespace Utilities
 
                 // ASCIIEncoding replaces characters outside 7-bit ASCII with '?', so those
                 // characters do not survive a round trip; EncodeUtf8Value keeps them.
-                return Convert.ToBase64String(transform.A(new ASCIIEncoding().GetBytes(text), 0));
+                return Convert.ToBase64String(transform.Encrypt(new ASCIIEncoding().GetBytes(text), 0));
             }
         }
 
@@ -494,7 +490,7 @@ namespace Utilities
             {
                 var transform = new XorTransform(Encoding.ASCII.GetBytes("REPLACE_WITH_24_BYTE_KEY"));
 
-                return Convert.ToBase64String(transform.A(System.Text.Encoding.UTF8.GetBytes(text), 0));
+                return Convert.ToBase64String(transform.Encrypt(System.Text.Encoding.UTF8.GetBytes(text), 0));
             }
         }
 
@@ -759,7 +755,7 @@ namespace Utilities
             // Must run before IsRuntimeFlagEnabled, SetRuntimeFlag or Settings are used; until
             // then they report an assert failure and return false or do nothing. On a failed load
             // it returns early, leaving SimulatedInvalidBundles and the flags untouched.
-            AppGlobals.dialogSettings = SettingsLoader.A<XmlLocalSettingsDialogApp>();
+            AppGlobals.dialogSettings = SettingsLoader.Load<XmlLocalSettingsDialogApp>();
 
             if (AppGlobals.dialogSettings == null)
             {
@@ -987,8 +983,8 @@ namespace Utilities
 
         public static void traceError(LogCat logcat, string text, Exception exception, UnityEngine.Object unityObject = null)
         {
-            string y = prepareTraceMessage(logcat, text, exception);
-            Debug.LogError(y, unityObject);
+            string message = prepareTraceMessage(logcat, text, exception);
+            Debug.LogError(message, unityObject);
         }
 
         public static void TraceMessage(string text, UnityEngine.Object unityObject = null)
@@ -1000,8 +996,8 @@ namespace Utilities
         {
             if (isTrace())
             {
-                string s = prepareTraceMessage(logCat, text, null);
-                Debug.Log(s, unityObject);
+                string message = prepareTraceMessage(logCat, text, null);
+                Debug.Log(message, unityObject);
             }
         }
 
@@ -1126,7 +1122,7 @@ namespace Utilities
             }
         }
 
-        public static string ReadTextFile2(string path)
+        public static string ReadTextFile(string path)
         {
             return AppGlobals.ReadTextFileLogged(path, true);
         }
@@ -1348,7 +1344,7 @@ namespace Utilities
             try
             {
                 // FileMode.Create truncates, so no old tail is left behind a shorter write, as in
-                // WriteFile2.
+                // WriteFile.
                 stream = File.Open(file.FullName, FileMode.Create, FileAccess.Write);
 
                 stream.Write(data, 0, data.Length);
@@ -1366,7 +1362,7 @@ namespace Utilities
         /// Failures, including a null path or null data, are logged and swallowed, so the caller
         /// never sees an exception.
         /// </summary>
-        public static void WriteFile2(string path, byte[] data)
+        public static void WriteFile(string path, byte[] data)
         {
             try
             {
@@ -1439,21 +1435,21 @@ namespace Utilities
         /// </summary>
         private static string prepareTraceMessage(LogCat logCat, string text, Exception exception)
         {
-            var ex = new StringBuilder();
-            ex.Append(AppGlobals.RealtimeSinceStartup().ToString("000.000"));
-            ex.Append("|");
-            ex.Append(logCat.ToString());
-            ex.Append("|");
-            ex.Append(text);
-            ex.AppendLine();
+            var builder = new StringBuilder();
+            builder.Append(AppGlobals.RealtimeSinceStartup().ToString("000.000"));
+            builder.Append("|");
+            builder.Append(logCat.ToString());
+            builder.Append("|");
+            builder.Append(text);
+            builder.AppendLine();
 
             if (exception != null)
             {
-                ex.AppendLine(exception.Message);
-                ex.AppendLine(exception.StackTrace);
+                builder.AppendLine(exception.Message);
+                builder.AppendLine(exception.StackTrace);
             }
 
-            return ex.ToString();
+            return builder.ToString();
         }
 
         private static IEnumerable<string> CollectFiles(string directory, bool topDirectoryOnly)
