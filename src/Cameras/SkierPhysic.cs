@@ -86,7 +86,7 @@ namespace Cameras {
 			}
 			this.GetData().SetSkierPhysics(this);
 			this.physics = new BoardPhysics(clock, weather, false);
-			this.physics.SetSurface(ghostData.Settings, this.GetData().SpeedFactor);
+			this.physics.SetSkiSettings(ghostData.Settings, this.GetData().SpeedFactor);
 			this.skierAnimator = new global::SkierAnimator(this, this.physics, base.WeatherType);
 			this.snapShotList = new List<snapShot>();
             // The configured interval is clamped to 1..1000 and divided by a 0.0333 frame step, so
@@ -127,11 +127,11 @@ namespace Cameras {
 		}
 		
 		public double GetClockValue() {
-			return this.physics.GetPreviousBeamDistance();
+			return this.physics.GetPreviousJumpDistance();
 		}
 		
 		public double ApplyQuality() {
-			return this.physics.GetBeamDistance();
+			return this.physics.GetJumpDistance();
 		}
 		
 		public double Hide() {
@@ -224,16 +224,16 @@ namespace Cameras {
 			this.UpdateAnchors(false);
 			base.Motion.DesiredHeading = (float)this.physics.GetSteeringAngle();
 			base.Motion.IsPushing = this.physics.GetIsJumping();
-			base.Motion.TurnInput = (float)this.physics.SidewaysFriction;
-			base.Motion.TargetSteer = (float)this.physics.OverrideFriction;
+			base.Motion.TurnInput = (float)this.physics.SteerInput;
+			base.Motion.TargetSteer = (float)this.physics.SteerDigitalInput;
 			base.Motion.TargetLean = (float)this.physics.GripLevel;
 			if (base.ShadowCaster != null) {
-				Vector3D shadowPosition = this.physics.GetBeamTarget();
+				Vector3D shadowPosition = this.physics.GetGroundPoint();
 				shadowPosition.Y += 0.15;
-				base.ShadowCaster.SetSamples(shadowPosition, this.physics.GetGroundNormal(), (float)this.physics.GetFrictionMultiplier());
+				base.ShadowCaster.SetSamples(shadowPosition, this.physics.GetGroundNormal(), (float)this.physics.GetGroundDistance());
 			}
 			if (base.RacingLine != null) {
-				Vector3D linePosition = this.physics.GetBeamTarget();
+				Vector3D linePosition = this.physics.GetGroundPoint();
 				linePosition.Y += 0.125;
 				base.RacingLine.SetCentre(linePosition, this.physics.GetRightAxis());
 			}
@@ -310,12 +310,12 @@ namespace Cameras {
 				if (base.ShadowCaster) {
 					// Each trail is set twice at the restored pose so it has no segment joining it
 					// to the pre-rewind position.
-					base.ShadowCaster.SetSamples(this.physics.GetBeamTarget(), this.physics.GetGroundNormal(), 0f);
-					base.ShadowCaster.SetSamples(this.physics.GetBeamTarget(), this.physics.GetGroundNormal(), 0f);
+					base.ShadowCaster.SetSamples(this.physics.GetGroundPoint(), this.physics.GetGroundNormal(), 0f);
+					base.ShadowCaster.SetSamples(this.physics.GetGroundPoint(), this.physics.GetGroundNormal(), 0f);
 				}
 				if (base.RacingLine) {
-					base.RacingLine.SetCentre(this.physics.GetBeamTarget(), this.physics.GetRightAxis());
-					base.RacingLine.SetCentre(this.physics.GetBeamTarget(), this.physics.GetRightAxis());
+					base.RacingLine.SetCentre(this.physics.GetGroundPoint(), this.physics.GetRightAxis());
+					base.RacingLine.SetCentre(this.physics.GetGroundPoint(), this.physics.GetRightAxis());
 					base.RacingLine.AddStripe(false, false);
 				}
 			}
@@ -508,7 +508,7 @@ namespace Cameras {
 		
 		public void ApplySettings(RaceKey settings) {
 			base.Race.SetSettings(settings);
-			this.physics.SetSurface(settings, this.GetData().SpeedFactor);
+			this.physics.SetSkiSettings(settings, this.GetData().SpeedFactor);
 		}
 		
 		public SkierStatus GetSnapShotStatus(int index) {
@@ -789,7 +789,7 @@ namespace Cameras {
                                     }
                                     if (this.GetData().IsAttemptReset())
                                     {
-                                        this.physics.SetSurface(this.GetData().Tuning, this.GetData().SpeedFactor);
+                                        this.physics.SetSkiSettings(this.GetData().Tuning, this.GetData().SpeedFactor);
                                     }
                                     if (this.GetData().IsStarted())
                                     {
@@ -800,7 +800,7 @@ namespace Cameras {
                                         // is.
                                         if (this.GetData().InitialDirection.SqrMagnitude() > this.physics.GetVelocity().SqrMagnitude())
                                         {
-                                            direction = this.physics.GetProjectedPoint();
+                                            direction = this.physics.GetProjectedForward();
                                             direction.Normalize();
                                             direction = direction * this.GetData().InitialDirection.Magnitude();
                                         }
@@ -830,7 +830,7 @@ namespace Cameras {
 			if (!this.physics.GetIsJumping() && this.physics.GetWasJumping()) {
 				// Jump distance and speed are stored as integers in thousandths; 12.3456 becomes
 				// 12345.
-				int jumpDistance = (int)(this.physics.GetBeamDistance() * 1000.0);
+				int jumpDistance = (int)(this.physics.GetJumpDistance() * 1000.0);
 				if (jumpDistance > this.Race.FirstLap.maxJumpDistance)
 					this.Race.FirstLap.maxJumpDistance = jumpDistance;
 			}
@@ -906,9 +906,9 @@ namespace Cameras {
         private void ApplyInput()
         {
             this.physics.ThrottleInput = base.BrakeInput;
-            this.physics.SidewaysFriction = base.SteerInput;
-            this.physics.OverrideFriction = base.SteerDigitalInput;
-            this.physics.ContactTime = base.JumpPressure;
+            this.physics.SteerInput = base.SteerInput;
+            this.physics.SteerDigitalInput = base.SteerDigitalInput;
+            this.physics.JumpPressure = base.JumpPressure;
             if (this.extraTrace)
             {
                 // Inputs are logged as raw double bits so replays can be compared bit for bit.
@@ -920,8 +920,8 @@ namespace Cameras {
             bool doAccel = (this.CurrentTime() > 1.0) && ((this.CurrentTime() <= 3.0) && !this.IsStopped());
             if (this.CurrentTime() <= 3.0)
             {
-                this.physics.SidewaysFriction = 0.0;
-                this.physics.OverrideFriction = 0.0;
+                this.physics.SteerInput = 0.0;
+                this.physics.SteerDigitalInput = 0.0;
             }
             if (noAccel)
             {
@@ -940,7 +940,7 @@ namespace Cameras {
                 AppGlobals.TraceMessage(string.Format("mPhysicsManager.Time={0,16:X}", BitConverter.DoubleToInt64Bits(this.CurrentTime())), null);
                 AppGlobals.TraceMessage(string.Concat(new object[] { "noAccel=", noAccel, " doAccel=", doAccel }), null);
                 AppGlobals.TraceMessage(string.Format("mTimeoutMissedFlag={0,16:X}", BitConverter.DoubleToInt64Bits(this.timeoutTimer)), null);
-                AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(this.physics.ThrottleInput), BitConverter.DoubleToInt64Bits(this.physics.SidewaysFriction)), null);
+                AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(this.physics.ThrottleInput), BitConverter.DoubleToInt64Bits(this.physics.SteerInput)), null);
             }
             if (base.UnusedInput == 1.0)
             {

@@ -20,9 +20,9 @@ namespace Game
 
 			public bool SavedWasJumping;
 
-			public double SavedPreviousBeamDistance;
+			public double SavedPreviousJumpDistance;
 
-			public double SavedBeamDistance;
+			public double SavedJumpDistance;
 
 			public bool SavedIsSkidding;
 
@@ -40,13 +40,13 @@ namespace Game
 
 			private bool savedHardLanding;
 
-			private double savedSurfaceValue;
+			private double savedSpeedFactor;
 
 			private Vector3D savedGroundNormal;
 
 			private Vector3D savedGroundPoint;
 
-			private double savedContactTimer;
+			private double savedJumpPressTimer;
 
 			private Vector3D savedJumpStart;
 
@@ -64,7 +64,7 @@ namespace Game
 
 			private RigidBody savedBody;
 
-			private RaceKey savedSurfaceKey;
+			private RaceKey savedSkiSettings;
 
 			private Vector3D savedStoredVector;
 
@@ -75,7 +75,7 @@ namespace Game
 			/// <summary>
 			/// Restores every field that Step reads, so replaying from this snapshot gives the same
 			/// steps. The random state is copied into the board's existing generator rather than
-			/// shared. SetSurface is called last because it also rebuilds the friction table entry.
+			/// shared. SetSkiSettings is called last because it also rebuilds the friction table entry.
 			/// </summary>
 			public void readData(BoardPhysics board)
 			{
@@ -83,8 +83,8 @@ namespace Game
 				board.HasGround = SavedHasGround;
 				board.SetIsJumping(SavedIsJumping);
 				board.SetWasJumping(SavedWasJumping);
-				board.SetPreviousBeamDistance(SavedPreviousBeamDistance);
-				board.SetBeamDistance(SavedBeamDistance);
+				board.SetPreviousJumpDistance(SavedPreviousJumpDistance);
+				board.SetJumpDistance(SavedJumpDistance);
 				board.IsSkidding = SavedIsSkidding;
 				board.SlideSpeed = SavedSlideSpeed;
 				board.SetForwardSpeed(SavedForwardSpeed);
@@ -95,7 +95,7 @@ namespace Game
 				board.hardLanding = savedHardLanding;
 				board.groundNormal = savedGroundNormal;
 				board.groundPoint = savedGroundPoint;
-				board.contactTimer = savedContactTimer;
+				board.jumpPressTimer = savedJumpPressTimer;
 				board.jumpStart = savedJumpStart;
 				board.missedGroundCount = savedMissedGroundCount;
 				board.position = savedPosition;
@@ -107,7 +107,7 @@ namespace Game
 				board.storedVector = savedStoredVector;
 				board.velocity = savedVelocity;
 				board.grip = savedGrip;
-				board.SetSurface(savedSurfaceKey, savedSurfaceValue);
+				board.SetSkiSettings(savedSkiSettings, savedSpeedFactor);
 			}
 
 			/// <summary>
@@ -120,8 +120,8 @@ namespace Game
 				SavedHasGround = board.HasGround;
 				SavedIsJumping = board.GetIsJumping();
 				SavedWasJumping = board.GetWasJumping();
-				SavedPreviousBeamDistance = board.GetPreviousBeamDistance();
-				SavedBeamDistance = board.GetBeamDistance();
+				SavedPreviousJumpDistance = board.GetPreviousJumpDistance();
+				SavedJumpDistance = board.GetJumpDistance();
 				SavedIsSkidding = board.IsSkidding;
 				SavedSlideSpeed = board.SlideSpeed;
 				SavedForwardSpeed = board.GetForwardSpeed();
@@ -132,7 +132,7 @@ namespace Game
 				savedHardLanding = board.hardLanding;
 				savedGroundNormal = board.groundNormal;
 				savedGroundPoint = board.groundPoint;
-				savedContactTimer = board.contactTimer;
+				savedJumpPressTimer = board.jumpPressTimer;
 				savedJumpStart = board.jumpStart;
 				savedMissedGroundCount = board.missedGroundCount;
 				savedPosition = board.position;
@@ -145,8 +145,8 @@ namespace Game
 				savedStoredVector = board.storedVector;
 				savedVelocity = board.velocity;
 				savedGrip = board.grip;
-				savedSurfaceKey = new RaceKey(board.surfaceKey);
-				savedSurfaceValue = board.surfaceValue;
+				savedSkiSettings = new RaceKey(board.skiSettings);
+				savedSpeedFactor = board.speedFactor;
 			}
 		}
 
@@ -168,7 +168,7 @@ namespace Game
 		/// </summary>
 		private Vector3D gravity = new Vector3D(0.0, -5.41, 0.0);
 
-		private double surfaceValue;
+		private double speedFactor;
 
 		public double LastForwardSpeed;
 
@@ -182,11 +182,11 @@ namespace Game
 
 		public bool HasGround;
 
-		public double ContactTime;
+		public double JumpPressure;
 
-		public double SidewaysFriction;
+		public double SteerInput;
 
-		public double OverrideFriction;
+		public double SteerDigitalInput;
 
 		public double ThrottleInput;
 
@@ -214,7 +214,7 @@ namespace Game
 
 		private double jumpAirFriction;
 
-		private double contactTimer;
+		private double jumpPressTimer;
 
 		private bool hardLanding;
 
@@ -262,7 +262,7 @@ namespace Game
 
 		private Matrix3 savedBodyRotation;
 
-		private RaceKey surfaceKey;
+		private RaceKey skiSettings;
 
 		private Vector3D storedVector;
 
@@ -276,15 +276,15 @@ namespace Game
 
 		private double grip = 0.5;
 
-		private double frictionMultiplier;
+		private double groundDistance;
 
 		private bool wasJumping;
 
 		private bool isJumping;
 
-		private double previousBeamDistance;
+		private double previousJumpDistance;
 
-		private double beamDistance;
+		private double jumpDistance;
 
 		private double forwardSpeed;
 
@@ -323,17 +323,17 @@ namespace Game
 			return body.Qz.A(0);
 		}
 
-		public double GetFrictionMultiplier()
+		public double GetGroundDistance()
 		{
-			return frictionMultiplier;
+			return groundDistance;
 		}
 
-		protected void SetFrictionMultiplier(double value)
+		protected void SetGroundDistance(double value)
 		{
-			frictionMultiplier = value;
+			groundDistance = value;
 		}
 
-		public Vector3D GetProjectedPoint()
+		public Vector3D GetProjectedForward()
 		{
 			return projectedForward;
 		}
@@ -348,7 +348,7 @@ namespace Game
 			return groundNormal;
 		}
 
-		public Vector3D GetBeamTarget()
+		public Vector3D GetGroundPoint()
 		{
 			return groundPoint;
 		}
@@ -373,24 +373,24 @@ namespace Game
 			wasJumping = value;
 		}
 
-		public double GetPreviousBeamDistance()
+		public double GetPreviousJumpDistance()
 		{
-			return previousBeamDistance;
+			return previousJumpDistance;
 		}
 
-		protected void SetPreviousBeamDistance(double value)
+		protected void SetPreviousJumpDistance(double value)
 		{
-			previousBeamDistance = value;
+			previousJumpDistance = value;
 		}
 
-		public double GetBeamDistance()
+		public double GetJumpDistance()
 		{
-			return beamDistance;
+			return jumpDistance;
 		}
 
-		protected void SetBeamDistance(double value)
+		protected void SetJumpDistance(double value)
 		{
-			beamDistance = value;
+			jumpDistance = value;
 		}
 
 		public double GetForwardSpeed()
@@ -512,7 +512,7 @@ namespace Game
 				previousPosition = position;
 				groundPoint = hit.Bcw;
 				groundNormal = hit.Bcv;
-				SetFrictionMultiplier(0.0);
+				SetGroundDistance(0.0);
 				flatForward = body.Qz.A(2);
 				flatForward.Y = 0.0;
 				missedGroundCount = 0;
@@ -529,11 +529,11 @@ namespace Game
 			random = new SeededRandom(seed);
 		}
 
-		public void SetSurface(RaceKey key, double value)
+		public void SetSkiSettings(RaceKey settings, double factor)
 		{
-			surfaceKey = new RaceKey(key);
-			surfaceValue = value;
-			frictionTable.Rebuild(surfaceKey, surfaceValue);
+			skiSettings = new RaceKey(settings);
+			speedFactor = factor;
+			frictionTable.Rebuild(skiSettings, speedFactor);
 		}
 
 		/// <summary>
@@ -630,9 +630,9 @@ namespace Game
 				missedGroundCount = 0;
 				groundPoint = groundHit.Bcw;
 				groundNormal = groundHit.Bcv;
-				// Assuming Bcu lies in [0, 1], this maps it linearly onto [-100, 100]. For
-				// example, 0.5 gives 0.
-				SetFrictionMultiplier(groundHit.Bcu * 200.0 - 100.0);
+				// The hit's fraction along the 200 long probe gives the body's height above the
+				// ground, -100 to 100. For example, 0.5 gives 0.
+				SetGroundDistance(groundHit.Bcu * 200.0 - 100.0);
 			}
 			hasContactPoints = false;
 			groundOffset = (groundPoint - body.Qy).Y;
@@ -825,32 +825,32 @@ namespace Game
 					grip = 0.5;
 				}
 			}
-			// Timed grip boosts or drops after contact starts. Gaps in the ranges, such as above
+			// Timed grip boosts or drops after the jump press starts. Gaps in the ranges, such as above
 			// 3.5 s, leave grip untouched here.
-			if (contactTimer > 0.0)
+			if (jumpPressTimer > 0.0)
 			{
 				if (ThrottleInput < 0.9)
 				{
-					if (contactTimer <= 0.33)
+					if (jumpPressTimer <= 0.33)
 					{
 						grip += dt * 3.0;
 					}
-					else if (contactTimer <= 3.0)
+					else if (jumpPressTimer <= 3.0)
 					{
 						grip += dt * 1.75;
 					}
-					else if (contactTimer < 3.5)
+					else if (jumpPressTimer < 3.5)
 					{
 						grip -= dt;
 					}
 				}
-				else if (contactTimer > 0.07)
+				else if (jumpPressTimer > 0.07)
 				{
-					if (contactTimer <= 0.33)
+					if (jumpPressTimer <= 0.33)
 					{
 						grip += dt * 4.0;
 					}
-					else if (contactTimer < 1.0)
+					else if (jumpPressTimer < 1.0)
 					{
 						grip -= dt;
 					}
@@ -866,7 +866,7 @@ namespace Game
 			// Previous-step values are copied first, so callers can detect takeoff and landing
 			// edges.
 			SetWasJumping(GetIsJumping());
-			SetPreviousBeamDistance(GetBeamDistance());
+			SetPreviousJumpDistance(GetJumpDistance());
 			if (!GetIsJumping())
 			{
 				// Takeoff is when the body rises more than jumpHeightThreshold (0.5) above the
@@ -875,20 +875,20 @@ namespace Game
 				{
 					SetIsJumping(true);
 					jumpStart = body.Qy;
-					SetBeamDistance(0.0);
+					SetJumpDistance(0.0);
 				}
 			}
 			else if (!hasContactPoints)
 			{
-				SetBeamDistance((jumpStart - body.Qy).Magnitude());
+				SetJumpDistance((jumpStart - body.Qy).Magnitude());
 			}
 			else
 			{
 				SetIsJumping(false);
-				SetBeamDistance((jumpStart - body.Qy).Magnitude());
+				SetJumpDistance((jumpStart - body.Qy).Magnitude());
 				// A flight longer than 30 units flags a hard landing. The next ApplyDriveForces
 				// turns that into 0.3 s of downward push.
-				if (GetBeamDistance() > 30.0)
+				if (GetJumpDistance() > 30.0)
 				{
 					hardLanding = true;
 				}
@@ -909,13 +909,13 @@ namespace Game
 			Vector3D direction = bodyVelocity;
 			double speed = direction.Normalize();
 			Vector3D angularVelocity = body.qa * body.QZ;
-			if (ContactTime > 0.0)
+			if (JumpPressure > 0.0)
 			{
-				contactTimer += dt;
+				jumpPressTimer += dt;
 			}
 			else
 			{
-				contactTimer = 0.0;
+				jumpPressTimer = 0.0;
 			}
 			if (hardLanding)
 			{
@@ -935,7 +935,7 @@ namespace Game
 			projectedForward = forward - Vector3D.Dot(forward, normal) * normal;
 			if (onGround)
 			{
-				if (contactTimer > 0.7 && contactTimer < 1.0)
+				if (jumpPressTimer > 0.7 && jumpPressTimer < 1.0)
 				{
 					body.A(normal * -1.0 * body.QY * 7.0);
 					IsSkidding = true;
@@ -953,13 +953,13 @@ namespace Game
 				// saved for replay.
 				double turnRate = (agility + random.NextDouble()) * 3.1415926535 / 180.0 * dt;
 				Vector3D turnTorque = body.Qz * body.QW * body.Qx * normal * turnRate;
-				double steerInput = ((OverrideFriction == 0.0) ? SidewaysFriction : OverrideFriction);
+				double steerInput = ((SteerDigitalInput == 0.0) ? SteerInput : SteerDigitalInput);
 				double steer = MathUtil.Clamp(steerInput, -1.0, 1.0);
 				Vector3D steerTorque = turnTorque * steer;
 				body.qA += steerTorque * invDt;
 				Vector3D targetSpin = body.QW * Vector3D.UnitY * turnRate * steer * invDt;
 				Vector3D currentSpin = body.Qx * angularVelocity;
-				if (steer != 0.0 && OverrideFriction == 0.0)
+				if (steer != 0.0 && SteerDigitalInput == 0.0)
 				{
 					Vector3D halfSpin = body.Qw * targetSpin / 2.0;
 					// Computes the steer factor that would make the current spin reach half the
