@@ -116,7 +116,7 @@ public class DSplineController : SplineControllerBase
             Geometry.Frame3D rotation = new Geometry.Frame3D(ControlledObject.transform.rotation);
             SplineInterp.GetPose(splineParam, ref localPosition, ref rotation);
             ControlledObject.transform.position = localPosition.ToVector3();
-            ControlledObject.transform.rotation = rotation.A();
+            ControlledObject.transform.rotation = rotation.ToQuaternion();
         }
     }
 

@@ -95,7 +95,7 @@ public class DSplineInterpolator : MonoBehaviour
         if (this.rotations)
         {
             int next = System.Math.Min(i + 1, this.nodes.Count - 1);
-            rotation = new Frame3D(Quaternion.Slerp(this.nodes[i].Rotation.A(), this.nodes[next].Rotation.A(), (float)u));
+            rotation = new Frame3D(Quaternion.Slerp(this.nodes[i].Rotation.ToQuaternion(), this.nodes[next].Rotation.ToQuaternion(), (float)u));
         }
     }
 

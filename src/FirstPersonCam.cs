@@ -20,12 +20,12 @@ public class FirstPersonCam : TargetCameraBase
 		{
 			return;
 		}
-		Vector3D position = CameraPath.b();
+		Vector3D position = CameraPath.GetPosition();
 		if (IsJitterActive && !IsFirstPersonFlying)
 		{
 			step++;
 			position.Y += JitterAmount * playerPosition * ((step & 1) == 0 ? 1.0 : -1.0);
 		}
-		PathCursor.A(position, CameraPath.C());
+		PathCursor.AddSample(position, CameraPath.GetOrientation());
 	}
 }

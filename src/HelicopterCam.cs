@@ -15,8 +15,8 @@ public class HelicopterCam : TargetCameraBase
 		{
 			return;
 		}
-		Vector3 target = CameraPath.b().ToVector3();
+		Vector3 target = CameraPath.GetPosition().ToVector3();
 		Vector3 position = target - Vector3.forward * Distance + Vector3.up * Height;
-		PathCursor.A(new Vector3D(position), new Frame3D(Quaternion.LookRotation(target - position)));
+		PathCursor.AddSample(new Vector3D(position), new Frame3D(Quaternion.LookRotation(target - position)));
 	}
 }

@@ -497,7 +497,7 @@ public abstract class Hud : State
 		{
 			// Race time in seconds is clamped at 0, and checkpoint times are stored in
 			// milliseconds.
-			float raceTime = (float)raceMode.RaceWorld.GetRaceClock().C();
+			float raceTime = (float)raceMode.RaceWorld.GetRaceClock().SimulatedTime();
 			raceTime = Mathf.Max(raceTime, 0f);
             float checkpointTime = camSkier.Race.FirstLap.checkPointList[checkpoint] * 0.001f;
 			// Within 3 s of the checkpoint, only the remaining part is shown. For example, 1.2 s
@@ -659,7 +659,7 @@ public abstract class Hud : State
 		}
 		else
 		{
-			jumpDistance = (int)camSkier.ApplyQuality();
+			jumpDistance = (int)camSkier.GetJumpDistance();
 			((MobileHud)this).showJump(jumpDistance + " m");
 		}
 	}

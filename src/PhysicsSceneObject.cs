@@ -13,16 +13,16 @@ public class PhysicsSceneObject : MonoBehaviour
 
 	public PhysicsObjectData PhysicsObjectInfo;
 
-	private Jm physicsBody;
+	private PhysicsBody physicsBody;
 
 	private static double sampleTime;
 
-	private Jm GetPhysicsBody()
+	private PhysicsBody GetPhysicsBody()
 	{
 		return this.physicsBody;
 	}
 
-	public void SetPhysicsBody(Jm body)
+	public void SetPhysicsBody(PhysicsBody body)
 	{
 		this.physicsBody = body;
 	}
@@ -80,8 +80,8 @@ public class PhysicsSceneObject : MonoBehaviour
 		{
 			return;
 		}
-		Anchor rigidBodyTransform = this.GetPhysicsBody().BcM;
-		Quaternion rotation = rigidBodyTransform.a(PhysicsSceneObject.GetSampleTime()).A();
+		Anchor rigidBodyTransform = this.GetPhysicsBody().Pose;
+		Quaternion rotation = rigidBodyTransform.GetInterpolatedOrientation(PhysicsSceneObject.GetSampleTime()).ToQuaternion();
 		Vector3 offset = Vector3.zero;
 		if (this.PhysicsObjectInfo != null)
 		{
@@ -91,7 +91,7 @@ public class PhysicsSceneObject : MonoBehaviour
 			offset = rotation * this.PhysicsObjectInfo.BcR.ToVector3();
 		}
 		this.cachedTransform.rotation = rotation;
-		this.cachedTransform.position = rigidBodyTransform.A(PhysicsSceneObject.GetSampleTime()).ToVector3() - offset;
+		this.cachedTransform.position = rigidBodyTransform.GetInterpolatedPosition(PhysicsSceneObject.GetSampleTime()).ToVector3() - offset;
 	}
 
 	public void Start()
@@ -116,21 +116,21 @@ public class PhysicsSceneObject : MonoBehaviour
 		while (index < physicsSceneObjectArray.Length)
 		{
 			PhysicsSceneObject physicsSceneObject = physicsSceneObjectArray[index];
-			Jm rigidBodyDynamic = physicsSceneObject.GetPhysicsBody();
+			PhysicsBody rigidBodyDynamic = physicsSceneObject.GetPhysicsBody();
 			if (rigidBodyDynamic == null)
 			{
 				index++;
 				continue;
 			}
-			Anchor rigidBodyTransform = rigidBodyDynamic.BcM;
+			Anchor rigidBodyTransform = rigidBodyDynamic.Pose;
 			// Unlike LateUpdate, this needs PhysicsObjectInfo on every object that has a body.
-			rigidBodyTransform.A(physicsSceneObject.PhysicsObjectInfo.BcQ);
-			rigidBodyTransform.A(physicsSceneObject.PhysicsObjectInfo.Bcq);
-			rigidBodyDynamic.g();
-			rigidBodyDynamic.c(Vector3D.Zero);
-			rigidBodyDynamic.B(Vector3D.Zero);
-			rigidBodyDynamic.a();
-			rigidBodyDynamic.A();
+			rigidBodyTransform.SnapPosition(physicsSceneObject.PhysicsObjectInfo.BcQ);
+			rigidBodyTransform.SnapOrientation(physicsSceneObject.PhysicsObjectInfo.Bcq);
+			rigidBodyDynamic.ClearContact();
+			rigidBodyDynamic.SetVelocity(Vector3D.Zero);
+			rigidBodyDynamic.SetAngularVelocity(Vector3D.Zero);
+			rigidBodyDynamic.ClearForce();
+			rigidBodyDynamic.ClearTorque();
 			index++;
 		}
 	}

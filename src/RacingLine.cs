@@ -42,8 +42,8 @@ public class RacingLine : MonoBehaviour
 		Vector3 end;
 		// This interpolates both anchors by alpha between the latest samples set through
 		// SetEndpoints.
-		start = this.startAnchor.A(alpha).ToVector3();
-		end = this.endAnchor.A(alpha).ToVector3();
+		start = this.startAnchor.GetInterpolatedPosition(alpha).ToVector3();
+		end = this.endAnchor.GetInterpolatedPosition(alpha).ToVector3();
 		this.ExtendLine(start, end);
 	}
 
@@ -92,8 +92,8 @@ public class RacingLine : MonoBehaviour
 	public void SetEndpoints(Vector3D start, Vector3D end)
 	{
 		Frame3D frame = default(Frame3D);
-		this.startAnchor.A(start, frame);
-		this.endAnchor.A(end, frame);
+		this.startAnchor.AddSample(start, frame);
+		this.endAnchor.AddSample(end, frame);
 	}
 
 	/// <summary>

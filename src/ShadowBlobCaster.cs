@@ -97,8 +97,8 @@ public class ShadowBlobCaster : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 point = this.pointAnchor.A(alpha).ToVector3();
-		Vector3 normal = this.normalAnchor.A(alpha).ToVector3();
+		Vector3 point = this.pointAnchor.GetInterpolatedPosition(alpha).ToVector3();
+		Vector3 normal = this.normalAnchor.GetInterpolatedPosition(alpha).ToVector3();
 		float distance = Mathf.Lerp(this.previousDistance, this.distance, alpha);
 		this.PlaceBlob(point, normal, distance);
 	}
@@ -113,8 +113,8 @@ public class ShadowBlobCaster : MonoBehaviour
 	public void SetSamples(Vector3D point, Vector3D normal, float distance)
 	{
 		Frame3D frame = default(Frame3D);
-		this.pointAnchor.A(point, frame);
-		this.normalAnchor.A(normal, frame);
+		this.pointAnchor.AddSample(point, frame);
+		this.normalAnchor.AddSample(normal, frame);
 		// The previous distance is kept so UpdateManual can interpolate it with alpha.
 		this.previousDistance = this.distance;
 		this.distance = distance;

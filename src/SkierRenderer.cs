@@ -15,14 +15,14 @@ public class SkierRenderer : SkierState
 
 	public override void Update(bool triggerFlagSound)
 	{
-		this.SetSpray(!this.context.GetIsRacing() && !this.context.IsStopped());
+		this.SetSpray(!this.context.IsJumping() && !this.context.IsCrashTimerRunning());
 		if (this.context.BaseSetup != null && this.context.BaseSetup.SoundFlagHit != null)
 		{
 			this.context.BaseSetup.SoundFlagHit.gameObject.SetActive(triggerFlagSound);
 		}
 	}
 
-	public override void A()
+	public override void Stop()
 	{
 		this.SetSpray(false);
 	}

@@ -27,7 +27,7 @@ public class SmoothFollowGame : TargetCameraBase
 		{
 			return;
 		}
-		Vector3 target = CameraPath.b().ToVector3();
+		Vector3 target = CameraPath.GetPosition().ToVector3();
 		Vector3 forward = TargetDirection;
 		forward.y = 0f;
 		if (forward.sqrMagnitude < 0.0001f)
@@ -45,6 +45,6 @@ public class SmoothFollowGame : TargetCameraBase
 		{
 			cameraPosition += (wanted - cameraPosition) * Damping;
 		}
-		PathCursor.A(new Vector3D(cameraPosition), new Frame3D(Quaternion.LookRotation(target - cameraPosition)));
+		PathCursor.AddSample(new Vector3D(cameraPosition), new Frame3D(Quaternion.LookRotation(target - cameraPosition)));
 	}
 }

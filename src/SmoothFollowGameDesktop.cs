@@ -18,8 +18,8 @@ public class SmoothFollowGameDesktop : SmoothFollowGame
 		if (hasPosition)
 		{
 			cameraPosition = FixedStartCamTransform.position;
-			PathCursor.A(new Vector3D(cameraPosition));
-			PathCursor.A(new Frame3D(FixedStartCamTransform.rotation));
+			PathCursor.SnapPosition(new Vector3D(cameraPosition));
+			PathCursor.SnapOrientation(new Frame3D(FixedStartCamTransform.rotation));
 		}
 	}
 }

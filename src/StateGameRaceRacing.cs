@@ -573,7 +573,7 @@ public class StateGameRaceRacing : State
         int trackId = raceMode.CurrentTrackId;
         int weather = (int)raceMode.CurrentWeather;
         GameMode gameMode = raceMode.CurrentGameMode;
-        float liveTimeSeconds = (float)this.raceMode.RaceWorld.GetRaceClock().C();
+        float liveTimeSeconds = (float)this.raceMode.RaceWorld.GetRaceClock().SimulatedTime();
 
         // The live clock is used, in milliseconds, when no overall time is recorded; e.g. 63.2 s
         // gives 63200; a positive final lap total replaces both.

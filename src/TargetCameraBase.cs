@@ -48,8 +48,8 @@ public class TargetCameraBase : MonoBehaviour
 	{
 		if (!(Target == null) && !Pause)
 		{
-			CameraTransform.position = PathCursor.b().ToVector3();
-			CameraTransform.rotation = PathCursor.C().A();
+			CameraTransform.position = PathCursor.GetPosition().ToVector3();
+			CameraTransform.rotation = PathCursor.GetOrientation().ToQuaternion();
 		}
 	}
 
@@ -68,8 +68,8 @@ public class TargetCameraBase : MonoBehaviour
 	{
 		if (!(Target == null) && !Pause && !IsPathMissing)
 		{
-			CameraTransform.position = PathCursor.A(time).ToVector3();
-			CameraTransform.rotation = PathCursor.a(time).A();
+			CameraTransform.position = PathCursor.GetInterpolatedPosition(time).ToVector3();
+			CameraTransform.rotation = PathCursor.GetInterpolatedOrientation(time).ToQuaternion();
 		}
 	}
 

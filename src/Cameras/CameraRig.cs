@@ -231,7 +231,7 @@ namespace Cameras
 			foreach (TargetCameraBase cam in mCameras)
 			{
 				cam.Target = skier.CamTarget;
-				cam.TargetDirection = skier.GetStatus().ToVector3();
+				cam.TargetDirection = skier.GetForwardAxis().ToVector3();
 				cam.TargetVelocity = Vector3.zero;
 			}
 
@@ -273,7 +273,7 @@ namespace Cameras
 		/// </summary>
 		public void UpdateTargets(float deltaTime)
 		{
-			Vector3 direction = mSkier.GetStatus().ToVector3();
+			Vector3 direction = mSkier.GetForwardAxis().ToVector3();
 			Vector3 velocity = mSkier.Velocity().ToVector3();
 			foreach (TargetCameraBase cam in mCameras)
 			{
@@ -328,7 +328,7 @@ namespace Cameras
 				DebugReplayCam debugCam = mCameras[index] as DebugReplayCam;
 				if (debugCam != null)
 				{
-					debugCam.MoveTo(mSkier.Input.b().ToVector3());
+					debugCam.MoveTo(mSkier.Input.GetPosition().ToVector3());
 				}
 			}
 			SelectCamera(index);
@@ -399,8 +399,8 @@ namespace Cameras
 			{
 				if (mFirstPersonCam != null)
 				{
-					mFirstPersonCam.IsFirstPersonFlying = mSkier.GetIsRacing();
-					mFirstPersonCam.playerPosition = mSkier.getPlayerPosition();
+					mFirstPersonCam.IsFirstPersonFlying = mSkier.IsJumping();
+					mFirstPersonCam.playerPosition = mSkier.GetGripLevel();
 				}
 
 				bool handlesCrashes = mOptions[mActiveIndex].HandlesCrashes;
@@ -414,7 +414,7 @@ namespace Cameras
 						mActiveCam.Pause = mPaused;
 					}
 					mActiveCam.Reset();
-					mSkier.Input.B();
+					mSkier.Input.ClearSnapped();
 					mRestoreFirstPerson = true;
 				}
 
@@ -593,7 +593,7 @@ namespace Cameras
 			DebugReplayCam debugCam = mCameras[mActiveIndex] as DebugReplayCam;
 			if (debugCam != null)
 			{
-				debugCam.MoveTo(skier.Input.b().ToVector3());
+				debugCam.MoveTo(skier.Input.GetPosition().ToVector3());
 			}
 		}
 

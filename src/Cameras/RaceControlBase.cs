@@ -37,7 +37,7 @@ namespace Cameras
 
             // A stopped live skier records all controls as zero, so no input reaches the stream
             // while stopped.
-            if (this.raceMode.RaceWorld.getLiveSkier().IsStopped())
+            if (this.raceMode.RaceWorld.getLiveSkier().IsCrashTimerRunning())
             {
                 for (int i = 0; i < (int)Controls.QUANTITY; i++)
                 {

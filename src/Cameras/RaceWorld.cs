@@ -113,7 +113,7 @@ namespace Cameras
 			gameMode = A_2;
 			SetSkiers(new System.Collections.Generic.List<SkierPhysic>());
 			SetRaceClock(new J.FixedClock(30d));
-			GetRaceClock().a();
+			GetRaceClock().InitWorld();
 			double num = 0.02;
 			frameStepper = new FrameStepper((float)num, 0.1f);
 			frameStepper.StepNormally();
@@ -244,7 +244,7 @@ namespace Cameras
 		public void ResetRace()
 		{
 			Reset();
-			GetRaceClock().A();
+			GetRaceClock().Restart();
 		}
 		/// <summary>
 		/// For lane 0 the bare name is tried first, then its lowercase form. Every lane then tries
@@ -297,7 +297,7 @@ namespace Cameras
 				while (enumerator.MoveNext())
 				{
 					SkierPhysic skier = enumerator.Current;
-					if (skier.IsStopped())
+					if (skier.IsCrashTimerRunning())
 					{
 						return true;
 					}
@@ -321,11 +321,11 @@ namespace Cameras
 			if (!modeGameRace.IsReplay)
 			{
 				getLiveSkier().removeData();
-				GetRaceClock().BDA = getLiveSkier().currentFrame;
+				GetRaceClock().Frame = getLiveSkier().currentFrame;
 				modeGameRace.LiveControls.ResetInitialSent();
 			}
 			State.FetchOrCreate<global::Hud>().RefreshRaceState();
-			this.RaceTime = GetRaceClock().C();
+			this.RaceTime = GetRaceClock().SimulatedTime();
 			// A rewind to time zero leaves RaceTime at -1, the same value Reset uses, and freezes
 			// the desktop camera.
 			if (this.RaceTime == 0.0)
@@ -475,7 +475,7 @@ namespace Cameras
 			setCamSkier(null);
 			setLiveSkier(null);
 			RaceTime = -1.0;
-			GetRaceClock().BDA = 0;
+			GetRaceClock().Frame = 0;
 			GetRaceClock().Reset();
 			if (GetTrackPhysics() != null)
 			{
@@ -504,7 +504,7 @@ namespace Cameras
 				cameraRig.UpdateCamera(0f, 0f, 0f);
 			}
 		}
-		public void SetLiveSkierLane(int A_1)
+		public void SetLiveSkierCredit(int A_1)
 		{
 			if (getLiveSkier() != null)
 			{
@@ -567,7 +567,7 @@ namespace Cameras
 				current.ReadSettings();
 				current.currentFrame++;
 			}
-			GetRaceClock().BDA++;
+			GetRaceClock().Frame++;
 			foreach (SkierPhysic current2 in GetSkiers())
 			{
 				current2.Tick();
@@ -578,7 +578,7 @@ namespace Cameras
 			{
 				return;
 			}
-			cameraRig.UpdateTargets((float)GetRaceClock().c());
+			cameraRig.UpdateTargets((float)GetRaceClock().StepDuration());
 		}
 		public void DetachCamera()
 		{
@@ -597,13 +597,13 @@ namespace Cameras
 			}
 			if (getLiveSkier().Race.FirstLap.maxFrameForReplay <= 0)
 			{
-				getLiveSkier().Race.FirstLap.maxFrameForReplay = GetRaceClock().BDA;
+				getLiveSkier().Race.FirstLap.maxFrameForReplay = GetRaceClock().Frame;
 			}
 		}
 		/// <summary>
 		/// In MINIMODE_EXTREME the camera can be cycled backward but not forward.
 		/// </summary>
-		public void SetCameraEnabled(bool A_1)
+		public void CycleCamera(bool A_1)
 		{
 			if (A_1)
 			{
@@ -646,8 +646,8 @@ namespace Cameras
 			// Whole clock steps owed since the last stepped frame. With a step of 0.02 s and 0.05
 			// s of unstepped time, 2 frames run now and the remaining 0.01 s becomes a blend of
 			// 0.5 below.
-			double num2 = RaceTime - GetRaceClock().C();
-			int num3 = (int)(num2 / GetRaceClock().c());
+			double num2 = RaceTime - GetRaceClock().SimulatedTime();
+			int num3 = (int)(num2 / GetRaceClock().StepDuration());
 			for (int i = 0; i < num3; i++)
 			{
 				AdvanceFrame();
@@ -658,7 +658,7 @@ namespace Cameras
 			}
 			// Fraction of the next step already elapsed, clamped to 0..1, so each skier is drawn
 			// between its last two physics frames.
-			float num4 = (float)((RaceTime - GetRaceClock().C()) / GetRaceClock().c());
+			float num4 = (float)((RaceTime - GetRaceClock().SimulatedTime()) / GetRaceClock().StepDuration());
 			num4 = Mathf.Clamp01(num4);
 			using (List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
 			{
@@ -671,10 +671,10 @@ namespace Cameras
 						// Only ghosts with a recorded end frame not yet reached by the clock are
 						// culled, and never the followed skier. Squared distances are compared, so
 						// no square root is taken.
-						if (current != getCamSkier() && getCamSkier() != null && num7 > 0 && num7 >= GetRaceClock().BDA)
+						if (current != getCamSkier() && getCamSkier() != null && num7 > 0 && num7 >= GetRaceClock().Frame)
 						{
-							Vector3D pos = current.Input.b();
-							var vector = pos.ToVector3() - getCamSkier().Input.b().ToVector3();
+							Vector3D pos = current.Input.GetPosition();
+							var vector = pos.ToVector3() - getCamSkier().Input.GetPosition().ToVector3();
 							if (!current.isInVisible && vector.sqrMagnitude > current.MaxLodDistance * current.MaxLodDistance)
 							{
 								((SkierBase)current).Hide();
@@ -684,7 +684,7 @@ namespace Cameras
 								current.Show();
 							}
 						}
-						if (num7 < GetRaceClock().BDA)
+						if (num7 < GetRaceClock().Frame)
 						{
 							current.setGhostOff();
 							// Only the end of the replayed run stops the game; a ghost whose

@@ -75,7 +75,7 @@ namespace Cameras {
 		
 		private XmlAppTrackAirfriction currentAirFriction;
 		
-		protected J.Jm obstacleMap;
+		protected J.PhysicsBody obstacleMap;
 		
 		public SkierPhysic(string name, string modelName, RaceClock clock, RaceGhostData ghostData, Weather weather, SkiPlayer player, RaceWorld world, bool isGhost, bool isOnlyLine, XmlAppTrackAirfriction[] airFrictions, bool reserved = false, double initialSpeed = 5.0) : base(name, modelName, clock, ghostData, weather, player, world, isGhost, isOnlyLine) {
             startSpeed = initialSpeed;
@@ -106,52 +106,44 @@ namespace Cameras {
 			this.finishSequence.EndZones = this.RaceContext.EndPositions.GetZones(ghostData.FirstLap.laneIdx);
 		}
 		
-		public Vector3D GetStatus() {
+		public Vector3D GetForwardAxis() {
 			return this.physics.GetForwardAxis();
 		}
 		
-		public bool IsStopped() {
+		public bool IsCrashTimerRunning() {
 			return this.crashTimer > 0.0;
 		}
 		
-		public bool GetIsRacing() {
+		public bool IsJumping() {
 			return this.physics.GetIsJumping();
 		}
 		
-		public bool GetCurrentFrame() {
+		public bool WasJumping() {
 			return this.physics.GetWasJumping();
 		}
 		
-		public double getPlayerPosition() {
+		public double GetGripLevel() {
 			return this.physics.GripLevel;
 		}
 		
-		public double GetClockValue() {
+		public double GetPreviousJumpDistance() {
 			return this.physics.GetPreviousJumpDistance();
 		}
 		
-		public double ApplyQuality() {
+		public double GetJumpDistance() {
 			return this.physics.GetJumpDistance();
 		}
 		
-		public double Hide() {
+		public double GetSlideSpeed() {
 			return this.physics.SlideSpeed;
 		}
 		
-		public double FreezeRagdoll() {
+		public double GetForwardSpeed() {
 			return this.physics.GetForwardSpeed();
 		}
 		
-		public double ResetPhysics() {
+		public double GetSidewaysSpeed() {
 			return this.physics.GetSidewaysSpeed();
-		}
-		
-		public Vector3D StopShadow() {
-			return this.physics.GetPosition();
-		}
-		
-		public Vector3D SelectModel() {
-			return this.physics.GetPreviousPosition();
 		}
 		
 		public Vector3D GetPosition() {
@@ -198,11 +190,11 @@ namespace Cameras {
 			return this.physics.GetVelocity();
 		}
 		
-		public double LastSpeed() {
+		public double PreviousTrackDistance() {
 			return this.previousTrackDistance;
 		}
 		
-		protected void SetPreviousSpeed(double value) {
+		protected void SetPreviousTrackDistance(double value) {
 			this.previousTrackDistance = value;
 		}
 		
@@ -214,7 +206,7 @@ namespace Cameras {
 		public override void Cleanup() {
 			base.Cleanup();
 			if (base.Effects != null) {
-				base.Effects.A();
+				base.Effects.Stop();
 				base.Effects = null;
 			}
 		}
@@ -246,7 +238,7 @@ namespace Cameras {
 			}
 			// A snapshot is taken only on frames that are a whole multiple of the interval, and
 			// never on frame zero, because the start snapshot comes from initSnapShot.
-			if (this.Clock.BDA > 0 && this.Clock.BDA % this.snapShotInterval == 0) {
+			if (this.Clock.Frame > 0 && this.Clock.Frame % this.snapShotInterval == 0) {
 				// Frames are checked against the last snapshot so that replaying a frame after a
 				// rewind does not add a duplicate or an out-of-order entry; the list stays sorted
 				// by Frame.
@@ -284,8 +276,8 @@ namespace Cameras {
 				if (this.isLiveSkier) {
 					// A live skier records its position every 300 clock frames; the recorded
 					// positions are checked later by replays.
-					if (this.Clock.BDA % 300 == 0) {
-						Race.FirstLap.raceData.addPosition(this.Clock.BDA, this.physics.GetPosition());
+					if (this.Clock.Frame % 300 == 0) {
+						Race.FirstLap.raceData.addPosition(this.Clock.Frame, this.physics.GetPosition());
 						return;
 					}
 				} else {
@@ -303,9 +295,9 @@ namespace Cameras {
 		}
 		
 		public override void Simulate(double deltaTime, double interpolation, bool ghostOffset) {
-			this.isRestoring = base.Input.A();
+			this.isRestoring = base.Input.WasSnapped();
 			if (this.isRestoring) {
-				base.Input.B();
+				base.Input.ClearSnapped();
 				base.Motion.Reset();
 				if (base.ShadowCaster) {
 					// Each trail is set twice at the restored pose so it has no segment joining it
@@ -319,8 +311,8 @@ namespace Cameras {
 					base.RacingLine.AddStripe(false, false);
 				}
 			}
-			base.BaseTransform.position = base.Input.A(interpolation).ToVector3();
-			base.BaseTransform.rotation = base.Input.a(interpolation).A();
+			base.BaseTransform.position = base.Input.GetInterpolatedPosition(interpolation).ToVector3();
+			base.BaseTransform.rotation = base.Input.GetInterpolatedOrientation(interpolation).ToQuaternion();
 			base.Simulate(deltaTime, interpolation, ghostOffset);
 			if (base.ShadowCaster != null) {
 				base.ShadowCaster.UpdateManual((float)interpolation);
@@ -337,7 +329,7 @@ namespace Cameras {
 		}
 		
 		public override void Show() {
-			if (this.IsStopped()) {
+			if (this.IsCrashTimerRunning()) {
 				if (!base.isOnlyLine) {
 					base.isInVisible = false;
 					return;
@@ -381,8 +373,8 @@ namespace Cameras {
 		
 		public void SetPose(Vector3D position, Frame3D orientation, bool keepVelocity = false) {
 			this.physics.BeamTo(position, orientation, keepVelocity);
-			base.Input.A(this.physics.GetPosition());
-			base.Input.A(orientation);
+			base.Input.SnapPosition(this.physics.GetPosition());
+			base.Input.SnapOrientation(orientation);
 		}
 		
 		public void BeamToStart() {
@@ -393,7 +385,7 @@ namespace Cameras {
 		public void BeamToTrack(double splineDistance, bool keepVelocity = false) {
 			AppGlobals.TraceCategory(LogCat.PHYSICS, "SkierPhysic.BeamToTrack, splinedistance = " + splineDistance, null);
 			this.SetTrackDistance(splineDistance);
-			this.SetPreviousSpeed(splineDistance);
+			this.SetPreviousTrackDistance(splineDistance);
 			Vector3D position = this.splineTrack.GetPositionAtLength(this.TrackDistance());
 			// The start position is put at height 0 and the forward direction is made flat, so the
 			// frame stays upright whatever the slope of the spline.
@@ -415,7 +407,7 @@ namespace Cameras {
 			// The current speed is read before BeamTo and then applied along the spline tangent,
 			// so the skier keeps its speed in the new direction.
 			double speed = this.physics.GetLongitudinalSpeed();
-			this.physics.BeamTo(position, Frame3D.A(axes), keepVelocity);
+			this.physics.BeamTo(position, Frame3D.FromAxes(axes), keepVelocity);
 			this.physics.TeleportTo(tangent * speed);
 			this.timeoutTimer = 0.0;
 			this.UpdateAnchors(true);
@@ -467,13 +459,13 @@ namespace Cameras {
 				this.currentSnapShot = snapShot;
 				// The clock frame counter is set to the restored frame so the snapshot interval
 				// and the position-recording checks line up with the rewound time.
-				this.Clock.BDA = this.currentFrame;
+				this.Clock.Frame = this.currentFrame;
 				// Ski tracks are reset because the trail drawn so far belongs to the timeline that
 				// was left behind.
 				foreach (SkierTracks skierTracks in base.Tracks) {
 					skierTracks.Reset(true);
 				}
-				base.SetRagdoll(this.IsStopped(), Vector3D.Zero);
+				base.SetRagdoll(this.IsCrashTimerRunning(), Vector3D.Zero);
 				this.RaceContext.SetGhostTargets();
 			}
 		}
@@ -521,15 +513,15 @@ namespace Cameras {
 		/// sets crashSpeed from the current velocity.
 		/// </summary>
 		private bool DetectCrash() {
-			if (this.physics.GetGroundHit().BcV.Bcj == 1) {
-				if (!this.IsStopped()) {
+			if (this.physics.GetGroundHit().HitSurface.Type == 1) {
+				if (!this.IsCrashTimerRunning()) {
 					AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: ground obstacle.", null);
 				}
 				this.crashSpeed = this.physics.GetVelocity().Magnitude();
 				this.Crash();
 				return true;
 			} else if (this.physics.GetLateralSpeed() < -10.0) {
-				if (!this.IsStopped()) {
+				if (!this.IsCrashTimerRunning()) {
 					AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: backwards driving", null);
 				}
 				this.crashSpeed = this.physics.GetVelocity().Magnitude();
@@ -540,7 +532,7 @@ namespace Cameras {
 				return true;
 			} else {
 				if (this.GetData().CheckCrashMap()) {
-					if (!this.IsStopped()) {
+					if (!this.IsCrashTimerRunning()) {
 						AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: crashmap", null);
 					}
 					this.crashSpeed = this.physics.GetVelocity().Magnitude();
@@ -548,8 +540,8 @@ namespace Cameras {
 					return true;
 				}
 				if (this.obstacleMap != null) {
-					if (this.obstacleMap.BcN) {
-						if (!this.IsStopped()) {
+					if (this.obstacleMap.HitObstacle) {
+						if (!this.IsCrashTimerRunning()) {
 							AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: obstacles", null);
 						}
 						this.crashSpeed = this.physics.GetVelocity().Magnitude();
@@ -580,10 +572,10 @@ namespace Cameras {
 					// right after, so it does not affect the physics step.
 					this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", true);
 					HitInfo hit;
-					bool hasHit = this.Clock.A(out hit, rayStart, rayEnd, true);
+					bool hasHit = this.Clock.RayCast(out hit, rayStart, rayEnd, true);
 					this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", false);
-					if (hasHit && hit.BcV.Bcj == 1) {
-						if (!this.IsStopped()) {
+					if (hasHit && hit.HitSurface.Type == 1) {
+						if (!this.IsCrashTimerRunning()) {
 							AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: obstacle", null);
 						}
 						this.crashSpeed = this.physics.GetVelocity().Magnitude();
@@ -591,7 +583,7 @@ namespace Cameras {
 						return true;
 					}
 				}
-				if (!this.IsStopped() && this.GetData().CheckCrash()) {
+				if (!this.IsCrashTimerRunning() && this.GetData().CheckCrash()) {
 					this.Crash();
 					return true;
 				}
@@ -703,8 +695,8 @@ namespace Cameras {
                         base.SetStatus(SkierStatus.RACING);
                     }
                 }
-                double deltaTime = this.Clock.c();
-                if (!this.crashOnFinish && (base.GetStatus() >= SkierStatus.FINISHED) && !this.IsStopped())
+                double deltaTime = this.Clock.StepDuration();
+                if (!this.crashOnFinish && (base.GetStatus() >= SkierStatus.FINISHED) && !this.IsCrashTimerRunning())
                 {
                     this.finishSequence.Update(deltaTime);
                 }
@@ -755,16 +747,16 @@ namespace Cameras {
                         }
                         if (this.obstacleMap != null)
                         {
-                            this.obstacleMap.BcM.a(this.physics.GetPosition(), this.physics.GetOrientation());
-                            this.obstacleMap.g();
+                            this.obstacleMap.Pose.SetPose(this.physics.GetPosition(), this.physics.GetOrientation());
+                            this.obstacleMap.ClearContact();
                             this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", true);
-                            this.Clock.a(this.obstacleMap);
+                            this.Clock.CollideBody(this.obstacleMap);
                             this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", false);
                         }
                         // Losing ground contact always counts as a crash.
                         if (!this.physics.HasGround)
                         {
-                            if (!this.IsStopped())
+                            if (!this.IsCrashTimerRunning())
                             {
                                 AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: missing ground", null);
                             }
@@ -841,7 +833,7 @@ namespace Cameras {
 		}
 		
 		private void UpdateTrackDistance() {
-			this.SetPreviousSpeed(this.TrackDistance());
+			this.SetPreviousTrackDistance(this.TrackDistance());
 			this.SetTrackDistance(this.GetData().ComputeSnapDistance());
 			this.Race.FirstLap.distance = (int)this.TrackDistance();
 		}
@@ -917,7 +909,7 @@ namespace Cameras {
             // For the first second the throttle is zero; from 1 to 3 seconds it is forced to full
             // unless stopped; steering is ignored for the first 3 seconds.
             bool noAccel = this.CurrentTime() <= 1.0;
-            bool doAccel = (this.CurrentTime() > 1.0) && ((this.CurrentTime() <= 3.0) && !this.IsStopped());
+            bool doAccel = (this.CurrentTime() > 1.0) && ((this.CurrentTime() <= 3.0) && !this.IsCrashTimerRunning());
             if (this.CurrentTime() <= 3.0)
             {
                 this.physics.SteerInput = 0.0;
@@ -967,23 +959,23 @@ namespace Cameras {
 			// A reset snaps all anchors to the new pose without blending from the old one; this is
 			// used after beaming.
 			if (reset) {
-				this.Input.A(this.physics.GetPosition());
-				this.Input.A(this.physics.GetOrientation());
-				this.headTrail.A(headPosition);
-				this.headTrail.A(this.physics.GetOrientation());
-				this.skiTrail.A(this.physics.GetPosition());
-				this.skiTrail.A(this.physics.GetOrientation());
+				this.Input.SnapPosition(this.physics.GetPosition());
+				this.Input.SnapOrientation(this.physics.GetOrientation());
+				this.headTrail.SnapPosition(headPosition);
+				this.headTrail.SnapOrientation(this.physics.GetOrientation());
+				this.skiTrail.SnapPosition(this.physics.GetPosition());
+				this.skiTrail.SnapOrientation(this.physics.GetOrientation());
 				// The tail trail sits 1.1 below the head, so it is at ski level only when the
 				// skier is fully compressed.
 				headPosition.Y -= 1.100000023841858;
-				this.tailTrail.A(headPosition);
-				this.tailTrail.A(this.physics.GetOrientation());
+				this.tailTrail.SnapPosition(headPosition);
+				this.tailTrail.SnapOrientation(this.physics.GetOrientation());
 			} else {
-				this.Input.A(this.physics.GetPosition(), this.physics.GetOrientation());
-				this.headTrail.A(headPosition, new Frame3D(rotation));
-				this.skiTrail.A(this.physics.GetPosition(), this.physics.GetOrientation());
+				this.Input.AddSample(this.physics.GetPosition(), this.physics.GetOrientation());
+				this.headTrail.AddSample(headPosition, new Frame3D(rotation));
+				this.skiTrail.AddSample(this.physics.GetPosition(), this.physics.GetOrientation());
 				headPosition.Y -= 1.100000023841858;
-				this.tailTrail.A(headPosition, this.physics.GetOrientation());
+				this.tailTrail.AddSample(headPosition, this.physics.GetOrientation());
 			}
 		}
 		
@@ -998,7 +990,7 @@ namespace Cameras {
 				bool paused = skierTracks.Paused;
 				// Tracks pause while in the air, below speed 10 or while stopped; taking off gives
 				// the tracks a 4 value once.
-				if (this.physics.GetIsJumping() || this.Speed() < 10.0 || this.IsStopped()) {
+				if (this.physics.GetIsJumping() || this.Speed() < 10.0 || this.IsCrashTimerRunning()) {
 					if (this.physics.GetIsJumping() && !this.physics.GetWasJumping()) {
 						skierTracks.EndStripe(4f);
 					}
@@ -1011,10 +1003,10 @@ namespace Cameras {
 					float steer = (float)(this.physics.GetSteeringAngle() * 5.0);
 					// The speeds are averaged with the previous frame's to smooth the alpha of the
 					// tracks.
-					float sidewaysSpeed = (float)((this.previousSidewaysSpeed + this.ResetPhysics()) * 0.5);
-					float forwardSpeed = (float)((this.previousForwardSpeed + this.FreezeRagdoll()) * 0.5);
-					this.previousSidewaysSpeed = this.ResetPhysics();
-					this.previousForwardSpeed = this.FreezeRagdoll();
+					float sidewaysSpeed = (float)((this.previousSidewaysSpeed + this.GetSidewaysSpeed()) * 0.5);
+					float forwardSpeed = (float)((this.previousForwardSpeed + this.GetForwardSpeed()) * 0.5);
+					this.previousSidewaysSpeed = this.GetSidewaysSpeed();
+					this.previousForwardSpeed = this.GetForwardSpeed();
 					float slip = 0f;
 					// Slip counts only when sideways speed is larger than forward speed, and it
 					// fades both tracks.
@@ -1092,13 +1084,13 @@ namespace Cameras {
 			private double timeoutTimer;
 			
 			public void readData(SkierPhysic skier) {
-				skier.Input.A(this.savedBodyTrail.b());
-				skier.Input.A(this.savedBodyTrail.C());
-				skier.headTrail.A(this.savedHeadTrail);
-				skier.skiTrail.A(this.savedSkiTrail);
+				skier.Input.SnapPosition(this.savedBodyTrail.GetPosition());
+				skier.Input.SnapOrientation(this.savedBodyTrail.GetOrientation());
+				skier.headTrail.CopyFrom(this.savedHeadTrail);
+				skier.skiTrail.CopyFrom(this.savedSkiTrail);
 				skier.SetTrackDistance(this.savedTrackPosition);
 				skier.isRestoring = this.savedIsRestoring;
-				skier.SetPreviousSpeed(this.previousTrackDistance);
+				skier.SetPreviousTrackDistance(this.previousTrackDistance);
 				skier.airFrictionIndex = this.airFrictionIndex;
 				// The physics state is restored before the frame and status so the later setters
 				// see the restored body.
@@ -1122,14 +1114,14 @@ namespace Cameras {
 			
 			public void saveData(SkierPhysic skier) {
 				this.savedBodyTrail = new Anchor(true);
-				this.savedBodyTrail.A(skier.Input);
+				this.savedBodyTrail.CopyFrom(skier.Input);
 				this.savedHeadTrail = new Anchor(true);
-				this.savedHeadTrail.A(skier.headTrail);
+				this.savedHeadTrail.CopyFrom(skier.headTrail);
 				this.savedSkiTrail = new Anchor(true);
-				this.savedSkiTrail.A(skier.skiTrail);
+				this.savedSkiTrail.CopyFrom(skier.skiTrail);
 				this.savedTrackPosition = skier.TrackDistance();
 				this.savedIsRestoring = skier.isRestoring;
-				this.previousTrackDistance = skier.LastSpeed();
+				this.previousTrackDistance = skier.PreviousTrackDistance();
 				this.airFrictionIndex = skier.airFrictionIndex;
 				this.physicsState = default(BoardPhysics.BoardPhysicsState);
 				this.physicsState.saveData(skier.physics);

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Cameras
 {
 	/// <summary>
-	/// The starting number on the skier's bib: Number is the number to show, A() draws it.
+	/// The starting number on the skier's bib: Number is the number to show, ShowNumber() draws it.
 	/// </summary>
 	[ObfuscatorSkipMonoBehaviour]
 	public class SkierStartingNumber : MonoBehaviour
@@ -15,7 +15,7 @@ namespace Cameras
 		/// </summary>
 		public int ShownNumber { get; private set; }
 
-		public void A()
+		public void ShowNumber()
 		{
 			ShownNumber = Number;
 		}

@@ -28,7 +28,7 @@ namespace Cameras
 		/// <summary>
 		/// Stops the effects for good.
 		/// </summary>
-		public virtual void A()
+		public virtual void Stop()
 		{
 		}
 

@@ -457,7 +457,7 @@ namespace CustomAvatar
 			this.UpdateMaterialTextures(appearance);
 			foreach (var startingNumber in startingNumbers)
 			{
-				startingNumber.A();
+				startingNumber.ShowNumber();
 			}
 
 			// One baker per value slot, created lazily after the copies exist.

@@ -103,7 +103,7 @@ namespace Game
 				board.gripState = savedGripState;
 				board.random.CopyFrom(savedRandom);
 				board.orientation = savedOrientation;
-				board.body.A(savedBody);
+				board.body.CopyFrom(savedBody);
 				board.storedVector = savedStoredVector;
 				board.velocity = savedVelocity;
 				board.grip = savedGrip;
@@ -164,7 +164,7 @@ namespace Game
 		private double defaultJumpAirFriction = 0.0015;
 
 		/// <summary>
-		/// Scaled by body mass (QY) in ApplyGravity, so this value is an acceleration.
+		/// Scaled by body mass (Mass) in ApplyGravity, so this value is an acceleration.
 		/// </summary>
 		private Vector3D gravity = new Vector3D(0.0, -5.41, 0.0);
 
@@ -305,8 +305,8 @@ namespace Game
 			jumpAirFriction = defaultJumpAirFriction;
 			jumpHeightThreshold = 0.5;
 			random = new SeededRandom(0);
-			Matrix3 inertia = Matrix3.A(80.0, 80.0, 80.0);
-			body = new RigidBody(inertia, 40.0, Vector3D.Zero, Matrix3.c());
+			Matrix3 inertia = Matrix3.Diagonal(80.0, 80.0, 80.0);
+			body = new RigidBody(inertia, 40.0, Vector3D.Zero, Matrix3.Identity());
 			contactPoints.Add(new Vector3D(0.4, -0.1, 1.2));
 			contactPoints.Add(new Vector3D(-0.4, -0.1, 1.2));
 			contactPoints.Add(new Vector3D(-0.4, -0.1, -1.2));
@@ -315,12 +315,12 @@ namespace Game
 
 		public Vector3D GetForwardAxis()
 		{
-			return body.Qz.A(2);
+			return body.Orientation.Column(2);
 		}
 
 		public Vector3D GetRightAxis()
 		{
-			return body.Qz.A(0);
+			return body.Orientation.Column(0);
 		}
 
 		public double GetGroundDistance()
@@ -445,17 +445,17 @@ namespace Game
 
 		public double GetLongitudinalSpeed()
 		{
-			return body.A().Dot(GetForwardAxis());
+			return body.GetVelocity().Dot(GetForwardAxis());
 		}
 
 		public void ScaleForwardVelocity(double factor)
 		{
-			body.c(GetForwardAxis() * factor);
+			body.SetVelocity(GetForwardAxis() * factor);
 		}
 
 		public double GetLateralSpeed()
 		{
-			return body.A().Dot(flatForward);
+			return body.GetVelocity().Dot(flatForward);
 		}
 
 		public Vector3D GetVelocity()
@@ -469,13 +469,13 @@ namespace Game
 		/// </summary>
 		public void TeleportTo(Vector3D value)
 		{
-			body.c(value);
+			body.SetVelocity(value);
 			velocity = value;
 		}
 
 		public void ApplyImpulse(Vector3D force)
 		{
-			body.A(body.QY * force);
+			body.AddForce(body.Mass * force);
 		}
 
 		/// <summary>
@@ -489,31 +489,31 @@ namespace Game
 			rayStart.Y = 5000.0;
 			Vector3D rayEnd = target;
 			rayEnd.Y = 0.0 - rayStart.Y;
-			bool found = clock.A(out var hit, rayStart, rayEnd, true);
-			hit.Bcv.Normalize();
+			bool found = clock.RayCast(out var hit, rayStart, rayEnd, true);
+			hit.Normal.Normalize();
 			if (found)
 			{
-				body.Qy = hit.Bcw;
+				body.Position = hit.Point;
 				if (below)
 				{
-					ref Vector3D bodyPosition = ref body.Qy;
+					ref Vector3D bodyPosition = ref body.Position;
 					bodyPosition.Y += 0.1;
 				}
 				else
 				{
-					ref Vector3D bodyPosition = ref body.Qy;
+					ref Vector3D bodyPosition = ref body.Position;
 					bodyPosition.Y += 0.1;
 				}
-				AppGlobals.TraceCategory(LogCat.PHYSICS, "BoardPhysics.BeamTo position = " + body.Qy.ToString(), null);
-				body.Qz = new Matrix3(frame);
+				AppGlobals.TraceCategory(LogCat.PHYSICS, "BoardPhysics.BeamTo position = " + body.Position.ToString(), null);
+				body.Orientation = new Matrix3(frame);
 				UpdateOrientation();
 				// previousPosition takes the new position, so the next velocity estimate doesn't
 				// treat the beam as motion.
 				previousPosition = position;
-				groundPoint = hit.Bcw;
-				groundNormal = hit.Bcv;
+				groundPoint = hit.Point;
+				groundNormal = hit.Normal;
 				SetGroundDistance(0.0);
-				flatForward = body.Qz.A(2);
+				flatForward = body.Orientation.Column(2);
 				flatForward.Y = 0.0;
 				missedGroundCount = 0;
 			}
@@ -558,16 +558,16 @@ namespace Game
 				SetForwardSpeed(0.0);
 			}
 			// Both calls receive the same timestep.
-			body.A(clock.c());
-			body.a(clock.c());
-			if (traceBit && clock.BDA < 2)
+			body.IntegrateMomentum(clock.StepDuration());
+			body.IntegratePose(clock.StepDuration());
+			if (traceBit && clock.Frame < 2)
 			{
-				AppGlobals.trace(LogCat.PHYSICS, "StepPhysic, updateimpulse, step = " + clock.BDA + "pos = " + body.Qy);
+				AppGlobals.trace(LogCat.PHYSICS, "StepPhysic, updateimpulse, step = " + clock.Frame + "pos = " + body.Position);
 			}
 			if (extraTraceBit)
 			{
 				AppGlobals.trace(LogCat.PHYSICS, $"mPrevPosition X={BitConverter.DoubleToInt64Bits(previousPosition.X),16:X} Y={BitConverter.DoubleToInt64Bits(previousPosition.Y),16:X} Z={BitConverter.DoubleToInt64Bits(previousPosition.Z),16:X}");
-				AppGlobals.trace(LogCat.PHYSICS, $"mPosition X={BitConverter.DoubleToInt64Bits(body.Qy.X),16:X} Y={BitConverter.DoubleToInt64Bits(body.Qy.Y),16:X} Z={BitConverter.DoubleToInt64Bits(body.Qy.Z),16:X}");
+				AppGlobals.trace(LogCat.PHYSICS, $"mPosition X={BitConverter.DoubleToInt64Bits(body.Position.X),16:X} Y={BitConverter.DoubleToInt64Bits(body.Position.Y),16:X} Z={BitConverter.DoubleToInt64Bits(body.Position.Z),16:X}");
 			}
 			if (!IsFrozen)
 			{
@@ -580,32 +580,32 @@ namespace Game
 				}
 				RestoreBodyState();
 				ApplyContactForces();
-				body.A(clock.c());
-				body.a(clock.c());
+				body.IntegrateMomentum(clock.StepDuration());
+				body.IntegratePose(clock.StepDuration());
 				// groundOffset is ground height minus body height. If the body sank more than 0.1
 				// below ground, it is lifted back so it ends exactly 0.1 under the ground point.
 				// For example, an offset of 0.35 gives a lift of 0.25.
 				if (groundOffset > 0.1)
 				{
-					ref Vector3D bodyPosition = ref body.Qy;
+					ref Vector3D bodyPosition = ref body.Position;
 					bodyPosition.Y += groundOffset - 0.1;
 				}
 			}
-			if (traceBit && clock.BDA < 2)
+			if (traceBit && clock.Frame < 2)
 			{
-				AppGlobals.TraceCategory(LogCat.PHYSICS, "StepPhysic, aftercollision, step = " + clock.BDA + "pos = " + body.Qy, null);
+				AppGlobals.TraceCategory(LogCat.PHYSICS, "StepPhysic, aftercollision, step = " + clock.Frame + "pos = " + body.Position, null);
 			}
 			UpdateJumpState();
 			UpdateOrientation();
-			if (traceBit && clock.BDA < 2)
+			if (traceBit && clock.Frame < 2)
 			{
-				AppGlobals.TraceCategory(LogCat.PHYSICS, "StepPhysic, updatetransform, step = " + clock.BDA + "pos = " + body.Qy, null);
+				AppGlobals.TraceCategory(LogCat.PHYSICS, "StepPhysic, updatetransform, step = " + clock.Frame + "pos = " + body.Position, null);
 			}
-			flatForward = body.Qz.A(2);
+			flatForward = body.Orientation.Column(2);
 			flatForward.Y = 0.0;
 			// Velocity is finite-differenced from the frame's position change, so it includes
 			// contact corrections and any lift.
-			velocity = (position - previousPosition) * (1.0 / clock.c());
+			velocity = (position - previousPosition) * (1.0 / clock.StepDuration());
 			LastSidewaysSpeed = GetSidewaysSpeed();
 			LastForwardSpeed = GetForwardSpeed();
 		}
@@ -613,32 +613,32 @@ namespace Game
 		private bool ProbeGround()
 		{
 			Vector3D probe = new Vector3D(0.0, 100.0, 0.0);
-			// If the hit's Bcj is nonzero, the probe counts as ground, but ground point, normal,
+			// If the hit's surface type is nonzero, the probe counts as ground, but ground point, normal,
 			// contacts, and groundOffset keep their old values.
-			bool found = clock.A(out groundHit, body.Qy + probe, body.Qy - probe, 0xFFFFFFF0u, true);
+			bool found = clock.RayCast(out groundHit, body.Position + probe, body.Position - probe, 0xFFFFFFF0u, true);
 			if (!found)
 			{
 				missedGroundCount++;
 				return false;
 			}
-			if (groundHit.BcV.Bcj != 0)
+			if (groundHit.HitSurface.Type != 0)
 			{
 				return true;
 			}
 			if (found)
 			{
 				missedGroundCount = 0;
-				groundPoint = groundHit.Bcw;
-				groundNormal = groundHit.Bcv;
+				groundPoint = groundHit.Point;
+				groundNormal = groundHit.Normal;
 				// The hit's fraction along the 200 long probe gives the body's height above the
 				// ground, -100 to 100. For example, 0.5 gives 0.
-				SetGroundDistance(groundHit.Bcu * 200.0 - 100.0);
+				SetGroundDistance(groundHit.Fraction * 200.0 - 100.0);
 			}
 			hasContactPoints = false;
-			groundOffset = (groundPoint - body.Qy).Y;
+			groundOffset = (groundPoint - body.Position).Y;
 			contactHits.Clear();
-			Vector3D right = body.Qz.A(0);
-			Vector3D forward = body.Qz.A(2);
+			Vector3D right = body.Orientation.Column(0);
+			Vector3D forward = body.Orientation.Column(2);
 			Vector3D normal = groundNormal;
 			// The body's right and forward axes are projected onto the ground plane, so contact
 			// points are compared against the surface under the board rather than a flat plane.
@@ -658,13 +658,13 @@ namespace Game
 			HitInfo contact = default(HitInfo);
 			Vector3D groundPosition = groundFrame * localPoint;
 			groundPosition += groundPoint;
-			Vector3D worldPosition = body.Qz * localPoint + body.Qy;
-			contact.Bcw = worldPosition;
-			contact.Bcv = groundNormal;
+			Vector3D worldPosition = body.Orientation * localPoint + body.Position;
+			contact.Point = worldPosition;
+			contact.Normal = groundNormal;
 			// Only corners below the ground plane become contacts, with depth as the height gap.
 			if (worldPosition.Y < groundPosition.Y)
 			{
-				contact.Bcu = groundPosition.Y - worldPosition.Y;
+				contact.Fraction = groundPosition.Y - worldPosition.Y;
 				contactHits.Add(contact);
 				hasContactPoints = true;
 			}
@@ -674,16 +674,16 @@ namespace Game
 		{
 			foreach (HitInfo contact in contactHits)
 			{
-				ApplyContactForce(contact.Bcw, contact.Bcv, contact.Bcu);
+				ApplyContactForce(contact.Point, contact.Normal, contact.Fraction);
 			}
 		}
 
 		private void ApplyContactForce(Vector3D point, Vector3D normal, double depth)
 		{
-			Vector3D up = body.Qz.A(1);
+			Vector3D up = body.Orientation.Column(1);
 			double inverseMass = GetInverseEffectiveMass(point, up);
-			Vector3D offset = point - body.Qy;
-			Vector3D pointVelocity = body.B(offset);
+			Vector3D offset = point - body.Position;
+			Vector3D pointVelocity = body.GetPointVelocity(offset);
 			double normalSpeed = Vector3D.Dot(pointVelocity, up);
 			double approachSpeed = normalSpeed * -1.0;
 			// Depths up to 0.02 produce no spring push, leaving a small resting overlap.
@@ -692,43 +692,43 @@ namespace Game
 			// contact never pulls the board down. The 50x spring term is added regardless.
 			Vector3D impulse = ((!(approachSpeed > 0.0)) ? Vector3D.Zero : (inverseMass * approachSpeed * up * 0.075));
 			impulse += up * depth * 50.0;
-			body.a(offset, impulse);
+			body.ApplyImpulse(offset, impulse);
 		}
 
 		private void ApplyGravity()
 		{
-			body.qA = Vector3D.Zero;
+			body.Torque = Vector3D.Zero;
 			if (!IsFrozen)
 			{
-				body.b(gravity * body.QY);
+				body.SetForce(gravity * body.Mass);
 			}
 			else
 			{
-				body.b(Vector3D.Zero);
+				body.SetForce(Vector3D.Zero);
 			}
 		}
 
 		private double GetInverseEffectiveMass(Vector3D point, Vector3D direction)
 		{
-			Vector3D offset = point - body.Qy;
-			double effectiveMass = body.B(offset, direction);
+			Vector3D offset = point - body.Position;
+			double effectiveMass = body.GetInverseMassAlong(offset, direction);
 			return 1.0 / effectiveMass;
 		}
 
 		private void RestoreBodyState()
 		{
-			body.Qx = savedBodyMatrix;
-			body.Qy = savedBodyPosition;
-			body.Qz = savedBodyRotation;
-			body.qa = savedAngularMatrix;
+			body.InverseOrientation = savedBodyMatrix;
+			body.Position = savedBodyPosition;
+			body.Orientation = savedBodyRotation;
+			body.InverseInertiaWorld = savedAngularMatrix;
 		}
 
 		private void SaveBodyState()
 		{
-			savedBodyPosition = body.Qy;
-			savedBodyRotation = body.Qz;
-			savedBodyMatrix = body.Qx;
-			savedAngularMatrix = body.qa;
+			savedBodyPosition = body.Position;
+			savedBodyRotation = body.Orientation;
+			savedBodyMatrix = body.InverseOrientation;
+			savedAngularMatrix = body.InverseInertiaWorld;
 		}
 
 		private void UpdateFrictionState()
@@ -765,7 +765,7 @@ namespace Game
 			agility = curve.Agility[gripState];
 			maxNoSlip = curve.MaxNoSlip[gripState];
 			lateralDrag = curve.LateralDrag;
-			if (traceBit && clock.BDA < 2)
+			if (traceBit && clock.Frame < 2)
 			{
 				AppGlobals.TraceCategory(LogCat.PHYSICS, "sidewardfrict " + slideFriction + ", agility = " + agility + ", maxnoslip = " + maxNoSlip + ", state = " + gripState + ", doublestate = " + doubleState, null);
 			}
@@ -785,7 +785,7 @@ namespace Game
 			double globalFactor = (GlobalAirFriction - 1.0) * 2.0 + 1.0;
 			airFriction *= globalFactor;
 			jumpAirFriction *= globalFactor;
-			if (traceBit && clock.BDA < 2)
+			if (traceBit && clock.Frame < 2)
 			{
 				AppGlobals.TraceCategory(LogCat.PHYSICS, "airfrict = " + airFriction + ", jumpairfrict = " + jumpAirFriction, null);
 				AppGlobals.TraceCategory(LogCat.PHYSICS, "globalairfrict1 = " + GlobalAirFriction + ", globalairfrict2 = " + globalFactor + ", additionalfrict = " + additionalFriction + ", defaultmobile = " + defaultAirFriction + ", defaultjump = " + defaultJumpAirFriction, null);
@@ -794,7 +794,7 @@ namespace Game
 
 		private void UpdateGrip()
 		{
-			double dt = clock.c();
+			double dt = clock.StepDuration();
 			// A throttle of 1 aims grip at 0, and -1 aims at 1. Near the middle (within 0.1 of
 			// 0.5), grip drifts back to 0.5 at 1.35/s.
 			double target = MathUtil.Clamp((ThrottleInput * -1.0 + 1.0) * 0.5, 0.0, 1.0);
@@ -871,21 +871,21 @@ namespace Game
 			{
 				// Takeoff is when the body rises more than jumpHeightThreshold (0.5) above the
 				// last ground point.
-				if (body.Qy.Y > groundPoint.Y + jumpHeightThreshold)
+				if (body.Position.Y > groundPoint.Y + jumpHeightThreshold)
 				{
 					SetIsJumping(true);
-					jumpStart = body.Qy;
+					jumpStart = body.Position;
 					SetJumpDistance(0.0);
 				}
 			}
 			else if (!hasContactPoints)
 			{
-				SetJumpDistance((jumpStart - body.Qy).Magnitude());
+				SetJumpDistance((jumpStart - body.Position).Magnitude());
 			}
 			else
 			{
 				SetIsJumping(false);
-				SetJumpDistance((jumpStart - body.Qy).Magnitude());
+				SetJumpDistance((jumpStart - body.Position).Magnitude());
 				// A flight longer than 30 units flags a hard landing. The next ApplyDriveForces
 				// turns that into 0.3 s of downward push.
 				if (GetJumpDistance() > 30.0)
@@ -897,18 +897,18 @@ namespace Game
 
 		private void ApplyDriveForces()
 		{
-			double dt = clock.c();
+			double dt = clock.StepDuration();
 			double invDt = 1.0 / dt;
 			NetForce = Vector3D.Zero;
 			SlideSpeed = 0.0;
-			Vector3D right = body.Qz.A(0);
-			Vector3D forward = body.Qz.A(2);
-			Vector3D bodyVelocity = body.A();
+			Vector3D right = body.Orientation.Column(0);
+			Vector3D forward = body.Orientation.Column(2);
+			Vector3D bodyVelocity = body.GetVelocity();
 			Vector3D normal = GetGroundNormal();
 			bool onGround = !GetIsJumping();
 			Vector3D direction = bodyVelocity;
 			double speed = direction.Normalize();
-			Vector3D angularVelocity = body.qa * body.QZ;
+			Vector3D angularVelocity = body.InverseInertiaWorld * body.AngularMomentum;
 			if (JumpPressure > 0.0)
 			{
 				jumpPressTimer += dt;
@@ -930,14 +930,14 @@ namespace Game
 			}
 			if (landingPushTimer > 0.0)
 			{
-				body.A(normal * -1.0 * body.QY * 15.0);
+				body.AddForce(normal * -1.0 * body.Mass * 15.0);
 			}
 			projectedForward = forward - Vector3D.Dot(forward, normal) * normal;
 			if (onGround)
 			{
 				if (jumpPressTimer > 0.7 && jumpPressTimer < 1.0)
 				{
-					body.A(normal * -1.0 * body.QY * 7.0);
+					body.AddForce(normal * -1.0 * body.Mass * 7.0);
 					IsSkidding = true;
 				}
 				else
@@ -947,21 +947,21 @@ namespace Game
 				Vector3D groundRight = right - Vector3D.Dot(right, normal) * normal;
 				groundRight.Normalize();
 				SetSteeringAngle(-groundRight.Y);
-				double lateralVelocity = Vector3D.Dot(body.Qv, groundRight) * body.QX;
+				double lateralVelocity = Vector3D.Dot(body.LinearMomentum, groundRight) * body.InverseMass;
 				// The per-step turn is agility plus a [0,1] random term in degrees, converted to
 				// radians and scaled by dt. This random draw is why the generator state must be
 				// saved for replay.
 				double turnRate = (agility + random.NextDouble()) * 3.1415926535 / 180.0 * dt;
-				Vector3D turnTorque = body.Qz * body.QW * body.Qx * normal * turnRate;
+				Vector3D turnTorque = body.Orientation * body.Inertia * body.InverseOrientation * normal * turnRate;
 				double steerInput = ((SteerDigitalInput == 0.0) ? SteerInput : SteerDigitalInput);
 				double steer = MathUtil.Clamp(steerInput, -1.0, 1.0);
 				Vector3D steerTorque = turnTorque * steer;
-				body.qA += steerTorque * invDt;
-				Vector3D targetSpin = body.QW * Vector3D.UnitY * turnRate * steer * invDt;
-				Vector3D currentSpin = body.Qx * angularVelocity;
+				body.Torque += steerTorque * invDt;
+				Vector3D targetSpin = body.Inertia * Vector3D.UnitY * turnRate * steer * invDt;
+				Vector3D currentSpin = body.InverseOrientation * angularVelocity;
 				if (steer != 0.0 && SteerDigitalInput == 0.0)
 				{
-					Vector3D halfSpin = body.Qw * targetSpin / 2.0;
+					Vector3D halfSpin = body.InverseInertia * targetSpin / 2.0;
 					// Computes the steer factor that would make the current spin reach half the
 					// target spin this step. It is clamped to [-2, 2], and only the difference
 					// from the raw steer is applied as extra torque.
@@ -972,7 +972,7 @@ namespace Game
 					if (steerCorrection != 0.0)
 					{
 						Vector3D correctionTorque = turnTorque * steerCorrection;
-						body.qA += correctionTorque * invDt;
+						body.Torque += correctionTorque * invDt;
 					}
 				}
 				double friction = slideFriction;
@@ -1004,14 +1004,14 @@ namespace Game
 			ApplyImpulse(NetForce);
 			// Damps angular velocity every step through the body-frame inertia, whether on the
 			// ground or in the air.
-			body.qA -= body.Qz * body.QW * body.Qz.d() * (angularVelocity * 2.0);
+			body.Torque -= body.Orientation * body.Inertia * body.Orientation.Transpose() * (angularVelocity * 2.0);
 		}
 
 		private void UpdateOrientation()
 		{
-			position = body.Qy;
-			Vector3D forward = body.Qz.A(2);
-			Vector3D up = body.Qz.A(1);
+			position = body.Position;
+			Vector3D forward = body.Orientation.Column(2);
+			Vector3D up = body.Orientation.Column(1);
 			if (projectedForward.SqrMagnitude() != 0.0)
 			{
 				// Blends the forward axis toward the ground-projected forward. The blend is 0.2 up
@@ -1026,7 +1026,7 @@ namespace Game
 			xAxis.Normalize();
 			Vector3D yAxis = Vector3D.Cross(zAxis, xAxis);
 			AxisFrame frame = new AxisFrame(ref xAxis, ref yAxis, ref zAxis, false);
-			Frame3D.A(ref frame, out orientation);
+			Frame3D.FromAxes(ref frame, out orientation);
 		}
 	}
 }

@@ -211,7 +211,7 @@ namespace Game
                 {
                     // Logged only while moving so a stopped skier does not flood the trace every
                     // frame.
-                    if (!skierPhysics.IsStopped())
+                    if (!skierPhysics.IsCrashTimerRunning())
                     {
                         AppGlobals.TraceCategory(LogCat.PHYSICS, "CrashMap value: " + color.a + " limit: " + crashLimit + " worked: " + found, null);
                     }
@@ -236,7 +236,7 @@ namespace Game
             }
             if (remainingDelay > 0.0)
             {
-                double delta = timeline.c();
+                double delta = timeline.StepDuration();
                 remainingDelay -= delta;
                 // The restore is skipped when MarkKeepPosition was called, but the delay still
                 // runs out.
@@ -457,10 +457,10 @@ namespace Game
                 // Interpolates the crossing within the last frame: fraction is how far between the
                 // previous and current track distance the checkpoint lies, e.g. previous 90,
                 // current 110, checkpoint 100 gives 0.5.
-                double fraction = (checkpointDistance - skierPhysics.LastSpeed()) / (skierPhysics.TrackDistance() - skierPhysics.LastSpeed());
+                double fraction = (checkpointDistance - skierPhysics.PreviousTrackDistance()) / (skierPhysics.TrackDistance() - skierPhysics.PreviousTrackDistance());
                 // Crossing time is the frame's current time plus that fraction of the frame delta,
                 // so finish times are not rounded up to the frame boundary.
-                double crossTime = currentTime + timeline.c() * fraction;
+                double crossTime = currentTime + timeline.StepDuration() * fraction;
                 // Stored in whole milliseconds; the cast truncates, so 12.3456 s becomes 12345.
                 int timeMillis = (int)(crossTime * 1000.0);
                 EventCheckPoint checkpointEvent = new EventCheckPoint(checkpointIndex, timeMillis, false);
@@ -608,20 +608,20 @@ namespace Game
             while (checkpointIndex < CheckpointTimes.Count && TryPassCheckpoint())
             {
             }
-            if (skierPhysics.GetIsRacing())
+            if (skierPhysics.IsJumping())
             {
                 // While racing, a jump event is recorded only at the moment the clock is still
                 // under 5 and quality has reached 5; the early return skips the other branch.
-                if (skierPhysics.GetClockValue() < 5.0 && skierPhysics.ApplyQuality() >= 5.0)
+                if (skierPhysics.GetPreviousJumpDistance() < 5.0 && skierPhysics.GetJumpDistance() >= 5.0)
                 {
-                    EventJump jumpEvent = new EventJump(skierPhysics.GetIsRacing(), (float)skierPhysics.ApplyQuality());
+                    EventJump jumpEvent = new EventJump(skierPhysics.IsJumping(), (float)skierPhysics.GetJumpDistance());
                     PassEvents.Add(jumpEvent);
                     return;
                 }
             }
-            else if (skierPhysics.GetCurrentFrame() && skierPhysics.GetClockValue() >= 5.0)
+            else if (skierPhysics.WasJumping() && skierPhysics.GetPreviousJumpDistance() >= 5.0)
             {
-                EventJump jumpEvent = new EventJump(skierPhysics.GetIsRacing(), (float)skierPhysics.ApplyQuality());
+                EventJump jumpEvent = new EventJump(skierPhysics.IsJumping(), (float)skierPhysics.GetJumpDistance());
                 PassEvents.Add(jumpEvent);
             }
         }

@@ -107,8 +107,8 @@ namespace Game
 			{
 				// Fraction of the last physics step that lay past the checkpoint, used to date the
 				// crossing inside the frame.
-				double fraction = (checkpointTime - this.skierPhysics.LastSpeed()) / (this.skierPhysics.TrackDistance() - this.skierPhysics.LastSpeed());
-				double overshoot = this.timeline.c() * fraction;
+				double fraction = (checkpointTime - this.skierPhysics.PreviousTrackDistance()) / (this.skierPhysics.TrackDistance() - this.skierPhysics.PreviousTrackDistance());
+				double overshoot = this.timeline.StepDuration() * fraction;
 				double currentTime = this.skierPhysics.CurrentTime();
 				int checkpointMs = (int)((currentTime + overshoot) * 1000.0);
 				this.skierPhysics.Race.FirstLap.checkPointList.Add(checkpointMs);
@@ -169,7 +169,7 @@ namespace Game
 
 		protected override void SampleTime()
 		{
-			double deltaTime = this.timeline.c();
+			double deltaTime = this.timeline.StepDuration();
 			this.segmentTime -= deltaTime;
 			this.elapsedTime += deltaTime;
 			if (this.messageTimer > 0.0)

@@ -22,7 +22,7 @@ namespace Geometry
 		/// <summary>
 		/// Snaps the position.
 		/// </summary>
-		public void A(Vector3D value)
+		public void SnapPosition(Vector3D value)
 		{
 			previousPosition = position = value;
 			snapped = true;
@@ -31,7 +31,7 @@ namespace Geometry
 		/// <summary>
 		/// Snaps the orientation.
 		/// </summary>
-		public void A(Frame3D value)
+		public void SnapOrientation(Frame3D value)
 		{
 			previousOrientation = orientation = value;
 			snapped = true;
@@ -40,7 +40,7 @@ namespace Geometry
 		/// <summary>
 		/// A new sample; the current one becomes the previous.
 		/// </summary>
-		public void A(Vector3D newPosition, Frame3D newOrientation)
+		public void AddSample(Vector3D newPosition, Frame3D newOrientation)
 		{
 			previousPosition = position;
 			previousOrientation = orientation;
@@ -51,43 +51,43 @@ namespace Geometry
 		/// <summary>
 		/// Sets both samples to the pose without raising the flag.
 		/// </summary>
-		public void a(Vector3D newPosition, Frame3D newOrientation)
+		public void SetPose(Vector3D newPosition, Frame3D newOrientation)
 		{
 			previousPosition = position = newPosition;
 			previousOrientation = orientation = newOrientation;
 		}
 
-		public Vector3D A(double t)
+		public Vector3D GetInterpolatedPosition(double t)
 		{
 			return interpolate ? Vector3D.Lerp(previousPosition, position, t) : position;
 		}
 
-		public Frame3D a(double t)
+		public Frame3D GetInterpolatedOrientation(double t)
 		{
-			return interpolate ? new Frame3D(UnityEngine.Quaternion.Slerp(previousOrientation.A(), orientation.A(), (float)t)) : orientation;
+			return interpolate ? new Frame3D(UnityEngine.Quaternion.Slerp(previousOrientation.ToQuaternion(), orientation.ToQuaternion(), (float)t)) : orientation;
 		}
 
-		public Vector3D b()
+		public Vector3D GetPosition()
 		{
 			return position;
 		}
 
-		public Frame3D C()
+		public Frame3D GetOrientation()
 		{
 			return orientation;
 		}
 
-		public bool A()
+		public bool WasSnapped()
 		{
 			return snapped;
 		}
 
-		public void B()
+		public void ClearSnapped()
 		{
 			snapped = false;
 		}
 
-		public void A(Anchor other)
+		public void CopyFrom(Anchor other)
 		{
 			previousPosition = other.previousPosition;
 			position = other.position;

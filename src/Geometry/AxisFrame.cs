@@ -1,21 +1,21 @@
 namespace Geometry
 {
 	/// <summary>
-	/// 3x3 matrix of doubles, rows (aOd, aOE, aOe), (aOF, aOf, aOG), (aOg, aOH, aOh). Vector3D.TransformTo
+	/// 3x3 matrix of doubles, rows (M11, M12, M13), (M21, M22, M23), (M31, M32, M33). Vector3D.TransformTo
 	/// multiplies a row vector by it, so with the three axes of a frame as rows it takes
 	/// frame-local coordinates to the outer space.
 	/// </summary>
 	public struct AxisFrame
 	{
-		public double aOd;
-		public double aOE;
-		public double aOe;
-		public double aOF;
-		public double aOf;
-		public double aOG;
-		public double aOg;
-		public double aOH;
-		public double aOh;
+		public double M11;
+		public double M12;
+		public double M13;
+		public double M21;
+		public double M22;
+		public double M23;
+		public double M31;
+		public double M32;
+		public double M33;
 
 		/// <summary>
 		/// The axes as rows; transpose puts them in the columns instead, which gives the inverse of
@@ -25,15 +25,15 @@ namespace Geometry
 		{
 			if (transpose)
 			{
-				aOd = xAxis.X; aOE = yAxis.X; aOe = zAxis.X;
-				aOF = xAxis.Y; aOf = yAxis.Y; aOG = zAxis.Y;
-				aOg = xAxis.Z; aOH = yAxis.Z; aOh = zAxis.Z;
+				M11 = xAxis.X; M12 = yAxis.X; M13 = zAxis.X;
+				M21 = xAxis.Y; M22 = yAxis.Y; M23 = zAxis.Y;
+				M31 = xAxis.Z; M32 = yAxis.Z; M33 = zAxis.Z;
 			}
 			else
 			{
-				aOd = xAxis.X; aOE = xAxis.Y; aOe = xAxis.Z;
-				aOF = yAxis.X; aOf = yAxis.Y; aOG = yAxis.Z;
-				aOg = zAxis.X; aOH = zAxis.Y; aOh = zAxis.Z;
+				M11 = xAxis.X; M12 = xAxis.Y; M13 = xAxis.Z;
+				M21 = yAxis.X; M22 = yAxis.Y; M23 = yAxis.Z;
+				M31 = zAxis.X; M32 = zAxis.Y; M33 = zAxis.Z;
 			}
 		}
 	}

@@ -8,7 +8,7 @@ namespace Geometry
 	/// </summary>
 	public static class DoubleFormatter
 	{
-		public static string A(double value)
+		public static string Format(double value)
 		{
 			return value.ToString("R", CultureInfo.InvariantCulture);
 		}

@@ -26,27 +26,27 @@ namespace Geometry
 		{
 		}
 
-		public UnityEngine.Quaternion A()
+		public UnityEngine.Quaternion ToQuaternion()
 		{
 			return new UnityEngine.Quaternion((float)X, (float)Y, (float)Z, (float)W);
 		}
 
-		public static Frame3D A(AxisFrame axes)
+		public static Frame3D FromAxes(AxisFrame axes)
 		{
 			Frame3D result;
-			A(ref axes, out result);
+			FromAxes(ref axes, out result);
 			return result;
 		}
 
 		/// <summary>
 		/// The orientation whose x, y and z axes are the frame's rows.
 		/// </summary>
-		public static void A(ref AxisFrame f, out Frame3D result)
+		public static void FromAxes(ref AxisFrame f, out Frame3D result)
 		{
 			// Rotation matrix with the axes as columns: m[r][c] = axis c, component r.
-			double m00 = f.aOd, m10 = f.aOE, m20 = f.aOe;
-			double m01 = f.aOF, m11 = f.aOf, m21 = f.aOG;
-			double m02 = f.aOg, m12 = f.aOH, m22 = f.aOh;
+			double m00 = f.M11, m10 = f.M12, m20 = f.M13;
+			double m01 = f.M21, m11 = f.M22, m21 = f.M23;
+			double m02 = f.M31, m12 = f.M32, m22 = f.M33;
 			double trace = m00 + m11 + m22;
 			if (trace > 0.0)
 			{

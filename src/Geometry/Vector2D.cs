@@ -200,7 +200,7 @@ namespace Geometry
 
         public override string ToString()
         {
-            return "X=" + DoubleFormatter.A(X) + " Y=" + DoubleFormatter.A(Y);
+            return "X=" + DoubleFormatter.Format(X) + " Y=" + DoubleFormatter.Format(Y);
         }
 
         public override bool Equals(object obj)
@@ -264,8 +264,8 @@ namespace Geometry
         /// </summary>
         public static void TransformTo(ref Vector2D value, ref AxisFrame frame, out Vector2D result)
         {
-            double x = value.X * frame.aOd + value.Y * frame.aOF;
-            double y = value.X * frame.aOE + value.Y * frame.aOf;
+            double x = value.X * frame.M11 + value.Y * frame.M21;
+            double y = value.X * frame.M12 + value.Y * frame.M22;
             result.X = x;
             result.Y = y;
         }

@@ -400,7 +400,7 @@ namespace Geometry
 
         public override string ToString()
         {
-            return (((("X=" + DoubleFormatter.A(X)) + " Y=") + DoubleFormatter.A(Y)) + " Z=" + DoubleFormatter.A(Z));
+            return (((("X=" + DoubleFormatter.Format(X)) + " Y=") + DoubleFormatter.Format(Y)) + " Z=" + DoubleFormatter.Format(Z));
         }
 
         /// <summary>
@@ -471,9 +471,9 @@ namespace Geometry
 
         public static void TransformTo(ref Vector3D vector, ref AxisFrame frame, out Vector3D result)
         {
-            var x = ((vector.X * frame.aOd) + (vector.Y * frame.aOF)) + (vector.Z * frame.aOg);
-            var y = ((vector.X * frame.aOE) + (vector.Y * frame.aOf)) + (vector.Z * frame.aOH);
-            var z = ((vector.X * frame.aOe) + (vector.Y * frame.aOG)) + (vector.Z * frame.aOh);
+            var x = ((vector.X * frame.M11) + (vector.Y * frame.M21)) + (vector.Z * frame.M31);
+            var y = ((vector.X * frame.M12) + (vector.Y * frame.M22)) + (vector.Z * frame.M32);
+            var z = ((vector.X * frame.M13) + (vector.Y * frame.M23)) + (vector.Z * frame.M33);
             result.X = x;
             result.Y = y;
             result.Z = z;

@@ -12,7 +12,7 @@ namespace J
 			step = 1.0 / hz;
 		}
 
-		public override double c()
+		public override double StepDuration()
 		{
 			return step;
 		}

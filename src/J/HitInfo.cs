@@ -7,17 +7,17 @@ namespace J
 	/// </summary>
 	public struct HitInfo
 	{
-		public Vector3D Bcw;
-		public Vector3D Bcv;
-		public double Bcu;
-		public Surface BcV;
+		public Vector3D Point;
+		public Vector3D Normal;
+		public double Fraction;
+		public Surface HitSurface;
 
 		/// <summary>
 		/// The surface type of the hit triangle: 0 ground, 1 obstacle.
 		/// </summary>
 		public struct Surface
 		{
-			public int Bcj;
+			public int Type;
 		}
 	}
 }

@@ -44,7 +44,7 @@ namespace J
 		/// <summary>
 		/// The diagonal matrix.
 		/// </summary>
-		public static Matrix3 A(double xx, double yy, double zz)
+		public static Matrix3 Diagonal(double xx, double yy, double zz)
 		{
 			Matrix3 result = default(Matrix3);
 			result.m00 = xx;
@@ -56,15 +56,15 @@ namespace J
 		/// <summary>
 		/// The identity.
 		/// </summary>
-		public static Matrix3 c()
+		public static Matrix3 Identity()
 		{
-			return A(1.0, 1.0, 1.0);
+			return Diagonal(1.0, 1.0, 1.0);
 		}
 
 		/// <summary>
 		/// Column i (for a rotation, the body's right, up and forward axes).
 		/// </summary>
-		public Vector3D A(int i)
+		public Vector3D Column(int i)
 		{
 			switch (i)
 			{
@@ -80,9 +80,9 @@ namespace J
 		/// <summary>
 		/// The transpose.
 		/// </summary>
-		public Matrix3 d()
+		public Matrix3 Transpose()
 		{
-			return new Matrix3(A(0), A(1), A(2), false);
+			return new Matrix3(Column(0), Column(1), Column(2), false);
 		}
 
 		/// <summary>
@@ -106,7 +106,7 @@ namespace J
 
 		public static Matrix3 operator *(Matrix3 a, Matrix3 b)
 		{
-			return new Matrix3(a * b.A(0), a * b.A(1), a * b.A(2), true);
+			return new Matrix3(a * b.Column(0), a * b.Column(1), a * b.Column(2), true);
 		}
 	}
 }

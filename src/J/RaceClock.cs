@@ -4,7 +4,7 @@ using Geometry;
 namespace J
 {
 	/// <summary>
-	/// The race's physics manager: counts fixed frames (BDA, the time is BDA steps) and holds the
+	/// The race's physics manager: counts fixed frames (Frame, the time is Frame steps) and holds the
 	/// collision world that the track registers (triangle meshes with a surface type per triangle,
 	/// in numbered, named layers) for the ray casts of the board and the crash tests.
 	/// </summary>
@@ -13,53 +13,53 @@ namespace J
 		/// <summary>
 		/// The frame counter; the race time is derived from it.
 		/// </summary>
-		public int BDA;
+		public int Frame;
 
 		private readonly List<CollisionMesh> meshes = new List<CollisionMesh>();
 
 		/// <summary>
 		/// The fixed step in seconds.
 		/// </summary>
-		public abstract double c();
+		public abstract double StepDuration();
 
 		/// <summary>
-		/// The simulated time: BDA steps.
+		/// The simulated time: Frame steps.
 		/// </summary>
-		public double C()
+		public double SimulatedTime()
 		{
-			return BDA * c();
+			return Frame * StepDuration();
 		}
 
 		public double GetFrameDuration()
 		{
-			return c();
+			return StepDuration();
 		}
 
 		public double GetTime()
 		{
-			return C();
+			return SimulatedTime();
 		}
 
 		/// <summary>
 		/// Starts an empty world at frame 0.
 		/// </summary>
-		public void a()
+		public void InitWorld()
 		{
 			meshes.Clear();
-			BDA = 0;
+			Frame = 0;
 		}
 
 		/// <summary>
 		/// Back to frame 0 (a race restart), the world stays.
 		/// </summary>
-		public void A()
+		public void Restart()
 		{
-			BDA = 0;
+			Frame = 0;
 		}
 
 		public void Reset()
 		{
-			BDA = 0;
+			Frame = 0;
 		}
 
 		public void AddMesh(CollisionMesh mesh)
@@ -81,17 +81,17 @@ namespace J
 			}
 		}
 
-		public bool A(out HitInfo hit, Vector3D from, Vector3D to, bool nearest)
+		public bool RayCast(out HitInfo hit, Vector3D from, Vector3D to, bool nearest)
 		{
-			return A(out hit, from, to, 0xFFFFFFFFu, nearest);
+			return RayCast(out hit, from, to, 0xFFFFFFFFu, nearest);
 		}
 
 		/// <summary>
 		/// Casts the segment from..to against the enabled meshes whose layer bit is in the mask; the
-		/// hit nearest to from (or the first found), with Bcu the fraction along the segment and the
+		/// hit nearest to from (or the first found), with Fraction the fraction along the segment and the
 		/// normal facing the ray's start.
 		/// </summary>
-		public bool A(out HitInfo hit, Vector3D from, Vector3D to, uint layerMask, bool nearest)
+		public bool RayCast(out HitInfo hit, Vector3D from, Vector3D to, uint layerMask, bool nearest)
 		{
 			hit = default(HitInfo);
 			bool found = false;
@@ -127,7 +127,7 @@ namespace J
 						continue;
 					}
 					double t = Vector3D.Dot(e2, q) * inv;
-					if (t < 0.0 || t > 1.0 || (found && t >= hit.Bcu))
+					if (t < 0.0 || t > 1.0 || (found && t >= hit.Fraction))
 					{
 						continue;
 					}
@@ -137,10 +137,10 @@ namespace J
 					{
 						normal = -normal;
 					}
-					hit.Bcw = from + dir * t;
-					hit.Bcv = normal;
-					hit.Bcu = t;
-					hit.BcV.Bcj = mesh.Types[i];
+					hit.Point = from + dir * t;
+					hit.Normal = normal;
+					hit.Fraction = t;
+					hit.HitSurface.Type = mesh.Types[i];
 					found = true;
 					if (!nearest)
 					{
@@ -155,11 +155,11 @@ namespace J
 		/// Collides a proxy body with the world: it touches an obstacle when a segment of one
 		/// unit down through its position meets an obstacle (surface type 1).
 		/// </summary>
-		public void a(Jm body)
+		public void CollideBody(PhysicsBody body)
 		{
-			Vector3D position = body.BcM.b();
+			Vector3D position = body.Pose.GetPosition();
 			HitInfo hit;
-			body.BcN = A(out hit, position + Vector3D.UnitY, position - Vector3D.UnitY, true) && hit.BcV.Bcj == 1;
+			body.HitObstacle = RayCast(out hit, position + Vector3D.UnitY, position - Vector3D.UnitY, true) && hit.HitSurface.Type == 1;
 		}
 	}
 

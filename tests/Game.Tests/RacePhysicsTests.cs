@@ -28,24 +28,24 @@ public class RacePhysicsTests
     public void RayCastsSeeEnabledLayersInTheMaskNearestFirst()
     {
         FixedClock clock = new FixedClock(30.0);
-        clock.a();
+        clock.InitWorld();
         clock.AddMesh(Quad("track", 4, 0, 0.0));
         clock.AddMesh(Quad("obstacleColl", 6, 1, 2.0));
         clock.AddMesh(Quad("low", 2, 0, 5.0));
         clock.SetLayerEnabled("obstacleColl", false);
         HitInfo hit;
         Vector3D from = new Vector3D(0.0, 100.0, 0.0), to = new Vector3D(0.0, -100.0, 0.0);
-        Assert.True(clock.A(out hit, from, to, 0xFFFFFFF0u, true));
-        Assert.Equal(0, hit.BcV.Bcj);
-        Assert.Equal(0.5, hit.Bcu, 9);
-        Assert.Equal(1.0, hit.Bcv.Y, 9);
+        Assert.True(clock.RayCast(out hit, from, to, 0xFFFFFFF0u, true));
+        Assert.Equal(0, hit.HitSurface.Type);
+        Assert.Equal(0.5, hit.Fraction, 9);
+        Assert.Equal(1.0, hit.Normal.Y, 9);
         clock.SetLayerEnabled("obstacleColl", true);
-        Assert.True(clock.A(out hit, from, to, 0xFFFFFFF0u, true));
-        Assert.Equal(1, hit.BcV.Bcj);
-        Assert.Equal(2.0, hit.Bcw.Y, 9);
-        Assert.True(clock.A(out hit, from, to, true));
-        Assert.Equal(5.0, hit.Bcw.Y, 9);
-        Assert.False(clock.A(out hit, new Vector3D(50.0, 100.0, 0.0), new Vector3D(50.0, -100.0, 0.0), true));
+        Assert.True(clock.RayCast(out hit, from, to, 0xFFFFFFF0u, true));
+        Assert.Equal(1, hit.HitSurface.Type);
+        Assert.Equal(2.0, hit.Point.Y, 9);
+        Assert.True(clock.RayCast(out hit, from, to, true));
+        Assert.Equal(5.0, hit.Point.Y, 9);
+        Assert.False(clock.RayCast(out hit, new Vector3D(50.0, 100.0, 0.0), new Vector3D(50.0, -100.0, 0.0), true));
     }
 
     // Orientation round trip (axes -> quaternion -> matrix columns), and the integration uses a force once:
@@ -55,18 +55,18 @@ public class RacePhysicsTests
     {
         Vector3D x = Vector3D.Normalized(new Vector3D(1.0, 0.0, -1.0)), y = Vector3D.UnitY, z = Vector3D.Cross(x, y);
         AxisFrame axes = new AxisFrame(ref x, ref y, ref z, false);
-        Matrix3 m = new Matrix3(Frame3D.A(axes));
-        Assert.True((m.A(0) - x).Magnitude() < 1e-9 && (m.A(1) - y).Magnitude() < 1e-9 && (m.A(2) - z).Magnitude() < 1e-9);
+        Matrix3 m = new Matrix3(Frame3D.FromAxes(axes));
+        Assert.True((m.Column(0) - x).Magnitude() < 1e-9 && (m.Column(1) - y).Magnitude() < 1e-9 && (m.Column(2) - z).Magnitude() < 1e-9);
 
-        RigidBody body = new RigidBody(Matrix3.A(80.0, 80.0, 80.0), 40.0, Vector3D.Zero, Matrix3.c());
-        body.b(new Vector3D(0.0, -400.0, 0.0));
-        body.A(0.1);
-        body.A(0.1);
-        Assert.Equal(-1.0, body.A().Y, 9);
-        body.a(new Vector3D(1.0, 0.0, 0.0), new Vector3D(0.0, 40.0, 0.0));
-        Assert.Equal(0.0, body.A().Y, 9);
-        Assert.Equal(40.0, body.QZ.Z, 9);
-        Assert.Equal(0.5, body.B(new Vector3D(1.0, 0.0, 0.0)).Y, 9);
+        RigidBody body = new RigidBody(Matrix3.Diagonal(80.0, 80.0, 80.0), 40.0, Vector3D.Zero, Matrix3.Identity());
+        body.SetForce(new Vector3D(0.0, -400.0, 0.0));
+        body.IntegrateMomentum(0.1);
+        body.IntegrateMomentum(0.1);
+        Assert.Equal(-1.0, body.GetVelocity().Y, 9);
+        body.ApplyImpulse(new Vector3D(1.0, 0.0, 0.0), new Vector3D(0.0, 40.0, 0.0));
+        Assert.Equal(0.0, body.GetVelocity().Y, 9);
+        Assert.Equal(40.0, body.AngularMomentum.Z, 9);
+        Assert.Equal(0.5, body.GetPointVelocity(new Vector3D(1.0, 0.0, 0.0)).Y, 9);
     }
 
     private static CollisionMesh Quad(string layer, int index, int type, double height)

@@ -291,7 +291,7 @@ public class RaceTests
             Assert.True(world.gotoSnapShot(2));
             Assert.Equal(120, ghost.currentFrame);
             Assert.Equal(120, live.currentFrame);
-            Assert.Equal(120, world.GetRaceClock().BDA);
+            Assert.Equal(120, world.GetRaceClock().Frame);
             Assert.Equal(path[120], ghost.GetPosition());
             Assert.Equal(livePath[120], live.GetPosition());
             Assert.True(live.Race.FirstLap.raceData.isRewinded());

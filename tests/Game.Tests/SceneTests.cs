@@ -429,13 +429,13 @@ public class PhysicsSceneObjectTests : SceneTest
         Assert.Null(loose.GetComponent<PhysicsSceneObject>());
         Assert.Contains(EngineHost.Log, l => l.Contains("Loose needs a Collider"));
 
-        J.Jm body = new J.Jm();
+        J.PhysicsBody body = new J.PhysicsBody();
         prop.SetPhysicsBody(body);
         PhysicsSceneObject.SyncAllPhysicsObjects();
         EngineHost.RunFrame();
         Assert.Equal(0f, (gate.transform.position - new Vector3(5f, 4f, 0f)).magnitude, 4);
 
-        body.BcM.A(new Geometry.Vector3D(7.0, 5.0, 0.0), new Geometry.Frame3D(Quaternion.AngleAxis(90f, Vector3.forward)));
+        body.Pose.AddSample(new Geometry.Vector3D(7.0, 5.0, 0.0), new Geometry.Frame3D(Quaternion.AngleAxis(90f, Vector3.forward)));
         PhysicsSceneObject.SetSampleTime(0.5);
         EngineHost.RunFrame();
         Assert.Equal(45f, gate.transform.rotation.eulerAngles.z, 2);

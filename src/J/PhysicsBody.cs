@@ -3,16 +3,16 @@ using Geometry;
 namespace J
 {
 	/// <summary>
-	/// A simulated body: its pose (BcM, read interpolated at the render blend), linear and angular
-	/// velocity and the force and torque gathered for the next step; BcN tells that it touched an
+	/// A simulated body: its pose (Pose, read interpolated at the render blend), linear and angular
+	/// velocity and the force and torque gathered for the next step; HitObstacle tells that it touched an
 	/// obstacle. A skier's collision proxy moves with the skier; a scene prop (PhysicsSceneObject)
 	/// shows the body that it is handed.
 	/// </summary>
-	public class Jm
+	public class PhysicsBody
 	{
-		public Anchor BcM = new Anchor(true);
+		public Anchor Pose = new Anchor(true);
 
-		public bool BcN;
+		public bool HitObstacle;
 
 		private Vector3D velocity;
 		private Vector3D angularVelocity;
@@ -22,15 +22,15 @@ namespace J
 		/// <summary>
 		/// Clears the contact before the next collision test.
 		/// </summary>
-		public void g()
+		public void ClearContact()
 		{
-			BcN = false;
+			HitObstacle = false;
 		}
 
 		/// <summary>
 		/// Sets the linear velocity.
 		/// </summary>
-		public void c(Vector3D value)
+		public void SetVelocity(Vector3D value)
 		{
 			velocity = value;
 		}
@@ -38,7 +38,7 @@ namespace J
 		/// <summary>
 		/// Sets the angular velocity.
 		/// </summary>
-		public void B(Vector3D value)
+		public void SetAngularVelocity(Vector3D value)
 		{
 			angularVelocity = value;
 		}
@@ -46,7 +46,7 @@ namespace J
 		/// <summary>
 		/// Drops the gathered force.
 		/// </summary>
-		public void a()
+		public void ClearForce()
 		{
 			force = Vector3D.Zero;
 		}
@@ -54,7 +54,7 @@ namespace J
 		/// <summary>
 		/// Drops the gathered torque.
 		/// </summary>
-		public void A()
+		public void ClearTorque()
 		{
 			torque = Vector3D.Zero;
 		}
