@@ -11,8 +11,8 @@ namespace Game
 		}
 
 		/// <summary>
-		/// A positive base score is passed with 0.25 taken off to f.MathUtil.Max alongside 0; zero or
-		/// negative scores are returned unchanged.
+		/// A positive base score loses 0.25, down to 0 at the least; zero or negative scores are
+		/// returned unchanged.
 		/// </summary>
 		public override double GetScoreValue()
 		{
