@@ -92,8 +92,8 @@ namespace Game
                 adjustX = adjust;
             }
 
-            // With SingleButton set, BrakeButton covers the full width. Otherwise the screen is split into left and
-            // right halves for BrakeButton and TuckButton.
+            // With SingleButton set, BrakeButton covers the full width. Otherwise the screen is split
+            // into left and right halves for BrakeButton and TuckButton.
             if (this.SingleButton)
             {
                 BrakeButton.Area = new UnityEngine.Rect(0f, 0f, UnityEngine.Screen.width, this.touchRange);
@@ -244,8 +244,8 @@ namespace Game
         protected override void OnTouchChanged(UnityEngine.Touch touch)
         {
             base.OnTouchChanged(touch);
-            // The left button wins when one touch hits both. A touch on neither leaves DigitalSteering as it
-            // was.
+            // The left button wins when one touch hits both. A touch on neither leaves DigitalSteering
+            // as it was.
             if (this.leftButton.Hold(touch))
             {
                 this.DigitalSteering = -1f;

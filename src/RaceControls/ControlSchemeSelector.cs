@@ -131,8 +131,8 @@ namespace RaceControls
             foreach (StateGameMobileRaceControls.SwipeUnit unit in controlsState.SwipeUnits)
             {
                 ControlScheme scheme = unit.scheme;
-                // Each scheme's own SaveSettings() result can mark the settings as changed even when tilt and
-                // scheme name are the same.
+                // Each scheme's own SaveSettings() result can mark the settings as changed even when
+                // tilt and scheme name are the same.
                 changed |= scheme.SaveSettings();
             }
             if (changed)
