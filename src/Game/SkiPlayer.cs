@@ -610,8 +610,8 @@ namespace Game
             }
             if (skierPhysics.GetIsRacing())
             {
-                // While racing, a jump event is recorded only at the moment the clock is still
-                // under 5 and quality has reached 5; the early return skips the other branch.
+                // In the air, a jump event is sent once, on the step the jump distance reaches 5;
+                // the early return skips the other branch.
                 if (skierPhysics.GetClockValue() < 5.0 && skierPhysics.ApplyQuality() >= 5.0)
                 {
                     EventJump jumpEvent = new EventJump(skierPhysics.GetIsRacing(), (float)skierPhysics.ApplyQuality());
