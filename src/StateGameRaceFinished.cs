@@ -90,7 +90,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 				SwitchToState(NewState);
 			}
 		} else {
-			PopThenInvoke(actionBackOld, true);
+			PopThenInvoke(actionBackToStartMenu, true);
 		}
 	}
 
@@ -333,7 +333,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 			}
 		}
 
-		LiveSkier.Settings.control = (mode.LiveControls as RaceControls.ControlSchemeSelector).ResetInitialSent().descShort;
+		LiveSkier.Settings.control = (mode.LiveControls as RaceControls.ControlSchemeSelector).GetCurrentScheme().descShort;
 		LiveSkier.credit = (int)mode.credit3TC;
 		// Stores whole minutes since the Unix epoch, e.g. 120000 ms gives 2.
 		LiveSkier.timestamp = (int)(Utilities.DelayTimer.UnixTimeMillis() / 60000);
@@ -455,7 +455,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 		actionRestart(false);
 	}
 
-	private void actionBackOld()
+	private void actionBackToStartMenu()
 	{
 		actionRestart(false);
 	}

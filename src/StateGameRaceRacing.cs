@@ -535,9 +535,9 @@ public class StateGameRaceRacing : State
             case global::Cameras.SkierBase.SkierStatus.FINISHED:
             case global::Cameras.SkierBase.SkierStatus.FINISHANIMATION:
             case global::Cameras.SkierBase.SkierStatus.FINISHEDCRASH:
-                // Status values 8 and above get the finish camera even when it is not allowed in
-                // general.
-                if (isFinishCameraAllowed || (int)result >= 8)
+                // FINISHANIMATION and the statuses after it get the finish camera even when it is
+                // not allowed in general.
+                if (isFinishCameraAllowed || result >= global::Cameras.SkierBase.SkierStatus.FINISHANIMATION)
                 {
                     if (statusChanged)
                     {
@@ -579,10 +579,10 @@ public class StateGameRaceRacing : State
         // gives 63200; a positive final lap total replaces both.
         int time = data.OverallTime <= 0 ? (int)(liveTimeSeconds * 1000f) : data.OverallTime;
 
-        int millisecond = data.TotalFinalTime();
+        int finalTime = data.TotalFinalTime();
 
-        if (millisecond > 0)
-            time = millisecond;
+        if (finalTime > 0)
+            time = finalTime;
 
         int rank = data.TotalDistance();
         int isMainSkier = 1;
@@ -598,9 +598,9 @@ public class StateGameRaceRacing : State
             replay = 1;
         }
 
-        global::Geometry.Gw.RaceResult rankInfo = State.FetchOrCreate<AdManagerIga>().GetInstance().GetRaceTracker().CreateRaceResult(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
+        global::Geometry.Gw.RaceResult raceResult = State.FetchOrCreate<AdManagerIga>().GetInstance().GetRaceTracker().CreateRaceResult(trackId, -1, weather, gameMode, Magic.Game.Common.User.RaceType.TRAINING, time, rank, isMainSkier, isCollediTank, isPenalty, bonustime, itemCode, boostTime, replay);
 
-        return rankInfo;
+        return raceResult;
     }
 
     /// <summary>
@@ -669,8 +669,8 @@ public class StateGameRaceRacing : State
     /// </summary>
     protected virtual void PauseRace()
     {
-        // Status values 7 and above cannot be paused.
-        if (this.camSkier != null && (int)((global::Cameras.SkierBase)this.camSkier).GetStatus() >= 7)
+        // From FINISHED on the race cannot be paused.
+        if (this.camSkier != null && ((global::Cameras.SkierBase)this.camSkier).GetStatus() >= global::Cameras.SkierBase.SkierStatus.FINISHED)
             return;
 
         // Turned off before the pause state opens; OnControlAdded turns it on again.

@@ -173,7 +173,7 @@ public class StateGameRaceRanking : State
 								AppGlobals.trace(LogCat.DEFAULT, data.Entries[i].ToString());
 								SetRowData(row, data.Entries [i], i, data.HighlightIndex == i);
 							}
-						this.CanvasRank.Parent.Add((Gui.Controls.Control)row);
+						this.CanvasRank.Parent.Add(row);
 						// Placed once in the ranking, whose origin and scale the screen position needs.
 						row.SetY((float)y);
 						this.rankingRows.Add (row);
@@ -334,7 +334,7 @@ public class StateGameRaceRanking : State
 	{
 		// Splits seconds into minutes and the rest, e.g. 75.5 gives "1:15.500".
 		int minutes = (int)(seconds / 60f);
-		seconds -= (float)(minutes * 60);
+		seconds -= minutes * 60;
 
 		return minutes + ":" + seconds.ToString ("00.000");
 	}
