@@ -610,8 +610,8 @@ namespace Game
             }
             if (skierPhysics.IsJumping())
             {
-                // While racing, a jump event is recorded only at the moment the clock is still
-                // under 5 and quality has reached 5; the early return skips the other branch.
+                // In the air, a jump event is sent once, on the step the jump distance reaches 5;
+                // the early return skips the other branch.
                 if (skierPhysics.GetPreviousJumpDistance() < 5.0 && skierPhysics.GetJumpDistance() >= 5.0)
                 {
                     EventJump jumpEvent = new EventJump(skierPhysics.IsJumping(), (float)skierPhysics.GetJumpDistance());
