@@ -28,7 +28,7 @@ public class FinishSequence
 
 	public void Update(double dt)
 	{
-		if (((SkierBase)skier).GetStatus() != SkierBase.SkierStatus.FINISHED)
+		if (skier.GetStatus() != SkierBase.SkierStatus.FINISHED)
 		{
 			return;
 		}

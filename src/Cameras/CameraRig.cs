@@ -227,7 +227,7 @@ namespace Cameras
 				return;
 			}
 
-			mLastStatus = ((SkierBase)mSkier).GetStatus();
+			mLastStatus = mSkier.GetStatus();
 			foreach (TargetCameraBase cam in mCameras)
 			{
 				cam.Target = skier.CamTarget;
@@ -360,7 +360,7 @@ namespace Cameras
 			mFollowCam.SetCameraPath(mSkier.Input);
 		}
 
-		public void UpdateCamera(float time, float deltaTime, float blend)
+		public void UpdateCamera(float blend, float deltaTime, float raceTime)
 		{
 			if (!mHasUpdated)
 			{
@@ -380,11 +380,11 @@ namespace Cameras
 				return;
 			}
 
-			bool statusChanged = ((SkierBase)mSkier).GetStatus() != mLastStatus;
-			mLastStatus = ((SkierBase)mSkier).GetStatus();
+			bool statusChanged = mSkier.GetStatus() != mLastStatus;
+			mLastStatus = mSkier.GetStatus();
 
-			// Statuses from 7 upward freeze the follow camera's position.
-			if ((int)((SkierBase)mSkier).GetStatus() >= 7)
+			// Statuses from FINISHED upward freeze the follow camera's position.
+			if (mSkier.GetStatus() >= SkierBase.SkierStatus.FINISHED)
 			{
 				if (mFollowCam is SmoothFollowGame)
 				{
@@ -449,7 +449,7 @@ namespace Cameras
 				}
 			}
 
-			ApplyCameraTransforms(time, blend);
+			ApplyCameraTransforms(blend, raceTime);
 		}
 
 		/// <summary>
@@ -477,13 +477,13 @@ namespace Cameras
 		}
 
 		/// <summary>
-		/// blend is accepted but not used here.
+		/// raceTime is accepted but not used here.
 		/// </summary>
-		private void ApplyCameraTransforms(float time, float blend)
+		private void ApplyCameraTransforms(float blend, float raceTime)
 		{
 			foreach (TargetCameraBase cam in mCameras)
 			{
-				cam.ApplyTransformAt(time);
+				cam.ApplyTransformAt(blend);
 			}
 		}
 
@@ -505,8 +505,8 @@ namespace Cameras
 			{
 				return false;
 			}
-			return ((SkierBase)mSkier).GetStatus() == SkierBase.SkierStatus.CRASHING
-				|| ((SkierBase)mSkier).GetStatus() == SkierBase.SkierStatus.FINISHEDCRASH;
+			return mSkier.GetStatus() == SkierBase.SkierStatus.CRASHING
+				|| mSkier.GetStatus() == SkierBase.SkierStatus.FINISHEDCRASH;
 		}
 
 		/// <summary>

@@ -72,50 +72,49 @@ namespace Cameras
 		{
 			return isRunning;
 		}
-		protected void SetRunning(bool A_1)
+		protected void SetRunning(bool running)
 		{
-			isRunning = A_1;
+			isRunning = running;
 		}
 		private TrackPhysics trackPhysics;
 		public TrackPhysics GetTrackPhysics()
 		{
 			return trackPhysics;
 		}
-		protected void SetTrackPhysics(TrackPhysics A_1)
+		protected void SetTrackPhysics(TrackPhysics physics)
 		{
-			trackPhysics = A_1;
+			trackPhysics = physics;
 		}
 		private System.Collections.Generic.List<SkierPhysic> skiers;
 		public System.Collections.Generic.List<SkierPhysic> GetSkiers()
 		{
 		return skiers;
 		}
-		protected void SetSkiers(System.Collections.Generic.List<SkierPhysic> A_1)
+		protected void SetSkiers(System.Collections.Generic.List<SkierPhysic> skierList)
 		{
-		skiers = A_1;
+		skiers = skierList;
 		}
 		private J.RaceClock raceClock;
 		public J.RaceClock GetRaceClock()
 		{
 			return raceClock;
 		}
-		protected void SetRaceClock(J.RaceClock A_1)
+		protected void SetRaceClock(J.RaceClock clock)
 		{
-			raceClock = A_1;
+			raceClock = clock;
 		}
 		/// <summary>
 		/// The step and cap given to FrameStepper match the 0.02 s step and 0.1 s delta cap used by
 		/// Update.
 		/// </summary>
-		public RaceWorld(string A_1, Magic.Game.Common.User.GameMode A_2)
+		public RaceWorld(string name, Magic.Game.Common.User.GameMode mode)
 		{
-			trackName = A_1;
-			gameMode = A_2;
+			trackName = name;
+			gameMode = mode;
 			SetSkiers(new System.Collections.Generic.List<SkierPhysic>());
 			SetRaceClock(new J.FixedClock(30d));
 			GetRaceClock().InitWorld();
-			double num = 0.02;
-			frameStepper = new FrameStepper((float)num, 0.1f);
+			frameStepper = new FrameStepper(0.02f, 0.1f);
 			frameStepper.StepNormally();
 			userConfig = (XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config;
 		}
@@ -124,23 +123,23 @@ namespace Cameras
 		/// validation, the lane index is outside the curves or flags, or the lane has no curve or
 		/// flag set. Creates the camera rig on first use.
 		/// </summary>
-		public int CreateSkier(global::Appearance.RaceGhostData A_1, bool isGhost)
+		public int CreateSkier(global::Appearance.RaceGhostData ghostData, bool isGhost)
 		{
 			if (cameraRig == null)
 			{
 				cameraRig = new CameraRig(CameraObject);
 			}
 			ModeGameRace modeGameRace = State.FetchOrCreate<global::ModeGameRace>();
-			string CurrentTrackName = modeGameRace.CurrentTrackName;
-			Magic.Game.Common.User.Weather CurrentWeather = modeGameRace.CurrentWeather;
-			global::Game.RaceKey settings = A_1.Settings;
-			if (isGhost && !settings.Matches(gameMode, CurrentTrackName, CurrentWeather))
+			string currentTrackName = modeGameRace.CurrentTrackName;
+			Magic.Game.Common.User.Weather currentWeather = modeGameRace.CurrentWeather;
+			global::Game.RaceKey settings = ghostData.Settings;
+			if (isGhost && !settings.Matches(gameMode, currentTrackName, currentWeather))
 			{
 				AppGlobals.LogError("CreateSkier: ghost could not be created, invalid ski data", null);
 				return -1;
 			}
-			string text = isGhost ? "SkierGhost_" : "SkierLive_";
-			text += GetSkiers().Count;
+			string skierName = isGhost ? "SkierGhost_" : "SkierLive_";
+			skierName += GetSkiers().Count;
 			bool isOnlyLine = false;
 			// A ghost is shown as a line only when ghosts are hidden but ghost lines are enabled,
 			// and never in a replay.
@@ -148,8 +147,8 @@ namespace Cameras
 			{
 				isOnlyLine = true;
 			}
-			XmlAppTrack track = State.FetchOrCreate<global::GameArgumentsBase>().Edition.GetTrack(CurrentTrackName);
-			XmlAppTrackAirfriction[] Airfrictions = track.Airfrictions;
+			XmlAppTrack track = State.FetchOrCreate<global::GameArgumentsBase>().Edition.GetTrack(currentTrackName);
+			XmlAppTrackAirfriction[] airFrictions = track.Airfrictions;
 			if (trackCurve == null)
 			{
 				AppGlobals.LogError("mPhysicTrackCurve == null", null);
@@ -160,26 +159,26 @@ namespace Cameras
 				AppGlobals.LogError("mPhysicFlags == null", null);
 				return -1;
 			}
-			int laneIdx = A_1.FirstLap.laneIdx;
+			int laneIdx = ghostData.FirstLap.laneIdx;
 			// The lane must exist both as a track curve and as a flag set.
 			if (laneIdx < 0 || laneIdx >= trackCurve.Lanes.Count || laneIdx >= physicFlags.Lanes.Count)
 			{
 				AppGlobals.LogError("invalid lane idx " + laneIdx, null);
 				return -1;
 			}
-			AppGlobals.TraceCategory(LogCat.PHYSICS, "skier " + text + " on lane " + laneIdx, null);
+			AppGlobals.TraceCategory(LogCat.PHYSICS, "skier " + skierName + " on lane " + laneIdx, null);
 			Splines.SplineCurve curve = trackCurve.Lanes[laneIdx];
-			LaneFlag chSnapshot = physicFlags.Lanes[laneIdx];
-			if (curve == null || chSnapshot == null)
+			LaneFlag laneFlag = physicFlags.Lanes[laneIdx];
+			if (curve == null || laneFlag == null)
 			{
 				AppGlobals.NoOp();
 				return -1;
 			}
-			Game.SkiPlayer player = global::Game.SkiPlayer.CreateWithData(gameMode, GetRaceClock(), modeGameRace.RaceInfo, false, CurrentTrackName, curve);
+			Game.SkiPlayer player = global::Game.SkiPlayer.CreateWithData(gameMode, GetRaceClock(), modeGameRace.RaceInfo, false, currentTrackName, curve);
 			// Start speed is rounded to two decimals before use.
-			double num = f.MathUtil.Floor(track.StartSpeed * 100.0) / 100.0;
-			AppGlobals.TraceCategory(LogCat.PHYSICS, "startspeed = " + num, null);
-			SkierPhysic skier = new SkierPhysic("SkierModel", text, GetRaceClock(), A_1, CurrentWeather, player, this, isGhost, isOnlyLine, Airfrictions, false, num);
+			double startSpeed = f.MathUtil.Floor(track.StartSpeed * 100.0) / 100.0;
+			AppGlobals.TraceCategory(LogCat.PHYSICS, "startspeed = " + startSpeed, null);
+			SkierPhysic skier = new SkierPhysic("SkierModel", skierName, GetRaceClock(), ghostData, currentWeather, player, this, isGhost, isOnlyLine, airFrictions, false, startSpeed);
 			ConfigureSkierQuality(skier, isGhost);
 			skier.Load(isGhost);
 			skier.BaseInstance.transform.parent = worldRoot.transform;
@@ -187,7 +186,7 @@ namespace Cameras
 			skier.GetData().CrashMap = CrashMap;
 			skier.GetData().ScoreMap = GroundMap;
 			skier.GetData().CheckpointTimes = checkpoints;
-			skier.GetData().Flags = chSnapshot.Gates;
+			skier.GetData().Flags = laneFlag.Gates;
 			skier.GetData().ZoneList = EndPositions.GetZones(laneIdx);
 			skier.GetData().SetCurrentState(global::Game.SkiPlayer.RunState.Running);
 			// The skier is placed on the start and simulated once at zero time, so it has a pose
@@ -205,13 +204,13 @@ namespace Cameras
 				// Converts the configured offset with a factor of 0.0333, truncating toward zero.
 				// For example, 90 becomes 2 (2.997 truncated) and 20 becomes 0, so small offsets
 				// give no delay.
-				int num2 = userConfig.GhostOffset;
-				if (num2 > 0)
+				int offsetFrames = userConfig.GhostOffset;
+				if (offsetFrames > 0)
 				{
-					num2 = (int)((float)num2 * 0.0333f);
-					if (num2 > 0)
+					offsetFrames = (int)(offsetFrames * 0.0333f);
+					if (offsetFrames > 0)
 					{
-						skier.ghostOffsetFrames = num2;
+						skier.ghostOffsetFrames = offsetFrames;
 					}
 				}
 			}
@@ -221,7 +220,7 @@ namespace Cameras
 				// Outside a replay the live skier's own line is fully transparent.
 				if (!modeGameRace.IsReplay)
 				{
-				skier.SetLineColor(new UnityEngine.Color((float)0, (float)0, (float)0, (float)0));
+				skier.SetLineColor(new UnityEngine.Color(0f, 0f, 0f, 0f));
 				}
 				setCamSkier(skier);
 				liveSkierIndex = count;
@@ -251,27 +250,27 @@ namespace Cameras
 		/// the name with the lane number appended, then that in lowercase. For example,
 		/// "StartHutCam" and 2 gives "StartHutCam2", then "starthutcam2".
 		/// </summary>
-		public static UnityEngine.GameObject FindLaneObject(string A_0, int A_1)
+		public static UnityEngine.GameObject FindLaneObject(string name, int lane)
 		{
-			if (A_1 == 0)
+			if (lane == 0)
 			{
-				UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find(A_0);
+				UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find(name);
 				if (gameObject == null)
 				{
-					gameObject = UnityEngine.GameObject.Find(A_0.ToLower());
+					gameObject = UnityEngine.GameObject.Find(name.ToLower());
 				}
 				if (gameObject != null)
 				{
 					return gameObject;
 				}
 			}
-			A_0 += A_1;
-			UnityEngine.GameObject gameObject2 = UnityEngine.GameObject.Find(A_0);
-			if (gameObject2 != null)
+			name += lane;
+			UnityEngine.GameObject laneObject = UnityEngine.GameObject.Find(name);
+			if (laneObject != null)
 			{
-				return gameObject2;
+				return laneObject;
 			}
-			return UnityEngine.GameObject.Find(A_0.ToLower());
+			return UnityEngine.GameObject.Find(name.ToLower());
 		}
 		public int GetLaneCount()
 		{
@@ -344,13 +343,12 @@ namespace Cameras
 				{
 					if (current != getCamSkier())
 					{
-						GhostAlphaBlender[] componentsInChildren = current.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
-						if (componentsInChildren != null)
+						GhostAlphaBlender[] blenders = current.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
+						if (blenders != null)
 						{
-							GhostAlphaBlender[] array = componentsInChildren;
-							for (int i = 0; i < array.Length; i++)
+							for (int i = 0; i < blenders.Length; i++)
 							{
-								GhostAlphaBlender ghostAlphaBlender = array[i];
+								GhostAlphaBlender ghostAlphaBlender = blenders[i];
 								ghostAlphaBlender.Target = getCamSkier().SkierRig.transform;
 							}
 						}
@@ -367,8 +365,8 @@ namespace Cameras
 		{
 			Utilities.AppGlobals.TraceCategory(LogCat.PHYSICS, "GameRaceWorld.InitPhysicTrack: Initialized PhysicManager.", null);
 			SetTrackPhysics(new TrackPhysics(GetRaceClock(), trackName, false));
-			bool flag = GetTrackPhysics().Load(UnityEngine.Application.isEditor);
-			if (!flag)
+			bool loaded = GetTrackPhysics().Load(UnityEngine.Application.isEditor);
+			if (!loaded)
 			{
 				SetTrackPhysics(null);
 			}
@@ -377,16 +375,16 @@ namespace Cameras
 				GetTrackPhysics().DisableTestLayers();
 			}
 			trackCurve = new TrackCurve(trackName);
-			flag = trackCurve.Load();
-			if (!flag)
+			loaded = trackCurve.Load();
+			if (!loaded)
 			{
 				Utilities.AppGlobals.LogError("Init track curve failed.", null);
 				modeGameRace.AbortRace();
 				return;
 			}
 			physicFlags = new PhysicFlags(GetRaceClock(), trackName, trackCurve.Lanes, false);
-			flag = physicFlags.Load();
-			if (!flag)
+			loaded = physicFlags.Load();
+			if (!loaded)
 			{
 				Utilities.AppGlobals.LogError("Init flags failed.", null);
 				modeGameRace.AbortRace();
@@ -406,9 +404,9 @@ namespace Cameras
 				}
 			}
 		}
-		public void InitWorld(UnityEngine.GameObject A_1)
+		public void InitWorld(UnityEngine.GameObject root)
 		{
-			worldRoot = A_1;
+			worldRoot = root;
 			Utilities.AppGlobals.TraceCategory(LogCat.PHYSICS, "GameRaceWorld.InitWorld: Initialized PhysicTrack.", null);
 			if (GetTrackPhysics() == null)
 			{
@@ -416,7 +414,7 @@ namespace Cameras
 				SetTrackPhysics(new TrackPhysics(GetRaceClock(), trackName, false));
 				GetTrackPhysics().Load(true);
 			}
-			CameraObject = A_1.transform.Find("Camera").gameObject;
+			CameraObject = root.transform.Find("Camera").gameObject;
 			CameraObject.GetComponentInChildren<UnityEngine.Camera>().enabled = true;
 			SplineStartPos = 0.0;
 			XmlAppTrack track = State.FetchOrCreate<GameArgumentsBase>().Edition.GetTrack(trackName);
@@ -426,7 +424,7 @@ namespace Cameras
 				AppGlobals.TraceCategory(LogCat.PHYSICS, "SplineStartPos = " + SplineStartPos, null);
 				for (int i = 0; i <= track.Checkpoints.Length - 1; i++)
 				{
-					checkpoints.Add((double)track.Checkpoints[i]);
+					checkpoints.Add(track.Checkpoints[i]);
 				}
 			}
 			// A missing crash map aborts initialization unless the runtime flag allows continuing.
@@ -455,7 +453,7 @@ namespace Cameras
 					SkierPhysic current = enumerator.Current;
 					if (current != null)
 					{
-						((SkierBase)current).ResetPhysics();
+						current.ResetPhysics();
 					}
 				}
 			}
@@ -496,19 +494,19 @@ namespace Cameras
 				current.Reset();
 			}
 		}
-		public void SetCameraLocked(bool A_1)
+		public void SetCameraLocked(bool locked)
 		{
-			cameraRig.SetPaused(!A_1);
-			if (A_1)
+			cameraRig.SetPaused(!locked);
+			if (locked)
 			{
 				cameraRig.UpdateCamera(0f, 0f, 0f);
 			}
 		}
-		public void SetLiveSkierCredit(int A_1)
+		public void SetLiveSkierCredit(int credit)
 		{
 			if (getLiveSkier() != null)
 			{
-				getLiveSkier().SetCredit(A_1);
+				getLiveSkier().SetCredit(credit);
 			}
 		}
 		/// <summary>
@@ -517,26 +515,26 @@ namespace Cameras
 		/// </summary>
 		public void SelectNextSkier()
 		{
-			int num = GetSkiers().FindIndex(new System.Predicate<SkierPhysic>(IsCamSkier));
-			num++;
-			num = ((num < GetSkiers().Count) ? num : 0);
-			liveSkierIndex = num;
-			SwitchCamSkier(GetSkiers()[num]);
+			int index = GetSkiers().FindIndex(new System.Predicate<SkierPhysic>(IsCamSkier));
+			index++;
+			index = ((index < GetSkiers().Count) ? index : 0);
+			liveSkierIndex = index;
+			SwitchCamSkier(GetSkiers()[index]);
 		}
 		/// <summary>
 		/// Ghosts are attached to the track and use the ghost quality setting. The followed skier
 		/// uses the full skier quality.
 		/// </summary>
-		public void ConfigureSkierQuality(SkierBase A_1, bool isGhost)
+		public void ConfigureSkierQuality(SkierBase skier, bool isGhost)
 		{
-		   A_1.IsTrackAttached = isGhost;
+		   skier.IsTrackAttached = isGhost;
 		   if (isGhost)
 		   {
-				A_1.Quality = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).SkierGhostQuality;
+				skier.Quality = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).SkierGhostQuality;
 		   }
 		   else
 		   {
-		   A_1.Quality = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).SkierQuality;
+		   skier.Quality = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).SkierQuality;
 		   }
 		}
 		public void StartSkiers()
@@ -549,7 +547,7 @@ namespace Cameras
 					SkierPhysic current = enumerator.Current;
 					// Only skiers that have not reached STARTANIMATION are started, so calling this twice
 					// does not restart anyone.
-					if (((SkierBase)current).GetStatus() < SkierBase.SkierStatus.STARTANIMATION)
+					if (current.GetStatus() < SkierBase.SkierStatus.STARTANIMATION)
 					{
 						current.Start();
 					}
@@ -603,23 +601,23 @@ namespace Cameras
 		/// <summary>
 		/// In MINIMODE_EXTREME the camera can be cycled backward but not forward.
 		/// </summary>
-		public void CycleCamera(bool A_1)
+		public void CycleCamera(bool skipReplayCams)
 		{
-			if (A_1)
+			if (skipReplayCams)
 			{
 					if (gameMode != Magic.Game.Common.User.GameMode.MINIMODE_EXTREME)
 					{
-					cameraRig.CycleCamera(A_1);
+					cameraRig.CycleCamera(skipReplayCams);
 					}
 			}
 			else
 			{
-					cameraRig.CycleCamera(A_1);
+					cameraRig.CycleCamera(skipReplayCams);
 			}
 		}
-		public bool TrySetCameraType(CameraRig.CameraType A_1)
+		public bool TrySetCameraType(CameraRig.CameraType type)
 		{
-			return cameraRig.TrySelectCamera(A_1);
+			return cameraRig.TrySelectCamera(type);
 		}
 		public void Update()
 		{
@@ -646,45 +644,45 @@ namespace Cameras
 			// Whole clock steps owed since the last stepped frame. With a step of 0.02 s and 0.05
 			// s of unstepped time, 2 frames run now and the remaining 0.01 s becomes a blend of
 			// 0.5 below.
-			double num2 = RaceTime - GetRaceClock().SimulatedTime();
-			int num3 = (int)(num2 / GetRaceClock().StepDuration());
-			for (int i = 0; i < num3; i++)
+			double unsteppedTime = RaceTime - GetRaceClock().SimulatedTime();
+			int steps = (int)(unsteppedTime / GetRaceClock().StepDuration());
+			for (int i = 0; i < steps; i++)
 			{
 				AdvanceFrame();
 			}
-			if (num3 > 0)
+			if (steps > 0)
 			{
 				UpdateFrameStepping();
 			}
 			// Fraction of the next step already elapsed, clamped to 0..1, so each skier is drawn
 			// between its last two physics frames.
-			float num4 = (float)((RaceTime - GetRaceClock().SimulatedTime()) / GetRaceClock().StepDuration());
-			num4 = Mathf.Clamp01(num4);
+			float blend = (float)((RaceTime - GetRaceClock().SimulatedTime()) / GetRaceClock().StepDuration());
+			blend = Mathf.Clamp01(blend);
 			using (List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					var current = enumerator.Current;
-					int num7 = current.Race.FirstLap.maxFrameForReplay;
-					if (num7 > 0)
+					int maxFrame = current.Race.FirstLap.maxFrameForReplay;
+					if (maxFrame > 0)
 					{
 						// Only ghosts with a recorded end frame not yet reached by the clock are
 						// culled, and never the followed skier. Squared distances are compared, so
 						// no square root is taken.
-						if (current != getCamSkier() && getCamSkier() != null && num7 > 0 && num7 >= GetRaceClock().Frame)
+						if (current != getCamSkier() && getCamSkier() != null && maxFrame > 0 && maxFrame >= GetRaceClock().Frame)
 						{
 							Vector3D pos = current.Input.GetPosition();
 							var vector = pos.ToVector3() - getCamSkier().Input.GetPosition().ToVector3();
 							if (!current.isInVisible && vector.sqrMagnitude > current.MaxLodDistance * current.MaxLodDistance)
 							{
-								((SkierBase)current).Hide();
+								current.Hide();
 							}
 							else if (current.isInVisible && vector.sqrMagnitude < current.MaxLodDistance * current.MaxLodDistance)
 							{
 								current.Show();
 							}
 						}
-						if (num7 < GetRaceClock().Frame)
+						if (maxFrame < GetRaceClock().Frame)
 						{
 							current.setGhostOff();
 							// Only the end of the replayed run stops the game; a ghost whose
@@ -700,10 +698,10 @@ namespace Cameras
 					{
 						current.setGhostOff();
 					}
-					current.Simulate(FrameDeltaTime, num4, false);
+					current.Simulate(FrameDeltaTime, blend, false);
 				}
 			}
-			UpdateCamera(num4, (float)RaceTime);
+			UpdateCamera(blend, (float)RaceTime);
 		}
 		public void FinishSkiers()
 		{
@@ -711,7 +709,7 @@ namespace Cameras
 			{
 				if (current != null)
 				{
-					((SkierBase)current).SelectModel();
+					current.SelectModel();
 				}
 			}
 		}
@@ -721,7 +719,7 @@ namespace Cameras
 		}
 		private void UpdateFrameStepping()
 		{
-			int num = 0;
+			int racingCount = 0;
 			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -731,14 +729,14 @@ namespace Cameras
 					// stepper.
 					if (!frameStepper.IsRagdollStepping && current.NeedsRagdollSetup)
 					{
-						bool flag = true;
+						bool startStepper = true;
 						if(current.isInVisible)
 						{
-						flag = false;
+						startStepper = false;
 						current.NeedsRagdollSetup = false;
 
 						}
-						if (flag)
+						if (startStepper)
 						{
 							this.frameStepper.StepRagdoll();
 						}
@@ -747,14 +745,14 @@ namespace Cameras
 					{
 						current.EnableRagdoll(false);
 					}
-					if (((SkierBase)current).GetIsRacing())
+					if (current.GetIsRacing())
 					{
-						num++;
+						racingCount++;
 					}
 				}
 			}
 			// Once no skier is racing, the stepper is switched back.
-			if (frameStepper.IsRagdollStepping && num <= 0)
+			if (frameStepper.IsRagdollStepping && racingCount <= 0)
 			{
 				this.frameStepper.StepNormally();
 			}
@@ -763,11 +761,10 @@ namespace Cameras
 		/// Lanes 0 to 3 get fixed colors, and any later index is grey. All colors are drawn at a
 		/// quarter alpha.
 		/// </summary>
-		private UnityEngine.Color GetLaneColor(int A_1)
+		private UnityEngine.Color GetLaneColor(int lane)
 		{
-			int num = A_1;
 			UnityEngine.Color result;
-			switch (num)
+			switch (lane)
 			{
 			case 0:
 				result = UnityEngine.Color.red;
@@ -807,10 +804,9 @@ namespace Cameras
 			}
 			else
 			{
-				FeatureMap[] array = components;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < components.Length; i++)
 				{
-					FeatureMap featureMap = array[i];
+					FeatureMap featureMap = components[i];
 					if (featureMap.Name == "CrashMap")
 					{
 						CrashMap = featureMap;
@@ -833,10 +829,9 @@ namespace Cameras
 			}
 			global::ModeGameRace modeGameRace = State.FetchOrCreate<global::ModeGameRace>();
 			FeatureMap[] components = gameObject.GetComponents<FeatureMap>();
-			FeatureMap[] array = components;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < components.Length; i++)
 			{
-				FeatureMap featureMap = array[i];
+				FeatureMap featureMap = components[i];
 				if (featureMap.Name == "GroundFeatureMap")
 				{
 					this.GroundMap = featureMap;
@@ -869,9 +864,9 @@ namespace Cameras
 		/// the new skier. The new skier gets full quality and crash handling. The race state is
 		/// updated too.
 		/// </summary>
-		private void SwitchCamSkier(SkierPhysic A_1)
+		private void SwitchCamSkier(SkierPhysic skier)
 		{
-			if (A_1 == null)
+			if (skier == null)
 			{
 				return;
 			}
@@ -879,30 +874,30 @@ namespace Cameras
 			if (previous != null)
 			{
 				ConfigureSkierQuality(previous, true);
-				((SkierBase)previous).ApplyQuality();
-				previous.SetGhostTarget(A_1);
+				previous.ApplyQuality();
+				previous.SetGhostTarget(skier);
 				previous.GetData().OnCrashStateChanged(false);
 			}
-			ConfigureSkierQuality(A_1, false);
-			((SkierBase)A_1).ApplyQuality();
-			A_1.SetGhostTarget(null);
-			A_1.GetData().OnCrashStateChanged(true);
-			cameraRig.SetSkier(A_1);
-			setCamSkier(A_1);
-			State.FetchOrCreate<global::StateGameRaceRacing>().camSkier = A_1;
+			ConfigureSkierQuality(skier, false);
+			skier.ApplyQuality();
+			skier.SetGhostTarget(null);
+			skier.GetData().OnCrashStateChanged(true);
+			cameraRig.SetSkier(skier);
+			setCamSkier(skier);
+			State.FetchOrCreate<global::StateGameRaceRacing>().camSkier = skier;
 		}
-		private void UpdateCamera(float A_1, float A_2)
+		private void UpdateCamera(float blend, float raceTime)
 		{
 			if (cameraDetached)
 			{
 				return;
 			}
-			cameraRig.UpdateCamera(A_1, (float)this.FrameDeltaTime, A_2);
+			cameraRig.UpdateCamera(blend, (float)this.FrameDeltaTime, raceTime);
 			cameraRig.IsJitterEnabled = userConfig.CamJitter;
 		}
-		private bool IsCamSkier(SkierPhysic A_1)
+		private bool IsCamSkier(SkierPhysic skier)
 		{
-			return A_1 == getCamSkier();
+			return skier == getCamSkier();
 		}
 	}
 }

@@ -376,9 +376,9 @@ namespace Cameras
         /// This only advances the targets. Animate does the drawing separately and interpolates
         /// with alpha.
         /// </summary>
-        public void Update(float detlaTime)
+        public void Update(float deltaTime)
         {
-            this.UpdateTargets(detlaTime);
+            this.UpdateTargets(deltaTime);
         }
 
         /// <summary>
@@ -568,7 +568,7 @@ namespace Cameras
             int leanSteps = 3;
             // Lean of 0..1/3 uses steps 0..1. Above that it spreads over steps 1..3, a range of 2.
             // For example, a lean of 0.5 gives scaledLean 1.5 and a weight of 0.75 on step 1.
-            float scaledLean = (float)leanSteps * leanWeight;
+            float scaledLean = leanSteps * leanWeight;
             if (scaledLean <= 1f)
             {
                 leanBase = 0;
@@ -579,7 +579,7 @@ namespace Cameras
             }
             int leanIndex = leanBase;
             float leanRange = (scaledLean > 1f) ? 2f : 1f;
-            leanWeight = 1f - (scaledLean - (float)leanIndex) / leanRange;
+            leanWeight = 1f - (scaledLean - leanIndex) / leanRange;
             // During a fade-out, intensity is pushed up toward 1 so that the posture grid's
             // high-intensity row takes over while the special clip leaves.
             if (this.animState == SkierAnimator.AnimPhase.FadingOut)

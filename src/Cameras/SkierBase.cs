@@ -234,20 +234,20 @@ namespace Cameras
 
       // Deaktiviere alles was für die Animation freigeschaltet ist
       // Lod, Ghost-AlphaBlend, Schlagschattenprojektion
-      LevelOfDetail component1 = this.Setup.MeshesRoot.GetComponent<LevelOfDetail>();
-      component1.enabled = false;
+      LevelOfDetail lod = this.Setup.MeshesRoot.GetComponent<LevelOfDetail>();
+      lod.enabled = false;
 
-      GhostAlphaBlender[] components1 = this.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
-      if (components1 != null)
+      GhostAlphaBlender[] blenders = this.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
+      if (blenders != null)
       {
-        foreach (GhostAlphaBlender ghostAlphaBlender in components1)
+        foreach (GhostAlphaBlender ghostAlphaBlender in blenders)
           ghostAlphaBlender.enabled = false;
       }
-      SkinnedMeshRenderer[] components2 = this.Setup.MeshesRoot.GetComponentsInChildren<SkinnedMeshRenderer>();
-      foreach (Renderer renderer in components2)
+      SkinnedMeshRenderer[] skinnedRenderers = this.Setup.MeshesRoot.GetComponentsInChildren<SkinnedMeshRenderer>();
+      foreach (Renderer renderer in skinnedRenderers)
         renderer.enabled = false;
-      MeshRenderer[] components3 = this.SkierRig.parent.GetComponentsInChildren<MeshRenderer>();
-      foreach (Renderer renderer in components3)
+      MeshRenderer[] meshRenderers = this.SkierRig.parent.GetComponentsInChildren<MeshRenderer>();
+      foreach (Renderer renderer in meshRenderers)
         renderer.enabled = false;
 
       this.Motion.DisableAllAnimations();
@@ -260,24 +260,24 @@ namespace Cameras
     {
       // Deaktiviere alles was für die Animation freigeschaltet ist
       // Lod, Ghost-AlphaBlend, Schlagschattenprojektion
-      LevelOfDetail component1 = this.Setup.MeshesRoot.GetComponent<LevelOfDetail>();
+      LevelOfDetail lod = this.Setup.MeshesRoot.GetComponent<LevelOfDetail>();
       // The LOD component's enabled flag marks a skier that is already switched off, so repeated
       // calls do nothing.
-      if (!component1.enabled)
+      if (!lod.enabled)
         return;
       AppGlobals.TraceWarningCategory(LogCat.DEFAULT, "c.cJ::setGhostOff() aufgerufen", null);
-      component1.enabled = false;
-      GhostAlphaBlender[] components1 = this.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
-      if (components1 != null)
+      lod.enabled = false;
+      GhostAlphaBlender[] blenders = this.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
+      if (blenders != null)
       {
-        foreach (GhostAlphaBlender ghostAlphaBlender in components1)
+        foreach (GhostAlphaBlender ghostAlphaBlender in blenders)
           ghostAlphaBlender.enabled = false;
       }
-      SkinnedMeshRenderer[] components2 = this.Setup.MeshesRoot.GetComponentsInChildren<SkinnedMeshRenderer>();
-      foreach (Renderer renderer in components2)
+      SkinnedMeshRenderer[] skinnedRenderers = this.Setup.MeshesRoot.GetComponentsInChildren<SkinnedMeshRenderer>();
+      foreach (Renderer renderer in skinnedRenderers)
         renderer.enabled = false;
-      MeshRenderer[] components3 = this.SkierRig.parent.GetComponentsInChildren<MeshRenderer>();
-      foreach (Renderer renderer in components3)
+      MeshRenderer[] meshRenderers = this.SkierRig.parent.GetComponentsInChildren<MeshRenderer>();
+      foreach (Renderer renderer in meshRenderers)
         renderer.enabled = false;
 
       this.Motion.DisableAllAnimations();
@@ -328,10 +328,10 @@ namespace Cameras
       {
         Ray ray = new Ray(this.SkierRig.position, new Vector3(0.0f, -1f, 0.0f));
         RaycastHit hitInfo;
-        bool flag = false;
-        for (int index = 0; index < this.TrackColliders.Count && !flag; ++index)
-          flag |= this.TrackColliders[index].Raycast(ray, out hitInfo, 10000f);
-        if (!flag)
+        bool hitTrack = false;
+        for (int index = 0; index < this.TrackColliders.Count && !hitTrack; ++index)
+          hitTrack |= this.TrackColliders[index].Raycast(ray, out hitInfo, 10000f);
+        if (!hitTrack)
         {
           AppGlobals.TraceWarningCategory(LogCat.PHYSICS, "Ragdoll will fall through at: " + this.SkierRig.position, null);
           this.FreezeRagdoll();
@@ -417,8 +417,8 @@ namespace Cameras
 
     protected virtual void CreateModel()
     {
-      GameObject gameObject1 = GameObject.Find(this.SkierPrefabName);
-      if (gameObject1 == null)
+      GameObject prefab = GameObject.Find(this.SkierPrefabName);
+      if (prefab == null)
       {
         AppGlobals.LogError("Could not find skier model", null);
       }
@@ -431,7 +431,7 @@ namespace Cameras
           UnityEngine.Object.Destroy(this.ModelInstance);
           AppGlobals.LogError("existing skier model destroyed", null);
         }
-        this.ModelInstance = UnityEngine.Object.Instantiate(gameObject1) as GameObject;
+        this.ModelInstance = UnityEngine.Object.Instantiate(prefab) as GameObject;
         if (this.ModelInstance == null)
         {
           AppGlobals.LogError("Could not instantiate skier '" + this.SkierPrefabName + "'", null);
@@ -470,22 +470,22 @@ namespace Cameras
             // Reparents the camera target and sound node onto the new model but keeps their local
             // transforms, so their offsets now follow the rig.
             Transform camTargetRoot = this.Setup.CamTargetRoot;
-            Vector3 localPosition1 = this.CamTarget.localPosition;
-            Quaternion localRotation1 = this.CamTarget.localRotation;
-            Vector3 localScale1 = this.CamTarget.localScale;
+            Vector3 camTargetPosition = this.CamTarget.localPosition;
+            Quaternion camTargetRotation = this.CamTarget.localRotation;
+            Vector3 camTargetScale = this.CamTarget.localScale;
             this.CamTarget.parent = camTargetRoot;
-            this.CamTarget.localPosition = localPosition1;
-            this.CamTarget.localRotation = localRotation1;
-            this.CamTarget.localScale = localScale1;
+            this.CamTarget.localPosition = camTargetPosition;
+            this.CamTarget.localRotation = camTargetRotation;
+            this.CamTarget.localScale = camTargetScale;
             if (this.SoundBaseNode != null)
             {
-              Vector3 localPosition2 = this.SoundBaseNode.localPosition;
-              Quaternion localRotation2 = this.SoundBaseNode.localRotation;
-              Vector3 localScale2 = this.SoundBaseNode.localScale;
+              Vector3 soundNodePosition = this.SoundBaseNode.localPosition;
+              Quaternion soundNodeRotation = this.SoundBaseNode.localRotation;
+              Vector3 soundNodeScale = this.SoundBaseNode.localScale;
               this.SoundBaseNode.parent = camTargetRoot;
-              this.SoundBaseNode.localPosition = localPosition2;
-              this.SoundBaseNode.localRotation = localRotation2;
-              this.SoundBaseNode.localScale = localScale2;
+              this.SoundBaseNode.localPosition = soundNodePosition;
+              this.SoundBaseNode.localRotation = soundNodeRotation;
+              this.SoundBaseNode.localScale = soundNodeScale;
             }
             this.LeftFoot = this.Setup.LeftFoot.transform;
             this.RightFoot = this.Setup.RightFoot.transform;
@@ -531,15 +531,15 @@ namespace Cameras
     public virtual void Load(bool force)
     {
       this.Reset();
-      GameObject gameObject1 = GameObject.Find(this.SkierPrefabName + "_Base");
-      if (gameObject1 == null)
+      GameObject basePrefab = GameObject.Find(this.SkierPrefabName + "_Base");
+      if (basePrefab == null)
       {
         AppGlobals.LogError("Could not find skier model base (" + this.SkierPrefabName + "_Base)", null);
       }
       else
       {
         // instanziiere ein GO für dieses Model anhand der Vorlage
-        this.BaseInstance = UnityEngine.Object.Instantiate(gameObject1) as GameObject;
+        this.BaseInstance = UnityEngine.Object.Instantiate(basePrefab) as GameObject;
         if (this.BaseInstance == null)
         {
           AppGlobals.LogError("Could not instantiate skier model base", null);
@@ -568,11 +568,11 @@ namespace Cameras
             // MaxLodDistance becomes the largest distance found in any model's LOD component, or 0
             // if none has one.
             this.MaxLodDistance = 0.0f;
-            foreach (Transform componentsInChild in this.Setup.Models
+            foreach (Transform model in this.Setup.Models
               .Where(candidate => candidate != null))
             {
                // hole aus jedem model den eigenen LOD-Script-Component
-              LevelOfDetail component = componentsInChild.GetComponent<LevelOfDetail>();
+              LevelOfDetail component = model.GetComponent<LevelOfDetail>();
               if (component != null)
               {
                 foreach (float distance in component.Distances)
@@ -582,13 +582,13 @@ namespace Cameras
             // Mesh colliders from every non-null track collision object are gathered for the
             // fall-through check in Simulate. The list stays null when there are none, and
             // Simulate then skips the check.
-            foreach (GameObject gameObject2 in this.RaceContext.GetTrackPhysics().Track.TrackCollisionUnity)
+            foreach (GameObject collisionObject in this.RaceContext.GetTrackPhysics().Track.TrackCollisionUnity)
             {
-              if (gameObject2 != null)
+              if (collisionObject != null)
               {
                 if (this.TrackColliders == null)
                   this.TrackColliders = new List<MeshCollider>();
-                this.TrackColliders.AddRange(gameObject2.GetComponentsInChildren<MeshCollider>());
+                this.TrackColliders.AddRange(collisionObject.GetComponentsInChildren<MeshCollider>());
               }
             }
           }
@@ -611,21 +611,21 @@ namespace Cameras
       if (this.isOnlyLine) AppGlobals.TraceWarningCategory(LogCat.DEFAULT, "c.cJ::c() isOnlyLine aktiv", null);
       // Animierten Skier auftauen - Aktiviere alles was für die Animation freigeschaltet ist
       // Lod, Ghost-AlphaBlend, Schlagschattenprojektion, etc.
-      LevelOfDetail component1 = this.Setup.MeshesRoot.GetComponent<LevelOfDetail>();
-      component1.enabled = true;
-      component1.Refresh();
-      SkinnedMeshRenderer[] components1 = this.Setup.MeshesRoot.GetComponentsInChildren<SkinnedMeshRenderer>();
-      foreach (Renderer renderer in components1)
+      LevelOfDetail lod = this.Setup.MeshesRoot.GetComponent<LevelOfDetail>();
+      lod.enabled = true;
+      lod.Refresh();
+      SkinnedMeshRenderer[] skinnedRenderers = this.Setup.MeshesRoot.GetComponentsInChildren<SkinnedMeshRenderer>();
+      foreach (Renderer renderer in skinnedRenderers)
         renderer.enabled = true;
 
-      MeshRenderer[] components2 = this.SkierRig.parent.GetComponentsInChildren<MeshRenderer>();
-      foreach (Renderer renderer in components2)
+      MeshRenderer[] meshRenderers = this.SkierRig.parent.GetComponentsInChildren<MeshRenderer>();
+      foreach (Renderer renderer in meshRenderers)
         renderer.enabled = true;
 
-      GhostAlphaBlender[] components3 = this.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
-      if (components3 != null)
+      GhostAlphaBlender[] blenders = this.BaseInstance.GetComponentsInChildren<GhostAlphaBlender>();
+      if (blenders != null)
       {
-        foreach (GhostAlphaBlender ghostAlphaBlender in components3)
+        foreach (GhostAlphaBlender ghostAlphaBlender in blenders)
           ghostAlphaBlender.enabled = true;
       }
       if (this.ShadowCaster != null)
@@ -664,7 +664,7 @@ namespace Cameras
     {
       // Time derived from the frame counter, not the clock. For example, frame 120 with a 1/60 s
       // frame gives 2.0 s.
-      return (double) this.currentFrame * this.Clock.GetFrameDuration();
+      return this.currentFrame * this.Clock.GetFrameDuration();
     }
   }
 }

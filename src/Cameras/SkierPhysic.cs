@@ -620,14 +620,14 @@ namespace Cameras {
 		        EventVibrate item = new EventVibrate();
 		        GetData().PassEvents.Add(item);
 		        this.Race.FirstLap.crashCounter++;
-		        double sShakeTime = 0.0;
-		        double sShakeFrames = 0.0;
+		        double savedTime = 0.0;
+		        double savedDistance = 0.0;
 		        // A saved position gives both the wait time and the exact restart distance;
 		        // otherwise the restart uses the rewind distance.
-		        if (GetData().TakeSavedPosition(out sShakeTime, out sShakeFrames))
+		        if (GetData().TakeSavedPosition(out savedTime, out savedDistance))
 		        {
-		            this.crashTimer = sShakeTime;
-		            this.restartDistance = sShakeFrames;
+		            this.crashTimer = savedTime;
+		            this.restartDistance = savedDistance;
 		        }
 		        else
 		        {
@@ -840,7 +840,7 @@ namespace Cameras {
 
 		private void UpdateAirFriction()
 		{
-		    double Friction = 1.0;
+		    double friction = 1.0;
 		    this.currentAirFriction = null;
 		    if (this.airFrictions != null)
 		    {
@@ -862,7 +862,7 @@ namespace Cameras {
 		        }
 		        if (this.currentAirFriction != null)
 		        {
-		            Friction = this.currentAirFriction.Friction;
+		            friction = this.currentAirFriction.Friction;
 		        }
 		    }
 		    if ((this.airFrictions != null) && (this.currentAirFriction != null))
@@ -876,14 +876,14 @@ namespace Cameras {
 		                this.airFrictionIndex++;
 		            }
 		        }
-		        Friction = this.currentAirFriction.Friction;
+		        friction = this.currentAirFriction.Friction;
 		    }
 		    // The friction is rounded through thousandths, so the physics always gets the same
 		    // value at three decimal places.
-		    this.physics.GlobalAirFriction = MathUtil.Floor((double)(Friction * 1000.0)) / 1000.0;
+		    this.physics.GlobalAirFriction = MathUtil.Floor(friction * 1000.0) / 1000.0;
 		    if (base.currentFrame <= 2)
 		    {
-		        AppGlobals.TraceCategory(LogCat.PHYSICS, string.Concat(new object[] { "sL = ", this.airFrictionIndex, " this.k() = ", this.TrackDistance(), " num = ", Friction, " Os = ", this.physics.GlobalAirFriction }), null);
+		        AppGlobals.TraceCategory(LogCat.PHYSICS, string.Concat(new object[] { "sL = ", this.airFrictionIndex, " this.k() = ", this.TrackDistance(), " num = ", friction, " Os = ", this.physics.GlobalAirFriction }), null);
 		        if (this.airFrictions != null)
 		        {
 		            AppGlobals.TraceCategory(LogCat.PHYSICS, "length sl = " + this.airFrictions.Length, null);
@@ -954,7 +954,7 @@ namespace Cameras {
 			// The head height goes from 1.6 upright to 1.1 fully compressed; without Motion the
 			// midpoint 0.5 gives 1.35.
 			this.headHeight = Mathf.Lerp(1.6f, 1.1f, compression);
-			Vector3D headOffset = new Vector3D(0.0, (double)this.headHeight, 0.0);
+			Vector3D headOffset = new Vector3D(0.0, this.headHeight, 0.0);
 			Vector3D headPosition = this.physics.GetPosition() + headOffset;
 			// A reset snaps all anchors to the new pose without blending from the old one; this is
 			// used after beaming.
@@ -1129,7 +1129,7 @@ namespace Cameras {
 				this.restartDistance = skier.restartDistance;
 				this.timeoutTimer = skier.timeoutTimer;
 				this.Frame = skier.currentFrame;
-				this.Status = ((SkierBase)skier).GetStatus();
+				this.Status = skier.GetStatus();
 				this.hasCrashed = skier.HasCrashed;
 				this.playerState = skier.GetData().CreateSaveState();
 				this.playerState.saveData(skier.GetData());

@@ -513,7 +513,7 @@ namespace Game
             int eventValue;
             // Reads every event for the current frame; unknown types, including the rewind marker
             // 255, are consumed and ignored.
-            for (bool hasEvent = skierPhysics.Race.FirstLap.raceData.readEvent(((SkierBase)skierPhysics).GetCurrentFrame(), out eventType, out eventValue); hasEvent; hasEvent = skierPhysics.Race.FirstLap.raceData.readEvent(((SkierBase)skierPhysics).GetCurrentFrame(), out eventType, out eventValue))
+            for (bool hasEvent = skierPhysics.Race.FirstLap.raceData.readEvent(skierPhysics.GetCurrentFrame(), out eventType, out eventValue); hasEvent; hasEvent = skierPhysics.Race.FirstLap.raceData.readEvent(skierPhysics.GetCurrentFrame(), out eventType, out eventValue))
             {
                 switch (eventType)
                 {
@@ -713,7 +713,7 @@ namespace Game
                         AppGlobals.TraceCategory(LogCat.PHYSICS, "flag missed: " + flagIndex + " " + flagPassed, null);
                         // A miss while stopped is ignored so the skier can still pass the gate
                         // after coming to rest.
-                        if (!((SkierBase)skierPhysics).IsStopped())
+                        if (!skierPhysics.IsStopped())
                         {
                             flagIndex++;
                             SetMissedFlag(true);

@@ -245,7 +245,7 @@ namespace Geometry
 
         public bool IsNearZero()
         {
-            return SquaredLength() < 1.4210854726936669E-24;
+            return SquaredLength() < Epsilon;
         }
 
         public bool IsZero()

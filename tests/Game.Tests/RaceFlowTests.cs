@@ -19,7 +19,7 @@ public class RaceFlowTests
 
     private static SkierBase.SkierStatus LiveStatus()
     {
-        return ((SkierBase)Race.RaceWorld.getLiveSkier()).GetStatus();
+        return Race.RaceWorld.getLiveSkier().GetStatus();
     }
 
     /// <summary>From the main menu through the race selection (the mode, the track) to the race's start menu.</summary>
