@@ -243,7 +243,7 @@ namespace Cameras
 		public void ResetRace()
 		{
 			Reset();
-			GetRaceClock().Restart();
+			GetRaceClock().Reset();
 		}
 		/// <summary>
 		/// For lane 0 the bare name is tried first, then its lowercase form. Every lane then tries

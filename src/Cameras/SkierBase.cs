@@ -147,7 +147,7 @@ namespace Cameras
           this.Motion.TurnInput = 0f;
           this.Motion.TargetSteer = 0f;
         }
-        this.Motion.Update((float)this.Clock.GetFrameDuration());
+        this.Motion.Update((float)this.Clock.StepDuration());
       }
     }
 
@@ -184,7 +184,7 @@ namespace Cameras
 
     public double GetClockValue()
     {
-      return this.Clock.GetTime();
+      return this.Clock.SimulatedTime();
     }
 
     protected void SetRacing(bool racing) => this.IsRacing = racing;
@@ -664,7 +664,7 @@ namespace Cameras
     {
       // Time derived from the frame counter, not the clock. For example, frame 120 with a 1/60 s
       // frame gives 2.0 s.
-      return this.currentFrame * this.Clock.GetFrameDuration();
+      return this.currentFrame * this.Clock.StepDuration();
     }
   }
 }

@@ -13,8 +13,8 @@ namespace Geometry
     {
         public static readonly Vector2D Down;
         public static readonly Vector2D Right;
-        public static readonly Vector2D Max2;
-        public static readonly Vector2D Min2;
+        public static readonly Vector2D Maximum;
+        public static readonly Vector2D Minimum;
         public static readonly Vector2D One;
         public static readonly Vector2D Left;
         public static readonly Vector2D Up;
@@ -59,8 +59,8 @@ namespace Geometry
             Left = new Vector2D(-1.0, 0.0);
             Up = new Vector2D(0.0, 1.0);
             Down = new Vector2D(0.0, -1.0);
-            Min2 = new Vector2D(double.MinValue);
-            Max2 = new Vector2D(double.MaxValue);
+            Minimum = new Vector2D(double.MinValue);
+            Maximum = new Vector2D(double.MaxValue);
             UnitScale = new Vector2D(1.0, 1.0);
             ZeroAlias = Zero;
         }

@@ -444,7 +444,7 @@ namespace Geometry
             result.Z = (first.Z > second.Z) ? first.Z : second.Z;
         }
 
-        public void Zero2()
+        public void SetZero()
         {
             X = 0.0;
             Y = 0.0;

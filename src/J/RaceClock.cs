@@ -30,16 +30,6 @@ namespace J
 			return Frame * StepDuration();
 		}
 
-		public double GetFrameDuration()
-		{
-			return StepDuration();
-		}
-
-		public double GetTime()
-		{
-			return SimulatedTime();
-		}
-
 		/// <summary>
 		/// Starts an empty world at frame 0.
 		/// </summary>
@@ -52,11 +42,6 @@ namespace J
 		/// <summary>
 		/// Back to frame 0 (a race restart), the world stays.
 		/// </summary>
-		public void Restart()
-		{
-			Frame = 0;
-		}
-
 		public void Reset()
 		{
 			Frame = 0;
