@@ -322,13 +322,13 @@ namespace Cameras
 				}
 			}
 
-			// The debug camera is handed a vector from the skier's input when entering it.
+			// The debug camera is handed the skier's body position when entering it.
 			if (!skipReplayCams && mOptions[index].Type == CameraType.CAM_DEBUG)
 			{
 				DebugReplayCam debugCam = mCameras[index] as DebugReplayCam;
 				if (debugCam != null)
 				{
-					debugCam.MoveTo(mSkier.Input.GetPosition().ToVector3());
+					debugCam.MoveTo(mSkier.bodyTrail.GetPosition().ToVector3());
 				}
 			}
 			SelectCamera(index);
@@ -356,8 +356,8 @@ namespace Cameras
 		/// </summary>
 		public void AttachToRig()
 		{
-			mFirstPersonCam.SetCameraPath(mSkier.Input);
-			mFollowCam.SetCameraPath(mSkier.Input);
+			mFirstPersonCam.SetCameraPath(mSkier.bodyTrail);
+			mFollowCam.SetCameraPath(mSkier.bodyTrail);
 		}
 
 		public void UpdateCamera(float blend, float deltaTime, float raceTime)
@@ -414,7 +414,7 @@ namespace Cameras
 						mActiveCam.Pause = mPaused;
 					}
 					mActiveCam.Reset();
-					mSkier.Input.ClearSnapped();
+					mSkier.bodyTrail.ClearSnapped();
 					mRestoreFirstPerson = true;
 				}
 
@@ -593,7 +593,7 @@ namespace Cameras
 			DebugReplayCam debugCam = mCameras[mActiveIndex] as DebugReplayCam;
 			if (debugCam != null)
 			{
-				debugCam.MoveTo(skier.Input.GetPosition().ToVector3());
+				debugCam.MoveTo(skier.bodyTrail.GetPosition().ToVector3());
 			}
 		}
 

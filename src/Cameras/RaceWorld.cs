@@ -671,8 +671,8 @@ namespace Cameras
 						// no square root is taken.
 						if (current != getCamSkier() && getCamSkier() != null && maxFrame > 0 && maxFrame >= GetRaceClock().Frame)
 						{
-							Vector3D pos = current.Input.GetPosition();
-							var vector = pos.ToVector3() - getCamSkier().Input.GetPosition().ToVector3();
+							Vector3D pos = current.bodyTrail.GetPosition();
+							var vector = pos.ToVector3() - getCamSkier().bodyTrail.GetPosition().ToVector3();
 							if (!current.isInVisible && vector.sqrMagnitude > current.MaxLodDistance * current.MaxLodDistance)
 							{
 								current.Hide();

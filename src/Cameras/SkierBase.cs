@@ -61,7 +61,7 @@ namespace Cameras
     public SkierState Effects;
     public bool IsEnabled = true;
     public Color LineColor = new Color(1f, 0.0f, 0.0f, 0.35f);
-    public Anchor Input = new Anchor(true);
+    public Anchor bodyTrail = new Anchor(true);
 
     /// <summary>
     /// Must run after CreateModel has set Setup.MeshesRoot, since both the LOD component and the
@@ -117,7 +117,7 @@ namespace Cameras
 
     protected void SetData(SkiPlayer data) => this.PlayerData = data;
 
-    public virtual void OnBeforeRace()
+    public virtual void BeamBackToCheckpoint()
     {
     }
 

@@ -75,7 +75,7 @@ namespace Cameras {
 		
 		private XmlAppTrackAirfriction currentAirFriction;
 		
-		protected J.PhysicsBody obstacleMap;
+		protected J.PhysicsBody collisionProxy;
 		
 		public SkierPhysic(string name, string modelName, RaceClock clock, RaceGhostData ghostData, Weather weather, SkiPlayer player, RaceWorld world, bool isGhost, bool isOnlyLine, XmlAppTrackAirfriction[] airFrictions, bool reserved = false, double initialSpeed = 5.0) : base(name, modelName, clock, ghostData, weather, player, world, isGhost, isOnlyLine) {
             startSpeed = initialSpeed;
@@ -198,7 +198,7 @@ namespace Cameras {
 			this.previousTrackDistance = value;
 		}
 		
-		public override void OnBeforeRace() {
+		public override void BeamBackToCheckpoint() {
 			this.BeamToTrack(this.GetData().GetCheckpointTime() - 5.0, false);
 			this.physics.ScaleForwardVelocity(5.0);
 		}
@@ -295,9 +295,9 @@ namespace Cameras {
 		}
 		
 		public override void Simulate(double deltaTime, double interpolation, bool ghostOffset) {
-			this.isRestoring = base.Input.WasSnapped();
+			this.isRestoring = base.bodyTrail.WasSnapped();
 			if (this.isRestoring) {
-				base.Input.ClearSnapped();
+				base.bodyTrail.ClearSnapped();
 				base.Motion.Reset();
 				if (base.ShadowCaster) {
 					// Each trail is set twice at the restored pose so it has no segment joining it
@@ -311,8 +311,8 @@ namespace Cameras {
 					base.RacingLine.AddStripe(false, false);
 				}
 			}
-			base.BaseTransform.position = base.Input.GetInterpolatedPosition(interpolation).ToVector3();
-			base.BaseTransform.rotation = base.Input.GetInterpolatedOrientation(interpolation).ToQuaternion();
+			base.BaseTransform.position = base.bodyTrail.GetInterpolatedPosition(interpolation).ToVector3();
+			base.BaseTransform.rotation = base.bodyTrail.GetInterpolatedOrientation(interpolation).ToQuaternion();
 			base.Simulate(deltaTime, interpolation, ghostOffset);
 			if (base.ShadowCaster != null) {
 				base.ShadowCaster.UpdateManual((float)interpolation);
@@ -373,8 +373,8 @@ namespace Cameras {
 		
 		public void SetPose(Vector3D position, Frame3D orientation, bool keepVelocity = false) {
 			this.physics.BeamTo(position, orientation, keepVelocity);
-			base.Input.SnapPosition(this.physics.GetPosition());
-			base.Input.SnapOrientation(orientation);
+			base.bodyTrail.SnapPosition(this.physics.GetPosition());
+			base.bodyTrail.SnapOrientation(orientation);
 		}
 		
 		public void BeamToStart() {
@@ -539,8 +539,8 @@ namespace Cameras {
 					this.Crash();
 					return true;
 				}
-				if (this.obstacleMap != null) {
-					if (this.obstacleMap.HitObstacle) {
+				if (this.collisionProxy != null) {
+					if (this.collisionProxy.HitObstacle) {
 						if (!this.IsCrashTimerRunning()) {
 							AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: obstacles", null);
 						}
@@ -549,7 +549,7 @@ namespace Cameras {
 						return true;
 					}
 				} else {
-					// When there is no obstacle map, a ray runs from the previous position to a
+					// When there is no collision proxy, a ray runs from the previous position to a
 					// point ahead of the current one, both lifted 0.5 up so the ray does not hit
 					// the slope under the skis.
 					Vector3D lift = new Vector3D(0.0, 0.5, 0.0);
@@ -745,12 +745,12 @@ namespace Cameras {
                         {
                             AppGlobals.TraceCategory(LogCat.PHYSICS, "step = " + base.currentFrame + "pos = " + this.physics.GetPosition(), null);
                         }
-                        if (this.obstacleMap != null)
+                        if (this.collisionProxy != null)
                         {
-                            this.obstacleMap.Pose.SetPose(this.physics.GetPosition(), this.physics.GetOrientation());
-                            this.obstacleMap.ClearContact();
+                            this.collisionProxy.Pose.SetPose(this.physics.GetPosition(), this.physics.GetOrientation());
+                            this.collisionProxy.ClearContact();
                             this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", true);
-                            this.Clock.CollideBody(this.obstacleMap);
+                            this.Clock.CollideBody(this.collisionProxy);
                             this.RaceContext.GetTrackPhysics().SetLayerEnabled("trackColl", false);
                         }
                         // Losing ground contact always counts as a crash.
@@ -936,7 +936,7 @@ namespace Cameras {
             }
             if (base.UnusedInput == 1.0)
             {
-                this.OnBeforeRace();
+                this.BeamBackToCheckpoint();
             }
         }
 
@@ -959,8 +959,8 @@ namespace Cameras {
 			// A reset snaps all anchors to the new pose without blending from the old one; this is
 			// used after beaming.
 			if (reset) {
-				this.Input.SnapPosition(this.physics.GetPosition());
-				this.Input.SnapOrientation(this.physics.GetOrientation());
+				this.bodyTrail.SnapPosition(this.physics.GetPosition());
+				this.bodyTrail.SnapOrientation(this.physics.GetOrientation());
 				this.headTrail.SnapPosition(headPosition);
 				this.headTrail.SnapOrientation(this.physics.GetOrientation());
 				this.skiTrail.SnapPosition(this.physics.GetPosition());
@@ -971,7 +971,7 @@ namespace Cameras {
 				this.tailTrail.SnapPosition(headPosition);
 				this.tailTrail.SnapOrientation(this.physics.GetOrientation());
 			} else {
-				this.Input.AddSample(this.physics.GetPosition(), this.physics.GetOrientation());
+				this.bodyTrail.AddSample(this.physics.GetPosition(), this.physics.GetOrientation());
 				this.headTrail.AddSample(headPosition, new Frame3D(rotation));
 				this.skiTrail.AddSample(this.physics.GetPosition(), this.physics.GetOrientation());
 				headPosition.Y -= 1.100000023841858;
@@ -1084,8 +1084,8 @@ namespace Cameras {
 			private double timeoutTimer;
 			
 			public void readData(SkierPhysic skier) {
-				skier.Input.SnapPosition(this.savedBodyTrail.GetPosition());
-				skier.Input.SnapOrientation(this.savedBodyTrail.GetOrientation());
+				skier.bodyTrail.SnapPosition(this.savedBodyTrail.GetPosition());
+				skier.bodyTrail.SnapOrientation(this.savedBodyTrail.GetOrientation());
 				skier.headTrail.CopyFrom(this.savedHeadTrail);
 				skier.skiTrail.CopyFrom(this.savedSkiTrail);
 				skier.SetTrackDistance(this.savedTrackPosition);
@@ -1114,7 +1114,7 @@ namespace Cameras {
 			
 			public void saveData(SkierPhysic skier) {
 				this.savedBodyTrail = new Anchor(true);
-				this.savedBodyTrail.CopyFrom(skier.Input);
+				this.savedBodyTrail.CopyFrom(skier.bodyTrail);
 				this.savedHeadTrail = new Anchor(true);
 				this.savedHeadTrail.CopyFrom(skier.headTrail);
 				this.savedSkiTrail = new Anchor(true);
