@@ -305,7 +305,7 @@ namespace Cameras
       }
     }
 
-    public virtual void Simulate(double turn, double compression, bool immediate)
+    public virtual void Simulate(double deltaTime, double interpolation, bool ghostOffset)
     {
       if (this.GetData() != null && this.Status < SkierStatus.STARTANIMATION)
         this.GetData().OnStart();
@@ -319,7 +319,7 @@ namespace Cameras
         return;
       }
 
-      this.Motion.Animate((float) turn, (float) compression);
+      this.Motion.Animate((float) deltaTime, (float) interpolation);
 
       // Guard against a ragdoll leaving the track: a ray cast straight down up to 10000 units from
       // the rig must hit some track mesh collider. If none is hit, the body is frozen instead of
