@@ -138,7 +138,7 @@ public class StateInitBackground : State
 			};
 			// Label and button sizes scale with a 320 pixel reference height; at 640 pixels the
 			// cancel button is 320 by 50.
-			float scale = (float)Screen.height / 320f;
+			float scale = Screen.height / RootNode.DesignHeight;
 			this.m_rectLabelLoading = new Rect(0f, (float)this.m_cachedHeight - 50f * scale, (float)this.m_cachedWidth, 25f * scale);
 			this.m_rectButtonCancel = new Rect((float)this.m_cachedWidth / 2f - 80f * scale, (float)this.m_cachedHeight - 25f * scale, 160f * scale, 25f * scale);
 		}

@@ -42,12 +42,12 @@ public class StateInitRetry : State
 					textColor = Color.black
 				}
 			};
-			float num = (float)Screen.height / 320f;
-			this.m_rectLabelRequest = new Rect(0f, (float)Screen.height - 50f * num, (float)Screen.width, 25f * num);
+			float scale = Screen.height / RootNode.DesignHeight;
+			this.m_rectLabelRequest = new Rect(0f, (float)Screen.height - 50f * scale, (float)Screen.width, 25f * scale);
 			// Buttons are 100 units wide each side of centre with a 20 unit gap, scaled by screen
 			// height over 320.
-			this.m_rectButtonRetry = new Rect((float)Screen.width / 2f - 110f * num, (float)Screen.height - 25f * num, 100f * num, 25f * num);
-			this.m_rectButtonCancel = new Rect((float)Screen.width / 2f + 10f * num, (float)Screen.height - 25f * num, 100f * num, 25f * num);
+			this.m_rectButtonRetry = new Rect((float)Screen.width / 2f - 110f * scale, (float)Screen.height - 25f * scale, 100f * scale, 25f * scale);
+			this.m_rectButtonCancel = new Rect((float)Screen.width / 2f + 10f * scale, (float)Screen.height - 25f * scale, 100f * scale, 25f * scale);
 		}
 		GUI.Label(this.m_rectLabelRequest, this.GetRequestText(), this.m_textStyle);
 		if (GUI.Button(this.m_rectButtonRetry, this.GetRetryText()))
