@@ -403,9 +403,9 @@ namespace Magic.Gui.Unity.Controls
     /// </summary>
     protected virtual void DrawControl()
     {
-      bool playOnClickAudio = true;
+      bool enabled = true;
       // A disabled button with a disabled style draws only that style and returns; without one it
-      // still draws but without the click sound reference in the tooltip.
+      // still draws but without its tooltip.
       if (!this.Enabled || this.AdaptedState.IsDisabledByModalState || State.ButtonsDisabled)
       {
         if (this.DisabledStyle != null)
@@ -415,7 +415,7 @@ namespace Magic.Gui.Unity.Controls
           return;
         }
 
-        playOnClickAudio = false;
+        enabled = false;
       }
             
       if (this._mouseDisabled)
@@ -430,8 +430,8 @@ namespace Magic.Gui.Unity.Controls
       GUI.enabled = GUI.enabled && !State.ButtonsDisabled;
       GUI.SetNextControlName(this.Id);
       bool result = !this.AutoRepeat ?
-        GUI.Button(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.GetToolTip()), this.Adapt(this.Style)) :
-        GUI.RepeatButton(this.Bounds, new GUIContent(this.Text, !playOnClickAudio ? string.Empty : this.GetToolTip()), this.Adapt(this.Style));
+        GUI.Button(this.Bounds, new GUIContent(this.Text, !enabled ? string.Empty : this.GetToolTip()), this.Adapt(this.Style)) :
+        GUI.RepeatButton(this.Bounds, new GUIContent(this.Text, !enabled ? string.Empty : this.GetToolTip()), this.Adapt(this.Style));
       // ClickEnabled drops the click after the button was drawn, so the button still looks and
       // behaves pressable.
       result &= this.ClickEnabled;
