@@ -31,7 +31,7 @@ namespace Magic.Gui.Unity.Controls
 		private Vector2 mTrackSize = new Vector2(-1, -1);
 		private bool mSliding;//< true if sliding in progress
 		private Vector2 mThumbSize;//< thumb dimensions
-		private bool mMouseClicked;
+		private bool mTouchHeld;
 		private bool mHorizontal;
 
 		public bool IsHorizontal { get { return mHorizontal; } private set { mHorizontal = value; } }
@@ -172,23 +172,23 @@ namespace Magic.Gui.Unity.Controls
 				GUI.Label(aThumbRect, string.Empty, mStyleThumb);
 				// Keeps whether a touch is held, so re-enabling the slider does not take a touch
 				// that is already held for a new press.
-				mMouseClicked = HasTouchInput();
+				mTouchHeld = HasTouchInput();
 				return;
 			}
 			GUI.SetNextControlName(Id);
-			var aMouseClicked = HasTouchInput();
+			var aTouchHeld = HasTouchInput();
 			if (!mSliding)
 			{
 				// A drag starts only on the frame a touch begins inside the rect. A touch that
 				// starts elsewhere and slides in does not start one.
-				mSliding = Clickable && aMouseClicked && !mMouseClicked && Bounds.Contains(RootNode.MousePosition);
+				mSliding = Clickable && aTouchHeld && !mTouchHeld && Bounds.Contains(RootNode.MousePosition);
 			}
 			else
 			{
 				// Once started, the drag continues while the touch is held, even outside the rect.
-				mSliding = Clickable && aMouseClicked;
+				mSliding = Clickable && aTouchHeld;
 			}
-			mMouseClicked = aMouseClicked;
+			mTouchHeld = aTouchHeld;
 			// HorizontalSlider is also used for vertical sliders, because the layout rotates them.
 			var aValue = GUI.HorizontalSlider(Bounds, Value, MinValue, MaxValue, mStyleTrack, Adapt(mStyleThumb));
 			if (Value != aValue)
