@@ -549,7 +549,7 @@ namespace Magic.Gui.Unity.Controls
         GUI.skin.settings.selectionColor = cachedSelectionColor.Value;
       }
 
-      // Enter fires the linked button only if it is enabled, has Status set and has a click
+      // Enter fires the linked button only if it is enabled, active (IsActive) and has a click
       // action.
       if (this._enterButton != null && this._enterButton.Enabled && this._enterButton.IsActive() &&
         this._enterButton.OnClick != null)
