@@ -336,7 +336,7 @@ namespace UnityEngine
         {
             Quaternion rotation = Quaternion.AngleAxis(angle, Vector3.forward);
             Vector3 point = new Vector3(pivot.x, pivot.y, 0f);
-            GUI.matrix = Matrix4x4.TRS(point - (rotation * point), rotation, new Vector3(1f, 1f, 1f)) * GUI.matrix;
+            GUI.matrix = Matrix4x4.TRS(point - (rotation * point), rotation, Vector3.one) * GUI.matrix;
         }
 
         /// <summary>One object of the type per control id, kept across frames.</summary>

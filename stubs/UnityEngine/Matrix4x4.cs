@@ -24,7 +24,7 @@ namespace UnityEngine
 
 		public static Matrix4x4 identity
 		{
-			get { return TRS(Vector3.zero, Quaternion.identity, new Vector3(1f, 1f, 1f)); }
+			get { return TRS(Vector3.zero, Quaternion.identity, Vector3.one); }
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
