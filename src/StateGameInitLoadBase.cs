@@ -17,8 +17,8 @@ public class StateGameInitLoadBase : StateInitLoad
   
   protected override void OnAssetLoadFailed(string bundleName)
   {
-    // A missing ad bundle is only a warning and goes to M; any other failed bundle takes the base
-    // failure path.
+    // A missing ad bundle is only a warning and goes to IgnoreFailedBundle; any other failed
+    // bundle takes the base failure path.
     if (bundleName.StartsWith("Ads_"))
     {
       AppGlobals.TraceWarningMessage("could not load adbundle " + bundleName, null);

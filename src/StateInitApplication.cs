@@ -39,10 +39,10 @@ public class StateInitApplication : State
 		}
 	}
 
-	public override void OnChildAttached(ControlNode inBehaviour)
+	public override void OnChildAttached(ControlNode child)
 	{
-		base.OnChildAttached(inBehaviour);
-		if (inBehaviour is StateInitRetry)
+		base.OnChildAttached(child);
+		if (child is StateInitRetry)
 		{
 			this.SwitchState(this);
 		}

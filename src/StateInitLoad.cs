@@ -19,9 +19,9 @@ public class StateInitLoad : State
 	{
 	}
 
-	public override void OnEnter(ControlNode inBehaviour)
+	public override void OnEnter(ControlNode closedChild)
 	{
-		base.OnEnter(inBehaviour);
+		base.OnEnter(closedChild);
 		this.StartLoading();
 	}
 

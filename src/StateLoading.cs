@@ -75,11 +75,11 @@ public class StateLoading : State
         SetupLoadingScreen();
     }
 
-    public override void HandleEvent(object inputState, ref bool markInputAsHandled)
+    public override void HandleEvent(object eventData, ref bool markInputAsHandled)
     {
-        base.HandleEvent(inputState, ref markInputAsHandled);
+        base.HandleEvent(eventData, ref markInputAsHandled);
 
-        if (inputState is LoadError)
+        if (eventData is LoadError)
         {
             isLoadingFailed = true;
 
@@ -110,7 +110,7 @@ public class StateLoading : State
         usedGui = true;
 
         // Cancel via back key only counts while both the cancel canvas and its button are visible,
-        // which is only while bundles are being counted.
+        // which is only while bundles are being loaded.
         if (CanvasCancelLoading != null &&
             CanvasCancelLoading.IsVisible &&
             ButtonCancelLoading != null &&
@@ -266,28 +266,28 @@ public class StateLoading : State
             return;
         }
 
-        int curLoading;
-        int targetLoading;
-        int curAssets;
-        int targetAssets;
-        FetchOrCreate<AssetBundleManager>().GetManagerState(out curLoading, out targetLoading, out curAssets, out targetAssets);
+        int bytesLoaded;
+        int bytesTotal;
+        int assetsLoaded;
+        int assetsTotal;
+        FetchOrCreate<AssetBundleManager>().GetManagerState(out bytesLoaded, out bytesTotal, out assetsLoaded, out assetsTotal);
 
-        // While bundles are still loading, progress is bundles done over bundle target; otherwise
-        // assets done over asset target, and with no asset target the bar is full. For example, 3
-        // of 12 bundles gives 0.25.
-        var hasBundleLoadLimit = targetLoading > 0 && curLoading < targetLoading;
-        var targetValue = !hasBundleLoadLimit
-                     ? (targetAssets <= 0 ? 1f : Mathf.Clamp01((float)curAssets / (float)targetAssets))
-                     : Mathf.Clamp01((float)curLoading / (float)targetLoading);
+        // While bundles are still loading, progress is bytes loaded over bytes total; otherwise
+        // assets loaded over assets total, and with no asset total the bar is full. For example, 3
+        // of 12 MB gives 0.25.
+        var loadingBundles = bytesTotal > 0 && bytesLoaded < bytesTotal;
+        var progress = !loadingBundles
+                     ? (assetsTotal <= 0 ? 1f : Mathf.Clamp01((float)assetsLoaded / assetsTotal))
+                     : Mathf.Clamp01((float)bytesLoaded / bytesTotal);
 
-        LabelPercentage.IsVisible = hasBundleLoadLimit;
-        CanvasCancelLoading.IsVisible = hasBundleLoadLimit;
-        LabelPercentage.Text = !hasBundleLoadLimit ? string.Empty : StateInitBackground.FormatProgress(curLoading, targetLoading);
+        LabelPercentage.IsVisible = loadingBundles;
+        CanvasCancelLoading.IsVisible = loadingBundles;
+        LabelPercentage.Text = !loadingBundles ? string.Empty : StateInitBackground.FormatProgress(bytesLoaded, bytesTotal);
 
-        ImageLoading.SetWidth(ImageBackground.Bounds.width * targetValue);
+        ImageLoading.SetWidth(ImageBackground.Bounds.width * progress);
         // The bar shows only for asset progress and only when it has a width; the percentage label
         // shows during bundle progress.
-        ImageLoading.IsVisible = !hasBundleLoadLimit && ImageLoading.Bounds.width > 0f;
+        ImageLoading.IsVisible = !loadingBundles && ImageLoading.Bounds.width > 0f;
     }
 
     private void handleCancelButtonClick(Button button)

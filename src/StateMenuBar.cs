@@ -269,8 +269,7 @@ public class StateMenuBar : State
     {
         // Compares targets by reference, so only the exact control instance matches; with no match
         // CloseHint receives null and does nothing.
-        HintEntry match = this.uiHintsToDisplay.Find(delegate (HintEntry hint) { return hint.Target == target; });
-        return match;
+        return this.uiHintsToDisplay.Find(delegate (HintEntry hint) { return hint.Target == target; });
     }
 
     protected MenuAnimator GetAnimator(int index)
@@ -494,7 +493,7 @@ public class StateMenuBar : State
                 Control hintCanvas = this.CanvasUiHint.Clone(true);
                 this.CanvasUiHint.Parent.Add(hintCanvas);
 
-                // The cloned hint canvas is labelled with the target's title plus "UiHint".
+                // The cloned hint canvas takes the target's id plus "UiHint".
                 hintCanvas.Id = uiHint.Target.Id + "UiHint";
 
                 uiHint.Canvas = hintCanvas;

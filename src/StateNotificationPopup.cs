@@ -34,7 +34,7 @@ public class StateNotificationPopup : State
     /// Zero or less means the first update takes the current time, so the first frame's delta is
     /// zero.
     /// </summary>
-    private float elapsedTime = -1;
+    private float lastUpdateTime = -1;
     private Vector2 openAnimationStart;
     private Vector2 openAnimationEnd;
     private Vector2 openAnimationDistance;
@@ -66,13 +66,13 @@ public class StateNotificationPopup : State
     {
         base.UpdateOrdered();
 
-        if (elapsedTime <= 0f)
+        if (lastUpdateTime <= 0f)
         {
-            elapsedTime = AppGlobals.AppTimeSeconds();
+            lastUpdateTime = AppGlobals.AppTimeSeconds();
         }
 
-        float deltaTime = AppGlobals.AppTimeSeconds() - elapsedTime;
-        elapsedTime = AppGlobals.AppTimeSeconds();
+        float deltaTime = AppGlobals.AppTimeSeconds() - lastUpdateTime;
+        lastUpdateTime = AppGlobals.AppTimeSeconds();
 
         if (animating)
         {
@@ -205,7 +205,7 @@ public class StateNotificationPopup : State
             return false;
         }
 
-        elapsedTime = -1;
+        lastUpdateTime = -1;
         // The hold restarts for every notification.
         openDuration = OPEN_DURATION;
 
@@ -233,9 +233,7 @@ public class StateNotificationPopup : State
             RebuildDialog();
         }
 
-        float targetY = originalPosition;
-
-        openPosition = new Vector2(CanvasDialog.Bounds.x, targetY);
+        openPosition = new Vector2(CanvasDialog.Bounds.x, originalPosition);
 
         // Load icon texture
         if (!string.IsNullOrEmpty(notification.IconPath))

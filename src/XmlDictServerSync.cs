@@ -151,9 +151,9 @@ public class XmlDictServerSync : IXmlSerializable
 		// The codec is keyed by Nickname, so ReadXml reads the nickname before loading.
 		h.EntryCodec enc = new h.EntryCodec(Nickname, true);
 
-		string s = enc.Decode(serializedEntries);
+		string plain = enc.Decode(serializedEntries);
 		
-		string[] parts = s.Split(';');
+		string[] parts = plain.Split(';');
 		if (parts.Length == 2)
 		{
 			if (string.IsNullOrEmpty(parts[0]))
@@ -188,8 +188,7 @@ public class XmlDictServerSync : IXmlSerializable
 		builder.Append(";");
 		builder.Append(EntriesSynced.ToString());
 		h.EntryCodec enc = new h.EntryCodec(Nickname, true);
-		string s = enc.Encode(builder.ToString());
-		return s;
+		return enc.Encode(builder.ToString());
 	}
 	
 	public override string ToString()
@@ -230,9 +229,7 @@ public class XmlDictServerSync : IXmlSerializable
 		int serverNotSyncedValue;
 		this.EntriesLocal.TryGetValue(key, out serverNotSyncedValue);
 		
-		int result = this.MergeValues(key, serverSyncedValue, serverNotSyncedValue);
-		
-		return result;	
+		return this.MergeValues(key, serverSyncedValue, serverNotSyncedValue);
 	}
 
 	public List<string> GetKeysThatStartsWith(string key)

@@ -182,9 +182,9 @@ public class XmlDictionary<TValue> : IXmlSerializable
 			AppGlobals.TraceMessage(string.Format("{0}: key-value pair isn't allowed to contain delimiter elements ({1}:{2})", GetType().Name, current, entries[current]), null);
 		}
         string s = Enumerable.Aggregate<string, string>(entries.Keys, string.Empty,
-			(s1, s2) =>
+			(joined, key) =>
 			{
-				return s1 + string.Format("{0}:{1},", s2, entries[s2]);
+				return joined + string.Format("{0}:{1},", key, entries[key]);
 			});
 		// Trims the trailing comma, so {a:1, b:2} becomes "a:1,b:2".
 		s = s.Trim(new char[]
