@@ -114,7 +114,7 @@ public class StateInitBackground : State
 		if (this.m_prepareLayout)
 		{
 			this.LayoutLoadingBar();
-			this.m_rectBackground = new Rect(0f, 0f, (float)this.m_cachedWidth, (float)this.m_cachedHeight);
+			this.m_rectBackground = new Rect(0f, 0f, this.m_cachedWidth, this.m_cachedHeight);
 		}
 		GUI.DrawTexture(this.m_rectBackground, this.m_backgroundTexture, ScaleMode.ScaleAndCrop);
 		// While the retry screen is active only the background is drawn, so its buttons are not
@@ -139,8 +139,8 @@ public class StateInitBackground : State
 			// Label and button sizes scale with a 320 pixel reference height; at 640 pixels the
 			// cancel button is 320 by 50.
 			float scale = Screen.height / RootNode.DesignHeight;
-			this.m_rectLabelLoading = new Rect(0f, (float)this.m_cachedHeight - 50f * scale, (float)this.m_cachedWidth, 25f * scale);
-			this.m_rectButtonCancel = new Rect((float)this.m_cachedWidth / 2f - 80f * scale, (float)this.m_cachedHeight - 25f * scale, 160f * scale, 25f * scale);
+			this.m_rectLabelLoading = new Rect(0f, this.m_cachedHeight - 50f * scale, this.m_cachedWidth, 25f * scale);
+			this.m_rectButtonCancel = new Rect(this.m_cachedWidth / 2f - 80f * scale, this.m_cachedHeight - 25f * scale, 160f * scale, 25f * scale);
 		}
 		if (this.m_loadingInfoStyle != null)
 		{
@@ -170,7 +170,7 @@ public class StateInitBackground : State
 		if (this.LoadingTextures != null)
 		{
 			// Wraps the timestamp; with 4 frames at 0.5 seconds it cycles every 2 seconds.
-			this.m_loadingAnimTimeStamp = (this.m_loadingAnimTimeStamp + Time.deltaTime) % (StateInitBackground.m_loadingAnimSecondsPerFrame * (float)this.LoadingTextures.Count);
+			this.m_loadingAnimTimeStamp = (this.m_loadingAnimTimeStamp + Time.deltaTime) % (StateInitBackground.m_loadingAnimSecondsPerFrame * this.LoadingTextures.Count);
 		}
 		base.UpdateOrdered();
 	}
@@ -192,10 +192,10 @@ public class StateInitBackground : State
 	protected virtual void LayoutLoadingBar()
 	{
 		Texture2D frame = this.LoadingTextures[0];
-		float scale = RootNode.ScreenWidthScaled / 6f / (float)frame.width;
+		float scale = RootNode.ScreenWidthScaled / 6f / frame.width;
 		float margin = 20f * scale;
 		scale = Mathf.Min(1f, scale);
-		this.LoadingFrameRect = new Rect(margin, (float)Screen.height - (float)frame.height * scale - margin, (float)frame.width * scale, (float)frame.height * scale);
+		this.LoadingFrameRect = new Rect(margin, Screen.height - frame.height * scale - margin, frame.width * scale, frame.height * scale);
 	}
 
 	public static string StripExtension(string relativeFilePath)

@@ -43,11 +43,11 @@ public class StateInitRetry : State
 				}
 			};
 			float scale = Screen.height / RootNode.DesignHeight;
-			this.m_rectLabelRequest = new Rect(0f, (float)Screen.height - 50f * scale, (float)Screen.width, 25f * scale);
+			this.m_rectLabelRequest = new Rect(0f, Screen.height - 50f * scale, Screen.width, 25f * scale);
 			// Buttons are 100 units wide each side of centre with a 20 unit gap, scaled by screen
 			// height over 320.
-			this.m_rectButtonRetry = new Rect((float)Screen.width / 2f - 110f * scale, (float)Screen.height - 25f * scale, 100f * scale, 25f * scale);
-			this.m_rectButtonCancel = new Rect((float)Screen.width / 2f + 10f * scale, (float)Screen.height - 25f * scale, 100f * scale, 25f * scale);
+			this.m_rectButtonRetry = new Rect(Screen.width / 2f - 110f * scale, Screen.height - 25f * scale, 100f * scale, 25f * scale);
+			this.m_rectButtonCancel = new Rect(Screen.width / 2f + 10f * scale, Screen.height - 25f * scale, 100f * scale, 25f * scale);
 		}
 		GUI.Label(this.m_rectLabelRequest, this.GetRequestText(), this.m_textStyle);
 		if (GUI.Button(this.m_rectButtonRetry, this.GetRetryText()))
@@ -63,8 +63,7 @@ public class StateInitRetry : State
 
 	private string GetCancelText()
 	{
-		SystemLanguage systemLanguage = Application.systemLanguage;
-		if (systemLanguage == SystemLanguage.German)
+		if (Application.systemLanguage == SystemLanguage.German)
 		{
 			return "Abbrechen";
 		}
@@ -73,8 +72,7 @@ public class StateInitRetry : State
 
 	private string GetRequestText()
 	{
-		SystemLanguage systemLanguage = Application.systemLanguage;
-		if (systemLanguage == SystemLanguage.German)
+		if (Application.systemLanguage == SystemLanguage.German)
 		{
 			return "Download fehlgeschlagen";
 		}
@@ -83,8 +81,7 @@ public class StateInitRetry : State
 
 	private string GetRetryText()
 	{
-		SystemLanguage systemLanguage = Application.systemLanguage;
-		if (systemLanguage == SystemLanguage.German)
+		if (Application.systemLanguage == SystemLanguage.German)
 		{
 			return "Wiederholen";
 		}

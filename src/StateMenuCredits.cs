@@ -47,7 +47,7 @@ public class StateMenuCredits : State
 		this.mScrollOffset = 0f;
 		// Scroll speed is a tenth of the screen height per second, so the pass takes the same time
 		// on any resolution.
-		this.mScrollSpeed = (float)Screen.height * 0.1f;
+		this.mScrollSpeed = Screen.height * 0.1f;
 		this.ScrollCredits();
 	}
 
@@ -95,7 +95,7 @@ public class StateMenuCredits : State
 		foreach (Text txt in this.mScrollingTexts)
 		{
 			// Text starts at the bottom edge and rises by mScrollOffset pixels.
-			txt.SetY((float)Screen.height - this.mScrollOffset + 0.5f);
+			txt.SetY(Screen.height - this.mScrollOffset + 0.5f);
 			isInView |= (txt.Bounds.y + txt.Bounds.height > 0f);
 		}
 		// Once every text has scrolled fully above the top, the page returns to the previous

@@ -149,9 +149,8 @@ public class StatePlayerProfile : StateGameMenuBar
   /// Splits seconds into hours, minutes and seconds, e.g. 3725 gives "1h 02m 05s"; hours are not
   /// wrapped at 24.
   /// </summary>
-  private string formatDuration(int durationSeconds)
+  private string formatDuration(int totalSeconds)
   {
-    int totalSeconds = durationSeconds;
     int totalMinutes = totalSeconds / 60;
     int hours = totalMinutes / 60;
     int minutes = totalMinutes - hours * 60;

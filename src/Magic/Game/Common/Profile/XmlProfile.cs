@@ -160,8 +160,7 @@ namespace Magic.Game.Common.Profile
         }
       }
 
-      Color rgb = new Color(values[0], values[1], values[2], 1.0f);
-      return rgb;
+      return new Color(values[0], values[1], values[2], 1.0f);
     }
 
     /// <summary>
@@ -183,8 +182,7 @@ namespace Magic.Game.Common.Profile
     /// <returns>MergePolicy to use.</returns>
     public virtual Dictionary<string, XmlDictServerSync.MergePolicy> GetPolicies(string id)
     {
-      Dictionary<string, XmlDictServerSync.MergePolicy> dict = new Dictionary<string, XmlDictServerSync.MergePolicy>();
-      return dict;
+      return new Dictionary<string, XmlDictServerSync.MergePolicy>();
     }
     
     /// <summary>Determines if given string is the Default name for a user profile</summary>
