@@ -73,10 +73,10 @@ public class ModeGameMenu : ModeMenu
 		// Also called on every state change so the menu audio listener stays on after switching
 		// screens.
 		this.SetMenuVisible();
-		GameObject g = GameObject.Find("CameraAds");
-		if (g != null)
+		GameObject cameraAds = GameObject.Find("CameraAds");
+		if (cameraAds != null)
 		{
-			this.mCameraAds = g.GetComponent<Camera>();
+			this.mCameraAds = cameraAds.GetComponent<Camera>();
 		}
 	}
 

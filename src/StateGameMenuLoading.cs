@@ -131,6 +131,9 @@ public class StateGameMenuLoading : StateLoading
 		return date.ToString("g", cultureInfo);
 	}
 
+	/// <summary>
+	/// On a parallel track the mode label reads as parallel, whatever the configured game mode.
+	/// </summary>
 	private string GetModeName()
 	{
 		if (this.ParallelTrack)
@@ -140,10 +143,6 @@ public class StateGameMenuLoading : StateLoading
 		return Localizer.Translate("StateMenuModeSelection." + this.UserConfig.GameMode);
 	}
 
-	/// <summary>
-	/// Falls back to the plain mode key when the track is parallel, so the mode label reads as
-	/// parallel regardless of the configured game mode.
-	/// </summary>
 	private void InitHints()
 	{
 		if (this.TextHint == null)
