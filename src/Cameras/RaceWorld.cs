@@ -719,7 +719,7 @@ namespace Cameras
 		}
 		private void UpdateFrameStepping()
 		{
-			int racingCount = 0;
+			int ragdollCount = 0;
 			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -745,14 +745,14 @@ namespace Cameras
 					{
 						current.EnableRagdoll(false);
 					}
-					if (current.GetIsRacing())
+					if (current.GetIsRagdollActive())
 					{
-						racingCount++;
+						ragdollCount++;
 					}
 				}
 			}
-			// Once no skier is racing, the stepper is switched back.
-			if (frameStepper.IsRagdollStepping && racingCount <= 0)
+			// Once no skier's ragdoll is active, the stepper is switched back.
+			if (frameStepper.IsRagdollStepping && ragdollCount <= 0)
 			{
 				this.frameStepper.StepNormally();
 			}

@@ -171,9 +171,9 @@ namespace Cameras
     /// </summary>
     public bool IsStopped() => this.HasCrashed || this.GetStatus() >= SkierStatus.STOPPED;
 
-    private bool IsRacing;
+    private bool IsRagdollActive;
 
-    public bool GetIsRacing() => this.IsRacing;
+    public bool GetIsRagdollActive() => this.IsRagdollActive;
 
     public int currentFrame;
 
@@ -187,7 +187,7 @@ namespace Cameras
       return this.Clock.SimulatedTime();
     }
 
-    protected void SetRacing(bool racing) => this.IsRacing = racing;
+    protected void SetRagdollActive(bool active) => this.IsRagdollActive = active;
 
     private bool IsRagdollFrozen = false;
     protected Vector3 PushVelocity;
@@ -288,9 +288,9 @@ namespace Cameras
 
     public void FreezeRagdoll()
     {
-      // Only a racing ragdoll can be frozen, and only once until SetRagdoll(false, ...) clears the
+      // Only an active ragdoll can be frozen, and only once until SetRagdoll(false, ...) clears the
       // flag.
-      if (!this.GetIsRacing() || this.IsRagdollFrozen)
+      if (!this.GetIsRagdollActive() || this.IsRagdollFrozen)
         return;
       this.IsRagdollFrozen = true;
 
@@ -324,7 +324,7 @@ namespace Cameras
       // Guard against a ragdoll leaving the track: a ray cast straight down up to 10000 units from
       // the rig must hit some track mesh collider. If none is hit, the body is frozen instead of
       // falling forever.
-      if (!this.IsRagdollFrozen && this.GetIsRacing() && this.TrackColliders != null && this.TrackColliders.Count > 0)
+      if (!this.IsRagdollFrozen && this.GetIsRagdollActive() && this.TrackColliders != null && this.TrackColliders.Count > 0)
       {
         Ray ray = new Ray(this.SkierRig.position, new Vector3(0.0f, -1f, 0.0f));
         RaycastHit hitInfo;
@@ -378,17 +378,17 @@ namespace Cameras
     private SkiPlayer PlayerData;
 
     /// <summary>
-    /// Turning the ragdoll off always unfreezes it. A change in racing state either rebuilds the
+    /// Turning the ragdoll off always unfreezes it. A change in ragdoll state either rebuilds the
     /// animated model (off) or queues ragdoll setup with the given velocity (on).
     /// </summary>
     protected void SetRagdoll(bool active, Vector3D velocity)
     {
       if (!active)
         this.IsRagdollFrozen = false;
-      if (this.GetIsRacing() == active)
+      if (this.GetIsRagdollActive() == active)
       {
-        // No state change while already not racing: the skier is only made visible again, unless
-        // it was hidden on purpose.
+        // No state change while the ragdoll is already off: the skier is only made visible again,
+        // unless it was hidden on purpose.
         if (!active && !this.isInVisible)
           this.Show();
       }
@@ -397,7 +397,7 @@ namespace Cameras
         // An invisible skier never enters ragdoll mode.
         if (active && this.isInVisible)
           return;
-        this.SetRacing(active);
+        this.SetRagdollActive(active);
         if (!active)
         {
           // Leaving ragdoll mode replaces the simulated model with a fresh instance, because the
@@ -601,9 +601,9 @@ namespace Cameras
       AppGlobals.TraceWarningCategory(LogCat.DEFAULT, "c.cJ::c() Aufruf", null);
       this.isInVisible = false;
 
-      // A racing ragdoll is not changed here. isInVisible is still cleared, so only the flag takes
+      // An active ragdoll is not changed here. isInVisible is still cleared, so only the flag takes
       // effect.
-      if (this.GetIsRacing())
+      if (this.GetIsRagdollActive())
       {
         AppGlobals.TraceWarningCategory(LogCat.DEFAULT, "c.cJ::c() ohne Wirkung", null);
         return;

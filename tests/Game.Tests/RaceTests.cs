@@ -164,12 +164,12 @@ public class RaceTests
             double crashedAt = live.TrackDistance();
             EngineHost.Tilt(Vector3.zero);
             EngineHost.RunFrame();
-            Assert.True(live.GetIsRacing(), "ragdoll on");
+            Assert.True(live.GetIsRagdollActive(), "ragdoll on");
             Assert.False(live.ModelInstance.GetComponentInChildren<Rigidbody>().isKinematic);
             Assert.Equal(1, live.Race.FirstLap.crashCounter);
             Assert.Contains(live.GetData().PassEvents, e => e is EventVibrate);
             Assert.True(host.RunUntil(() => Status(live) == SkierBase.SkierStatus.RACING, 200));
-            Assert.False(live.GetIsRacing(), "ragdoll off");
+            Assert.False(live.GetIsRagdollActive(), "ragdoll off");
             Assert.Equal(0.0, live.GetPosition().X, 6);
             Assert.InRange(live.TrackDistance(), crashedAt - 20.5, crashedAt - 19.5);
 
