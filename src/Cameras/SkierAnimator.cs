@@ -26,9 +26,9 @@ namespace Cameras
 
             private float savedPrevLean;
 
-            private float savedCadence;
+            private float savedJumpWeight;
 
-            private float savedPrevCadence;
+            private float savedPrevJumpWeight;
 
             private float savedRoll;
 
@@ -75,8 +75,8 @@ namespace Cameras
                 animator.finishFadeTime = this.savedFinishFadeTime;
                 animator.Lean = this.savedLean;
                 animator.PrevLean = this.savedPrevLean;
-                animator.Cadence = this.savedCadence;
-                animator.PrevCadence = this.savedPrevCadence;
+                animator.JumpWeight = this.savedJumpWeight;
+                animator.PrevJumpWeight = this.savedPrevJumpWeight;
                 animator.Roll = this.savedRoll;
                 animator.PrevRoll = this.savedPrevRoll;
                 animator.MotionWeight = this.savedMotionWeight;
@@ -100,8 +100,8 @@ namespace Cameras
                 this.savedFinishFadeTime = animator.finishFadeTime;
                 this.savedLean = animator.Lean;
                 this.savedPrevLean = animator.PrevLean;
-                this.savedCadence = animator.Cadence;
-                this.savedPrevCadence = animator.PrevCadence;
+                this.savedJumpWeight = animator.JumpWeight;
+                this.savedPrevJumpWeight = animator.PrevJumpWeight;
                 this.savedRoll = animator.Roll;
                 this.savedPrevRoll = animator.PrevRoll;
                 this.savedMotionWeight = animator.MotionWeight;
@@ -128,7 +128,7 @@ namespace Cameras
 
         public float TargetLean;
 
-        public bool IsPushing;
+        public bool IsJumping;
 
         public float DesiredHeading;
 
@@ -154,7 +154,7 @@ namespace Cameras
 
         protected float PrevLean;
 
-        protected float Cadence;
+        protected float JumpWeight;
 
         protected UnityEngine.AnimationState animJump0;
 
@@ -162,7 +162,7 @@ namespace Cameras
 
         protected UnityEngine.AnimationState animJump2;
 
-        protected float PrevCadence;
+        protected float PrevJumpWeight;
 
         protected float Roll;
 
@@ -196,7 +196,7 @@ namespace Cameras
 
         private readonly float leanSpeed = 5f;
 
-        private readonly float cadenceRate = 0.75f;
+        private readonly float jumpWeightRate = 0.75f;
 
         private readonly float steerSpeed = 4f;
 
@@ -487,7 +487,7 @@ namespace Cameras
             this.PrevLean = this.Lean;
             this.PrevRoll = this.Roll;
             this.PrevTurnIntensity = this.TurnIntensity;
-            this.PrevCadence = this.Cadence;
+            this.PrevJumpWeight = this.JumpWeight;
             this.PrevStance = this.stance;
             float targetLean = this.TargetLean;
             if (targetLean != this.Lean)
@@ -539,11 +539,11 @@ namespace Cameras
                 this.Roll = Mathf.Min(this.Roll, 1f);
                 this.Roll = Mathf.Max(this.Roll, -1f);
             }
-            // Pushing raises cadence at 1.5 per second, and not pushing drops it at 3 per second.
+            // Jumping raises JumpWeight at 1.5 per second, and not jumping drops it at 3 per second.
             // Either way it is clamped to 0..1.
-            this.Cadence += ((!this.IsPushing) ? (-this.cadenceRate * deltaTime * 4f) : (this.cadenceRate * deltaTime * 2f));
-            this.Cadence = Mathf.Min(this.Cadence, 1f);
-            this.Cadence = Mathf.Max(this.Cadence, 0f);
+            this.JumpWeight += ((!this.IsJumping) ? (-this.jumpWeightRate * deltaTime * 4f) : (this.jumpWeightRate * deltaTime * 2f));
+            this.JumpWeight = Mathf.Min(this.JumpWeight, 1f);
+            this.JumpWeight = Mathf.Max(this.JumpWeight, 0f);
         }
 
         /// <summary>
@@ -555,7 +555,7 @@ namespace Cameras
             float lean = Mathf.Lerp(this.PrevLean, this.Lean, alpha);
             float roll = Mathf.Lerp(this.PrevRoll, this.Roll, alpha);
             float intensity = Mathf.Lerp(this.PrevTurnIntensity, this.TurnIntensity, alpha);
-            float cadence = Mathf.Lerp(this.PrevCadence, this.Cadence, alpha);
+            float jumpWeight = Mathf.Lerp(this.PrevJumpWeight, this.JumpWeight, alpha);
             // A positive roll blends columns 1 and 2, and a negative roll blends columns 0 and 1.
             // The weight goes to the lower column. For example, a roll of 0.25 gives 0.75 to
             // column 1.
@@ -598,9 +598,9 @@ namespace Cameras
                         for (int l = 0; l <= 0; l++)
                         {
                             int animIndex = j * leanStride + k * rollStride + i * intensityStride;
-                            // Each weight is scaled down by cadence and MotionWeight, so the push
+                            // Each weight is scaled down by jumpWeight and MotionWeight, so the jump
                             // clips and the special clips take what is left.
-                            float weight = rollWeight * leanWeight * intensityWeight * (1f - cadence) * this.MotionWeight;
+                            float weight = rollWeight * leanWeight * intensityWeight * (1f - jumpWeight) * this.MotionWeight;
                             animIndex += 18;
                             if (animIndex < this.animArray.Length)
                             {
@@ -625,11 +625,10 @@ namespace Cameras
                 }
                 intensityWeight = 1f - intensityWeight;
             }
-            if (cadence > 0f)
+            if (jumpWeight > 0f)
             {
-                float jumpLean = lean;
                 // Lean picks a fixed frame in the first 0.1 s of the jump clips.
-                float jumpTime = jumpLean * 0.1f;
+                float jumpTime = lean * 0.1f;
                 float halfRoll = roll / 2f;
                 // Half of the roll is split between a centre clip and a left or right clip. For
                 // example, a roll of 0.6 gives 0.7 centre and 0.3 right.
@@ -639,19 +638,19 @@ namespace Cameras
                 if (centerWeight > 0f)
                 {
                     this.animJump1.time = jumpTime;
-                    this.animJump1.weight = centerWeight * cadence * this.MotionWeight;
+                    this.animJump1.weight = centerWeight * jumpWeight * this.MotionWeight;
                     this.animJump1.enabled = true;
                 }
                 if (leftWeight > 0f)
                 {
                     this.animJump0.time = jumpTime;
-                    this.animJump0.weight = leftWeight * cadence * this.MotionWeight;
+                    this.animJump0.weight = leftWeight * jumpWeight * this.MotionWeight;
                     this.animJump0.enabled = true;
                 }
                 if (rightWeight > 0f)
                 {
                     this.animJump2.time = jumpTime;
-                    this.animJump2.weight = rightWeight * cadence * this.MotionWeight;
+                    this.animJump2.weight = rightWeight * jumpWeight * this.MotionWeight;
                     this.animJump2.enabled = true;
                 }
             }

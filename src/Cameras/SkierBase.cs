@@ -108,7 +108,7 @@ namespace Cameras
     protected double UnusedInput;
     protected double SteerInput;
     protected double SteerDigitalInput;
-    protected double BrakeInput;
+    protected double ThrottleInput;
     protected string ModelName;
     protected string SkierPrefabName;
     private bool ModelJustCreated;
@@ -156,7 +156,7 @@ namespace Cameras
       this.GetData().InitializeRun();
       // Raw settings are stored as thousandths and scaled to doubles here. A stored 500 becomes
       // 0.5.
-      this.BrakeInput = this.GetData().hockeBremse / 1000d;
+      this.ThrottleInput = this.GetData().hockeBremse / 1000d;
       this.SteerInput = this.GetData().linksRechts / 1000d;
       this.SteerDigitalInput = this.GetData().linksRechtsDigital / 1000d;
       this.JumpPressure = this.GetData().sprungDruecken / 1000d;

@@ -215,7 +215,7 @@ namespace Cameras {
 			this.UpdatePhysics();
 			this.UpdateAnchors(false);
 			base.Motion.DesiredHeading = (float)this.physics.GetSteeringAngle();
-			base.Motion.IsPushing = this.physics.GetIsJumping();
+			base.Motion.IsJumping = this.physics.GetIsJumping();
 			base.Motion.TurnInput = (float)this.physics.SteerInput;
 			base.Motion.TargetSteer = (float)this.physics.SteerDigitalInput;
 			base.Motion.TargetLean = (float)this.physics.GripLevel;
@@ -897,14 +897,14 @@ namespace Cameras {
 
         private void ApplyInput()
         {
-            this.physics.ThrottleInput = base.BrakeInput;
+            this.physics.ThrottleInput = base.ThrottleInput;
             this.physics.SteerInput = base.SteerInput;
             this.physics.SteerDigitalInput = base.SteerDigitalInput;
             this.physics.JumpPressure = base.JumpPressure;
             if (this.extraTrace)
             {
                 // Inputs are logged as raw double bits so replays can be compared bit for bit.
-                AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(base.BrakeInput), BitConverter.DoubleToInt64Bits(base.SteerInput)), null);
+                AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(base.ThrottleInput), BitConverter.DoubleToInt64Bits(base.SteerInput)), null);
             }
             // For the first second the throttle is zero; from 1 to 3 seconds it is forced to full
             // unless stopped; steering is ignored for the first 3 seconds.
