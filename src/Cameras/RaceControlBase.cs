@@ -35,8 +35,8 @@ namespace Cameras
                 return;
             }
 
-            // A stopped live skier records all controls as zero, so no input reaches the stream
-            // while stopped.
+            // While the live skier's crash timer runs, all controls are recorded as zero, so no
+            // input reaches the stream during the crash.
             if (this.raceMode.RaceWorld.getLiveSkier().IsCrashTimerRunning())
             {
                 for (int i = 0; i < (int)Controls.QUANTITY; i++)

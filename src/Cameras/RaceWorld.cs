@@ -285,9 +285,9 @@ namespace Cameras
 			return cameraRig;
 		}
 		/// <summary>
-		/// Rewinds only when no skier is stopped and none would be crashing at the target snapshot.
-		/// The first stopped skier returns true without rewinding anyone, and the first crashing
-		/// one returns false with nothing changed.
+		/// Rewinds only when no skier's crash timer runs and none would be crashing at the target
+		/// snapshot. The first skier with a running crash timer returns true without rewinding
+		/// anyone, and the first crashing one returns false with nothing changed.
 		/// </summary>
 		public bool gotoSnapShot(int targetSnapShot)
 		{
@@ -599,7 +599,8 @@ namespace Cameras
 			}
 		}
 		/// <summary>
-		/// In MINIMODE_EXTREME the camera can be cycled backward but not forward.
+		/// In MINIMODE_EXTREME the cycle that skips the replay cameras is blocked; the cycle
+		/// through all cameras still works.
 		/// </summary>
 		public void CycleCamera(bool skipReplayCams)
 		{
@@ -635,15 +636,15 @@ namespace Cameras
 				FrameDeltaTime = frameStepper.GetDeltaTime();
 			}
 			// The cap bounds how many AdvanceFrame calls one slow render frame can trigger: at 0.1
-			// s and a 0.02 s step, at most about 5.
+			// s and the clock's 1/30 s step, at most about 3.
 			if (FrameDeltaTime > maxFrameDelta)
 			{
 				FrameDeltaTime = maxFrameDelta;
 			}
 			RaceTime += FrameDeltaTime;
-			// Whole clock steps owed since the last stepped frame. With a step of 0.02 s and 0.05
-			// s of unstepped time, 2 frames run now and the remaining 0.01 s becomes a blend of
-			// 0.5 below.
+			// Whole clock steps owed since the last stepped frame. With the clock's 1/30 s step and
+			// 0.05 s of unstepped time, 1 frame runs now and the remaining 1/60 s becomes a blend
+			// of 0.5 below.
 			double unsteppedTime = RaceTime - GetRaceClock().SimulatedTime();
 			int steps = (int)(unsteppedTime / GetRaceClock().StepDuration());
 			for (int i = 0; i < steps; i++)

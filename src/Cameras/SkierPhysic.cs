@@ -907,7 +907,7 @@ namespace Cameras {
                 AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(base.ThrottleInput), BitConverter.DoubleToInt64Bits(base.SteerInput)), null);
             }
             // For the first second the throttle is zero; from 1 to 3 seconds it is forced to full
-            // unless stopped; steering is ignored for the first 3 seconds.
+            // unless the crash timer runs; steering is ignored for the first 3 seconds.
             bool noAccel = this.CurrentTime() <= 1.0;
             bool doAccel = (this.CurrentTime() > 1.0) && ((this.CurrentTime() <= 3.0) && !this.IsCrashTimerRunning());
             if (this.CurrentTime() <= 3.0)
@@ -988,8 +988,8 @@ namespace Cameras {
 		private void UpdateTracks(bool ghostOffset) {
 			foreach (SkierTracks skierTracks in base.Tracks) {
 				bool paused = skierTracks.Paused;
-				// Tracks pause while in the air, below speed 10 or while stopped; taking off gives
-				// the tracks a 4 value once.
+				// Tracks pause while in the air, below speed 10 or while the crash timer runs;
+				// taking off gives the tracks a 4 value once.
 				if (this.physics.GetIsJumping() || this.Speed() < 10.0 || this.IsCrashTimerRunning()) {
 					if (this.physics.GetIsJumping() && !this.physics.GetWasJumping()) {
 						skierTracks.EndStripe(4f);
