@@ -29,8 +29,8 @@ namespace Geometry
         public static readonly Vector3D NegUnitX;
         public static readonly Vector3D UnitY;
         public static readonly Vector3D Zero;
-        internal static Vector3D Scratch;
-        internal static Vector3D Fallback;
+        internal static Vector3D UnitScale;
+        internal static Vector3D ZeroAlias;
 
         public Vector3D(double x, double y, double z)
         {
@@ -79,8 +79,8 @@ namespace Geometry
             NegUnitZ = new Vector3D(0.0, 0.0, -1.0);
             Minimum = new Vector3D(double.MinValue);
             Maximum = new Vector3D(double.MaxValue);
-            Scratch = new Vector3D(1.0, 1.0, 1.0);
-            Fallback = Zero;
+            UnitScale = new Vector3D(1.0, 1.0, 1.0);
+            ZeroAlias = Zero;
         }
 
         /// <summary>
