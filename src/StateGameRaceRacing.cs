@@ -503,7 +503,7 @@ public class StateGameRaceRacing : State
         return;
 
 
-        global::Cameras.SkierBase.SkierStatus result = ((global::Cameras.SkierBase)this.camSkier).GetStatus();
+        global::Cameras.SkierBase.SkierStatus result = this.camSkier.GetStatus();
         // True only on the update where the status changed, so camera switches run once per
         // status.
         bool statusChanged = this.skierStatus != result;
@@ -564,7 +564,7 @@ public class StateGameRaceRacing : State
     /// </summary>
     protected virtual global::Geometry.Gw.RaceResult BuildRaceResult()
     {
-        if (this.camSkier == null || this.raceMode == null || this.raceMode.RaceWorld == null || ((global::Cameras.SkierBase)this.camSkier).GetStatus() == global::Cameras.SkierBase.SkierStatus.BEFORE_START)
+        if (this.camSkier == null || this.raceMode == null || this.raceMode.RaceWorld == null || this.camSkier.GetStatus() == global::Cameras.SkierBase.SkierStatus.BEFORE_START)
         {
             return null;
         }
@@ -670,7 +670,7 @@ public class StateGameRaceRacing : State
     protected virtual void PauseRace()
     {
         // From FINISHED on the race cannot be paused.
-        if (this.camSkier != null && ((global::Cameras.SkierBase)this.camSkier).GetStatus() >= global::Cameras.SkierBase.SkierStatus.FINISHED)
+        if (this.camSkier != null && this.camSkier.GetStatus() >= global::Cameras.SkierBase.SkierStatus.FINISHED)
             return;
 
         // Turned off before the pause state opens; OnControlAdded turns it on again.

@@ -439,7 +439,7 @@ public class GhostTests
             Assert.True(EngineHost.Press("Replay"));
             Assert.True(host.RunUntil(() => race.IsReplay && Drawn("1x") != null, 60));
             // The replay of a paused run stops where the pause was.
-            Assert.True(host.RunUntil(() => ((Cameras.SkierBase)race.RaceWorld.getLiveSkier()).GetStatus() == Cameras.SkierBase.SkierStatus.STOPPED, 600));
+            Assert.True(host.RunUntil(() => race.RaceWorld.getLiveSkier().GetStatus() == Cameras.SkierBase.SkierStatus.STOPPED, 600));
             Assert.InRange(race.RaceWorld.getLiveSkier().currentFrame, 150, 210);
             Assert.DoesNotContain(EngineHost.Log, l => l.Contains("asynchron"));
         }
