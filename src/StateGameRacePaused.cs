@@ -102,7 +102,7 @@ public class StateGameRacePaused : StateGameMenuBar
         this.SetGuiLayout(GuiReader.ReadRoot(this, "StateGameRacePaused"));
         this.InitializeMenu();
         this.raceMode = State.FetchOrCreate<ModeGameRace>();
-        // The mode is paused as soon as the menu opens; ClearState decides whether it stays
+        // The mode is paused as soon as the menu opens; OnExit decides whether it stays
         // paused.
         this.raceMode.SetPaused(true);
         this.ButtonRestart.OnClick = this.OnRestartClicked;
@@ -166,7 +166,7 @@ public class StateGameRacePaused : StateGameMenuBar
     {
         this.Parent.CloseState(State.FetchOrCreate<StateGameRaceOverlay>());
         this.TryCloseState();
-        // Set before entering the resume state so ClearState keeps the mode paused until the
+        // Set before entering the resume state so OnExit keeps the mode paused until the
         // resume finishes.
         this.isResuming = true;
         this.SwitchState(State.FetchOrCreate<StateGameRaceResume>());
@@ -255,7 +255,7 @@ public class StateGameRacePaused : StateGameMenuBar
     private void OnReplayClicked(Magic.Gui.Unity.Controls.Button button)
     {
         this.TryCloseState();
-        // Deferred by one timer step so the menu finishes closing before the save and replay
+        // Deferred by one second so the menu finishes closing before the save and replay
         // start.
         Timer.RunAfter(new Action(this.SaveThenStartReplay), 1);
     }

@@ -145,7 +145,7 @@ namespace Racing
             }
             if (!force)
             {
-                // At 60 fps num is about 0.0167, so progress moves about 0.067 per frame and a
+                // At 60 fps elapsed is about 0.0167, so progress moves about 0.067 per frame and a
                 // full slide takes 0.25 s.
                 this.progress = Mathf.Clamp01(this.progress + ((elapsed / TransitionDuration) * (!this.targetOpen.Value ? -1 : 1)));
             }
@@ -160,7 +160,7 @@ namespace Racing
                     this.onLayout(this.shownY);
                 }
             }
-            // Needing num > 0 keeps a target that was just set from being cleared on a frame where
+            // Needing elapsed > 0 keeps a target that was just set from being cleared on a frame where
             // no time passed and progress is still at its end value.
             if ((elapsed > 0f) && this.targetOpen.HasValue && ((this.progress == 0f) || (this.progress == 1f)))
             {
