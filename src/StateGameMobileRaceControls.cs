@@ -39,8 +39,8 @@ public class StateGameMobileRaceControls : State
 	private bool moveSwipeImageLeft = false;
 	private bool moveSwipeImage = false;
 
-	private float sensitivity = 0;
-	private float sensitivityGoal = 0;
+	private float sensitivityAlpha = 0;
+	private float sensitivityAlphaGoal = 0;
 
 	#region Private variables
 	private bool _camtilt;
@@ -102,7 +102,7 @@ public class StateGameMobileRaceControls : State
 
 		// loading complete, hide child controls...
 		CanvasSensitivity.IsVisible = CanvasCamTilt.IsVisible = false;
-		sensitivity = 0;
+		sensitivityAlpha = 0;
 		// Must run before the swipe animator is built so its content canvas already holds every
 		// duplicated scheme page.
 		initSwipeElements();
@@ -149,7 +149,7 @@ public class StateGameMobileRaceControls : State
 	}
 
 	/// <summary>
-	/// Runs when the root control's enabled state changes; lays pages side by side and opens on the
+	/// Runs when the root control has been laid out; lays pages side by side and opens on the
 	/// selector's current scheme.
 	/// </summary>
 	protected void LayoutSwipeUnits()
@@ -181,7 +181,7 @@ public class StateGameMobileRaceControls : State
 		CanvasSensitivity.IsVisible = CanvasCamTilt.IsVisible = isTiltControl;
 
 		// Snaps the panel straight to full or zero alpha, with no fade, on first layout.
-		sensitivity = (!isTiltControl) ? 0 : 1;
+		sensitivityAlpha = (!isTiltControl) ? 0 : 1;
 		mControlSwipe.MoveTo(unitToUse.Canvas);
 		onCamTiltChange();
 	}
@@ -235,8 +235,7 @@ public class StateGameMobileRaceControls : State
 	{
 		_swipeUnits = new List<SwipeUnit>();
 
-		Control rootnode = this.RootControl;
-		Canvas controlCanvas = rootnode.GetControlById<Canvas>("CanvasControl");
+		Canvas controlCanvas = this.RootControl.GetControlById<Canvas>("CanvasControl");
 		controlCanvas.IsVisible = false;
 
 		// create a list of all supporded controls + their display
@@ -284,20 +283,20 @@ public class StateGameMobileRaceControls : State
 
 	void moveSensitivityUpdate(float DeltaTime)
 	{
-		// Exact equality is reached because the clamp pins sensitivity to 0 or 1, the only goal
+		// Exact equality is reached because the clamp pins sensitivityAlpha to 0 or 1, the only goal
 		// values.
-		bool isCompleteVisibilityGoalReached = sensitivity == sensitivityGoal;
+		bool isCompleteVisibilityGoalReached = sensitivityAlpha == sensitivityAlphaGoal;
 		if (!isCompleteVisibilityGoalReached)
 		{
-			// change sensitivty towards goal
-			int directionFactor = (sensitivity > sensitivityGoal) ? -1 : 1;
+			// change visibility towards goal
+			int directionFactor = (sensitivityAlpha > sensitivityAlphaGoal) ? -1 : 1;
 			// Example: delta 0.05 / 0.3 changes visibility by about 0.17 per frame, about six
 			// frames for a full fade.
 			float moveSpeed = DeltaTime / sensitivityShowDuration * directionFactor;
-			sensitivity += moveSpeed;
-			sensitivity = Mathf.Clamp(sensitivity, 0.0f, 1.0f);
-			mButtonCamTilt.SetAlpha(sensitivity);
-			setVisible(CanvasSensitivity, sensitivity);
+			sensitivityAlpha += moveSpeed;
+			sensitivityAlpha = Mathf.Clamp(sensitivityAlpha, 0.0f, 1.0f);
+			mButtonCamTilt.SetAlpha(sensitivityAlpha);
+			setVisible(CanvasSensitivity, sensitivityAlpha);
 		}
 	}
 
@@ -321,7 +320,7 @@ public class StateGameMobileRaceControls : State
 	{
 		Game.ControlScheme scheme = CurrentSwipeUnit.scheme;
 		// The panel fades in only for tilt steering and out for every other scheme.
-		sensitivityGoal = (!(scheme is Game.TiltSteeringControl)) ? 0 : 1;
+		sensitivityAlphaGoal = (!(scheme is Game.TiltSteeringControl)) ? 0 : 1;
 
 		if (scheme is Game.TiltSteeringControl)
 		{

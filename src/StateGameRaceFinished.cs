@@ -10,8 +10,8 @@ using Magic.Gui.Unity.Controls;
 /// </summary>
 public class StateGameRaceFinished : StateGameMenuBar
 {
-	private Transform ClonedCameraOriginal;
-	private Transform ClonedCameraParent;
+	private Transform skierCamera;
+	private Transform skierCameraParent;
 
 	public Button ButtonReplay;
 	public Button ButtonRestart;
@@ -27,7 +27,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 	public string rankingType;
 
 	private bool rankingReady = false;
-	private bool replayDataReady = false;
+	private bool wasInputReleased = false;
 	private bool summaryFinished = false;
 	private bool FirstUpdate;
 	private Hud hud;
@@ -105,19 +105,19 @@ public class StateGameRaceFinished : StateGameMenuBar
 		base.OnExit();
 
 		rankingReady = false;
-		replayDataReady = false;
+		wasInputReleased = false;
 		summaryFinished = false;
 
 		commands.Clear();
 
 		// Puts the skier camera back under its own parent; without it the camera stays attached to
 		// the end-camera object.
-		if ((ClonedCameraOriginal != null) && (ClonedCameraParent != null))
+		if ((skierCamera != null) && (skierCameraParent != null))
 		{
-			ClonedCameraOriginal.parent = ClonedCameraParent;
+			skierCamera.parent = skierCameraParent;
 		}
-		ClonedCameraOriginal = null;
-		ClonedCameraParent = null;
+		skierCamera = null;
+		skierCameraParent = null;
 	}
 
 	public override void OnEnter()
@@ -141,14 +141,14 @@ public class StateGameRaceFinished : StateGameMenuBar
 		{
 			mode.RaceWorld.DetachCamera();
 			mode.RaceWorld.CameraObject.GetComponent<TargetCameraBase>().Pause = true;
-			ClonedCameraOriginal = mode.RaceWorld.CameraObject.transform;
-			ClonedCameraParent = ClonedCameraOriginal.parent;
+			skierCamera = mode.RaceWorld.CameraObject.transform;
+			skierCameraParent = skierCamera.parent;
 			// Moves the skier camera onto the end-camera pose by reparenting with an identity
 			// local transform.
-			ClonedCameraOriginal.parent = endCamera.transform;
-			ClonedCameraOriginal.localPosition = Vector3.zero;
-			ClonedCameraOriginal.localRotation = Quaternion.identity;
-			ClonedCameraOriginal.localScale = Vector3.one;
+			skierCamera.parent = endCamera.transform;
+			skierCamera.localPosition = Vector3.zero;
+			skierCamera.localRotation = Quaternion.identity;
+			skierCamera.localScale = Vector3.one;
 		}
 		if (!rankingReady)
 		{
@@ -223,15 +223,15 @@ public class StateGameRaceFinished : StateGameMenuBar
 			Command = this.commands[0];
 		}
 
-		// Replay data counts as ready once the win flag is clear; after that a set flag ends the
+		// Input counts as released once the pointer is not held; after that a press ends the
 		// pending command at once.
 		if (!Splines.GameStateFlags.PointerHeld())
 		{
-			this.replayDataReady = true;
+			this.wasInputReleased = true;
 		}
 		else
 		{
-			if (this.replayDataReady && Command != null)
+			if (this.wasInputReleased && Command != null)
 			{
 				this.IsGuiActionKeyBlocked = this.IsBackKeyHeld();
 				Command.Finish();
@@ -321,9 +321,9 @@ public class StateGameRaceFinished : StateGameMenuBar
 		bool uploadTrainingGhost = ghostPair == null;
 		if (ghostPair != null)
 		{
-			// Terrain type 0 is a jump, where a larger total counts as better; otherwise a smaller
-			// time does.
-			if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown) // jump
+			// In time attack (status kind Unknown) a larger total counts as better; otherwise a
+			// smaller time does.
+			if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown) // time attack
 			{
 				uploadTrainingGhost = LiveSkier.TotalFinalTime() > ghostPair.Time;
 			}
@@ -378,9 +378,9 @@ public class StateGameRaceFinished : StateGameMenuBar
 			{
 				FetchOrCreate<MyStateUpload>().url = ((XmlGameUserConfig)State.FetchOrCreate<UserConfigManager>().Config).ServerURL;
 				FetchOrCreate<MyStateUpload>().nick = LiveSkier.SkiSetup.nick;
-				if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown) // jump
+				if (mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown) // time attack
 				{
-					// Jump runs carry only their total in the last slot; the other five stay zero.
+					// Time attack runs carry only their total in the last slot; the other five stay zero.
 					checkpoints = new int[6];
 					checkpoints[5] = LiveSkier.TotalFinalTime();
 				}
@@ -530,11 +530,11 @@ public class StateGameRaceFinished : StateGameMenuBar
 	private Appearance.RaceGhostData getFastestGhost()
 	{
 		Appearance.RaceGhostData Ghost = null;
-		// In a jump event (status kind 0) the largest total is the best.
-		bool isJump = mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown;
-		// Start value above any expected time (below any total in a jump event), so the first
+		// In time attack (status kind Unknown) the largest total is the best.
+		bool isTimeAttack = mode.RaceWorld.GetSkiers()[0].GetData().GetStatusKind() == Game.SkiPlayer.StatusKind.Unknown;
+		// Start value above any expected time (below any total in time attack), so the first
 		// non-live entry always wins.
-		int BestTime = isJump ? -1 : 99999999;
+		int BestTime = isTimeAttack ? -1 : 99999999;
 		Appearance.RaceGhostData RawGhost;
 		foreach (Cameras.SkierPhysic Entry in mode.RaceWorld.GetSkiers())
 		{
@@ -544,7 +544,7 @@ public class StateGameRaceFinished : StateGameMenuBar
 			}
 			RawGhost = Entry.Race;
 			int Time = RawGhost.TotalFinalTime();
-			if (isJump ? Time > BestTime : Time < BestTime)
+			if (isTimeAttack ? Time > BestTime : Time < BestTime)
 			{
 				BestTime = Time;
 				Ghost = RawGhost;

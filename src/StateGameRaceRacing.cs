@@ -249,14 +249,14 @@ public class StateGameRaceRacing : State
             XmlGameOfflineProfile.GhostDataPair trainingGhost = XmlGameOfflineProfile.GetTrainingGhostForRacing(trackArenaName, weather, gameMode, out noGhostFound);
             if (trainingGhost != null)
             {
-                global::Appearance.RaceInfo.SkierData finalSkierData = new global::Appearance.RaceInfo.SkierData(trainingGhost.Data, -1, false);
-                if (finalSkierData.data != null)
+                global::Appearance.RaceInfo.SkierData ghostSkier = new global::Appearance.RaceInfo.SkierData(trainingGhost.Data, -1, false);
+                if (ghostSkier.data != null)
                 {
                     // Only version 5 training ghosts are raced against; other versions get a toast
                     // instead.
-                    if (finalSkierData.data.Version == 5)
+                    if (ghostSkier.data.Version == 5)
                     {
-                        this.raceMode.RaceInfo.addData(finalSkierData);
+                        this.raceMode.RaceInfo.addData(ghostSkier);
                     }
                     else
                     {
@@ -282,12 +282,12 @@ public class StateGameRaceRacing : State
                         if (pair.Track == trackArenaName && pair.Weather == weather && pair.GameMode == gameMode)
                         {
                             string ghostData = pair.Data;
-                            global::Appearance.RaceInfo.SkierData finalSkierData = new global::Appearance.RaceInfo.SkierData(ghostData, -1, false);
+                            global::Appearance.RaceInfo.SkierData ghostSkier = new global::Appearance.RaceInfo.SkierData(ghostData, -1, false);
                             // Version 2 or higher is accepted here, unlike the stricter check on
                             // the training ghost; a ghost that does not load is skipped.
-                            if (finalSkierData.data != null && finalSkierData.data.Version >= 2)
+                            if (ghostSkier.data != null && ghostSkier.data.Version >= 2)
                             {
-                                this.raceMode.RaceInfo.addData(finalSkierData);
+                                this.raceMode.RaceInfo.addData(ghostSkier);
                             }
                         }
                     }
@@ -427,8 +427,8 @@ public class StateGameRaceRacing : State
     }
 
     public long readProfileTime() {
-        string profilePath1 = global::Utilities.AppGlobals.DataDirectory() + "/OfflineProfiles.xml";
-        return new System.IO.FileInfo(profilePath1).LastWriteTime.Ticks;
+        string profilePath = global::Utilities.AppGlobals.DataDirectory() + "/OfflineProfiles.xml";
+        return new System.IO.FileInfo(profilePath).LastWriteTime.Ticks;
     }
 
     public void PlayTrackMusic()
@@ -436,9 +436,9 @@ public class StateGameRaceRacing : State
         GameObject soundTrackObj = UnityEngine.GameObject.FindWithTag("TrackMusic");
             if (soundTrackObj != null)
             {
-                ScriptSoundGroup o = soundTrackObj.GetComponent<ScriptSoundGroup>();
-                if (o != null)
-                    o.Play();
+                ScriptSoundGroup music = soundTrackObj.GetComponent<ScriptSoundGroup>();
+                if (music != null)
+                    music.Play();
             }
 
     } 
@@ -503,7 +503,7 @@ public class StateGameRaceRacing : State
         return;
 
 
-        global::Cameras.SkierBase.SkierStatus result = ((global::Cameras.SkierBase)this.camSkier).GetStatus();
+        global::Cameras.SkierBase.SkierStatus result = this.camSkier.GetStatus();
         // True only on the update where the status changed, so camera switches run once per
         // status.
         bool statusChanged = this.skierStatus != result;
@@ -564,7 +564,7 @@ public class StateGameRaceRacing : State
     /// </summary>
     protected virtual global::Geometry.Gw.RaceResult BuildRaceResult()
     {
-        if (this.camSkier == null || this.raceMode == null || this.raceMode.RaceWorld == null || ((global::Cameras.SkierBase)this.camSkier).GetStatus() == global::Cameras.SkierBase.SkierStatus.BEFORE_START)
+        if (this.camSkier == null || this.raceMode == null || this.raceMode.RaceWorld == null || this.camSkier.GetStatus() == global::Cameras.SkierBase.SkierStatus.BEFORE_START)
         {
             return null;
         }
@@ -670,10 +670,10 @@ public class StateGameRaceRacing : State
     protected virtual void PauseRace()
     {
         // From FINISHED on the race cannot be paused.
-        if (this.camSkier != null && ((global::Cameras.SkierBase)this.camSkier).GetStatus() >= global::Cameras.SkierBase.SkierStatus.FINISHED)
+        if (this.camSkier != null && this.camSkier.GetStatus() >= global::Cameras.SkierBase.SkierStatus.FINISHED)
             return;
 
-        // Turned off before the pause state opens; OnControlAdded turns it on again.
+        // Turned off before the pause state opens; OnChildAttached turns it on again.
         this.SetInputBlocked(true);
         this.PushState<StateGameRacePaused>();
     }

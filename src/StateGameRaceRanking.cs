@@ -63,7 +63,7 @@ public class StateGameRaceRanking : State
 		base.SetGuiLayout(Magic.Gui.Unity.Reader.GuiReader.ReadRoot(this, "StateGameRaceRanking"));
 
 		this.inWebView = false;
-		string serverUrl, requestData, url;
+		string serverUrl, requestData;
 		webRanking web = new webRanking ();
 		web.raceRanking = this;
 		if (!FetchOrCreate<ModeGameRace>().IsReplay)
@@ -78,8 +78,7 @@ public class StateGameRaceRanking : State
 						requestData = FetchOrCreate<ModeGameRace> ().RaceWorld.getLiveSkier().Race.Settings.ToMessage() + ":";
 						requestData += FetchOrCreate<ProfileManager> ().CurrentProfile.Player.Nickname + ":";
 						requestData += FetchOrCreate<StateGameRaceFinished> ().rankingType;
-						url = serverUrl + "/oc/ranking.php?data="+requestData;
-					web.url = url;
+					web.url = serverUrl + "/oc/ranking.php?data="+requestData;
 						ButtonWebRanking.OnClick = web.showWebView;
 						// A cached reply is reused when the screen is entered again, so the server
 						// is asked only once per result.
@@ -104,11 +103,11 @@ public class StateGameRaceRanking : State
 	{
 		base.UpdateOrdered();
 
-		WebViewPluginManager wvm = FetchOrCreate<WebViewPluginManager> ();
+		WebViewPluginManager webView = FetchOrCreate<WebViewPluginManager> ();
 
 		// The web view state is checked every frame, and the results content, category canvas and
 		// top bar buttons are switched only when that state changes.
-		if (!wvm.IsAttached())
+		if (!webView.IsAttached())
 			{
 				if (this.inWebView)
 				{
@@ -238,8 +237,7 @@ public class StateGameRaceRanking : State
 	/// 所属地域の旗画像を取得する
 	Texture2D GetFlagTexture(RaceRankInfo info)
 	{
-		int location = info.Location;
-		return this.GetFlagTexture (this.edition, location);
+		return this.GetFlagTexture (this.edition, info.Location);
 
 	}
 
@@ -362,33 +360,33 @@ public class StateGameRaceRanking : State
 				// multiple of three.
 				for (int i = 0, n = top.Length; i < n; i += 3)
 					{
-						int rank;
+						int score;
 						// An empty score marks the slot makeList reserved for the player, so the
 						// row's score comes from the player's own record and that row is
 						// highlighted.
 						if (string.IsNullOrEmpty (top [i]))
 							{
 								highlight = i / 3;
-								rank = 0;
-								if (!int.TryParse (user [0], out rank))
-									rank = 0;
+								score = 0;
+								if (!int.TryParse (user [0], out score))
+									score = 0;
 							}
 						else
 							{
-								if (!int.TryParse (top [i], out rank))
-									rank = 0;
+								if (!int.TryParse (top [i], out score))
+									score = 0;
 							}
-						int locate;
-						if (!int.TryParse (top [i + 2], out locate))
+						int location;
+						if (!int.TryParse (top [i + 2], out location))
 							{
-								locate = 0;
+								location = 0;
 							}
 						RaceRankInfo data = new RaceRankInfo ();
 						// The parsed score goes into the time field, which SetRowData divides by
 						// 1000, so the server value is treated as milliseconds.
-						data.Time = rank;
+						data.Time = score;
 						data.Name = top [i + 1];
-						data.Location = locate;
+						data.Location = location;
 
 						if (string.IsNullOrEmpty (top [i]))
 							{
@@ -467,8 +465,8 @@ public class StateGameRaceRanking : State
 	/// 前回作成したコントロールの削除
 	public void removeControls()
 	{
-		foreach(Gui.Controls.Canvas c in this.rankingRows){
-			c.Destroy ();
+		foreach(Gui.Controls.Canvas row in this.rankingRows){
+			row.Destroy ();
 		}
 	}
 

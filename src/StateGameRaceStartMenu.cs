@@ -39,7 +39,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 	
 	private MenuBarManager mMenuBar;
 	
-	private bool mInputWasActive;
+	private bool mWasDisabledByModalState;
 	private bool mMenuBarInitialized;
 	
 	private List<string> mAvatarModifierList;
@@ -94,7 +94,7 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		mMenuBar.BarStates.Add(this);
 		
 		// Stores the modal state to detect changes in UpdateOrdered.
-		mInputWasActive = IsDisabledByModalState;
+		mWasDisabledByModalState = IsDisabledByModalState;
 		
 		mAvatarModifierList = new List<string>();
 		
@@ -174,11 +174,11 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 		
 		if (RootControl != null 
 		&& CurrentState == null 
-		&& mInputWasActive != IsDisabledByModalState)
+		&& mWasDisabledByModalState != IsDisabledByModalState)
 		{
-			bool tmpWasActive = !IsDisabledByModalState;
-			mInputWasActive = IsDisabledByModalState;
-			if (tmpWasActive) { mMenuBar.Show(this); } else { mMenuBar.Hide(this); }
+			bool isActive = !IsDisabledByModalState;
+			mWasDisabledByModalState = IsDisabledByModalState;
+			if (isActive) { mMenuBar.Show(this); } else { mMenuBar.Hide(this); }
 		}
 	}
 	
@@ -237,9 +237,9 @@ public partial class StateGameRaceStartMenu : StateGameMenuBar
 			
 			credit= AppGlobals.convertToLong(results[0], 0);
 			
-			int play= AppGlobals.ParseInt(results[1], 0, 10);
+			int tries= AppGlobals.ParseInt(results[1], 0, 10);
 			
-			showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", play.ToString()) );
+			showToast( Localizer.Translate("getCredit3TC.trynumber").Replace("%no%", tries.ToString()) );
 		} else if( results.Length==2 && results[0].Equals("error")) {
 			// The error key picks the localized message.
 			showToast(  Localizer.Translate("getCredit3TC."+results[1]) );

@@ -105,10 +105,10 @@ namespace RaceControls
         public bool SaveSettings()
         {
             StateGameMobileRaceControls controlsState = State.FetchOrCreate<StateGameMobileRaceControls>();
-            XmlDictionary<string> controls = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
+            XmlDictionary<string> settings = State.FetchOrCreate<ProfileManager>().CurrentProfile.Controls;
             bool changed = false;
             string value;
-            if (controls.TryGetValue("CameraTilt", out value))
+            if (settings.TryGetValue("CameraTilt", out value))
             {
                 // A missing key counts as a change, so the first save always reports true.
                 changed |= !value.Equals(controlsState.CamTilt.ToString());
@@ -117,9 +117,9 @@ namespace RaceControls
             {
                 changed = true;
             }
-            controls["CameraTilt"] = controlsState.CamTilt.ToString();
+            settings["CameraTilt"] = controlsState.CamTilt.ToString();
             string schemeName;
-            if (controls.TryGetValue("CurrentScheme", out schemeName))
+            if (settings.TryGetValue("CurrentScheme", out schemeName))
             {
                 changed |= !schemeName.Equals(controlsState.CurrentSwipeUnit.schemeName);
             }
@@ -127,7 +127,7 @@ namespace RaceControls
             {
                 changed = true;
             }
-            controls["CurrentScheme"] = controlsState.CurrentSwipeUnit.schemeName;
+            settings["CurrentScheme"] = controlsState.CurrentSwipeUnit.schemeName;
             foreach (StateGameMobileRaceControls.SwipeUnit unit in controlsState.SwipeUnits)
             {
                 ControlScheme scheme = unit.scheme;
