@@ -152,7 +152,7 @@ namespace DragInput
 
 				if (mItems.Count > 0)
 				{
-					var aCenter = GetControlStart(activeCanvas);
+					var aCenter = GetControlAnchor(activeCanvas);
 					var aLastItem = mItems[mItems.Count - 1];
 					var aFirst = base.GetControlStart(mItems[0]);
 					var aLast = base.GetControlStart(aLastItem) + base.GetControlSize(aLastItem);
@@ -198,8 +198,8 @@ namespace DragInput
 
 			currentState.wasHandled = false;
 			currentState.accumulated += aDelta;
-			var aIndex = ComputeItemOffset();
-			SettleOnIndex(aIndex);
+			var aOffset = ComputeItemOffset();
+			SettleOnIndex(aOffset);
 			// Cleared only after settling, because MoveTo reads the release position.
 			currentState.startPosition = Vector2.zero;
 		}
@@ -208,8 +208,8 @@ namespace DragInput
 		{
 			base.OnCancelled(aDelta);
 
-			var aCenter = GetControlStart(activeCanvas);
-			var aPos = GetControlStart(mCurrentItem);
+			var aCenter = GetControlAnchor(activeCanvas);
+			var aPos = GetControlAnchor(mCurrentItem);
 			var aDiff = aCenter - aPos;
 			// Within half a pixel of the target the snap ends by setting the phase to None.
 			if (Math.Abs(aDiff) <= 0.5f)
@@ -311,7 +311,7 @@ namespace DragInput
 		/// <summary>
 		/// Returns the alignment anchor of the control: its start, its end or its centre.
 		/// </summary>
-		protected new float GetControlStart(Control aControl)
+		protected float GetControlAnchor(Control aControl)
 		{
 			var aPos = base.GetControlStart(aControl);
 			var aSize = base.GetControlSize(aControl);
@@ -410,7 +410,7 @@ namespace DragInput
 					// hit, the current item is kept, and with none yet the content stays where it is.
 					var aPosition = currentState.startPosition;
 					var aControl = FindClosestControl(ref aPosition);
-					var aIndex2 = 0;
+					var aControlIndex = 0;
 					bool aJumpToNextElement;
 					if (aControl != null)
 					{
@@ -419,7 +419,7 @@ namespace DragInput
 						{
 							if (mItems[i] == aControl)
 							{
-								aIndex2 = i;
+								aControlIndex = i;
 								break;
 							}
 						}
@@ -427,7 +427,7 @@ namespace DragInput
 					else
 					{
 						aControl = mCurrentItem;
-						aIndex2 = mCurrentIndex;
+						aControlIndex = mCurrentIndex;
 						aJumpToNextElement = true;
 					}
 					if (aControl == null)
@@ -435,7 +435,7 @@ namespace DragInput
 						currentState.phase = DragPhase.None;
 						return;
 					}
-					MoveTo(aControl, aIndex2, aJumpToNextElement);
+					MoveTo(aControl, aControlIndex, aJumpToNextElement);
 				}
 			}
 		}
@@ -443,19 +443,19 @@ namespace DragInput
 		/// <summary>
 		/// Moves to the given item by reference, or logs if it is not among the items.
 		/// </summary>
-		public void MoveTo(Control mainControl)
+		public void MoveTo(Control aItem)
 		{
-			if (mainControl == null) return;
+			if (aItem == null) return;
 			for (var i = 0; i < mItems.Count; i++)
 			{
-				if (mItems[i] == mainControl)
+				if (mItems[i] == aItem)
 				{
 					MoveToIndex(i);
 					return;
 				}
 			}
 
-			AppGlobals.LogCategory(LogCat.GUI, "SwipeAnimator MoveTo " + mainControl.Id + " not found");
+			AppGlobals.LogCategory(LogCat.GUI, "SwipeAnimator MoveTo " + aItem.Id + " not found");
 		}
 
 		public bool MoveToIndex(int aIndex)
@@ -589,10 +589,10 @@ namespace DragInput
 		{
 			var aScrollPos = base.GetControlStart(activeCanvas);
 			var aScrollEndPos = aScrollPos + base.GetControlSize(activeCanvas);
-			var aCenter = GetControlStart(activeCanvas);
+			var aCenter = GetControlAnchor(activeCanvas);
 			var aStartPos = base.GetControlStart(mainControl);
 			var aEndPos = aStartPos + base.GetControlSize(mainControl);
-			var aPos = GetControlStart(mainControl);
+			var aPos = GetControlAnchor(mainControl);
 			// An item lying wholly outside the viewport is hidden.
 			if (aEndPos < aScrollPos || aStartPos > aScrollEndPos)
 			{
@@ -670,8 +670,7 @@ namespace DragInput
 			if (mDotSelected != null)
 			{
 				mDotSelected.IsVisible = true;
-				var aSize = mDotSelected.Bounds;
-				var aDotSize = aSize.width;
+				var aDotSize = mDotSelected.Bounds.width;
 				// Dot i sits at the dots' x plus i dot widths.
 				mDotSelected.SetX(mDots.Bounds.x + (aDotSize * mCurrentIndex));
 			}
@@ -679,18 +678,18 @@ namespace DragInput
 			if (!aJumpToNextElement)
 			{
 				var aPosition = currentState.startPosition;
-				var aControl2 = FindClosestControl(ref aPosition);
+				var aTouchedItem = FindClosestControl(ref aPosition);
 				// A release over another item with snapping on redirects the move there; otherwise
 				// the release is reported.
-				if (aControl2 != null && SnapEnabled && aControl2 != mItems[mCurrentIndex])
+				if (aTouchedItem != null && SnapEnabled && aTouchedItem != mItems[mCurrentIndex])
 				{
-					MoveTo(aControl2);
+					MoveTo(aTouchedItem);
 					return;
 				}
 
 				if (ContentReleased != null)
 				{
-					ContentReleased.Invoke(aControl2, aPosition);
+					ContentReleased.Invoke(aTouchedItem, aPosition);
 				}
 			}
 			else

@@ -25,13 +25,13 @@ namespace DragInput
 
 			mButton = mainControl.GetAllControlsByType<Button>().FirstOrDefault();
 			mLabel = mainControl.GetAllControlsByType<Label>().FirstOrDefault();
-			var aList = mainControl.GetAllControlsByType<Image>().ToList();
+			var aImages = mainControl.GetAllControlsByType<Image>().ToList();
 			// The canvas must contain at least one Image and one Button; otherwise construction
 			// fails.
-			mFirstImage = aList[0];
-			if (aList.Count > 1)
+			mFirstImage = aImages[0];
+			if (aImages.Count > 1)
 			{
-				mSecondImage = aList[1];
+				mSecondImage = aImages[1];
 			}
 
 			mIsOn = false;
