@@ -482,7 +482,7 @@ public partial class StateGameAvatar : State
 		}
 	}
 
-	protected virtual void ApplyFeatureValue(AvatarFeatureDescriptor descriptor, object value)
+	protected virtual void SetFlagVariation(AvatarFeatureDescriptor descriptor, object value)
 	{
 		SetFeatureValue(descriptor, value);
 		// The flag index is read back after the set, so the location saved in the preferences
@@ -664,7 +664,7 @@ public partial class StateGameAvatar : State
 		FeatureDescriptors[FeatureId.PlayerModel] = new AvatarFeatureDescriptor(avatarCustomizer, FeatureId.PlayerModel)
 		{
 			MainCanvas = CanvasGender,
-			SwitchTo = SetSkinTone,
+			SwitchTo = SetPlayerModel,
 			Randomize = RandomizeVariation,
 			NumVariations = 2
 		};
@@ -678,10 +678,10 @@ public partial class StateGameAvatar : State
 			OpenButton = ButtonFlag,
 			BeforeOpened = OpenDefaultVariations,
 			MainCanvas = CanvasVariationChooser,
-			SwitchTo = ApplyFeatureValue,
+			SwitchTo = SetFlagVariation,
 			Randomize = RandomizeVariation,
 			NumVariations = FlagNames.Count,
-			AfterSetup = SetItemImage
+			AfterSetup = SetFlagImage
 		};
 		FeatureDescriptors[FeatureId.Jersey] = new AvatarFeatureDescriptor(avatarCustomizer, FeatureId.Jersey)
 		{
@@ -776,7 +776,7 @@ public partial class StateGameAvatar : State
 		}
 	}
 
-	protected void SetItemImage(AvatarFeatureDescriptor descriptor, AvatarItem item)
+	protected void SetFlagImage(AvatarFeatureDescriptor descriptor, AvatarItem item)
 	{
 		item.ImagePath = AvatarItem.DEFAULT_IMAGE_PATH + descriptor.Prefix + "/" + FlagNames[item.Variation];
 	}
@@ -849,7 +849,7 @@ public partial class StateGameAvatar : State
 		RadioButtonFemale.Selected = !RadioButtonMale.Selected;
 	}
 
-	protected void SetSkinTone(AvatarFeatureDescriptor descriptor, object value)
+	protected void SetPlayerModel(AvatarFeatureDescriptor descriptor, object value)
 	{
 		int playerModel = (int)value;
 		if (CurrentConfig.PlayerModel != playerModel)
@@ -1375,8 +1375,7 @@ public partial class StateGameAvatar : State
 		}
 		if (PageCanvases.Count > 0)
 		{
-			Rect bounds = ImageDots.Bounds;
-			float shift = bounds.width * (1f - ImageDots.UnscaledBounds.width) * 0.5f;
+			float shift = ImageDots.Bounds.width * (1f - ImageDots.UnscaledBounds.width) * 0.5f;
 			CanvasDots.SetX(CanvasDots.Bounds.xMin + shift);
 			// With fewer than 3 rows the viewport, the pages and the dots shrink by one item
 			// height per missing row. Skin tone uses 2 rows, so they shrink by one item height.
