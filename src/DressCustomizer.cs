@@ -247,15 +247,15 @@ public abstract class DressCustomizer : MonoBehaviour
 		}
 
 		// that's all
-		var t = new Texture2D(width, height, TextureFormat.RGBA32, true);
-		t.SetPixels(newPixels);
+		var merged = new Texture2D(width, height, TextureFormat.RGBA32, true);
+		merged.SetPixels(newPixels);
 		// Builds mipmaps and frees the CPU copy, so the result can no longer be read with
 		// GetPixels.
-		t.Apply(true, true);
-		SetMainTexture(t);
+		merged.Apply(true, true);
+		SetMainTexture(merged);
 		// The customizer material keeps its greyscale mask, which the next merge reads.
 		customizerMaterial.SetTexture("_MainTex", colorTex0);
-		return t;
+		return merged;
 	}
 
 	/// <summary>

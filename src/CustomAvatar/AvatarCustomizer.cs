@@ -340,8 +340,8 @@ namespace CustomAvatar
 							var texture = material.GetTexture(textureId);
 							if (texture && texture is Texture2D)
 							{
-								var item = (Texture2D)texture;
-								int pairIndex = this.TexturePairKeys.IndexOf(item);
+								var materialTexture = (Texture2D)texture;
+								int pairIndex = this.TexturePairKeys.IndexOf(materialTexture);
 								if (pairIndex >= 0)
 								{
 									if (materials.IndexOf(material) < 0)
@@ -355,7 +355,7 @@ namespace CustomAvatar
 								{
 									// A material may already hold a copy from earlier; its index
 									// in the value list is used as the pair index.
-									pairIndex = this.TexturePairValues.IndexOf(item);
+									pairIndex = this.TexturePairValues.IndexOf(materialTexture);
 									if (pairIndex >= 0 && materials.IndexOf(material) < 0)
 									{
 										materials.Add(material);
