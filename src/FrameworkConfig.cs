@@ -6,5 +6,5 @@ public static class FrameworkConfig
     /// <summary>
     /// The first runtime flag (CrashFlags.aif), set by AppGlobals.InitCachedSettings.
     /// </summary>
-    public static bool aHT;
+    public static bool FirstRuntimeFlag;
 }

@@ -112,8 +112,7 @@ public class UpdateManager : State
 	private int GetMaxReachableVersion()
 	{
 		int clientVersion = this.ClientVersion;
-		int latestVersion = this._versionHistory.GetLatestVersion().Id;
-		int reachableVersion = latestVersion;
+		int reachableVersion = this._versionHistory.GetLatestVersion().Id;
 		int mainBundleVersion = this._versionHistory.GetLatestMainBundleVersion();
 		if (mainBundleVersion > clientVersion && reachableVersion > mainBundleVersion - 1)
 		{

@@ -36,15 +36,15 @@ namespace Caching
 			return entry;
 		}
 
-		public void Update(float keepUntil, float dropAfter = DefaultDropAfter)
+		public void Update(float now, float dropAfter = DefaultDropAfter)
 		{
-			// Runs at most once per distinct keepUntil value that exceeds the last one, and never
+			// Runs at most once for each now later than the last one, and never
 			// runs on an empty cache.
-			if (this.lastUpdate >= keepUntil || this.entries.Count == 0)
+			if (this.lastUpdate >= now || this.entries.Count == 0)
 			{
 				return;
 			}
-			this.lastUpdate = keepUntil;
+			this.lastUpdate = now;
 			IEnumerable<KeyValuePair<string, CacheEntry>> expired = from x in this.entries
 			where !x.Value.Update(dropAfter, x.Key)
 			select x;

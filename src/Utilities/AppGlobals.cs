@@ -766,7 +766,7 @@ namespace Utilities
 
             // Runs before SyncRuntimeFlags, so it reads the flag array as stored, not yet
             // overwritten from the runtime groups.
-            FrameworkConfig.aHT = AppGlobals.IsRuntimeFlagEnabled(CrashFlags.aif);
+            FrameworkConfig.FirstRuntimeFlag = AppGlobals.IsRuntimeFlagEnabled(CrashFlags.aif);
 
             if (!string.IsNullOrEmpty(AppGlobals.dialogSettings.GsSimulateInvalidBundles))
             {

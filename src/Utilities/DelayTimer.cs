@@ -34,10 +34,10 @@ namespace Utilities
             Random random = new Random();
             for (int i = offset; i < offset + count; i++)
             {
-                long value = ((long)random.Next() << 32) + (long)random.Next();
+                long value = ((long)random.Next() << 32) + random.Next();
                 // Each byte waits about 10 ms for the spin measurement, so filling n bytes takes
                 // at least n times 10 ms.
-                value ^= (long)DelayTimer.MeasureSpinCount(10);
+                value ^= DelayTimer.MeasureSpinCount(10);
                 value ^= DelayTimer.UnixTimeMillis();
                 buffer[i] = (byte)value;
             }
@@ -59,17 +59,17 @@ namespace Utilities
             {
                 spinCount++;
                 Thread.Sleep(0);
-                object obj;
+                object lockObject;
                 // The finished flag is read and written only under syncRoot so the spinning loop
                 // sees the helper's write.
-                Monitor.Enter(obj = timer.syncRoot);
+                Monitor.Enter(lockObject = timer.syncRoot);
                 try
                 {
                     done = timer.finished;
                 }
                 finally
                 {
-                    Monitor.Exit(obj);
+                    Monitor.Exit(lockObject);
                 }
             }
             return spinCount;
@@ -78,15 +78,15 @@ namespace Utilities
         public void Finish()
         {
             Thread.Sleep(delayMilliseconds);
-            object obj;
-            Monitor.Enter(obj = syncRoot);
+            object lockObject;
+            Monitor.Enter(lockObject = syncRoot);
             try
             {
                 finished = true;
             }
             finally
             {
-                Monitor.Exit(obj);
+                Monitor.Exit(lockObject);
             }
         }
     }
