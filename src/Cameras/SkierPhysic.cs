@@ -520,7 +520,7 @@ namespace Cameras {
 				this.crashSpeed = this.physics.GetVelocity().Magnitude();
 				this.Crash();
 				return true;
-			} else if (this.physics.GetLateralSpeed() < -10.0) {
+			} else if (this.physics.GetFlatForwardSpeed() < -10.0) {
 				if (!this.IsCrashTimerRunning()) {
 					AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: backwards driving", null);
 				}
@@ -942,9 +942,9 @@ namespace Cameras {
 
 		private void UpdateAnchors(bool reset = false) {
 			Vector3D direction;
-			// At lateral speed above 10 with noticeable velocity, the head trail faces the
+			// At a flat forward speed above 10 with noticeable velocity, the head trail faces the
 			// direction of travel instead of the board's axis.
-			if (MathUtil.Abs(this.physics.GetLateralSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
+			if (MathUtil.Abs(this.physics.GetFlatForwardSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
 				direction = this.physics.GetVelocity();
 			} else {
 				direction = this.physics.GetForwardAxis();

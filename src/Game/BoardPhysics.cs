@@ -228,7 +228,7 @@ namespace Game
 
 		private bool hasContactPoints;
 
-		private double lateralDrag;
+		private double longitudinalDrag;
 
 		private double slideFriction;
 
@@ -254,11 +254,11 @@ namespace Game
 
 		private FrictionTable frictionTable = new FrictionTable();
 
-		private Matrix3 savedAngularMatrix;
+		private Matrix3 savedInverseInertia;
 
 		private Vector3D savedBodyPosition;
 
-		private Matrix3 savedBodyMatrix;
+		private Matrix3 savedInverseOrientation;
 
 		private Matrix3 savedBodyRotation;
 
@@ -297,7 +297,7 @@ namespace Game
 		/// fore and aft, and 0.1 below the origin. The random generator starts at seed 0, so runs
 		/// are repeatable until ReseedRandom is called.
 		/// </summary>
-		public BoardPhysics(RaceClock clock, global::Magic.Game.Common.User.Weather weather, bool flag)
+		public BoardPhysics(RaceClock clock, global::Magic.Game.Common.User.Weather weather, bool reserved)
 		{
 			this.clock = clock;
 			this.weather = weather;
@@ -453,7 +453,7 @@ namespace Game
 			body.SetVelocity(GetForwardAxis() * factor);
 		}
 
-		public double GetLateralSpeed()
+		public double GetFlatForwardSpeed()
 		{
 			return body.GetVelocity().Dot(flatForward);
 		}
@@ -717,18 +717,18 @@ namespace Game
 
 		private void RestoreBodyState()
 		{
-			body.InverseOrientation = savedBodyMatrix;
+			body.InverseOrientation = savedInverseOrientation;
 			body.Position = savedBodyPosition;
 			body.Orientation = savedBodyRotation;
-			body.InverseInertiaWorld = savedAngularMatrix;
+			body.InverseInertiaWorld = savedInverseInertia;
 		}
 
 		private void SaveBodyState()
 		{
 			savedBodyPosition = body.Position;
 			savedBodyRotation = body.Orientation;
-			savedBodyMatrix = body.InverseOrientation;
-			savedAngularMatrix = body.InverseInertiaWorld;
+			savedInverseOrientation = body.InverseOrientation;
+			savedInverseInertia = body.InverseInertiaWorld;
 		}
 
 		private void UpdateFrictionState()
@@ -764,7 +764,7 @@ namespace Game
 			slideFriction = curve.SlideFriction[gripState];
 			agility = curve.Agility[gripState];
 			maxNoSlip = curve.MaxNoSlip[gripState];
-			lateralDrag = curve.LateralDrag;
+			longitudinalDrag = curve.LongitudinalDrag;
 			if (traceBit && clock.Frame < 2)
 			{
 				AppGlobals.TraceCategory(LogCat.PHYSICS, "sidewardfrict " + slideFriction + ", agility = " + agility + ", maxnoslip = " + maxNoSlip + ", state = " + gripState + ", doublestate = " + doubleState, null);
@@ -990,8 +990,8 @@ namespace Game
 				}
 				double sideForce = ((stopMagnitude > frictionMagnitude) ? stopForce : frictionForce);
 				NetForce += sideForce * groundRight;
-				double driftAmount = Vector3D.Dot(projectedForward, bodyVelocity);
-				NetForce += projectedForward * -1.0 * driftAmount * lateralDrag;
+				double speedAlongSkis = Vector3D.Dot(projectedForward, bodyVelocity);
+				NetForce += projectedForward * -1.0 * speedAlongSkis * longitudinalDrag;
 				SlideSpeed = MathUtil.Abs(sideForce);
 				SetSidewaysSpeed(GetSidewaysSpeed() * 0.9 + sideForce * 0.1);
 				SetForwardSpeed(GetForwardSpeed() * 0.9 + stopForce * 0.1);

@@ -41,14 +41,14 @@ namespace Game
 
 	/// <summary>
 	/// Friction by grip state (0 gliding, 1 neutral, 2 carving): slide friction, agility (degrees per
-	/// second), grip limit MaxNoSlip (times 9.81); LateralDrag is the drag along the skis.
+	/// second), grip limit MaxNoSlip (times 9.81); LongitudinalDrag is the drag along the skis.
 	/// </summary>
 	public class FrictionCurve
 	{
 		public double[] SlideFriction;
 		public double[] Agility;
 		public double[] MaxNoSlip;
-		public double LateralDrag;
+		public double LongitudinalDrag;
 
 		public FrictionCurve(double[] slide, double[] agility, double[] noSlip, double drag, double agilityScale, double noSlipScale, double dragScale)
 		{
@@ -60,7 +60,7 @@ namespace Game
 				Agility[i] = agility[i] * agilityScale;
 				MaxNoSlip[i] = noSlip[i] * noSlipScale;
 			}
-			LateralDrag = drag * dragScale;
+			LongitudinalDrag = drag * dragScale;
 		}
 	}
 }
