@@ -160,7 +160,7 @@ namespace Cameras
       this.SteerInput = this.GetData().linksRechts / 1000d;
       this.SteerDigitalInput = this.GetData().linksRechtsDigital / 1000d;
       this.JumpPressure = this.GetData().sprungDruecken / 1000d;
-      this.UnusedInput = this.GetData().notUsedNx;
+      this.UnusedInput = this.GetData().notUsed;
     }
 
     protected bool HasCrashed = false;

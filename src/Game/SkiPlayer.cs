@@ -53,7 +53,7 @@ namespace Game
 
         public int sprungDruecken;
 
-        public int notUsedNx;
+        public int notUsed;
 
         public int linksRechts;
 
@@ -209,8 +209,8 @@ namespace Game
                 // With crashLimit 1.0 only a fully opaque sample keeps the skier alive.
                 if (!found || !(color.a >= crashLimit))
                 {
-                    // Logged only while moving so a stopped skier does not flood the trace every
-                    // frame.
+                    // Logged only while no crash timer runs, so a crashing skier does not flood the
+                    // trace every frame.
                     if (!skierPhysics.IsCrashTimerRunning())
                     {
                         AppGlobals.TraceCategory(LogCat.PHYSICS, "CrashMap value: " + color.a + " limit: " + crashLimit + " worked: " + found, null);
@@ -746,7 +746,7 @@ namespace Game
 
             public int SavedLeftRightDigital;
 
-            public int SavedHockeyBrake;
+            public int SavedTuckBrake;
 
             public int SavedFlagsPassed;
 
@@ -781,10 +781,10 @@ namespace Game
                 player.SetCrashed(SavedCrashed);
                 player.actionArcade = SavedActionArcade;
                 player.sprungDruecken = SavedJumpPressed;
-                player.notUsedNx = SavedNotUsed;
+                player.notUsed = SavedNotUsed;
                 player.linksRechts = SavedLeftRight;
                 player.linksRechtsDigital = SavedLeftRightDigital;
-                player.hockeBremse = SavedHockeyBrake;
+                player.hockeBremse = SavedTuckBrake;
                 player.FinishStatus = SavedFinishStatus;
                 player.SetFlagHeld(SavedFlagHeld);
                 player.SetFlagsPassed(SavedFlagsPassed);
@@ -802,10 +802,10 @@ namespace Game
                 SavedCrashed = player.IsCrashed();
                 SavedActionArcade = player.actionArcade;
                 SavedJumpPressed = player.sprungDruecken;
-                SavedNotUsed = player.notUsedNx;
+                SavedNotUsed = player.notUsed;
                 SavedLeftRight = player.linksRechts;
                 SavedLeftRightDigital = player.linksRechtsDigital;
-                SavedHockeyBrake = player.hockeBremse;
+                SavedTuckBrake = player.hockeBremse;
                 SavedFinishStatus = player.FinishStatus;
                 SavedFlagHeld = player.IsFlagHeld();
                 SavedFlagsPassed = player.GetFlagsPassed();
