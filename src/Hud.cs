@@ -290,7 +290,7 @@ public abstract class Hud : State
 		foreach (Cameras.SkierPhysic current in raceMode.RaceWorld.GetSkiers())
 		{
 			// Sticky: once any skier has finished, this stays true until ResetState.
-			isOneSkierFinished |= (((Cameras.SkierBase)current).GetStatus() == Cameras.SkierBase.SkierStatus.FINISHED);
+			isOneSkierFinished |= (current.GetStatus() == Cameras.SkierBase.SkierStatus.FINISHED);
 		}
 	}
 	
@@ -344,7 +344,7 @@ public abstract class Hud : State
 	/// </summary>
 	public virtual void SetState(HudState state)
 	{
-		if (((Cameras.SkierBase)camSkier).IsStopped() && state != HudState.FINISHED)
+		if (camSkier.IsStopped() && state != HudState.FINISHED)
 		{
 			SetState(HudState.FINISHED);
 			return;
@@ -473,7 +473,7 @@ public abstract class Hud : State
             }
             else
             {
-                ((Game.ReplayHud)liveControls).setCamSkierControl((Game.SkiPlayer)null);
+                ((Game.ReplayHud)liveControls).setCamSkierControl(null);
             }
 		}
 		playerName = camSkier.Race.SkiSetup.nick;

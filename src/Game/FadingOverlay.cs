@@ -41,7 +41,7 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Fades the object out.
+		/// Switches the object off at once.
 		/// </summary>
 		protected void Hide(GameObject element)
 		{
