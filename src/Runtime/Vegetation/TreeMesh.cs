@@ -87,8 +87,8 @@ namespace Runtime.Vegetation
           showOnlyHq = mTreeSystem.ShowOnlyHQ;
           if (lightmapModeChanged)
           {
-            MeshRenderer component = this.GetComponent<MeshRenderer>();
-            component.enabled = !mLightmapMode;
+            MeshRenderer meshRenderer = this.GetComponent<MeshRenderer>();
+            meshRenderer.enabled = !mLightmapMode;
             if (mLightmapMode)
             {
               // Pushing all three distances out to 20000 keeps every tree within 3D range while
@@ -116,25 +116,25 @@ namespace Runtime.Vegetation
         if (BlendDistanceCrossover != mBlendDistanceCrossover)
         {
           mBlendDistanceCrossover = BlendDistanceCrossover;
-          MeshRenderer component = this.GetComponent<MeshRenderer>();
-          if (component.sharedMaterial != null)
-            component.sharedMaterial.SetFloat("_BlendDistFar", mBlendDistanceCrossover);
+          MeshRenderer meshRenderer = this.GetComponent<MeshRenderer>();
+          if (meshRenderer.sharedMaterial != null)
+            meshRenderer.sharedMaterial.SetFloat("_BlendDistFar", mBlendDistanceCrossover);
           farChanged = true;
         }
         if (BlendDistanceNear != mBlendDistanceNear)
         {
           mBlendDistanceNear = BlendDistanceNear;
-          MeshRenderer component = this.GetComponent<MeshRenderer>();
-          if (component.sharedMaterial != null)
-            component.sharedMaterial.SetFloat("_BlendDistNear", mBlendDistanceNear);
+          MeshRenderer meshRenderer = this.GetComponent<MeshRenderer>();
+          if (meshRenderer.sharedMaterial != null)
+            meshRenderer.sharedMaterial.SetFloat("_BlendDistNear", mBlendDistanceNear);
         }
         if (farChanged && PrefabMesh != null)
         {
-          MeshRenderer component = this.PrefabMesh.GetComponent<MeshRenderer>();
-          component.sharedMaterial.SetFloat("_BlendDistFar", mBlendDistanceFar);
+          MeshRenderer prefabRenderer = this.PrefabMesh.GetComponent<MeshRenderer>();
+          prefabRenderer.sharedMaterial.SetFloat("_BlendDistFar", mBlendDistanceFar);
           // The 3D prefab fades in between crossover and far, so its near value is the crossover.
           // With the defaults 15/25/35, billboards cover up to 25 and models cover 25 to 35.
-          component.sharedMaterial.SetFloat("_BlendDistNear", mBlendDistanceCrossover);
+          prefabRenderer.sharedMaterial.SetFloat("_BlendDistNear", mBlendDistanceCrossover);
         }
         float farSquared = BlendDistanceFar * BlendDistanceFar;
         // Adding the squared tree radius lets a tree whose centre is just past the far distance
@@ -144,32 +144,32 @@ namespace Runtime.Vegetation
         Vector2 offset = new Vector2();
         if (mBlendDistanceFar == 0.0 || PrefabMesh == null)
           return;
-        foreach (TreeSystem.TreeInstance mTreeInstance in mTreeInstances)
+        foreach (TreeSystem.TreeInstance treeInstance in mTreeInstances)
         {
           // Density thins the forest. A tree is kept when Priority >= 1 - Density, so Density 1
           // keeps priorities from 0 up and Density 0.3 keeps only those of 0.7 and above.
-          if (mTreeInstance.Priority >= 1.0 - Density)
+          if (treeInstance.Priority >= 1.0 - Density)
           {
             // Distance is measured on the XZ plane only, so camera height does not affect the
             // swap.
-            offset.Set(mTreeInstance.Position.x - cameraPosition.x, mTreeInstance.Position.z - cameraPosition.z);
+            offset.Set(treeInstance.Position.x - cameraPosition.x, treeInstance.Position.z - cameraPosition.z);
             bool inRange = offset.sqrMagnitude <= (double)farSquared + radiusSquared;
             // A model is created when the tree is in range, or at any distance when ShowOnlyHQ or
             // Precache3dTrees is set.
-            if (mTreeInstance.Mesh == null && (inRange | showOnlyHq || precache))
+            if (treeInstance.Mesh == null && (inRange | showOnlyHq || precache))
             {
-              mTreeInstance.Mesh = UnityEngine.Object.Instantiate(PrefabMesh, mTreeInstance.Position, mTreeInstance.Rotation) as GameObject;
-              if (mTreeInstance.Mesh == null)
+              treeInstance.Mesh = UnityEngine.Object.Instantiate(PrefabMesh, treeInstance.Position, treeInstance.Rotation) as GameObject;
+              if (treeInstance.Mesh == null)
                 continue;
-              float y = mTreeInstance.Scale.y;
-              mTreeInstance.Mesh.transform.localScale = new Vector3(y, y, y);
-              mTreeInstance.Mesh.transform.parent = this.transform;
-              LODGroup lodGroup = mTreeInstance.Mesh.GetComponent<LODGroup>();
+              float y = treeInstance.Scale.y;
+              treeInstance.Mesh.transform.localScale = new Vector3(y, y, y);
+              treeInstance.Mesh.transform.parent = this.transform;
+              LODGroup lodGroup = treeInstance.Mesh.GetComponent<LODGroup>();
               // The LODGroup is removed so it cannot hide the model on its own; visibility is
               // driven by this script only.
               if (lodGroup != null)
                 UnityEngine.Object.DestroyImmediate(lodGroup);
-              MeshFilter modelFilter = mTreeInstance.Mesh.GetComponentInChildren<MeshFilter>();
+              MeshFilter modelFilter = treeInstance.Mesh.GetComponentInChildren<MeshFilter>();
               if (modelFilter != null)
               {
                 // This writes to the model's own copy of the mesh, so each tree keeps its Shade and
@@ -177,45 +177,45 @@ namespace Runtime.Vegetation
                 Color[] colors = new Color[modelFilter.sharedMesh.vertices.Length];
                 for (int index = 0; index < colors.Length; ++index)
                 {
-                  colors[index] = mTreeInstance.Shade;
+                  colors[index] = treeInstance.Shade;
                 }
                 modelFilter.mesh.colors = colors;
               }
-              mTreeInstance.Visible = true;
+              treeInstance.Visible = true;
             }
             // With precaching, models are kept and only toggled active, instead of being destroyed
             // and instantiated again.
-            if (precache && mTreeInstance.Mesh != null)
+            if (precache && treeInstance.Mesh != null)
             {
-              if (inRange && !mTreeInstance.Visible)
+              if (inRange && !treeInstance.Visible)
               {
-                mTreeInstance.Mesh.SetActive(true);
-                mTreeInstance.Visible = true;
+                treeInstance.Mesh.SetActive(true);
+                treeInstance.Visible = true;
               }
-              else if (!inRange && mTreeInstance.Visible)
+              else if (!inRange && treeInstance.Visible)
               {
-                mTreeInstance.Mesh.SetActive(false);
-                mTreeInstance.Visible = false;
+                treeInstance.Mesh.SetActive(false);
+                treeInstance.Visible = false;
               }
             }
-            if (mTreeInstance.Mesh)
+            if (treeInstance.Mesh)
             {
               if (lightmapModeChanged)
               {
-                MeshRenderer component = mTreeInstance.Mesh.GetComponent<MeshRenderer>();
-                component.castShadows = true;
-                component.receiveShadows = !mLightmapMode && mTreeSystem.ShowInEditor;
+                MeshRenderer modelRenderer = treeInstance.Mesh.GetComponent<MeshRenderer>();
+                modelRenderer.castShadows = true;
+                modelRenderer.receiveShadows = !mLightmapMode && mTreeSystem.ShowInEditor;
               }
             }
             // Without precache or HQ-only, a model that leaves range is destroyed right away, with
             // its own mesh copy, and rebuilt when the tree comes back into range.
-            if (mTreeInstance.Mesh != null && !inRange && (!showOnlyHq && !precache))
+            if (treeInstance.Mesh != null && !inRange && (!showOnlyHq && !precache))
             {
-              MeshFilter meshFilter = mTreeInstance.Mesh.GetComponentInChildren<MeshFilter>();
+              MeshFilter meshFilter = treeInstance.Mesh.GetComponentInChildren<MeshFilter>();
               if (meshFilter != null)
                 UnityEngine.Object.DestroyImmediate(meshFilter.sharedMesh);
-              UnityEngine.Object.DestroyImmediate(mTreeInstance.Mesh);
-              mTreeInstance.Mesh = null;
+              UnityEngine.Object.DestroyImmediate(treeInstance.Mesh);
+              treeInstance.Mesh = null;
             }
           }
         }
@@ -281,9 +281,9 @@ namespace Runtime.Vegetation
       {
         foreach (GameObject groundCollision in GroundCollision)
         {
-          Collider component = groundCollision.GetComponent<Collider>();
-          if (component != null)
-            colliderList.Add(component);
+          Collider groundCollider = groundCollision.GetComponent<Collider>();
+          if (groundCollider != null)
+            colliderList.Add(groundCollider);
         }
       }
       MeshFilter meshFilter = this.GetComponent<MeshFilter>();

@@ -50,16 +50,16 @@ namespace Runtime.Vegetation
         if (BlendDistanceCrossover != mBlendDistanceCrossover)
         {
           mBlendDistanceCrossover = BlendDistanceCrossover;
-          MeshRenderer component = this.GetComponent<MeshRenderer>();
-          if (component.sharedMaterial != null)
-            component.sharedMaterial.SetFloat("_BlendDistFar", mBlendDistanceCrossover);
+          MeshRenderer meshRenderer = this.GetComponent<MeshRenderer>();
+          if (meshRenderer.sharedMaterial != null)
+            meshRenderer.sharedMaterial.SetFloat("_BlendDistFar", mBlendDistanceCrossover);
         }
         if (BlendDistanceNear != mBlendDistanceNear)
         {
           mBlendDistanceNear = BlendDistanceNear;
-          MeshRenderer component = this.GetComponent<MeshRenderer>();
-          if (component.sharedMaterial != null)
-            component.sharedMaterial.SetFloat("_BlendDistNear", mBlendDistanceNear);
+          MeshRenderer meshRenderer = this.GetComponent<MeshRenderer>();
+          if (meshRenderer.sharedMaterial != null)
+            meshRenderer.sharedMaterial.SetFloat("_BlendDistNear", mBlendDistanceNear);
         }
       }
     }
@@ -102,9 +102,9 @@ namespace Runtime.Vegetation
       {
         foreach (GameObject groundCollision in GroundCollision)
         {
-          Collider component = groundCollision.GetComponent<Collider>();
-          if (component != null)
-            colliderList.Add(component);
+          Collider groundCollider = groundCollision.GetComponent<Collider>();
+          if (groundCollider != null)
+            colliderList.Add(groundCollider);
         }
       }
       MeshFilter meshFilter = this.GetComponent<MeshFilter>();
