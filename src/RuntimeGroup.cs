@@ -4,6 +4,6 @@
 /// </summary>
 public enum RuntimeGroup
 {
-    aFb = 1,
-    aFC = 2
+    ForcedOn = 1,
+    ForcedOff = 2
 }

@@ -1519,12 +1519,12 @@ namespace Utilities
                 {
                     switch ((RuntimeGroup)AppGlobals.Settings().GsRuntimeGroups[groupIndex])
                     {
-                        case RuntimeGroup.aFb:
+                        case RuntimeGroup.ForcedOn:
                             AppGlobals.Settings().GsRuntimeFlags[flagIndex] = true;
 
                             break;
 
-                        case RuntimeGroup.aFC:
+                        case RuntimeGroup.ForcedOff:
                             AppGlobals.Settings().GsRuntimeFlags[flagIndex] = false;
 
                             break;
