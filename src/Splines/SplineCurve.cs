@@ -68,7 +68,7 @@ namespace Splines
         /// sample 0 when projecting a position.
         /// </summary>
         [ProtoBuf.ProtoMember(4)]
-        private PackedPoint startTangent;
+        private PackedPoint startPoint;
         /// <summary>
         /// Spline position at parameter 1; kept apart from samples because it is usually closer
         /// than one spacing to the last sample.
@@ -104,7 +104,7 @@ namespace Splines
         public SplineCurve(Geometry.Vector3D[] points, double spacing)
         {
             sampleSpacing = spacing;
-            startTangent = new PackedPoint(points[0]);
+            startPoint = new PackedPoint(points[0]);
             endPoint = new PackedPoint(points[points.Length - 1]);
             double total = 0d;
             for (int i = 1; i < points.Length; i++)
@@ -257,11 +257,11 @@ namespace Splines
             // Each sample index maps straight to length index * sampleSpacing.
             double baseLength = nearestIndex * sampleSpacing;
             Geometry.Vector3D nearestPoint = nearestIndex != count ? samples[nearestIndex].Point.ToVector3D() : endPoint.ToVector3D();
-            // At sample 0 the neighbour direction comes from startTangent, but it is replaced
+            // At sample 0 the neighbour direction comes from startPoint, but it is replaced
             // below by the reverse of toNext once toNext is known.
             if (nearestIndex == 0)
             {
-                toPrevious = startTangent.ToVector3D();
+                toPrevious = startPoint.ToVector3D();
             }
             else
             {
@@ -459,7 +459,7 @@ namespace Splines
             Geometry.Vector3D nearestPoint = nearestIndex != count ? samples[nearestIndex].Point.ToVector3D() : endPoint.ToVector3D();
             if (nearestIndex == 0)
             {
-                toPrevious = startTangent.ToVector3D();
+                toPrevious = startPoint.ToVector3D();
             }
             else
             {
@@ -735,7 +735,7 @@ namespace Splines
             controller = splineController;
             DSplineInterpolator interpolator = controller.SplineInterp;
             sampleSpacing = spacing;
-            startTangent = new PackedPoint(interpolator.GetPosition(0d));
+            startPoint = new PackedPoint(interpolator.GetPosition(0d));
             // The coarse step is a quarter of one over the interpolator's node count, so the scan
             // cannot jump over many spacings at once.
             double timeStep = 0.25 / interpolator.GetNodeCount();
