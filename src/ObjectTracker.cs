@@ -136,13 +136,13 @@ public class ObjectTracker : State
 	/// </summary>
 	private string GetObjectName(UnityEngine.Object obj)
 	{
-		string text = obj.name;
+		string objectName = obj.name;
 		GameObject gameObject = obj as GameObject;
 		if (gameObject)
 		{
 			for (UnityEngine.Transform transform = gameObject.transform.parent; transform; transform = transform.gameObject.transform.parent)
 			{
-				text = transform.gameObject.name + "|" + text;
+				objectName = transform.gameObject.name + "|" + objectName;
 			}
 		}
 		else
@@ -150,9 +150,9 @@ public class ObjectTracker : State
 			Component component = obj as Component;
 			if (component && component.gameObject)
 			{
-				text = string.Concat(new object[]
+				objectName = string.Concat(new object[]
 				{
-					text,
+					objectName,
 					"(",
 					obj.GetType(),
 					") on '",
@@ -162,9 +162,9 @@ public class ObjectTracker : State
 			}
 			else
 			{
-				text = text + " (" + obj.GetType() + ")";
+				objectName = objectName + " (" + obj.GetType() + ")";
 			}
 		}
-		return text;
+		return objectName;
 	}
 }

@@ -25,15 +25,15 @@ public class ShadowBlobCaster : MonoBehaviour
 		{
 			AppGlobals.TraceCategory(LogCat.PHYSICS, "ShadowBlobCaster: found TrackSetup", null);
 			this.colliders = new List<Collider>();
-			foreach (GameObject gameObject in trackObjects)
+			foreach (GameObject trackObject in trackObjects)
 			{
-				if (!(gameObject == null))
+				if (!(trackObject == null))
 				{
-					Collider[] componentsInChildren = gameObject.GetComponentsInChildren<Collider>();
-					if (componentsInChildren != null && componentsInChildren.Length > 0)
+					Collider[] trackColliders = trackObject.GetComponentsInChildren<Collider>();
+					if (trackColliders != null && trackColliders.Length > 0)
 					{
-						this.colliders.AddRange(componentsInChildren);
-						foreach (Collider collider in componentsInChildren)
+						this.colliders.AddRange(trackColliders);
+						foreach (Collider collider in trackColliders)
 						{
 							AppGlobals.TraceCategory(LogCat.PHYSICS, "add collider: " + collider.name, null);
 						}
@@ -158,10 +158,10 @@ public class ShadowBlobCaster : MonoBehaviour
 		}
 		if (this.decalMesh == null)
 		{
-			DecalMesh[] array = UnityEngine.Object.FindObjectsOfType(typeof(DecalMesh)) as DecalMesh[];
-			if (array != null)
+			DecalMesh[] decalMeshes = UnityEngine.Object.FindObjectsOfType(typeof(DecalMesh)) as DecalMesh[];
+			if (decalMeshes != null)
 			{
-				foreach (DecalMesh mesh in array)
+				foreach (DecalMesh mesh in decalMeshes)
 				{
 					if (mesh.gameObject.name.Equals("ShadowBlobs (DecalMesh)"))
 					{

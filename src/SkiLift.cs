@@ -490,11 +490,11 @@ using Runtime.Splines;
 	}
 
 	/// <summary>	Removes the children.	</summary>
-	/// <param name="ropeTransform">	The rope transform.	</param>
-	public void DestroyChildObjects(Transform ropeTransform)
+	/// <param name="parent">	The object whose children are removed.	</param>
+	public void DestroyChildObjects(Transform parent)
 	{
     
-		MeshFilter[] meshes = ropeTransform.GetComponentsInChildren<MeshFilter>();
+		MeshFilter[] meshes = parent.GetComponentsInChildren<MeshFilter>();
 
 		foreach (var mesh in meshes)
 		{
@@ -504,9 +504,9 @@ using Runtime.Splines;
 		}
 		// Children are destroyed from the last index back to the first, so the order of the
 		// indices not yet visited does not change.
-		for ( int cnt = ropeTransform.childCount - 1; cnt >= 0; cnt-- )
+		for ( int cnt = parent.childCount - 1; cnt >= 0; cnt-- )
 		{
-			Transform child = ropeTransform.GetChild( cnt );
+			Transform child = parent.GetChild( cnt );
 			DestroyInAnyMode ( child.gameObject );
 		}
 
