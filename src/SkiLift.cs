@@ -225,7 +225,7 @@ using Runtime.Splines;
   
 	}
 
-	/// <summary>	Appends a mesh.	</summary>
+	/// <summary>	Builds the mesh of a rope element, replacing its old one.	</summary>
 	/// <param name="meshName">		  	Name of the mesh.	</param>
 	/// <param name="ropeElement">	  	The rope element.	</param>
 	/// <param name="combinedVertices">	The combined vertices.	</param>
