@@ -4,6 +4,6 @@
 /// </summary>
 public enum RuntimeGroup
 {
-    ForcedOn = 1,
-    ForcedOff = 2
+    aFb = 1,
+    aFC = 2
 }

@@ -1519,12 +1519,12 @@ namespace Utilities
                 {
                     switch ((RuntimeGroup)AppGlobals.Settings().GsRuntimeGroups[groupIndex])
                     {
-                        case RuntimeGroup.ForcedOn:
+                        case RuntimeGroup.aFb:
                             AppGlobals.Settings().GsRuntimeFlags[flagIndex] = true;
 
                             break;
 
-                        case RuntimeGroup.ForcedOff:
+                        case RuntimeGroup.aFC:
                             AppGlobals.Settings().GsRuntimeFlags[flagIndex] = false;
 
                             break;
