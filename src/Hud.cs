@@ -473,7 +473,7 @@ public abstract class Hud : State
             }
             else
             {
-                ((Game.ReplayHud)liveControls).setCamSkierControl((Game.SkiPlayer)null);
+                ((Game.ReplayHud)liveControls).setCamSkierControl(null);
             }
 		}
 		playerName = camSkier.Race.SkiSetup.nick;
