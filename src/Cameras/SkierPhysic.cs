@@ -215,7 +215,7 @@ namespace Cameras {
 			this.UpdatePhysics();
 			this.UpdateAnchors(false);
 			base.Motion.DesiredHeading = (float)this.physics.GetSteeringAngle();
-			base.Motion.IsPushing = this.physics.GetIsJumping();
+			base.Motion.IsJumping = this.physics.GetIsJumping();
 			base.Motion.TurnInput = (float)this.physics.SteerInput;
 			base.Motion.TargetSteer = (float)this.physics.SteerDigitalInput;
 			base.Motion.TargetLean = (float)this.physics.GripLevel;
@@ -520,7 +520,7 @@ namespace Cameras {
 				this.crashSpeed = this.physics.GetVelocity().Magnitude();
 				this.Crash();
 				return true;
-			} else if (this.physics.GetLateralSpeed() < -10.0) {
+			} else if (this.physics.GetFlatForwardSpeed() < -10.0) {
 				if (!this.IsCrashTimerRunning()) {
 					AppGlobals.TraceCategory(LogCat.PHYSICS, "Skicrash: backwards driving", null);
 				}
@@ -897,17 +897,17 @@ namespace Cameras {
 
         private void ApplyInput()
         {
-            this.physics.ThrottleInput = base.BrakeInput;
+            this.physics.ThrottleInput = base.ThrottleInput;
             this.physics.SteerInput = base.SteerInput;
             this.physics.SteerDigitalInput = base.SteerDigitalInput;
             this.physics.JumpPressure = base.JumpPressure;
             if (this.extraTrace)
             {
                 // Inputs are logged as raw double bits so replays can be compared bit for bit.
-                AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(base.BrakeInput), BitConverter.DoubleToInt64Bits(base.SteerInput)), null);
+                AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(base.ThrottleInput), BitConverter.DoubleToInt64Bits(base.SteerInput)), null);
             }
             // For the first second the throttle is zero; from 1 to 3 seconds it is forced to full
-            // unless stopped; steering is ignored for the first 3 seconds.
+            // unless the crash timer runs; steering is ignored for the first 3 seconds.
             bool noAccel = this.CurrentTime() <= 1.0;
             bool doAccel = (this.CurrentTime() > 1.0) && ((this.CurrentTime() <= 3.0) && !this.IsCrashTimerRunning());
             if (this.CurrentTime() <= 3.0)
@@ -942,9 +942,9 @@ namespace Cameras {
 
 		private void UpdateAnchors(bool reset = false) {
 			Vector3D direction;
-			// At lateral speed above 10 with noticeable velocity, the head trail faces the
+			// At a flat forward speed above 10 with noticeable velocity, the head trail faces the
 			// direction of travel instead of the board's axis.
-			if (MathUtil.Abs(this.physics.GetLateralSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
+			if (MathUtil.Abs(this.physics.GetFlatForwardSpeed()) > 10.0 && this.physics.GetVelocity().SqrMagnitude() > 15.0) {
 				direction = this.physics.GetVelocity();
 			} else {
 				direction = this.physics.GetForwardAxis();
@@ -988,8 +988,8 @@ namespace Cameras {
 		private void UpdateTracks(bool ghostOffset) {
 			foreach (SkierTracks skierTracks in base.Tracks) {
 				bool paused = skierTracks.Paused;
-				// Tracks pause while in the air, below speed 10 or while stopped; taking off gives
-				// the tracks a 4 value once.
+				// Tracks pause while in the air, below speed 10 or while the crash timer runs;
+				// taking off gives the tracks a 4 value once.
 				if (this.physics.GetIsJumping() || this.Speed() < 10.0 || this.IsCrashTimerRunning()) {
 					if (this.physics.GetIsJumping() && !this.physics.GetWasJumping()) {
 						skierTracks.EndStripe(4f);
