@@ -291,29 +291,21 @@ namespace Cameras
 		/// </summary>
 		public bool gotoSnapShot(int targetSnapShot)
 		{
-			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			foreach (SkierPhysic skier in GetSkiers())
 			{
-				while (enumerator.MoveNext())
+				if (skier.IsCrashTimerRunning())
 				{
-					SkierPhysic skier = enumerator.Current;
-					if (skier.IsCrashTimerRunning())
-					{
-						return true;
-					}
-					if (skier.GetSnapShotStatus(targetSnapShot) == SkierBase.SkierStatus.CRASHING)
-					{
-						return false;
-					}
+					return true;
+				}
+				if (skier.GetSnapShotStatus(targetSnapShot) == SkierBase.SkierStatus.CRASHING)
+				{
+					return false;
 				}
 			}
-			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator2 = GetSkiers().GetEnumerator())
+			foreach (SkierPhysic current in GetSkiers())
 			{
-				while (enumerator2.MoveNext())
-				{
-					SkierPhysic current = enumerator2.Current;
-					current.gotoSnapShot(targetSnapShot);
-					current.Simulate(0.0, 1.0, false);
-				}
+				current.gotoSnapShot(targetSnapShot);
+				current.Simulate(0.0, 1.0, false);
 			}
 			// In a live race, recorded data past the snapshot is dropped and the clock frame is
 			// set to the live skier's frame, so the clock follows that skier.
@@ -446,15 +438,11 @@ namespace Cameras
 		}
 		public void RefreshSkiers()
 		{
-			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			foreach (SkierPhysic current in GetSkiers())
 			{
-				while (enumerator.MoveNext())
+				if (current != null)
 				{
-					SkierPhysic current = enumerator.Current;
-					if (current != null)
-					{
-						current.ResetPhysics();
-					}
+					current.ResetPhysics();
 				}
 			}
 		}
@@ -540,17 +528,13 @@ namespace Cameras
 		public void StartSkiers()
 		{
 			SetRunning(true);
-			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			foreach (SkierPhysic current in GetSkiers())
 			{
-				while (enumerator.MoveNext())
+				// Only skiers that have not reached STARTANIMATION are started, so calling this twice
+				// does not restart anyone.
+				if (current.GetStatus() < SkierBase.SkierStatus.STARTANIMATION)
 				{
-					SkierPhysic current = enumerator.Current;
-					// Only skiers that have not reached STARTANIMATION are started, so calling this twice
-					// does not restart anyone.
-					if (current.GetStatus() < SkierBase.SkierStatus.STARTANIMATION)
-					{
-						current.Start();
-					}
+					current.Start();
 				}
 			}
 		}
@@ -659,48 +643,44 @@ namespace Cameras
 			// between its last two physics frames.
 			float blend = (float)((RaceTime - GetRaceClock().SimulatedTime()) / GetRaceClock().StepDuration());
 			blend = Mathf.Clamp01(blend);
-			using (List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			foreach (var current in GetSkiers())
 			{
-				while (enumerator.MoveNext())
+				int maxFrame = current.Race.FirstLap.maxFrameForReplay;
+				if (maxFrame > 0)
 				{
-					var current = enumerator.Current;
-					int maxFrame = current.Race.FirstLap.maxFrameForReplay;
-					if (maxFrame > 0)
+					// Only ghosts with a recorded end frame not yet reached by the clock are
+					// culled, and never the followed skier. Squared distances are compared, so
+					// no square root is taken.
+					if (current != getCamSkier() && getCamSkier() != null && maxFrame > 0 && maxFrame >= GetRaceClock().Frame)
 					{
-						// Only ghosts with a recorded end frame not yet reached by the clock are
-						// culled, and never the followed skier. Squared distances are compared, so
-						// no square root is taken.
-						if (current != getCamSkier() && getCamSkier() != null && maxFrame > 0 && maxFrame >= GetRaceClock().Frame)
+						Vector3D pos = current.bodyTrail.GetPosition();
+						var vector = pos.ToVector3() - getCamSkier().bodyTrail.GetPosition().ToVector3();
+						if (!current.isInVisible && vector.sqrMagnitude > current.MaxLodDistance * current.MaxLodDistance)
 						{
-							Vector3D pos = current.bodyTrail.GetPosition();
-							var vector = pos.ToVector3() - getCamSkier().bodyTrail.GetPosition().ToVector3();
-							if (!current.isInVisible && vector.sqrMagnitude > current.MaxLodDistance * current.MaxLodDistance)
-							{
-								current.Hide();
-							}
-							else if (current.isInVisible && vector.sqrMagnitude < current.MaxLodDistance * current.MaxLodDistance)
-							{
-								current.Show();
-							}
+							current.Hide();
 						}
-						if (maxFrame < GetRaceClock().Frame)
+						else if (current.isInVisible && vector.sqrMagnitude < current.MaxLodDistance * current.MaxLodDistance)
 						{
-							current.setGhostOff();
-							// Only the end of the replayed run stops the game; a ghost whose
-							// recording ends sooner is just switched off.
-							if (current == getLiveSkier())
-							{
-								Time.timeScale = 0f;
-							}
+							current.Show();
 						}
 					}
-					// Line-only ghosts have their body turned off on every frame, not just once.
-					if (current.isOnlyLine)
+					if (maxFrame < GetRaceClock().Frame)
 					{
 						current.setGhostOff();
+						// Only the end of the replayed run stops the game; a ghost whose
+						// recording ends sooner is just switched off.
+						if (current == getLiveSkier())
+						{
+							Time.timeScale = 0f;
+						}
 					}
-					current.Simulate(FrameDeltaTime, blend, false);
 				}
+				// Line-only ghosts have their body turned off on every frame, not just once.
+				if (current.isOnlyLine)
+				{
+					current.setGhostOff();
+				}
+				current.Simulate(FrameDeltaTime, blend, false);
 			}
 			UpdateCamera(blend, (float)RaceTime);
 		}
@@ -721,35 +701,31 @@ namespace Cameras
 		private void UpdateFrameStepping()
 		{
 			int ragdollCount = 0;
-			using (System.Collections.Generic.List<SkierPhysic>.Enumerator enumerator = GetSkiers().GetEnumerator())
+			foreach (SkierPhysic current in GetSkiers())
 			{
-				while (enumerator.MoveNext())
+				// Invisible skiers drop their pending ragdoll setup and do not trigger the
+				// stepper.
+				if (!frameStepper.IsRagdollStepping && current.NeedsRagdollSetup)
 				{
-					SkierPhysic current = enumerator.Current;
-					// Invisible skiers drop their pending ragdoll setup and do not trigger the
-					// stepper.
-					if (!frameStepper.IsRagdollStepping && current.NeedsRagdollSetup)
+					bool startStepper = true;
+					if(current.isInVisible)
 					{
-						bool startStepper = true;
-						if(current.isInVisible)
-						{
-						startStepper = false;
-						current.NeedsRagdollSetup = false;
+					startStepper = false;
+					current.NeedsRagdollSetup = false;
 
-						}
-						if (startStepper)
-						{
-							this.frameStepper.StepRagdoll();
-						}
 					}
-					if (frameStepper.IsRagdollStepping && current.NeedsRagdollSetup)
+					if (startStepper)
 					{
-						current.EnableRagdoll(false);
+						this.frameStepper.StepRagdoll();
 					}
-					if (current.GetIsRagdollActive())
-					{
-						ragdollCount++;
-					}
+				}
+				if (frameStepper.IsRagdollStepping && current.NeedsRagdollSetup)
+				{
+					current.EnableRagdoll(false);
+				}
+				if (current.GetIsRagdollActive())
+				{
+					ragdollCount++;
 				}
 			}
 			// Once no skier's ragdoll is active, the stepper is switched back.
