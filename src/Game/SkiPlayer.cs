@@ -380,18 +380,14 @@ namespace Game
         {
             bestFinishTime = 0;
             int bestTime = int.MaxValue;
-            using (List<Appearance.RaceInfo.SkierData>.Enumerator enumerator = raceRecord.skierDataList.GetEnumerator())
+            foreach (Appearance.RaceInfo.SkierData skierData in raceRecord.skierDataList)
             {
-                while (enumerator.MoveNext())
+                // Only the first race data entry of each skier is looked at; non-positive
+                // times count as unfinished and are ignored.
+                int finalTime = skierData.data.raceData[0].finalTime;
+                if (finalTime > 0 && finalTime < bestTime)
                 {
-                    Appearance.RaceInfo.SkierData skierData = enumerator.Current;
-                    // Only the first race data entry of each skier is looked at; non-positive
-                    // times count as unfinished and are ignored.
-                    int finalTime = skierData.data.raceData[0].finalTime;
-                    if (finalTime > 0 && finalTime < bestTime)
-                    {
-                        bestTime = finalTime;
-                    }
+                    bestTime = finalTime;
                 }
             }
             // With no valid time bestFinishTime stays 0, which the finish check reads as no best

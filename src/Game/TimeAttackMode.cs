@@ -61,27 +61,19 @@ namespace Game
 				AppGlobals.LogError("GamePlayTimeAttack: could not load XmlGameMiniModes", null);
 				return;
 			}
-			using (List<XmlGameMiniModes.TimeAttackInfo>.Enumerator infoEnumerator = xmlGameMiniModes.TimeAttack.GetEnumerator())
+			foreach (XmlGameMiniModes.TimeAttackInfo timeAttackInfo in xmlGameMiniModes.TimeAttack)
 			{
-				while (infoEnumerator.MoveNext())
+				if (timeAttackInfo.TrackName.Equals(this.TrackName, StringComparison.InvariantCultureIgnoreCase))
 				{
-					XmlGameMiniModes.TimeAttackInfo timeAttackInfo = infoEnumerator.Current;
-					if (timeAttackInfo.TrackName.Equals(this.TrackName, StringComparison.InvariantCultureIgnoreCase))
+					foreach (XmlGameMiniModes.TimeAttackItem timeAttackItem in timeAttackInfo.TimeAttackItems)
 					{
-						using (List<XmlGameMiniModes.TimeAttackItem>.Enumerator itemEnumerator = timeAttackInfo.TimeAttackItems.GetEnumerator())
-						{
-							while (itemEnumerator.MoveNext())
-							{
-								XmlGameMiniModes.TimeAttackItem timeAttackItem = itemEnumerator.Current;
-								// Index 0 is the starting countdown and each later entry is the
-								// bonus for the checkpoint of that number, so there must be one
-								// more bonus than checkpoints.
-								this.bonusTimes.Add(timeAttackItem.BonusTime);
-							}
-							// Only the first track whose name matches, ignoring case, is read.
-							break;
-						}
+						// Index 0 is the starting countdown and each later entry is the
+						// bonus for the checkpoint of that number, so there must be one
+						// more bonus than checkpoints.
+						this.bonusTimes.Add(timeAttackItem.BonusTime);
 					}
+					// Only the first track whose name matches, ignoring case, is read.
+					break;
 				}
 			}
 			// With no bonus times the countdown stays at zero and the run ends on the first
