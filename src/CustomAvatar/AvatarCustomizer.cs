@@ -145,15 +145,11 @@ namespace CustomAvatar
 				this.TheOneDescriptiveColor.Add(Color.white);
 			}
 
-			using (var enumerator = this.Patches.GetEnumerator())
+			foreach (TexturePatch current in this.Patches)
 			{
-				while (enumerator.MoveNext())
+				while (current.Variations.Count <= variation)
 				{
-					TexturePatch current = enumerator.Current;
-					while (current.Variations.Count <= variation)
-					{
-						current.Variations.Add(null);
-					}
+					current.Variations.Add(null);
 				}
 			}
 
@@ -170,13 +166,9 @@ namespace CustomAvatar
 		/// </summary>
 		public void RemoveVariation(int variation)
 		{
-			using (var enumerator = this.Patches.GetEnumerator())
+			foreach (var current in this.Patches)
 			{
-				while (enumerator.MoveNext())
-				{
-					var current = enumerator.Current;
-					current.Variations.RemoveAt(variation);
-				}
+				current.Variations.RemoveAt(variation);
 			}
 
 			this.EconomyId.RemoveAt(variation);
@@ -215,15 +207,11 @@ namespace CustomAvatar
 				this.TheOneDescriptiveColor.Add(Color.white);
 			}
 
-			using (var enumerator = this.Patches.GetEnumerator())
+			foreach (var current in this.Patches)
 			{
-				while (enumerator.MoveNext())
+				while (current.Variations.Count < count)
 				{
-					var current = enumerator.Current;
-					while (current.Variations.Count < count)
-					{
-						current.Variations.Add(null);
-					}
+					current.Variations.Add(null);
 				}
 			}
 		}
@@ -377,45 +365,41 @@ namespace CustomAvatar
 			// "Dress=1|...-Root/Body-" followed by the key name.
 			var keyPrefix = string.Format("{0}-{1}-", appearance, AppGlobals.GetTransformPath(base.gameObject.transform));
 			int keyIndex = 0;
-			using (var enumerator = this.TexturePairKeys.GetEnumerator())
+			foreach (var key in this.TexturePairKeys)
 			{
-				while (enumerator.MoveNext())
+				// A missing key still adds a null value so the lists stay aligned.
+				if (key)
 				{
-					var key = enumerator.Current;
-					// A missing key still adds a null value so the lists stay aligned.
-					if (key)
+					string cacheKey = keyPrefix + key.name;
+					var entry = textureCache.Find(cacheKey);
+					if (entry == null)
 					{
-						string cacheKey = keyPrefix + key.name;
-						var entry = textureCache.Find(cacheKey);
-						if (entry == null)
-						{
-							// A readable writable copy with mipmaps; the source asset itself is
-							// never written.
-							var copy = new Texture2D(key.width, key.height, key.format, true);
-							copy.filterMode = key.filterMode;
-							copy.wrapMode = key.wrapMode;
-							copy.SetPixels32(key.GetPixels32());
-							copy.Apply();
-							entry = textureCache.GetOrCreate(cacheKey, copy);
-						}
-						else
-						{
-							// The cached copy already holds a bake for this key, so patches for it
-							// are skipped this pass.
-							this.reusedTextures[keyIndex] = true;
-						}
-
-						entry.AddUser(this);
-						this.cacheEntries.Add(entry);
-						this.TexturePairValues.Add(entry.Texture);
+						// A readable writable copy with mipmaps; the source asset itself is
+						// never written.
+						var copy = new Texture2D(key.width, key.height, key.format, true);
+						copy.filterMode = key.filterMode;
+						copy.wrapMode = key.wrapMode;
+						copy.SetPixels32(key.GetPixels32());
+						copy.Apply();
+						entry = textureCache.GetOrCreate(cacheKey, copy);
 					}
 					else
 					{
-						this.TexturePairValues.Add(null);
+						// The cached copy already holds a bake for this key, so patches for it
+						// are skipped this pass.
+						this.reusedTextures[keyIndex] = true;
 					}
 
-					keyIndex++;
+					entry.AddUser(this);
+					this.cacheEntries.Add(entry);
+					this.TexturePairValues.Add(entry.Texture);
 				}
+				else
+				{
+					this.TexturePairValues.Add(null);
+				}
+
+				keyIndex++;
 			}
 
 			for (int j = 0; j < materials.Count; j++)
@@ -463,53 +447,41 @@ namespace CustomAvatar
 			// One baker per value slot, created lazily after the copies exist.
 			if (this.TextureBakeries.Count == 0)
 			{
-				using (var enumerator = this.TexturePairValues.GetEnumerator())
+				foreach (var value in this.TexturePairValues)
 				{
-					while (enumerator.MoveNext())
-					{
-						var value = enumerator.Current;
-						this.TextureBakeries.Add(new TextureBaker(value));
-					}
+					this.TextureBakeries.Add(new TextureBaker(value));
 				}
 			}
 
 			var started = new bool[this.TextureBakeries.Count];
-			using (var featureEnumerator = this.AvatarFeatures.GetEnumerator())
+			foreach (var feature in this.AvatarFeatures)
 			{
-				while (featureEnumerator.MoveNext())
+				feature.ApplySwitchers(this.applySwitcherTextures);
+				int variantIndex = feature.VariantIndex;
+				foreach (var patch in feature.Patches)
 				{
-					var feature = featureEnumerator.Current;
-					feature.ApplySwitchers(this.applySwitcherTextures);
-					int variantIndex = feature.VariantIndex;
-					using (var patchEnumerator = feature.Patches.GetEnumerator())
+					int pairIndex = this.TexturePairKeys.IndexOf(patch.AffectedTexture);
+					if (pairIndex >= 0)
 					{
-						while (patchEnumerator.MoveNext())
+						// Reused copies were already baked by another avatar with the same
+						// cache key.
+						if (!this.reusedTextures[pairIndex])
 						{
-							var patch = patchEnumerator.Current;
-							int pairIndex = this.TexturePairKeys.IndexOf(patch.AffectedTexture);
-							if (pairIndex >= 0)
+							var target = this.TexturePairValues[pairIndex];
+							var variation = patch.Variations[variantIndex];
+							var baker = this.TextureBakeries[pairIndex];
+							if (target != null && variation != null)
 							{
-								// Reused copies were already baked by another avatar with the same
-								// cache key.
-								if (!this.reusedTextures[pairIndex])
+								// Each baker is started once per pass, from the clean key
+								// texture, before its first patch is layered on.
+								if (!started[pairIndex])
 								{
-									var target = this.TexturePairValues[pairIndex];
-									var variation = patch.Variations[variantIndex];
-									var baker = this.TextureBakeries[pairIndex];
-									if (target != null && variation != null)
-									{
-										// Each baker is started once per pass, from the clean key
-										// texture, before its first patch is layered on.
-										if (!started[pairIndex])
-										{
-											var key = this.TexturePairKeys[pairIndex];
-											baker.Start((key != null && target != null) ? key : null);
-											started[pairIndex] = true;
-										}
-
-										baker.ApplyPatch(variation, patch.Left, patch.Top, patch.BlendType);
-									}
+									var key = this.TexturePairKeys[pairIndex];
+									baker.Start((key != null && target != null) ? key : null);
+									started[pairIndex] = true;
 								}
+
+								baker.ApplyPatch(variation, patch.Left, patch.Top, patch.BlendType);
 							}
 						}
 					}
@@ -517,15 +489,11 @@ namespace CustomAvatar
 			}
 
 			int bakerIndex = 0;
-			using (var bakerEnumerator = this.TextureBakeries.GetEnumerator())
+			foreach (var baker in this.TextureBakeries)
 			{
-				while (bakerEnumerator.MoveNext())
-				{
-					var baker = bakerEnumerator.Current;
-					baker.Finish(true);
-					// Reuse only skips the first bake; later passes bake this avatar's copy again.
-					this.reusedTextures[bakerIndex++] = false;
-				}
+				baker.Finish(true);
+				// Reuse only skips the first bake; later passes bake this avatar's copy again.
+				this.reusedTextures[bakerIndex++] = false;
 			}
 		}
 
@@ -553,13 +521,9 @@ namespace CustomAvatar
 		/// </summary>
 		public void OnDestroy()
 		{
-			using (var enumerator = this.cacheEntries.GetEnumerator())
+			foreach (var entry in this.cacheEntries)
 			{
-				while (enumerator.MoveNext())
-				{
-					var entry = enumerator.Current;
-					entry.RemoveUser(this);
-				}
+				entry.RemoveUser(this);
 			}
 
 			textureCache.Unpin(this);
@@ -602,23 +566,19 @@ namespace CustomAvatar
 		{
 			var textureSwitchers = target.GetComponents<AvatarFeatureTextureSwitcher>();
 			var colorSwitchers = target.GetComponents<ColorSwitcher>();
-			using (var enumerator = this.AvatarFeatures.GetEnumerator())
+			foreach (AvatarFeature avatarFeature in this.AvatarFeatures)
 			{
-				while (enumerator.MoveNext())
+				if (avatarFeature != null)
 				{
-					AvatarFeature avatarFeature = enumerator.Current;
-					if (avatarFeature != null)
+					avatarFeature.TextureSwitchers = (from switcher in textureSwitchers
+					 where switcher.Id == avatarFeature.Id
+					 select switcher).ToArray();
+					avatarFeature.ColorSwitchers = (from switcher in colorSwitchers
+					 where switcher.Id == avatarFeature.Id
+					 select switcher).ToArray();
+					if (avatarFeature.TextureSwitchers.Length > 0)
 					{
-						avatarFeature.TextureSwitchers = (from switcher in textureSwitchers
-						 where switcher.Id == avatarFeature.Id
-						 select switcher).ToArray();
-						avatarFeature.ColorSwitchers = (from switcher in colorSwitchers
-						 where switcher.Id == avatarFeature.Id
-						 select switcher).ToArray();
-						if (avatarFeature.TextureSwitchers.Length > 0)
-						{
-							avatarFeature.EnsureVariationCount(avatarFeature.TextureSwitchers[0].Textures.Count);
-						}
+						avatarFeature.EnsureVariationCount(avatarFeature.TextureSwitchers[0].Textures.Count);
 					}
 				}
 			}
@@ -636,21 +596,13 @@ namespace CustomAvatar
 				return true;
 			}
 
-			using (var featureEnumerator = this.AvatarFeatures.GetEnumerator())
+			foreach (var feature in this.AvatarFeatures)
 			{
-				while (featureEnumerator.MoveNext())
+				foreach (var patch in feature.Patches)
 				{
-					var feature = featureEnumerator.Current;
-					using (var patchEnumerator = feature.Patches.GetEnumerator())
+					if (patch.UsesTexture(texture))
 					{
-						while (patchEnumerator.MoveNext())
-						{
-							var patch = patchEnumerator.Current;
-							if (patch.UsesTexture(texture))
-							{
-								return true;
-							}
-						}
+						return true;
 					}
 				}
 			}
