@@ -150,18 +150,14 @@ namespace Magic.Gui.Unity.Controls {
 
     private void DeselectOthers(Control parent) {
       if (parent != null && !string.IsNullOrEmpty(GroupName) && !IsSoleInGroup) {
-        Control child;
-        using (List<Control>.Enumerator enumerator = parent.GetSubviews().GetEnumerator()) {
-          while (enumerator.MoveNext()) {
-            child = enumerator.Current;
-            RadioButton radioButton = child as RadioButton;
-            // Only buttons currently selected are changed, so deselecting never triggers further
-            // group walks.
-            if (radioButton != null && radioButton != this && (radioButton.Selected && radioButton.GroupName == GroupName)) {
-              radioButton.Selected = false;
-            }
-            this.DeselectOthers(child);
+        foreach (Control child in parent.GetSubviews()) {
+          RadioButton radioButton = child as RadioButton;
+          // Only buttons currently selected are changed, so deselecting never triggers further
+          // group walks.
+          if (radioButton != null && radioButton != this && (radioButton.Selected && radioButton.GroupName == GroupName)) {
+            radioButton.Selected = false;
           }
+          this.DeselectOthers(child);
         }
       }
     }
