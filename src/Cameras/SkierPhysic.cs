@@ -434,15 +434,7 @@ namespace Cameras {
 		public void gotoSnapShot(int snapShot) {
 			if (this.snapShotList != null && snapShot >= 0 && snapShot < this.snapShotList.Count) {
 				if (AppGlobals.isTrace()) {
-					AppGlobals.trace(LogCat.PHYSICS, string.Concat(new object[]
-					{
-						"gotoSnapShot: ",
-						snapShot,
-						" of: ",
-						this.snapShotList.Count,
-						" at Frame: ",
-						this.snapShotList[snapShot].Frame
-					}), null);
+					AppGlobals.trace(LogCat.PHYSICS, "gotoSnapShot: " + snapShot + " of: " + this.snapShotList.Count + " at Frame: " + this.snapShotList[snapShot].Frame, null);
 				}
 				this.snapShotList[snapShot].readData(this);
 				this.isRestoring = true;
@@ -883,7 +875,7 @@ namespace Cameras {
 		    this.physics.GlobalAirFriction = MathUtil.Floor(friction * 1000.0) / 1000.0;
 		    if (base.currentFrame <= 2)
 		    {
-		        AppGlobals.TraceCategory(LogCat.PHYSICS, string.Concat(new object[] { "sL = ", this.airFrictionIndex, " this.k() = ", this.TrackDistance(), " num = ", friction, " Os = ", this.physics.GlobalAirFriction }), null);
+		        AppGlobals.TraceCategory(LogCat.PHYSICS, "sL = " + this.airFrictionIndex + " this.k() = " + this.TrackDistance() + " num = " + friction + " Os = " + this.physics.GlobalAirFriction, null);
 		        if (this.airFrictions != null)
 		        {
 		            AppGlobals.TraceCategory(LogCat.PHYSICS, "length sl = " + this.airFrictions.Length, null);
@@ -930,7 +922,7 @@ namespace Cameras {
             if (this.extraTrace)
             {
                 AppGlobals.TraceMessage(string.Format("mPhysicsManager.Time={0,16:X}", BitConverter.DoubleToInt64Bits(this.CurrentTime())), null);
-                AppGlobals.TraceMessage(string.Concat(new object[] { "noAccel=", noAccel, " doAccel=", doAccel }), null);
+                AppGlobals.TraceMessage("noAccel=" + noAccel + " doAccel=" + doAccel, null);
                 AppGlobals.TraceMessage(string.Format("mTimeoutMissedFlag={0,16:X}", BitConverter.DoubleToInt64Bits(this.timeoutTimer)), null);
                 AppGlobals.TraceMessage(string.Format("InputThrottle={0,16:X} InputSteerAnalog={1,16:X}", BitConverter.DoubleToInt64Bits(this.physics.ThrottleInput), BitConverter.DoubleToInt64Bits(this.physics.SteerInput)), null);
             }
