@@ -60,15 +60,7 @@ public abstract class Hud : State
 						skierIdxList.Insert(position, i);
 						if (AppGlobals.isTrace())
 						{
-							AppGlobals.trace(LogCat.GAMEPLAY, string.Concat(new object[]
-							{
-								"Hud-Idx-Liste checkpoint: ",
-								number,
-								"  Time: ",
-								time,
-								"  Position: ",
-								position
-							}), null);
+							AppGlobals.trace(LogCat.GAMEPLAY, "Hud-Idx-Liste checkpoint: " + number + "  Time: " + time + "  Position: " + position, null);
 						}
 					}
 				}
@@ -99,13 +91,7 @@ public abstract class Hud : State
 					skierIdxList.Insert(position, i);
 					if (AppGlobals.isTrace())
 					{
-						AppGlobals.trace(LogCat.GAMEPLAY, string.Concat(new object[]
-						{
-							"Hud-Idx-Liste finaltime: Time: ",
-							finalTime,
-							"  Position: ",
-							position
-						}), null);
+						AppGlobals.trace(LogCat.GAMEPLAY, "Hud-Idx-Liste finaltime: Time: " + finalTime + "  Position: " + position, null);
 					}
 				}
 			}

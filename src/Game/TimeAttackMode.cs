@@ -123,15 +123,7 @@ namespace Game
 				// Each finished lap removes penaltyFactor of the bonus: with 0.1 and lap 2, 80
 				// percent of the table value.
 				double bonusTime = this.bonusTimes[this.checkpointIndex] * (1.0 - this.lapCount * this.penaltyFactor) * segmentRatio;
-				AppGlobals.TraceCategory(LogCat.GAMEPLAY, string.Concat(new object[]
-				{
-					"checkpoint: ",
-					this.checkpointIndex,
-					", remaining time = ",
-					this.remainingTime,
-					", got time bonus ",
-					bonusTime
-				}), null);
+				AppGlobals.TraceCategory(LogCat.GAMEPLAY, "checkpoint: " + this.checkpointIndex + ", remaining time = " + this.remainingTime + ", got time bonus " + bonusTime, null);
 				this.messageTimer = 4.0;
 				AppGlobals.TraceCategory(LogCat.GAMEPLAY, "remaining time was: " + this.remainingTime, null);
 				this.remainingTime += bonusTime;
@@ -180,13 +172,7 @@ namespace Game
 				int seconds = (int)Mathf.Ceil((float)this.remainingTime);
 				if (seconds != this.lastCountdownSecond)
 				{
-					AppGlobals.TraceCategory(LogCat.GAMEPLAY, string.Concat(new object[]
-					{
-						"remaining time: ",
-						this.remainingTime,
-						", seconds: ",
-						seconds
-					}), null);
+					AppGlobals.TraceCategory(LogCat.GAMEPLAY, "remaining time: " + this.remainingTime + ", seconds: " + seconds, null);
 				}
 				this.lastCountdownSecond = seconds;
 				this.messageTimer = 5.0;
