@@ -59,14 +59,7 @@ public class ObjectTracker : State
 		}
 		List<string> lines = new List<string>(list.Count);
 		lines.AddRange(from t in list
-		select string.Concat(new object[]
-		{
-			t.name,
-			" (",
-			t.GetType(),
-			") ID: ",
-			t.GetInstanceID()
-		}));
+		select t.name + " (" + t.GetType() + ") ID: " + t.GetInstanceID());
 		lines.Sort((string a, string b) => a.CompareTo(b));
 		foreach (string text in lines)
 		{
@@ -150,15 +143,7 @@ public class ObjectTracker : State
 			Component component = obj as Component;
 			if (component && component.gameObject)
 			{
-				objectName = string.Concat(new object[]
-				{
-					objectName,
-					"(",
-					obj.GetType(),
-					") on '",
-					component.gameObject.name,
-					"'"
-				});
+				objectName = objectName + "(" + obj.GetType() + ") on '" + component.gameObject.name + "'";
 			}
 			else
 			{
