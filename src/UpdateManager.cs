@@ -217,13 +217,7 @@ public class UpdateManager : State
 			global::Utilities.AppGlobals.CreateDirectory(this.StoragePath);
 		}
 		string path = this.StoragePath + "/cachedversion.xml";
-		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, string.Concat(new object[]
-		{
-			"UpdateManager.SetCachedVersion() - saving new cached version info, id: ",
-			this.cachedVersionInfo.Id,
-			" to: ",
-			path
-		}), null);
+		global::Utilities.AppGlobals.TraceCategory(LogCat.STREAMING, "UpdateManager.SetCachedVersion() - saving new cached version info, id: " + this.cachedVersionInfo.Id + " to: " + path, null);
 		XmlTools.SaveXml(path, this.cachedVersionInfo);
 	}
 

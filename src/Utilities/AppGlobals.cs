@@ -293,7 +293,7 @@ namespace Utilities
             }
 
             // Don't serialize a null object, simply return the default for that object
-            if ((object)source == null)
+            if (source == null)
             {
                 return default(T);
             }
